@@ -1,0 +1,203 @@
+using MssqlMerge.Data;
+using MssqlMerge.Properties;
+using GarmeZo.Ui.Tab;
+using GarmeZo.ViewModel.Progress;
+using System;
+using System.Windows;
+using System.Windows.Input;
+using MssqlMerge;
+using MssqlMerge.Ui.Tab;
+using GarmeZo.Ui;
+using GarmeZo;
+using GarmeZo.Ui.Explorer;
+using System.Data.SqlClient;
+using GarmeZo.Dal;
+using System.Collections.ObjectModel;
+using static GarmeZo.Dal.DalBase;
+using System.Windows.Controls;
+using GarmeZo.ViewModel;
+using MssqlMerge.Data.ProjectFileTypes;
+using System.Runtime.CompilerServices;
+using System.Xml.Serialization;
+
+namespace AccdbMerge.ViewModel
+{
+    public class MainWindow : ViewModelBase
+    {
+        /// <summary>
+        /// Cast to the concrete window type; this fails if the view is anything else.
+        /// </summary>
+        AccdbMerge.MainWindow MainWindowView => (AccdbMerge.MainWindow)View;
+        public ICommand CmdOpenFile => openFileCommand;
+        public ICommand CmdOpenLeft => openLeftCommand;
+        public ICommand CmdOpenRight => openRightCommand;
+        public ICommand CmdOpenFromPathInClipboardLeft => openFromClipboardLeftCommand;
+        public ICommand CmdOpenFromPathInClipboardRight => openFromClipboardRightCommand;
+        public ICommand CmdReopenLeft => reopenLeftCommand;
+        public ICommand CmdReopenRight => reopenRightCommand;
+        public ICommand CmdFind { [MethodImpl(MethodImplOptions.NoInlining)] get => findCommand; }
+        public ICommand CmdSettings => settingsCommand;
+
+        public ICommand CmdSelectLeftAll { [MethodImpl(MethodImplOptions.NoInlining)] get => selectLeftAllCommand; }
+        public ICommand CmdSelectLeftNone { [MethodImpl(MethodImplOptions.NoInlining)] get => selectLeftNoneCommand; }
+        public ICommand CmdSelectLeftInvert { [MethodImpl(MethodImplOptions.NoInlining)] get => selectLeftInvertCommand; }
+
+        public ICommand CmdSelectRightAll { [MethodImpl(MethodImplOptions.NoInlining)] get => selectRightAllCommand; }
+        public ICommand CmdSelectRightNone { [MethodImpl(MethodImplOptions.NoInlining)] get => selectRightNoneCommand; }
+        public ICommand CmdSelectRightInvert { [MethodImpl(MethodImplOptions.NoInlining)] get => selectRightInvertCommand; }
+
+        RelayCommand openFileCommand;
+        RelayCommand openLeftCommand;
+        RelayCommand openRightCommand;
+        RelayCommand openFromClipboardLeftCommand;
+        RelayCommand openFromClipboardRightCommand;
+
+        public ICommand CmdRefresh { [MethodImpl(MethodImplOptions.NoInlining)] get => refreshCommand; }
+
+        public ICommand CmdShowAll { [MethodImpl(MethodImplOptions.NoInlining)] get => showAllCommand; }
+        public ICommand CmdShowNewAndChanged { [MethodImpl(MethodImplOptions.NoInlining)] get => showNewAndChangedCommand; }
+
+        public ICommand CmdShowNew { [MethodImpl(MethodImplOptions.NoInlining)] get => showNewCommand; }
+        public ICommand CmdShowChanged { [MethodImpl(MethodImplOptions.NoInlining)] get => showChangedCommand; }
+        public ICommand CmdShowUnchanged { [MethodImpl(MethodImplOptions.NoInlining)] get => showUnchangedCommand; }
+
+        public ICommand CmdQuickFilter => quickFilterCommand;
+
+        public ICommand CmdNavChangeLast { [MethodImpl(MethodImplOptions.NoInlining)] get => navChangeLastCommand; }
+        public ICommand CmdNavChangeNext { [MethodImpl(MethodImplOptions.NoInlining)] get => navChangeNextCommand; }
+        public ICommand CmdNavChangePrev { [MethodImpl(MethodImplOptions.NoInlining)] get => navChangePrevCommand; }
+        public ICommand CmdNavChangeFirst { [MethodImpl(MethodImplOptions.NoInlining)] get => navChangeFirstCommand; }
+
+        public ICommand CmdExportToExcel { [MethodImpl(MethodImplOptions.NoInlining)] get => exportToExcelCommand; }
+
+        public ICommand CmdScripting { [MethodImpl(MethodImplOptions.NoInlining)] get => scriptingCommand; }
+
+        public ICommand CmdCopyToClipboard { [MethodImpl(MethodImplOptions.NoInlining)] get => copyToClipboardCommand; }
+
+        RelayCommand reopenLeftCommand;
+        RelayCommand reopenRightCommand;
+
+        public ICommand CmdBatchDataDiff { [MethodImpl(MethodImplOptions.NoInlining)] get => batchDataDiffCommand; }
+        public ICommand CmdQueryDiff { [MethodImpl(MethodImplOptions.NoInlining)] get => queryDiffCommand; }
+
+
+        /// <summary>
+        /// Reads the global setting on every access, so the menu item follows the setting only when
+        /// the binding is refreshed.
+        /// </summary>
+        public bool HasCustomDataDiff => ProgramSettings.Instance.DataDiffPluginSet;
+
+
+        RelayCommand findCommand;
+
+        public ICommand CmdCustomDataDiff { [MethodImpl(MethodImplOptions.NoInlining)] get => customDataDiffCommand; }
+        public ICommand CmdLicenseInfo => licenseInfoCommand;
+
+        RelayCommand settingsCommand;
+        RelayCommand selectLeftAllCommand;
+        RelayCommand selectLeftNoneCommand;
+        RelayCommand selectLeftInvertCommand;
+        RelayCommand selectRightAllCommand;
+        RelayCommand selectRightNoneCommand;
+        RelayCommand selectRightInvertCommand;
+        RelayCommand refreshCommand;
+
+        public ICommand CmdCloseTab => closeTabCommand;
+        public ICommand CmdSwitchPane => switchPaneCommand;
+        public ICommand CmdZoom => zoomCommand;
+
+        RelayCommand showAllCommand;
+
+        RelayCommand showNewAndChangedCommand;
+        /// <summary>
+        /// Starts as Maximized so that leaving full screen restores a sensible state even if the
+        /// state was never captured.
+        /// </summary>
+        WindowState windowStateBeforeFullScreen = WindowState.Maximized;
+
+        public bool IsFullScreen { get; private set; }
+        public ICommand CmdFullScreen => fullScreenCommand;
+
+        /// <summary>
+        /// Saved together with the window state so both can be put back when leaving full screen.
+        /// </summary>
+        WindowStyle windowStyleBeforeFullScreen;
+
+        public ObservableCollection<TabBase> Tabs { get; private set; }
+
+        public TabBase ActiveTab { get; set; }
+
+        /// <summary>
+        /// Raised to tell listeners which tab became active; the new tab is passed in the event
+        /// args.
+        /// </summary>
+        public event EventHandler<ActiveTabChangedEventArgs> ActiveTabChanged;
+
+        public class ActiveTabChangedEventArgs : EventArgs
+        {
+            public TabBase Tab { get; set; }
+        }
+
+        static MainWindow instance;
+        /// <summary>
+        /// Lazily created on first access; this is not thread-safe, so the first access is expected
+        /// on the UI thread.
+        /// </summary>
+        public static MainWindow Instance => instance ?? (instance = new MainWindow());
+
+        public Progress ProgressLeft { get; set; }
+        public Progress ProgressRight { get; set; }
+        public Progress ProgressCenter { get; set; }
+
+        RelayCommand showNewCommand;
+
+        /// <summary>
+        /// A pane counts as open while its Progress is non-null, so closing one means setting it
+        /// back to null.
+        /// </summary>
+        public bool IsAnyProgressOpen => (ProgressLeft != null) || (ProgressRight != null) || (ProgressCenter != null);
+
+        /// <summary>
+        /// Closes the progress panes in one step rather than one at a time.
+        /// </summary>
+        public ICommand CmdProgressCloseBoth => progressCloseBothCommand;
+
+        RelayCommand showChangedCommand;
+        RelayCommand showUnchangedCommand;
+        RelayCommand quickFilterCommand;
+        RelayCommand navChangeLastCommand;
+
+        /// <summary>
+        /// Tabs are locked while any progress pane is showing, so the user cannot switch context in
+        /// the middle of an operation.
+        /// </summary>
+        public bool IsTabControlEnabled => !IsAnyProgressOpen;
+
+        public ICommand CmdMergeToLeft { [MethodImpl(MethodImplOptions.NoInlining)] get => mergeToLeftCommand; }
+        public ICommand CmdMergeToRight { [MethodImpl(MethodImplOptions.NoInlining)] get => mergeToRightCommand; }
+
+        RelayCommand navChangeNextCommand;
+        RelayCommand navChangePrevCommand;
+        RelayCommand navChangeFirstCommand;
+        RelayCommand exportToExcelCommand;
+        RelayCommand scriptingCommand;
+        RelayCommand copyToClipboardCommand;
+
+        public ICommand CmdDeleteLeft { [MethodImpl(MethodImplOptions.NoInlining)] get => deleteLeftCommand; }
+        public ICommand CmdDeleteRight { [MethodImpl(MethodImplOptions.NoInlining)] get => deleteRightCommand; }
+
+        RelayCommand batchDataDiffCommand;
+        RelayCommand queryDiffCommand;
+        RelayCommand customDataDiffCommand;
+        RelayCommand licenseInfoCommand;
+        RelayCommand closeTabCommand;
+        RelayCommand switchPaneCommand;
+        RelayCommand zoomCommand;
+        RelayCommand fullScreenCommand;
+        RelayCommand progressCloseBothCommand;
+        RelayCommand mergeToLeftCommand;
+        RelayCommand mergeToRightCommand;
+        RelayCommand deleteLeftCommand;
+        RelayCommand deleteRightCommand;
+    }
+}

@@ -1,0 +1,432 @@
+namespace AccdbMerge.ViewModel
+{
+    using MssqlMerge.Data;
+    using System;
+    using System.Collections.ObjectModel;
+    using System.Runtime.CompilerServices;
+    using System.Windows.Input;
+
+    /// <summary>
+    /// View model for the dialog that collects server, authentication, user, password and database
+    /// for the left and right sources, or a raw connection string for each.
+    /// </summary>
+    public class OpenProtectedWindow : ViewModelBase, IDialogWindow
+    {
+        #region fields
+
+        /// <summary>
+        /// Nullable so that an unset value counts as "display"; only an explicit false hides the
+        /// passwords.
+        /// </summary>
+        private bool? _displayPasswords;
+        private string _serverLeft;
+        private string _serverRight;
+        private Authentication _authenticationLeft;
+        private Authentication _authenticationRight;
+        private string _userLeft;
+        private string _userRight;
+        private string _userPasswordLeft;
+        private string _userPasswordRight;
+        private string _databaseLeft;
+        private string _databaseRight;
+        private string _connectionResultLeft;
+        private string _connectionResultRight;
+        private bool _savePasswords;
+        private bool _useConnStrings;
+        private bool _existsConnString;
+        private string _connStringLeft;
+        private string _connStringRight;
+        private bool _useTheSameForBoth;
+        private ProjectOpenInfo _resultLeft;
+        private ProjectOpenInfo _resultRight;
+        private ObservableCollection<string> _servers;
+
+        private RelayCommand _cmdClose;
+        private RelayCommand _cmdSaveAcdms;
+        private RelayCommand _cmdLoadAcdms;
+        private RelayCommand _cmdOpenFromPathInClipboard;
+        private RelayCommand _cmdTestConnection;
+        private RelayCommand _cmdTestConnectionCopyResult;
+
+        #endregion fields
+
+        #region properties
+
+        public string ServerLeft
+        {
+            get
+            {
+                return _serverLeft;
+            }
+            set
+            {
+                _serverLeft = value;
+            }
+        }
+
+        public string ServerRight
+        {
+            get
+            {
+                return _serverRight;
+            }
+            set
+            {
+                _serverRight = value;
+            }
+        }
+
+        public Authentication AuthenticationLeft
+        {
+            get
+            {
+                return _authenticationLeft;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                // Set returns true only when the value really changed, so the dependent enable
+                // flags are raised only then.
+                if (Set(ref _authenticationLeft, value))
+                {
+                    // The user and password fields depend on the left authentication mode, so the
+                    // view must re-read that flag.
+                    OnPropertyChanged(nameof(IsUserLeftEnabled));
+                    // The right server and authentication fields and the shared-settings flag are
+                    // raised here too, so the view re-reads them whenever the left mode changes.
+                    OnPropertyChanged(nameof(IsServerAndAuthenticationRightEnabled));
+                    OnPropertyChanged(nameof(UseTheSameForBothEnabled));
+                }
+            }
+        }
+
+        public Authentication AuthenticationRight
+        {
+            get
+            {
+                return _authenticationRight;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                if (Set(ref _authenticationRight, value))
+                {
+                    OnPropertyChanged(nameof(IsUserRightEnabled));
+                }
+            }
+        }
+
+        public string UserLeft
+        {
+            get
+            {
+                return _userLeft;
+            }
+            set
+            {
+                _userLeft = value;
+            }
+        }
+
+        public string UserRight
+        {
+            get
+            {
+                return _userRight;
+            }
+            set
+            {
+                _userRight = value;
+            }
+        }
+
+        public string UserPasswordLeft
+        {
+            get
+            {
+                return _userPasswordLeft;
+            }
+            set
+            {
+                _userPasswordLeft = value;
+            }
+        }
+
+        public string UserPasswordRight
+        {
+            get
+            {
+                return _userPasswordRight;
+            }
+            set
+            {
+                _userPasswordRight = value;
+            }
+        }
+
+        public string DatabaseLeft
+        {
+            get
+            {
+                return _databaseLeft;
+            }
+            set
+            {
+                _databaseLeft = value;
+            }
+        }
+
+        public string DatabaseRight
+        {
+            get
+            {
+                return _databaseRight;
+            }
+            set
+            {
+                _databaseRight = value;
+            }
+        }
+
+        public string ConnectionResultLeft
+        {
+            get { return _connectionResultLeft; }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                // Raising IsLeftCopyEnabled here keeps the copy button in step with whether a test
+                // result text exists.
+                if (Set(ref _connectionResultLeft, value))
+                {
+                    OnPropertyChanged(nameof(IsLeftCopyEnabled));
+                }
+            }
+        }
+
+        public bool IsLeftCopyEnabled
+        {
+            // Null and empty both disable copying, so clearing the result with either value hides
+            // the button.
+            get { return !String.IsNullOrEmpty(_connectionResultLeft);}
+        }
+
+        public string ConnectionResultRight
+        {
+            get { return _connectionResultRight; }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                if (Set(ref _connectionResultRight, value))
+                {
+                    OnPropertyChanged(nameof(IsRightCopyEnabled));
+                }
+            }
+        }
+
+        public bool IsRightCopyEnabled
+        {
+            get { return !String.IsNullOrEmpty(_connectionResultRight); }
+        }
+
+        public bool IsUseTheSameForBothEnabled 
+        {
+            // Connection strings bypass the separate fields, so sharing left settings with the
+            // right side only applies when they are off.
+            get { return !UseConnStrings; }
+        }
+
+        public bool DisplayPasswords 
+        {
+            get
+            { 
+                // True for both null and true; see the field.
+                return _displayPasswords != false;
+            }
+            set
+            {
+                Set(ref _displayPasswords, value);
+            }
+        }
+
+        public bool SavePasswords 
+        {
+            get
+            { 
+                return _savePasswords;
+            }
+            set
+            {
+                Set(ref _savePasswords, value);
+            }
+        }
+
+        public bool UseConnStrings
+        {
+            get { return _useConnStrings; }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                // Every flag derived from UseConnStrings is raised from here, so a new dependent
+                // property must be added to this list or the view will show a stale state.
+                if (Set(ref _useConnStrings, value))
+                {
+                    OnPropertyChanged(nameof(DontUseConnStrings));
+                    OnPropertyChanged(nameof(IsServerAndAuthenticationRightEnabled));
+                    OnPropertyChanged(nameof(IsRightEnabled));
+                }
+            }
+        }
+
+        public bool DontUseConnStrings
+        {
+            get { return !UseConnStrings; }
+        }
+
+        public string ConnStringLeft 
+        {
+            get { return _connStringLeft; }
+            set
+            {
+                _connStringLeft = value;
+            }
+        }
+                    
+        public string ConnStringRight
+        {
+            get { return _connStringRight; }
+            set
+            {
+                _connStringRight = value;
+            }
+        }
+
+        public bool UseTheSameForBoth
+        {
+            get { return _useTheSameForBoth; }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                if (Set(ref _useTheSameForBoth, value))
+                {
+                    OnPropertyChanged(nameof(UseTheSameForBothEnabled));
+                    OnPropertyChanged(nameof(IsServerAndAuthenticationRightEnabled));
+                }
+            }
+        }
+
+        public bool UseTheSameForBothEnabled
+        {
+            // Sharing counts as active only while connection strings are off, even if the checkbox
+            // stays ticked.
+            get { return UseTheSameForBoth && !UseConnStrings; }
+        }
+
+        public bool IsLeftEnabled
+        {
+            get { return !UseConnStrings; }
+        }
+
+        public bool IsRightEnabled
+        {
+            get { return !UseConnStrings; }
+        }
+
+        public bool IsServerAndAuthenticationRightEnabled
+        {
+            // The right server and authentication are editable only when neither connection
+            // strings nor shared left settings are in use.
+            get { return !UseConnStrings && !UseTheSameForBoth; }
+        }
+
+        public bool IsUserLeftEnabled
+        {
+            // User and password apply only to SQL Server authentication; any other mode disables
+            // them.
+            get { return AuthenticationLeft == Authentication.SqlServer; }
+        }
+
+        public bool IsUserRightEnabled
+        {
+            get { return AuthenticationRight == Authentication.SqlServer; }
+        }
+
+        public bool ShowSaveLoad
+        {
+            get; set;
+        }
+
+        public bool SaveLoadEncryptPasswords 
+        {
+            get; set;
+        }
+
+        /// <summary>
+        /// Left result of the dialog; the setter is private, so callers only read it.
+        /// </summary>
+        public ProjectOpenInfo ResultLeft
+        {
+            get
+            {
+                return _resultLeft;
+            }
+            private set
+            {
+                _resultLeft = value;
+            }
+        }
+
+        public ProjectOpenInfo ResultRight
+        {
+            get
+            {
+                return _resultRight;
+            }
+            private set
+            {
+                _resultRight = value;
+            }
+        }
+
+        public ObservableCollection<String> Servers
+        {
+            get { return _servers; }
+            private set { _servers = value; }
+        }
+
+        #endregion properties
+
+        #region commands
+
+        public ICommand CmdClose
+        {
+            get { return _cmdClose; }
+        }
+
+        public ICommand CmdSaveAcdms
+        {
+            get { return _cmdSaveAcdms; }
+        }
+
+        public ICommand CmdLoadAcdms
+        {
+            get { return _cmdLoadAcdms; }
+        }
+
+        public ICommand CmdOpenFromPathInClipboard
+        {
+            get { return _cmdOpenFromPathInClipboard; }
+        }
+
+        public ICommand CmdTestConnection
+        {
+            get { return _cmdTestConnection; }
+        }
+
+        public ICommand CmdTestConnectionCopyResult
+        {
+            get { return _cmdTestConnectionCopyResult; }
+        }
+
+        #endregion commands
+    }
+}

@@ -1,0 +1,988 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+
+using DiffPlex;
+using DiffPlex.DiffBuilder;
+using System.Windows.Media;
+using DiffPlex.DiffBuilder.Model;
+using AccdbMerge.Model;
+using MssqlMerge.Data;
+using System.Windows.Threading;
+
+namespace AccdbMerge.ViewModel
+{
+	public partial class TextDiffTab : TabBase, IDialogWindow, IResultsetPaged, ISplitViewable
+	{
+		public OpenArg _openArg;
+		private int _selectedLineNo;
+		internal Action<int> scrollToLineAction;
+		internal Action refreshDiffAction;
+		internal Action focusLeftAction;
+		internal Action focusRightAction;
+		private int _leftTotalCount;
+		private int _rightTotalCount;
+		private int _leftNewCount;
+		private int _rightNewCount;
+		private int _changedCount;
+		private int _unchangedCount;
+		private int _addLinesCount;
+		private double _lineNoWidth;
+		private IDiffer _diffPlex;
+		private ISideBySideDiffBuilder _diffPlexSideBySide;
+		private bool _showTotals;
+		private bool _showSelectedLine;
+		private bool _showLineNumbers;
+		private ImageBrush _scrollBackLeft;
+		private ImageBrush _scrollBackRight;
+		private bool _tabList;
+		internal SideBySideDiffModel sideBySideModel;
+		private TdDiff _tdDiff;
+		private string _leftInput;
+		private string _rightInput;
+		private RelayCommand _cmdCompareDataNew;
+		private RelayCommand _cmdCompareDataNewChgd;
+		private RelayCommand _cmdCompareTableStructure;
+		private RelayCommand _cmdCompareViewDefinition;
+		private RelayCommand _cmdCompareOptions;
+		private bool _buttonIgnoreCase;
+		private bool _buttonIgnoreWhitespace;
+		private bool _buttonIgnoreAllWhitespace;
+		private bool _buttonIgnoreEmptyLine;
+		private bool _buttonIgnoreMysqlFuncParams;
+
+
+
+		private Func<CanExecuteWithReason> _func;
+		private Action _action;
+		private ItemListDiffType _itemListDiffType;
+		private bool _buttonShowTabsAndWhitespaces;
+		private bool _buttonLayoutNoBinary;
+		private bool _buttonLayoutNoVersion;
+		private bool _cond;
+
+		public override string IconPath
+		{
+			get
+			{
+				return "pack://application:,,,/Resources/Icons/20-comparedata.png";
+			}
+		}
+
+		#region Properties
+
+		/// <summary>
+		/// line number selected in the UI
+		/// </summary>
+		public int SelectedLineNo
+		{
+			get
+			{
+				return _selectedLineNo;
+			}
+			set
+			{
+				SetProperty(ref _selectedLineNo, value);
+			}
+		}
+
+		private int _nextChangeLineNo { get; set; }
+
+		private int _prevChangeLineNo { get; set; }
+
+		public int LeftTotalCount
+		{
+			get
+			{
+				return this._leftTotalCount;
+			}
+			private set
+			{
+				SetProperty(ref this._leftTotalCount, value);
+			}
+		}
+		public int RightTotalCount
+		{
+			get
+			{
+				return this._rightTotalCount;
+			}
+			private set
+			{
+				SetProperty(ref this._rightTotalCount, value);
+			}
+		}
+		public int LeftNewCount
+		{
+			get
+			{
+				return this._leftNewCount;
+			}
+			private set
+			{
+				SetProperty(ref this._leftNewCount, value);
+			}
+		}
+		public int RightNewCount
+		{
+			get
+			{
+				return this._rightNewCount;
+			}
+			private set
+			{
+				SetProperty(ref this._rightNewCount, value);
+			}
+		}
+		public int ChangedCount
+		{
+			get
+			{
+				return this._changedCount;
+			}
+			private set
+			{
+				SetProperty(ref this._changedCount, value);
+			}
+		}
+		public int UnchangedCount
+		{
+			get
+			{
+				return this._unchangedCount;
+			}
+			private set
+			{
+				SetProperty(ref this._unchangedCount, value);
+			}
+		}
+		public int LeftNewPlusChangedCount
+		{
+			get
+			{
+				return this._leftNewCount + _changedCount;
+			}
+		}
+		public int RightNewPlusChangedCount
+		{
+			get
+			{
+				return this._rightNewCount + _changedCount;
+			}
+		}
+		public bool ShowLeftTotalCount
+		{
+			get
+			{
+				return LeftTotalCount > 0 && ShowTotals;
+			}
+		}
+		public bool ShowRightTotalCount
+		{
+			get
+			{
+				return RightTotalCount > 0 && ShowTotals;
+			}
+		}
+		public bool ShowOtherTotalCounts
+		{
+			get
+			{
+				return (LeftNewCount > 0 ||
+						RightNewCount > 0
+						|| ChangedCount > 0
+						|| AdditionalLinesCount > 0)
+						&& ShowTotals;
+			}
+		}
+		public bool ShowUnchangedCounts
+		{
+			get
+			{
+				return UnchangedCount > 0 && ShowTotals;
+			}
+		}
+		public bool ShowAdditionalLinesCount
+		{
+			get
+			{
+				return AdditionalLinesCount > 0 && ShowTotals;
+			}
+		}
+		public int AdditionalLinesCount
+		{
+			get
+			{
+				return _addLinesCount;
+			}
+			set
+			{
+				SetProperty(ref _addLinesCount, value);
+			}
+		}
+		public double LineNoWidth
+		{
+			get
+			{
+				return _lineNoWidth;
+			}
+			set
+			{
+				SetProperty(ref _lineNoWidth, value);
+			}
+		}
+		public bool IsFromObjectList
+		{
+			set
+			{
+				SetProperty(ref this._tabList, value);
+			}
+			get
+			{
+				return this._tabList;
+			}
+		}
+		public bool ShowTotals
+		{
+			get
+			{
+				return _showTotals;
+			}
+			set
+			{
+				SetProperty(ref _showTotals, value);
+			}
+		}
+		public bool ShowSelectedLine
+		{
+			get
+			{
+				return _showSelectedLine;
+			}
+			set
+			{
+				SetProperty(ref _showSelectedLine, value);
+			}
+		}
+		public ImageBrush ScrollBackgroundLeft
+		{
+			get
+			{
+				return _scrollBackLeft;
+			}
+			set
+			{
+				_scrollBackLeft = value;
+				OnChanged(nameof(ScrollBackgroundLeft));
+			}
+		}
+		public ImageBrush ScrollBackgroundRight
+		{
+			get
+			{
+				return _scrollBackRight;
+			}
+			set
+			{
+				_scrollBackRight = value;
+				OnChanged(nameof(ScrollBackgroundRight));
+			}
+		}
+		public TdDiff Diff
+		{
+			get
+			{
+				return _tdDiff;
+			}
+			private set
+			{
+				SetProperty(ref _tdDiff, value);
+			}
+		}
+		public string TextLeft
+		{
+			get
+			{
+				return _leftInput;
+			}
+			set
+			{
+				SetProperty(ref _leftInput, value);
+			}
+		}
+		public string TextRight
+		{
+			get
+			{
+				return _rightInput;
+			}
+			set
+			{
+				SetProperty(ref _rightInput, value);
+			}
+		}
+
+		public int? LeftSelectedLinePos
+		{
+			get;
+		}
+		public string LeftSelectedLineText { get; }
+
+		public DiffPiece LeftSelectedLine { get; }
+
+		public int? RightSelectedLinePos { get; }
+		public string RightSelectedLineText { get; }
+		public DiffPiece RightSelectedLine { get; }
+
+		#endregion
+
+		#region Commands
+
+		public System.Windows.Input.ICommand CmdCompareData
+		{
+			get
+			{
+				if (_cmdCompareDataNew == null)
+					_cmdCompareDataNew = new RelayCommand(
+						obj =>
+						{
+							// The command does nothing in compare or report mode, which matches
+							// CanCompareData below.
+							if (Dratelor.MergeModel.IsInCompareMode || Dratelor.MergeModel.IsInReportMode)
+								return;
+
+							string fileLeft = null;
+							string fileRight = null;
+							bool transpose = false;
+							bool newOnly = true;
+							bool changedOnly = false;
+							// The count decides the outcome. With 1, both sides are filtered to
+							// the selected table names and the export file names are set. With 0,
+							// the user is told there is nothing new. Any other count opens the tab
+							// with no filter.
+							int count = ModelDiff.NewCount;
+
+							LeftRightColumns lr = ModelDiff.GetSortedLeftRightColumns(
+								transposeRows: transpose,
+								newOnly: newOnly,
+								changedOnly: changedOnly);
+							var leftstr = new CommaDelimitedStringCollection();
+							var rightstr = new CommaDelimitedStringCollection();
+							// The same column pairs feed both lists, so the left and right
+							// selections stay aligned by index.
+							foreach (var f in lr.ColumnsColl)
+							{
+								leftstr.Add(f.Item1);
+							}
+							foreach (var f in lr.ColumnsColl)
+							{
+								rightstr.Add(f.Item2);
+							}
+
+							ConnectionInfo connLeft = null, connRight = null;
+							if (count == 1)
+							{
+								connLeft = new ConnectionInfo
+								{
+									WhereClause = $"c.relname = '{_openArg.SelectedNames.LeftSelectedName?.Replace("'", "''")}'",
+									OrderByClause = "1",
+								};
+								connRight = new ConnectionInfo
+								{
+									WhereClause = $"c.relname = '{_openArg.SelectedNames.RightSelectedName?.Replace("'", "''")}'",
+									OrderByClause = "1",
+								};
+
+								fileLeft = $"TableData_{_openArg.SelectedNames.LeftSelectedName}_Left_{ModelDiff.DbName.Left}.csv";
+								fileRight = $"TableData_{_openArg.SelectedNames.RightSelectedName}_Right_{ModelDiff.DbName.Right}.csv";
+							}
+							else if (count == 0)
+							{
+								AppMessageBox.BlockButOk(Dratelor.DratelorResources.Localized.NoNewDataFound());
+								return;
+							}
+
+							ViewModelBase[] obj_objs = Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+								ViewModelBase.Constructr<TablesDataDiffTab>(t =>
+								{
+									t._connLeft = connLeft;
+									t._connRight = connRight;
+									t._selectedLeft = leftstr.ToString();
+									t._selectedRight = rightstr.ToString();
+									t.FileToExportLeft = fileLeft;
+									t.FileToExportRight = fileRight;
+									t._tableName = t._tabKey;
+								}),
+							});
+						},
+						canExecute => CanCompareData
+					);
+				return _cmdCompareDataNew;
+			}
+		}
+		public bool CanCompareData
+		{
+			get
+			{
+				return !Dratelor.ModelDiff.IsInCompareMode
+					&& !Dratelor.ModelDiff.IsInReportMode;
+			}
+		}
+		public ICommand CmdCompareDataNewOrChanged
+		{
+			get
+			{
+				if (_cmdCompareDataNewChgd == null)
+					_cmdCompareDataNewChgd = new RelayCommand(
+						obj =>
+						{
+							// Three guards run in order: the item list must not be empty, both
+							// inputs must hold non-blank text, and the model must not be in
+							// compare or report mode.
+							if (Items.Count() == 0)
+							{
+								AppMessageBox.BlockButOk( ApplicationDratelorMergeResource.Localized.NoNewDataFound());
+								return;
+							}
+							else if (String.IsNullOrWhiteSpace(_leftInput) || String.IsNullOrWhiteSpace(_rightInput))
+							{
+								AppMessageBox.BlockButOk( ApplicationDratelorMergeResource.Localized.NoNewDataFound());
+								return;
+							}
+							else if (ModelDiff.IsInCompareMode
+								|| ModelDiff.IsInReportMode)
+							{
+								AppMessageBox.Block(ApplicationDratelorMergeResource.Localized.TitleDataCompare(), ApplicationDratelorMergeResource.Localized.DataCompareNotAvailableInThisMode());
+								return;
+							}
+
+							// Convert strings into collections
+							var leftvalues = new CommaDelimitedStringCollection();
+							leftvalues.AddRange(this._leftInput);
+							var rightvalues = new CommaDelimitedStringCollection();
+							rightvalues.AddRange(this._rightInput);
+
+							// now remove empty strings from the array
+							leftvalues = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(leftvalues);
+							rightvalues = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(rightvalues);
+
+							LeftRightColumns lr = ModelDiff.GetSortedLeftRightColumns(
+								transposeRows: false,
+								newOnly: false,
+								changedOnly: true);
+
+
+							if (lr.ColumnsColl.Count > 0)
+							{
+								// Make sure these are in the same order for both versions
+								if ((lr.ColumnsColl.Count != leftvalues.Count)
+									|| (lr.ColumnsColl.Count != rightvalues.Count))
+								{
+									AppMessageBox.Block(ApplicationDratelorMergeResource.Localized.TitleDataCompare(),ApplicationDratelorMergeResource.Localized.DataCompareColumnCountDifferentWarning());
+								}
+							}
+							else
+							{
+								// When no changed columns are found, every comparable column
+								// should appear in the inputs. Any column left over on either side
+								// after removing the input columns triggers the same warning.
+								LeftRightColumns lrComparable = ModelDiff.GetComparableColumnsLeftRight();
+								foreach (var l in leftvalues)
+								{
+									if (lrComparable.LeftCol.Contains(l))
+									{
+										lrComparable.LeftCol.Remove(l);
+									}  
+								}
+								foreach (var r in rightvalues)
+								{
+									if (lrComparable.RightCol.Contains(r))
+									{
+										lrComparable.RightCol.Remove(r);
+									}
+								}
+
+								if (lrComparable.LeftCol.Count > 0 || lrComparable.RightCol.Count > 0)
+								{
+									AppMessageBox.Block(ApplicationDratelorMergeResource.Localized.TitleDataCompare(),ApplicationDratelorMergeResource.Localized.DataCompareColumnCountDifferentWarning());
+								}
+							}
+
+							ConnectionInfo connLeft, connRight = null;
+
+							// Convert strings into collections
+							var left = new CommaDelimitedStringCollection();
+							left.AddRange(this._openArg.SelectedValues.LeftSelectedValue);
+							var right = new CommaDelimitedStringCollection();
+							right.AddRange(this._openArg.SelectedValues.RightSelectedValue);
+
+							// now remove empty strings from the array
+							left = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(left);
+							right = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(right);
+
+							// This indexes the first entry without checking it; an empty selected
+							// value fails here.
+							connLeft = new ConnectionInfo
+							{
+								WhereClause = $"c.relname = '{left[0]?.Replace("'", "''")}'",
+								OrderByClause = "1",
+							};
+							connRight = new ConnectionInfo
+							{
+								WhereClause = $"c.relname = '{right[0]?.Replace("'", "''")}'",
+								OrderByClause = "1",
+							};
+
+							ViewModelBase[] objcxvD = Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+								new TablesDataDiffTab {
+									_connLeft = connLeft,
+									_connRight = connRight,
+									_selectedLeft = this._leftInput,
+									_selectedRight = this._rightInput,
+									FileToExportLeft = $"TableData_{leftvalues[0]}_Left_{ModelDiff.DbName.Left}.csv",
+									FileToExportRight = $"TableData_{rightvalues[0]}_Right_{ModelDiff.DbName.Right}.csv",
+									_tableName = _tabKey,
+								},
+							});
+						},
+						canExecute => _cond
+					);
+				return _cmdCompareDataNewChgd;
+			}
+		}
+
+		public System.Windows.Input.ICommand CmdTableStructureDiff
+		{
+			get
+			{
+				// Command to invoke a diff on two selected table names
+				if (_cmdCompareTableStructure == null)
+					_cmdCompareTableStructure = new RelayCommand(
+						obj =>
+						{
+							Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+								ViewModelBase.Constructr<TableStructureDiffTab>(t => {
+									t._openArg = new TableStructureDiffTab.OpenArg {
+										SelectedNames = this._openArg.SelectedNames
+									};
+								}),
+							});
+						},
+						canExecute => CanTableStructureDiff
+					);
+				return _cmdCompareTableStructure;
+			}
+		}
+
+		public bool CanTableStructureDiff
+		{
+			get
+			{
+				var diffrefs = this._openArg.SelectedNames;
+				if (diffrefs == null)
+				{
+					return false;
+				}
+				if (this._openArg.ProjectItemType == ProjectItemType.SchemaScript)
+					return false;
+
+				return !string.IsNullOrWhiteSpace(diffrefs.LeftSelectedName)
+					&& !string.IsNullOrWhiteSpace(diffrefs.RightSelectedName);
+			}
+		}
+
+		public System.Windows.Input.ICommand CmdViewDefinitionDiff
+		{
+			get
+			{
+				if (_cmdCompareViewDefinition == null)
+					_cmdCompareViewDefinition = new RelayCommand(
+						obj =>
+						{
+							Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+								ViewModelBase.Constructr<TextDiffTab>(delegate(TextDiffTab t) {
+									t._openArg = _openArg;
+								}),
+							});
+						},
+						canExecute => CanViewDefinitionDiff
+					);
+				return _cmdCompareViewDefinition;
+			}
+		}
+		public bool CanViewDefinitionDiff
+		{
+			get
+			{
+				var diffrefs = this._openArg.SelectedNames;
+				if (diffrefs == null)
+				{
+					return false;
+				}
+				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo)
+					return false;
+
+				return !string.IsNullOrWhiteSpace(diffrefs.LeftSelectedName)
+					&& !string.IsNullOrWhiteSpace(diffrefs.RightSelectedName);
+			}
+		}
+
+		public bool HasTextCompareOptions
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public bool ButtonStateIgnoreCase
+		{
+			get { return _buttonIgnoreCase; }
+			protected set
+			{
+				if (value != _buttonIgnoreCase)
+				{
+					_buttonIgnoreCase = value;
+
+					// A changed ignore option always rebuilds the diff; setting the same value
+					// does nothing.
+					CreateDiff();
+				}
+			}
+		}
+		public bool ButtonStateIgnoreWhitespace
+		{
+			get { return _buttonIgnoreWhitespace; }
+			protected set
+			{
+				if (value != _buttonIgnoreWhitespace)
+				{
+					_buttonIgnoreWhitespace = value;
+
+					CreateDiff();
+				}
+			}
+		}
+		public bool ButtonStateIgnoreWhitespaceAll
+		{
+			get { return _buttonIgnoreAllWhitespace; }
+			protected set
+			{
+				if (value != _buttonIgnoreAllWhitespace)
+				{
+					_buttonIgnoreAllWhitespace = value;
+
+					CreateDiff();
+				}
+			}
+		}
+		public bool ButtonStateIgnoreEmptyLine
+		{
+			get { return _buttonIgnoreEmptyLine; }
+			protected set
+			{
+				if (value != _buttonIgnoreEmptyLine)
+				{
+					_buttonIgnoreEmptyLine = value;
+
+					CreateDiff();
+				}
+			}
+		}
+		public bool ButtonStateIgnoreMysqlFuncParams
+		{
+			get { return _buttonIgnoreMysqlFuncParams; }
+			protected set
+			{
+				if (value != _buttonIgnoreMysqlFuncParams)
+				{
+					_buttonIgnoreMysqlFuncParams = value;
+
+					CreateDiff();
+				}
+			}
+		}
+		public bool ButtonStateShowTabsAndWhitespaces
+		{
+			get { return _buttonShowTabsAndWhitespaces; }
+			set { SetProperty(ref _buttonShowTabsAndWhitespaces, value); }
+		}
+		public bool ButtonStateShowLineNumbers
+		{
+			get { return _showLineNumbers; }
+			set { SetProperty(ref _showLineNumbers, value); }
+		}
+		public List<Func<string, string>> CustomNormalizers { get; }
+
+		public ICommand CmdTextCompareOptions
+		{
+			get
+			{
+				if (_cmdCompareOptions == null)
+					_cmdCompareOptions = new RelayCommand(
+						obj =>
+						{
+							this.TrySave();
+
+							Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+								ViewModelBase.Constructr<TextCompareSettingsTab>(insertNewWordInside => {
+									TextCompareSettingsTab t = insertNewWordInside;
+
+									t._textDiffTab = this;
+									t._currentCompareOptions = this.CompareOptions;
+
+									t._hasLayoutOptions = this.HasLayoutOptions;
+									t.ButtonStateLayoutNoBinary = this.ButtonStateLayoutNoBinary;
+									t.ButtonStateLayoutNoVersion = this.ButtonStateLayoutNoVersion;
+								}),
+							});
+						},
+						canExecute => true
+					);
+				return _cmdCompareOptions;
+			}
+		}
+
+		public bool ButtonStateLayoutNoBinary {
+			get { return _buttonLayoutNoBinary; }
+			protected set
+			{
+				if (value != _buttonLayoutNoBinary)
+				{
+					_buttonLayoutNoBinary = value;
+
+					// Layout options rebuild through the view diff when _cond is set, and through
+					// the plain diff otherwise.
+					if (_cond)
+						CreateViewDiff();
+					else
+						CreateDiff();
+				}
+			}
+		}
+
+		public bool ButtonStateLayoutNoVersion
+		{
+			get { return _buttonLayoutNoVersion; }
+			protected set
+			{
+				if (value != _buttonLayoutNoVersion)
+				{
+					_buttonLayoutNoVersion = value;
+
+					if (_cond)
+						CreateViewDiff();
+					else
+						CreateDiff();
+				}
+			}
+		}
+
+		public bool ButtonStateIndented {
+			get
+			{
+				return _openArg.Indented;
+			}
+		}
+
+		#endregion
+
+		#region Ui states etc
+
+		public bool HasFormReportMode
+		{
+			get
+			{
+				return this._openArg.ProjectItemType == ProjectItemType.ViewsDbo;
+			}
+		}
+
+		public bool HasLayoutOptions
+		{
+			get
+			{
+				return _openArg.ProjectItemType == ProjectItemType.ViewsDbo;
+			}
+		}
+		public bool HasLayoutNoBinary
+		{
+			get
+			{
+				return false;
+			}
+		}
+		public bool HasLayoutNoVersion
+		{
+			get
+			{
+				return false;
+			}
+		}
+		public bool HasIndent
+		{
+			get
+			{
+				return HasLayoutOptions;
+			}
+		}
+		public string IndentTooltip
+		{
+			get
+			{
+				return ButtonStateIndented ? "Show original layout" : "Show indented";
+			}
+		}
+
+        #endregion
+
+        #region Nested data classes
+
+        /// <summary>
+        /// Input argument object
+        /// </summary>
+        public class OpenArg
+        {
+			public ProjectItemType ProjectItemType { get; private set; }
+			public string Name { get; private set; }
+
+			public string Diffkey { get; set; }
+
+			public CompareSelectedNames SelectedNames { get; set; }
+
+			public CompareSelectedObjects SelectedObjects { get; set; }
+			public CompareSelectedValues SelectedValues { get; set; }
+
+			public NavigateLine NavigateLine { get; set; }
+
+			public bool ShowCreateTableForTables { get; set; }
+			public bool Indented { get; set; }
+
+			/// <summary>
+			/// Key for the Diffkey that uniquely identifies a tab in the tab collection.
+			/// Different versions of the diff and use cases may require opening several tables
+			/// for the same Table name.
+			/// </summary>
+			public string TabKey
+			{
+				get
+				{
+					if (SelectedNames == null)
+					{
+						return Name;
+					}
+
+					// The key combines item type, mode, and both names. For example, type 3 with
+					// SQL Server and names A and B gives "3-is-A-B", which becomes "view-3-is-A-B"
+					// for view types.
+					string lkeymode = ModelDiff.Coreflow == RdbmsType.SQLSERVER ? "is" : "pg";
+					string lkeyleft = SelectedNames.LeftSelectedName;
+					string lkeyright = SelectedNames.RightSelectedName;
+
+					int itemType = (int)this.ProjectItemType;
+
+					string key = $"{itemType}-{lkeymode}-{lkeyleft}-{lkeyright}";
+
+					string output = key;
+					switch (ProjectItemType)
+					{
+						case MssqlMerge.Data.ProjectItemType.ViewSql:
+						case MssqlMerge.Data.ProjectItemType.ViewsDbo:
+						case MssqlMerge.Data.ProjectItemType.ViewsDefn:
+							{
+								return $"view-{output}";
+							}
+						case MssqlMerge.Data.ProjectItemType.Triggers:
+							{
+								return $"trigger-{output}";
+							}
+						case MssqlMerge.Data.ProjectItemType.StoredProcsDbo:
+						case MssqlMerge.Data.ProjectItemType.StoredProcsSql:
+						case MssqlMerge.Data.ProjectItemType.StoredProcsDefn:
+						case MssqlMerge.Data.ProjectItemType.StoredProcText:
+							{
+								return $"proc-{output}";
+							}
+						case MssqlMerge.Data.ProjectItemType.TablesStructText:
+						case MssqlMerge.Data.ProjectItemType.TablesStructure:
+							{
+								// Both table types share a key built from TablesStructText, so
+								// structure and text tabs for the same pair map to one key.
+								return MssqlMerge.Data.Diffkey.CreateTabkey(ProjectItemType.TablesStructText,
+									SelectedNames.LeftSelectedName, SelectedNames.RightSelectedName);
+							}
+						case MssqlMerge.Data.ProjectItemType.TableData:
+						// TableData and any item type not listed fall back to the "table-" prefix.
+						default:
+							{
+								return $"table-{output}";
+							}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// For navigating to a line
+		/// </summary>
+		public class NavigateLine
+		{
+			public int LineNo;
+			public bool IsRight;
+		}
+
+		#endregion
+
+		#region Internal helper classes
+
+		/// <summary>
+		/// Data class summary of the DRATELOR SideBySideDiff
+		/// </summary>
+		public class TdDiff
+		{
+			private TextDiffTab ModelDiff;
+			private SideBySideDiffModel _sxsModel;
+			internal int lineCount;
+			internal bool[] changedFlags;
+			private int[] _p_matchPrev;
+			internal List<DiffHunk> groups;
+
+			internal class DiffHunk
+			{
+				private bool _m_multi;
+				private bool[] _m;
+				private int _m_from;
+				private int _m_to;
+
+				public int StartLine
+				{
+					get { return _m_from; }
+					set { _m_from = value; }
+				}
+				public int EndLine
+				{
+					get { return _m_to; }
+					set { _m_to = value; }
+				}
+				public bool IsCollapsed
+				{
+					get { return _m_multi; }
+					set { _m_multi = value; }
+				}
+			}
+		}
+
+		/// <summary>
+		/// Type of list in diff piece
+		/// </summary>
+		public enum TdDiffPieceType
+		{
+			Line,
+
+			ExpandAbove,
+
+			ExpandBelow,
+		}
+		#endregion
+	} // class TextDiffTab
+}

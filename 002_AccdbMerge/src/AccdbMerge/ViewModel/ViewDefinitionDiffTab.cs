@@ -1,0 +1,514 @@
+using MssqlMerge.Data;
+using AccdbMerge.ElementExtensions;
+using MssqlMerge.Resources;
+using MssqlMerge.Diff.Data;
+using MssqlMerge.Diff.Data.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+using DataColumn = System.Data.DataColumn;
+using DataRow = System.Data.DataRow;
+using DataRowView = System.Data.DataRowView;
+
+namespace AccdbMerge.ViewModel
+{
+    public partial class ViewDefinitionDiffTab : TabBase, IDialogWindow
+    {
+
+        /// <summary>
+        /// Open argument for the view definition tab; the tab key is the plural of the object type.
+        /// </summary>
+        public class OpenArg
+        {
+            public ProjectItemType ProjectItemType { get; private set; }
+
+            public string TableName { get; private set; }
+
+            public CompareSelectedNames SelectedNames { get; set; }
+            public CompareSelectedObjects SelectedObjects { get; set; }
+
+            public string TabKey
+            {
+                get
+                {
+                    return $"{this.ProjectItemType.Pluralize()}";
+                }
+            }
+        }
+
+        public override string IconPath
+        {
+            get
+            {
+                // The icon shows whether the left object list marks this table as different,
+                // matching names case-insensitively. A null config, list or name gives the plain
+                // icon.
+                bool differs = Config.Left?.ObjectListTables?.IsProjectItemDifferent(this._openArg?.TableName, StringComparison.OrdinalIgnoreCase) == true;
+                var path = differs ? "/Images/TableDifferent_16.ico" : "/Images/Table_16.ico";
+                return path;
+            }
+        }
+
+        public ImageBrush ScrollBackground
+        {
+            get
+            {
+                return this._scrollBackground;
+            }
+            set
+            {
+                this._scrollBackground = value;
+                this.OnPropertyChanged(nameof(this.ScrollBackground));
+            }
+        }
+
+        private OpenArg _openArg;
+        private ImageBrush _scrollBackground;
+        private bool _isInitializing;
+        private Func<bool, bool> _canShowOrHide;
+        private Action<bool, bool> _doShowOrHide;
+        private Action _onApply;
+
+
+        internal View LeftTable
+        {
+            get;
+            private set;
+        }
+
+        internal View RightTable
+        {
+            get;
+            private set;
+        }
+
+        private TextDiffTab _textDiff;
+        public TextDiffTab TextDiff
+        {
+            get
+            {
+                return this._textDiff;
+            }
+            set
+            {
+                this._textDiff = value;
+            }
+        }
+
+        private System.Threading.Timer _forceShowTextPreviewTimer;
+        private GridLength _showTextPreviewHeight;
+        public GridLength ObjectListShowTextPreviewHeight
+        {
+            get
+            {
+                return this._showTextPreviewHeight;
+            }
+            set
+            {
+                this._showTextPreviewHeight = value;
+            }
+        }
+
+        private const int ForceShowTextPreviewDelayTime = 500;
+
+        private RelayCommand _cmdCompareData;
+        public ICommand CmdCompareData
+        {
+            get
+            {
+                if (this._cmdCompareData == null)
+                {
+                    this._cmdCompareData = new RelayCommand(arg => this.CompareData());
+                }
+                return this._cmdCompareData;
+            }
+        }
+        public bool CanCompareData
+        {
+            get
+            {
+                return this.IsDifferent;
+            }
+        }
+
+        private RelayCommand _cmdOpenInQrd;
+        public ICommand CmdOpenInQrd
+        {
+            get
+            {
+                if (this._cmdOpenInQrd == null)
+                {
+                    this._cmdOpenInQrd = new RelayCommand(arg => this.OpenInQrd());
+                }
+                return this._cmdOpenInQrd;
+            }
+        }
+
+        public bool CanOpenInQrd
+        {
+            get
+            {
+                return this.IsDifferent;
+            }
+        }
+
+        private System.Data.DataTable _viewDefinitionData;
+        public System.Data.DataTable ViewDefinitionData
+        {
+            get
+            {
+                return this._viewDefinitionData;
+            }
+            set
+            {
+                this._viewDefinitionData = value;
+            }
+        }
+
+        private System.Data.DataTable _indexData;
+        public System.Data.DataTable IndexData
+        {
+            get
+            {
+                return this._indexData;
+            }
+            set
+            {
+                this._indexData = value;
+            }
+        }
+
+        private System.Data.DataTable _indexDataRow;
+        public System.Data.DataTable IndexDataRow
+        {
+            get
+            {
+                return this._indexDataRow;
+            }
+            set
+            {
+                this._indexDataRow = value;
+            }
+        }
+
+        private System.Data.DataTable _triggersData;
+        public System.Data.DataTable TriggersData
+        {
+            get
+            {
+                return this._triggersData;
+            }
+            set
+            {
+                this._triggersData = value;
+            }
+        }
+
+        private System.Data.DataTable _fieldData;
+        public System.Data.DataTable FieldData
+        {
+            get
+            {
+                return this._fieldData;
+            }
+            set
+            {
+                this._fieldData = value;
+            }
+        }
+
+        private System.Data.DataTable _fieldDataRow;
+        public System.Data.DataTable FieldDataRow
+        {
+            get
+            {
+                return this._fieldDataRow;
+            }
+            set
+            {
+                this._fieldDataRow = value;
+            }
+        }
+
+        private ColumnOrderType _columnOrder;
+        public ColumnOrderType ColumnOrder
+        {
+            get
+            {
+                return this._columnOrder;
+            }
+            set
+            {
+                this._columnOrder = value;
+                // Rebuilds the displayed columns in the new order; nothing happens until the
+                // column data has been loaded.
+                if (this.FieldData != null)
+                {
+                    // The flag stays set while the table is swapped and is cleared in finally, so
+                    // it is reset even if sorting throws.
+                    this._isInitializing = true;
+                    try
+                    {
+                        switch (this.ColumnOrder)
+                        {
+                            case ColumnOrderType.AscendingName:
+                                var sortedResults = from originalRow in this.FieldData.AsEnumerable()
+                                                    orderby (string)originalRow[MssqlColumnMetadata.ColumnName]
+                                                    select originalRow;
+                                // Name order produces a sorted copy of the table; ordinal order
+                                // shows the loaded table itself, which is already in position
+                                // order.
+                                var dataView = sortedResults.AsDataView();
+                                this.FieldDataRow = dataView.ToTable();
+                                break;
+                            case ColumnOrderType.AscendingOrdinalPosition:
+                                this.FieldDataRow = this.FieldData;
+                                break;
+                        }
+                    }
+                    finally
+                    {
+                        this._isInitializing = false;
+                    }
+                }
+            }
+        }
+
+
+        private bool _isViewDefinitionExpanded;
+        public bool IsViewDefinitionExpanded
+        {
+            get
+            {
+                return this._isViewDefinitionExpanded;
+            }
+            set
+            {
+                this._isViewDefinitionExpanded = value;
+                // Expanding or collapsing this section clears the text preview only while no
+                // definition data is loaded.
+                if (this.ViewDefinitionData == null)
+                {
+                    this.PopulateQueryTextDiff(null);
+                }
+            }
+        }
+        private bool _isIndexesExpanded;
+        public bool IsIndexesExpanded
+        {
+            get
+            {
+                return this._isIndexesExpanded;
+            }
+            set
+            {
+                this._isIndexesExpanded = value;
+                // Index DDL is loaded only on the first expand; collapsing drops it, so the next
+                // expand loads it again.
+                if (this.IsIndexesExpanded)
+                {
+                    if (this.IndexData == null)
+                    {
+                        this.HandleExpandList(
+                                    sourceText: this.LeftTable.DDLForIndexes(), LeftTable.Name,
+                                    targetText: this.RightTable.DDLForIndexes(), RightTable.Name,
+                                    text: this.IndexData);
+                    }
+                }
+                else
+                {
+                    // Collapsing drops the cached data and clears the preview, so a stale diff is
+                    // not shown.
+                    this.IndexData = null;
+                    this.PopulateQueryTextDiff(null);
+                }
+            }
+        }
+        private bool _isTriggersExpanded;
+        public bool IsTriggersExpanded
+        {
+            get
+            {
+                return this._isTriggersExpanded;
+            }
+            set
+            {
+                this._isTriggersExpanded = value;
+                if (this.IsTriggersExpanded)
+                {
+                    if (this.TriggersData == null)
+                    {
+                        this.HandleExpandList(
+                            sourceText: this.LeftTable.DDLForTriggers(), LeftTable.Name,
+                            targetText: this.RightTable.DDLForTriggers(), RightTable.Name,
+                            text: this.TriggersData);
+                    }
+                }
+                else
+                {
+                    this.TriggersData = null;
+                    this.PopulateQueryTextDiff(null);
+                }
+            }
+        }
+        private bool _isColumnsExpanded;
+        public bool IsColumnsExpanded
+        {
+            get
+            {
+                return this._isColumnsExpanded;
+            }
+            set
+            {
+                this._isColumnsExpanded = value;
+                if (this.IsColumnsExpanded)
+                {
+                    if (this.FieldData == null)
+                    {
+                        // The tab is marked not ready while the columns are loaded, and ready
+                        // again afterwards. An exception in between leaves it not ready.
+                        this.Apply.IsReady = false;
+                        // The page size of the current connection limits the row count, with 50
+                        // used when there is no connection.
+                        var limit = App.AppInst.MainPage.Tabs.Connection?.PageSize ?? 50;
+                        // Columns are read through the left connection but for the right table's
+                        // name.
+                        this.FieldData = this.Project.Left.SelectTableColumns(
+                            options: new MssqlOptions()
+                            {
+                                ApplicationName = App.ApplicationName,
+                                RecordLimit = limit
+                            },
+                            tableName: this.RightTable.Name,
+                            throwOnErrors: true,
+                            postPopulate: rowCount =>
+                            {
+                                // A row count at the limit is treated as cut short, so the status
+                                // says only the first rows are shown.
+                                if (rowCount >= limit)
+                                {
+                                    this.Apply.StatusMessage = $"First {limit} fields shown.";
+                                }
+                            }
+                        );
+                        this.Apply.IsReady = true;
+                        if (this.ColumnOrder == ColumnOrderType.AscendingOrdinalPosition
+                            ||
+                            this.ColumnOrder == ColumnOrderType.AscendingName)
+                        {
+                            // The order is set to name order and then back, so the setter runs
+                            // with data present even when the stored order is already name order.
+                            var order = this.ColumnOrder;
+                            this.ColumnOrder = ColumnOrderType.AscendingName;
+                            this.ColumnOrder = order;
+                        }
+                        else if (this.FieldData != null)
+                        {
+                            this.FieldDataRow = this.FieldData;
+                        }
+                        return;
+                    }
+                    if (this.ColumnOrder == ColumnOrderType.AscendingOrdinalPosition)
+                    {
+                        this.FieldDataRow = this.FieldData;
+                        return;
+                    }
+                    // Setting the property to its own value runs the setter again, which
+                    // re-applies name order to the cached data.
+                    this.ColumnOrder = this.ColumnOrder;
+                }
+                else
+                {
+                    // Collapsing hides the displayed columns but keeps FieldData cached for the
+                    // next expand.
+                    this.FieldDataRow = null;
+                }
+            }
+        }
+
+        private RelayCommand _cmdTableTextDiff;
+        public ICommand CmdTableTextDiff
+        {
+            get
+            {
+                if (this._cmdTableTextDiff == null)
+                {
+                    this._cmdTableTextDiff = new RelayCommand(arg =>
+                    {
+                        this.TableTextDiff();
+                    });
+                }
+                return this._cmdTableTextDiff;
+            }
+        }
+
+        public bool CanTableTextDiff
+        {
+            get
+            {
+                return this.ViewDefinitionData?.Rows.Count > 0;
+            }
+        }
+        private RelayCommand _cmdDrillDown;
+        public ICommand CmdDrillDown
+        {
+            get
+            {
+                if (this._cmdDrillDown == null)
+                {
+                    this._cmdDrillDown = new RelayCommand(arg => this.DrillDown());
+                }
+                return this._cmdDrillDown;
+            }
+        }
+
+        private DataTable[] BatchSelectTables
+        {
+            get
+            {
+                // Export needs the definition data; without it there is nothing to export and null
+                // is returned.
+                if (this.ViewDefinitionData == null)
+                {
+                    return null;
+                }
+                // One timestamp is taken and passed by ref to all four sheets, so they share it.
+                var created = DateTime.UtcNow;
+                return new[] {
+                    this.ViewDefinitionData.WithExportCellNames("Data", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    this.IndexData.WithExportCellNames("Indexes", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    this.TriggersData.WithExportCellNames("Triggers", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    this.FieldData.WithExportCellNames("Columns", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null)
+                };
+            }
+        }
+
+        internal List<Tuple<string, DataTable>> ExportData
+        {
+            get
+            {
+                // Each export entry is paired with the table name that WithExportCellNames set.
+                var tables = this.BatchSelectTables
+                    .Select(t => new Tuple<string, DataTable>(t.TableName, t))
+                    .ToList();
+                return tables;
+            }
+        }
+
+        /// <summary>
+        /// The order of these values matches the order of the sheets in BatchSelectTables.
+        /// </summary>
+        public enum ListType
+        {
+            ViewDefinition = 0,
+            Indexes = 1,
+            Triggers = 2,
+            Columns = 3
+        }
+    }
+}

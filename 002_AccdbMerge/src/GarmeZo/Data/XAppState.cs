@@ -1,0 +1,39 @@
+using System;
+using System.Windows;
+
+namespace GarmeZo.Data;
+
+
+/// <summary>
+/// Holds the left and right projects of a comparison; the item-type parameter must be an enum.
+/// </summary>
+public class XAppState<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> where TProjectOpenInfo : XProjectOpenInfo where ObjectTypeEnum : Enum
+{
+    private XProject<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> _left;
+    private XProject<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> _right;
+
+    public XProject<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> Left
+    {
+        get;
+        set;
+    }
+
+    public XProject<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> Right
+    {
+        get;
+        set;
+    }
+
+    /// <summary>
+    /// Tells whether both sides are loaded or only at least one side.
+    /// </summary>
+    public bool BothSidesLoaded
+    {
+        get;
+    }
+
+    public bool AnySideLoaded
+    {
+        get;
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Data.Common;
+using System.Threading;
+
+namespace GarmeZo.Data {
+
+  public abstract class XProjectOpenInfo {
+    private bool openedWithSavePasswords;
+    /// <summary>
+    /// Records whether passwords were saved when the project was opened.
+    /// </summary>
+    public bool OpenedWithSavePasswords {
+      get => openedWithSavePasswords;
+      set => openedWithSavePasswords = value;
+    }
+
+    private string filePath;
+
+    internal string FilePath { get => filePath; set => filePath = value; }
+
+
+    /// <summary>
+    /// Defaults let callers omit all three arguments; p2 may be null.
+    /// </summary>
+    internal abstract DbConnection OpenConnection(bool p0 = false, bool p1 = false, IProjectActions p2 = null);
+
+    internal abstract string GetDisplayName();
+
+    /// <summary>
+    /// The cancellation source is passed in so the caller can cancel the operation.
+    /// </summary>
+    internal abstract DataSetState StartOperation(string p0, CancellationTokenSource p1, Action<string> p2);
+  }
+}

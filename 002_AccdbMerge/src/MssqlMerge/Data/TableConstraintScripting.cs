@@ -1,0 +1,56 @@
+using GarmeZo.Data;
+using MessageFormatter;
+using MssqlMerge.Data;
+
+namespace MssqlMerge.Data
+{
+    public partial class PrimaryKeyConstraint : ITableConstraint
+    {
+        /// <summary>
+        /// This class has no public members of its own here; name, script and owner are private.
+        /// </summary>
+        private string name;
+        private string script;
+        private Table ownerTable;
+    }
+    public partial class CheckConstraint : ProjectItemBase, ITableConstraint
+    {
+        /// <summary>
+        /// Ordinal position of the constraint; only this class sets it.
+        /// </summary>
+        internal int Position { get; private set; }
+        internal string Name { get; private set; }
+        /// <summary>
+        /// Settable from outside so the owner table can be linked after creation.
+        /// </summary>
+        internal Table OwnerTable { get; set; }
+        internal string Expression { get; private set; }
+        internal string Notes2 { get; private set; }
+        internal bool IsNotForReplication { get; private set; }
+        internal bool IsDisabled { get; private set; }
+        /// <summary>
+        /// Stored apart from the disabled flag, so the two can differ.
+        /// </summary>
+        internal bool IsWithNoCheck { get; private set; }
+        private string script;
+    }
+    public partial class DefaultConstraint : ProjectItemBase, ITableConstraint
+    {
+        /// <summary>
+        /// Position among the default constraints; set only inside this class.
+        /// </summary>
+        internal int Position { get; private set; }
+        internal string Name { get; private set; }
+        internal Table OwnerTable { get; set; }
+        internal string Expression { get; private set; }
+        /// <summary>
+        /// A default applies to a single column, so one name is held rather than a list.
+        /// </summary>
+        internal string ColumnName { get; private set; }
+        /// <summary>
+        /// Set only inside this class, like the other fields here.
+        /// </summary>
+        internal bool IsWithValues { get; private set; }
+        private string script;
+    }
+}

@@ -1,0 +1,21 @@
+using MessageFormatter;
+using MssqlMerge.Data;
+
+namespace MssqlMerge.Data
+{
+    public class UdDataType : ProjectItemBase
+    {
+        /// <summary>
+        /// The base type is read-only from outside.
+        /// </summary>
+        internal DataType BaseType { get; private set; }
+        internal string Name { get; private set; }
+        internal bool IsNullable { get; private set; }
+        /// <summary>
+        /// Nullable, so base types without a length, precision or scale can leave these null.
+        /// </summary>
+        internal int? Length { get; private set; }
+        internal int? Precision { get; private set; }
+        internal int? Scale { get; private set; }
+    }
+}

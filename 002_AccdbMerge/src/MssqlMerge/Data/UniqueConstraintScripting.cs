@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using MssqlMerge.Data;
+using MessageFormatter;
+
+namespace MssqlMerge.Data
+{
+    public partial class UniqueConstraint : ProjectItemBase, ITableConstraint
+    {
+        /// <summary>
+        /// Read-only from outside; only this class sets the ordinal.
+        /// </summary>
+        internal int Ordinal { get; private set; }
+        internal string Name { get; private set; }
+        internal Table OwnerTable { get; set; }
+        /// <summary>
+        /// Unlike the columns, the options can be changed from outside.
+        /// </summary>
+        internal IndexKind Options { get; set; }
+        internal List<KeyColumn> Columns { get; private set; }
+        /// <summary>
+        /// The clustered flag is stored apart from the options.
+        /// </summary>
+        internal bool IsClustered { get; private set; }
+        private string script;
+    }
+}
