@@ -26,6 +26,31 @@ interface ILicenseSource
 partial class ServerConnectionInfo : ILicenseSource
 {
 	private string serverName;
+
+	/// <summary>
+	/// The key the user entered, as kept in the settings.
+	/// </summary>
+	public string GetLicenseKey()
+	{
+		return AccdbMerge.Common.Settings.Instance.License?.Key;
+	}
+
+	public string GetLicenseOwner()
+	{
+		TryReadLicense(GetLicenseKey(), out string owner, out bool isValid, out DateTime expiry, out int count);
+		return isValid ? owner : null;
+	}
+
+	/// <summary>
+	/// There is no key format to read, so every key is reported as not valid.
+	/// </summary>
+	public void TryReadLicense(string key, out string owner, out bool isValid, out DateTime expiry, out int count)
+	{
+		owner = null;
+		isValid = false;
+		expiry = DateTime.MinValue;
+		count = 0;
+	}
 }
 
 static class PathHelper

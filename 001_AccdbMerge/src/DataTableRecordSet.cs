@@ -19,4 +19,6 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	/// False until the record set is first set up.
 	/// </summary>
 	bool initialized;
+
+	public string Name => tableName;
 }

@@ -10,7 +10,7 @@ using System.Windows;
 /// </summary>
 class DiffDocumentModel
 {
-	List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.ng> diffs;
+	List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> diffs;
 	List<DiffPiece> pieces;
 	TextDocument document;
 }

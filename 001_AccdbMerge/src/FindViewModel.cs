@@ -26,4 +26,55 @@ partial class DefaultShellActions : IShellActions
 	MainShell shell;
 	string leftPath;
 	string rightPath;
+
+	/// <summary>
+	/// The actions are the main window's own commands.
+	/// </summary>
+	static AccdbMerge.ViewModel.MainWindow Main => AccdbMerge.ViewModel.MainWindow.Instance;
+
+	static void Run(System.Windows.Input.ICommand command, object parameter)
+	{
+		if (command != null && command.CanExecute(parameter))
+			command.Execute(parameter);
+	}
+
+	public void ReloadProject(bool force = false)
+	{
+		Run(Main.CmdRefresh, force);
+	}
+
+	public void Refresh()
+	{
+		Run(Main.CmdRefresh, null);
+	}
+
+	public void OpenPath(string path, bool newTab = false)
+	{
+		Run(Main.CmdOpenFile, path);
+	}
+
+	/// <summary>
+	/// Brings forward the open tab with that key or caption.
+	/// </summary>
+	public void SelectTab(string tabName)
+	{
+		foreach (AccdbMerge.ViewModel.TabBase tab in Main.Tabs)
+		{
+			if (tab.TabKey == tabName || tab.DisplayName == tabName)
+			{
+				Main.OpenTab(tab);
+				return;
+			}
+		}
+	}
+
+	public void CloseTab()
+	{
+		Run(Main.CmdCloseTab, null);
+	}
+
+	public void ShowHelp()
+	{
+		Run(AccdbMerge.ViewModel.GlobalCommands.HelpCommand.Instance, null);
+	}
 }

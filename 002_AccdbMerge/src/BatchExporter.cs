@@ -28,6 +28,62 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     private List<Action> _beforeActions;
     private List<Action> _afterActions;
 
+    public void AddColumn(string header, Func<T, object> getValue)
+    {
+        AddColumn(header, false, false, getValue, null, null);
+    }
+
+    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue)
+    {
+        AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, null, null);
+    }
+
+    public void AddColumn(string header, Func<T, object> getValue, Func<T, object> getExtra)
+    {
+        AddColumn(header, false, false, getValue, getExtra, null);
+    }
+
+    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue, Func<T, object> getExtra)
+    {
+        AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, getExtra, null);
+    }
+
+    /// <summary>
+    /// A narrow column takes the smallest width; any other is as wide as its header, plus the
+    /// padding.
+    /// </summary>
+    public void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
+    {
+        if (_columns == null)
+            _columns = new List<BatchColumnSpec>();
+        _columns.Add(new BatchColumnSpec
+        {
+            Name = header,
+            Width = (narrow ? MinWidth : Math.Max(header?.Length ?? 0, MinWidth)) + WidthPadding,
+            Formatters = new[] { getValue, getExtra, getStyle },
+        });
+    }
+
+    public void AddRows(IList<T> rows, bool flag)
+    {
+        // Writing the rows out is not part of this class yet.
+        throw new NotImplementedException("BatchExporter.AddRows: batch output is not written yet.");
+    }
+
+    public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count)
+    {
+        AddRows(new List<T>(rows), flag);
+    }
+
+    /// <summary>
+    /// The exporter owns its session and its target.
+    /// </summary>
+    public void Dispose()
+    {
+        _target?.Dispose();
+        _session?.Dispose();
+    }
+
     /// <summary>
     /// A batch column adds a width and required/hidden flags to the name and formatters.
     /// </summary>

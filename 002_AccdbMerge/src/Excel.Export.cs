@@ -31,6 +31,19 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 	internal SheetWriter Sheet { get; private set; }
 
 	/// <summary>
+	/// Closes the workbook and its file; a second call does nothing.
+	/// </summary>
+	public void Dispose()
+	{
+		if (disposed)
+			return;
+		writer?.Dispose();
+		stream?.Dispose();
+		IsOpen = false;
+		disposed = true;
+	}
+
+	/// <summary>
 	/// Pairs a cell value with its display text and style flags.
 	/// </summary>
 	internal class CellValue

@@ -22,4 +22,13 @@ internal partial class ProjectSession : IDisposable
     internal IDisposableView Tree { get; private set; }
     internal ProjectOpenInfo LeftOpenInfo { get; private set; }
     internal ProjectOpenInfo RightOpenInfo { get; private set; }
+
+    public void Dispose()
+    {
+        if (_disposed)
+            return;
+        (Tree as IDisposable)?.Dispose();
+        IsReady = false;
+        _disposed = true;
+    }
 }

@@ -2,6 +2,7 @@ using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Resources;
 
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
@@ -27,5 +28,13 @@ internal class ResourceStrings
     {
         get { return resourceCulture; }
         set { resourceCulture = value; }
+    }
+
+    /// <summary>
+    /// The string stored under the caller's name (or the given key) for the current culture.
+    /// </summary>
+    internal static string Get([CallerMemberName] string key = null)
+    {
+        return ResourceManager.GetString(key, resourceCulture);
     }
 }

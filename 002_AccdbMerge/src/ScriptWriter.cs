@@ -19,4 +19,65 @@ internal partial class ScriptWriter : IProjectActions
     internal bool HasChanges { get; }
 
     internal bool IsComplete { get; }
+
+    /// <summary>
+    /// Starts the output; reload clears what was written before.
+    /// </summary>
+    public void LoadAll(bool reload = false)
+    {
+        if (reload)
+            Reset();
+        if (_builder == null)
+            _builder = new StringBuilder();
+        _started = true;
+        _finished = false;
+    }
+
+    /// <summary>
+    /// Writes one line; _position keeps where it starts so that Remove can take it back.
+    /// </summary>
+    public void Load(string name, bool force = false)
+    {
+        if (_builder == null)
+            _builder = new StringBuilder();
+        _position = _builder.Length;
+        _builder.AppendLine(name);
+        _lineCount++;
+        _lastLine = name;
+    }
+
+    /// <summary>
+    /// Takes back the last line written, when it is the named one.
+    /// </summary>
+    public void Remove(string name)
+    {
+        if (_builder == null || _lastLine != name)
+            return;
+        _builder.Length = _position;
+        _lineCount--;
+        _lastLine = null;
+    }
+
+    /// <summary>
+    /// Writes the output to the log.
+    /// </summary>
+    public void Save()
+    {
+        GarmeZo.Common.Log.Write.Line(GarmeZo.Common.Log.Level.I, _builder?.ToString());
+    }
+
+    public void Close()
+    {
+        _finished = true;
+    }
+
+    public void Reset()
+    {
+        _builder?.Clear();
+        _position = 0;
+        _lineCount = 0;
+        _lastLine = null;
+        _started = false;
+        _finished = false;
+    }
 }

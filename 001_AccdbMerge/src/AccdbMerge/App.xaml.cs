@@ -23,5 +23,43 @@ namespace AccdbMerge
 		/// Makes first-activation work run only once.
 		/// </summary>
 		bool isFirstActivation = true;
+
+		/// <summary>
+		/// The running application.
+		/// </summary>
+		public static App AppInst => (App)Current;
+
+		/// <summary>
+		/// Name given to database connections and shown as the caption of messages.
+		/// </summary>
+		public static string ApplicationName => ProductInfo.ProductName;
+
+		/// <summary>
+		/// Position in the recent list of the pair opened last.
+		/// </summary>
+		public static int RecentIndexe { get; set; }
+
+		/// <summary>
+		/// The main window's model, which holds the tabs.
+		/// </summary>
+		public ViewModel.MainWindow MainPage => ViewModel.MainWindow.Instance;
+
+		/// <summary>
+		/// Column options applied to exported cells.
+		/// </summary>
+		internal ColumnOptions ExportOptions { get; set; }
+
+		/// <summary>
+		/// Runs the action on the UI thread, waiting for it to finish.
+		/// </summary>
+		public void ExecuteInMainThread(System.Action action)
+		{
+			Dispatcher.Invoke(action);
+		}
+
+		public void Warning(string message)
+		{
+			MessageBox.Show(MainWindow, message, ApplicationName, MessageBoxButton.OK, MessageBoxImage.Warning);
+		}
 	}
 }

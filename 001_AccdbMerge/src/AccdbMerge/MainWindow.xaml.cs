@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -57,5 +59,24 @@ namespace AccdbMerge
 		internal TextBlock RightDetail2;
 		internal TextBlock RightDetail3;
 		internal ListBox RightList;
+
+		/// <summary>
+		/// The start page of the main view model.
+		/// </summary>
+		ViewModel.ProjectTab StartTab => (DataContext as ViewModel.MainWindow)?.Tabs.OfType<ViewModel.ProjectTab>().FirstOrDefault();
+
+		/// <summary>
+		/// The side panels of the start page.
+		/// </summary>
+		public ViewModel.ProjectPanel LeftViewModel => StartTab?.LeftPanel;
+		public ViewModel.ProjectPanel RightViewModel => StartTab?.RightPanel;
+
+		/// <summary>
+		/// Opens both sides from the connections of the given panels.
+		/// </summary>
+		public Task ParseProject(ViewModel.ProjectPanel left, ViewModel.ProjectPanel right)
+		{
+			return ((ViewModel.MainWindow)DataContext).ParseProject(left, right);
+		}
 	}
 }

@@ -36,5 +36,12 @@ namespace AccdbMerge
         /// Text entered in the dialog; read it only when Result is true.
         /// </summary>
         public string TextValue { get; private set; }
+
+        public DratelorDialog(ViewModel.DratelorDialog viewModel)
+        {
+            this.viewModel = viewModel;
+            DataContext = viewModel;
+            Title = viewModel.Caption;
+        }
     }
 }

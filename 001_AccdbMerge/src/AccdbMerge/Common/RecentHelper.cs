@@ -1,7 +1,7 @@
 using MssqlMerge.Data;
 using MssqlMerge;
 using GarmeZo.Updates;
-using static MssqlMerge.Util.SqlClientEx;
+using static MssqlMerge.Utils.SqlClientEx;
 
 namespace AccdbMerge.Common
 {

@@ -21,5 +21,25 @@ namespace AccdbMerge.Scripting
 		/// into one list.
 		/// </summary>
 		internal List<ScriptError> SyntaxErrors;
+
+		public ErrorListener()
+		{
+			SyntaxErrors = new List<ScriptError>();
+		}
+
+		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, int offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
+		{
+			ReportSyntaxError(line, charPositionInLine, msg);
+		}
+
+		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, IToken offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
+		{
+			ReportSyntaxError(line, charPositionInLine, msg);
+		}
+
+		public void ReportSyntaxError(int line, int column, string message)
+		{
+			SyntaxErrors.Add(new ScriptError(line, column, message));
+		}
 	}
 }

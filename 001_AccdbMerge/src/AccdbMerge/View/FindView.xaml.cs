@@ -12,6 +12,25 @@ namespace AccdbMerge.View
 		/// Attached bool, default false; the change callback does the work.
 		/// </summary>
 		public static readonly DependencyProperty IsFocusedProperty = DependencyProperty.RegisterAttached("IsFocused", typeof(bool), typeof(FocusExtension), new UIPropertyMetadata(false, OnIsFocusedPropertyChanged));
+
+		public static bool GetIsFocused(DependencyObject obj)
+		{
+			return (bool)obj.GetValue(IsFocusedProperty);
+		}
+
+		public static void SetIsFocused(DependencyObject obj, bool value)
+		{
+			obj.SetValue(IsFocusedProperty, value);
+		}
+
+		/// <summary>
+		/// Turning the property on moves the keyboard focus to the element.
+		/// </summary>
+		private static void OnIsFocusedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			if ((bool)e.NewValue && d is UIElement element)
+				element.Focus();
+		}
 	}
 
 	public class FindView : UserControl

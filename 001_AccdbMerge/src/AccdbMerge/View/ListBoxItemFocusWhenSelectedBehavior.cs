@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 
 namespace AccdbMerge.View
 {
@@ -10,5 +11,42 @@ namespace AccdbMerge.View
 		/// is applied.
 		/// </summary>
 		public static DependencyProperty FocusWhenSelectedProperty = DependencyProperty.RegisterAttached("FocusWhenSelected", typeof(bool), typeof(ListBoxItemFocusWhenSelectedBehavior), new UIPropertyMetadata(false, MakeFocusWhenSelected, QueryFocusWhenSelected));
+
+		public static bool GetFocusWhenSelected(DependencyObject obj)
+		{
+			return (bool)obj.GetValue(FocusWhenSelectedProperty);
+		}
+
+		public static void SetFocusWhenSelected(DependencyObject obj, bool value)
+		{
+			obj.SetValue(FocusWhenSelectedProperty, value);
+		}
+
+		/// <summary>
+		/// Only a ListBoxItem can take focus on selection; anywhere else the value stays false.
+		/// </summary>
+		static object QueryFocusWhenSelected(DependencyObject d, object baseValue)
+		{
+			return d is ListBoxItem ? baseValue : false;
+		}
+
+		static void MakeFocusWhenSelected(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			if (d is ListBoxItem item)
+			{
+				item.Selected -= OnSelected;
+				if ((bool)e.NewValue)
+				{
+					item.Selected += OnSelected;
+					if (item.IsSelected)
+						item.Focus();
+				}
+			}
+		}
+
+		static void OnSelected(object sender, RoutedEventArgs e)
+		{
+			((ListBoxItem)sender).Focus();
+		}
 	}
 }

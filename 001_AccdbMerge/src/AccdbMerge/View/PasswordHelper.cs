@@ -16,6 +16,87 @@ namespace AccdbMerge.View
 		/// Private flag used to skip updates while the password is being set.
 		/// </summary>
 		static readonly DependencyProperty IsUpdatingProperty;
+
+		static PasswordHelper()
+		{
+			PasswordProperty = DependencyProperty.RegisterAttached("Password", typeof(string), typeof(PasswordHelper),
+				new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPasswordPropertyChanged));
+			AttachProperty = DependencyProperty.RegisterAttached("Attach", typeof(bool), typeof(PasswordHelper),
+				new PropertyMetadata(false, OnAttachChanged));
+			IsUpdatingProperty = DependencyProperty.RegisterAttached("IsUpdating", typeof(bool), typeof(PasswordHelper));
+		}
+
+		public static void SetAttach(DependencyObject dp, bool value)
+		{
+			dp.SetValue(AttachProperty, value);
+		}
+
+		public static bool GetAttach(DependencyObject dp)
+		{
+			return (bool)dp.GetValue(AttachProperty);
+		}
+
+		public static string GetPassword(DependencyObject dp)
+		{
+			return (string)dp.GetValue(PasswordProperty);
+		}
+
+		public static void SetPassword(DependencyObject dp, string value)
+		{
+			dp.SetValue(PasswordProperty, value);
+		}
+
+		static bool GetIsUpdating(DependencyObject dp)
+		{
+			return (bool)dp.GetValue(IsUpdatingProperty);
+		}
+
+		static void SetIsUpdating(DependencyObject dp, bool value)
+		{
+			dp.SetValue(IsUpdatingProperty, value);
+		}
+
+		/// <summary>
+		/// A bound value goes into the PasswordBox unless the box itself is the source of the change.
+		/// </summary>
+		static void OnPasswordPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			if (sender is PasswordBox passwordBox)
+			{
+				passwordBox.PasswordChanged -= PasswordChanged;
+				if (!GetIsUpdating(passwordBox))
+				{
+					passwordBox.Password = (string)e.NewValue;
+				}
+				passwordBox.PasswordChanged += PasswordChanged;
+			}
+		}
+
+		static void OnAttachChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		{
+			if (sender is PasswordBox passwordBox)
+			{
+				if ((bool)e.OldValue)
+				{
+					passwordBox.PasswordChanged -= PasswordChanged;
+				}
+				if ((bool)e.NewValue)
+				{
+					passwordBox.PasswordChanged += PasswordChanged;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Copies what the user typed into the bindable Password property.
+		/// </summary>
+		static void PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			var passwordBox = (PasswordBox)sender;
+			SetIsUpdating(passwordBox, true);
+			SetPassword(passwordBox, passwordBox.Password);
+			SetIsUpdating(passwordBox, false);
+		}
 	}
 
 	public partial class PercentageConverter : MarkupExtension, IValueConverter
@@ -25,5 +106,26 @@ namespace AccdbMerge.View
 		/// Invariant culture, so numbers parse and format the same whatever the user's locale.
 		/// </summary>
 		static readonly IFormatProvider formatProvider = CultureInfo.InvariantCulture;
+
+		/// <summary>
+		/// One shared converter serves every use in XAML.
+		/// </summary>
+		public override object ProvideValue(IServiceProvider serviceProvider)
+		{
+			return instance ?? (instance = new PercentageConverter());
+		}
+
+		/// <summary>
+		/// Gives the value times the percentage in the parameter, for example 200 with "50" gives 100.
+		/// </summary>
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return System.Convert.ToDouble(value, formatProvider) * System.Convert.ToDouble(parameter, formatProvider) / 100.0;
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return System.Convert.ToDouble(value, formatProvider) * 100.0 / System.Convert.ToDouble(parameter, formatProvider);
+		}
 	}
 }

@@ -64,5 +64,35 @@ namespace AccdbMerge.Common
         public ICommand CmdOpenRecent { get; }
 
         public bool RequiresPassword { get; }
+
+        [DataMember(EmitDefaultValue = false)]
+        public DataSourceType Type { get; set; }
+
+        public string Server { get => this.ServerName; set => this.ServerName = value; }
+
+        public string Username { get => this.UserName; set => this.UserName = value; }
+
+        /// <summary>
+        /// True for SQL Server Authentication (user and password), false for Windows Authentication.
+        /// </summary>
+        public bool Sa => this.Authentication == Authentication.SqlServer;
+
+        public bool IsType(DataSourceType type) => this.Type == type;
+
+        public bool HasType(DataSourceType type) => this.IsType(type);
+
+        /// <summary>
+        /// The saved connection string when there is one; otherwise one built from server,
+        /// database and credentials, as ProjectOpenInfo builds it.
+        /// </summary>
+        public string GetConnectionString() => new ProjectOpenInfo
+        {
+            ServerName = this.ServerName,
+            Authentication = this.Authentication,
+            UserName = this.UserName,
+            Password = this.Password,
+            Database = this.Database,
+            ConnString = this.ConnString,
+        }.GetConnectionString();
     }
 }

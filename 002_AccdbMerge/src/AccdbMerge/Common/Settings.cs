@@ -5,6 +5,8 @@ using GarmeZo.Data;
 using GarmeZo.Data.Other;
 using MssqlMerge.Data;
 using MssqlMerge.Pages.DiffProfile;
+using MssqlMerge.Utils;
+using ProjectList = AccdbMerge.ViewModel.ProjectPanel;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -11,6 +11,19 @@ namespace AccdbMerge.View
         /// </summary>
         private Type enumType;
 
-        public Type EnumType { get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+        public Type EnumType { get => enumType; [MethodImpl(MethodImplOptions.NoInlining)] private set => enumType = value; }
+
+        public EnumMarkupExtension(Type enumType)
+        {
+            EnumType = enumType;
+        }
+
+        /// <summary>
+        /// Gives XAML the values of the enum, for example as the items of a combo box.
+        /// </summary>
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return Enum.GetValues(EnumType);
+        }
     }
 }

@@ -12,18 +12,15 @@ namespace AccdbMerge.View
         /// </summary>
         private bool isDdChild;
 
-        internal DockPanel rootPanel;
-        internal TextBlock titleText;
-        internal TextBlock messageText;
-        internal TextBlock detailText;
-        internal TextBlock countText;
-        internal TextBlock timeText;
-        internal TextBlock statusText;
         /// <summary>
-        /// Lists the individual items while the title, message, count and time lines show overall
-        /// progress.
+        /// itemList lists the individual items while the title, message, count and time lines show
+        /// overall progress; it keeps its newest item in view.
         /// </summary>
-        internal ListBox itemList;
+        public ProgressPanel()
+        {
+            InitializeComponent();
+            new global::GarmeZo.Utils.AutoScrollHandler(itemList);
+        }
 
         public bool IsDdChild { get; set; }
     }

@@ -3,6 +3,7 @@ namespace AccdbMerge.View
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
+    using System.Windows.Input;
 
     public partial class QuickFilter : UserControl
     {
@@ -23,17 +24,34 @@ namespace AccdbMerge.View
         public static readonly DependencyProperty ControlOrientationProperty = System.Windows.DependencyProperty.Register("ControlOrientation", typeof(Orientation), typeof(QuickFilter));
         public static readonly DependencyProperty FilterMarginProperty = System.Windows.DependencyProperty.Register("FilterMargin", typeof(int), typeof(QuickFilter));
 
-        internal StackPanel filterPanel;
-        internal ToggleButton toggleButton;
-        internal StackPanel orientationPanel;
-        internal TextBox filterTextBox;
+        public QuickFilter()
+        {
+            InitializeComponent();
+        }
 
-        public int TextBoxHeight { get; set; }
+        public int TextBoxHeight { get => (int)GetValue(TextBoxHeightProperty); set => SetValue(TextBoxHeightProperty, value); }
 
-        public int TextBoxWidth { get; set; }
+        public int TextBoxWidth { get => (int)GetValue(TextBoxWidthProperty); set => SetValue(TextBoxWidthProperty, value); }
 
-        public Orientation ControlOrientation { get; set; }
+        public Orientation ControlOrientation { get => (Orientation)GetValue(ControlOrientationProperty); set => SetValue(ControlOrientationProperty, value); }
 
-        public int FilterMargin { get; set; }
+        public int FilterMargin { get => (int)GetValue(FilterMarginProperty); set => SetValue(FilterMarginProperty, value); }
+
+        /// <summary>
+        /// Moves focus into the filter box when it appears, and back where it was when it goes.
+        /// </summary>
+        private void FilterTextBox_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+            {
+                previousFocus = Keyboard.FocusedElement;
+                Dispatcher.BeginInvoke(new System.Action(() => filterTextBox.Focus()));
+            }
+            else if (previousFocus != null)
+            {
+                previousFocus.Focus();
+                previousFocus = null;
+            }
+        }
     }
 }

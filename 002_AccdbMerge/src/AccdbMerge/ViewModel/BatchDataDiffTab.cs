@@ -1,6 +1,6 @@
 using GarmeZo.Common.SettingOptions;
 using GarmeZo.Dal;
-using GarmeZo.Data.DiffProfile;
+using static GarmeZo.Data.DiffProfile;
 using MssqlMerge.Data;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -97,6 +97,20 @@ namespace AccdbMerge.ViewModel
             /// Single shared comparer instance for pairs of name and DataType.
             /// </summary>
             internal static DataTypeComparer Instance;
+
+            /// <summary>
+            /// Equal when the names match, ignoring case, and the data types are equal.
+            /// </summary>
+            public bool Equals(KeyValuePair<string, DataType> x, KeyValuePair<string, DataType> y)
+            {
+                return string.Equals(x.Key, y.Key, System.StringComparison.OrdinalIgnoreCase)
+                    && EqualityComparer<DataType>.Default.Equals(x.Value, y.Value);
+            }
+
+            public int GetHashCode(KeyValuePair<string, DataType> obj)
+            {
+                return System.StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Key ?? string.Empty);
+            }
         }
     }
 }

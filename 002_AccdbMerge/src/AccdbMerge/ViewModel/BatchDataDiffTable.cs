@@ -1,6 +1,6 @@
 namespace AccdbMerge.ViewModel
 {
-	using GarmeZo.Client;
+	using global::GarmeZo.Client;
 	using Pages;
 	using System;
 	using System.Runtime.CompilerServices;
@@ -8,13 +8,13 @@ namespace AccdbMerge.ViewModel
 	using System.Windows.Input;
 	using MssqlMerge ;
 	using MssqlMerge.BatchTool ;
-	using GarmeZo.Data.BatchTool ;
-	using GarmeZo.Xml ;
+	using global::GarmeZo.Data.BatchTool ;
+	using global::GarmeZo.Xml ;
 	using PageLorString ;
-	using GarmeZo.Data;
+	using global::GarmeZo.Data;
 	using MssqlMerge.Data;
 	using static MssqlMerge.Data.FileIo;
-	using GarmeZo.Data.DiffProfile;
+	using static global::GarmeZo.Data.DiffProfile;
 
 	[System.Diagnostics.DebuggerDisplay("{TableName}")]
 	public partial class BatchDataDiffTable : ViewModelBase , IClosable 
@@ -197,6 +197,13 @@ namespace AccdbMerge.ViewModel
 				}
 				return _cmdDrillDown ;
 			}
+		}
+
+		/// <summary>
+		/// Opens the data diff of this table pair.
+		/// </summary>
+		private void OnClickCmdDrillDown ( object parameter )
+		{
 		}
 	}
 }

@@ -26,5 +26,15 @@ namespace AccdbMerge.ViewModel
         public string DiffKey2 { get; set; }
 
         public bool IsRight2 { get; set; }
+
+        /// <summary>
+        /// Same as Name1.
+        /// </summary>
+        public string LeftSelectedName { get => Name1; set => Name1 = value; }
+
+        /// <summary>
+        /// Same as Name2.
+        /// </summary>
+        public string RightSelectedName { get => Name2; set => Name2 = value; }
     }
 }

@@ -70,6 +70,6 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         internal IRecordSet ResultLeftTable { get; }
         internal IRecordSet ResultRightTable { get; }
-        internal List<FieldMapping> ResultFieldMap { get; }
+        internal List<FieldMapItem> ResultFieldMap { get; }
     }
 }

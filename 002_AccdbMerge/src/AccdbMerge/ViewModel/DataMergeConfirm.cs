@@ -3,15 +3,15 @@ namespace AccdbMerge.ViewModel
 	using System;
 	using AccdbMerge.View;
 	using GarmeZo;
-	using GarmeZo.Client;
-	using GarmeZo.Data;
-	using GarmeZo.Data.MergeInstruction ;
+	using global::GarmeZo.Client;
+	using global::GarmeZo.Data;
+	using global::GarmeZo.Data.MergeInstruction ;
 	using Extensions;
 	using MssqlMerge.Data;
 	using MssqlMerge.Splash;
 	using PageLorString ;
 	using MssqlMerge.CheckIntegrity ;
-	using GarmeZo.LocalCache ;
+	using global::GarmeZo.LocalCache ;
 	using System.Windows ;
 	using static PremiumCheck ;
 

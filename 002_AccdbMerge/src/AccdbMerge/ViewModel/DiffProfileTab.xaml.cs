@@ -6,10 +6,10 @@ namespace AccdbMerge.ViewModel
 	using AccdbMerge.View;
 	using AccdbMerge.Utility;
 	using AccdbMerge.ViewModel.BatchToolUi;
-	using GarmeZo.Data;
-	using GarmeZo.Data.BatchTool;
-	using GarmeZo.Data.DiffProfile;
-	using GarmeZo.LocalCache;
+	using global::GarmeZo.Data;
+	using global::GarmeZo.Data.BatchTool;
+	using static global::GarmeZo.Data.DiffProfile;
+	using global::GarmeZo.LocalCache;
 	using MssqlMerge.BatchTool;
 	using MssqlMerge.Data;
 	using System.Windows;

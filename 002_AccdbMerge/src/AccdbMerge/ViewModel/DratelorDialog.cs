@@ -49,7 +49,7 @@ namespace AccdbMerge.ViewModel
             /// <summary>
             /// No setter; taken from IsBold.
             /// </summary>
-            public FontWeight FontWeight { get; }
+            public FontWeight FontWeight => IsBold ? FontWeights.Bold : FontWeights.Normal;
         }
 
         public class Line
@@ -65,7 +65,7 @@ namespace AccdbMerge.ViewModel
             /// No setter; taken from IsNewPara, giving 8 units above a new paragraph and 0
             /// otherwise.
             /// </summary>
-            public Thickness Margin { get; }
+            public Thickness Margin => IsNewPara ? newParaMargin : defaultLineMargin;
         }
 
         public class OpenArg

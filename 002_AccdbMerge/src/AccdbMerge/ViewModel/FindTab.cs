@@ -532,12 +532,12 @@ namespace AccdbMerge.ViewModel
 
                             if (this.Project == Config.LeftProjectName)
                             {
-                                if (tabs.Project.Left == null)
+                                if (MssqlMerge.Data.Project.Left == null)
                                 {
                                     return;
                                 }
-                                var page = tabs.Project.Left.CreateOrChangeProjectTab(
-                                    collection: tabs.Collection, 
+                                var page = App.AppInst.MainPage.CreateOrChangeProjectTab(
+                                    collection: tabs, 
                                     objectType: this.ObjectType, 
                                     objectName: this.ObjectName,
                                     addToTabControl: true) as ObjectListDiffTab;
@@ -554,12 +554,12 @@ namespace AccdbMerge.ViewModel
                             }
                             if (this.Project == Config.RightProjectName)
                             {
-                                if (tabs.Project.Right == null)
+                                if (MssqlMerge.Data.Project.Right == null)
                                 {
                                     return;
                                 }
-                                var page = tabs.Project.Right.CreateOrChangeProjectTab(
-                                    collection: tabs.Collection,
+                                var page = App.AppInst.MainPage.CreateOrChangeProjectTab(
+                                    collection: tabs,
                                     objectType: this.ObjectType,
                                     objectName: this.ObjectName,
                                     addToTabControl: true) as ObjectListDiffTab;

@@ -97,7 +97,7 @@ namespace AccdbMerge.ViewModel
             /// Depth mirrors the table's dependency level, so rows nest under their parents by that
             /// value.
             /// </summary>
-            public int Depth => Table.DependencyLevel;
+            public int Depth => Table.DependencyLevel ?? 0;
 
             public List<IFkTable> DirectChildren { get; set; }
             public string DirectChildrenDesc

@@ -19,6 +19,9 @@ using GarmeZo.ViewModel;
 using MssqlMerge.Data.ProjectFileTypes;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
+using System.Linq;
+using System.IO;
+using System.Threading.Tasks;
 
 namespace AccdbMerge.ViewModel
 {
@@ -199,5 +202,121 @@ namespace AccdbMerge.ViewModel
         RelayCommand mergeToRightCommand;
         RelayCommand deleteLeftCommand;
         RelayCommand deleteRightCommand;
+
+        /// <summary>
+        /// The tabs start with the start page.
+        /// </summary>
+        private MainWindow()
+        {
+            Tabs = new ObservableCollection<TabBase>();
+            OpenTab(new ProjectTab());
+        }
+
+        /// <summary>
+        /// Shows a tab: an open tab with the same key is brought forward instead of adding the new
+        /// one. The shown tab becomes the active tab, which is returned.
+        /// </summary>
+        public TabBase OpenTab(TabBase tab)
+        {
+            var shown = tab.TabKey == null ? null : Tabs.FirstOrDefault(t => t.TabKey == tab.TabKey && t.GetType() == tab.GetType());
+            if (shown == null)
+            {
+                shown = tab;
+                shown.RequestClose += OnTabRequestClose;
+                Tabs.Add(shown);
+            }
+            SetActiveTab(shown);
+            return shown;
+        }
+
+        void SetActiveTab(TabBase tab)
+        {
+            if (ActiveTab == tab)
+                return;
+            ActiveTab = tab;
+            OnPropertyChanged(nameof(ActiveTab));
+            ActiveTabChanged?.Invoke(this, new ActiveTabChangedEventArgs { Tab = tab });
+        }
+
+        /// <summary>
+        /// The object list of an object type, positioned on the named object: an open list in the
+        /// collection is reused, otherwise a new one is made. With addToTabControl it is shown.
+        /// </summary>
+        public TabBase CreateOrChangeProjectTab(ObservableCollection<TabBase> collection, ProjectItemType objectType, string objectName, bool addToTabControl)
+        {
+            var arg = new ObjectListDiffTab.OpenArg(objectType);
+            var tab = collection.OfType<ObjectListDiffTab>().FirstOrDefault(t => t.TabKey == arg.TabKey) ?? new ObjectListDiffTab(arg);
+            if (addToTabControl)
+            {
+                if (collection == Tabs)
+                    OpenTab(tab);
+                else if (!collection.Contains(tab))
+                    collection.Add(tab);
+            }
+            tab.SelectName(objectName);
+            return tab;
+        }
+
+        /// <summary>
+        /// Whether the project can be run in Access: it is an Access database file that exists.
+        /// </summary>
+        public static bool GetProjectHasRunInAccess(string fileName)
+        {
+            if (String.IsNullOrEmpty(fileName) || !File.Exists(fileName))
+                return false;
+            var extension = Path.GetExtension(fileName);
+            return String.Equals(extension, ".accdb", StringComparison.OrdinalIgnoreCase)
+                || String.Equals(extension, ".mdb", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Opens both sides from the connections of their panels, at the same time.
+        /// </summary>
+        public Task ParseProject(ProjectPanel left, ProjectPanel right)
+        {
+            return Task.WhenAll(
+                OpenProject(new ProjectOpenInfo { ConnString = left.ConnectionString }, left),
+                OpenProject(new ProjectOpenInfo { ConnString = right.ConnectionString }, right));
+        }
+
+        /// <summary>
+        /// Opens the connection off the UI thread, then makes the project the panel's side of the
+        /// application state and shows its name. A failure is logged and shown.
+        /// </summary>
+        async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
+        {
+            try
+            {
+                await Task.Run(() => { using (info.OpenConnection()) { } });
+            }
+            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is InvalidOperationException || exc is ArgumentException)
+            {
+                global::GarmeZo.Common.Log.Write.Line(exc);
+                AppMessageBox.Block(info.GetDisplayName(), exc.Message);
+                return;
+            }
+            var project = new Project { OpenInfo = info };
+            if (panel.IsRight)
+                global::GarmeZo.Data.AppState.Instance.Right = project;
+            else
+                global::GarmeZo.Data.AppState.Instance.Left = project;
+            panel.FileName = info.GetDisplayName();
+        }
+
+        /// <summary>
+        /// A tab asking to close leaves the tabs; if it was active, the tab before it becomes
+        /// active.
+        /// </summary>
+        void OnTabRequestClose(object sender, EventArgs e)
+        {
+            var tab = (TabBase)sender;
+            var index = Tabs.IndexOf(tab);
+            if (index < 0)
+                return;
+            tab.RequestClose -= OnTabRequestClose;
+            Tabs.RemoveAt(index);
+            if (ActiveTab == tab)
+                SetActiveTab(Tabs.Count == 0 ? null : Tabs[Math.Max(0, index - 1)]);
+        }
     }
 }

@@ -25,6 +25,11 @@ namespace AccdbMerge.ViewModel
         {
             public ProjectItemType ProjectItemType { get; private set; }
 
+            public OpenArg(ProjectItemType projectItemType)
+            {
+                ProjectItemType = projectItemType;
+            }
+
             private ItemListDiffType _diffType;
             public ItemListDiffType DiffType
             {
@@ -216,6 +221,8 @@ namespace AccdbMerge.ViewModel
             {
                 this._selectedLineNo = value;
                 this.OnPropertyChanged(nameof(this.SelectedLineNo));
+                if (this.TextDiff != null)
+                    this.TextDiff.SelectedLineNo = value;
             }
         }
 
@@ -385,7 +392,7 @@ namespace AccdbMerge.ViewModel
             get
             {
                 // Counts as shown only while the text diff has non-empty left text.
-                return !string.IsNullOrEmpty(this.TextDiff?.Diff1);
+                return !string.IsNullOrEmpty(this.TextDiff?.TextLeft);
             }
         }
         public ImageBrush ScrollBackgroundLeft
@@ -510,6 +517,11 @@ namespace AccdbMerge.ViewModel
             public bool IsRightNew { get; set; }
             public ProjectItemBase LeftItem { get; set; }
             public ProjectItemBase RightItem { get; set; }
+
+            /// <summary>
+            /// The object is on both sides and its text differs.
+            /// </summary>
+            public bool IsDifferent { get; set; }
 
             public bool IsChanged
             {

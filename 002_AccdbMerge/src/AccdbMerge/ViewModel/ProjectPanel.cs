@@ -183,7 +183,7 @@ namespace AccdbMerge.ViewModel
 
         public bool HasRunInAccess
         {
-            get { return MainViewModel.GetProjectHasRunInAccess(this.FileName); }
+            get { return MainWindow.GetProjectHasRunInAccess(this.FileName); }
         }
 
         public bool HasShowInFolder
@@ -243,5 +243,20 @@ namespace AccdbMerge.ViewModel
         {
             get { return _cmdReopenFile; }
         }
+
+        public ProjectPanel(bool isRight)
+        {
+            IsRight = isRight;
+        }
+
+        /// <summary>
+        /// Connection the side is opened with, e.g. the one of a recent pair.
+        /// </summary>
+        public string ConnectionString { get; set; }
+
+        /// <summary>
+        /// The panel as the recent pairs name it when they set its connection.
+        /// </summary>
+        public ProjectPanel TableDataDiffModel => this;
     }
 }

@@ -1,6 +1,6 @@
 namespace AccdbMerge.ViewModel
 {
-    using GarmeZo.Common.SettingOptions;
+    using global::GarmeZo.Common.SettingOptions;
 
     /// <summary>
     /// View model for the dialog asking how to reload a project, with an option not to ask again.

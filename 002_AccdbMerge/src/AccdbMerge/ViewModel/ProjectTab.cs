@@ -1,10 +1,11 @@
-using AccdbMerge.Common.Settings;
+using static AccdbMerge.Common.Settings;
 using AccdbMerge.GarmeZo.ViewModel;
 using AccdbMerge.Model;
 using MssqlMerge;
 using MssqlMerge.Data;
 using MssqlMerge.UI;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Windows;
@@ -38,6 +39,23 @@ namespace AccdbMerge.ViewModel
 			{
 				return "pack://application:,,,/assets/images/picture/massif.www.appdata.js";
 			}
+		}
+
+		/// <summary>
+		/// The start page: a panel per side, the recent pairs and the diff profiles from the
+		/// settings.
+		/// </summary>
+		public ProjectTab()
+		{
+			var fileOpen = Common.Settings.Instance.FileOpen;
+			LeftPanel = new ProjectPanel(false);
+			RightPanel = new ProjectPanel(true);
+			RecentPairs = new ObservableCollection<RecentPair>(fileOpen?.RecentList ?? new List<RecentPair>());
+			RecentShow = fileOpen?.RecentShow ?? false;
+			DiffProfiles = new ObservableCollection<ProjectTabDiffProfile>();
+			foreach (var info in fileOpen?.DiffProfilesList ?? new List<DiffProfileInfo>())
+				DiffProfiles.Add(new ProjectTabDiffProfile(info, p => DiffProfiles.Remove(p)));
+			DiffProfilesShow = fileOpen?.DiffProfilesShow ?? false;
 		}
 
 		#region Properties
@@ -169,7 +187,7 @@ namespace AccdbMerge.ViewModel
 			{
 				if (_cmdAddProfile == null)
 					_cmdAddProfile = new RelayCommand(
-						obj => { Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+						obj => { MergeModel.Graphra(new ViewModelBase[] {
 							Constructr<ValueListEditTab>(t => {
 								t.Type = Dratelor.ConfigSchema.Configitems.TableConstraints;
 							}),
@@ -186,37 +204,37 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				return Dratelor.MergeModel.IsIncludeTableConstraints;
+				return Common.Settings.Instance.FileOpen.ShowTableConstraints;
 			}
 			set
 			{
 				// The value lives on the shared merge model rather than on this tab, so every tab
 				// reading it sees the change. Only the property changed notification is raised
 				// here.
-				Dratelor.MergeModel.IsIncludeTableConstraints = value;
+				Common.Settings.Instance.FileOpen.ShowTableConstraints = value;
 				Trace.WriteLine($"IsIncludeTableConstraints {this.GetType().Name} {value}");
 				OnChanged(nameof(ShowTableConstraints));
 			}
 		}
 		public bool ShowTableIndexes
 		{
-			get { return Dratelor.MergeModel.IsIncludeTableIndexes; }
-			set { Dratelor.MergeModel.IsIncludeTableIndexes = value; OnChanged(nameof(ShowTableIndexes)); }
+			get { return Common.Settings.Instance.FileOpen.ShowTableIndexes; }
+			set { Common.Settings.Instance.FileOpen.ShowTableIndexes = value; OnChanged(nameof(ShowTableIndexes)); }
 		}
 		public bool ShowTriggers
 		{
-			get { return Dratelor.MergeModel.IsIncludeTableTriggers; }
-			set { Dratelor.MergeModel.IsIncludeTableTriggers = value; OnChanged(nameof(ShowTriggers)); }
+			get { return Common.Settings.Instance.FileOpen.ShowTriggers; }
+			set { Common.Settings.Instance.FileOpen.ShowTriggers = value; OnChanged(nameof(ShowTriggers)); }
 		}
 		public bool ShowTableChangeTracking
 		{
 			get
 			{
-				return Dratelor.MergeModel.ShowTableChangeTracking;
+				return Common.Settings.Instance.FileOpen.ShowTableChangeTracking;
 			}
 			set
 			{
-				Dratelor.MergeModel.ShowTableChangeTracking = value;
+				Common.Settings.Instance.FileOpen.ShowTableChangeTracking = value;
 				System.Diagnostics.Trace.WriteLine($"IsIncludeTableChangeTracking {this.GetType().Name} {value}");
 				OnChanged(nameof(ShowTableChangeTracking));
 			}

@@ -9,7 +9,7 @@ namespace AccdbMerge.ViewModel
     using System.Windows.Media;
     using MssqlMerge;
     using MssqlMerge.Data;
-    using GarmeZo.Data;
+    using global::GarmeZo.Data;
 
     /// <summary>
     /// Tab that runs a query on each side and compares the result sets, paged one result set at a
@@ -21,7 +21,7 @@ namespace AccdbMerge.ViewModel
 
         public class OpenArg
         {
-            internal GarmeZo.Data.DiffProfile.Query ProfileQuery { get; private set; }
+            internal global::GarmeZo.Data.DiffProfile.Query ProfileQuery { get; private set; }
             internal bool IsFromProfile { get; private set; }
             internal ItemListDiffType DiffType { get; private set; }
             internal string LeftQuery { get; private set; }
@@ -70,6 +70,44 @@ namespace AccdbMerge.ViewModel
             // Switching between result sets needs records on both sides.
             get { return HasLeftRecord && HasRightRecord; }
         }
+
+        /// <summary>
+        /// A side has records once its query result is loaded.
+        /// </summary>
+        public bool HasLeftRecord
+        {
+            get { return this._leftRecordSet != null; }
+        }
+
+        public bool HasRightRecord
+        {
+            get { return this._rightRecordSet != null; }
+        }
+
+        /// <summary>
+        /// The connection each side's query runs on, and how long its last run took.
+        /// </summary>
+        internal class QueryConnection
+        {
+            internal long ElapsedTime { get; set; }
+        }
+
+        /// <summary>
+        /// Connection state of both sides: a side's connection is good once its query has run.
+        /// </summary>
+        internal class QueryConnections
+        {
+            internal QueryConnection ConnLeft { get; set; }
+            internal QueryConnection ConnRight { get; set; }
+            internal bool IsLeftConnectionGood => ConnLeft != null;
+            internal bool IsRightConnectionGood => ConnRight != null;
+            internal bool IsLeftAccdb { get; set; }
+            internal bool IsRightAccdb { get; set; }
+            internal bool IsLeftMssqlServer => AppState.Instance?.Left != null;
+            internal bool IsRightMssqlServer => AppState.Instance?.Right != null;
+        }
+
+        internal QueryConnections Connections { get; } = new QueryConnections();
 
         public int ResultsetCount
         {
@@ -622,9 +660,9 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        GarmeZo.Data.DiffProfile.Query diffProfileQuery = null;
+        global::GarmeZo.Data.DiffProfile.Query diffProfileQuery = null;
 
-        internal GarmeZo.Data.DiffProfile.Query DiffProfileQuery
+        internal global::GarmeZo.Data.DiffProfile.Query DiffProfileQuery
         {
             get
             {

@@ -28,7 +28,7 @@ namespace AccdbMerge.ViewModel
         /// Evaluated lazily on each enumeration, so it follows later selection changes; Fields must
         /// not be null when it is read.
         /// </summary>
-        public IEnumerable<SelectableItem> SelectedFields => _fields.Where(f => f.IsItemSelected);
+        public IEnumerable<SelectableItem> SelectedFields => _fields.Where(f => f.IsSelected);
 
         public bool SaveToDiffProfile
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 
 namespace AccdbMerge.ViewModel
@@ -15,9 +16,36 @@ namespace AccdbMerge.ViewModel
         bool isFilterTextFocused;
         bool isVisible;
 
-        public string FilterText { get; set; }
-        public bool IsFilterTextFocused { get; set; }
-        public bool IsVisible { get; set; }
+        /// <summary>
+        /// The consumer applies the filter in filterApply, reading FilterText; canShowOrHide, when
+        /// given, decides whether the bar may be shown or hidden.
+        /// </summary>
+        public QuickFilter(IQuickFilterConsumer consumer, Action filterApply, Func<CanExecuteWithReason> canShowOrHide)
+        {
+            this.consumer = consumer;
+            cmdFilter = new RelayCommand(p => filterApply());
+            cmdShowHide = new RelayCommand(
+                p =>
+                {
+                    IsVisible = !IsVisible;
+                    if (IsVisible)
+                    {
+                        IsFilterTextFocused = true;
+                    }
+                    else
+                    {
+                        // A hidden bar filters nothing, so the rows come back.
+                        IsFilterTextFocused = false;
+                        FilterText = null;
+                        filterApply();
+                    }
+                },
+                p => canShowOrHide == null || canShowOrHide().CanExecute);
+        }
+
+        public string FilterText { get => filterText; set => Set(ref filterText, value); }
+        public bool IsFilterTextFocused { get => isFilterTextFocused; set => Set(ref isFilterTextFocused, value); }
+        public bool IsVisible { get => isVisible; set => Set(ref isVisible, value); }
 
         public ICommand CmdFilter => cmdFilter;
         public ICommand CmdShowHide => cmdShowHide;

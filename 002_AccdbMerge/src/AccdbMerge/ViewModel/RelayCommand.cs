@@ -141,5 +141,53 @@ namespace AccdbMerge.ViewModel
         /// bound tooltip does not refresh by itself.
         /// </summary>
         PropertyChangedEventHandler _propertyChanged;
+
+        /// <summary>
+        /// Command that can always execute.
+        /// </summary>
+        public RelayCommand(Action<object> execute)
+        {
+            _execute = execute;
+        }
+
+        /// <summary>
+        /// Command whose availability is a plain yes or no.
+        /// </summary>
+        public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
+        {
+            _execute = execute;
+            _execution = p => new CanExecuteWithReason { CanExecute = canExecute(p) };
+        }
+
+        /// <summary>
+        /// Decides whether the command may run; without a check it always may.
+        /// </summary>
+        public bool CanExecute(object parameter)
+        {
+            if (_execution == null)
+                return true;
+            var result = _execution(parameter);
+            return result != null && result.CanExecute;
+        }
+
+        public void Execute(object parameter)
+        {
+            _execute(parameter);
+        }
+
+        /// <summary>
+        /// Follows CommandManager.RequerySuggested, so WPF asks again whenever input changes.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
+        {
+            add { _propertyChanged += value; }
+            remove { _propertyChanged -= value; }
+        }
     }
 }

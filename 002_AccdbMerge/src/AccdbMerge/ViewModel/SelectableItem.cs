@@ -13,10 +13,26 @@ namespace AccdbMerge.ViewModel
         bool isSelected;
         Action selectionChanged;
 
-        public string Name { get; set; }
-        public string Name1 { get; set; }
-        public string Name2 { get; set; }
+        public string Name { get => name; set => SetProperty(ref name, value); }
+        public string Name1 { get => name1; set => SetProperty(ref name1, value); }
+        public string Name2 { get => name2; set => SetProperty(ref name2, value); }
 
-        public bool IsSelected { get; set; }
+        public bool IsSelected
+        {
+            get => isSelected;
+            set
+            {
+                if (Set(ref isSelected, value))
+                {
+                    OnPropertyChanged(nameof(IsItemSelected));
+                    selectionChanged?.Invoke();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same flag as IsSelected.
+        /// </summary>
+        public bool IsItemSelected { get => IsSelected; set => IsSelected = value; }
     }
 }

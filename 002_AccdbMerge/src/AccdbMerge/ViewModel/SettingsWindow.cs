@@ -1,4 +1,4 @@
-using AccdbMerge.Common.Settings;
+using static AccdbMerge.Common.Settings;
 using System.Windows.Input;
 using MssqlMerge.Data;
 using System;

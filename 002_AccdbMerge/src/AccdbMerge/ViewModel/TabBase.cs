@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Windows.Input;
+using AccdbMerge.Common;
 
 namespace AccdbMerge.ViewModel
 {
@@ -22,38 +24,86 @@ namespace AccdbMerge.ViewModel
         bool? isLeftPaneActive;
         bool? isRightPaneActive;
 
-        public string TabKey { get; protected set; }
-        public MainWindow Parent { get; protected set; }
-        internal ItemListDiffType? DiffType { get; set; }
+        protected TabBase()
+        {
+            cmdClose = new RelayCommand(p => RequestClose?.Invoke(this, EventArgs.Empty), p => CanClose);
+            cmdCloseOthers = new RelayCommand(p => CloseOthers(), p => CanCloseOthers);
+        }
+
+        public string TabKey { get => tabKey; protected set => Set(ref tabKey, value); }
         /// <summary>
-        /// Read-only show filters; none of them has a setter here.
+        /// The main window model holding this tab; the single main window unless one was given.
         /// </summary>
-        public bool ShowAll { get; }
-        public bool ShowNew { get; }
-        public bool ShowChanged { get; }
-        public bool ShowNewAndChanged { get; }
-        public bool ShowUnchanged { get; }
+        public MainWindow Parent { get => parent ?? MainWindow.Instance; protected set => parent = value; }
+        internal ItemListDiffType? DiffType
+        {
+            get => diffType;
+            set
+            {
+                if (Set(ref diffType, value))
+                {
+                    OnPropertyChanged(nameof(ShowAll));
+                    OnPropertyChanged(nameof(ShowNew));
+                    OnPropertyChanged(nameof(ShowChanged));
+                    OnPropertyChanged(nameof(ShowNewAndChanged));
+                    OnPropertyChanged(nameof(ShowUnchanged));
+                }
+            }
+        }
+        /// <summary>
+        /// Show filters over DiffType: setting one to true selects it, so exactly one is on.
+        /// </summary>
+        public bool ShowAll { get => DiffType == ItemListDiffType.All; set { if (value) DiffType = ItemListDiffType.All; } }
+        public bool ShowNew { get => DiffType == ItemListDiffType.New; set { if (value) DiffType = ItemListDiffType.New; } }
+        public bool ShowChanged { get => DiffType == ItemListDiffType.Changed; set { if (value) DiffType = ItemListDiffType.Changed; } }
+        public bool ShowNewAndChanged { get => DiffType == ItemListDiffType.NewAndChanged; set { if (value) DiffType = ItemListDiffType.NewAndChanged; } }
+        public bool ShowUnchanged { get => DiffType == ItemListDiffType.Unchanged; set { if (value) DiffType = ItemListDiffType.Unchanged; } }
         public abstract string IconPath { get; }
-        public bool IsWaiting { get; protected set; }
+        public bool IsWaiting
+        {
+            get => isWaiting;
+            protected set
+            {
+                if (Set(ref isWaiting, value))
+                    OnPropertyChanged(nameof(IsNotWaiting));
+            }
+        }
         /// <summary>
         /// Read-only counterpart of IsWaiting for bindings that need the inverse.
         /// </summary>
-        public bool IsNotWaiting { get; }
-        public int MaxHeaderWidth { get; }
+        public bool IsNotWaiting => !IsWaiting;
+        public int MaxHeaderWidth => Settings.Instance.Appearance.MaxTabHeaderWidth;
 
-        public virtual bool CanClose { get; }
-        public virtual bool CanCloseOthers { get; }
+        public virtual bool CanClose => true;
+        public virtual bool CanCloseOthers => true;
 
         /// <summary>
         /// Raised to ask the owner to close this tab.
         /// </summary>
         public event EventHandler RequestClose;
 
-        public bool? IsLeftPaneActive { get; set; }
+        public bool? IsLeftPaneActive { get => isLeftPaneActive; set => Set(ref isLeftPaneActive, value); }
 
-        public bool? IsRightPaneActive { get; set; }
+        public bool? IsRightPaneActive { get => isRightPaneActive; set => Set(ref isRightPaneActive, value); }
 
         public ICommand CmdClose => cmdClose;
         public ICommand CmdCloseOthers => cmdCloseOthers;
+
+        /// <summary>
+        /// The tab's status line.
+        /// </summary>
+        public Apply Apply { get; } = new Apply();
+
+        /// <summary>
+        /// Asks every other closable tab of the parent to close.
+        /// </summary>
+        void CloseOthers()
+        {
+            foreach (var tab in Parent.Tabs.ToList())
+            {
+                if (tab != this && tab.CanClose)
+                    tab.RequestClose?.Invoke(tab, EventArgs.Empty);
+            }
+        }
     }
 }

@@ -94,6 +94,21 @@ namespace AccdbMerge.ViewModel
         Action<double> onProgress;
         int pageNo;
         int pageSize;
+        /// <summary>
+        /// Row restriction and selected key text of each side, and the table name, as the opener
+        /// gives them.
+        /// </summary>
+        internal ConnectionInfo _connLeft;
+        internal ConnectionInfo _connRight;
+        internal string _selectedLeft;
+        internal string _selectedRight;
+        internal string _tableName;
+
+        /// <summary>
+        /// File names proposed when each side's rows are exported.
+        /// </summary>
+        internal string FileToExportLeft { get; set; }
+        internal string FileToExportRight { get; set; }
 
         public override string IconPath { get; }
         public bool IsWaitingForPage { get; protected set; }
@@ -178,7 +193,7 @@ namespace AccdbMerge.ViewModel
             ItemListDiffType diffKind;
             IRecordSet leftRecordSet;
             IRecordSet rightRecordSet;
-            List<FieldMapping> resultFieldMap;
+            List<FieldMapItem> resultFieldMap;
             string leftTableName;
             string rightTableName;
             string customMappingName;
@@ -190,7 +205,7 @@ namespace AccdbMerge.ViewModel
             internal ItemListDiffType DiffKind { get; set; }
             internal IRecordSet LeftRecordSet { get; private set; }
             internal IRecordSet RightRecordSet { get; private set; }
-            internal List<FieldMapping> ResultFieldMap { get; private set; }
+            internal List<FieldMapItem> ResultFieldMap { get; private set; }
             internal string LeftTableName { get; private set; }
             internal string RightTableName { get; private set; }
 

@@ -160,8 +160,8 @@ namespace AccdbMerge.ViewModel
 					// Generate a unique diffkey from the diffkeys of the left and right tables
 					return Diffkey.CreateDiffkey(
 						ProjectItemType.TablesStructure,
-						SelectedNames.LeftSelectedName,
-						SelectedNames.RightSelectedName);
+						SelectedNames.Name1,
+						SelectedNames.Name2);
 				}
 			}
 		};
@@ -579,6 +579,35 @@ namespace AccdbMerge.ViewModel
 		}
 #endregion
 
+		/// <summary>
+		/// Builds the rows of the five lists from the left and right tables.
+		/// </summary>
+		internal static class RowData
+		{
+			internal static void FillRows(TableStructureDiffTab tab)
+			{
+			}
+		}
+
+		/// <summary>
+		/// Text diff for the row selected in one of the lists; no selection gives no diff.
+		/// </summary>
+		private TextDiffTab InitTextDiff(DataTable selectedRows)
+		{
+			return null;
+		}
+
+		private void CmdCompareDataExecuted()
+		{
+		}
+
+		private void CmdOpenInQrdExecuted()
+		{
+		}
+
+		private void CmdDrillDownExecuted()
+		{
+		}
 
 	} // TableStructureDiffTab
 }

@@ -10,6 +10,8 @@ using DiffPlex.DiffBuilder.Model;
 using AccdbMerge.Model;
 using MssqlMerge.Data;
 using System.Windows.Threading;
+using Dratelor;
+using AccdbMerge.Common;
 
 namespace AccdbMerge.ViewModel
 {
@@ -349,7 +351,7 @@ namespace AccdbMerge.ViewModel
 						{
 							// The command does nothing in compare or report mode, which matches
 							// CanCompareData below.
-							if (Dratelor.MergeModel.IsInCompareMode || Dratelor.MergeModel.IsInReportMode)
+							if (Dratelor.ModelDiff.IsInCompareMode || Dratelor.ModelDiff.IsInReportMode)
 								return;
 
 							string fileLeft = null;
@@ -385,17 +387,17 @@ namespace AccdbMerge.ViewModel
 							{
 								connLeft = new ConnectionInfo
 								{
-									WhereClause = $"c.relname = '{_openArg.SelectedNames.LeftSelectedName?.Replace("'", "''")}'",
+									WhereClause = $"c.relname = '{_openArg.SelectedNames.Name1?.Replace("'", "''")}'",
 									OrderByClause = "1",
 								};
 								connRight = new ConnectionInfo
 								{
-									WhereClause = $"c.relname = '{_openArg.SelectedNames.RightSelectedName?.Replace("'", "''")}'",
+									WhereClause = $"c.relname = '{_openArg.SelectedNames.Name2?.Replace("'", "''")}'",
 									OrderByClause = "1",
 								};
 
-								fileLeft = $"TableData_{_openArg.SelectedNames.LeftSelectedName}_Left_{ModelDiff.DbName.Left}.csv";
-								fileRight = $"TableData_{_openArg.SelectedNames.RightSelectedName}_Right_{ModelDiff.DbName.Right}.csv";
+								fileLeft = $"TableData_{_openArg.SelectedNames.Name1}_Left_{ModelDiff.DbName.Left}.csv";
+								fileRight = $"TableData_{_openArg.SelectedNames.Name2}_Right_{ModelDiff.DbName.Right}.csv";
 							}
 							else if (count == 0)
 							{
@@ -403,7 +405,7 @@ namespace AccdbMerge.ViewModel
 								return;
 							}
 
-							ViewModelBase[] obj_objs = Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+							ViewModelBase[] obj_objs = MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<TablesDataDiffTab>(t =>
 								{
 									t._connLeft = connLeft;
@@ -412,7 +414,7 @@ namespace AccdbMerge.ViewModel
 									t._selectedRight = rightstr.ToString();
 									t.FileToExportLeft = fileLeft;
 									t.FileToExportRight = fileRight;
-									t._tableName = t._tabKey;
+									t._tableName = t.TabKey;
 								}),
 							});
 						},
@@ -513,9 +515,9 @@ namespace AccdbMerge.ViewModel
 
 							// Convert strings into collections
 							var left = new CommaDelimitedStringCollection();
-							left.AddRange(this._openArg.SelectedValues.LeftSelectedValue);
+							left.AddRange(this._openArg.SelectedValues.Value1?.ToString());
 							var right = new CommaDelimitedStringCollection();
-							right.AddRange(this._openArg.SelectedValues.RightSelectedValue);
+							right.AddRange(this._openArg.SelectedValues.Value2?.ToString());
 
 							// now remove empty strings from the array
 							left = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(left);
@@ -534,7 +536,7 @@ namespace AccdbMerge.ViewModel
 								OrderByClause = "1",
 							};
 
-							ViewModelBase[] objcxvD = Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+							ViewModelBase[] objcxvD = MergeModel.Graphra(new ViewModelBase[] {
 								new TablesDataDiffTab {
 									_connLeft = connLeft,
 									_connRight = connRight,
@@ -542,7 +544,7 @@ namespace AccdbMerge.ViewModel
 									_selectedRight = this._rightInput,
 									FileToExportLeft = $"TableData_{leftvalues[0]}_Left_{ModelDiff.DbName.Left}.csv",
 									FileToExportRight = $"TableData_{rightvalues[0]}_Right_{ModelDiff.DbName.Right}.csv",
-									_tableName = _tabKey,
+									_tableName = TabKey,
 								},
 							});
 						},
@@ -561,7 +563,7 @@ namespace AccdbMerge.ViewModel
 					_cmdCompareTableStructure = new RelayCommand(
 						obj =>
 						{
-							Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<TableStructureDiffTab>(t => {
 									t._openArg = new TableStructureDiffTab.OpenArg {
 										SelectedNames = this._openArg.SelectedNames
@@ -587,8 +589,8 @@ namespace AccdbMerge.ViewModel
 				if (this._openArg.ProjectItemType == ProjectItemType.SchemaScript)
 					return false;
 
-				return !string.IsNullOrWhiteSpace(diffrefs.LeftSelectedName)
-					&& !string.IsNullOrWhiteSpace(diffrefs.RightSelectedName);
+				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
+					&& !string.IsNullOrWhiteSpace(diffrefs.Name2);
 			}
 		}
 
@@ -600,7 +602,7 @@ namespace AccdbMerge.ViewModel
 					_cmdCompareViewDefinition = new RelayCommand(
 						obj =>
 						{
-							Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<TextDiffTab>(delegate(TextDiffTab t) {
 									t._openArg = _openArg;
 								}),
@@ -623,8 +625,8 @@ namespace AccdbMerge.ViewModel
 				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo)
 					return false;
 
-				return !string.IsNullOrWhiteSpace(diffrefs.LeftSelectedName)
-					&& !string.IsNullOrWhiteSpace(diffrefs.RightSelectedName);
+				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
+					&& !string.IsNullOrWhiteSpace(diffrefs.Name2);
 			}
 		}
 
@@ -725,7 +727,7 @@ namespace AccdbMerge.ViewModel
 						{
 							this.TrySave();
 
-							Dratelor.MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<TextCompareSettingsTab>(insertNewWordInside => {
 									TextCompareSettingsTab t = insertNewWordInside;
 
@@ -846,6 +848,12 @@ namespace AccdbMerge.ViewModel
 			public ProjectItemType ProjectItemType { get; private set; }
 			public string Name { get; private set; }
 
+			public OpenArg(ProjectItemType projectItemType, string name)
+			{
+				ProjectItemType = projectItemType;
+				Name = name;
+			}
+
 			public string Diffkey { get; set; }
 
 			public CompareSelectedNames SelectedNames { get; set; }
@@ -876,8 +884,8 @@ namespace AccdbMerge.ViewModel
 					// SQL Server and names A and B gives "3-is-A-B", which becomes "view-3-is-A-B"
 					// for view types.
 					string lkeymode = ModelDiff.Coreflow == RdbmsType.SQLSERVER ? "is" : "pg";
-					string lkeyleft = SelectedNames.LeftSelectedName;
-					string lkeyright = SelectedNames.RightSelectedName;
+					string lkeyleft = SelectedNames.Name1;
+					string lkeyright = SelectedNames.Name2;
 
 					int itemType = (int)this.ProjectItemType;
 
@@ -909,7 +917,7 @@ namespace AccdbMerge.ViewModel
 								// Both table types share a key built from TablesStructText, so
 								// structure and text tabs for the same pair map to one key.
 								return MssqlMerge.Data.Diffkey.CreateTabkey(ProjectItemType.TablesStructText,
-									SelectedNames.LeftSelectedName, SelectedNames.RightSelectedName);
+									SelectedNames.Name1, SelectedNames.Name2);
 							}
 						case MssqlMerge.Data.ProjectItemType.TableData:
 						// TableData and any item type not listed fall back to the "table-" prefix.
@@ -947,6 +955,36 @@ namespace AccdbMerge.ViewModel
 			private int[] _p_matchPrev;
 			internal List<DiffHunk> groups;
 
+			/// <summary>
+			/// Marks every line of the side-by-side model that differs on either side, and groups
+			/// runs of such lines into hunks (0-based, inclusive).
+			/// </summary>
+			internal TdDiff(TextDiffTab modelDiff, SideBySideDiffModel sxsModel)
+			{
+				ModelDiff = modelDiff;
+				_sxsModel = sxsModel;
+				var oldLines = sxsModel.OldText.Lines;
+				var newLines = sxsModel.NewText.Lines;
+				lineCount = Math.Max(oldLines.Count, newLines.Count);
+				changedFlags = new bool[lineCount];
+				groups = new List<DiffHunk>();
+				for (int i = 0; i < lineCount; i++)
+				{
+					changedFlags[i] = IsChanged(oldLines, i) || IsChanged(newLines, i);
+					if (!changedFlags[i])
+						continue;
+					if (i > 0 && changedFlags[i - 1])
+						groups[groups.Count - 1].EndLine = i;
+					else
+						groups.Add(new DiffHunk { StartLine = i, EndLine = i });
+				}
+			}
+
+			private static bool IsChanged(List<DiffPiece> lines, int i)
+			{
+				return i < lines.Count && lines[i].Type != ChangeType.Unchanged;
+			}
+
 			internal class DiffHunk
 			{
 				private bool _m_multi;
@@ -983,6 +1021,196 @@ namespace AccdbMerge.ViewModel
 
 			ExpandBelow,
 		}
+		#endregion
+
+		#region Diff
+
+		/// <summary>
+		/// The compare options start as the text diff settings.
+		/// </summary>
+		public TextDiffTab()
+		{
+			CustomNormalizers = new List<Func<string, string>>();
+			_showTotals = true;
+			var options = Settings.Instance.TextDiff;
+			if (options != null)
+			{
+				_buttonIgnoreCase = options.CaseInsensitive;
+				_buttonIgnoreWhitespace = options.WhitespaceInsensitive;
+				_buttonIgnoreAllWhitespace = options.AllWhitespaceInsensitive;
+				_buttonIgnoreEmptyLine = options.EmptyLineInsensitive;
+				_buttonShowTabsAndWhitespaces = options.ShowTabsAndWhitespaces;
+				_showLineNumbers = options.ShowLineNumbers;
+			}
+		}
+
+		/// <summary>
+		/// The lines that differ, on both sides.
+		/// </summary>
+		public IEnumerable<DiffPiece> Items
+		{
+			get
+			{
+				if (sideBySideModel == null)
+					return Enumerable.Empty<DiffPiece>();
+				return sideBySideModel.OldText.Lines.Concat(sideBySideModel.NewText.Lines)
+					.Where(l => l.Type != ChangeType.Unchanged && l.Type != ChangeType.Imaginary);
+			}
+		}
+
+		/// <summary>
+		/// The tab's compare options, as a copy in the form of the text diff settings.
+		/// </summary>
+		public Settings.TextDiffSettings CompareOptions
+		{
+			get
+			{
+				var stored = Settings.Instance.TextDiff;
+				return new Settings.TextDiffSettings
+				{
+					CaseInsensitive = ButtonStateIgnoreCase,
+					WhitespaceInsensitive = ButtonStateIgnoreWhitespace,
+					AllWhitespaceInsensitive = ButtonStateIgnoreWhitespaceAll,
+					EmptyLineInsensitive = ButtonStateIgnoreEmptyLine,
+					TrimTrailingSemicolon = stored?.TrimTrailingSemicolon ?? false,
+					ChangedViewUnchangedLinesCount = stored?.ChangedViewUnchangedLinesCount ?? 0,
+					ShowTabsAndWhitespaces = ButtonStateShowTabsAndWhitespaces,
+					ShowLineNumbers = ButtonStateShowLineNumbers,
+				};
+			}
+		}
+
+		/// <summary>
+		/// Takes over compare options and layout options, then builds the diff once.
+		/// </summary>
+		internal void ApplyCompareOptions(Settings.TextDiffSettings options, bool layoutNoBinary, bool layoutNoVersion)
+		{
+			_buttonIgnoreCase = options.CaseInsensitive;
+			_buttonIgnoreWhitespace = options.WhitespaceInsensitive;
+			_buttonIgnoreAllWhitespace = options.AllWhitespaceInsensitive;
+			_buttonIgnoreEmptyLine = options.EmptyLineInsensitive;
+			_buttonLayoutNoBinary = layoutNoBinary;
+			_buttonLayoutNoVersion = layoutNoVersion;
+			ButtonStateShowTabsAndWhitespaces = options.ShowTabsAndWhitespaces;
+			ButtonStateShowLineNumbers = options.ShowLineNumbers;
+			OnPropertyChanged(nameof(ButtonStateIgnoreCase));
+			OnPropertyChanged(nameof(ButtonStateIgnoreWhitespace));
+			OnPropertyChanged(nameof(ButtonStateIgnoreWhitespaceAll));
+			OnPropertyChanged(nameof(ButtonStateIgnoreEmptyLine));
+			OnPropertyChanged(nameof(ButtonStateLayoutNoBinary));
+			OnPropertyChanged(nameof(ButtonStateLayoutNoVersion));
+			if (_cond)
+				CreateViewDiff();
+			else
+				CreateDiff();
+		}
+
+		/// <summary>
+		/// Stores the tab's compare options as the text diff settings and writes the settings.
+		/// </summary>
+		public void TrySave()
+		{
+			var options = Settings.Instance.TextDiff;
+			if (options == null)
+				return;
+			options.CaseInsensitive = ButtonStateIgnoreCase;
+			options.WhitespaceInsensitive = ButtonStateIgnoreWhitespace;
+			options.AllWhitespaceInsensitive = ButtonStateIgnoreWhitespaceAll;
+			options.EmptyLineInsensitive = ButtonStateIgnoreEmptyLine;
+			options.ShowTabsAndWhitespaces = ButtonStateShowTabsAndWhitespaces;
+			options.ShowLineNumbers = ButtonStateShowLineNumbers;
+			Program.SaveSettings(false);
+		}
+
+		/// <summary>
+		/// Builds the side-by-side model of TextLeft and TextRight under the ignore options, then
+		/// the counts and the hunks.
+		/// </summary>
+		public void CreateDiff()
+		{
+			if (_diffPlex == null)
+				_diffPlex = new Differ();
+			var builder = _diffPlexSideBySide as SideBySideDiffBuilder ?? new SideBySideDiffBuilder(_diffPlex);
+			_diffPlexSideBySide = builder;
+
+			// A diff built for an open argument is the tab of that argument.
+			if (TabKey == null && _openArg != null)
+				TabKey = _openArg.TabKey;
+
+			sideBySideModel = builder.BuildDiffModel(Normalize(_leftInput), Normalize(_rightInput), _buttonIgnoreWhitespace, _buttonIgnoreCase);
+
+			var oldLines = sideBySideModel.OldText.Lines;
+			var newLines = sideBySideModel.NewText.Lines;
+			LeftTotalCount = oldLines.Count(l => l.Type != ChangeType.Imaginary);
+			RightTotalCount = newLines.Count(l => l.Type != ChangeType.Imaginary);
+			LeftNewCount = oldLines.Count(l => l.Type == ChangeType.Deleted);
+			RightNewCount = newLines.Count(l => l.Type == ChangeType.Inserted);
+			ChangedCount = oldLines.Count(l => l.Type == ChangeType.Modified);
+			UnchangedCount = oldLines.Count(l => l.Type == ChangeType.Unchanged);
+			// Padding lines that stand opposite a line of the other side.
+			AdditionalLinesCount = oldLines.Count(l => l.Type == ChangeType.Imaginary) + newLines.Count(l => l.Type == ChangeType.Imaginary);
+			// Room for the digits of the largest line number.
+			LineNoWidth = Math.Max(LeftTotalCount, RightTotalCount).ToString().Length * 8 + 8;
+			Diff = new TdDiff(this, sideBySideModel);
+
+			OnPropertyChanged(nameof(LeftNewPlusChangedCount));
+			OnPropertyChanged(nameof(RightNewPlusChangedCount));
+			OnPropertyChanged(nameof(ShowLeftTotalCount));
+			OnPropertyChanged(nameof(ShowRightTotalCount));
+			OnPropertyChanged(nameof(ShowOtherTotalCounts));
+			OnPropertyChanged(nameof(ShowUnchangedCounts));
+			OnPropertyChanged(nameof(ShowAdditionalLinesCount));
+			OnPropertyChanged(nameof(ButtonStateIgnoreCase));
+			OnPropertyChanged(nameof(ButtonStateIgnoreWhitespace));
+			OnPropertyChanged(nameof(ButtonStateIgnoreWhitespaceAll));
+			OnPropertyChanged(nameof(ButtonStateIgnoreEmptyLine));
+			OnPropertyChanged(nameof(ButtonStateIgnoreMysqlFuncParams));
+			refreshDiffAction?.Invoke();
+		}
+
+		/// <summary>
+		/// The diff of a definition shown with the layout options: lines of binary data and
+		/// version lines can be left out.
+		/// </summary>
+		public void CreateViewDiff()
+		{
+			_cond = true;
+			CreateDiff();
+		}
+
+		private static readonly System.Text.RegularExpressions.Regex BinaryLine =
+			new System.Text.RegularExpressions.Regex(@"^\s*0x[0-9A-Fa-f]+\s*,?\s*$");
+		private static readonly System.Text.RegularExpressions.Regex VersionLine =
+			new System.Text.RegularExpressions.Regex(@"^\s*Version\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+		private static readonly System.Text.RegularExpressions.Regex FuncParams =
+			new System.Text.RegularExpressions.Regex(@"(\w)\s*\([^()]*\)");
+
+		/// <summary>
+		/// The text as it is compared: the custom normalizers, then the ignore options that change
+		/// the text itself (case and leading/trailing whitespace are left to the diff builder).
+		/// </summary>
+		private string Normalize(string text)
+		{
+			text = text ?? string.Empty;
+			foreach (var normalizer in CustomNormalizers)
+				text = normalizer(text);
+			if (Settings.Instance.TextDiff?.TrimTrailingSemicolon == true)
+				text = text.TrimEnd().TrimEnd(';');
+			if (_buttonIgnoreMysqlFuncParams)
+				text = FuncParams.Replace(text, "$1()");
+
+			var lines = text.Replace("\r\n", "\n").Split('\n').AsEnumerable();
+			if (_buttonIgnoreAllWhitespace)
+				lines = lines.Select(l => new string(l.Where(c => !char.IsWhiteSpace(c)).ToArray()));
+			if (_buttonIgnoreEmptyLine)
+				lines = lines.Where(l => !string.IsNullOrWhiteSpace(l));
+			if (_cond && _buttonLayoutNoBinary)
+				lines = lines.Where(l => !BinaryLine.IsMatch(l));
+			if (_cond && _buttonLayoutNoVersion)
+				lines = lines.Where(l => !VersionLine.IsMatch(l));
+			return string.Join("\n", lines);
+		}
+
 		#endregion
 	} // class TextDiffTab
 }

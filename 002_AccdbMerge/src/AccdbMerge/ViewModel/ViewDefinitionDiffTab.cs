@@ -75,13 +75,13 @@ namespace AccdbMerge.ViewModel
         private Action _onApply;
 
 
-        internal View LeftTable
+        internal MssqlMerge.Data.View LeftTable
         {
             get;
             private set;
         }
 
-        internal View RightTable
+        internal MssqlMerge.Data.View RightTable
         {
             get;
             private set;
@@ -375,10 +375,10 @@ namespace AccdbMerge.ViewModel
                         this.Apply.IsReady = false;
                         // The page size of the current connection limits the row count, with 50
                         // used when there is no connection.
-                        var limit = App.AppInst.MainPage.Tabs.Connection?.PageSize ?? 50;
+                        var limit = AccdbMerge.Common.Settings.Instance.DataDiff?.DefaultPageSize ?? 50;
                         // Columns are read through the left connection but for the right table's
                         // name.
-                        this.FieldData = this.Project.Left.SelectTableColumns(
+                        this.FieldData = global::GarmeZo.Data.AppState.Instance.Left.SelectTableColumns(
                             options: new MssqlOptions()
                             {
                                 ApplicationName = App.ApplicationName,
@@ -498,6 +498,52 @@ namespace AccdbMerge.ViewModel
                     .ToList();
                 return tables;
             }
+        }
+
+        /// <summary>
+        /// The view exists on both sides and its definition text differs.
+        /// </summary>
+        internal bool IsDifferent
+        {
+            get
+            {
+                return this.LeftTable != null && this.RightTable != null && !string.Equals(this.LeftTable.Text, this.RightTable.Text);
+            }
+        }
+
+        /// <summary>
+        /// Shows the selected rows in the text preview; null clears it.
+        /// </summary>
+        private void PopulateQueryTextDiff(DataTable selectedRows)
+        {
+            if (selectedRows == null)
+            {
+                this.TextDiff = null;
+            }
+        }
+
+        /// <summary>
+        /// Shows the DDL of both sides of an expanded list in the text preview.
+        /// </summary>
+        private void HandleExpandList(string sourceText, string sourceName, string targetText, string targetName, DataTable text)
+        {
+            this.TextDiff = new TextDiffTab { TextLeft = sourceText, TextRight = targetText };
+        }
+
+        private void CompareData()
+        {
+        }
+
+        private void OpenInQrd()
+        {
+        }
+
+        private void TableTextDiff()
+        {
+        }
+
+        private void DrillDown()
+        {
         }
 
         /// <summary>

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace AccdbMerge.ViewModel
 {
@@ -9,6 +12,56 @@ namespace AccdbMerge.ViewModel
 		/// are defined outside this file.
 		/// </summary>
 		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>
+		/// The view object bound to this view model; callers cast it to the concrete view.
+		/// </summary>
+		public object View { get; set; }
+
+		/// <summary>
+		/// Raises PropertyChanged; every other notifying helper ends here.
+		/// </summary>
+		protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+		{
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		}
+
+		protected void OnChanged(string propertyName)
+		{
+			OnPropertyChanged(propertyName);
+		}
+
+		protected void RaisePropertyChanged(string propertyName)
+		{
+			OnPropertyChanged(propertyName);
+		}
+
+		/// <summary>
+		/// Stores the value and notifies when it differs from the old one; returns whether it changed.
+		/// </summary>
+		protected bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+		{
+			if (EqualityComparer<T>.Default.Equals(field, value))
+				return false;
+			field = value;
+			OnPropertyChanged(propertyName);
+			return true;
+		}
+
+		protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+		{
+			return Set(ref field, value, propertyName);
+		}
+
+		/// <summary>
+		/// Creates a view model of type T and lets the caller fill it before it is handed on.
+		/// </summary>
+		public static T Constructr<T>(Action<T> initialize) where T : ViewModelBase
+		{
+			var viewModel = (T)Activator.CreateInstance(typeof(T), true);
+			initialize?.Invoke(viewModel);
+			return viewModel;
+		}
 
 		#region DisplayName
 

@@ -17,27 +17,35 @@ public class AppState : XAppState<ProjectOpenInfo, ProjectItemType, ProjectItemB
 
     public static AppState Instance
     {
-        get;
+        get => _instance ?? (_instance = new AppState());
     }
 
     /// <summary>
     /// These hide the base Left and Right with the concrete Project type.
     /// </summary>
-    public Project Left
+    public new Project Left
     {
-        get;
-        set;
+        get => (Project)base.Left;
+        set { base.Left = value; OnSidesChanged(); }
     }
 
-    public Project Right
+    public new Project Right
     {
-        get;
-        set;
+        get => (Project)base.Right;
+        set { base.Right = value; OnSidesChanged(); }
     }
 
     public Diff<ProjectOpenInfo, ProjectItemType, ProjectItemBase> Diff
     {
-        get;
-        private set;
+        get => _diff;
+        private set => _diff = value;
+    }
+
+    /// <summary>
+    /// A new diff is made whenever a side changes; with a side missing there is none.
+    /// </summary>
+    private void OnSidesChanged()
+    {
+        Diff = BothSidesLoaded ? new Diff<ProjectOpenInfo, ProjectItemType, ProjectItemBase>(base.Left, base.Right) : null;
     }
 }

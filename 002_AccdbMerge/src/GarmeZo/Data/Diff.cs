@@ -13,15 +13,23 @@ public class Diff<TProjectOpenInfo, TProjectItemType, TProjectItemBase> where TP
     private XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> _left;
     private XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> _right;
 
+    internal Diff(XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> left, XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> right)
+    {
+        _left = left;
+        _right = right;
+        DiffA = new DiffSide<TProjectItemType, TProjectItemBase>(left.GetItems);
+        DiffB = new DiffSide<TProjectItemType, TProjectItemBase>(right.GetItems);
+    }
+
     public DiffSide<TProjectItemType, TProjectItemBase> DiffA
     {
-        get;
-        private set;
+        get => _diffA;
+        private set => _diffA = value;
     }
 
     public DiffSide<TProjectItemType, TProjectItemBase> DiffB
     {
-        get;
-        private set;
+        get => _diffB;
+        private set => _diffB = value;
     }
 }

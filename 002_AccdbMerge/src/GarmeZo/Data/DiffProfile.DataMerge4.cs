@@ -193,6 +193,19 @@ namespace GarmeZo.Data {
       internal const byte RunAgainstSource = 1;
 
       internal const byte RunAgainstTarget = 2;
+
+      /// <summary>
+      /// RunAgainst read as a direction: source is left to right, target is right to left, and
+      /// no value is both. Not a data member; setting it sets RunAgainst.
+      /// </summary>
+      public QueryDirection QueryDirection {
+        get => RunAgainst == RunAgainstSource ? QueryDirection.LeftToRight
+          : RunAgainst == RunAgainstTarget ? QueryDirection.RightToLeft
+          : QueryDirection.Both;
+        set => RunAgainst = value == QueryDirection.LeftToRight ? RunAgainstSource
+          : value == QueryDirection.RightToLeft ? RunAgainstTarget
+          : (byte?)null;
+      }
     }
   }
 }

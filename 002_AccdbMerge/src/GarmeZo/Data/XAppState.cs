@@ -14,14 +14,14 @@ public class XAppState<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> where
 
     public XProject<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> Left
     {
-        get;
-        set;
+        get => _left;
+        set => _left = value;
     }
 
     public XProject<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> Right
     {
-        get;
-        set;
+        get => _right;
+        set => _right = value;
     }
 
     /// <summary>
@@ -29,11 +29,11 @@ public class XAppState<TProjectOpenInfo, ObjectTypeEnum, TProjectItemBase> where
     /// </summary>
     public bool BothSidesLoaded
     {
-        get;
+        get => Left != null && Right != null;
     }
 
     public bool AnySideLoaded
     {
-        get;
+        get => Left != null || Right != null;
     }
 }

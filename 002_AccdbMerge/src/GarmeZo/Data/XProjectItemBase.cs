@@ -2,6 +2,22 @@ using System;
 
 namespace GarmeZo.Data {
   public abstract partial class XProjectItemBase : IComparable, IName {
+    private string name;
+
+    /// <summary>
+    /// The item's own name, as the project lists and shows it.
+    /// </summary>
+    public string Name { get => name; set => name = value; }
+
+    /// <summary>
+    /// Items sort by name, ignoring case; anything that is not an item sorts after them.
+    /// </summary>
+    public int CompareTo(object obj) {
+      if (!(obj is XProjectItemBase other))
+        return -1;
+      return String.Compare(Name, other.Name, StringComparison.OrdinalIgnoreCase);
+    }
+
     private string category;
 
     /// <summary>

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace GarmeZo.Utils;
 
@@ -10,6 +12,20 @@ public partial class AutoScrollHandler : DependencyObject, IDisposable
 	public static readonly DependencyProperty ItemsSourceProperty;
 
 	private ListBox listBox;
+
+	static AutoScrollHandler()
+	{
+		ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(AutoScrollHandler), new PropertyMetadata(null, OnItemsSourceChanged));
+	}
+
+	/// <summary>
+	/// Follows the list box's items: whenever an item is added, the last item is scrolled into view.
+	/// </summary>
+	public AutoScrollHandler(ListBox listBox)
+	{
+		this.listBox = listBox;
+		BindingOperations.SetBinding(this, ItemsSourceProperty, new Binding("ItemsSource") { Source = listBox });
+	}
 
 	/// <summary>
 	/// This is a CLR wrapper only: bindings set the dependency property directly, so keep logic out
@@ -25,5 +41,34 @@ public partial class AutoScrollHandler : DependencyObject, IDisposable
 		{
 			SetValue(ItemsSourceProperty, value);
 		}
+	}
+
+	private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+	{
+		AutoScrollHandler handler = (AutoScrollHandler)d;
+		if (e.OldValue is INotifyCollectionChanged oldItems)
+		{
+			oldItems.CollectionChanged -= handler.OnCollectionChanged;
+		}
+		if (e.NewValue is INotifyCollectionChanged newItems)
+		{
+			newItems.CollectionChanged += handler.OnCollectionChanged;
+		}
+	}
+
+	private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+	{
+		if (e.Action == NotifyCollectionChangedAction.Add && listBox.Items.Count > 0)
+		{
+			listBox.ScrollIntoView(listBox.Items[listBox.Items.Count - 1]);
+		}
+	}
+
+	/// <summary>
+	/// Drops the binding, which also stops listening to the items.
+	/// </summary>
+	public void Dispose()
+	{
+		BindingOperations.ClearBinding(this, ItemsSourceProperty);
 	}
 }

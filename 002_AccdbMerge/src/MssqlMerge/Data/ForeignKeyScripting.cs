@@ -11,7 +11,7 @@ namespace MssqlMerge.Data
         /// </summary>
         internal int Ordinal { get; private set; }
         internal int ReferencedOrdinal { get; private set; }
-        internal string Name { get; private set; }
+        internal new string Name { get => base.Name; private set => base.Name = value; }
         internal Table OwnerTable { get; set; }
         /// <summary>
         /// Settable, so both tables can be linked after loading.
@@ -49,6 +49,11 @@ namespace MssqlMerge.Data
             Cascade = 1,
             SetNull = 2,
             SetDefault = 3,
+        }
+
+        public ForeignKey()
+        {
+            ProjectItemType = ProjectItemType.ForeignKey;
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using MessageFormatter;
 using MssqlMerge.Data;
 
@@ -29,5 +31,53 @@ namespace MssqlMerge.Data
             internal string Name { get; set; }
             internal string Alias { get; set; }
         }
+
+        /// <summary>
+        /// An index of a view is a view index, any other one a table index.
+        /// </summary>
+        public override ProjectItemType ProjectItemType => Members is View ? ProjectItemType.ViewIndex : ProjectItemType.Index;
+
+        /// <summary>
+        /// The table or view whose index list holds the index, when no parent object is linked.
+        /// </summary>
+        public override string ParentName => base.ParentName ?? (Members as ProjectItemBase)?.Name;
+
+        /// <summary>
+        /// The index as its CREATE INDEX statement, for example
+        /// "CREATE NONCLUSTERED INDEX [IX_Date] ON [dbo].[Orders] ([OrderDate] DESC) INCLUDE ([Total])",
+        /// so two indexes differ when any part of their definition does.
+        /// </summary>
+        internal override string DiffText
+        {
+            get
+            {
+                var sb = new StringBuilder("CREATE ");
+                switch (Options)
+                {
+                    case IndexKind.ColumnstoreClustered:
+                        sb.Append("CLUSTERED COLUMNSTORE ");
+                        break;
+                    case IndexKind.ColumnstoreNonClustered:
+                        sb.Append("NONCLUSTERED COLUMNSTORE ");
+                        break;
+                    default:
+                        sb.Append(IsClustered || Options == IndexKind.Clustered ? "CLUSTERED " : "NONCLUSTERED ");
+                        break;
+                }
+                sb.Append("INDEX ").Append(QuoteName(Name)).Append(" ON ")
+                    .Append(Members is ProjectItemBase owner ? owner.BracketName : QuoteName(ParentName));
+                if (Columns?.Count > 0)
+                    sb.Append(" (").Append(string.Join(", ", Columns.Select(x => QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC")))).Append(")");
+                if (IncludedColumns?.Count > 0)
+                    sb.Append(" INCLUDE (").Append(string.Join(", ", IncludedColumns.Select(x => QuoteName(x.Name)))).Append(")");
+                if (!string.IsNullOrEmpty(FilterText))
+                    sb.Append(" WHERE ").Append(FilterText);
+                return sb.ToString();
+            }
+        }
+
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+
+        string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }
 }

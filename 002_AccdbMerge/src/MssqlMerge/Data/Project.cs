@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using GarmeZo.Data;
 using GarmeZo.Updates;
 using GarmeZo.MergeUtil;
@@ -8,7 +9,7 @@ using GarmeZo.File;
 using GarmeZo.Util;
 using GarmeZo.LocalCache;
 using AccdbMerge.Data;
-using AccdbMerge.Common.Settings;
+using static AccdbMerge.Common.Settings;
 using AccdbMerge.Common.Utils;
 using DiffPatchCommon.Data;
 using static GarmeZo.Data.VsqlUtil;
@@ -94,5 +95,192 @@ namespace MssqlMerge.Data
         public List<Sequence> Sequences { get; set; } = new List<Sequence>();
         public List<XmlSchemaCollection> XmlSchemaCollections { get; set; } = new List<XmlSchemaCollection>();
         public CachedList<DdlTrigger> DdlTriggers { get; set; } = new CachedList<DdlTrigger>(ProjectItemType.DdlTrigger);
+
+        /// <summary>
+        /// The loaded left and right projects (AppState.Instance.Left/Right); null while that side
+        /// is not loaded.
+        /// </summary>
+        public static Project Left => AppState.Instance.Left;
+        public static Project Right => AppState.Instance.Right;
+
+        /// <summary>
+        /// The object kinds a project holds one list for, in the order the lists are declared.
+        /// </summary>
+        static readonly ProjectItemType[] listTypes = new[]
+        {
+            ProjectItemType.Schema, ProjectItemType.Table, ProjectItemType.TableTrigger, ProjectItemType.ViewTrigger,
+            ProjectItemType.DefaultConstraint, ProjectItemType.CheckConstraint, ProjectItemType.ForeignKey,
+            ProjectItemType.View, ProjectItemType.Procedure, ProjectItemType.Function, ProjectItemType.Index,
+            ProjectItemType.ViewIndex, ProjectItemType.UniqueConstraint, ProjectItemType.UdDataType,
+            ProjectItemType.UdTableType, ProjectItemType.TableChangeTracking, ProjectItemType.Sequence,
+            ProjectItemType.XmlSchemaCollection, ProjectItemType.DdlTrigger,
+        };
+
+        /// <summary>
+        /// Every list of the project, each once, as the find tab walks them.
+        /// </summary>
+        public IEnumerable<ProjectTableBase<ProjectItemBase>> Projects => listTypes.Select(x => new ProjectTableBase<ProjectItemBase>(GetItems(x)));
+
+        /// <summary>
+        /// The items of one kind: an object kind gives its own list, a category gives every list
+        /// it spans (Triggers gives table and view triggers, ProceduresAndFunctions both lists).
+        /// A type the project holds no objects for gives no items.
+        /// </summary>
+        internal override IEnumerable<ProjectItemBase> GetItems(ProjectItemType itemType)
+        {
+            switch (itemType)
+            {
+                case ProjectItemType.Schema:
+                    return Schemas;
+                case ProjectItemType.Table:
+                case ProjectItemType.Tables:
+                case ProjectItemType.TablesStructure:
+                case ProjectItemType.TablesStructText:
+                case ProjectItemType.TableData:
+                    return Tables;
+                case ProjectItemType.View:
+                case ProjectItemType.Query:
+                case ProjectItemType.Views:
+                case ProjectItemType.ViewSql:
+                case ProjectItemType.ViewsDbo:
+                case ProjectItemType.ViewsDefn:
+                    return Queries;
+                case ProjectItemType.Procedure:
+                case ProjectItemType.StoredProcedure:
+                case ProjectItemType.StoredProcsDbo:
+                case ProjectItemType.StoredProcsSql:
+                case ProjectItemType.StoredProcsDefn:
+                case ProjectItemType.StoredProcText:
+                    return StoredProcedures;
+                case ProjectItemType.Function:
+                    return Functions;
+                case ProjectItemType.ProceduresAndFunctions:
+                    return StoredProcedures.Concat<ProjectItemBase>(Functions);
+                case ProjectItemType.TableTrigger:
+                    return Triggers;
+                case ProjectItemType.ViewTrigger:
+                    return ViewTriggers;
+                case ProjectItemType.Triggers:
+                    return Triggers.Concat(ViewTriggers);
+                case ProjectItemType.DdlTrigger:
+                    return DdlTriggers;
+                case ProjectItemType.Index:
+                    return Indexes;
+                case ProjectItemType.ViewIndex:
+                    return ViewIndexes;
+                case ProjectItemType.Indexes:
+                    return Indexes.Concat(ViewIndexes);
+                case ProjectItemType.UniqueConstraint:
+                case ProjectItemType.Keys:
+                    return UniqueConstraints;
+                case ProjectItemType.CheckConstraint:
+                    return CheckConstraints;
+                case ProjectItemType.DefaultConstraint:
+                case ProjectItemType.Defaults:
+                    return DefaultConstraints;
+                case ProjectItemType.ForeignKey:
+                case ProjectItemType.ForeignKeys:
+                    return ForeignKeys;
+                case ProjectItemType.UdDataType:
+                    return UdDataTypes;
+                case ProjectItemType.UdTableType:
+                    return UdTableTypes;
+                case ProjectItemType.TableChangeTracking:
+                    return TableChangeTrackings;
+                case ProjectItemType.Sequence:
+                    return Sequences;
+                case ProjectItemType.XmlSchemaCollection:
+                    return XmlSchemaCollections;
+                default:
+                    return Enumerable.Empty<ProjectItemBase>();
+            }
+        }
+
+        /// <summary>
+        /// Reads the columns of a table or view from the catalog of this project's database, one
+        /// row per column in ordinal order: name (MssqlColumnMetadata.ColumnName), position, data
+        /// type, length, precision, scale, nullability and default. At most options.RecordLimit
+        /// rows are read (no limit when it is 0 or less); postPopulate gets the number of rows
+        /// read. On an error, throwOnErrors rethrows it, else null is returned.
+        /// </summary>
+        internal System.Data.DataTable SelectTableColumns(MssqlOptions options, string tableName, bool throwOnErrors, System.Action<int> postPopulate)
+        {
+            const string sql =
+                "SELECT c.[COLUMN_NAME], c.[ORDINAL_POSITION], c.[DATA_TYPE], c.[CHARACTER_MAXIMUM_LENGTH], " +
+                "c.[NUMERIC_PRECISION], c.[NUMERIC_SCALE], c.[IS_NULLABLE], c.[COLUMN_DEFAULT] " +
+                "FROM [INFORMATION_SCHEMA].[COLUMNS] c " +
+                "WHERE c.[TABLE_NAME] = @tableName " +
+                "ORDER BY c.[ORDINAL_POSITION]";
+            try
+            {
+                using (var connection = OpenInfo.OpenConnection(false, true))
+                {
+                    if (!string.IsNullOrEmpty(options?.ApplicationName) && connection is System.Data.SqlClient.SqlConnection sqlConnection)
+                        sqlConnection.ConnectionString = new System.Data.SqlClient.SqlConnectionStringBuilder(sqlConnection.ConnectionString) { ApplicationName = options.ApplicationName }.ConnectionString;
+                    connection.Open();
+                    using (var command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        var parameter = command.CreateParameter();
+                        parameter.ParameterName = "@tableName";
+                        parameter.Value = tableName;
+                        command.Parameters.Add(parameter);
+                        var table = new System.Data.DataTable(tableName);
+                        var rowCount = 0;
+                        var limit = options?.RecordLimit ?? 0;
+                        using (var reader = command.ExecuteReader())
+                        {
+                            for (var i = 0; i < reader.FieldCount; i++)
+                                table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+                            while ((limit <= 0 || rowCount < limit) && reader.Read())
+                            {
+                                var values = new object[reader.FieldCount];
+                                reader.GetValues(values);
+                                table.Rows.Add(values);
+                                rowCount++;
+                            }
+                        }
+                        postPopulate?.Invoke(rowCount);
+                        return table;
+                    }
+                }
+            }
+            catch (System.Exception) when (!throwOnErrors)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The label of an object type in the settings list, for example "Procedures and
+        /// Functions".
+        /// </summary>
+        public static string GetProjectItemDisplayName(ProjectItemType itemType) => ProjectItemLabels.ProjectItemLabelMap[itemType];
+
+        /// <summary>
+        /// Whether objects of the type can be limited by a name filter when a project is opened:
+        /// objects loaded by their own name can; indexes, keys, foreign keys and defaults follow
+        /// their table and cannot.
+        /// </summary>
+        public static bool AllowsFilter(ProjectItemType itemType)
+        {
+            switch (itemType)
+            {
+                case ProjectItemType.Indexes:
+                case ProjectItemType.Keys:
+                case ProjectItemType.ForeignKeys:
+                case ProjectItemType.Defaults:
+                case ProjectItemType.Index:
+                case ProjectItemType.ViewIndex:
+                case ProjectItemType.UniqueConstraint:
+                case ProjectItemType.CheckConstraint:
+                case ProjectItemType.DefaultConstraint:
+                case ProjectItemType.ForeignKey:
+                case ProjectItemType.TableChangeTracking:
+                    return false;
+                default:
+                    return true;
+            }
+        }
     }
 }

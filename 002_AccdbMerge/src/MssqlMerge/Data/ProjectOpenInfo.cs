@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Threading;
 using GarmeZo.Data;
 using MssqlMerge.App;
 
@@ -36,6 +41,106 @@ namespace MssqlMerge.Data
         public bool HasConnString => !string.IsNullOrEmpty(ConnString);
         public string SavedSettingsFile { get; set; }
         public List<ProjectItemType> ObjectsToLoad { get; set; }
+
+        /// <summary>
+        /// Counts the operations run through StartOperation, so each result gets its own revision.
+        /// </summary>
+        private static int operationCount;
+
+        /// <summary>
+        /// The connection string for this database: the given one when there is one, else one
+        /// built from server, authentication, user, password and database. withoutDatabase leaves
+        /// the database out, so the login's default database is used.
+        /// </summary>
+        internal string GetConnectionString(bool withoutDatabase = false)
+        {
+            var builder = HasConnString ? new SqlConnectionStringBuilder(ConnString) : new SqlConnectionStringBuilder { DataSource = ServerName ?? string.Empty };
+            if (!HasConnString)
+            {
+                if (Authentication == Authentication.SqlServer)
+                {
+                    builder.UserID = UserName ?? string.Empty;
+                    builder.Password = Password ?? string.Empty;
+                }
+                else
+                {
+                    builder.IntegratedSecurity = true;
+                }
+                if (!string.IsNullOrEmpty(Database))
+                    builder.InitialCatalog = Database;
+            }
+            if (withoutDatabase)
+                builder.Remove("Initial Catalog");
+            return builder.ConnectionString;
+        }
+
+        /// <summary>
+        /// Makes the SqlConnection for this database and opens it. p0 connects without the
+        /// database (to test a server or list its databases); p1 returns the connection unopened.
+        /// p2, the project the connection is for, is not needed to connect. A failed open throws
+        /// SqlExceptionWithOpenInfo, which carries this open info.
+        /// </summary>
+        internal override DbConnection OpenConnection(bool p0 = false, bool p1 = false, IProjectActions p2 = null)
+        {
+            var connection = new SqlConnection(GetConnectionString(p0));
+            if (p1)
+                return connection;
+            try
+            {
+                connection.Open();
+            }
+            catch (SqlException ex)
+            {
+                connection.Dispose();
+                throw new SqlExceptionWithOpenInfo(this, ex);
+            }
+            return connection;
+        }
+
+        /// <summary>
+        /// Database and server as the user sees them, for example "Northwind (SQLPROD01)". With a
+        /// connection string, both are read from it.
+        /// </summary>
+        internal override string GetDisplayName()
+        {
+            var server = ServerName;
+            var database = Database;
+            if (HasConnString)
+            {
+                var builder = new SqlConnectionStringBuilder(ConnString);
+                server = builder.DataSource;
+                database = builder.InitialCatalog;
+            }
+            return string.IsNullOrEmpty(server) ? database : $"{database} ({server})";
+        }
+
+        /// <summary>
+        /// Runs the SQL text p0 on this database and returns every result set it gives, one table
+        /// each, with a new revision number. Cancelling p1 cancels the running command; the
+        /// server's messages (PRINT, row counts) go to p2.
+        /// </summary>
+        internal override DataSetState StartOperation(string p0, CancellationTokenSource p1, Action<string> p2)
+        {
+            using (var connection = OpenConnection())
+            using (var command = connection.CreateCommand())
+            {
+                if (p2 != null && connection is SqlConnection sqlConnection)
+                    sqlConnection.InfoMessage += (sender, e) => p2(e.Message);
+                command.CommandText = p0;
+                var dataSet = new DataSet();
+                using (p1 == null ? default(CancellationTokenRegistration) : p1.Token.Register(command.Cancel))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (!reader.IsClosed)
+                    {
+                        var table = new DataTable();
+                        table.Load(reader);
+                        dataSet.Tables.Add(table);
+                    }
+                }
+                return new DataSetState { Data = dataSet, Revision = Interlocked.Increment(ref operationCount) };
+            }
+        }
 
         /// <summary>
         /// Maps each canonical object type name to the spellings it accepts; every list also
@@ -88,5 +193,14 @@ namespace MssqlMerge.Data
     {
         private ProjectOpenInfo openInfo;
         public ProjectOpenInfo OpenInfo { get; private set; }
+
+        /// <summary>
+        /// The message is the SQL error's, so the user sees what the server said.
+        /// </summary>
+        public SqlExceptionWithOpenInfo(ProjectOpenInfo openInfo, System.Exception innerException)
+            : base(innerException.Message, innerException)
+        {
+            OpenInfo = openInfo;
+        }
     }
 }

@@ -10,7 +10,12 @@ namespace MssqlMerge.Data
     {
         private string script;
 
-        internal string Name { get; private set; }
+        internal new string Name { get => base.Name; private set => base.Name = value; }
         internal string Owner { get; private set; }
+
+        public Schema()
+        {
+            ProjectItemType = ProjectItemType.Schema;
+        }
     }
 }

@@ -25,5 +25,10 @@ namespace MssqlMerge.Data
         /// Nullable, and kept apart from the cached flag.
         /// </summary>
         internal int? CacheSize { get; set; }
+
+        public Sequence()
+        {
+            ProjectItemType = ProjectItemType.Sequence;
+        }
     }
 }

@@ -7,7 +7,7 @@ using GarmeZo.Data;
 using GarmeZo.Util;
 using GarmeZo.MergeUtil;
 using AccdbMerge.Data;
-using AccdbMerge.Common.Settings;
+using static AccdbMerge.Common.Settings;
 using GarmeZo.Sql;
 using MssqlMerge.App;
 using static GarmeZo.Data.XRecords;
@@ -244,6 +244,23 @@ namespace MssqlMerge.Data
         /// </summary>
         int? GarmeZo.Data.IFkTable.DependencyLevel => null;
         /// <summary>
+        /// The table whose IDs this table's IDs follow: the one a foreign key of this table refers
+        /// to when the key's columns are exactly this table's primary key columns (a one-to-one
+        /// extension of that table). Null when no such key exists.
+        /// </summary>
+        GarmeZo.Data.IFkTable GarmeZo.Data.IFkTable.IdParent
+        {
+            get
+            {
+                var keyFields = ((GarmeZo.Data.IFkTable)this).PrimaryKeyFields;
+                if (keyFields == null)
+                    return null;
+                return ForeignKeyList.FirstOrDefault(x => x.ColumnPairs != null
+                    && x.ColumnPairs.Count == keyFields.Count
+                    && x.ColumnPairs.All(p => keyFields.Contains(p.ParentColumnName, StringComparer.OrdinalIgnoreCase)))?.ReferencedTable;
+            }
+        }
+        /// <summary>
         /// Each call builds a new list from ReferencedTable of every referencing key; a key whose
         /// ReferencedTable is not an IFkTable adds a null entry.
         /// </summary>
@@ -259,6 +276,11 @@ namespace MssqlMerge.Data
                 // Null, not an empty list, when the table has no primary key.
                 return null;
             }
+        }
+
+        public Table()
+        {
+            ProjectItemType = ProjectItemType.Table;
         }
     }
 }

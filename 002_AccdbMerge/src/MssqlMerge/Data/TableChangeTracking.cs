@@ -15,5 +15,10 @@ namespace MssqlMerge.Data
         /// Kept as text, not as a number.
         /// </summary>
         internal string RetentionText { get; private set; }
+
+        public TableChangeTracking()
+        {
+            ProjectItemType = ProjectItemType.TableChangeTracking;
+        }
     }
 }

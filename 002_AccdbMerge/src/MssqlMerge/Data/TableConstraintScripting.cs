@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GarmeZo.Data;
 using MessageFormatter;
 using MssqlMerge.Data;
@@ -12,6 +13,10 @@ namespace MssqlMerge.Data
         private string name;
         private string script;
         private Table ownerTable;
+        /// <summary>
+        /// The table's columns that make up the key, in key order.
+        /// </summary>
+        internal List<Table.TableColumn> MemberColumns { get; set; } = new List<Table.TableColumn>();
     }
     public partial class CheckConstraint : ProjectItemBase, ITableConstraint
     {
@@ -19,7 +24,7 @@ namespace MssqlMerge.Data
         /// Ordinal position of the constraint; only this class sets it.
         /// </summary>
         internal int Position { get; private set; }
-        internal string Name { get; private set; }
+        internal new string Name { get => base.Name; private set => base.Name = value; }
         /// <summary>
         /// Settable from outside so the owner table can be linked after creation.
         /// </summary>
@@ -33,6 +38,11 @@ namespace MssqlMerge.Data
         /// </summary>
         internal bool IsWithNoCheck { get; private set; }
         private string script;
+
+        public CheckConstraint()
+        {
+            ProjectItemType = ProjectItemType.CheckConstraint;
+        }
     }
     public partial class DefaultConstraint : ProjectItemBase, ITableConstraint
     {
@@ -40,7 +50,7 @@ namespace MssqlMerge.Data
         /// Position among the default constraints; set only inside this class.
         /// </summary>
         internal int Position { get; private set; }
-        internal string Name { get; private set; }
+        internal new string Name { get => base.Name; private set => base.Name = value; }
         internal Table OwnerTable { get; set; }
         internal string Expression { get; private set; }
         /// <summary>
@@ -52,5 +62,10 @@ namespace MssqlMerge.Data
         /// </summary>
         internal bool IsWithValues { get; private set; }
         private string script;
+
+        public DefaultConstraint()
+        {
+            ProjectItemType = ProjectItemType.DefaultConstraint;
+        }
     }
 }

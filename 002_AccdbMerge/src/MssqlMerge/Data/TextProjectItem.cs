@@ -36,5 +36,20 @@ namespace MssqlMerge.Data
         public override bool HasText => Text != null;
         long? cacheKey;
         bool isLoaded;
+
+        /// <summary>
+        /// For the derived items, which set their own type.
+        /// </summary>
+        public TextProjectItem()
+        {
+        }
+
+        /// <summary>
+        /// A procedure or a function: the type tells which.
+        /// </summary>
+        public TextProjectItem(ProjectItemType itemType)
+        {
+            ProjectItemType = itemType;
+        }
     }
 }

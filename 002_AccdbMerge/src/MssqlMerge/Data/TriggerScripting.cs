@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MssqlMerge.Data;
 
 namespace MssqlMerge.Data
@@ -17,5 +18,20 @@ namespace MssqlMerge.Data
         /// </summary>
         public bool IsInsteadOf { get; private set; }
         public bool IsDisabled { get; private set; }
+
+        /// <summary>
+        /// A trigger of a view is a view trigger, any other one a table trigger.
+        /// </summary>
+        public override ProjectItemType ProjectItemType => ParentObject is View ? ProjectItemType.ViewTrigger : ProjectItemType.TableTrigger;
+
+        /// <summary>
+        /// The table or view the trigger is on, by the name kept for it when no parent object is
+        /// linked.
+        /// </summary>
+        public override string ParentName => base.ParentName ?? ParentObjectName;
+
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+
+        string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }
 }

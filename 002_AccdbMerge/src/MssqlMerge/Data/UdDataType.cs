@@ -9,7 +9,7 @@ namespace MssqlMerge.Data
         /// The base type is read-only from outside.
         /// </summary>
         internal DataType BaseType { get; private set; }
-        internal string Name { get; private set; }
+        internal new string Name { get => base.Name; private set => base.Name = value; }
         internal bool IsNullable { get; private set; }
         /// <summary>
         /// Nullable, so base types without a length, precision or scale can leave these null.
@@ -17,5 +17,10 @@ namespace MssqlMerge.Data
         internal int? Length { get; private set; }
         internal int? Precision { get; private set; }
         internal int? Scale { get; private set; }
+
+        public UdDataType()
+        {
+            ProjectItemType = ProjectItemType.UdDataType;
+        }
     }
 }

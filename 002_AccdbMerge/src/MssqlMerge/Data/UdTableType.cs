@@ -33,5 +33,10 @@ namespace MssqlMerge.Data
             PrimaryKey = 1,
             Unique = 2,
         }
+
+        public UdTableType()
+        {
+            ProjectItemType = ProjectItemType.UdTableType;
+        }
     }
 }

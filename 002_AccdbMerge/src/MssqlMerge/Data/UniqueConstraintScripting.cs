@@ -10,7 +10,7 @@ namespace MssqlMerge.Data
         /// Read-only from outside; only this class sets the ordinal.
         /// </summary>
         internal int Ordinal { get; private set; }
-        internal string Name { get; private set; }
+        internal new string Name { get => base.Name; private set => base.Name = value; }
         internal Table OwnerTable { get; set; }
         /// <summary>
         /// Unlike the columns, the options can be changed from outside.
@@ -22,5 +22,10 @@ namespace MssqlMerge.Data
         /// </summary>
         internal bool IsClustered { get; private set; }
         private string script;
+
+        public UniqueConstraint()
+        {
+            ProjectItemType = ProjectItemType.UniqueConstraint;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GarmeZo.Data;
 using GarmeZo.Util;
 using GarmeZo.MergeUtil;
@@ -7,7 +8,7 @@ using GarmeZo.Dox;
 using GarmeZo.Updates;
 using GarmeZo.Sql;
 using AccdbMerge.Data;
-using AccdbMerge.Common.Settings;
+using static AccdbMerge.Common.Settings;
 using MssqlMerge.App;
 
 namespace MssqlMerge.Data
@@ -57,5 +58,28 @@ namespace MssqlMerge.Data
         /// </summary>
         List<Index> IIndexList.Indexes => ViewIndexList;
         List<Trigger> ITriggerList.Triggers => TriggerList;
+
+        public View()
+        {
+            ProjectItemType = ProjectItemType.View;
+        }
+
+        /// <summary>
+        /// The CREATE INDEX statements of the view's indexes in name order, separated by GO lines;
+        /// empty for a view without indexes.
+        /// </summary>
+        internal string DDLForIndexes() => JoinScripts(ViewIndexList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.DiffText));
+
+        /// <summary>
+        /// The scripts of the view's triggers in name order, separated by GO lines; empty for a view
+        /// without triggers.
+        /// </summary>
+        internal string DDLForTriggers() => JoinScripts(TriggerList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.Text));
+
+        static string JoinScripts(IEnumerable<string> scripts) => string.Join(Environment.NewLine + "GO" + Environment.NewLine, scripts.Where(x => !string.IsNullOrEmpty(x)).Select(x => x.TrimEnd()));
+
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+
+        string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }
 }

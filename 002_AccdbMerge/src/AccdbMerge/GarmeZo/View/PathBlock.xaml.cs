@@ -1,8 +1,11 @@
 namespace AccdbMerge.GarmeZo.View
 {
-    public class PathBlock : System.Windows.Controls.UserControl
+    public partial class PathBlock : System.Windows.Controls.UserControl
     {
-        readonly System.Windows.Controls.TextBlock _lblContainer;
+        public PathBlock()
+        {
+            InitializeComponent();
+        }
 
         /// <summary>
         /// Registered with null metadata, so the property has no default value and no change

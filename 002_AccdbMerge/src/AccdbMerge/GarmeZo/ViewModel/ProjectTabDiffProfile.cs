@@ -3,6 +3,8 @@ using AccdbMerge.ViewModel;
 using GarmeZo.ViewModel;
 using MssqlMerge;
 using MssqlMerge.Data;
+using System.Diagnostics;
+using System.IO;
 using System.Windows;
 using System.Windows.Input;
 
@@ -25,6 +27,27 @@ namespace AccdbMerge.GarmeZo.ViewModel
         RelayCommand _cmdUnload;
         RelayCommand _cmdShowInFolder;
         RelayCommand _cmdOpen;
+        /// <summary>
+        /// The settings entry this row stands for, and what takes the row off the shown list when it
+        /// is deleted.
+        /// </summary>
+        readonly global::AccdbMerge.Common.Settings.DiffProfileInfo _info;
+        readonly System.Action<ProjectTabDiffProfile> _onDelete;
+
+        /// <summary>
+        /// Wraps one entry of Settings.FileOpen.DiffProfilesList.
+        /// </summary>
+        public ProjectTabDiffProfile(global::AccdbMerge.Common.Settings.DiffProfileInfo info, System.Action<ProjectTabDiffProfile> onDelete = null)
+        {
+            _info = info;
+            _onDelete = onDelete;
+            _fileName = info.FileName;
+            _status = info.Errors;
+            _loadOnStart = info.LoadOnAppStart;
+            _cmdDelete = new RelayCommand(o => Delete());
+            _cmdUnload = new RelayCommand(o => Unload());
+            _cmdShowInFolder = new RelayCommand(o => ShowInFolder());
+        }
 
         /// <summary>
         /// Gets or sets diff profile file name
@@ -32,7 +55,7 @@ namespace AccdbMerge.GarmeZo.ViewModel
         public string FileName
         {
             get { return _fileName; }
-            set { _fileName = value; }
+            set { _fileName = value; _info.FileName = value; }
         }
         /// <summary>
         /// Gets or sets diff profile status text
@@ -45,18 +68,18 @@ namespace AccdbMerge.GarmeZo.ViewModel
         /// <summary>
         /// Gets whether diff profile can be load
         /// </summary>
-        public bool CanLoad { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return false; } }
+        public bool CanLoad { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] get { return _info.Data == null; } }
         /// <summary>
         /// Gets whether diff profile can be unload
         /// </summary>
-        public bool CanUnload { get { return false; } }
+        public bool CanUnload { get { return _info.Data != null; } }
         /// <summary>
         /// Allows to load diff profile on app startup
         /// </summary>
         public bool LoadOnStart
         {
             get { return _loadOnStart; }
-            set { _loadOnStart = value; }
+            set { _loadOnStart = value; _info.LoadOnAppStart = value; Program.SaveSettings(false); }
         }
         /// <summary>
         /// Delete diff profile command
@@ -78,5 +101,38 @@ namespace AccdbMerge.GarmeZo.ViewModel
         /// Open diff profile command
         /// </summary>
         public ICommand CmdOpen { get { return _cmdOpen; } }
+
+        /// <summary>
+        /// The profile file's full path; a relative file name is taken from the program's folder.
+        /// </summary>
+        string FullPath => Path.IsPathRooted(_fileName) ? _fileName : Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, _fileName);
+
+        /// <summary>
+        /// Drops the loaded profile data; the profile in use stops being used.
+        /// </summary>
+        void Unload()
+        {
+            if (global::GarmeZo.Data.DiffProfile.Current == _info.Data)
+                global::GarmeZo.Data.DiffProfile.Current = null;
+            _info.Data = null;
+            OnPropertyChanged(nameof(CanLoad));
+            OnPropertyChanged(nameof(CanUnload));
+        }
+
+        /// <summary>
+        /// Takes the profile off the list and saves the settings; the file itself stays.
+        /// </summary>
+        void Delete()
+        {
+            Unload();
+            global::AccdbMerge.Common.Settings.Instance.FileOpen.DiffProfilesList.Remove(_info);
+            Program.SaveSettings(false);
+            _onDelete?.Invoke(this);
+        }
+
+        void ShowInFolder()
+        {
+            Process.Start("explorer.exe", "/select,\"" + FullPath + "\"");
+        }
     }
 }

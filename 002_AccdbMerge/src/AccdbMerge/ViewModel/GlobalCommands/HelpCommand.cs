@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Windows.Input;
+using AccdbMerge.Common;
 
 namespace AccdbMerge.ViewModel.GlobalCommands
 {
@@ -24,6 +26,36 @@ namespace AccdbMerge.ViewModel.GlobalCommands
         public static ICommand Instance
         {
             get { return _instance; }
+        }
+
+        static HelpCommand()
+        {
+            _instance = new HelpCommand();
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { _canExecuteChanged += value; }
+            remove { _canExecuteChanged -= value; }
+        }
+
+        /// <summary>
+        /// Help can be opened while a help address is set.
+        /// </summary>
+        public bool CanExecute(object parameter)
+        {
+            return !String.IsNullOrWhiteSpace(Settings.Instance.Misc?.HelpBaseUrl);
+        }
+
+        /// <summary>
+        /// Opens the help address in the browser; a text parameter names the page under it.
+        /// </summary>
+        public void Execute(object parameter)
+        {
+            var url = Settings.Instance.Misc.HelpBaseUrl;
+            if (parameter is string page && !String.IsNullOrWhiteSpace(page))
+                url = url.TrimEnd('/') + "/" + page.TrimStart('/');
+            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
         }
     }
 }

@@ -23,7 +23,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 
 	private bool isWaitingToClose;
 
-	private WorkerState worker;
+	private WorkerState? worker;
 
 	private ObservableCollection<ProgressItem> progressItems;
 
@@ -83,7 +83,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 
 	public bool IsWaitingToClose => isWaitingToClose;
 
-	public bool CanOpenLog => File.Exists(vp.St);
+	public bool CanOpenLog => System.IO.File.Exists(vp.St);
 
 	public ObservableCollection<ProgressItem> ProgressItems
 	{
@@ -157,7 +157,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 				obj = new RelayCommand(delegate
 				{
 					// On .NET Framework this opens the file with its associated program.
-					Process.Start(vp.St);
+					Process.Start(new ProcessStartInfo(vp.St) { UseShellExecute = true });
 				});
 				cmdOpenLog = obj;
 			}
@@ -178,5 +178,213 @@ public partial class Progress : ViewModelBase, IProjectActions
 		internal string Text { get; private set; }
 
 		internal bool HasError { get; private set; }
+
+		internal LogState(Action onChanged)
+		{
+			builder = new StringBuilder();
+			Text = string.Empty;
+			this.onChanged = onChanged;
+		}
+
+		/// <summary>
+		/// Adds one line; an error line also marks the whole log as having an error.
+		/// </summary>
+		internal void Append(string line, bool isError)
+		{
+			builder.AppendLine(line);
+			Text = builder.ToString();
+			if (isError)
+			{
+				HasError = true;
+			}
+			onChanged?.Invoke();
+		}
+
+		internal void Clear()
+		{
+			builder.Clear();
+			Text = string.Empty;
+			HasError = false;
+			onChanged?.Invoke();
+		}
 	}
+
+	/// <summary>
+	/// The cancellation source is the one the worker watches; onCancel runs when the user cancels
+	/// and onClose when the panel is to be closed.
+	/// </summary>
+	public Progress(CancellationTokenSource cancellationTokenSource = null, Action onCancel = null, Action onClose = null)
+	{
+		this.cancellationTokenSource = cancellationTokenSource;
+		this.onCancel = onCancel;
+		this.onClose = onClose;
+		progressItems = new ObservableCollection<ProgressItem>();
+		logState = new LogState(delegate
+		{
+			RaisePropertyChanged("AllMessages");
+		});
+		buttonText = "Cancel";
+	}
+
+	public string ButtonText
+	{
+		get
+		{
+			return buttonText;
+		}
+		set
+		{
+			buttonText = value;
+			RaisePropertyChanged("ButtonText");
+		}
+	}
+
+	public string StatusText
+	{
+		get
+		{
+			return statusText;
+		}
+		set
+		{
+			statusText = value;
+			RaisePropertyChanged("StatusText");
+		}
+	}
+
+	/// <summary>
+	/// Every message of this panel, one per line, as copied by CmdCopyAll.
+	/// </summary>
+	public string AllMessages => logState.Text;
+
+	/// <summary>
+	/// Asks the running worker to stop; the panel then waits for the worker's Close and closes
+	/// itself.
+	/// </summary>
+	private void Wait()
+	{
+		worker = WorkerState.CancellationRequested;
+		cancellationTokenSource?.Cancel();
+		worker = WorkerState.WaitingToClose;
+		isWaitingToClose = true;
+		RaisePropertyChanged("IsWaitingToClose");
+	}
+
+	/// <summary>
+	/// A worker starts: the panel shows its progress. With reload the messages of an earlier run
+	/// are cleared first.
+	/// </summary>
+	public void LoadAll(bool reload = false)
+	{
+		OnUiThread(delegate
+		{
+			if (reload)
+			{
+				Reset();
+			}
+			worker = WorkerState.Running;
+			isWaitingToClose = false;
+			progressAction = null;
+			ButtonText = "Cancel";
+			RaisePropertyChanged("IsWaitingToClose");
+			RaisePropertyChanged("ProgressVisibility");
+		});
+	}
+
+	/// <summary>
+	/// Adds a message line; force marks it as an error.
+	/// </summary>
+	public void Load(string name, bool force = false)
+	{
+		OnUiThread(delegate
+		{
+			progressItems.Add(new ProgressItem
+			{
+				Text = name,
+				IsError = force
+			});
+			logState.Append(name, force);
+			StatusText = name;
+		});
+	}
+
+	/// <summary>
+	/// Takes back the message lines with this text.
+	/// </summary>
+	public void Remove(string name)
+	{
+		OnUiThread(delegate
+		{
+			for (int i = progressItems.Count - 1; i >= 0; i--)
+			{
+				if (progressItems[i].Text == name)
+				{
+					progressItems.RemoveAt(i);
+				}
+			}
+		});
+	}
+
+	/// <summary>
+	/// Writes the messages to the error log, the file that CmdOpenLog opens.
+	/// </summary>
+	public void Save()
+	{
+		GarmeZo.Common.Log.Write.Line(logState.HasError ? GarmeZo.Common.Log.Level.E : GarmeZo.Common.Log.Level.I, logState.Text);
+		RaisePropertyChanged("CanOpenLog");
+	}
+
+	/// <summary>
+	/// The worker has ended. A panel whose cancel was waiting for this closes now; otherwise it stays
+	/// open with its messages until the user closes it.
+	/// </summary>
+	public void Close()
+	{
+		OnUiThread(delegate
+		{
+			worker = null;
+			ButtonText = "Close";
+			RaisePropertyChanged("ProgressVisibility");
+			if (isWaitingToClose)
+			{
+				isWaitingToClose = false;
+				RaisePropertyChanged("IsWaitingToClose");
+				onClose?.Invoke();
+			}
+		});
+	}
+
+	public void Reset()
+	{
+		OnUiThread(delegate
+		{
+			progressItems.Clear();
+			logState.Clear();
+			StatusText = null;
+		});
+	}
+
+	/// <summary>
+	/// Workers report from their own threads; the bound collection is changed on the UI thread.
+	/// </summary>
+	private static void OnUiThread(Action action)
+	{
+		System.Windows.Threading.Dispatcher dispatcher = Application.Current?.Dispatcher;
+		if (dispatcher == null || dispatcher.CheckAccess())
+		{
+			action();
+		}
+		else
+		{
+			dispatcher.Invoke(action);
+		}
+	}
+}
+
+/// <summary>
+/// Where the error log is written (St is its full path, the file Log writes).
+/// </summary>
+internal static class vp
+{
+	internal static string St => GarmeZo.Common.Log.FileName;
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the comparisons of a left and a right side.
+/// </summary>
+abstract class ComparisonBase
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A record set that holds its rows in a System.Data.DataTable.
+/// </summary>
+interface IDataTableRecordSet
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The shell that hosts the view models.
+/// </summary>
+class MainShell
+{
+}

@@ -1,0 +1,105 @@
+using GarmeZo.Common;
+using GarmeZo.Common.SettingOptions;
+using MssqlMerge.Data;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace AccdbMerge.Common
+{
+    public partial class Settings
+    {
+        /// <summary>
+        /// Object types listed on the database open settings page, in display order.
+        /// </summary>
+        private static readonly ProjectItemType[] DefaultObjectTypes =
+        {
+            ProjectItemType.Tables,
+            ProjectItemType.Views,
+            ProjectItemType.ProceduresAndFunctions,
+            ProjectItemType.Triggers,
+            ProjectItemType.Indexes,
+            ProjectItemType.Keys,
+            ProjectItemType.ForeignKeys,
+            ProjectItemType.Defaults,
+        };
+
+        /// <summary>
+        /// First-start defaults: every section is present.
+        /// </summary>
+        public Settings()
+        {
+            this.Version = 1;
+            this.License = new LicenseSettings { Version = LicenseSettings.LicenseFormatVersion };
+            this.DataDiff = new DataDiffSettings
+            {
+                DefaultPageSize = CacheStateBase.PageSize,
+                DefaultCustomDataDiffAutofill = CustomDataDiffAutofill.ByName,
+                MergeNoDataBackupAskEveryTime = true,
+                MergeAllPages = true,
+                MergeAllPagesAskEveryTime = true,
+                UpdateOnlyChanged = true,
+                UpdateOnlyChangedAskEveryTime = true,
+                ExportAllPages = true,
+                ExportAllPagesAskEveryTime = true,
+            };
+            this.TextDiff = new TextDiffSettings
+            {
+                ChangedViewUnchangedLinesCount = 3,
+                ShowLineNumbers = true,
+            };
+            this.TableStructureDiff = new TableStructureDiffSettings
+            {
+                CheckColumnOrder = true,
+                CheckDefaultConstraints = true,
+                CheckCheckConstraints = true,
+                CheckUniqueConstraints = true,
+                CheckFkConstraints = true,
+                CheckIndexes = true,
+                CheckTriggers = true,
+                CheckChangeTracking = true,
+            };
+            this.ViewDefinitionDiff = new ViewDefinitionDiffSettings
+            {
+                CheckIndexes = true,
+                CheckTriggers = true,
+            };
+            this.FileOpen = new FileOpenSettings
+            {
+                ObjectTypes = DefaultObjectTypes.Select(t => new FileOpenItem { Type = t, TypeString = t.ToString(), Load = true }).ToList(),
+                ProjectReloadOption = ProjectReloadOption.Reload,
+                ProjectReloadAskEveryTime = true,
+                RecentShow = true,
+                RecentList = new List<RecentPair>(),
+                DiffProfilesShow = true,
+                DiffProfilesList = new List<DiffProfileInfo>(),
+                ShowTableConstraints = true,
+                ShowTableIndexes = true,
+                ShowTriggers = true,
+                ShowTableChangeTracking = true,
+            };
+            this.Appearance = new AppearanceSettings
+            {
+                OpenProtectedWindow = new AppearanceSettings.OpenProtectedWindowSettings
+                {
+                    UseTheSameForBoth = true,
+                    ShowSaveLoad = true,
+                },
+                ObjectListShowTextPreview = true,
+                ObjectListShowTextPreviewTotals = true,
+                ObjectListShowTextPreviewSelectedLine = true,
+                ObjectListShowTextPreviewHeight = AppearanceSettings.DefaultViewPreviewHeight,
+                ViewDefinitionDiffShowTextPreviewHeight = AppearanceSettings.DefaultViewPreviewHeight,
+                MaxTabHeaderWidth = AppearanceSettings.DefaultTabHeaderWidth,
+            };
+            this.Misc = new MiscSettings
+            {
+                HelpBaseUrl = "https://product.example/help/",
+                TakeAmbiguousCiNameFrom = DiffSideOption.Left,
+                CheckForUpdates = true,
+                ReportsSaveTo = ReportSaveOption.DefaultFolder,
+                ReportsOpen = true,
+                ReportsFormat = ReportFormatOption.Xlsx,
+            };
+        }
+    }
+}

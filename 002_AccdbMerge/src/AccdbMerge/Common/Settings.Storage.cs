@@ -1,0 +1,67 @@
+using GarmeZo.Common;
+using System;
+using System.IO;
+using System.Runtime.Serialization.Json;
+
+namespace AccdbMerge.Common
+{
+    public partial class Settings
+    {
+        /// <summary>
+        /// Writes the settings to the file that Instance read (Settings.xml beside the program),
+        /// as the same JSON, holding the file exclusively while writing.
+        /// </summary>
+        public void Save()
+        {
+            lock (lockObj)
+            {
+                Log.Write.Line(Log.Level.V, nameof(Settings) + " " + nameof(Save) + " " + Quote(filename));
+                using (var fs = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None))
+                    this.Save(fs);
+            }
+        }
+
+        /// <summary>
+        /// Writes the settings as JSON to the stream.
+        /// </summary>
+        public void Save(Stream stream)
+        {
+            var ser = new DataContractJsonSerializer(typeof(Settings));
+            ser.WriteObject(stream, this);
+        }
+
+        /// <summary>
+        /// Removes every double quote, e.g. "\"tbl_*\"" becomes "tbl_*". Null stays null.
+        /// </summary>
+        private static string StripQuotes(string s) => s?.Replace("\"", string.Empty);
+
+        /// <summary>
+        /// A recent side keeps its password only with SQL Server Authentication and while saving
+        /// passwords is switched on.
+        /// </summary>
+        private static void StripPasswordIfNeeded(RecentSingle rs)
+        {
+            if (!rs.Sa || instance?.Appearance?.OpenProtectedWindow?.SavePasswords != true)
+                rs.Password = null;
+        }
+
+        /// <summary>
+        /// Diff profile files inside the program folder are stored relative to it.
+        /// </summary>
+        private static void Correct123016(string executingFolder)
+        {
+            var folder = executingFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            foreach (var it in instance.FileOpen.DiffProfilesList)
+            {
+                if (it.FileName != null && Path.IsPathRooted(it.FileName) && it.FileName.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                {
+                    var relative = Path.GetRelativePath(executingFolder, it.FileName);
+                    Log.Write.Line(Log.Level.I, nameof(Settings), nameof(Correct123016), Quote(it.FileName), "->", Quote(relative));
+                    it.FileName = relative;
+                }
+            }
+        }
+
+        private static bool FileExists(string path) => File.Exists(path);
+    }
+}

@@ -1,0 +1,9 @@
+namespace AccdbMerge.ViewModel
+{
+    /// <summary>
+    /// Depth of a batch data diff.
+    /// </summary>
+    public enum BatchDataDiffLevef
+    {
+    }
+}

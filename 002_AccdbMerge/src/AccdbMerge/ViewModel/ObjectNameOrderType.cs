@@ -1,0 +1,9 @@
+namespace AccdbMerge.ViewModel
+{
+    /// <summary>
+    /// Order of the object names in an object list.
+    /// </summary>
+    public enum ObjectNameOrderType
+    {
+    }
+}

@@ -1,0 +1,70 @@
+using System.Windows.Input;
+using AccdbMerge.Common;
+
+namespace AccdbMerge.ViewModel
+{
+	/// <summary>
+	/// Tab with the compare options of a text diff. Applying stores them as the text diff settings
+	/// and builds that diff again.
+	/// </summary>
+	public class TextCompareSettingsTab : TabBase
+	{
+		internal TextDiffTab _textDiffTab;
+		internal Settings.TextDiffSettings _currentCompareOptions;
+		internal bool _hasLayoutOptions;
+		private RelayCommand _cmdApply;
+
+		public override string IconPath
+		{
+			get
+			{
+				return "pack://application:,,,/Resources/Icons/20-comparedata.png";
+			}
+		}
+
+		/// <summary>
+		/// The options being edited, a copy of the text diff's own.
+		/// </summary>
+		public Settings.TextDiffSettings CompareOptions
+		{
+			get { return _currentCompareOptions; }
+		}
+
+		public bool HasLayoutOptions
+		{
+			get { return _hasLayoutOptions; }
+		}
+
+		public bool ButtonStateLayoutNoBinary { get; set; }
+
+		public bool ButtonStateLayoutNoVersion { get; set; }
+
+		public ICommand CmdApply
+		{
+			get
+			{
+				if (_cmdApply == null)
+					_cmdApply = new RelayCommand(obj => Apply(), obj => _currentCompareOptions != null);
+				return _cmdApply;
+			}
+		}
+
+		private void Apply()
+		{
+			var stored = Settings.Instance.TextDiff;
+			if (stored != null)
+			{
+				stored.CaseInsensitive = _currentCompareOptions.CaseInsensitive;
+				stored.WhitespaceInsensitive = _currentCompareOptions.WhitespaceInsensitive;
+				stored.AllWhitespaceInsensitive = _currentCompareOptions.AllWhitespaceInsensitive;
+				stored.EmptyLineInsensitive = _currentCompareOptions.EmptyLineInsensitive;
+				stored.TrimTrailingSemicolon = _currentCompareOptions.TrimTrailingSemicolon;
+				stored.ChangedViewUnchangedLinesCount = _currentCompareOptions.ChangedViewUnchangedLinesCount;
+				stored.ShowTabsAndWhitespaces = _currentCompareOptions.ShowTabsAndWhitespaces;
+				stored.ShowLineNumbers = _currentCompareOptions.ShowLineNumbers;
+				Program.SaveSettings(false);
+			}
+			_textDiffTab?.ApplyCompareOptions(_currentCompareOptions, ButtonStateLayoutNoBinary, ButtonStateLayoutNoVersion);
+		}
+	}
+}

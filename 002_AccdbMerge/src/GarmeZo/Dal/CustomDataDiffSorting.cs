@@ -1,0 +1,9 @@
+namespace GarmeZo.Dal
+{
+    /// <summary>
+    /// Sorting of a field in a custom data diff.
+    /// </summary>
+    public enum CustomDataDiffSorting
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A view of project data that its holder releases when done.
+/// </summary>
+internal interface IDisposableView
+{
+}

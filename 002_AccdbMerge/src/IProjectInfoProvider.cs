@@ -1,0 +1,6 @@
+/// <summary>
+/// Supplies information about a project.
+/// </summary>
+internal interface IProjectInfoProvider
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Parent ids kept for an ID-remap merge.
+/// </summary>
+internal class IdRemapParentsCache
+{
+}

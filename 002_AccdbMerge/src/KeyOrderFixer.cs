@@ -1,0 +1,13 @@
+/// <summary>
+/// Puts a side's key order into the form a diff key uses.
+/// </summary>
+internal static class KeyOrderFixer
+{
+    /// <summary>
+    /// A key order is used as it is; a missing one stays missing.
+    /// </summary>
+    internal static int? FormatKeyOrder(int? keyOrder)
+    {
+        return keyOrder;
+    }
+}

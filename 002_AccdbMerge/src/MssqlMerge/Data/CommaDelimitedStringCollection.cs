@@ -1,0 +1,42 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace MssqlMerge.Data
+{
+    /// <summary>
+    /// A list of names written and read as one comma-delimited text, e.g. "Id,Name,Price".
+    /// </summary>
+    public class CommaDelimitedStringCollection : Collection<string>
+    {
+        /// <summary>
+        /// Adds every entry of a comma-delimited text, trimmed; null adds nothing.
+        /// </summary>
+        public void AddRange(string delimited)
+        {
+            if (delimited == null)
+                return;
+            foreach (var part in delimited.Split(','))
+                Add(part.Trim());
+        }
+
+        /// <summary>
+        /// A copy without the null, empty and blank entries.
+        /// </summary>
+        public static CommaDelimitedStringCollection RemoveEmptyStrings(CommaDelimitedStringCollection collection)
+        {
+            var result = new CommaDelimitedStringCollection();
+            foreach (var item in collection.Where(s => !String.IsNullOrWhiteSpace(s)))
+                result.Add(item);
+            return result;
+        }
+
+        /// <summary>
+        /// The entries joined by commas.
+        /// </summary>
+        public override string ToString()
+        {
+            return String.Join(",", this);
+        }
+    }
+}

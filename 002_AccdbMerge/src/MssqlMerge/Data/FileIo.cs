@@ -1,0 +1,9 @@
+namespace MssqlMerge.Data
+{
+    /// <summary>
+    /// File helpers, imported with <c>using static</c>.
+    /// </summary>
+    public static class FileIo
+    {
+    }
+}

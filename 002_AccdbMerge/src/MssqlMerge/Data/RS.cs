@@ -1,0 +1,9 @@
+namespace MssqlMerge.Data
+{
+    /// <summary>
+    /// Marker type whose full name some model getters report.
+    /// </summary>
+    internal static class RS
+    {
+    }
+}

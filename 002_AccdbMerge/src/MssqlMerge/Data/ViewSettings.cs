@@ -1,0 +1,9 @@
+namespace MssqlMerge.Data
+{
+    /// <summary>
+    /// Settings that belong to one view.
+    /// </summary>
+    public class ViewSettings
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The edition of the server a session is connected to.
+/// </summary>
+internal enum ServerEdition
+{
+}

@@ -1,0 +1,10 @@
+namespace AccdbMerge
+{
+	/// <summary>
+	/// Static access to the icon paths of IconPaths.Instance.
+	/// </summary>
+	public static class ImagePath
+	{
+		public static string DiffProfile => Resources.IconPaths.Instance.DiffProfile;
+	}
+}
