@@ -23,5 +23,13 @@ namespace ICSharpCode.AvalonEdit.Document
 			get { return text; }
 			set { text = value ?? string.Empty; }
 		}
+
+		/// <summary>
+		/// The number of lines; an empty document has one.
+		/// </summary>
+		public int LineCount
+		{
+			get { return text.Split('\n').Length; }
+		}
 	}
 }

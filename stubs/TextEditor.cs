@@ -16,6 +16,7 @@ namespace ICSharpCode.AvalonEdit
 	public class TextEditor : Control
 	{
 		readonly TextBox textBox;
+		readonly Grid host;
 
 		static TextEditor()
 		{
@@ -26,9 +27,41 @@ namespace ICSharpCode.AvalonEdit
 		public TextEditor()
 		{
 			textBox = EditorTextBox.Create();
-			AddLogicalChild(textBox);
-			AddVisualChild(textBox);
+			// The text view draws the background renderers behind the (transparent) text box.
+			TextArea = new Editing.TextArea(textBox);
+			textBox.Background = Brushes.Transparent;
+			host = new Grid();
+			host.Children.Add(TextArea.TextView);
+			host.Children.Add(textBox);
+			AddLogicalChild(host);
+			AddVisualChild(host);
 			SetCurrentValue(FontFamilyProperty, EditorTextBox.MonospaceFont);
+			textBox.TextChanged += (sender, e) =>
+			{
+				TextArea.TextView.Document.Text = textBox.Text;
+				TextArea.TextView.InvalidateVisual();
+				TextChanged?.Invoke(this, EventArgs.Empty);
+			};
+			textBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => TextArea.TextView.InvalidateVisual()));
+		}
+
+		/// <summary>
+		/// The editing area with the text view that draws the renderers.
+		/// </summary>
+		public Editing.TextArea TextArea { get; }
+
+		/// <summary>
+		/// Raised when the text changes, by the user or by setting Text.
+		/// </summary>
+		public event EventHandler TextChanged;
+
+		/// <summary>
+		/// Scrolls so that the line (1-based) is in view.
+		/// </summary>
+		public void ScrollToLine(int line)
+		{
+			if (line >= 1 && line <= textBox.LineCount)
+				textBox.ScrollToLine(line - 1);
 		}
 
 		/// <summary>
@@ -49,25 +82,41 @@ namespace ICSharpCode.AvalonEdit
 		{
 			if (index != 0)
 				throw new ArgumentOutOfRangeException(nameof(index));
-			return textBox;
+			return host;
 		}
 
 		protected override IEnumerator LogicalChildren
 		{
-			get { return new object[] { textBox }.GetEnumerator(); }
+			get { return new object[] { host }.GetEnumerator(); }
 		}
 
 		protected override Size MeasureOverride(Size constraint)
 		{
-			textBox.Measure(constraint);
-			return textBox.DesiredSize;
+			host.Measure(constraint);
+			return host.DesiredSize;
 		}
 
 		protected override Size ArrangeOverride(Size arrangeBounds)
 		{
-			textBox.Arrange(new Rect(arrangeBounds));
+			host.Arrange(new Rect(arrangeBounds));
 			return arrangeBounds;
 		}
+	}
+}
+
+namespace ICSharpCode.AvalonEdit.Editing
+{
+	/// <summary>
+	/// The editing area of a TextEditor, holding its text view.
+	/// </summary>
+	public class TextArea
+	{
+		internal TextArea(TextBox textBox)
+		{
+			TextView = new Rendering.TextView(textBox);
+		}
+
+		public Rendering.TextView TextView { get; }
 	}
 }
 

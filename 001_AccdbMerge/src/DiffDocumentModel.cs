@@ -2,6 +2,7 @@ using DiffPlex.DiffBuilder;
 using DiffPlex.DiffBuilder.Model;
 using ICSharpCode.AvalonEdit.Document;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO.Compression;
 using System.Windows;
 
@@ -13,4 +14,19 @@ class DiffDocumentModel
 	List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> diffs;
 	List<DiffPiece> pieces;
 	TextDocument document;
+
+	/// <summary>
+	/// One pane of a diff: the lines of its side, padding lines empty, so that both panes show
+	/// the same line at the same height.
+	/// </summary>
+	internal DiffDocumentModel(AccdbMerge.ViewModel.TextDiffTab.TdDiff diff, bool right)
+	{
+		pieces = right ? diff.Model.NewText.Lines : diff.Model.OldText.Lines;
+		diffs = diff.Hunks.ToList();
+		document = new TextDocument(string.Join("\n", pieces.Select(p => p.Type == ChangeType.Imaginary ? string.Empty : p.Text)));
+	}
+
+	internal List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> Diffs => diffs;
+	internal List<DiffPiece> Pieces => pieces;
+	internal TextDocument Document => document;
 }

@@ -20,4 +20,58 @@ partial class DiffLineRenderer : ICSharpCode.AvalonEdit.Rendering.IBackgroundRen
 	/// A single static pen, shared by every renderer instance.
 	/// </summary>
 	internal static readonly Pen HighlightPenStatic;
+
+	readonly DiffDocumentModel model;
+
+	static DiffLineRenderer()
+	{
+		HighlightPenStatic = new Pen(System.Windows.Media.Brushes.Transparent, 0);
+		HighlightPenStatic.Freeze();
+	}
+
+	/// <summary>
+	/// Colours the lines of one pane by their change: new and changed lines, and the padding
+	/// that stands opposite a line of the other side.
+	/// </summary>
+	internal DiffLineRenderer(DiffDocumentModel model)
+	{
+		this.model = model;
+	}
+
+	public KnownLayer Layer => KnownLayer.Background;
+
+	public void Draw(TextView textView, DrawingContext drawingContext)
+	{
+		double height = textView.DefaultLineHeight;
+		double offset = textView.ScrollOffset.Y;
+		for (int i = 0; i < model.Pieces.Count; i++)
+		{
+			piece = model.Pieces[i];
+			var brush = BrushOf(piece.Type);
+			if (brush == null)
+				continue;
+			double top = textView.GetVisualTopByDocumentLine(i + 1) - offset;
+			if (top + height < 0)
+				continue;
+			if (top > textView.ActualHeight)
+				break;
+			drawingContext.DrawRectangle(brush, HighlightPenStatic, new Rect(0, top, textView.ActualWidth, height));
+		}
+	}
+
+	internal static Brush BrushOf(ChangeType type)
+	{
+		switch (type)
+		{
+			case ChangeType.Inserted:
+			case ChangeType.Deleted:
+				return GarmeZo.Common.DiffColors.New;
+			case ChangeType.Modified:
+				return GarmeZo.Common.DiffColors.Changed;
+			case ChangeType.Imaginary:
+				return GarmeZo.Common.DiffColors.Inactive;
+			default:
+				return null;
+		}
+	}
 }

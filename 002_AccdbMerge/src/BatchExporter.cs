@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using MssqlMerge.Data;
 
 internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
@@ -27,6 +29,17 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     /// </summary>
     private List<Action> _beforeActions;
     private List<Action> _afterActions;
+    private TextWriter _writer;
+
+    /// <summary>
+    /// Rows of the batch go to the writer as delimited text, fields separated by the separator
+    /// (a comma unless given).
+    /// </summary>
+    internal BatchExporter(TextWriter writer, string separator = null)
+    {
+        _writer = writer;
+        _separator = separator ?? DelimitedText.DefaultSeparator;
+    }
 
     public void AddColumn(string header, Func<T, object> getValue)
     {
@@ -64,10 +77,23 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
         });
     }
 
+    /// <summary>
+    /// Runs the before hooks, writes a line per row (hidden columns left out), with flag the line
+    /// of column headers first, then runs the after hooks.
+    /// </summary>
     public void AddRows(IList<T> rows, bool flag)
     {
-        // Writing the rows out is not part of this class yet.
-        throw new NotImplementedException("BatchExporter.AddRows: batch output is not written yet.");
+        _beforeActions?.ForEach(x => x());
+        var columns = (_columns ?? new List<BatchColumnSpec>()).Where(x => !x.IsHidden).ToList();
+        if (flag)
+            _writer.WriteLine(DelimitedText.Line(columns.Select(x => (object)x.Name), _separator));
+        foreach (var row in rows)
+        {
+            _writer.WriteLine(DelimitedText.Line(columns.Select(x => x.Formatters[0]?.Invoke(row)), _separator));
+            _rowCount++;
+        }
+        _writer.Flush();
+        _afterActions?.ForEach(x => x());
     }
 
     public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count)
@@ -82,6 +108,7 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     {
         _target?.Dispose();
         _session?.Dispose();
+        _writer?.Dispose();
     }
 
     /// <summary>

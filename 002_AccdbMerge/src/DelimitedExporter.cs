@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using MssqlMerge.Data;
 
 internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
@@ -13,6 +16,17 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
     private string _schemaName;
     private static string _separator;
     private List<ColumnSpec> _columns;
+    private TextWriter _writer;
+
+    /// <summary>
+    /// Rows go to the writer as delimited text, fields separated by the separator (a comma unless
+    /// given).
+    /// </summary>
+    internal DelimitedExporter(TextWriter writer, string separator = null)
+    {
+        _writer = writer;
+        _separator = separator ?? DelimitedText.DefaultSeparator;
+    }
 
     public void AddColumn(string header, Func<T, object> getValue)
     {
@@ -48,10 +62,18 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
         });
     }
 
+    /// <summary>
+    /// Writes a line per row, each column's value in column order; with flag, the line of column
+    /// headers comes first.
+    /// </summary>
     public void AddRows(IList<T> rows, bool flag)
     {
-        // Writing the rows out is not part of this class yet.
-        throw new NotImplementedException("DelimitedExporter.AddRows: delimited output is not written yet.");
+        var columns = _columns ?? new List<ColumnSpec>();
+        if (flag)
+            _writer.WriteLine(DelimitedText.Line(columns.Select(x => (object)x.Name), _separator));
+        foreach (var row in rows)
+            _writer.WriteLine(DelimitedText.Line(columns.Select(x => x.Formatters[0]?.Invoke(row)), _separator));
+        _writer.Flush();
     }
 
     public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count)
@@ -65,6 +87,7 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
     public void Dispose()
     {
         _session?.Dispose();
+        _writer?.Dispose();
     }
 
     /// <summary>
@@ -78,5 +101,40 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
 
         internal string Name { get; set; }
         internal Func<T, object>[] Formatters { get; set; }
+    }
+}
+
+/// <summary>
+/// Fields and lines of delimited (CSV) text.
+/// </summary>
+internal static class DelimitedText
+{
+    internal const string DefaultSeparator = ",";
+
+    /// <summary>
+    /// The fields joined by the separator.
+    /// </summary>
+    internal static string Line(IEnumerable<object> values, string separator)
+    {
+        return string.Join(separator, values.Select(x => Field(x, separator)));
+    }
+
+    /// <summary>
+    /// A value as a field: null and DBNull give an empty field, a date "yyyy-MM-dd HH:mm:ss",
+    /// other values their invariant text. A field holding the separator, a quote or a line break
+    /// is put in quotes, with its quotes doubled.
+    /// </summary>
+    internal static string Field(object value, string separator)
+    {
+        string text;
+        if (value == null || value is DBNull)
+            text = string.Empty;
+        else if (value is DateTime date)
+            text = date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        else
+            text = Convert.ToString(value, CultureInfo.InvariantCulture);
+        if (text.Contains(separator) || text.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0)
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
+        return text;
     }
 }

@@ -10,4 +10,23 @@ internal class DiffViewState
     private List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> hunks;
     private List<DiffPiece> pieces;
     private TextDocument document;
+
+    /// <summary>
+    /// The state of one pane shown in an editor: its diff model and the selected line.
+    /// </summary>
+    internal DiffViewState(DiffDocumentModel model)
+    {
+        hunks = model.Diffs;
+        pieces = model.Pieces;
+        document = model.Document;
+    }
+
+    internal List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> Hunks => hunks;
+    internal List<DiffPiece> Pieces => pieces;
+    internal TextDocument Document => document;
+
+    /// <summary>
+    /// The selected line, 1-based; 0 for none.
+    /// </summary>
+    internal int SelectedLineNo { get; set; }
 }

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;
+using System.Data;
+using System.Globalization;
 using LargeXlsx;
+using MssqlMerge.Diff.Data.Extensions;
 
 internal partial class ProjectTarget : IDisposableView, IDisposable
 {
@@ -29,6 +32,73 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 	internal bool IsOpen { get; private set; }
 
 	internal SheetWriter Sheet { get; private set; }
+
+	/// <summary>
+	/// Sheet names are at most this long in a workbook.
+	/// </summary>
+	private const int MaxSheetNameLength = 31;
+
+	/// <summary>
+	/// A workbook to be written to the file; headerOption false leaves out the row of column
+	/// names (unset writes it).
+	/// </summary>
+	internal ProjectTarget(string filePath, bool? headerOption = null)
+	{
+		this.filePath = filePath;
+		this.headerOption = headerOption;
+	}
+
+	/// <summary>
+	/// Writes the tables to a new workbook at the path, one sheet each, in order: the sheet takes
+	/// the name paired with the table, a missing table gives an empty sheet.
+	/// </summary>
+	internal static void Export(string filePath, IEnumerable<Tuple<string, DataTable>> tables)
+	{
+		using (var target = new ProjectTarget(filePath))
+		{
+			target.Open();
+			foreach (var table in tables)
+				target.AddSheet(table.Item1 ?? table.Item2?.TableName, table.Item2);
+		}
+	}
+
+	/// <summary>
+	/// Creates the file (replacing one that exists) and starts the workbook.
+	/// </summary>
+	internal void Open()
+	{
+		stream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
+		writer = new XlsxWriter(stream);
+		IsOpen = true;
+	}
+
+	/// <summary>
+	/// One sheet: the column names (styled bold), unless the header option is false, then a row
+	/// per table row. Numbers stay numbers unless the table's export options say AsText.
+	/// </summary>
+	internal void AddSheet(string name, DataTable table)
+	{
+		if (name != null && name.Length > MaxSheetNameLength)
+			name = name.Substring(0, MaxSheetNameLength);
+		Sheet = new SheetWriter(writer, name);
+		if (table == null)
+			return;
+		var options = table.ExtendedProperties[DataTableExportExtensions.ExportOptionsKey] as ColumnOptions? ?? ColumnOptions.None;
+		var style = (options & ColumnOptions.AsText) != 0 ? CellStyle.FormatAsText : CellStyle.None;
+		if (headerOption != false)
+		{
+			Sheet.BeginRow();
+			foreach (DataColumn column in table.Columns)
+				Sheet.Write(new CellValue(column.ColumnName, CellStyle.Bold));
+		}
+		foreach (DataRow row in table.Rows)
+		{
+			Sheet.BeginRow();
+			foreach (DataColumn column in table.Columns)
+				Sheet.Write(new CellValue(row[column], style));
+			rowCount++;
+		}
+	}
 
 	/// <summary>
 	/// Closes the workbook and its file; a second call does nothing.
@@ -59,6 +129,36 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		internal string Text { get; private set; }
 
 		internal CellStyle Style { get; private set; }
+
+		/// <summary>
+		/// Null and DBNull give an empty cell; a date is written as "yyyy-MM-dd HH:mm:ss" (the
+		/// time left out at midnight); other values as their invariant text.
+		/// </summary>
+		internal CellValue(object value, CellStyle style)
+		{
+			Value = value is DBNull ? null : value;
+			Style = style;
+			if (Value is DateTime date)
+				Text = date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			else if (Value is byte[] bytes)
+				Text = "0x" + BitConverter.ToString(bytes).Replace("-", string.Empty);
+			else
+				Text = Convert.ToString(Value, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Whether the value is written as a number: a numeric value not formatted as text.
+		/// </summary>
+		internal bool IsNumber
+		{
+			get
+			{
+				if ((Style & CellStyle.FormatAsText) != 0)
+					return false;
+				return Value is byte || Value is short || Value is int || Value is long || Value is float
+					|| Value is double || Value is decimal || Value is sbyte || Value is ushort || Value is uint || Value is ulong;
+			}
+		}
 	}
 
 	internal class SheetWriter
@@ -70,6 +170,41 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		private int row;
 
 		private int column;
+
+		/// <summary>
+		/// Starts the sheet in the workbook.
+		/// </summary>
+		internal SheetWriter(XlsxWriter writer, string name)
+		{
+			this.writer = writer;
+			cells = new List<Point>();
+			writer.BeginWorksheet(name);
+		}
+
+		internal void BeginRow()
+		{
+			writer.BeginRow();
+			row++;
+			column = 0;
+		}
+
+		/// <summary>
+		/// Writes the next cell of the row; an empty value leaves the cell empty.
+		/// </summary>
+		internal void Write(CellValue cell)
+		{
+			column++;
+			if (cell.Value == null)
+			{
+				writer.Write();
+				return;
+			}
+			if (cell.IsNumber)
+				writer.Write(Convert.ToDouble(cell.Value, CultureInfo.InvariantCulture));
+			else
+				writer.Write(cell.Text);
+			cells.Add(new Point(column, row));
+		}
 	}
 
 	/// <summary>

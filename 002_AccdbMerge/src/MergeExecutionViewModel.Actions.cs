@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Windows;
+using MssqlMerge.Data;
 
 /// <summary>
 /// The window's actions: the confirmation question, moving between objects, copying and running.
@@ -65,18 +71,174 @@ internal partial class MergeExecutionViewModel
 			case CopyType.ResultClipboardCurrent:
 				Clipboard.SetText(ResultText ?? string.Empty);
 				break;
-			default:
-				// Copying all objects reads the script and result caches, which have no reading
-				// members yet.
-				throw new NotImplementedException("MergeExecutionViewModel: copying all objects is not written yet.");
+			case CopyType.ScriptClipboardAll:
+				Clipboard.SetText(AllScripts());
+				break;
+			case CopyType.ResultClipboardAll:
+				Clipboard.SetText(AllResults());
+				break;
+			case CopyType.ScriptFileAll:
+				SaveToFile(AllScripts(), "Script.sql", "SQL script (*.sql)|*.sql|All files (*.*)|*.*");
+				break;
+			case CopyType.ResultFileAll:
+				SaveToFile(AllResults(), "Result.txt", "Text (*.txt)|*.txt|All files (*.*)|*.*");
+				break;
 		}
 	}
 
 	/// <summary>
-	/// Running the script on the target belongs to the data merge, which is not written yet.
+	/// The merge whose script the window shows and runs; one object per table.
+	/// </summary>
+	MergeModel _model;
+	string[] _results;
+
+	internal MergeExecutionViewModel(MergeModel model, ProjectOpenInfo targetOpenInfo, string targetTable, bool isDelete)
+		: this(model, targetOpenInfo, new List<string> { targetTable }, isDelete)
+	{
+	}
+
+	/// <summary>
+	/// The target tables name the model's objects in order.
+	/// </summary>
+	internal MergeExecutionViewModel(MergeModel model, ProjectOpenInfo targetOpenInfo, List<string> targetTables, bool isDelete)
+	{
+		_model = model;
+		Database = targetOpenInfo?.GetDisplayName();
+		TargetOpenInfo = targetOpenInfo;
+		TargetTables = targetTables;
+		OtherTargetTableCount = targetTables.Count - 1;
+		IsDelete = isDelete;
+		ActionName = isDelete ? "Delete" : "Merge";
+		ObjectCount = model.Items.Count;
+		DataRowCount = model.StatementCount;
+		_results = new string[model.Items.Count];
+		IdentityScriptPrefix = new Dictionary<long, string>();
+		IdentityScriptSuffix = new Dictionary<long, string>();
+		IdentityInsert = true;
+		WithTransaction = true;
+		StopOnFirstError = true;
+		IsNotStarted = true;
+		CanRunOrCancel = model.StatementCount > 0;
+		CanClose = true;
+		RunActionText = "Run";
+		ExecutionStatus = DataRowCount + " row(s) to " + ActionName.ToLowerInvariant();
+		PropertyChanged += (s, e) =>
+		{
+			if (e.PropertyName == nameof(RecordNo) || e.PropertyName == nameof(IdentityInsert) || e.PropertyName == nameof(HasIdentity))
+				ShowObject();
+		};
+		RecordNo = ObjectCount > 0 ? 1 : 0;
+	}
+
+	/// <summary>
+	/// Identity values are written as they are (SET IDENTITY_INSERT) when the target table has an
+	/// identity column and the user keeps the option on.
+	/// </summary>
+	bool WritesIdentity => IdentityInsert && HasIdentity && !IsDelete;
+
+	string ScriptOf(int index)
+	{
+		string script = _model.Items[index].BuildScript(null);
+		if (!WritesIdentity)
+			return script;
+		string table = DataTableRecordSet.BracketTableName(TargetTables[index < TargetTables.Count ? index : 0]);
+		IdentityScriptPrefix[index + 1] = "SET IDENTITY_INSERT " + table + " ON;";
+		IdentityScriptSuffix[index + 1] = "SET IDENTITY_INSERT " + table + " OFF;";
+		return IdentityScriptPrefix[index + 1] + Environment.NewLine + script + Environment.NewLine + IdentityScriptSuffix[index + 1];
+	}
+
+	void ShowObject()
+	{
+		if (RecordNo < 1 || RecordNo > ObjectCount)
+			return;
+		ScriptText = ScriptOf((int)RecordNo - 1);
+		ResultText = _results[RecordNo - 1];
+	}
+
+	string AllScripts()
+	{
+		return string.Join(Environment.NewLine + Environment.NewLine, Enumerable.Range(0, _model.Items.Count).Select(ScriptOf));
+	}
+
+	string AllResults()
+	{
+		return string.Join(Environment.NewLine, _results.Select((r, i) => TargetTables[Math.Min(i, TargetTables.Count - 1)] + ": " + (r ?? "not run")));
+	}
+
+	static void SaveToFile(string text, string fileName, string filter)
+	{
+		var dialog = new Microsoft.Win32.SaveFileDialog { FileName = fileName, Filter = filter, OverwritePrompt = true };
+		if (dialog.ShowDialog() == true)
+			File.WriteAllText(dialog.FileName, text);
+	}
+
+	/// <summary>
+	/// Runs the script on the target: every object's statements, in one transaction when
+	/// WithTransaction is on (kept only when nothing failed, or when failures may pass), stopping
+	/// at the first error when StopOnFirstError is on. Each object's result is shown, and the
+	/// AfterMergeAction (the tab reading its rows again) follows.
 	/// </summary>
 	void OnClickCmdRun(object parameter)
 	{
-		throw new NotImplementedException("MergeExecutionViewModel: running the merge script is not written yet.");
+		if (!IsNotStarted)
+			return;
+		IsNotStarted = false;
+		CanRunOrCancel = false;
+		CanClose = false;
+		ExecutionStatus = "Running...";
+		_cts = new CancellationTokenSource();
+		try
+		{
+			using (var connection = TargetOpenInfo.OpenConnection())
+			{
+				DbTransaction transaction = WithTransaction ? connection.BeginTransaction() : null;
+				var context = new MergeModel.ScriptContext(connection, transaction);
+				for (int i = 0; i < _model.Items.Count && !_cts.IsCancellationRequested; i++)
+				{
+					int before = context.RowsAffected;
+					try
+					{
+						ScriptOf(i);
+						if (WritesIdentity)
+							context.Execute(IdentityScriptPrefix[i + 1], null);
+						_model.Items[i].Apply(context);
+						if (WritesIdentity)
+							context.Execute(IdentityScriptSuffix[i + 1], null);
+						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)";
+					}
+					catch (DbException ex)
+					{
+						_hasErrors = true;
+						_results[i] = "Error: " + ex.Message;
+						if (StopOnFirstError)
+							break;
+					}
+					_processedObjectCount = i + 1;
+					_processedRowCount = context.RowsAffected;
+				}
+				if (transaction != null)
+				{
+					if (_hasErrors && StopOnFirstError)
+						transaction.Rollback();
+					else
+						transaction.Commit();
+				}
+			}
+			ExecutionStatus = _hasErrors
+				? (WithTransaction && StopOnFirstError ? "Failed; nothing was changed." : "Done with errors.")
+				: "Done: " + _processedRowCount + " row(s) changed.";
+		}
+		catch (Exception ex) when (ex is DbException || ex is SqlExceptionWithOpenInfo || ex is InvalidOperationException)
+		{
+			_hasErrors = true;
+			ExecutionStatus = "Error: " + ex.Message;
+		}
+		finally
+		{
+			_cts = null;
+			CanClose = true;
+			ShowObject();
+		}
+		AfterMergeAction?.Invoke();
 	}
 }

@@ -1,35 +1,275 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using MssqlMerge.Data;
 
 /// <summary>
-/// The script steps' members. Building and applying the merge script is not written yet: these
-/// members say so when called. Only a plain script step gives back its own text.
+/// The script steps' members, and the data merge built from them: one TableMapping2 per target
+/// table holding a parameterised statement (a ScriptItem) per row, shown as text and run on the
+/// target's connection.
 /// </summary>
 internal partial class MergeModel
 {
-    static NotImplementedException NotWritten(string member)
+    internal List<IMergeItem> Items => items;
+
+    /// <summary>
+    /// Number of row statements over all steps.
+    /// </summary>
+    internal int StatementCount => items.OfType<TableMapping2>().Sum(m => m.Statements.Count);
+
+    /// <summary>
+    /// Builds the merge of the given diff rows into one table. With toRight the left values go to
+    /// the right side, else the right values to the left. Delete removes the rows from the target
+    /// side instead. A row on the source side only is inserted; a changed row is updated (only its
+    /// changed columns with updateOnlyChanged, else every column but the key); unchanged rows and
+    /// rows missing on the source side are left alone. Columns pair by position; skipColumns (for
+    /// example identity or computed columns) are never written.
+    /// </summary>
+    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null)
     {
-        return new NotImplementedException("MergeModel." + member + " is not written yet.");
+        var mapping = new TableMapping2
+        {
+            Kind = MappingKind.Table,
+            SourceText = DataTableRecordSet.BracketTableName(targetTable),
+            Label = targetTable,
+            ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged,
+            ContinuationMode = ContinuationMode.StopScript,
+            IsSelected = true,
+        };
+        int[] keyOrdinals = targetKeyColumns.Select(k => IndexOf(targetColumns, k)).ToArray();
+        var writable = Enumerable.Range(0, targetColumns.Count)
+            .Where(i => skipColumns == null || !skipColumns.Contains(targetColumns[i], StringComparer.OrdinalIgnoreCase))
+            .ToList();
+        foreach (var row in rows)
+        {
+            object[] source = toRight ? row.Left : row.Right;
+            object[] target = toRight ? row.Right : row.Left;
+            if (delete)
+            {
+                if (target != null)
+                    mapping.Statements.Add(Delete(mapping.SourceText, targetColumns, keyOrdinals, target));
+            }
+            else if (source != null && target == null)
+                mapping.Statements.Add(Insert(mapping.SourceText, targetColumns, writable, source));
+            else if (source != null && row.State == DataDiffRowState.Changed)
+            {
+                var set = writable.Where(i => !keyOrdinals.Contains(i) && (!updateOnlyChanged || row.ChangedColumns[i])).ToList();
+                if (set.Count > 0)
+                    mapping.Statements.Add(Update(mapping.SourceText, targetColumns, set, keyOrdinals, source, target));
+            }
+        }
+        var model = new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
+        return model;
+    }
+
+    /// <summary>
+    /// The import of a table into the other side: its CREATE TABLE script, then (with the rows
+    /// given) an INSERT per row of the fields read, then its index scripts.
+    /// </summary>
+    internal static MergeModel ForTableImport(string targetTable, string createScript, DataTableRecordSet rows, IEnumerable<string> indexScripts)
+    {
+        var model = new MergeModel { items = new List<IMergeItem> { new ScriptItem { Text = createScript } }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
+        if (rows != null)
+        {
+            var columns = rows.ColumnNames;
+            var all = Enumerable.Range(0, columns.Count).ToList();
+            var mapping = new TableMapping2 { Kind = MappingKind.Table, SourceText = DataTableRecordSet.BracketTableName(targetTable), Label = targetTable, ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
+            foreach (DataRow row in rows.Table.Rows)
+                mapping.Statements.Add(Insert(mapping.SourceText, columns, all, row.ItemArray));
+            model.items.Add(mapping);
+        }
+        foreach (var script in indexScripts ?? Enumerable.Empty<string>())
+            model.items.Add(new ScriptItem { Text = script });
+        return model;
+    }
+
+    static int IndexOf(IList<string> columns, string name)
+    {
+        for (int i = 0; i < columns.Count; i++)
+            if (string.Equals(columns[i], name, StringComparison.OrdinalIgnoreCase))
+                return i;
+        throw new InvalidOperationException($"The key field {name} is not among the columns of the target.");
+    }
+
+    static ScriptItem Insert(string table, IList<string> columns, List<int> ordinals, object[] values)
+    {
+        var item = new ScriptItem();
+        item.Text = "INSERT INTO " + table + " (" + string.Join(", ", ordinals.Select(i => DataTableRecordSet.QuoteName(columns[i]))) + ") VALUES ("
+            + string.Join(", ", ordinals.Select(i => item.AddParameter(values[i]))) + ");";
+        return item;
+    }
+
+    static ScriptItem Update(string table, IList<string> columns, List<int> set, int[] keyOrdinals, object[] values, object[] keyValues)
+    {
+        var item = new ScriptItem();
+        string assignments = string.Join(", ", set.Select(i => DataTableRecordSet.QuoteName(columns[i]) + " = " + item.AddParameter(values[i])));
+        item.Text = "UPDATE " + table + " SET " + assignments + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues) + ";";
+        return item;
+    }
+
+    static ScriptItem Delete(string table, IList<string> columns, int[] keyOrdinals, object[] keyValues)
+    {
+        var item = new ScriptItem();
+        item.Text = "DELETE FROM " + table + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues) + ";";
+        return item;
+    }
+
+    static string KeyCondition(ScriptItem item, IList<string> columns, int[] keyOrdinals, object[] keyValues)
+    {
+        return string.Join(" AND ", keyOrdinals.Select(i => keyValues[i] == null || keyValues[i] is DBNull
+            ? DataTableRecordSet.QuoteName(columns[i]) + " IS NULL"
+            : DataTableRecordSet.QuoteName(columns[i]) + " = " + item.AddParameter(keyValues[i])));
+    }
+
+    /// <summary>
+    /// The whole script as text, one step after the other.
+    /// </summary>
+    internal string BuildScript(ScriptContext context)
+    {
+        return string.Join(Environment.NewLine, items.Select(i => i.BuildScript(context)));
+    }
+
+    /// <summary>
+    /// Runs every step on the connection in one transaction: all of it is kept, or, when a step
+    /// fails, none of it (the error is thrown on). Returns the number of rows changed.
+    /// </summary>
+    internal int Apply(DbConnection connection)
+    {
+        if (connection.State != ConnectionState.Open)
+            connection.Open();
+        using (var transaction = connection.BeginTransaction())
+        {
+            var context = new ScriptContext(connection, transaction);
+            try
+            {
+                foreach (var item in items)
+                    item.Apply(context);
+                transaction.Commit();
+            }
+            catch
+            {
+                transaction.Rollback();
+                throw;
+            }
+            return context.RowsAffected;
+        }
+    }
+
+    /// <summary>
+    /// A value as the script text shows it: NULL, a number, N'text' or 0x bytes.
+    /// </summary>
+    internal static string Literal(object value)
+    {
+        if (value == null || value is DBNull)
+            return "NULL";
+        if (value is string text)
+            return "N'" + text.Replace("'", "''") + "'";
+        if (value is byte[] bytes)
+            return "0x" + BitConverter.ToString(bytes).Replace("-", "");
+        if (value is bool flag)
+            return flag ? "1" : "0";
+        if (value is DateTime date)
+            return "'" + date.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
+        if (value is IFormattable formattable && !(value is Guid))
+            return formattable.ToString(null, CultureInfo.InvariantCulture);
+        return "N'" + value.ToString().Replace("'", "''") + "'";
+    }
+
+    internal partial class ScriptContext
+    {
+        DbConnection _connection;
+        DbTransaction _transaction;
+
+        internal ScriptContext(DbConnection connection, DbTransaction transaction)
+        {
+            _connection = connection;
+            _transaction = transaction;
+            Variables = new Dictionary<string, object>();
+        }
+
+        internal DbConnection Connection => _connection;
+        internal DbTransaction Transaction => _transaction;
+
+        /// <summary>
+        /// Rows changed by the statements run so far.
+        /// </summary>
+        internal int RowsAffected { get; set; }
+
+        /// <summary>
+        /// Errors of steps whose continuation mode let the script go on.
+        /// </summary>
+        internal List<string> Errors { get; } = new List<string>();
+
+        /// <summary>
+        /// Runs one statement with its parameters in the context's transaction.
+        /// </summary>
+        internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters)
+        {
+            using (var command = _connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.Transaction = _transaction;
+                if (parameters != null)
+                    foreach (var pair in parameters)
+                    {
+                        var parameter = command.CreateParameter();
+                        parameter.ParameterName = pair.Key;
+                        parameter.Value = pair.Value ?? DBNull.Value;
+                        command.Parameters.Add(parameter);
+                    }
+                int count = command.ExecuteNonQuery();
+                RowsAffected += Math.Max(0, count);
+                return count;
+            }
+        }
     }
 
     internal partial class OrderedSource
     {
+        /// <summary>
+        /// The field names kept in the context under this source's key, sorted by name in the
+        /// source's direction when it sorts by name; none when the context has no such entry.
+        /// </summary>
         public List<string> GetFieldNames(ScriptContext context)
         {
-            throw NotWritten("OrderedSource.GetFieldNames");
+            object value = null;
+            context?.Variables?.TryGetValue(Key ?? string.Empty, out value);
+            var names = (value as IEnumerable<string>)?.ToList() ?? new List<string>();
+            if (SortKey == SortKey.Name)
+                names = SortDirection == SortDirection.Desc
+                    ? names.OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase).ToList()
+                    : names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList();
+            return names;
         }
     }
 
     internal partial class ChainedItem
     {
+        /// <summary>
+        /// Its own line (with the inner provider's field names), then the next step's script.
+        /// </summary>
         public string BuildScript(ScriptContext context)
         {
-            throw NotWritten("ChainedItem.BuildScript");
+            string line = Value ?? string.Empty;
+            if (Inner != null)
+                line += " (" + string.Join(", ", Inner.GetFieldNames(context).Select(DataTableRecordSet.QuoteName)) + ")";
+            return Next == null ? line : line + Environment.NewLine + Next.BuildScript(context);
         }
 
         public void Apply(ScriptContext context)
         {
-            throw NotWritten("ChainedItem.Apply");
+            if (!string.IsNullOrWhiteSpace(Value))
+                context.Execute(BuildLine(context), null);
+            Next?.Apply(context);
+        }
+
+        string BuildLine(ScriptContext context)
+        {
+            return Inner == null ? Value : Value + " (" + string.Join(", ", Inner.GetFieldNames(context).Select(DataTableRecordSet.QuoteName)) + ")";
         }
     }
 
@@ -37,25 +277,30 @@ internal partial class MergeModel
     {
         public string BuildScript(ScriptContext context)
         {
-            throw NotWritten("NamedReference.BuildScript");
+            return "-- " + Name2 + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
         }
 
+        /// <summary>
+        /// Makes the reference known to later steps under its name.
+        /// </summary>
         public void Apply(ScriptContext context)
         {
-            throw NotWritten("NamedReference.Apply");
+            context.Variables[Name2 ?? string.Empty] = Reference;
         }
     }
 
     internal partial class TargetReference
     {
+        internal const string VariableName = "Target";
+
         public string BuildScript(ScriptContext context)
         {
-            throw NotWritten("TargetReference.BuildScript");
+            return "-- " + VariableName + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
         }
 
         public void Apply(ScriptContext context)
         {
-            throw NotWritten("TargetReference.Apply");
+            context.Variables[VariableName] = Reference;
         }
     }
 
@@ -63,12 +308,12 @@ internal partial class MergeModel
     {
         public string BuildScript(ScriptContext context)
         {
-            throw NotWritten("DiffStatusItem.BuildScript");
+            return "-- " + ChangeType + ": " + Status;
         }
 
         public void Apply(ScriptContext context)
         {
-            throw NotWritten("DiffStatusItem.Apply");
+            context.Variables[ChangeType.ToString()] = Status;
         }
     }
 
@@ -76,46 +321,106 @@ internal partial class MergeModel
     {
         public string BuildScript(ScriptContext context)
         {
-            throw NotWritten("ItemOptions.BuildScript");
+            return "-- " + Title + (string.IsNullOrEmpty(Description) ? string.Empty : ": " + Description);
         }
 
+        /// <summary>
+        /// Makes the options known to later steps under their title.
+        /// </summary>
         public void Apply(ScriptContext context)
         {
-            throw NotWritten("ItemOptions.Apply");
+            context.Variables[Title ?? string.Empty] = this;
         }
     }
 
     internal partial class ScriptItem
     {
+        readonly List<KeyValuePair<string, object>> _parameters = new List<KeyValuePair<string, object>>();
+
+        internal List<KeyValuePair<string, object>> Parameters => _parameters;
+
         /// <summary>
-        /// A script step's script is its own text.
+        /// Adds a value as the next parameter (@p0, @p1, ...) and gives back its name.
+        /// </summary>
+        internal string AddParameter(object value)
+        {
+            string name = "@p" + _parameters.Count.ToString(CultureInfo.InvariantCulture);
+            _parameters.Add(new KeyValuePair<string, object>(name, value));
+            return name;
+        }
+
+        /// <summary>
+        /// A script step's script is its own text, followed by its parameters' values.
         /// </summary>
         public string BuildScript(ScriptContext context)
         {
-            return Text;
+            if (_parameters.Count == 0)
+                return Text;
+            return Text + Environment.NewLine + "-- " + string.Join(", ", _parameters.Select(p => p.Key + " = " + Literal(p.Value)));
         }
 
         public void Apply(ScriptContext context)
         {
-            throw NotWritten("ScriptItem.Apply");
+            context.Execute(Text, _parameters);
         }
     }
 
     internal abstract partial class DiffStepBase
     {
+        int _left, _top, _right, _bottom, _level;
+        readonly List<DiffSetBase> _visited = new List<DiffSetBase>();
+
+        /// <summary>
+        /// The rows (top to bottom) and columns (left to right) the step covers, and its
+        /// dependency level.
+        /// </summary>
         public void SetBounds(int left, int top, int right, int bottom, int level)
         {
-            throw NotWritten("DiffStepBase.SetBounds");
+            _left = left;
+            _top = top;
+            _right = right;
+            _bottom = bottom;
+            _level = level;
         }
 
+        internal int Level => _level;
+
+        /// <summary>
+        /// Takes in a diff set; its counts decide whether the step has anything to do.
+        /// </summary>
         public void Visit(DiffSetBase diffSet)
         {
-            throw NotWritten("DiffStepBase.Visit");
+            _visited.Add(diffSet);
+            _enabled = _visited.Any(s => s.AddedCount + s.ChangedCount + s.RemovedCount + s.MovedCount > 0);
         }
 
+        internal bool Enabled => _enabled;
+
+        /// <summary>
+        /// The bounds must not be reversed and the level not negative.
+        /// </summary>
         public void Validate()
         {
-            throw NotWritten("DiffStepBase.Validate");
+            if (_left > _right || _top > _bottom || _level < 0)
+                throw new InvalidOperationException($"The step {Label} has no valid bounds.");
+        }
+
+        /// <summary>
+        /// Runs a statement under the step's continuation mode: Proceed notes the error and goes
+        /// on, StopCommand notes it and skips the rest of the step, StopScript throws it on.
+        /// </summary>
+        protected bool Run(ScriptContext context, IMergeItem statement)
+        {
+            try
+            {
+                statement.Apply(context);
+                return true;
+            }
+            catch (DbException ex) when (ContinuationMode != ContinuationMode.StopScript)
+            {
+                context.Errors.Add(Label + ": " + ex.Message);
+                return ContinuationMode == ContinuationMode.Proceed;
+            }
         }
     }
 
@@ -123,64 +428,114 @@ internal partial class MergeModel
     {
         public override string BuildScript(ScriptContext context)
         {
-            throw NotWritten("RenameItem.BuildScript");
+            return "EXEC sp_rename " + Literal(OldReference?.DisplayName) + ", " + Literal(NewReference?.DisplayName) + ";";
         }
 
         public override void Apply(ScriptContext context)
         {
-            throw NotWritten("RenameItem.Apply");
+            context.Execute("EXEC sp_rename @p0, @p1", new[]
+            {
+                new KeyValuePair<string, object>("@p0", OldReference?.DisplayName),
+                new KeyValuePair<string, object>("@p1", NewReference?.DisplayName),
+            });
         }
     }
 
     internal partial class RemoveItem
     {
+        static string Keyword(ProjectItemType type)
+        {
+            switch (type)
+            {
+                case ProjectItemType.View: return "VIEW";
+                case ProjectItemType.Procedure:
+                case ProjectItemType.StoredProcedure: return "PROCEDURE";
+                case ProjectItemType.Function: return "FUNCTION";
+                case ProjectItemType.TableTrigger:
+                case ProjectItemType.ViewTrigger: return "TRIGGER";
+                default: return "TABLE";
+            }
+        }
+
         public override string BuildScript(ScriptContext context)
         {
-            throw NotWritten("RemoveItem.BuildScript");
+            return "DROP " + Keyword(ItemType) + " " + DataTableRecordSet.BracketTableName(Reference.DisplayName) + ";";
         }
 
         public override void Apply(ScriptContext context)
         {
-            throw NotWritten("RemoveItem.Apply");
+            context.Execute(BuildScript(context), null);
         }
     }
 
     internal partial class TableMapping2
     {
+        readonly List<ScriptItem> _statements = new List<ScriptItem>();
+
+        /// <summary>
+        /// One statement per row the merge writes, in row order.
+        /// </summary>
+        internal List<ScriptItem> Statements => _statements;
+
+        /// <summary>
+        /// A heading naming the table and the count, then each row's statement.
+        /// </summary>
         public override string BuildScript(ScriptContext context)
         {
-            throw NotWritten("TableMapping2.BuildScript");
+            var sb = new StringBuilder();
+            sb.Append("-- ").Append(SourceText).Append(": ").Append(_statements.Count).Append(" row(s)");
+            foreach (var statement in _statements)
+                sb.AppendLine().Append(statement.BuildScript(context));
+            return sb.ToString();
         }
 
         public override void Apply(ScriptContext context)
         {
-            throw NotWritten("TableMapping2.Apply");
+            foreach (var statement in _statements)
+                if (!Run(context, statement))
+                    break;
         }
     }
 
     internal partial class ViewMapping
     {
+        /// <summary>
+        /// Copies the rows of the source view into the target table, under the filter when it is
+        /// on.
+        /// </summary>
         public override string BuildScript(ScriptContext context)
         {
-            throw NotWritten("ViewMapping.BuildScript");
+            string sql = "INSERT INTO " + DataTableRecordSet.BracketTableName(TargetReference.DisplayName)
+                + " SELECT * FROM " + DataTableRecordSet.BracketTableName(SourceReference.DisplayName);
+            if (Filter != null && Filter.IsEnabled && !string.IsNullOrWhiteSpace(Filter.FilterText))
+                sql += " WHERE " + Filter.FilterText;
+            return sql + ";";
         }
 
         public override void Apply(ScriptContext context)
         {
-            throw NotWritten("ViewMapping.Apply");
+            Run(context, new ScriptItem { Text = BuildScript(context) });
         }
     }
 
     internal partial class CustomQueryMapping
     {
+        /// <summary>
+        /// Copies the rows of the source query's table into the target table, under the filter
+        /// when it is on.
+        /// </summary>
         public override string BuildScript(ScriptContext context)
         {
-            throw NotWritten("CustomQueryMapping.BuildScript");
+            string sql = "INSERT INTO " + DataTableRecordSet.BracketTableName(TargetReference.DisplayName)
+                + " SELECT * FROM " + DataTableRecordSet.BracketTableName(SourceReference.DisplayName);
+            if (Filter != null && Filter.IsEnabled && !string.IsNullOrWhiteSpace(Filter.FilterText))
+                sql += " WHERE " + Filter.FilterText;
+            return sql + ";";
         }
 
         public override void Apply(ScriptContext context)
         {
-            throw NotWritten("CustomQueryMapping.Apply");
+            Run(context, new ScriptItem { Text = BuildScript(context) });
         }
     }
 }

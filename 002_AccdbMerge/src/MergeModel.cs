@@ -168,7 +168,7 @@ internal partial class MergeModel
     /// <summary>
     /// State for one script run: output writer, variables and the owning tab.
     /// </summary>
-    internal class ScriptContext
+    internal partial class ScriptContext
     {
         private ScriptWriter _writer;
         private Dictionary<string, object> _variables;

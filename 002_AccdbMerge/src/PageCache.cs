@@ -166,3 +166,123 @@ internal abstract class DiffSetBase
     internal int UnchangedCount { get; set; }
     internal DataDiffCache DiffCache { get; set; }
 }
+
+/// <summary>
+/// The rows of a data diff that the show filter lets through, cut into pages of PageSize rows
+/// (the settings' DefaultPageSize); pages are numbered from zero.
+/// </summary>
+internal class PageCache : CacheStateBase
+{
+    readonly List<DataDiffRow> allRows;
+    readonly List<DataDiffRow> rows;
+    readonly int pageSize;
+
+    internal PageCache(List<DataDiffRow> allRows, int pageSize, AccdbMerge.ViewModel.ItemListDiffType filter = AccdbMerge.ViewModel.ItemListDiffType.All)
+    {
+        this.allRows = allRows;
+        this.pageSize = pageSize > 0 ? pageSize : PageSize;
+        rows = allRows.Where(r => Passes(r, filter)).ToList();
+    }
+
+    /// <summary>
+    /// New: on one side only; Changed: on both with a difference; Unchanged: on both, equal.
+    /// </summary>
+    internal static bool Passes(DataDiffRow row, AccdbMerge.ViewModel.ItemListDiffType filter)
+    {
+        switch (filter)
+        {
+            case AccdbMerge.ViewModel.ItemListDiffType.New:
+                return row.IsNew;
+            case AccdbMerge.ViewModel.ItemListDiffType.Changed:
+                return row.State == DataDiffRowState.Changed;
+            case AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged:
+                return row.State != DataDiffRowState.Unchanged;
+            case AccdbMerge.ViewModel.ItemListDiffType.Unchanged:
+                return row.State == DataDiffRowState.Unchanged;
+            default:
+                return true;
+        }
+    }
+
+    internal int RowsPerPage => pageSize;
+
+    /// <summary>
+    /// Every row of the diff, whatever the filter.
+    /// </summary>
+    internal List<DataDiffRow> AllRows => allRows;
+
+    /// <summary>
+    /// The rows the filter lets through, over all pages.
+    /// </summary>
+    internal List<DataDiffRow> Rows => rows;
+
+    /// <summary>
+    /// At least one page, even with no rows.
+    /// </summary>
+    public override int TotalPages
+    {
+        get { return Math.Max(1, (rows.Count + pageSize - 1) / pageSize); }
+    }
+
+    /// <summary>
+    /// The rows of one page; a page past the end is empty.
+    /// </summary>
+    internal List<DataDiffRow> GetPage(int pageNo)
+    {
+        return rows.Skip(pageNo * pageSize).Take(pageSize).ToList();
+    }
+
+    /// <summary>
+    /// The rows of the page, or of every page.
+    /// </summary>
+    internal List<DataDiffRow> RowsOf(int pageNo, bool allPages)
+    {
+        return allPages ? rows : GetPage(pageNo);
+    }
+
+    /// <summary>
+    /// Rows of the whole diff in one state.
+    /// </summary>
+    internal int Count(DataDiffRowState state)
+    {
+        return allRows.Count(r => r.State == state);
+    }
+
+    internal int CountOnPage(int pageNo, DataDiffRowState state)
+    {
+        return GetPage(pageNo).Count(r => r.State == state);
+    }
+
+    /// <summary>
+    /// What an export writes: one table per side ("Left", "Right") with the state of each row
+    /// and the side's columns, holding the rows of that side on the page or on every page.
+    /// </summary>
+    internal List<Tuple<string, DataTable>> ExportTables(int pageNo, bool allPages, IList<string> leftColumns, IList<string> rightColumns)
+    {
+        var source = RowsOf(pageNo, allPages);
+        return new List<Tuple<string, DataTable>>
+        {
+            Tuple.Create("Left", ExportTable("Left", source, leftColumns, true)),
+            Tuple.Create("Right", ExportTable("Right", source, rightColumns, false)),
+        };
+    }
+
+    static DataTable ExportTable(string name, List<DataDiffRow> source, IList<string> columns, bool isLeft)
+    {
+        var table = new DataTable(name);
+        table.Columns.Add("State", typeof(string));
+        foreach (var column in columns)
+            table.Columns.Add(column, typeof(object));
+        foreach (var row in source)
+        {
+            var values = isLeft ? row.Left : row.Right;
+            if (values == null)
+                continue;
+            var exported = new object[columns.Count + 1];
+            exported[0] = row.State.ToString();
+            Array.Copy(values, 0, exported, 1, Math.Min(values.Length, columns.Count));
+            table.Rows.Add(exported);
+        }
+        return table;
+    }
+}

@@ -25,6 +25,46 @@ namespace AccdbMerge
 		bool isFirstActivation = true;
 
 		/// <summary>
+		/// An error that nothing else handled is logged and shown in the UnknownErrorWindow.
+		/// </summary>
+		public App()
+		{
+			DispatcherUnhandledException += OnDispatcherUnhandledException;
+			System.AppDomain.CurrentDomain.UnhandledException += (s, e) => global::GarmeZo.Common.Log.Write.Line(e.ExceptionObject as System.Exception);
+			System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (s, e) =>
+			{
+				global::GarmeZo.Common.Log.Write.Line(e.Exception);
+				e.SetObserved();
+			};
+		}
+
+		/// <summary>
+		/// The user chooses in the error window whether the program goes on, starts again or ends.
+		/// </summary>
+		void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+		{
+			global::GarmeZo.Common.Log.Write.Line(e.Exception);
+			e.Handled = true;
+			var window = new UnknownErrorWindow(e.Exception);
+			if (MainWindow != null && MainWindow.IsVisible)
+				window.Owner = MainWindow;
+			window.ShowDialog();
+			if (window.Chosen == UnknownErrorWindow.Choice.Retry)
+				System.Diagnostics.Process.Start(System.Environment.ProcessPath);
+			if (window.Chosen != UnknownErrorWindow.Choice.Ignore)
+				Shutdown();
+		}
+
+		/// <summary>
+		/// The settings are written back when the program ends.
+		/// </summary>
+		protected override void OnExit(ExitEventArgs e)
+		{
+			Program.SaveSettings(false);
+			base.OnExit(e);
+		}
+
+		/// <summary>
 		/// The running application.
 		/// </summary>
 		public static App AppInst => (App)Current;

@@ -8,7 +8,7 @@ using static GarmeZo.Updates.LicenseResponse;
 
 namespace AccdbMerge
 {
-	public class LicenseWindow : Window , IDialogWindow
+	public partial class LicenseWindow : Window , IDialogWindow
 	{
 		ILicenseSource licenseSource;
 		string licenseKey;
@@ -22,17 +22,51 @@ namespace AccdbMerge
 		/// </summary>
 		bool isClosing;
 
-		internal StackPanel OptionsPanel;
-		internal RadioButton OptionOneRadio;
-		internal RadioButton OptionTwoRadio;
-		internal RadioButton OptionThreeRadio;
-		internal TextBox KeyTextBox;
-		internal CheckBox AgreeCheckBox;
-		internal Hyperlink BuyLink;
-		internal Hyperlink ActivateLink;
-		internal DockPanel ButtonPanel;
-		internal Hyperlink CloseLink;
-		internal TextBox EmailTextBox;
-		internal Hyperlink SubmitLink;
+		/// <summary>
+		/// Activation of a key (option one) or a key request for an e-mail address (option two).
+		/// </summary>
+		internal LicenseWindow(ILicenseSource licenseSource, string licenseKey)
+		{
+			this.licenseSource = licenseSource;
+			this.licenseKey = licenseKey;
+			InitializeComponent();
+			KeyTextBox.Text = licenseKey;
+			EmailTextBox.Text = Settings.Instance.Misc?.Email;
+		}
+
+		/// <summary>
+		/// Sends the key to the licence server; only an activated key is kept, and then the
+		/// settings are saved and the window closes.
+		/// </summary>
+		void OnActivate(object sender, RoutedEventArgs e)
+		{
+			licenseKey = KeyTextBox.Text?.Trim();
+			var response = LicenseActivation.Activate(licenseSource, licenseKey, EmailTextBox.Text, Settings.Instance.License);
+			if (response.Status != ResponseStatus.Activated)
+			{
+				AppMessageBox.Block("License", response.Message);
+				return;
+			}
+			Program.SaveSettings(true);
+			result = true;
+			OnClose(sender, e);
+		}
+
+		/// <summary>
+		/// Asks the licence server to send a key to the e-mail address.
+		/// </summary>
+		void OnSubmit(object sender, RoutedEventArgs e)
+		{
+			var response = LicenseServer.Activate(AppId.Mssql, null, EmailTextBox.Text);
+			AppMessageBox.Block("License", response.Message);
+		}
+
+		void OnClose(object sender, RoutedEventArgs e)
+		{
+			if (isClosing)
+				return;
+			isClosing = true;
+			DialogResult = result is bool activated && activated;
+		}
 	}
 }

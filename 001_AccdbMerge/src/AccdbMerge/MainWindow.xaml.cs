@@ -12,7 +12,7 @@ using static AccdbMerge.ExportHelper;
 
 namespace AccdbMerge
 {
-	public class MainWindow : Window
+	public partial class MainWindow : Window
 	{
 		/// <summary>
 		/// Starts at 1, so the first window counts itself.
@@ -23,42 +23,34 @@ namespace AccdbMerge
 		/// </summary>
 		static readonly double[] sidebarWidths = new double[] { 0, 162.0 };
 
-		internal DockPanel RootPanel;
-		internal ToolBar MainToolBar;
-		internal Button OpenButton;
-		internal Button SaveButton;
-		internal Button CompareButton;
-		internal Button RefreshButton;
-		internal Button SettingsButton;
-		internal Button HelpButton;
-		internal Button ExitButton;
-		internal Button ScriptButton;
-		internal Button ProfileButton;
-		internal Button LicenseButton;
-		internal Button MoreButton;
-		internal ToggleButton SidebarToggle;
-		internal Grid ContentGrid;
-		internal TabControl MainTabs;
-		internal Border LeftBorder;
-		internal TextBlock LeftTitle;
-		internal TextBlock LeftSubtitle;
-		internal ListBox LeftList;
-		internal Border CenterBorder;
-		internal TextBlock CenterTitle;
-		internal TextBlock CenterStatus;
-		internal TextBlock CenterCount;
-		internal TextBlock CenterDetail1;
-		internal TextBlock CenterDetail2;
-		internal TextBlock CenterDetail3;
-		internal ListBox CenterList;
-		internal Border RightBorder;
-		internal TextBlock RightTitle;
-		internal TextBlock RightStatus;
-		internal TextBlock RightCount;
-		internal TextBlock RightDetail1;
-		internal TextBlock RightDetail2;
-		internal TextBlock RightDetail3;
-		internal ListBox RightList;
+		public MainWindow()
+		{
+			InitializeComponent();
+			SidebarToggle.Checked += (s, e) => ContentGrid.ColumnDefinitions[0].Width = new GridLength(sidebarWidths[1]);
+			SidebarToggle.Unchecked += (s, e) => ContentGrid.ColumnDefinitions[0].Width = new GridLength(sidebarWidths[0]);
+		}
+
+		void MoreButton_Click(object sender, RoutedEventArgs e)
+		{
+			MoreButton.ContextMenu.DataContext = DataContext;
+			MoreButton.ContextMenu.PlacementTarget = MoreButton;
+			MoreButton.ContextMenu.IsOpen = true;
+		}
+
+		/// <summary>
+		/// Scales the window content; without the toolbar only the part below it is scaled.
+		/// </summary>
+		public void ApplyZoom(double scale, bool withoutToolbar)
+		{
+			var transform = new System.Windows.Media.ScaleTransform(scale, scale);
+			RootPanel.LayoutTransform = withoutToolbar ? System.Windows.Media.Transform.Identity : transform;
+			ContentGrid.LayoutTransform = withoutToolbar ? transform : System.Windows.Media.Transform.Identity;
+		}
+
+		void ExitButton_Click(object sender, RoutedEventArgs e)
+		{
+			Close();
+		}
 
 		/// <summary>
 		/// The start page of the main view model.

@@ -18,6 +18,7 @@ namespace AccdbMerge
 			var app = new App();
 			var window = new MainWindow { DataContext = ViewModel.MainWindow.Instance };
 			ViewModel.MainWindow.Instance.View = window;
+			ViewModel.MainWindow.Instance.ApplyZoom();
 			app.Run(window);
 		}
 

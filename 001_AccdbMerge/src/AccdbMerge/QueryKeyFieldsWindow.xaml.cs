@@ -4,17 +4,28 @@ using System.Windows.Documents;
 
 namespace AccdbMerge
 {
-	public class QueryKeyFieldsWindow : Window
+	public partial class QueryKeyFieldsWindow : Window
 	{
 		/// <summary>
 		/// The view model behind this window.
 		/// </summary>
 		AccdbMerge.ViewModel.QueryKeyFieldsWindow viewModel;
 
-		internal StackPanel ButtonPanel;
-		internal TextBlock PromptText;
-		internal ListBox FieldList;
-		internal Hyperlink OkLink;
-		internal Hyperlink CancelLink;
+		public QueryKeyFieldsWindow(AccdbMerge.ViewModel.QueryKeyFieldsWindow viewModel)
+		{
+			this.viewModel = viewModel;
+			DataContext = viewModel;
+			InitializeComponent();
+		}
+
+		void OnOk(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
+
+		void OnCancel(object sender, RoutedEventArgs e)
+		{
+			DialogResult = false;
+		}
 	}
 }

@@ -8,7 +8,7 @@ using static GarmeZo.Updates.MssqlMerge;
 
 namespace AccdbMerge
 {
-	public class UnknownErrorWindow : Window, IDialogWindow
+	public partial class UnknownErrorWindow : Window, IDialogWindow
 	{
 		/// <summary>
 		/// Fixed when the window is built.
@@ -17,14 +17,47 @@ namespace AccdbMerge
 		readonly string message;
 		readonly string details;
 
-		internal TextBlock MessageText;
-		internal TextBlock DetailsText;
-		internal Hyperlink CopyLink;
-		internal Hyperlink CloseLink;
-		internal TextBox DetailsBox;
-		internal TextBlock HintText;
-		internal Hyperlink ReportLink;
-		internal Hyperlink RetryLink;
-		internal Hyperlink IgnoreLink;
+		/// <summary>
+		/// What the user chose: go on (Ignore), start the program again (Retry) or end it (Close).
+		/// </summary>
+		public enum Choice
+		{
+			Close,
+			Ignore,
+			Retry,
+		}
+
+		public Choice Chosen { get; private set; } = Choice.Close;
+
+		public UnknownErrorWindow(string title, string message, string details)
+		{
+			this.title = title;
+			this.message = message;
+			this.details = details;
+			InitializeComponent();
+			Title = title;
+			MessageText.Text = message;
+			DetailsBox.Text = details;
+			HintText.Text = "The error was written to the log " + global::GarmeZo.Common.Log.FileName;
+			CopyLink.Click += (s, e) => Clipboard.SetText(this.title + System.Environment.NewLine + this.message + System.Environment.NewLine + this.details);
+			ReportLink.Click += (s, e) => System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(global::GarmeZo.Common.Log.FileName) { UseShellExecute = true });
+			CloseLink.Click += (s, e) => Choose(Choice.Close);
+			IgnoreLink.Click += (s, e) => Choose(Choice.Ignore);
+			RetryLink.Click += (s, e) => Choose(Choice.Retry);
+		}
+
+		/// <summary>
+		/// The window for an error that nothing else handled: the message on top, the full text below.
+		/// </summary>
+		public UnknownErrorWindow(System.Exception exc)
+			: this("Unexpected error - " + App.ApplicationName, exc.Message, exc.ToString())
+		{
+		}
+
+		void Choose(Choice choice)
+		{
+			Chosen = choice;
+			Close();
+		}
 	}
 }

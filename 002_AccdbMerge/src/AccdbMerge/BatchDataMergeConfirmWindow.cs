@@ -3,10 +3,11 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Interop;
 
 namespace AccdbMerge
 {
-    public class BatchDataMergeConfirmWindow : Window
+    public partial class BatchDataMergeConfirmWindow : Window
     {
         /// <summary>
         /// GWL_STYLE with WS_SYSMENU cleared removes the title-bar menu and close button.
@@ -15,12 +16,6 @@ namespace AccdbMerge
         private const int WS_SYSMENU = 0x80000;
 
         private readonly ViewModel.BatchDataMergeConfirm viewModel;
-
-        internal StackPanel root;
-        internal AccdbMerge.GarmeZo.View.PathBlock pathBlock;
-        internal CheckBox confirmCheckBox;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
 
         /// <summary>
         /// These 32-bit entry points act only on the low half of the style value, which holds the
@@ -36,5 +31,31 @@ namespace AccdbMerge
         /// Choice made in the dialog; read it after the window closes.
         /// </summary>
         public ViewModel.BatchDataMergeConfirm.Result Result { get; private set; }
+
+        public BatchDataMergeConfirmWindow(ViewModel.BatchDataMergeConfirm viewModel)
+        {
+            this.viewModel = viewModel;
+            DataContext = viewModel;
+            Result = ViewModel.BatchDataMergeConfirm.Result.Default;
+            InitializeComponent();
+            SourceInitialized += (sender, e) =>
+            {
+                // No system menu: the dialog closes through its own links only.
+                var handle = new WindowInteropHelper(this).Handle;
+                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+            };
+        }
+
+        void OnOk(object sender, RoutedEventArgs e)
+        {
+            Result = viewModel.GetResult();
+            DialogResult = true;
+        }
+
+        void OnCancel(object sender, RoutedEventArgs e)
+        {
+            Result = ViewModel.BatchDataMergeConfirm.Result.Default;
+            DialogResult = false;
+        }
     }
 }

@@ -3,10 +3,11 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Interop;
 
 namespace AccdbMerge
 {
-    public class BatchObjectScriptErrorWindow : Window
+    public partial class BatchObjectScriptErrorWindow : Window
     {
         /// <summary>
         /// Index and bit used to remove the system menu from the window style.
@@ -15,12 +16,6 @@ namespace AccdbMerge
         private const int WS_SYSMENU = 0x80000;
 
         private readonly ViewModel.BatchObjectScriptError viewModel;
-
-        internal StackPanel root;
-        internal TextBox messageBox;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
-        internal Hyperlink thirdLink;
 
         /// <summary>
         /// SetLastError lets a failed read be checked through Marshal.GetLastWin32Error.
@@ -35,5 +30,36 @@ namespace AccdbMerge
         /// Choice the user made; set only from inside this window.
         /// </summary>
         public ViewModel.BatchObjectScriptError.Result Result { get; private set; }
+
+        public BatchObjectScriptErrorWindow(ViewModel.BatchObjectScriptError viewModel)
+        {
+            this.viewModel = viewModel;
+            DataContext = viewModel;
+            Result = ViewModel.BatchObjectScriptError.Result.Default;
+            InitializeComponent();
+            SourceInitialized += (sender, e) =>
+            {
+                // No system menu: the dialog closes by proceeding or stopping.
+                var handle = new WindowInteropHelper(this).Handle;
+                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+            };
+        }
+
+        void OnProceed(object sender, RoutedEventArgs e)
+        {
+            Result = viewModel.GetResult(true);
+            DialogResult = true;
+        }
+
+        void OnStop(object sender, RoutedEventArgs e)
+        {
+            Result = viewModel.GetResult(false);
+            DialogResult = false;
+        }
+
+        void OnCopy(object sender, RoutedEventArgs e)
+        {
+            Clipboard.SetText(messageBox.Text ?? string.Empty);
+        }
     }
 }

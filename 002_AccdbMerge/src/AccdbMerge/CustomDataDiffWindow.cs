@@ -5,14 +5,9 @@ using System.Windows.Documents;
 
 namespace AccdbMerge
 {
-    public class CustomDataDiffWindow : Window
+    public partial class CustomDataDiffWindow : Window
     {
         internal ViewModel.CustomDataDiffWindow viewModel;
-
-        internal DockPanel root;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
-        internal DataGrid diffGrid;
 
         /// <summary>
         /// Field names offered to the grid; assigned only from within the window.
@@ -23,5 +18,36 @@ namespace AccdbMerge
         /// Field the user picked; may stay null when none is chosen.
         /// </summary>
         internal string SelectedField { get; private set; }
+
+        public CustomDataDiffWindow(ViewModel.CustomDataDiffWindow viewModel)
+        {
+            this.viewModel = viewModel;
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// OK: the view model takes the mapping (and saves it to the diff profile when asked).
+        /// </summary>
+        void OnOk(object sender, RoutedEventArgs e)
+        {
+            var selected = diffGrid.SelectedItem as ViewModel.CustomDataDiffItem;
+            SelectedField = selected?.LeftField?.Name;
+            viewModel.Accept();
+            DialogResult = true;
+        }
+
+        /// <summary>
+        /// Deletes the selected mapping row; the next row becomes selected.
+        /// </summary>
+        void OnDelete(object sender, RoutedEventArgs e)
+        {
+            diffGrid.SelectedIndex = viewModel.DeleteItem(diffGrid.SelectedItem);
+        }
+
+        void OnCancel(object sender, RoutedEventArgs e)
+        {
+            DialogResult = false;
+        }
     }
 }

@@ -3,10 +3,11 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Interop;
 
 namespace AccdbMerge
 {
-    public class DataExportConfirmWindow : Window
+    public partial class DataExportConfirmWindow : Window
     {
         /// <summary>
         /// Clearing WS_SYSMENU from the GWL_STYLE value hides the system menu and close button.
@@ -16,11 +17,6 @@ namespace AccdbMerge
 
         private readonly ViewModel.DataExportConfirm viewModel;
 
-        internal StackPanel root;
-        internal CheckBox exportOptionOne;
-        internal CheckBox exportOptionTwo;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
 
         /// <summary>
         /// Style read that reports its error code through SetLastError.
@@ -35,5 +31,29 @@ namespace AccdbMerge
         /// Outcome of the dialog, with the chosen export options.
         /// </summary>
         public ViewModel.DataExportConfirm.Result Result { get; private set; }
+
+        public DataExportConfirmWindow(ViewModel.DataExportConfirm viewModel)
+        {
+            this.viewModel = viewModel;
+            DataContext = viewModel;
+            InitializeComponent();
+            SourceInitialized += (s, e) =>
+            {
+                var handle = new WindowInteropHelper(this).Handle;
+                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+            };
+        }
+
+        void OnOk(object sender, RoutedEventArgs e)
+        {
+            Result = viewModel.Accept();
+            DialogResult = true;
+        }
+
+        void OnCancel(object sender, RoutedEventArgs e)
+        {
+            Result = new ViewModel.DataExportConfirm.Result { IsOk = false };
+            DialogResult = false;
+        }
     }
 }

@@ -3,10 +3,11 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Interop;
 
 namespace AccdbMerge
 {
-    public class DataMergeConfirmWindow : Window
+    public partial class DataMergeConfirmWindow : Window
     {
         /// <summary>
         /// Clearing this style bit hides the close button, so the dialog must be closed by its own
@@ -17,13 +18,6 @@ namespace AccdbMerge
 
         private readonly ViewModel.DataMergeConfirm viewModel;
 
-        internal StackPanel root;
-        internal CheckBox firstOptionCheckBox;
-        internal CheckBox secondOptionCheckBox;
-        internal CheckBox thirdOptionCheckBox;
-        internal CheckBox fourthOptionCheckBox;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
 
         /// <summary>
         /// GetWindowLong and SetWindowLong are used as a pair: read the style, clear the bit, write
@@ -39,5 +33,30 @@ namespace AccdbMerge
         /// Outcome of the dialog together with the four checkbox choices.
         /// </summary>
         public ViewModel.DataMergeConfirm.Result Result { get; private set; }
+
+        public DataMergeConfirmWindow(ViewModel.DataMergeConfirm viewModel)
+        {
+            this.viewModel = viewModel;
+            Result = ViewModel.DataMergeConfirm.Result.Default;
+            DataContext = viewModel;
+            InitializeComponent();
+            SourceInitialized += (s, e) =>
+            {
+                var handle = new WindowInteropHelper(this).Handle;
+                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+            };
+        }
+
+        void OnOk(object sender, RoutedEventArgs e)
+        {
+            Result = viewModel.Accept();
+            DialogResult = true;
+        }
+
+        void OnCancel(object sender, RoutedEventArgs e)
+        {
+            Result = ViewModel.DataMergeConfirm.Result.Default;
+            DialogResult = false;
+        }
     }
 }

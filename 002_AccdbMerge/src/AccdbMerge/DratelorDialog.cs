@@ -6,7 +6,7 @@ using System.Windows.Documents;
 
 namespace AccdbMerge
 {
-    public class DratelorDialog : Window
+    public partial class DratelorDialog : Window
     {
         /// <summary>
         /// Style index and bit used to drop the system menu.
@@ -15,11 +15,6 @@ namespace AccdbMerge
         private const int WS_SYSMENU = 0x80000;
 
         private readonly ViewModel.DratelorDialog viewModel;
-
-        internal StackPanel root;
-        internal TextBox textBox;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
 
         [DllImport("user32.dll", EntryPoint = "GetWindowLong", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
@@ -39,9 +34,27 @@ namespace AccdbMerge
 
         public DratelorDialog(ViewModel.DratelorDialog viewModel)
         {
+            InitializeComponent();
             this.viewModel = viewModel;
             DataContext = viewModel;
             Title = viewModel.Caption;
+            firstLink.Click += (s, e) =>
+            {
+                Result = true;
+                TextValue = textBox.Text;
+                DialogResult = true;
+            };
+            secondLink.Click += (s, e) =>
+            {
+                Result = false;
+                DialogResult = false;
+            };
+            // The dialog is answered only by its links, so the system menu (and its close box) goes.
+            SourceInitialized += (s, e) =>
+            {
+                var handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+            };
         }
     }
 }

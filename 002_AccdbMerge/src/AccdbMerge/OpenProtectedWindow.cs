@@ -4,51 +4,30 @@ using System.Windows.Documents;
 
 namespace AccdbMerge
 {
-    public class OpenProtectedWindow : Window
+    public partial class OpenProtectedWindow : Window
     {
         /// <summary>
         /// Saved pair of recent connections whose left and right settings fill this window.
         /// </summary>
         private Common.Settings.RecentPair recentPair;
 
-        internal StackPanel root;
-        internal CheckBox optionCheckBox;
-        internal Grid settingsGrid;
-        internal CheckBox firstOptionCheckBox;
-        internal CheckBox secondOptionCheckBox;
-        internal CheckBox thirdOptionCheckBox;
-        internal ComboBox leftTypeComboBox;
-        internal ComboBox rightTypeComboBox;
         /// <summary>
-        /// Each side has its own pair of radio buttons, so the left and right choices are
-        /// independent.
+        /// The dialog for the view model: the radio buttons set each side's authentication, and
+        /// the view model's close request ends the dialog with its result.
         /// </summary>
-        internal RadioButton leftFirstRadio;
-        internal RadioButton leftSecondRadio;
-        internal RadioButton rightFirstRadio;
-        internal RadioButton rightSecondRadio;
-        internal TextBox leftUserBox;
-        internal TextBox rightUserBox;
-        /// <summary>
-        /// Password boxes whose text can be shown; left and right are kept separate.
-        /// </summary>
-        internal View.PasswordVisibleBox leftPasswordBox;
-        internal View.PasswordVisibleBox rightPasswordBox;
-        internal ComboBox leftListComboBox;
-        internal ComboBox rightListComboBox;
-        internal Hyperlink leftLink;
-        internal TextBlock leftText;
-        internal Hyperlink rightLink;
-        internal TextBlock rightText;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
-        internal Grid extraGrid;
-        internal CheckBox extraCheckBox;
-        internal Hyperlink thirdLink;
-        internal Hyperlink fourthLink;
-        internal Hyperlink fifthLink;
-        internal Hyperlink sixthLink;
-        internal Hyperlink seventhLink;
-        internal Hyperlink eighthLink;
+        public OpenProtectedWindow(ViewModel.OpenProtectedWindow viewModel)
+        {
+            DataContext = viewModel;
+            InitializeComponent();
+            leftFirstRadio.IsChecked = viewModel.AuthenticationLeft == MssqlMerge.Data.Authentication.Windows;
+            leftSecondRadio.IsChecked = viewModel.AuthenticationLeft == MssqlMerge.Data.Authentication.SqlServer;
+            rightFirstRadio.IsChecked = viewModel.AuthenticationRight == MssqlMerge.Data.Authentication.Windows;
+            rightSecondRadio.IsChecked = viewModel.AuthenticationRight == MssqlMerge.Data.Authentication.SqlServer;
+            leftFirstRadio.Checked += (s, e) => viewModel.AuthenticationLeft = MssqlMerge.Data.Authentication.Windows;
+            leftSecondRadio.Checked += (s, e) => viewModel.AuthenticationLeft = MssqlMerge.Data.Authentication.SqlServer;
+            rightFirstRadio.Checked += (s, e) => viewModel.AuthenticationRight = MssqlMerge.Data.Authentication.Windows;
+            rightSecondRadio.Checked += (s, e) => viewModel.AuthenticationRight = MssqlMerge.Data.Authentication.SqlServer;
+            viewModel.CloseRequested += ok => DialogResult = ok;
+        }
     }
 }

@@ -3,10 +3,11 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Interop;
 
 namespace AccdbMerge
 {
-    public class ProjectReloadConfirmWindow : Window
+    public partial class ProjectReloadConfirmWindow : Window
     {
         /// <summary>
         /// With the system menu removed, the window closes only through its own choices.
@@ -15,12 +16,6 @@ namespace AccdbMerge
         private const int WS_SYSMENU = 0x80000;
 
         private readonly ViewModel.ProjectReloadConfirm viewModel;
-
-        internal StackPanel root;
-        internal RadioButton firstRadio;
-        internal RadioButton secondRadio;
-        internal Hyperlink firstLink;
-        internal Hyperlink secondLink;
 
         /// <summary>
         /// Reads the window style so the system-menu bit can be cleared before it is written back.
@@ -35,5 +30,38 @@ namespace AccdbMerge
         /// Which of the two reload options was chosen.
         /// </summary>
         public ViewModel.ProjectReloadConfirm.Result Result { get; private set; }
+
+        /// <summary>
+        /// The first choice reloads the open tabs, the second leaves them closed; the one the
+        /// view model holds starts checked.
+        /// </summary>
+        public ProjectReloadConfirmWindow(ViewModel.ProjectReloadConfirm viewModel)
+        {
+            this.viewModel = viewModel;
+            DataContext = viewModel;
+            Result = ViewModel.ProjectReloadConfirm.Result.Default;
+            InitializeComponent();
+            firstRadio.IsChecked = viewModel.Option != global::GarmeZo.Common.SettingOptions.ProjectReloadOption.LeaveClosed;
+            secondRadio.IsChecked = !firstRadio.IsChecked;
+            firstRadio.Checked += (s, e) => viewModel.Option = global::GarmeZo.Common.SettingOptions.ProjectReloadOption.Reload;
+            secondRadio.Checked += (s, e) => viewModel.Option = global::GarmeZo.Common.SettingOptions.ProjectReloadOption.LeaveClosed;
+            SourceInitialized += (sender, e) =>
+            {
+                var handle = new WindowInteropHelper(this).Handle;
+                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
+            };
+        }
+
+        void OnOk(object sender, RoutedEventArgs e)
+        {
+            Result = viewModel.GetResult();
+            DialogResult = true;
+        }
+
+        void OnCancel(object sender, RoutedEventArgs e)
+        {
+            Result = ViewModel.ProjectReloadConfirm.Result.Default;
+            DialogResult = false;
+        }
     }
 }

@@ -4,13 +4,24 @@ using System.Windows.Documents;
 
 namespace AccdbMerge.View
 {
-	public class BatchDataDiffView : UserControl
+	public partial class BatchDataDiffView : UserControl
 	{
-		internal Grid RootGrid;
-		internal Button RunButton;
-		internal TextBlock StatusText;
-		internal Hyperlink SelectLink;
-		internal TextBlock CountText;
-		internal DataGrid ResultGrid;
+		public BatchDataDiffView()
+		{
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Checks every shown row, or clears them all when all are checked.
+		/// </summary>
+		void OnSelectAll(object sender, RoutedEventArgs e)
+		{
+			var rows = ResultGrid.ItemsSource as System.Collections.Generic.IEnumerable<ViewModel.BatchDataDiffTable>;
+			if (rows == null)
+				return;
+			var all = System.Linq.Enumerable.All(rows, r => r.Checked);
+			foreach (var row in rows)
+				row.Checked = !all;
+		}
 	}
 }

@@ -6,11 +6,11 @@ using GarmeZo.Updates;
 
 namespace AccdbMerge.View
 {
-	public class DiffProfileView : UserControl
+	public partial class DiffProfileView : UserControl
 	{
-		internal DataGrid MappingGrid;
-		internal DataGrid QueryGrid;
-		internal DataGrid SliceGrid;
-		internal DataGrid ExtensionGrid;
+		public DiffProfileView()
+		{
+			InitializeComponent();
+		}
 	}
 }

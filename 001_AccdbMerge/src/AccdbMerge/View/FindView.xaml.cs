@@ -33,8 +33,11 @@ namespace AccdbMerge.View
 		}
 	}
 
-	public class FindView : UserControl
+	public partial class FindView : UserControl
 	{
-		internal TextBox SearchBox;
+		public FindView()
+		{
+			InitializeComponent();
+		}
 	}
 }

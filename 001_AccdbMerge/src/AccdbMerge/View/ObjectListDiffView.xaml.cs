@@ -1,33 +1,94 @@
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace AccdbMerge.View
 {
-	public class ObjectListDiffView : UserControl
+	public partial class ObjectListDiffView : UserControl
 	{
 		/// <summary>
 		/// The grid that currently has the user's focus.
 		/// </summary>
 		DataGrid currentGrid;
 
-		internal Grid RootGrid;
-		internal TextBlock LeftTitle;
-		internal TextBlock LeftCount;
-		internal TextBlock RightTitle;
-		internal TextBlock RightCount;
-		internal TextBlock StatusText;
-		internal TextBlock SummaryText;
-		internal DataGrid ListGrid;
-		internal QuickFilter Filter;
-		internal ToolBar Toolbar;
-		internal TextBlock FooterLeft;
-		internal TextBlock FooterCenter;
-		internal TextBlock FooterRight;
-		internal TextBlock FooterDetail;
-		internal TextBlock FooterHint;
-		internal TextBlock FooterNote;
-		internal DataGrid DiffGrid;
-		internal DataGrid ChildGrid;
-		internal DataGrid ChildGridTwo;
+		/// <summary>
+		/// Set while the grid's selection follows the tab, so that it is not handed back.
+		/// </summary>
+		bool isSyncingSelection;
+
+		public ObjectListDiffView()
+		{
+			InitializeComponent();
+			ListGrid.GotFocus += (sender, e) => currentGrid = ListGrid;
+			DiffGrid.GotFocus += (sender, e) => currentGrid = DiffGrid;
+			DataContextChanged += OnDataContextChanged;
+		}
+
+		ViewModel.ObjectListDiffTab Tab => DataContext as ViewModel.ObjectListDiffTab;
+
+		void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+		{
+			if (e.OldValue is INotifyPropertyChanged oldTab)
+				oldTab.PropertyChanged -= OnTabPropertyChanged;
+			if (e.NewValue is INotifyPropertyChanged newTab)
+				newTab.PropertyChanged += OnTabPropertyChanged;
+			ShowSelection();
+		}
+
+		/// <summary>
+		/// A selection made by the tab (select all/none/invert, navigation) shows in the grid.
+		/// </summary>
+		void OnTabPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == nameof(ViewModel.ObjectListDiffTab.TblDataRow) && !isSyncingSelection)
+				Dispatcher.BeginInvoke(new System.Action(ShowSelection));
+		}
+
+		void ShowSelection()
+		{
+			var tab = Tab;
+			if (tab?.TblDataRow == null || isSyncingSelection)
+				return;
+			var names = tab.TblDataRow.Rows.Cast<DataRow>().Select(r => r["Name"] as string).ToList();
+			isSyncingSelection = true;
+			try
+			{
+				ListGrid.SelectedItems.Clear();
+				foreach (var item in ListGrid.Items.OfType<DataRowView>().Where(v => names.Contains(v.Row["Name"] as string)))
+					ListGrid.SelectedItems.Add(item);
+				var first = ListGrid.SelectedItems.OfType<object>().FirstOrDefault();
+				if (first != null)
+					ListGrid.ScrollIntoView(first);
+			}
+			finally
+			{
+				isSyncingSelection = false;
+			}
+		}
+
+		/// <summary>
+		/// The rows the user selects become the tab's selected rows.
+		/// </summary>
+		void ListGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			var tab = Tab;
+			if (tab?.TblData == null || isSyncingSelection)
+				return;
+			isSyncingSelection = true;
+			try
+			{
+				var selection = tab.TblData.Clone();
+				foreach (var view in ListGrid.SelectedItems.OfType<DataRowView>())
+					selection.ImportRow(view.Row);
+				tab.TblDataRow = selection;
+				tab.CmdSelectRow.Execute(null);
+			}
+			finally
+			{
+				isSyncingSelection = false;
+			}
+		}
 	}
 }

@@ -8,35 +8,52 @@ using AccdbMerge.Common;
 using GarmeZo.Data;
 using GarmeZo.View;
 using GarmeZo.Updates;
+using System.Windows.Controls.Primitives;
 
 namespace AccdbMerge.View
 {
-	public class QueryDiffView : UserControl
+	public partial class QueryDiffView : UserControl
 	{
 		/// <summary>
 		/// The grid that currently has the user's focus.
 		/// </summary>
 		DataGrid currentGrid;
 
-		internal Grid RootGrid;
-		internal BindableAvalonEditor LeftEditor;
-		internal BindableAvalonEditor RightEditor;
-		internal TextBlock LeftTitle;
-		internal TextBlock LeftStatus;
-		internal TextBlock RightTitle;
-		internal TextBlock RightStatus;
-		internal TextBlock StatusText;
-		internal TextBlock HintText;
-		internal DataGrid ResultGrid;
-		internal ToolBar Toolbar;
-		internal TextBlock FooterLeft;
-		internal TextBlock FooterCenter;
-		internal TextBlock FooterRight;
-		internal TextBlock FooterDetail;
-		internal TextBlock FooterHint;
-		internal TextBlock FooterNote;
-		internal DataGrid DetailGridA;
-		internal DataGrid DetailGridB;
-		internal DataGrid DetailGridC;
+		public QueryDiffView()
+		{
+			InitializeComponent();
+			DataContextChanged += (sender, e) => ShowQueryTexts();
+			// The editors' own text goes to the tab as the user types.
+			LeftEditor.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, e) => { if (Tab != null) Tab.LeftQueryText = ((ICSharpCode.AvalonEdit.TextEditor)LeftEditor).Text; }));
+			RightEditor.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, e) => { if (Tab != null) Tab.RightQueryText = ((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text; }));
+			ResultGrid.GotFocus += (sender, e) => currentGrid = ResultGrid;
+			DetailGridA.GotFocus += (sender, e) => currentGrid = DetailGridA;
+		}
+
+		ViewModel.QueryDiffTab Tab => DataContext as ViewModel.QueryDiffTab;
+
+		/// <summary>
+		/// A tab shown here puts its query texts in the editors.
+		/// </summary>
+		void ShowQueryTexts()
+		{
+			var tab = Tab;
+			if (tab == null)
+				return;
+			var left = tab.LeftQueryText;
+			var right = tab.RightQueryText;
+			((ICSharpCode.AvalonEdit.TextEditor)LeftEditor).Text = left;
+			((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text = right;
+		}
+
+		/// <summary>
+		/// The selected row of the result is shown field by field.
+		/// </summary>
+		void OnResultSelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			var tab = Tab;
+			if (tab != null && tab.CmdSelectRow != null && ResultGrid.SelectedIndex >= 0)
+				tab.CmdSelectRow.Execute(ResultGrid.SelectedIndex);
+		}
 	}
 }

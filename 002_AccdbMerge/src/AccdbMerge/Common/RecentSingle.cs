@@ -52,7 +52,7 @@ namespace AccdbMerge.Common
         
         
 
-        public bool HasConnString { get; }
+        public bool HasConnString => !string.IsNullOrEmpty(this.ConnString);
 
         public bool HasSavedSettingsFile { get; }
 
@@ -63,7 +63,10 @@ namespace AccdbMerge.Common
         
         public ICommand CmdOpenRecent { get; }
 
-        public bool RequiresPassword { get; }
+        /// <summary>
+        /// A SQL Server login whose password was not saved needs it typed again.
+        /// </summary>
+        public bool RequiresPassword => this.Sa && string.IsNullOrEmpty(this.Password) && !this.HasConnString;
 
         [DataMember(EmitDefaultValue = false)]
         public DataSourceType Type { get; set; }

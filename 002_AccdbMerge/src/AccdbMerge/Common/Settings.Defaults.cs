@@ -24,11 +24,18 @@ namespace AccdbMerge.Common
         };
 
         /// <summary>
+        /// Whether the custom data diff is offered (ProgramSettings.DataDiffPluginSet).
+        /// </summary>
+        [System.Runtime.Serialization.DataMember(Name = "DataDiffPluginSet")]
+        public bool DataDiffPluginSet { get; set; }
+
+        /// <summary>
         /// First-start defaults: every section is present.
         /// </summary>
         public Settings()
         {
             this.Version = 1;
+            this.DataDiffPluginSet = true;
             this.License = new LicenseSettings { Version = LicenseSettings.LicenseFormatVersion };
             this.DataDiff = new DataDiffSettings
             {
@@ -100,6 +107,29 @@ namespace AccdbMerge.Common
                 ReportsOpen = true,
                 ReportsFormat = ReportFormatOption.Xlsx,
             };
+        }
+
+        /// <summary>
+        /// Reading does not run the constructor: a file without DataDiffPluginSet keeps it on.
+        /// </summary>
+        [System.Runtime.Serialization.OnDeserializing]
+        private void OnDeserializing(System.Runtime.Serialization.StreamingContext context)
+        {
+            this.DataDiffPluginSet = true;
+        }
+
+        /// <summary>
+        /// The file holds an object type by its name (TypeString); after reading, Type is set
+        /// from it again. A name that is no object type leaves Type as read.
+        /// </summary>
+        [System.Runtime.Serialization.OnDeserialized]
+        private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            foreach (var item in this.FileOpen?.ObjectTypes ?? new List<FileOpenItem>())
+            {
+                if (System.Enum.TryParse(item.TypeString, out ProjectItemType type))
+                    item.Type = type;
+            }
         }
     }
 }

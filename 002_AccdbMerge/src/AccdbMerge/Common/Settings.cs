@@ -723,6 +723,8 @@ namespace AccdbMerge.Common
                                 // inline, probably so the list bound to the command is not changed
                                 // while the command is running.
                                 Application.Current.Dispatcher.BeginInvoke((Action<RecentPair>)DeleteRecent, this);
+                                // The start page stops showing the pair too.
+                                Application.Current.Dispatcher.BeginInvoke((Action)(() => AccdbMerge.ViewModel.MainWindow.Instance.Tabs.OfType<ProjectTab>().FirstOrDefault()?.RecentPairs?.Remove(this)));
                             });
                     }
 

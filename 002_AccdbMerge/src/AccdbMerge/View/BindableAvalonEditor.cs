@@ -12,12 +12,49 @@ namespace AccdbMerge.View
         /// </summary>
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(BindableAvalonEditor),
-                new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+                new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnTextPropertyChanged));
+
+        /// <summary>
+        /// Set while the editor's own text is handed to the bound property, so it is not written
+        /// back into the editor.
+        /// </summary>
+        bool isUpdatingFromEditor;
+
+        public BindableAvalonEditor()
+        {
+            // What the user types goes to the bound property.
+            base.TextChanged += (sender, e) =>
+            {
+                if (base.Text == (string)GetValue(TextProperty))
+                    return;
+                isUpdatingFromEditor = true;
+                try
+                {
+                    SetCurrentValue(TextProperty, base.Text);
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Text"));
+                }
+                finally
+                {
+                    isUpdatingFromEditor = false;
+                }
+            };
+        }
+
+        /// <summary>
+        /// A bound text is shown in the editor.
+        /// </summary>
+        static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var editor = (BindableAvalonEditor)d;
+            if (!editor.isUpdatingFromEditor && ((TextEditor)editor).Text != (string)e.NewValue)
+                ((TextEditor)editor).Text = (string)e.NewValue;
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Hides TextEditor.Text; only this property raises change notifications.
+        /// Hides TextEditor.Text; only this property raises change notifications. It holds the
+        /// editor's text: setting it shows the text, and the user's edits come back through it.
         /// </summary>
         public new string Text
         {

@@ -19,11 +19,46 @@ namespace AccdbMerge.View
         /// The PasswordBox and the plain TextBox both show the same password; IsPasswordVisible
         /// selects which one is in use.
         /// </summary>
-        internal PasswordBox passwordInput;
-        internal TextBox plainTextInput;
+        public string Password { get => (string)GetValue(PasswordProperty); set => SetValue(PasswordProperty, value); }
 
-        public string Password { get; set; }
+        public bool IsPasswordVisible { get => (bool)GetValue(IsPasswordVisibleProperty); set => SetValue(IsPasswordVisibleProperty, value); }
 
-        public bool IsPasswordVisible { get; set; }
+        /// <summary>
+        /// Whatever is typed in either box becomes Password; the box in use follows
+        /// IsPasswordVisible.
+        /// </summary>
+        public PasswordVisibleBox()
+        {
+            InitializeComponent();
+            passwordInput.PasswordChanged += (s, e) => Password = passwordInput.Password;
+            plainTextInput.TextChanged += (s, e) => Password = plainTextInput.Text;
+            ShowInput();
+        }
+
+        /// <summary>
+        /// Keeps both boxes on the password (a bound value included) and shows the one in use.
+        /// </summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (passwordInput == null)
+                return;
+            if (e.Property == PasswordProperty)
+            {
+                var password = (string)e.NewValue ?? string.Empty;
+                if (passwordInput.Password != password)
+                    passwordInput.Password = password;
+                if (plainTextInput.Text != password)
+                    plainTextInput.Text = password;
+            }
+            else if (e.Property == IsPasswordVisibleProperty)
+                ShowInput();
+        }
+
+        void ShowInput()
+        {
+            passwordInput.Visibility = IsPasswordVisible ? Visibility.Collapsed : Visibility.Visible;
+            plainTextInput.Visibility = IsPasswordVisible ? Visibility.Visible : Visibility.Collapsed;
+        }
     }
 }

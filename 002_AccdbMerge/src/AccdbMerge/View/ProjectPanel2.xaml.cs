@@ -20,14 +20,25 @@ namespace AccdbMerge.View
         /// </summary>
         public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(System.Windows.RoutedEventHandler), typeof(ProjectPanel2));
 
-        internal TextBlock headerText;
-        internal PathBlock pathDisplay;
-        internal TextBlock countLabel;
-        internal DataGrid itemGrid;
-        /// <summary>
-        /// Template column that holds the per-row selection control.
-        /// </summary>
-        internal DataGridTemplateColumn selectionColumn;
+        public ProjectPanel2()
+        {
+            InitializeComponent();
+            DataContextChanged += (s, e) =>
+            {
+                if (e.OldValue is ProjectPanel oldPanel)
+                    oldPanel.PropertyChanged -= OnPanelChanged;
+                if (e.NewValue is ProjectPanel newPanel)
+                    newPanel.PropertyChanged += OnPanelChanged;
+                ShowPanel();
+            };
+            itemGrid.SelectionChanged += (s, e) =>
+            {
+                e.Handled = true;
+                var args = new RoutedEventArgs(SelectionChangedEvent, this);
+                RaiseEvent(args);
+                SelectionChanged?.Invoke(this, args);
+            };
+        }
 
         /// <summary>
         /// Internal, so only code in this assembly reads or sets the item count.
@@ -35,5 +46,24 @@ namespace AccdbMerge.View
         internal int ItemCount { get; set; }
 
         public event System.Windows.RoutedEventHandler SelectionChanged;
+
+        void OnPanelChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            ShowPanel();
+        }
+
+        /// <summary>
+        /// The side, the opened database (PathBlock shows only what is assigned to Path) and the
+        /// number of object categories.
+        /// </summary>
+        void ShowPanel()
+        {
+            var panel = DataContext as ProjectPanel;
+            headerText.Text = panel == null ? null : panel.IsRight ? "Right" : "Left";
+            pathDisplay.Path = panel?.FileName;
+            ItemCount = panel?.Counts?.Count ?? 0;
+            countLabel.Text = ItemCount == 0 ? null : ItemCount + " object categories";
+            itemGrid.ItemsSource = panel?.Counts;
+        }
     }
 }

@@ -14,20 +14,12 @@ namespace AccdbMerge.View
         /// </summary>
         private DataGrid focusedGrid;
 
-        internal GridSplitter splitter;
-        internal ToolBar toolBar;
-        internal ToggleButton showAllToggle;
-        internal ToggleButton showSelectedToggle;
-        internal ToggleButton expandToggle;
-        internal ToggleButton collapseToggle;
-        /// <summary>
-        /// Left and right panels show the two databases being compared side by side.
-        /// </summary>
-        internal ProjectPanel2 leftPanel;
-        internal ProjectPanel2 rightPanel;
-        internal ListBox logList;
-        internal DataGrid detailGrid;
-
         internal DataGrid MainGrid { get; set; }
+
+        public ProjectTab()
+        {
+            InitializeComponent();
+            MainGrid = detailGrid;
+        }
     }
 }

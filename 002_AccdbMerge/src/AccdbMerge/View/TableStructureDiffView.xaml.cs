@@ -1,8 +1,12 @@
 namespace AccdbMerge.View
 {
     using AccdbMerge.ViewModel;
+    using MssqlMerge.Data;
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Data;
+    using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -33,25 +37,196 @@ namespace AccdbMerge.View
         private DataGrid[][] gridPairs;
         private static readonly Type ownerType;
 
-        internal DataGrid structureGridLeft;
-        internal DataGrid structureGridRight;
-        internal DataGrid columnGridLeft;
-        internal DataGrid columnGridRight;
-        internal DataGrid indexGridLeft;
-        internal DataGrid indexGridRight;
-        internal ContentControl contentHost;
-        internal ScrollViewer contentScroller;
-        internal DataGrid detailGrid;
-        internal ToolBar toolBar;
-        internal DataGrid triggerGridLeft;
-        internal DataGrid triggerGridRight;
-        internal DataGrid keyGridLeft;
-        internal DataGrid keyGridRight;
-        internal DataGrid foreignKeyGridLeft;
-        internal DataGrid foreignKeyGridRight;
-        internal DataGrid constraintGridLeft;
-        internal DataGrid constraintGridRight;
-        internal DataGrid summaryGrid;
+        /// <summary>
+        /// Guards the selection copied to a grid's partner from copying back.
+        /// </summary>
+        private bool syncingSelection;
+
+        /// <summary>
+        /// The grids come from the XAML; each pair shows one list (or, for the constraints, one
+        /// kind of constraint) with the left side's definition in the left grid and the right
+        /// side's in the right one.
+        /// </summary>
+        public TableStructureDiffView()
+        {
+            InitializeComponent();
+            gridPairs = new[]
+            {
+                new[] { columnGridLeft, columnGridRight },
+                new[] { keyGridLeft, keyGridRight },
+                new[] { constraintGridLeft, constraintGridRight },
+                new[] { foreignKeyGridLeft, foreignKeyGridRight },
+                new[] { indexGridLeft, indexGridRight },
+                new[] { triggerGridLeft, triggerGridRight },
+                new[] { structureGridLeft, structureGridRight },
+            };
+            gridListTypes = new Dictionary<DataGrid, TableStructureDiffTab.ListType>
+            {
+                [columnGridLeft] = TableStructureDiffTab.ListType.Columns,
+                [columnGridRight] = TableStructureDiffTab.ListType.Columns,
+                [keyGridLeft] = TableStructureDiffTab.ListType.Constraints,
+                [keyGridRight] = TableStructureDiffTab.ListType.Constraints,
+                [constraintGridLeft] = TableStructureDiffTab.ListType.Constraints,
+                [constraintGridRight] = TableStructureDiffTab.ListType.Constraints,
+                [foreignKeyGridLeft] = TableStructureDiffTab.ListType.Constraints,
+                [foreignKeyGridRight] = TableStructureDiffTab.ListType.Constraints,
+                [indexGridLeft] = TableStructureDiffTab.ListType.Indexes,
+                [indexGridRight] = TableStructureDiffTab.ListType.Indexes,
+                [triggerGridLeft] = TableStructureDiffTab.ListType.Triggers,
+                [triggerGridRight] = TableStructureDiffTab.ListType.Triggers,
+                [structureGridLeft] = TableStructureDiffTab.ListType.ChangeTracking,
+                [structureGridRight] = TableStructureDiffTab.ListType.ChangeTracking,
+            };
+            listTypeElements = gridListTypes.GroupBy(x => x.Value).ToDictionary(x => x.Key, x => x.Select(g => (UIElement)g.Key).ToArray());
+            foreach (var grid in gridListTypes.Keys)
+                grid.SelectionChanged += OnGridSelectionChanged;
+            DataContextChanged += OnDataContextChanged;
+        }
+
+        private TableStructureDiffTab Tab => DataContext as TableStructureDiffTab;
+
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is TableStructureDiffTab old)
+                old.PropertyChanged -= OnTabPropertyChanged;
+            var tab = e.NewValue as TableStructureDiffTab;
+            if (tab == null)
+                return;
+            tab.JoinView(SelectTable, SelectField, UpdateTableCaption);
+            tab.PropertyChanged += OnTabPropertyChanged;
+            ShowLists();
+            contentHost.Content = tab.TextDiff;
+        }
+
+        /// <summary>
+        /// The lists are rebuilt when the column order changes.
+        /// </summary>
+        private void OnTabPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(TableStructureDiffTab.FieldData) || e.PropertyName == nameof(TableStructureDiffTab.ConstraintsData)
+                || e.PropertyName == nameof(TableStructureDiffTab.IndexData) || e.PropertyName == nameof(TableStructureDiffTab.TriggersData)
+                || e.PropertyName == nameof(TableStructureDiffTab.ChangeTrackingData))
+                ShowLists();
+        }
+
+        private void ShowLists()
+        {
+            var tab = Tab;
+            if (tab == null)
+                return;
+            Show(columnGridLeft, tab.FieldData?.DefaultView);
+            Show(keyGridLeft, KindView(tab.ConstraintsData, TableStructureRows.KindPrimaryKey, TableStructureRows.KindUnique));
+            Show(constraintGridLeft, KindView(tab.ConstraintsData, TableStructureRows.KindCheck, TableStructureRows.KindDefault));
+            Show(foreignKeyGridLeft, KindView(tab.ConstraintsData, TableStructureRows.KindForeignKey));
+            Show(indexGridLeft, tab.IndexData?.DefaultView);
+            Show(triggerGridLeft, tab.TriggersData?.DefaultView);
+            Show(structureGridLeft, tab.ChangeTrackingData?.DefaultView);
+            summaryGrid.ItemsSource = TableStructureRows.Summary(new[] { tab.FieldData, tab.ConstraintsData, tab.IndexData, tab.TriggersData, tab.ChangeTrackingData }).DefaultView;
+        }
+
+        /// <summary>
+        /// Both grids of the pair show the same rows, so a row has one item in both.
+        /// </summary>
+        private void Show(DataGrid left, DataView rows)
+        {
+            foreach (var grid in gridPairs.First(x => x[0] == left))
+                grid.ItemsSource = rows;
+        }
+
+        private static DataView KindView(DataTable constraints, params string[] kinds)
+        {
+            if (constraints == null)
+                return null;
+            var filter = TableStructureRows.KindColumn + " IN (" + string.Join(", ", kinds.Select(x => "'" + x + "'")) + ")";
+            return new DataView(constraints, filter, null, DataViewRowState.CurrentRows);
+        }
+
+        /// <summary>
+        /// A selection in one grid is copied to its partner and handed to the tab as a table of
+        /// the selected rows; the tab's text diff of those rows is then shown.
+        /// </summary>
+        private void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var tab = Tab;
+            if (syncingSelection || tab == null)
+                return;
+            var grid = (DataGrid)sender;
+            activeGrid = grid;
+            var pair = gridPairs.First(x => x.Contains(grid));
+            var partner = pair[0] == grid ? pair[1] : pair[0];
+            var selected = grid.SelectedItems.OfType<DataRowView>().ToList();
+            syncingSelection = true;
+            try
+            {
+                partner.SelectedItems.Clear();
+                foreach (var item in selected)
+                    partner.SelectedItems.Add(item);
+            }
+            finally
+            {
+                syncingSelection = false;
+            }
+
+            DataTable rows = null;
+            if (selected.Count > 0)
+            {
+                rows = selected[0].Row.Table.Clone();
+                foreach (var item in selected)
+                    rows.ImportRow(item.Row);
+            }
+            switch (gridListTypes[grid])
+            {
+                case TableStructureDiffTab.ListType.Columns:
+                    tab.FieldDataRow = rows;
+                    break;
+                case TableStructureDiffTab.ListType.Constraints:
+                    tab.ConstraintsDataRow = rows;
+                    break;
+                case TableStructureDiffTab.ListType.Indexes:
+                    tab.IndexDataRow = rows;
+                    break;
+                case TableStructureDiffTab.ListType.Triggers:
+                    tab.TriggersDataRow = rows;
+                    break;
+                case TableStructureDiffTab.ListType.ChangeTracking:
+                    tab.ChangeTrackingDataRow = rows;
+                    break;
+            }
+            detailGrid.ItemsSource = rows?.DefaultView;
+            contentHost.Content = tab.TextDiff;
+        }
+
+        /// <summary>
+        /// Callback of the tab: brings the tab forward and focuses the grid last used.
+        /// </summary>
+        private bool SelectTable(bool makeCurrent, bool focusControl)
+        {
+            var tab = Tab;
+            if (tab == null)
+                return false;
+            if (makeCurrent)
+                AccdbMerge.ViewModel.MainWindow.Instance.OpenTab(tab);
+            if (focusControl)
+                (activeGrid ?? columnGridLeft).Focus();
+            return true;
+        }
+
+        /// <summary>
+        /// Callback of the tab before a list's selection is stored: the elements of that list
+        /// stay in view while it is expanded.
+        /// </summary>
+        private void SelectField(bool otherList, bool expanded)
+        {
+            if (!expanded || activeGrid == null)
+                return;
+            visibleElements = listTypeElements[gridListTypes[activeGrid]];
+            activeGrid.BringIntoView();
+        }
+
+        private void UpdateTableCaption()
+        {
+            Tab?.RefreshCaption();
+        }
 
         /// <summary>
         /// A place in one of the structure lists: which list it is, plus the row index inside it.

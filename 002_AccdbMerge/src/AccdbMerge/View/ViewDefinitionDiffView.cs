@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace AccdbMerge.View
 {
-    public class ViewDefinitionDiffView : UserControl
+    public partial class ViewDefinitionDiffView : UserControl
     {
         /// <summary>
         /// Remembered selection for each grid; null means nothing is selected.
@@ -27,23 +30,98 @@ namespace AccdbMerge.View
         private DataGrid[][] gridGroups;
         private static readonly Type ownerType;
 
-        internal Grid root;
-        internal DataGrid leftGrid;
-        internal DataGrid rightGrid;
-        internal DataGrid sourceGrid;
-        internal DataGrid targetGrid;
-        internal ContentControl contentHost;
-        internal ScrollViewer scrollHost;
-        internal DataGrid tableGrid;
-        internal ToolBar firstToolBar;
-        internal DataGrid triggerGrid;
-        internal DataGrid indexGrid;
-        internal DataGrid columnGrid;
-        internal DataGrid procedureGrid;
-        internal DataGrid relationGrid;
-        internal DataGrid viewGrid;
-        internal ToolBar secondToolBar;
-        internal DataGrid scriptGrid;
+        /// <summary>
+        /// The grids come from the XAML: the definition, index and trigger lists and the columns.
+        /// The tab's lists do not notify, so the view shows them again after each action.
+        /// </summary>
+        public ViewDefinitionDiffView()
+        {
+            InitializeComponent();
+            gridListTypes = new Dictionary<DataGrid, ViewModel.ViewDefinitionDiffTab.ListType>
+            {
+                [viewGrid] = ViewModel.ViewDefinitionDiffTab.ListType.ViewDefinition,
+                [indexGrid] = ViewModel.ViewDefinitionDiffTab.ListType.Indexes,
+                [triggerGrid] = ViewModel.ViewDefinitionDiffTab.ListType.Triggers,
+                [columnGrid] = ViewModel.ViewDefinitionDiffTab.ListType.Columns,
+            };
+            listElements = gridListTypes.ToDictionary(x => x.Value, x => new UIElement[] { x.Key });
+            gridGroups = new[] { new[] { viewGrid, indexGrid, triggerGrid } };
+            foreach (var grid in gridGroups[0])
+                grid.SelectionChanged += OnGridSelectionChanged;
+            DataContextChanged += (sender, e) => ShowLists();
+        }
+
+        private ViewModel.ViewDefinitionDiffTab Tab => DataContext as ViewModel.ViewDefinitionDiffTab;
+
+        /// <summary>
+        /// Shows the lists that are expanded, the preview and the toggles as the tab has them.
+        /// </summary>
+        private void ShowLists()
+        {
+            var tab = Tab;
+            if (tab == null)
+                return;
+            definitionToggle.IsChecked = tab.IsViewDefinitionExpanded;
+            indexesToggle.IsChecked = tab.IsIndexesExpanded;
+            triggersToggle.IsChecked = tab.IsTriggersExpanded;
+            columnsToggle.IsChecked = tab.IsColumnsExpanded;
+            columnOrderBox.SelectedItem = tab.ColumnOrder;
+            viewGrid.ItemsSource = tab.IsViewDefinitionExpanded ? tab.ViewDefinitionData?.DefaultView : null;
+            indexGrid.ItemsSource = tab.IndexData?.DefaultView;
+            triggerGrid.ItemsSource = tab.TriggersData?.DefaultView;
+            columnGrid.ItemsSource = tab.FieldDataRow?.DefaultView;
+            visibleElements = gridListTypes.Where(x => x.Key.ItemsSource != null).Select(x => (UIElement)x.Key).ToArray();
+            contentHost.Content = tab.TextDiff;
+        }
+
+        private void OnToggleClick(object sender, RoutedEventArgs e)
+        {
+            var tab = Tab;
+            if (tab == null)
+                return;
+            var isChecked = ((ToggleButton)sender).IsChecked == true;
+            if (sender == definitionToggle)
+                tab.IsViewDefinitionExpanded = isChecked;
+            else if (sender == indexesToggle)
+                tab.IsIndexesExpanded = isChecked;
+            else if (sender == triggersToggle)
+                tab.IsTriggersExpanded = isChecked;
+            else
+                tab.IsColumnsExpanded = isChecked;
+            ShowLists();
+        }
+
+        private void OnColumnOrderChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var tab = Tab;
+            if (tab == null || !(columnOrderBox.SelectedItem is ViewModel.ColumnOrderType order) || order == tab.ColumnOrder)
+                return;
+            tab.ColumnOrder = order;
+            ShowLists();
+        }
+
+        /// <summary>
+        /// The selected rows of a list go to the preview: their text diff, and the rows with both
+        /// sides' text below the lists.
+        /// </summary>
+        private void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var tab = Tab;
+            if (tab == null)
+                return;
+            activeGrid = (DataGrid)sender;
+            var selected = activeGrid.SelectedItems.OfType<DataRowView>().ToList();
+            if (selected.Count == 0)
+                return;
+            var rows = selected[0].Row.Table.Clone();
+            foreach (var item in selected)
+                rows.ImportRow(item.Row);
+            if (gridListTypes[activeGrid] == ViewModel.ViewDefinitionDiffTab.ListType.Indexes)
+                tab.IndexDataRow = rows;
+            tab.ShowRows(rows);
+            scriptGrid.ItemsSource = rows.DefaultView;
+            contentHost.Content = tab.TextDiff;
+        }
 
         /// <summary>
         /// A selection is a list type plus a row index within that list.

@@ -4,6 +4,7 @@ namespace AccdbMerge.ViewModel
 	using Pages;
 	using System;
 	using System.Runtime.CompilerServices;
+	using System.Linq;
 	using System.Windows;
 	using System.Windows.Input;
 	using MssqlMerge ;
@@ -46,6 +47,7 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		private const string                          DRILLDOWN_PATH = ".." ;
 		private RelayCommand                          _cmdDrillDown ;
+		private BatchTableComparison                  _comparison ;
 
 		/// <summary>
 		/// Localized text for TableType. The result is cached in _type, and a value outside the
@@ -189,6 +191,48 @@ namespace AccdbMerge.ViewModel
 		}
 		#endregion ----------------------------------------------------------------------
 
+		/// <summary>
+		/// The compare behind the row; Update shows its counts.
+		/// </summary>
+		internal BatchTableComparison                  Comparison { get { return _comparison ; } }
+
+		/// <summary>
+		/// Compared and found without differences.
+		/// </summary>
+		internal bool                                  IsUnchanged { get { return _comparison.IsUnchanged ; } }
+
+		internal BatchDataDiffTable ( BatchTableComparison comparison )
+		{
+			_comparison = comparison ;
+			TableType = comparison.Type ;
+			TableName = comparison.DisplayName ;
+			RecordSet1 = comparison.LeftTable as IRecordSet ;
+			RecordSet2 = comparison.RightTable as IRecordSet ;
+			DiffProfileMapping = comparison.Mapping ;
+			DiffProfileQuery = comparison.Query ;
+			Update () ;
+		}
+
+		internal BatchDataDiffTable ( TableMapping mapping ) : this ( BatchTableComparison.FromMapping ( mapping ) ) { }
+
+		internal BatchDataDiffTable ( Query query ) : this ( BatchTableComparison.FromQuery ( query ) ) { }
+
+		/// <summary>
+		/// Shows the counts of the last compare; a count not taken stays blank.
+		/// </summary>
+		internal void Update ()
+		{
+			HasCommonKey   = _comparison.HasCommonKey ;
+			ChangedColumns = _comparison.ChangedColumns ;
+			TotalInLeft    = _comparison.TotalInLeft?.ToString () ;
+			TotalInRight   = _comparison.TotalInRight?.ToString () ;
+			NewInLeft      = _comparison.NewInLeft?.ToString () ;
+			NewInRight     = _comparison.NewInRight?.ToString () ;
+			Changed        = _comparison.Changed?.ToString () ;
+			Error          = _comparison.Error ;
+			OnPropertyChanged ( nameof ( ScrollDiffType ) ) ;
+		}
+
 		public ICommand CmdDrillDown
 		{
 			get {
@@ -204,6 +248,20 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		private void OnClickCmdDrillDown ( object parameter )
 		{
+			var main = MainWindow.Instance ;
+			if ( DiffProfileQuery != null ) {
+				main.OpenTab ( Constructr<QueryDiffTab> ( t => t.DiffProfileQuery = DiffProfileQuery ) ) ;
+				return ;
+			}
+			var columns = DiffProfileMapping?.ColumnMappings ;
+			main.OpenTab ( Constructr<TablesDataDiffTab> ( t =>
+			{
+				t._tableName = DiffProfileMapping?.TableName1?.Name ?? TableName ;
+				if ( columns != null ) {
+					t._selectedLeft  = string.Join ( "," , columns.Select ( c => c.Name1 ?? c.Name ) ) ;
+					t._selectedRight = string.Join ( "," , columns.Select ( c => c.Name2 ?? c.Name ) ) ;
+				}
+			} ) ) ;
 		}
 	}
 }

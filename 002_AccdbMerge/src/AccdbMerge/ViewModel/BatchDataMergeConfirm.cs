@@ -21,53 +21,86 @@ namespace AccdbMerge.ViewModel
         private bool updateOnlyChanged;
         private bool deleteOnMerge;
 
-        public bool IsMerge { get; private set; }
+        public bool IsMerge { get => isMerge; private set => isMerge = value; }
 
         /// <summary>
         /// No setter, so this is worked out from other state; it relates to IsMerge.
         /// </summary>
-        public bool IsDelete { get; }
+        public bool IsDelete { get => !IsMerge; }
 
-        public bool HasChangedColumns { get; private set; }
+        public bool HasChangedColumns { get => hasChangedColumns; private set => hasChangedColumns = value; }
 
-        public bool HasSelectedNonMergeable { get; private set; }
+        public bool HasSelectedNonMergeable { get => hasSelectedNonMergeable; private set => hasSelectedNonMergeable = value; }
 
-        public string Database { get; private set; }
+        public string Database { get => database; private set => database = value; }
 
-        public bool HasIdRemap { get; private set; }
+        public bool HasIdRemap { get => hasIdRemap; private set => hasIdRemap = value; }
 
-        public bool HasIdRemapError_DifferenDLs { get; set; }
+        public bool HasIdRemapError_DifferenDLs { get => hasIdRemapErrorDifferentDLs; set => hasIdRemapErrorDifferentDLs = value; }
 
-        public bool HasIdRemapError_NoDL { get; set; }
+        public bool HasIdRemapError_NoDL { get => hasIdRemapErrorNoDL; set => hasIdRemapErrorNoDL = value; }
 
         /// <summary>
         /// No setter; it is worked out from the two separate remap error flags.
         /// </summary>
-        public bool HasIdRemapError { get; }
+        public bool HasIdRemapError { get => HasIdRemapError_DifferenDLs || HasIdRemapError_NoDL; }
 
         /// <summary>
         /// No setter; whether ID remap can be switched on is worked out from remap availability and
         /// errors.
         /// </summary>
-        public bool CanEnableIdRemap { get; }
+        public bool CanEnableIdRemap { get => HasIdRemap && !HasIdRemapError; }
 
-        public bool EnableIdRemap { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public bool EnableIdRemap { get => enableIdRemap; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref enableIdRemap, value); }
 
-        public string IdRemapAutoIncTitle { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public string IdRemapAutoIncTitle { [MethodImpl(MethodImplOptions.NoInlining)] get => "Remap the IDs of auto-increment fields"; }
 
-        public PageType DiffType { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public PageType DiffType { get => diffType; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref diffType, value); }
 
         /// <summary>
         /// These Has* properties have no setter; they decide whether the matching option is shown
         /// for the current state.
         /// </summary>
-        public bool HasUpdateOnlyChanged { get; }
+        public bool HasUpdateOnlyChanged { get => IsMerge; }
 
-        public bool UpdateOnlyChanged { get; set; }
+        public bool UpdateOnlyChanged { get => updateOnlyChanged; set => Set(ref updateOnlyChanged, value); }
 
-        public bool HasDeleteOnMerge { get; }
+        public bool HasDeleteOnMerge { get => IsMerge; }
 
-        public bool DeleteOnMerge { get; set; }
+        public bool DeleteOnMerge { get => deleteOnMerge; set => Set(ref deleteOnMerge, value); }
+
+        /// <summary>
+        /// Takes the caller's input; the written database is named after the target side's
+        /// project, and updating only changed rows starts as the settings say.
+        /// </summary>
+        public BatchDataMergeConfirm(OpenArg arg)
+        {
+            IsMerge = arg.IsMerge;
+            HasChangedColumns = arg.HasChangedColumns;
+            HasSelectedNonMergeable = arg.HasSelectedNonMergeable;
+            HasIdRemap = arg.HasIdRemap;
+            HasIdRemapError_DifferenDLs = arg.HasIdRemapError_DifferenDLs;
+            HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL;
+            var target = arg.TargetIsRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left;
+            Database = target?.OpenInfo?.GetDisplayName();
+            UpdateOnlyChanged = AccdbMerge.Common.Settings.Instance.DataDiff.UpdateOnlyChanged;
+            EnableIdRemap = CanEnableIdRemap;
+        }
+
+        /// <summary>
+        /// The choices of a confirmed dialog.
+        /// </summary>
+        public Result GetResult()
+        {
+            return new Result
+            {
+                IsOk = true,
+                DiffType = DiffType,
+                UpdateOnlyChanged = HasUpdateOnlyChanged && UpdateOnlyChanged,
+                DeleteOnMerge = HasDeleteOnMerge && DeleteOnMerge,
+                EnableIdRemap = CanEnableIdRemap && EnableIdRemap,
+            };
+        }
 
         /// <summary>
         /// Input supplied by the caller; TargetIsRight gives which database is written to and is
@@ -107,7 +140,7 @@ namespace AccdbMerge.ViewModel
             /// <summary>
             /// Shared default result for when no choice is made.
             /// </summary>
-            public static Result Default;
+            public static Result Default = new Result();
 
             public bool IsOk { get; set; }
 

@@ -17,16 +17,36 @@ namespace AccdbMerge.ViewModel
         private bool proceed;
         private string email;
 
-        public bool CanProceed { get; private set; }
+        public bool CanProceed { get => canProceed; private set => canProceed = value; }
         /// <summary>
         /// Read-only, so it is worked out from CanProceed and not stored.
         /// </summary>
-        public bool CanNotProceed { get; }
-        public List<string> FailedItems { get; private set; }
+        public bool CanNotProceed { get => !CanProceed; }
+        public List<string> FailedItems { get => failedItems; private set => failedItems = value; }
 
-        public bool SendReport { get; set; }
-        public bool Proceed { get; set; }
-        public string Email { get; set; }
+        public bool SendReport { get => sendReport; set => Set(ref sendReport, value); }
+        public bool Proceed { get => proceed; set => Set(ref proceed, value); }
+        public string Email { get => email; set => Set(ref email, value); }
+
+        /// <summary>
+        /// The failed items one a line, as the dialog lists them.
+        /// </summary>
+        public string FailedItemsText => string.Join(System.Environment.NewLine, FailedItems ?? new List<string>());
+
+        public BatchObjectScriptError(OpenArg arg)
+        {
+            CanProceed = arg.CanProceed;
+            FailedItems = arg.FailedItems ?? new List<string>();
+        }
+
+        /// <summary>
+        /// The choice made: proceed only where proceeding is possible.
+        /// </summary>
+        public Result GetResult(bool proceed)
+        {
+            Proceed = proceed && CanProceed;
+            return new Result { Proceed = Proceed, SendReport = SendReport, Email = Email };
+        }
 
         /// <summary>
         /// The caller passes these values in when it opens the dialog.
@@ -50,7 +70,7 @@ namespace AccdbMerge.ViewModel
             private bool proceed;
             private string email;
 
-            public static BatchObjectScriptError.Result Default;
+            public static BatchObjectScriptError.Result Default = new BatchObjectScriptError.Result();
 
             public bool SendReport { get; set; }
             public bool Proceed { get; set; }

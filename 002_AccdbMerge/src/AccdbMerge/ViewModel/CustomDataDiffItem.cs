@@ -19,7 +19,7 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// No setter; worked out from Name and Type.
         /// </summary>
-        public string DisplayName { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+        public string DisplayName { [MethodImpl(MethodImplOptions.NoInlining)] get => Name + " (" + Type + ")"; }
     }
 
     /// <summary>
@@ -38,16 +38,16 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// CanMap and CanSort decide whether the row's mapping and sort direction may be edited.
         /// </summary>
-        public bool CanMap { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public bool CanMap { get => canMap; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref canMap, value); }
 
-        public bool CanSort { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public bool CanSort { get => canSort; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref canSort, value); }
 
-        public CustomDataDiffField LeftField { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public CustomDataDiffField LeftField { get => leftField; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref leftField, value); }
 
-        public CustomDataDiffField RightField { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public CustomDataDiffField RightField { get => rightField; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref rightField, value); }
 
-        public FieldMapItemType MapItemType { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public FieldMapItemType MapItemType { get => mapItemType; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref mapItemType, value); }
 
-        public CustomDataDiffSorting SortDirection { get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public CustomDataDiffSorting SortDirection { get => sortDirection; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref sortDirection, value); }
     }
 }

@@ -18,6 +18,44 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public bool ExportAllPagesDontAskEveryTime { get; set; }
 
+        /// <summary>
+        /// Starts at the settings' choice.
+        /// </summary>
+        public DataExportConfirm()
+        {
+            ExportAllPages = AccdbMerge.Common.Settings.Instance.DataDiff.ExportAllPages;
+        }
+
+        /// <summary>
+        /// The user's OK: the choice becomes the result, and is kept in the settings when it is
+        /// not to be asked again.
+        /// </summary>
+        internal Result Accept()
+        {
+            if (ExportAllPagesDontAskEveryTime)
+            {
+                var settings = AccdbMerge.Common.Settings.Instance.DataDiff;
+                settings.ExportAllPages = ExportAllPages;
+                settings.ExportAllPagesAskEveryTime = false;
+                AccdbMerge.Program.SaveSettings(false);
+            }
+            return new Result { IsOk = true, ExportAllPages = ExportAllPages };
+        }
+
+        /// <summary>
+        /// Asks in DataExportConfirmWindow when there is more than one page and the settings say
+        /// to ask; else the settings answer (one page: the page is everything).
+        /// </summary>
+        internal static Result Ask(bool hasPages)
+        {
+            var settings = AccdbMerge.Common.Settings.Instance.DataDiff;
+            if (!hasPages || !settings.ExportAllPagesAskEveryTime)
+                return new Result { IsOk = true, ExportAllPages = settings.ExportAllPages };
+            var window = new AccdbMerge.DataExportConfirmWindow(new DataExportConfirm()) { Owner = Application.Current?.MainWindow };
+            window.ShowDialog();
+            return window.Result ?? new Result { IsOk = false };
+        }
+
         public class Result
         {
             private bool isOk;

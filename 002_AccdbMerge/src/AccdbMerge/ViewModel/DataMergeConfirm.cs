@@ -83,6 +83,75 @@ namespace AccdbMerge.ViewModel
 			get { return m_lor.DataMergeConfirm_IdRemapAutoIncTitle ; } }
 		#endregion ----------------------------------------------------------------------
 
+		#region Asking ------------------------------------------------------------------
+		/// <summary>
+		/// Each option shows when the caller offers it and Settings.DataDiff says to ask every
+		/// time; its value starts at the setting's.
+		/// </summary>
+		public DataMergeConfirm ( OpenArg arg )
+		{
+			var settings = global::AccdbMerge.Common.Settings.Instance.DataDiff ;
+			TargetDb = arg.TargetDb ;
+			Action = arg.Action ;
+			MergeNoDataBackupVisible = settings.MergeNoDataBackupAskEveryTime ;
+			MergeNoDataBackupDontAskEveryTimeMsg = "Don't warn about the backup again" ;
+			MergeAllPagesVisiblePro = arg.ShowMergeAllPages && settings.MergeAllPagesAskEveryTime ;
+			MergeAllPages = settings.MergeAllPages ;
+			UpdateOnlyChangedVisible = arg.ShowUpdateOnlyChanged && settings.UpdateOnlyChangedAskEveryTime ;
+			UpdateOnlyChanged = settings.UpdateOnlyChanged ;
+			HasIdRemap = arg.HasIdRemap ;
+			HasIdRemapError_DifferenDLs = arg.HasIdRemapError_DifferenDLs ;
+			HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL ;
+			EnableIdRemap = CanEnableIdRemap ;
+		}
+
+		/// <summary>
+		/// Whether anything is left to ask; with nothing to ask the settings answer.
+		/// </summary>
+		internal bool NeedsAsking { get { return MergeNoDataBackupVisible || MergeAllPagesVisiblePro || UpdateOnlyChangedVisible || HasIdRemap ; } }
+
+		/// <summary>
+		/// The user's OK: the choices become the result, and the ones marked "don't ask every
+		/// time" are kept in the settings.
+		/// </summary>
+		internal Result Accept ()
+		{
+			var settings = global::AccdbMerge.Common.Settings.Instance.DataDiff ;
+			bool changed = false ;
+			if ( MergeNoDataBackupVisible && MergeNoDataBackupDontAskEveryTime ) {
+				settings.MergeNoDataBackupAskEveryTime = false ;
+				changed = true ;
+			}
+			if ( MergeAllPagesVisiblePro && MergeAllPagesDontAskEveryTime ) {
+				settings.MergeAllPages = MergeAllPages ;
+				settings.MergeAllPagesAskEveryTime = false ;
+				changed = true ;
+			}
+			if ( UpdateOnlyChangedVisible && UpdateOnlyChangedDontAskEveryTime ) {
+				settings.UpdateOnlyChanged = UpdateOnlyChanged ;
+				settings.UpdateOnlyChangedAskEveryTime = false ;
+				changed = true ;
+			}
+			if ( changed )
+				global::AccdbMerge.Program.SaveSettings ( false ) ;
+			return new Result { IsOk = true , MergeAllPages = MergeAllPages , UpdateOnlyChanged = UpdateOnlyChanged , EnableIdRemap = CanEnableIdRemap && EnableIdRemap } ;
+		}
+
+		/// <summary>
+		/// Asks in DataMergeConfirmWindow, or answers from the settings when nothing is to be
+		/// asked.
+		/// </summary>
+		internal static Result Ask ( OpenArg arg )
+		{
+			var viewModel = new DataMergeConfirm ( arg ) ;
+			if ( ! viewModel.NeedsAsking )
+				return viewModel.Accept () ;
+			var window = new global::AccdbMerge.DataMergeConfirmWindow ( viewModel ) { Owner = Application.Current?.MainWindow } ;
+			window.ShowDialog () ;
+			return window.Result ?? Result.Default ;
+		}
+		#endregion ----------------------------------------------------------------------
+
 		#region Data structures ---------------------------------------------------------
 		/// <summary>
 		/// Input to the dialog, filled by the caller before it opens. The flags are carried through

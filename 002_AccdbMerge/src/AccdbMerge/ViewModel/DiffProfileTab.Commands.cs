@@ -6,6 +6,9 @@ namespace AccdbMerge.ViewModel
 	using System.Linq;
 	using System.Runtime.Serialization;
 	using System.Xml;
+	using System.Windows.Data;
+	using global::MssqlMerge.Data;
+	using global::GarmeZo.Dal;
 	using Profile = global::GarmeZo.Data.DiffProfile;
 
 	public partial class DiffProfileTab
@@ -39,9 +42,7 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		private void SaveProfile ()
 		{
-			var serializer = new DataContractSerializer ( typeof ( Profile ) ) ;
-			using ( var writer = XmlWriter.Create ( FileName , new XmlWriterSettings { Indent = true } ) )
-				serializer.WriteObject ( writer , _profile ) ;
+			_profile.Save ( FileName ) ;
 		}
 
 		/// <summary>
@@ -51,9 +52,13 @@ namespace AccdbMerge.ViewModel
 		private TableDiffTab OpenMappingData ( Profile.TableMapping mapping )
 		{
 			var columns = mapping.ColumnMappings ?? new List<Profile.ColumnMapping> () ;
+			var right   = mapping.TableName2 ;
 			var tab = Constructr<TablesDataDiffTab> ( t =>
 			{
-				t._tableName     = mapping.TableName1?.Name ;
+				t._tableName     = TableDisplayName ( mapping.TableName1 ) ;
+				// A second table of its own is found on the right side by its schema and name.
+				if ( right?.Name != null && TableDisplayName ( right ) != t._tableName )
+					t._connRight = new ConnectionInfo { WhereClause = "c.[nspname] = " + SqlText ( string.IsNullOrEmpty ( right.Schema ) ? "dbo" : right.Schema ) + " AND c.[relname] = " + SqlText ( right.Name ) } ;
 				t._selectedLeft  = string.Join ( "," , columns.Select ( c => c.Name1 ?? c.Name ) ) ;
 				t._selectedRight = string.Join ( "," , columns.Select ( c => c.Name2 ?? c.Name ) ) ;
 			} ) ;
@@ -61,23 +66,65 @@ namespace AccdbMerge.ViewModel
 		}
 
 		/// <summary>
-		/// Opens the data diff of one table by name.
+		/// "schema.name" as the table lists show it; a name without schema stays as it is.
 		/// </summary>
-		private void OpenTableData ( string tableName )
+		private static string TableDisplayName ( Profile.TableName name )
 		{
-			Parent.OpenTab ( Constructr<TablesDataDiffTab> ( t => t._tableName = tableName ) ) ;
+			return name == null ? null : string.IsNullOrEmpty ( name.Schema ) ? name.Name : name.Schema + "." + name.Name ;
+		}
+
+		/// <summary>
+		/// A text as an SQL string literal.
+		/// </summary>
+		private static string SqlText ( string text )
+		{
+			return "'" + text.Replace ( "'" , "''" ) + "'" ;
 		}
 
 		public partial class TableMapping
 		{
 			internal DiffProfileTab Owner { get ; set ; }
 
+			/// <summary>
+			/// Edits the mapping in the custom data diff window, filled with its tables and
+			/// columns; on OK the mapping takes the window's tables and columns and is saved.
+			/// </summary>
 			private void OnEditMapping ( object arg )
 			{
-				// The mapping is edited in the field mapping of its data diff.
-				var tab = Owner.OpenMappingData ( Object ) ;
-				if ( tab?.CmdFieldMapping != null && tab.CmdFieldMapping.CanExecute ( null ) )
-					tab.CmdFieldMapping.Execute ( null ) ;
+				var columns = Object.ColumnMappings ?? new List<Profile.ColumnMapping> () ;
+				var window = new CustomDataDiffWindow { SaveToDiffProfile = false } ;
+				window.TablesFromBothProjects = window.TablesFromBothProjectsEnabled ;
+				window.LeftTable  = TableDisplayName ( Object.TableName1 ) ;
+				window.RightTable = TableDisplayName ( Object.TableName2 ?? Object.TableName1 ) ;
+				foreach ( var item in window.Items )
+				{
+					var column = columns.FirstOrDefault ( c => string.Equals ( c.Name1 ?? c.Name , item.LeftField?.Name , StringComparison.OrdinalIgnoreCase ) ) ;
+					if ( column == null )
+					{
+						item.MapItemType   = FieldMapItemType.None ;
+						item.SortDirection = global::GarmeZo.Dal.CustomDataDiffSorting.None ;
+						continue ;
+					}
+					item.RightField    = window.RightFields.FirstOrDefault ( f => string.Equals ( f.Name , column.Name2 ?? column.Name , StringComparison.OrdinalIgnoreCase ) ) ?? item.RightField ;
+					item.MapItemType   = column.Type ;
+					item.SortDirection = column.SortOrder == System.ComponentModel.ListSortDirection.Ascending ? global::GarmeZo.Dal.CustomDataDiffSorting.Ascending
+						: column.SortOrder == System.ComponentModel.ListSortDirection.Descending ? global::GarmeZo.Dal.CustomDataDiffSorting.Descending
+						: global::GarmeZo.Dal.CustomDataDiffSorting.None ;
+				}
+				var view = new global::AccdbMerge.CustomDataDiffWindow ( window ) { Owner = System.Windows.Application.Current?.MainWindow } ;
+				if ( view.ShowDialog () != true )
+					return ;
+				Object.TableName1 = ProfileName ( window.ResultLeftTable as Table ) ?? Object.TableName1 ;
+				Object.TableName2 = ProfileName ( window.ResultRightTable as Table ) ?? Object.TableName2 ;
+				Object.ColumnMappings = window.ResultFieldMap.Select ( f => new Profile.ColumnMapping { Type = f.ItemType , SortOrder = f.SortDirection , Name1 = f.SourceName , Name2 = f.TargetName } ).ToList () ;
+				ColumnsInfo = string.Join ( ", " , Object.ColumnMappings.Select ( c => c.Name ?? c.Name1 ) ) ;
+				Owner.SaveProfile () ;
+				OnPropertyChanged ( nameof ( ColumnsInfo ) ) ;
+			}
+
+			private static Profile.TableName ProfileName ( Table table )
+			{
+				return table == null ? null : new Profile.TableName { Name = table.Name , Schema = table.OwnerSchema } ;
 			}
 
 			private void OnOpenData ( object arg )
@@ -91,6 +138,7 @@ namespace AccdbMerge.ViewModel
 				Owner.TableMappings.Remove ( this ) ;
 				Owner.SaveProfile () ;
 				Owner.OnPropertyChanged ( nameof ( TableMappings ) ) ;
+				CollectionViewSource.GetDefaultView ( Owner.TableMappings )?.Refresh () ;
 			}
 		}
 
@@ -109,6 +157,7 @@ namespace AccdbMerge.ViewModel
 				Owner.Queries.Remove ( this ) ;
 				Owner.SaveProfile () ;
 				Owner.OnPropertyChanged ( nameof ( Queries ) ) ;
+				CollectionViewSource.GetDefaultView ( Owner.Queries )?.Refresh () ;
 			}
 		}
 
@@ -117,20 +166,13 @@ namespace AccdbMerge.ViewModel
 			internal DiffProfileTab Owner { get ; set ; }
 
 			/// <summary>
-			/// Opens the data diff of every item of the slice: a custom item through its table
-			/// mapping, any other item by its table name.
+			/// Opens the batch data diff of the slice's items; the slice's custom items are this
+			/// profile's mappings and queries, so the profile becomes the current one.
 			/// </summary>
 			private void OnOpenDataSlice ( object arg )
 			{
-				foreach ( var item in Object.Items ?? new List<Profile.DataSliceItem> () )
-				{
-					var mapping = item.CustomItemId == Guid.Empty ? null
-						: Owner._profile.TableMappings?.FirstOrDefault ( m => m.Id == item.CustomItemId ) ;
-					if ( mapping != null )
-						Owner.OpenMappingData ( mapping ) ;
-					else
-						Owner.OpenTableData ( item.DisplayName ) ;
-				}
+				Profile.Current = Owner._profile ;
+				Owner.Parent.OpenTab ( new BatchDataDiffTab ( new BatchDataDiffTab.OpenArg ( ProjectItemType.Table , Object ) ) ) ;
 			}
 
 			private void OnDeleteDataSlice ( object arg )
@@ -139,6 +181,7 @@ namespace AccdbMerge.ViewModel
 				Owner.DataSlices.Remove ( this ) ;
 				Owner.SaveProfile () ;
 				Owner.OnPropertyChanged ( nameof ( DataSlices ) ) ;
+				CollectionViewSource.GetDefaultView ( Owner.DataSlices )?.Refresh () ;
 			}
 		}
 	}

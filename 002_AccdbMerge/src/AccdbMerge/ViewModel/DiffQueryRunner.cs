@@ -1,9 +1,154 @@
 namespace AccdbMerge.ViewModel
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Data;
+    using System.Data.Common;
+    using System.Diagnostics;
+    using System.Threading;
+
     /// <summary>
     /// Runs the queries of a query diff.
     /// </summary>
     public class DiffQueryRunner
     {
+        /// <summary>
+        /// Milliseconds the last Run took, reading included.
+        /// </summary>
+        public long ElapsedTime { get; private set; }
+
+        /// <summary>
+        /// Runs the SQL text on the connection (opened here when it is closed) and returns every
+        /// result set it gives, one table each. Cancelling the token cancels the running command.
+        /// </summary>
+        public DataSet Run(DbConnection connection, string sql, CancellationToken cancellation = default(CancellationToken))
+        {
+            var watch = Stopwatch.StartNew();
+            try
+            {
+                if (connection.State != ConnectionState.Open)
+                    connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    var dataSet = new DataSet();
+                    using (cancellation.Register(command.Cancel))
+                    using (var reader = command.ExecuteReader())
+                    {
+                        do
+                        {
+                            if (reader.FieldCount > 0)
+                                dataSet.Tables.Add(ReadResultSet(reader, "Resultset" + (dataSet.Tables.Count + 1)));
+                            cancellation.ThrowIfCancellationRequested();
+                        }
+                        while (reader.NextResult());
+                    }
+                    return dataSet;
+                }
+            }
+            finally
+            {
+                ElapsedTime = watch.ElapsedMilliseconds;
+            }
+        }
+
+        /// <summary>
+        /// The rows of the reader's current result set as a table without constraints, its columns
+        /// typed object (a value keeps the type the reader gave it); a column name that repeats
+        /// gets its position added ("ID", "ID_2").
+        /// </summary>
+        public static DataTable ReadResultSet(DbDataReader reader, string tableName)
+        {
+            var table = new DataTable(tableName);
+            for (var i = 0; i < reader.FieldCount; i++)
+            {
+                var name = reader.GetName(i);
+                if (string.IsNullOrEmpty(name) || table.Columns.Contains(name))
+                    name = (string.IsNullOrEmpty(name) ? "Column" : name) + "_" + (i + 1);
+                table.Columns.Add(name, typeof(object));
+            }
+            var values = new object[reader.FieldCount];
+            table.BeginLoadData();
+            while (reader.Read())
+            {
+                reader.GetValues(values);
+                table.Rows.Add(values);
+            }
+            table.EndLoadData();
+            return table;
+        }
+
+        /// <summary>
+        /// The rows of one result set of each side matched on the key fields (the right keys in
+        /// the order of the left ones); columns pair by position.
+        /// </summary>
+        internal static List<DataDiffRow> CompareResultset(DataTable left, DataTable right, IList<string> leftKeys, IList<string> rightKeys, bool ignoreCase, bool ignoreWhitespace)
+        {
+            var comparison = new DataRecordSetComparison(
+                new DataTableRecordSet(left.TableName, left, leftKeys),
+                new DataTableRecordSet(right.TableName, right, rightKeys))
+            {
+                IgnoreCase = ignoreCase,
+                IgnoreWhitespace = ignoreWhitespace,
+            };
+            return comparison.Compare();
+        }
+
+        /// <summary>
+        /// The compared rows side by side as one table: the row's state, then the left columns,
+        /// then the right columns (named "name (right)"); a side the row is missing on stays
+        /// empty.
+        /// </summary>
+        internal static DataTable BuildSideBySide(List<DataDiffRow> rows, DataTable left, DataTable right)
+        {
+            var table = new DataTable("Diff");
+            table.Columns.Add("State", typeof(string));
+            var leftNames = left.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
+            foreach (var name in leftNames)
+                table.Columns.Add(name, typeof(object));
+            foreach (DataColumn column in right.Columns)
+            {
+                var name = column.ColumnName + " (right)";
+                while (table.Columns.Contains(name))
+                    name += "'";
+                table.Columns.Add(name, typeof(object));
+            }
+            foreach (var row in rows)
+            {
+                var values = new object[table.Columns.Count];
+                values[0] = row.State.ToString();
+                if (row.Left != null)
+                    Array.Copy(row.Left, 0, values, 1, Math.Min(row.Left.Length, leftNames.Count));
+                if (row.Right != null)
+                    Array.Copy(row.Right, 0, values, 1 + leftNames.Count, Math.Min(row.Right.Length, right.Columns.Count));
+                table.Rows.Add(values);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// One compared row field by field: the left and the right name and value of each column
+        /// position and whether they differ.
+        /// </summary>
+        internal static DataTable BuildRowDetail(DataDiffRow row, DataTable left, DataTable right)
+        {
+            var table = new DataTable("Row");
+            table.Columns.Add("Left field", typeof(string));
+            table.Columns.Add("Left value", typeof(object));
+            table.Columns.Add("Right field", typeof(string));
+            table.Columns.Add("Right value", typeof(object));
+            table.Columns.Add("Changed", typeof(bool));
+            for (var i = 0; i < Math.Max(left.Columns.Count, right.Columns.Count); i++)
+            {
+                table.Rows.Add(
+                    i < left.Columns.Count ? left.Columns[i].ColumnName : null,
+                    row.Left != null && i < row.Left.Length ? row.Left[i] : null,
+                    i < right.Columns.Count ? right.Columns[i].ColumnName : null,
+                    row.Right != null && i < row.Right.Length ? row.Right[i] : null,
+                    row.ChangedColumns != null && i < row.ChangedColumns.Length && row.ChangedColumns[i]);
+            }
+            return table;
+        }
     }
 }

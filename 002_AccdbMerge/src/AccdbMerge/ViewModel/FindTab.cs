@@ -18,6 +18,11 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public class OpenArg
         {
+            public OpenArg(string searchFor)
+            {
+                SearchFor = searchFor;
+            }
+
             public string SearchFor { get; private set; }
 
             public string TabKey
@@ -29,6 +34,20 @@ namespace AccdbMerge.ViewModel
                     return $"Search for '{SearchFor}'";
                 }
             }
+        }
+
+        /// <summary>
+        /// The search tab for a text: the results list is there before the first search, and
+        /// each side with a loaded project is searched.
+        /// </summary>
+        public FindTab(OpenArg arg)
+        {
+            TabKey = arg.TabKey;
+            DisplayName = "Find";
+            SearchFor = arg.SearchFor;
+            FindResults = new ObservableCollection<FindResultItem>();
+            SearchInLeft = CanSearchInLeft;
+            SearchInRight = CanSearchInRight;
         }
 
         public override string IconPath
@@ -532,12 +551,12 @@ namespace AccdbMerge.ViewModel
 
                             if (this.Project == Config.LeftProjectName)
                             {
-                                if (MssqlMerge.Data.Project.Left == null)
+                                if (tabs.Project.Left == null)
                                 {
                                     return;
                                 }
-                                var page = App.AppInst.MainPage.CreateOrChangeProjectTab(
-                                    collection: tabs, 
+                                var page = tabs.Project.Left.CreateOrChangeProjectTab(
+                                    collection: tabs.Collection, 
                                     objectType: this.ObjectType, 
                                     objectName: this.ObjectName,
                                     addToTabControl: true) as ObjectListDiffTab;
@@ -554,12 +573,12 @@ namespace AccdbMerge.ViewModel
                             }
                             if (this.Project == Config.RightProjectName)
                             {
-                                if (MssqlMerge.Data.Project.Right == null)
+                                if (tabs.Project.Right == null)
                                 {
                                     return;
                                 }
-                                var page = App.AppInst.MainPage.CreateOrChangeProjectTab(
-                                    collection: tabs,
+                                var page = tabs.Project.Right.CreateOrChangeProjectTab(
+                                    collection: tabs.Collection,
                                     objectType: this.ObjectType,
                                     objectName: this.ObjectName,
                                     addToTabControl: true) as ObjectListDiffTab;

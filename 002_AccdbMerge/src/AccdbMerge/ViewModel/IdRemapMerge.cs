@@ -72,6 +72,83 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public bool CanNotOk => !CanOk;
 
+        OpenArg openArg;
+
+        /// <summary>
+        /// One row per table of the request that is not itself a mapping table, with its direct
+        /// children, other parents and mapping table; the selection rules of MergeModel hold
+        /// between the rows.
+        /// </summary>
+        public IdRemapMerge(OpenArg arg, string database)
+        {
+            openArg = arg;
+            Database = database;
+            MergeWhat = arg.TargetIsRight ? "Merge to the right" : "Merge to the left";
+            var tables = arg.Tables.Where(t => !MergeModel.IsIdRemapTable(t.Name)).ToList();
+            MergeTables = tables
+                .OrderBy(t => MergeModel.IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase)
+                .Select(t => new MergeTableSelection
+                {
+                    Table = t,
+                    DirectChildren = MergeModel.IdRemapDirectChildren(t, tables),
+                    OtherParents = MergeModel.IdRemapOtherParents(t, tables),
+                    MapTable = MergeModel.IdRemapTableName(t),
+                    selectionChanged = OnSelectionChanged,
+                }).ToList();
+            MapOtherParents = new List<MapParentSelection>();
+        }
+
+        bool isApplyingSelection;
+
+        /// <summary>
+        /// Applies the selection rules to the other rows, then lists the parents whose IDs the
+        /// merged rows carry, each with the mapping tables it can be mapped through.
+        /// </summary>
+        void OnSelectionChanged(MergeTableSelection row, bool value)
+        {
+            if (!isApplyingSelection)
+            {
+                isApplyingSelection = true;
+                var all = MergeTables.Select(x => x.Table).ToList();
+                var selected = MergeModel.IdRemapSelect(new HashSet<IFkTable>(MergeTables.Where(x => x.IsSelected && x != row).Select(x => x.Table)), row.Table, value, all);
+                foreach (var other in MergeTables)
+                    other.IsSelected = selected.Contains(other.Table);
+                isApplyingSelection = false;
+            }
+            var mapTables = openArg.Tables.Where(t => MergeModel.IsIdRemapTable(t.Name)).ToList();
+            MapOtherParents = MergeTables.Where(x => x.IsSelected).SelectMany(x => x.OtherParents ?? new List<IFkTable>())
+                .Distinct().OfType<Table>()
+                .Select(parent => new MapParentSelection
+                {
+                    ParentTable = parent,
+                    MapTableList = new ObservableCollection<MapParentLookupValue>(
+                        new[] { new MapParentLookupValue { Title = MapTableItselfTo, TableBracketName = parent.BracketName } }
+                        .Concat(mapTables.Select(m => new MapParentLookupValue { Title = m.Name, TableBracketName = m.BracketName }))),
+                }).ToList();
+            foreach (var parent in MapOtherParents)
+                parent.MapTable = parent.MapTableList.FirstOrDefault(m => m.Title == MergeModel.IdRemapTableName(parent.ParentTable)) ?? parent.MapTableList[0];
+            OnPropertyChanged(nameof(MapOtherParents));
+            OnPropertyChanged(nameof(HasOtherParents));
+            OnPropertyChanged(nameof(CanOk));
+            OnPropertyChanged(nameof(CanNotOk));
+        }
+
+        /// <summary>
+        /// The user's OK: the selected tables and those whose IDs follow them, in merge order.
+        /// </summary>
+        internal Result Accept()
+        {
+            var all = MergeTables.Select(x => x.Table).ToList();
+            return new Result
+            {
+                IsOk = true,
+                Requested = openArg,
+                RemoveNewMappingTables = RemoveNewMappingTables,
+                OrderedTablesToMerge = MergeModel.IdRemapMergeOrder(MergeTables.Where(x => x.IsSelected).Select(x => x.Table), all)
+                    .Select(t => new Result.MergeTable { Table = t, ColumnMappings = new Dictionary<string, MergeExecutionViewModel.IdRemapEntry>() }).ToList(),
+            };
+        }
+
         public class MergeTableSelection : ViewModelBase
         {
             internal Action<MergeTableSelection, bool> selectionChanged;

@@ -25,7 +25,7 @@ using System.Threading.Tasks;
 
 namespace AccdbMerge.ViewModel
 {
-    public class MainWindow : ViewModelBase
+    public partial class MainWindow : ViewModelBase
     {
         /// <summary>
         /// Cast to the concrete window type; this fails if the view is anything else.
@@ -126,9 +126,10 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         WindowStyle windowStyleBeforeFullScreen;
 
-        public ObservableCollection<TabBase> Tabs { get; private set; }
+        public TabCollection Tabs { get; private set; }
 
-        public TabBase ActiveTab { get; set; }
+        public TabBase ActiveTab { get => activeTab; set => SetActiveTab(value); }
+        TabBase activeTab;
 
         /// <summary>
         /// Raised to tell listeners which tab became active; the new tab is passed in the event
@@ -148,9 +149,12 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public static MainWindow Instance => instance ?? (instance = new MainWindow());
 
-        public Progress ProgressLeft { get; set; }
-        public Progress ProgressRight { get; set; }
-        public Progress ProgressCenter { get; set; }
+        public Progress ProgressLeft { get => progressLeft; set => SetProgress(ref progressLeft, value); }
+        public Progress ProgressRight { get => progressRight; set => SetProgress(ref progressRight, value); }
+        public Progress ProgressCenter { get => progressCenter; set => SetProgress(ref progressCenter, value); }
+        Progress progressLeft;
+        Progress progressRight;
+        Progress progressCenter;
 
         RelayCommand showNewCommand;
 
@@ -208,9 +212,128 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         private MainWindow()
         {
-            Tabs = new ObservableCollection<TabBase>();
+            Tabs = new TabCollection();
             OpenTab(new ProjectTab());
+            InitOpenCommands();
+            InitObjectListCommands();
+            InitExportCommands();
+            InitDataCommands();
+            InitBatchAndQueryCommands();
+            InitFindSettingsLicenseCommands();
+            closeTabCommand = new RelayCommand(p => ActiveTab.CmdClose.Execute(p), p => ActiveTab != null && ActiveTab.CmdClose.CanExecute(p));
+            switchPaneCommand = new RelayCommand(p => SwitchPane(ActiveTab), p => ActiveTab is ISplitViewable);
+            zoomCommand = new RelayCommand(p => Zoom(Convert.ToInt32(p ?? 1)));
+            fullScreenCommand = new RelayCommand(p => ToggleFullScreen());
+            copyToClipboardCommand = new RelayCommand(
+                p => ApplicationCommands.Copy.Execute(null, Keyboard.FocusedElement),
+                p => ApplicationCommands.Copy.CanExecute(null, Keyboard.FocusedElement));
+            progressCloseBothCommand = new RelayCommand(p => CloseProgress(), p => IsAnyProgressOpen);
         }
+
+        /// <summary>
+        /// Moves the active pane of a split tab to the other side; with no active pane yet the right
+        /// one becomes active.
+        /// </summary>
+        static void SwitchPane(TabBase tab)
+        {
+            var toRight = tab.IsRightPaneActive != true;
+            tab.IsLeftPaneActive = !toRight;
+            tab.IsRightPaneActive = toRight;
+        }
+
+        /// <summary>
+        /// Zooms by the step (positive in, negative out, 0 back to 100%), keeps the step in the
+        /// settings and scales the window.
+        /// </summary>
+        void Zoom(int step)
+        {
+            var appearance = Common.Settings.Instance.Appearance;
+            appearance.ZoomScaleIndex = Common.ZoomScales.Step(appearance.ZoomScaleIndex, step);
+            ApplyZoom();
+            Program.SaveSettings(false);
+        }
+
+        /// <summary>
+        /// Scales the window to the zoom step stored in the settings.
+        /// </summary>
+        public void ApplyZoom()
+        {
+            var appearance = Common.Settings.Instance.Appearance;
+            (View as AccdbMerge.MainWindow)?.ApplyZoom(Common.ZoomScales.ScaleOf(appearance.ZoomScaleIndex), appearance.ZoomWithoutToolbar);
+        }
+
+        /// <summary>
+        /// Full screen hides the window frame and fills the screen; leaving it puts back the frame
+        /// and state the window had.
+        /// </summary>
+        void ToggleFullScreen()
+        {
+            var window = MainWindowView;
+            if (!IsFullScreen)
+            {
+                windowStyleBeforeFullScreen = window.WindowStyle;
+                windowStateBeforeFullScreen = window.WindowState;
+                window.WindowStyle = WindowStyle.None;
+                // Going through Normal makes a maximized window cover the taskbar too.
+                window.WindowState = WindowState.Normal;
+                window.WindowState = WindowState.Maximized;
+                IsFullScreen = true;
+            }
+            else
+            {
+                window.WindowStyle = windowStyleBeforeFullScreen;
+                window.WindowState = windowStateBeforeFullScreen;
+                IsFullScreen = false;
+            }
+            OnPropertyChanged(nameof(IsFullScreen));
+        }
+
+        /// <summary>
+        /// Closes every progress pane.
+        /// </summary>
+        void CloseProgress()
+        {
+            ProgressLeft = null;
+            ProgressRight = null;
+            ProgressCenter = null;
+        }
+
+        /// <summary>
+        /// Shows or closes a progress pane. A shown pane closes itself when its Close is chosen.
+        /// </summary>
+        void SetProgress(ref Progress field, Progress value, [CallerMemberName] string propertyName = null)
+        {
+            var old = field;
+            if (!Set(ref field, value, propertyName))
+                return;
+            if (old != null)
+                old.PropertyChanged -= OnProgressChanged;
+            if (value != null)
+                value.PropertyChanged += OnProgressChanged;
+            OnPropertyChanged(nameof(IsAnyProgressOpen));
+            OnPropertyChanged(nameof(IsTabControlEnabled));
+        }
+
+        void OnProgressChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            var progress = (Progress)sender;
+            if (e.PropertyName != nameof(Progress.ProgressAction) || progress.ProgressAction != "Close")
+                return;
+            if (progress == ProgressLeft)
+                ProgressLeft = null;
+            if (progress == ProgressRight)
+                ProgressRight = null;
+            if (progress == ProgressCenter)
+                ProgressCenter = null;
+        }
+
+        // Each group of commands is built in the part of this class that holds its jobs.
+        partial void InitOpenCommands();
+        partial void InitObjectListCommands();
+        partial void InitExportCommands();
+        partial void InitDataCommands();
+        partial void InitBatchAndQueryCommands();
+        partial void InitFindSettingsLicenseCommands();
 
         /// <summary>
         /// Shows a tab: an open tab with the same key is brought forward instead of adding the new
@@ -231,9 +354,9 @@ namespace AccdbMerge.ViewModel
 
         void SetActiveTab(TabBase tab)
         {
-            if (ActiveTab == tab)
+            if (activeTab == tab)
                 return;
-            ActiveTab = tab;
+            activeTab = tab;
             OnPropertyChanged(nameof(ActiveTab));
             ActiveTabChanged?.Invoke(this, new ActiveTabChangedEventArgs { Tab = tab });
         }
@@ -270,37 +393,44 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>
-        /// Opens both sides from the connections of their panels, at the same time.
+        /// Opens both sides from the connections of their panels, at the same time. A password
+        /// in a panel's connection string was saved, so it stays saved.
         /// </summary>
         public Task ParseProject(ProjectPanel left, ProjectPanel right)
         {
             return Task.WhenAll(
-                OpenProject(new ProjectOpenInfo { ConnString = left.ConnectionString }, left),
-                OpenProject(new ProjectOpenInfo { ConnString = right.ConnectionString }, right));
+                OpenProject(new ProjectOpenInfo { ConnString = left.ConnectionString, OpenedWithSavePasswords = HasPassword(left.ConnectionString) }, left),
+                OpenProject(new ProjectOpenInfo { ConnString = right.ConnectionString, OpenedWithSavePasswords = HasPassword(right.ConnectionString) }, right));
         }
 
+        static bool HasPassword(string connectionString) => !string.IsNullOrEmpty(new SqlConnectionStringBuilder(connectionString).Password);
+
         /// <summary>
-        /// Opens the connection off the UI thread, then makes the project the panel's side of the
-        /// application state and shows its name. A failure is logged and shown.
+        /// Loads the project off the UI thread (ProjectLoader through the open info's
+        /// connection, the object types the settings load), then makes it the panel's side of the application state and shows its
+        /// name. Once both sides are loaded, the pair goes to the recent list and the object
+        /// counts are shown. A failure is logged and shown, and the side stays as it was.
         /// </summary>
         async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
         {
+            info.ObjectsToLoad = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes?.Where(t => t.Load).Select(t => t.Type).ToList();
+            var project = new Project { OpenInfo = info };
             try
             {
-                await Task.Run(() => { using (info.OpenConnection()) { } });
+                await Task.Run(() => ProjectLoader.Load(project));
             }
-            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is InvalidOperationException || exc is ArgumentException)
+            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is SqlExceptionWithOpenInfo || exc is InvalidOperationException || exc is ArgumentException)
             {
                 global::GarmeZo.Common.Log.Write.Line(exc);
                 AppMessageBox.Block(info.GetDisplayName(), exc.Message);
                 return;
             }
-            var project = new Project { OpenInfo = info };
             if (panel.IsRight)
                 global::GarmeZo.Data.AppState.Instance.Right = project;
             else
                 global::GarmeZo.Data.AppState.Instance.Left = project;
             panel.FileName = info.GetDisplayName();
+            OnProjectsChanged();
         }
 
         /// <summary>

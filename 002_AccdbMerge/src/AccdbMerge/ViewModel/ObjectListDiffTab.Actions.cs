@@ -11,15 +11,7 @@ namespace AccdbMerge.ViewModel
 {
     public partial class ObjectListDiffTab
     {
-        /// <summary>
-        /// Row states as the State column shows them.
-        /// </summary>
-        internal const string StateLeftNew = "LeftNew";
-        internal const string StateRightNew = "RightNew";
-        internal const string StateChanged = "Changed";
-        internal const string StateUnchanged = "Unchanged";
-
-        private List<ObjectDiffRow> _rows = new List<ObjectDiffRow>();
+        private ObjectListDiff _diff;
 
         /// <summary>
         /// The object list of one object type over the loaded projects, showing the rows of the
@@ -31,6 +23,9 @@ namespace AccdbMerge.ViewModel
             TabKey = openArg.TabKey;
             DisplayName = openArg.TabKey;
             _forceShowTextPreviewHeight = _gridLengthZero;
+            _filterApply = FillTable;
+            _canShowOrHideFilter = () => new CanExecuteWithReason { CanExecute = true };
+            _quickFilter = new QuickFilter(this, _filterApply, _canShowOrHideFilter);
             PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(DiffType))
@@ -41,49 +36,40 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>
+        /// The quick filter bar of the list: rows whose name holds its text.
+        /// </summary>
+        public QuickFilter QuickFilter
+        {
+            get { return _quickFilter; }
+        }
+
+        /// <summary>
         /// Pairs the objects of both sides by name and counts them: new on one side, on both
         /// sides with a different text (changed) or with the same text (unchanged).
         /// </summary>
         internal void Load()
         {
-            var left = Items(Project.Left);
-            var right = Items(Project.Right);
-            var rows = new Dictionary<string, ObjectDiffRow>(StringComparer.OrdinalIgnoreCase);
-            foreach (var item in left)
-                rows[Key(item)] = new ObjectDiffRow { Name = Key(item), LeftItem = item };
-            foreach (var item in right)
-            {
-                if (rows.TryGetValue(Key(item), out var row))
-                    row.RightItem = item;
-                else
-                    rows[Key(item)] = new ObjectDiffRow { Name = Key(item), RightItem = item };
-            }
-            foreach (var row in rows.Values)
-            {
-                row.IsLeftNew = row.RightItem == null;
-                row.IsRightNew = row.LeftItem == null;
-                row.IsDifferent = !row.IsChanged && !string.Equals(Normalize(row.LeftItem.Text), Normalize(row.RightItem.Text), StringComparison.Ordinal);
-            }
-            _rows = rows.Values.OrderBy(r => r.Name, StringComparer.OrdinalIgnoreCase).ToList();
+            _diff = new ObjectListDiff(Project.Left, Project.Right, ProjectItemType);
             UpdateCounts();
         }
 
         /// <summary>
-        /// Whether the row of that name is new on one side or differs between the sides.
+        /// Whether the row of that name (bracketed or plain) is new on one side or differs between
+        /// the sides.
         /// </summary>
         internal bool IsProjectItemDifferent(string name, StringComparison comparison)
         {
-            return _rows.Any(r => string.Equals(r.Name, name, comparison) && (r.IsChanged || r.IsDifferent));
+            return _diff.Rows.Any(r => (string.Equals(r.Name, name, comparison) || string.Equals((r.LeftItem ?? r.RightItem).Name, name, comparison)) && !r.IsUnchanged);
         }
 
         private void UpdateCounts()
         {
-            LeftTotalCount = _rows.Count(r => r.LeftItem != null);
-            RightTotalCount = _rows.Count(r => r.RightItem != null);
-            LeftNewCount = _rows.Count(r => r.IsLeftNew);
-            RightNewCount = _rows.Count(r => r.IsRightNew);
-            ChangedCount = _rows.Count(r => r.IsDifferent);
-            UnchangedCount = _rows.Count(r => !r.IsChanged && !r.IsDifferent);
+            LeftTotalCount = _diff.LeftTotalCount;
+            RightTotalCount = _diff.RightTotalCount;
+            LeftNewCount = _diff.LeftNewCount;
+            RightNewCount = _diff.RightNewCount;
+            ChangedCount = _diff.ChangedCount;
+            UnchangedCount = _diff.UnchangedCount;
             foreach (var name in new[] { nameof(LeftTotalCount), nameof(RightTotalCount), nameof(LeftNewCount), nameof(RightNewCount),
                 nameof(ChangedCount), nameof(UnchangedCount), nameof(LeftNewPlusChangedCount), nameof(RightNewPlusChangedCount),
                 nameof(ShowNewCount), nameof(ShowChangedCount), nameof(ShowUnchangedCount) })
@@ -91,44 +77,12 @@ namespace AccdbMerge.ViewModel
             FillTable();
         }
 
-        private List<ProjectItemBase> Items(Project project)
-        {
-            return project == null ? new List<ProjectItemBase>() : project.GetItems(ProjectItemType).ToList();
-        }
-
-        private static string Key(ProjectItemBase item)
-        {
-            return item.BracketName ?? item.Name;
-        }
-
-        private static string Normalize(string text)
-        {
-            return (text ?? string.Empty).Replace("\r\n", "\n").Trim();
-        }
-
-        private static string State(ObjectDiffRow row)
-        {
-            return row.IsLeftNew ? StateLeftNew : row.IsRightNew ? StateRightNew : row.IsDifferent ? StateChanged : StateUnchanged;
-        }
-
         /// <summary>
-        /// Whether a row is shown under the tab's diff type; no diff type shows all rows.
+        /// The rows shown under the show filter and the quick filter.
         /// </summary>
-        private bool IsShown(ObjectDiffRow row)
+        private List<ObjectListDiff.Row> ShownRows()
         {
-            switch (DiffType)
-            {
-                case ItemListDiffType.New:
-                    return row.IsChanged;
-                case ItemListDiffType.Changed:
-                    return row.IsDifferent;
-                case ItemListDiffType.NewAndChanged:
-                    return row.IsChanged || row.IsDifferent;
-                case ItemListDiffType.Unchanged:
-                    return !row.IsChanged && !row.IsDifferent;
-                default:
-                    return true;
-            }
+            return _diff.Shown(DiffType, _quickFilter?.FilterText).ToList();
         }
 
         /// <summary>
@@ -141,28 +95,70 @@ namespace AccdbMerge.ViewModel
             table.Columns.Add("State", typeof(string));
             table.Columns.Add("HasLeft", typeof(bool));
             table.Columns.Add("HasRight", typeof(bool));
-            foreach (var row in _rows.Where(IsShown))
-                table.Rows.Add(row.Name, State(row), row.LeftItem != null, row.RightItem != null);
+            foreach (var row in ShownRows())
+                table.Rows.Add(row.Name, row.State, row.LeftItem != null, row.RightItem != null);
             _tblData = table;
             OnPropertyChanged(nameof(TblData));
             OnPropertyChanged(nameof(HasCompareSelected));
             TblDataRow = table.Clone();
         }
 
-        private ObjectDiffRow RowOf(DataRowView view)
+        private ObjectListDiff.Row RowOf(DataRowView view)
         {
-            var name = view?.Row["Name"] as string;
-            return _rows.FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
+            return _diff.Find(view?.Row["Name"] as string);
         }
 
         /// <summary>
         /// The object rows of the selected table rows.
         /// </summary>
-        private List<ObjectDiffRow> SelectedRows()
+        private List<ObjectListDiff.Row> SelectedRows()
         {
             if (TblDataRow == null)
-                return new List<ObjectDiffRow>();
+                return new List<ObjectListDiff.Row>();
             return TblDataRow.DefaultView.Cast<DataRowView>().Select(RowOf).Where(r => r != null).ToList();
+        }
+
+        /// <summary>
+        /// Selects the given object rows (MainWindow's select and navigation commands).
+        /// </summary>
+        private void SelectRows(IEnumerable<ObjectListDiff.Row> rows)
+        {
+            var names = new HashSet<string>(rows.Select(r => r.Name), StringComparer.OrdinalIgnoreCase);
+            var selection = TblData.Clone();
+            foreach (DataRow row in TblData.Rows)
+            {
+                if (names.Contains(row["Name"] as string))
+                    selection.ImportRow(row);
+            }
+            TblDataRow = selection;
+            SelectRow();
+        }
+
+        /// <summary>
+        /// Selects all, none or the inverse of the shown rows that the left or right side has.
+        /// </summary>
+        internal void SelectSide(bool right, ObjectListDiff.SelectionChange change)
+        {
+            SelectRows(ObjectListDiff.Select(ShownRows(), SelectedRows(), right, change));
+        }
+
+        /// <summary>
+        /// Selects the first, next, previous or last new or changed row from the selected one.
+        /// </summary>
+        internal void NavigateChange(bool forward, bool toEnd)
+        {
+            var shown = ShownRows();
+            var current = SelectedRows().FirstOrDefault();
+            int index = ObjectListDiff.NavigateChange(shown, current == null ? -1 : shown.IndexOf(current), forward, toEnd);
+            if (index >= 0)
+                SelectRows(new[] { shown[index] });
+        }
+
+        internal bool CanNavigateChange(bool forward, bool toEnd)
+        {
+            var shown = ShownRows();
+            var current = SelectedRows().FirstOrDefault();
+            return ObjectListDiff.NavigateChange(shown, current == null ? -1 : shown.IndexOf(current), forward, toEnd) >= 0;
         }
 
         /// <summary>
@@ -170,14 +166,8 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         internal void SelectName(string name)
         {
-            var selection = TblData.Clone();
-            foreach (DataRow row in TblData.Rows)
-            {
-                if (string.Equals(row["Name"] as string, name, StringComparison.OrdinalIgnoreCase))
-                    selection.ImportRow(row);
-            }
-            TblDataRow = selection;
-            SelectRow();
+            var row = _diff.Find(name);
+            SelectRows(row == null ? new ObjectListDiff.Row[0] : new[] { row });
         }
 
         /// <summary>
@@ -229,8 +219,8 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>
-        /// Opens the diff of the selected object: the structure diff for a table, the text diff
-        /// for any other object.
+        /// Opens the diff of the selected object: the structure diff for a table, the definition
+        /// diff for a view, the text diff for any other object.
         /// </summary>
         private void DrillDown()
         {
@@ -241,6 +231,12 @@ namespace AccdbMerge.ViewModel
             {
                 var names = new CompareSelectedNames { Name1 = row.LeftItem?.Name, Name2 = row.RightItem?.Name, IsRight2 = true };
                 Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
+                return;
+            }
+            if (row.LeftItem is MssqlMerge.Data.View || row.RightItem is MssqlMerge.Data.View)
+            {
+                var views = new CompareSelectedObjects { Item1 = row.LeftItem, Item2 = row.RightItem };
+                Parent.OpenTab(Constructr<ViewDefinitionDiffTab>(t => t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, (row.LeftItem ?? row.RightItem).Name) { SelectedObjects = views }));
                 return;
             }
             var tab = CreateTextDiff(ProjectItemType, row.Name, row.LeftItem, row.RightItem);
@@ -272,7 +268,7 @@ namespace AccdbMerge.ViewModel
             Parent.OpenTab(tab);
         }
 
-        private void OpenTableData(ObjectDiffRow row)
+        private void OpenTableData(ObjectListDiff.Row row)
         {
             Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = row.Name));
         }
@@ -291,7 +287,7 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         private void CompareDataNewOrChanged()
         {
-            foreach (var row in _rows.Where(r => (r.IsChanged || r.IsDifferent) && (r.LeftItem is Table || r.RightItem is Table) && IsShown(r)))
+            foreach (var row in ShownRows().Where(r => !r.IsUnchanged && (r.LeftItem is Table || r.RightItem is Table)))
                 OpenTableData(row);
         }
 
@@ -343,14 +339,13 @@ namespace AccdbMerge.ViewModel
 
         /// <summary>
         /// Runs the definition of each selected object of the other side on this side, dropping
-        /// this side's object first, after the user agreed; the rows then show both sides equal.
+        /// this side's object first, after the user agreed; then this side is loaded again and the
+        /// list rebuilt.
         /// </summary>
         private void Replace(bool toLeft)
         {
             var target = toLeft ? Project.Left : Project.Right;
-            var rows = SelectedRows()
-                .Where(r => (toLeft ? r.RightItem : r.LeftItem) is ProjectItemBase source && source.HasText && DropStatement(source) != null)
-                .ToList();
+            var rows = SelectedRows().Where(r => CanReplace(r, toLeft)).ToList();
             if (target == null || rows.Count == 0)
                 return;
             var side = toLeft ? "left" : "right";
@@ -368,16 +363,26 @@ namespace AccdbMerge.ViewModel
                     if (existing != null)
                         Execute(connection, DropStatement(existing));
                     Execute(connection, source.Text);
-                    if (toLeft)
-                        row.LeftItem = source;
-                    else
-                        row.RightItem = source;
-                    row.IsLeftNew = false;
-                    row.IsRightNew = false;
-                    row.IsDifferent = false;
+                    _diff.Replaced(row, toLeft);
                 }
+                ProjectLoader.Load(target, connection);
             }
-            UpdateCounts();
+            Load();
+        }
+
+        /// <summary>
+        /// An object can be replaced on a side when the other side has its definition text and it
+        /// is an object kind that is replaced by running its definition.
+        /// </summary>
+        private static bool CanReplace(ObjectListDiff.Row row, bool toLeft)
+        {
+            var source = toLeft ? row.RightItem : row.LeftItem;
+            return source != null && source.HasText && DropStatement(source) != null && !row.IsUnchanged;
+        }
+
+        internal bool CanReplaceSelected(bool toLeft)
+        {
+            return SelectedRows().Any(r => CanReplace(r, toLeft));
         }
 
         private static void Execute(DbConnection connection, string sql)

@@ -428,5 +428,222 @@ namespace AccdbMerge.ViewModel
         }
 
         #endregion commands
+
+        /// <summary>
+        /// Raised by CmdClose: true for OK (the results are set), false for cancel.
+        /// </summary>
+        public event Action<bool> CloseRequested;
+
+        /// <summary>
+        /// Starts from the sides given (the open projects, or a recent pair's) and from the
+        /// dialog's settings twin, Settings.Appearance.OpenProtectedWindow; the server list is
+        /// searched in the background.
+        /// </summary>
+        public OpenProtectedWindow(ProjectOpenInfo left, ProjectOpenInfo right)
+        {
+            var settings = Common.Settings.Instance.Appearance?.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
+            _serverLeft = settings.ServerLeft;
+            _serverRight = settings.ServerRight;
+            _useTheSameForBoth = settings.UseTheSameForBoth;
+            _displayPasswords = settings.DisplayPasswords;
+            _savePasswords = settings.SavePasswords;
+            ShowSaveLoad = settings.ShowSaveLoad;
+            SaveLoadEncryptPasswords = settings.SaveLoadEncryptPasswords;
+            if (left != null)
+                Fill(false, left);
+            if (right != null)
+                Fill(true, right);
+            Servers = new ObservableCollection<string>();
+            _ = FillServers();
+
+            _cmdClose = new RelayCommand(p => Close(IsTrue(p)));
+            _cmdTestConnection = new RelayCommand(p => _ = TestConnection(IsRight(p)));
+            _cmdTestConnectionCopyResult = new RelayCommand(
+                p => System.Windows.Clipboard.SetText((IsRight(p) ? ConnectionResultRight : ConnectionResultLeft) ?? string.Empty),
+                p => IsRight(p) ? IsRightCopyEnabled : IsLeftCopyEnabled);
+            _cmdSaveAcdms = new RelayCommand(p => SaveAcdms(IsRight(p)));
+            _cmdLoadAcdms = new RelayCommand(p => LoadAcdms(IsRight(p)));
+            _cmdOpenFromPathInClipboard = new RelayCommand(p => OpenFromPathInClipboard(IsRight(p)));
+        }
+
+        /// <summary>
+        /// A command parameter names the side: "Right" (or true) is the right side, anything else
+        /// the left.
+        /// </summary>
+        static bool IsRight(object parameter) => parameter is bool b ? b : string.Equals(parameter as string, "Right", StringComparison.OrdinalIgnoreCase);
+
+        static bool IsTrue(object parameter) => parameter is bool b ? b : string.Equals(parameter as string, "True", StringComparison.OrdinalIgnoreCase);
+
+        async System.Threading.Tasks.Task FillServers()
+        {
+            var recent = Common.Settings.Instance.FileOpen?.RecentList;
+            var servers = await System.Threading.Tasks.Task.Run(() => MssqlMerge.Utils.SqlServerList.Search(recent));
+            foreach (var server in servers)
+                Servers.Add(server);
+        }
+
+        /// <summary>
+        /// Puts an open info into the fields of one side: a connection string switches the dialog
+        /// to connection strings.
+        /// </summary>
+        void Fill(bool isRight, ProjectOpenInfo info)
+        {
+            if (info.HasConnString)
+            {
+                UseConnStrings = true;
+                if (isRight) _connStringRight = info.ConnString; else _connStringLeft = info.ConnString;
+            }
+            else if (isRight)
+            {
+                _serverRight = info.ServerName;
+                AuthenticationRight = info.Authentication;
+                _userRight = info.UserName;
+                _userPasswordRight = info.Password;
+                _databaseRight = info.Database;
+            }
+            else
+            {
+                _serverLeft = info.ServerName;
+                AuthenticationLeft = info.Authentication;
+                _userLeft = info.UserName;
+                _userPasswordLeft = info.Password;
+                _databaseLeft = info.Database;
+            }
+            foreach (var name in new[] { nameof(ServerLeft), nameof(ServerRight), nameof(UserLeft), nameof(UserRight), nameof(UserPasswordLeft),
+                nameof(UserPasswordRight), nameof(DatabaseLeft), nameof(DatabaseRight), nameof(ConnStringLeft), nameof(ConnStringRight) })
+                OnPropertyChanged(name);
+        }
+
+        /// <summary>
+        /// The open info of one side as the fields give it: its connection string when connection
+        /// strings are used; otherwise server, authentication, user and password (the left
+        /// side's when "the same for both" is on) and the side's own database.
+        /// </summary>
+        internal ProjectOpenInfo CreateOpenInfo(bool isRight)
+        {
+            if (UseConnStrings)
+                return new ProjectOpenInfo { ConnString = isRight ? ConnStringRight : ConnStringLeft, OpenedWithSavePasswords = SavePasswords };
+            var sameAsLeft = !isRight || UseTheSameForBoth;
+            var authentication = sameAsLeft ? AuthenticationLeft : AuthenticationRight;
+            return new ProjectOpenInfo
+            {
+                ServerName = sameAsLeft ? ServerLeft : ServerRight,
+                Authentication = authentication,
+                UserName = authentication == Authentication.SqlServer ? (sameAsLeft ? UserLeft : UserRight) : null,
+                Password = authentication == Authentication.SqlServer ? (sameAsLeft ? UserPasswordLeft : UserPasswordRight) : null,
+                Database = isRight ? DatabaseRight : DatabaseLeft,
+                OpenedWithSavePasswords = SavePasswords,
+            };
+        }
+
+        /// <summary>
+        /// Connects to one side and reports the server's version, or the error.
+        /// </summary>
+        async System.Threading.Tasks.Task TestConnection(bool isRight)
+        {
+            var info = CreateOpenInfo(isRight);
+            string result;
+            try
+            {
+                result = await System.Threading.Tasks.Task.Run(() =>
+                {
+                    using (var connection = info.OpenConnection())
+                        return "Connected: " + info.GetDisplayName() + ", server version " + connection.ServerVersion;
+                });
+            }
+            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is SqlExceptionWithOpenInfo || exc is InvalidOperationException || exc is ArgumentException)
+            {
+                result = exc.Message;
+            }
+            if (isRight)
+                ConnectionResultRight = result;
+            else
+                ConnectionResultLeft = result;
+        }
+
+        /// <summary>
+        /// Saves one side's connection to an .acdms file; the password only when passwords are
+        /// saved.
+        /// </summary>
+        void SaveAcdms(bool isRight)
+        {
+            var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Connection (*.acdms)|*.acdms", DefaultExt = Common.Acdms.Extension };
+            if (dialog.ShowDialog() != true)
+                return;
+            Common.Acdms.FromOpenInfo(CreateOpenInfo(isRight), SavePasswords).Save(dialog.FileName);
+        }
+
+        void LoadAcdms(bool isRight)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Connection (*.acdms)|*.acdms" };
+            if (dialog.ShowDialog() != true)
+                return;
+            ProjectOpenInfo info;
+            try
+            {
+                info = Common.Acdms.Load(dialog.FileName).ToOpenInfo();
+            }
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
+            {
+                AppMessageBox.Block(dialog.FileName, exc.Message);
+                return;
+            }
+            UseConnStrings = false;
+            Fill(isRight, info);
+        }
+
+        /// <summary>
+        /// The clipboard holds the path of an .acdms file (its connection fills the side) or a
+        /// connection string (the dialog switches to connection strings).
+        /// </summary>
+        void OpenFromPathInClipboard(bool isRight)
+        {
+            ProjectOpenInfo info;
+            try
+            {
+                info = ProjectOpenInfo.FromClipboardText(System.Windows.Clipboard.GetText());
+            }
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
+            {
+                AppMessageBox.Block("Open from clipboard", exc.Message);
+                return;
+            }
+            if (info == null)
+                return;
+            if (!info.HasConnString)
+                UseConnStrings = false;
+            Fill(isRight, info);
+        }
+
+        /// <summary>
+        /// OK sets both results and stores the dialog's settings; cancel leaves them null.
+        /// </summary>
+        void Close(bool ok)
+        {
+            if (ok)
+            {
+                ResultLeft = CreateOpenInfo(false);
+                ResultRight = CreateOpenInfo(true);
+                var settings = Common.Settings.Instance.Appearance;
+                if (settings != null)
+                {
+                    settings.OpenProtectedWindow = settings.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
+                    settings.OpenProtectedWindow.ServerLeft = ServerLeft;
+                    settings.OpenProtectedWindow.ServerRight = ServerRight;
+                    settings.OpenProtectedWindow.UseTheSameForBoth = UseTheSameForBoth;
+                    settings.OpenProtectedWindow.DisplayPasswords = DisplayPasswords;
+                    settings.OpenProtectedWindow.SavePasswords = SavePasswords;
+                    settings.OpenProtectedWindow.ShowSaveLoad = ShowSaveLoad;
+                    settings.OpenProtectedWindow.SaveLoadEncryptPasswords = SaveLoadEncryptPasswords;
+                    Program.SaveSettings(false);
+                }
+            }
+            else
+            {
+                ResultLeft = null;
+                ResultRight = null;
+            }
+            CloseRequested?.Invoke(ok);
+        }
     }
 }

@@ -247,6 +247,51 @@ namespace AccdbMerge.ViewModel
         public ProjectPanel(bool isRight)
         {
             IsRight = isRight;
+            hasOpenProtected = true;
+            hasOpenAcdbms = true;
+            hasOpenFromPathInClipboard = true;
+            openAcdmsTooltip = "Open a connection saved in an .acdms file";
+            cmdOpenFromPathInClipboardTooltip = "Open the .acdms file path or the connection string in the clipboard";
+            _cmdOpenFile = new RelayCommand(p => MainWindow.Instance.OpenWithDialog(!IsRight, IsRight));
+            _cmdReopenFile = new RelayCommand(p => _ = MainWindow.Instance.Reopen(IsRight), p => HasFile);
+            _cmdOpenFromPathInClipboard = new RelayCommand(p => _ = MainWindow.Instance.OpenFromClipboard(IsRight));
+            _cmdShowInFolder = new RelayCommand(p => ShowInFolder(), p => System.IO.File.Exists(OpenInfo?.FilePath));
+            _cmdShowAll = new RelayCommand(p => ShowAll());
+        }
+
+        /// <summary>
+        /// The open info of the project loaded on this side; null while none is.
+        /// </summary>
+        internal ProjectOpenInfo OpenInfo => (IsRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left)?.OpenInfo;
+
+        /// <summary>
+        /// Shows the rows of the object counts, one per category.
+        /// </summary>
+        internal void SetCounts(List<ProjectItemCountInfo> counts)
+        {
+            Counts = counts;
+            OnPropertyChanged(nameof(Counts));
+        }
+
+        /// <summary>
+        /// Shows the .acdms file the side was opened from, selected in its folder.
+        /// </summary>
+        void ShowInFolder()
+        {
+            System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + OpenInfo.FilePath + "\"");
+        }
+
+        /// <summary>
+        /// Takes back every filter of the panel: no row stays selected and no filter can be
+        /// cancelled.
+        /// </summary>
+        void ShowAll()
+        {
+            selectedHistory?.Clear();
+            foreach (var row in panelData ?? new List<ProjectItemCountInfo>())
+                row.SelectedLineNo = -1;
+            HasShowNewCancel = HasShowChangedCancel = HasShowNewAndChangedCancel = HasShowUnchangedCancel = false;
+            OnPropertyChanged(nameof(Counts));
         }
 
         /// <summary>

@@ -48,6 +48,7 @@ namespace AccdbMerge.ViewModel
 		public ProjectTab()
 		{
 			var fileOpen = Common.Settings.Instance.FileOpen;
+			DisplayName = "Start";
 			LeftPanel = new ProjectPanel(false);
 			RightPanel = new ProjectPanel(true);
 			RecentPairs = new ObservableCollection<RecentPair>(fileOpen?.RecentList ?? new List<RecentPair>());
@@ -187,11 +188,20 @@ namespace AccdbMerge.ViewModel
 			{
 				if (_cmdAddProfile == null)
 					_cmdAddProfile = new RelayCommand(
-						obj => { MergeModel.Graphra(new ViewModelBase[] {
-							Constructr<ValueListEditTab>(t => {
-								t.Type = Dratelor.ConfigSchema.Configitems.TableConstraints;
-							}),
-						}); }
+						obj => {
+							// A new file name makes an empty profile; an existing file is added as it is.
+							var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Diff profile (*.xml)|*.xml", DefaultExt = ".xml", OverwritePrompt = false };
+							if (dialog.ShowDialog() != true)
+								return;
+							var info = global::GarmeZo.Data.DiffProfile.AddToList(Common.Settings.Instance.FileOpen.DiffProfilesList, dialog.FileName);
+							if (info == null)
+								return;
+							Program.SaveSettings(false);
+							var row = new ProjectTabDiffProfile(info, p => DiffProfiles.Remove(p));
+							DiffProfiles.Insert(0, row);
+							DiffProfilesShow = true;
+							row.CmdLoad.Execute(null);
+						}
 					);
 				return _cmdAddProfile;
 			}

@@ -7,6 +7,10 @@ namespace AccdbMerge.ViewModel
     using System.Threading;
     using System.Windows.Input;
     using System.Windows.Media;
+    using System.Data.Common;
+    using System.Linq;
+    using System.Threading.Tasks;
+    using AccdbMerge.Common;
     using MssqlMerge;
     using MssqlMerge.Data;
     using global::GarmeZo.Data;
@@ -672,6 +676,7 @@ namespace AccdbMerge.ViewModel
             set
             {
                 diffProfileQuery = value;
+                LoadProfileQuery();
             }
         }
 
@@ -679,7 +684,7 @@ namespace AccdbMerge.ViewModel
         {
             get
             {
-                return this._canSaveToDiffProfile;
+                return this._canSaveToDiffProfile && global::GarmeZo.Data.DiffProfile.Current != null;
             }
         }
 
@@ -715,6 +720,311 @@ namespace AccdbMerge.ViewModel
                 // True only when a profile query is set and it has a non-empty title.
                 return DiffProfileQuery != null && !String.IsNullOrEmpty(DiffProfileQuery.Title);
             }
+        }
+
+        /// <summary>
+        /// The compared rows of each result set (numbered from 1) and the key fields each side
+        /// matches them on; keys under 0 hold for every result set (MappingLevel Query).
+        /// </summary>
+        private readonly Dictionary<int, List<DataDiffRow>> resultsetRows = new Dictionary<int, List<DataDiffRow>>();
+        private readonly Dictionary<int, List<string>> leftKeys = new Dictionary<int, List<string>>();
+        private readonly Dictionary<int, List<string>> rightKeys = new Dictionary<int, List<string>>();
+
+        /// <summary>
+        /// A new query diff of the loaded pair (of the one database open), under the settings' case
+        /// and whitespace options; its query is new until it is saved to the diff profile.
+        /// </summary>
+        public QueryDiffTab()
+        {
+            DisplayName = "Query diff";
+            diffProfileQuery = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Created = DateTime.Now };
+            _canSaveToDiffProfile = true;
+            // With one database open, both queries run on it.
+            _isSameProject = AppState.Instance.Left == null || AppState.Instance.Right == null;
+            buttonStateIgnoreCase = Settings.Instance.DataDiff.StringCaseInsensitive;
+            buttonStateIgnoreWhitespace = Settings.Instance.DataDiff.StringWhitespaceInsensitive;
+            runCanExecute = () => new CanExecuteWithReason
+            {
+                CanExecute = IsWaiting || (!String.IsNullOrWhiteSpace(_leftQueryText) && SideProject(true) != null && SideProject(false) != null),
+                DenyReason = "Open both databases and write a query.",
+            };
+            runExecute = () => { if (IsWaiting) cancellationTokenSource?.Cancel(); else Run(); };
+            cmdRun = new RelayCommand(p => runExecute(), p => runCanExecute().CanExecute);
+            _cmdResultsetFirst = new RelayCommand(p => ShowResultset(1), p => CanChangeResultset && ResultsetNo > 1);
+            _cmdResultsetPrev = new RelayCommand(p => ShowResultset(ResultsetNo - 1), p => CanChangeResultset && ResultsetNo > 1);
+            _cmdResultsetNext = new RelayCommand(p => ShowResultset(ResultsetNo + 1), p => CanChangeResultset && ResultsetNo < ResultsetCount);
+            _cmdResultsetLast = new RelayCommand(p => ShowResultset(ResultsetCount), p => CanChangeResultset && ResultsetNo < ResultsetCount);
+            _cmdFieldMapping = new RelayCommand(p => ChooseKeyFields(), p => CanChangeResultset && !IsWaiting);
+            _cmdTextCompareOptionsIgnoreCase = new RelayCommand(p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase; Recompare(); });
+            _cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(p => { ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace; Recompare(); });
+            _cmdSelectRow = new RelayCommand(p => SelectRow(p as int? ?? SelectedLineNo));
+        }
+
+        /// <summary>
+        /// A query of the diff profile gives the tab its title, both texts and the key fields of
+        /// its mappings (the first mapping for every result set when it has only one).
+        /// </summary>
+        private void LoadProfileQuery()
+        {
+            var query = diffProfileQuery;
+            if (query == null)
+                return;
+            TabKey = "QueryDiff:" + query.Id;
+            DisplayName = String.IsNullOrEmpty(query.Title) ? "Query diff" : query.Title;
+            _leftQueryText = query.Text1 ?? query.Text;
+            _rightQueryText = query.Text2 ?? query.Text;
+            IsSplitView = query.Text1 == null && query.Text2 == null;
+            leftKeys.Clear();
+            rightKeys.Clear();
+            var mappings = query.TableMappings ?? new List<global::GarmeZo.Data.DiffProfile.TableMapping>();
+            MappingLevel = mappings.Count == 0 ? QueryDiffMappingLevel.None : mappings.Count == 1 ? QueryDiffMappingLevel.Query : QueryDiffMappingLevel.Resultset;
+            for (var i = 0; i < mappings.Count; i++)
+            {
+                var keys = (mappings[i].ColumnMappings ?? new List<global::GarmeZo.Data.DiffProfile.ColumnMapping>()).Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
+                var no = MappingLevel == QueryDiffMappingLevel.Query ? 0 : i + 1;
+                leftKeys[no] = keys.Select(c => c.Name1 ?? c.Name).ToList();
+                rightKeys[no] = keys.Select(c => c.Name2 ?? c.Name).ToList();
+            }
+            _isDirty = false;
+        }
+
+        /// <summary>
+        /// The project a side's query runs on: both on the left one (IsSameProjectLeft), both on
+        /// the right one (IsSameProjectRight), both on whichever is loaded (IsSameProject), else
+        /// each on its own.
+        /// </summary>
+        private Project SideProject(bool isLeft)
+        {
+            var left = AppState.Instance.Left;
+            var right = AppState.Instance.Right;
+            if (IsSameProject)
+                return left ?? right;
+            if (isSameProjectLeft)
+                return left;
+            if (isSameProjectRight)
+                return right;
+            return isLeft ? left : right;
+        }
+
+        /// <summary>
+        /// The right side's SQL: the left text when one editor serves both sides, or when the
+        /// right one is empty.
+        /// </summary>
+        private string RightSql()
+        {
+            if (IsSplitView || String.IsNullOrWhiteSpace(_rightQueryText))
+                return _leftQueryText;
+            return ActualRightQueryText;
+        }
+
+        /// <summary>
+        /// Runs each side's SQL on its own connection at the same time, keeps the elapsed times,
+        /// then compares every result set; with SaveToDiffProfile the query is saved as well.
+        /// </summary>
+        private async void Run()
+        {
+            IsWaiting = true;
+            cancellationTokenSource = new CancellationTokenSource();
+            var token = cancellationTokenSource.Token;
+            var leftInfo = SideProject(true).OpenInfo;
+            var rightInfo = SideProject(false).OpenInfo;
+            var leftSql = _leftQueryText;
+            var rightSql = RightSql();
+            var leftRunner = new DiffQueryRunner();
+            var rightRunner = new DiffQueryRunner();
+            LeftResultWarning = null;
+            RightResultWarning = null;
+            try
+            {
+                var leftTask = Task.Run(() => { using (var connection = leftInfo.OpenConnection()) return leftRunner.Run(connection, leftSql, token); });
+                var rightTask = Task.Run(() => { using (var connection = rightInfo.OpenConnection()) return rightRunner.Run(connection, rightSql, token); });
+                await Task.WhenAll(leftTask.ContinueWith(t => { }), rightTask.ContinueWith(t => { }));
+                Connections.ConnLeft = new QueryConnection { ElapsedTime = leftRunner.ElapsedTime };
+                Connections.ConnRight = new QueryConnection { ElapsedTime = rightRunner.ElapsedTime };
+                if (leftTask.IsFaulted)
+                    LeftResultWarning = leftTask.Exception.GetBaseException().Message;
+                if (rightTask.IsFaulted)
+                    RightResultWarning = rightTask.Exception.GetBaseException().Message;
+                leftResultSet = leftTask.Status == TaskStatus.RanToCompletion ? leftTask.Result : null;
+                rightResultSet = rightTask.Status == TaskStatus.RanToCompletion ? rightTask.Result : null;
+                queryRunner = leftRunner;
+                if (leftResultSet != null && rightResultSet != null && leftResultSet.Tables.Count != rightResultSet.Tables.Count)
+                {
+                    LeftResultWarning = leftResultSet.Tables.Count + " result sets";
+                    RightResultWarning = rightResultSet.Tables.Count + " result sets";
+                }
+                if (leftResultSet != null && leftResultSet.Tables.Count == 0)
+                    LeftResultWarning = "The query gives no result set.";
+                if (rightResultSet != null && rightResultSet.Tables.Count == 0)
+                    RightResultWarning = "The query gives no result set.";
+                Recompare();
+                if (SaveToDiffProfile)
+                    SaveQueryToDiffProfile();
+            }
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException)
+            {
+                // The diff profile could not be written; the compare stands.
+                LeftResultWarning = exc.Message;
+            }
+            finally
+            {
+                IsWaiting = false;
+                OnPropertyChanged(string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Compares every result set both sides gave, on its key fields (the first column when
+        /// none were chosen), and sums the counts; then shows the current result set.
+        /// </summary>
+        private void Recompare()
+        {
+            resultsetRows.Clear();
+            var count = leftResultSet == null || rightResultSet == null ? 0 : Math.Min(leftResultSet.Tables.Count, rightResultSet.Tables.Count);
+            long leftTotal = 0, rightTotal = 0, leftNew = 0, rightNew = 0, changed = 0;
+            for (var no = 1; no <= count; no++)
+            {
+                var left = leftResultSet.Tables[no - 1];
+                var right = rightResultSet.Tables[no - 1];
+                try
+                {
+                    var rows = DiffQueryRunner.CompareResultset(left, right, KeysOf(no, true, left), KeysOf(no, false, right), ButtonStateIgnoreCase, ButtonStateIgnoreWhitespace);
+                    resultsetRows[no] = rows;
+                    var counts = DataDiffCounts.Of(rows);
+                    leftNew += counts.LeftNew;
+                    rightNew += counts.RightNew;
+                    changed += counts.Changed;
+                }
+                catch (InvalidOperationException exc)
+                {
+                    resultsetRows[no] = new List<DataDiffRow>();
+                    LeftResultWarning = exc.Message;
+                }
+                leftTotal += left.Rows.Count;
+                rightTotal += right.Rows.Count;
+            }
+            LeftTotalCount = leftTotal;
+            RightTotalCount = rightTotal;
+            LeftNewCount = leftNew;
+            RightNewCount = rightNew;
+            ChangedCount = changed;
+            TotalPages = count;
+            ResultsetCount = count;
+            ShowResultset(Math.Max(1, Math.Min(ResultsetNo, count)));
+        }
+
+        private List<string> KeysOf(int no, bool isLeft, DataTable table)
+        {
+            var keys = isLeft ? leftKeys : rightKeys;
+            if (keys.TryGetValue(no, out var found) || keys.TryGetValue(0, out found))
+                return found;
+            return table.Columns.Count == 0 ? new List<string>() : new List<string> { table.Columns[0].ColumnName };
+        }
+
+        /// <summary>
+        /// Shows one result set: its rows side by side in TblData and its own counts.
+        /// </summary>
+        private void ShowResultset(int no)
+        {
+            if (!resultsetRows.TryGetValue(no, out var rows))
+            {
+                _leftRecordSet = null;
+                _rightRecordSet = null;
+                TblData = null;
+                TblDataRow = null;
+                ResultsetNo = 0;
+                OnPropertyChanged(string.Empty);
+                return;
+            }
+            var left = leftResultSet.Tables[no - 1];
+            var right = rightResultSet.Tables[no - 1];
+            ResultsetNo = no;
+            _leftRecordSet = new DataTableRecordSet(left.TableName, left, KeysOf(no, true, left));
+            _rightRecordSet = new DataTableRecordSet(right.TableName, right, KeysOf(no, false, right));
+            var counts = DataDiffCounts.Of(rows);
+            PageLeftTotalCount = left.Rows.Count;
+            PageRightTotalCount = right.Rows.Count;
+            PageLeftNewCount = (int)counts.LeftNew;
+            PageRightNewCount = (int)counts.RightNew;
+            PageChangedCount = (int)counts.Changed;
+            TblData = DiffQueryRunner.BuildSideBySide(rows, left, right);
+            TblDataRow = null;
+            OnPropertyChanged(string.Empty);
+        }
+
+        private void SelectRow(int lineNo)
+        {
+            SelectedLineNo = lineNo;
+            if (resultsetRows.TryGetValue(ResultsetNo, out var rows) && lineNo >= 0 && lineNo < rows.Count)
+                TblDataRow = DiffQueryRunner.BuildRowDetail(rows[lineNo], leftResultSet.Tables[ResultsetNo - 1], rightResultSet.Tables[ResultsetNo - 1]);
+            else
+                TblDataRow = null;
+            OnPropertyChanged(nameof(TblDataRow));
+        }
+
+        /// <summary>
+        /// Asks for the key fields of the current result set (of every result set when there is
+        /// only one) and compares again.
+        /// </summary>
+        private void ChooseKeyFields()
+        {
+            var dialog = new QueryKeyFieldsWindow((ISetCompareKeyInfoRecordSet)_leftRecordSet, (ISetCompareKeyInfoRecordSet)_rightRecordSet, ((DataTableRecordSet)_leftRecordSet).KeyColumns)
+            {
+                _canSaveToDiffProfile = CanSaveToDiffProfile,
+                SaveToDiffProfile = SaveToDiffProfile,
+            };
+            if (!dialog.ShowDialog())
+                return;
+            var chosen = dialog.SelectedFields.ToList();
+            if (chosen.Count == 0)
+            {
+                LeftResultWarning = "The rows can't be matched without key fields.";
+                return;
+            }
+            MappingLevel = ResultsetCount > 1 ? QueryDiffMappingLevel.Resultset : QueryDiffMappingLevel.Query;
+            var no = MappingLevel == QueryDiffMappingLevel.Query ? 0 : ResultsetNo;
+            leftKeys[no] = chosen.Select(f => f.Name1).ToList();
+            rightKeys[no] = chosen.Select(f => f.Name2).ToList();
+            _isDirty = true;
+            Recompare();
+            if (dialog.SaveToDiffProfile)
+                SaveQueryToDiffProfile();
+        }
+
+        /// <summary>
+        /// Keeps the query in the open diff profile: its texts and one mapping of key fields per
+        /// result set (one for all at MappingLevel Query), then writes the profile.
+        /// </summary>
+        private void SaveQueryToDiffProfile()
+        {
+            var profile = global::GarmeZo.Data.DiffProfile.Current;
+            if (profile == null)
+                return;
+            var query = DiffProfileQuery;
+            profile.Queries = profile.Queries ?? new List<global::GarmeZo.Data.DiffProfile.Query>();
+            if (String.IsNullOrEmpty(query.Title))
+                query.Title = "Query " + (profile.Queries.Count + 1);
+            query.Text = IsSplitView ? _leftQueryText : null;
+            query.Text1 = IsSplitView ? null : _leftQueryText;
+            query.Text2 = IsSplitView ? null : RightSql();
+            query.TableMappings = leftKeys.Keys.OrderBy(k => k).Select(no => new global::GarmeZo.Data.DiffProfile.TableMapping
+            {
+                Id = Guid.NewGuid(),
+                Created = DateTime.Now,
+                ColumnMappings = leftKeys[no].Select((name, i) => new global::GarmeZo.Data.DiffProfile.ColumnMapping
+                {
+                    Type = global::GarmeZo.Dal.FieldMapItemType.Key,
+                    Name1 = name,
+                    Name2 = i < rightKeys[no].Count ? rightKeys[no][i] : name,
+                }).ToList(),
+            }).ToList();
+            if (!profile.Queries.Contains(query))
+                profile.Queries.Add(query);
+            profile.Save();
+            _isDirty = false;
+            DisplayName = query.Title;
+            OnPropertyChanged(nameof(DiffProfileTitle));
+            OnPropertyChanged(nameof(HasDiffProfileTitle));
         }
     }
 }

@@ -51,5 +51,50 @@ namespace AccdbMerge.ViewModel
                 return _canSaveToDiffProfile || SaveToDiffProfile;
             }
         }
+
+        /// <summary>
+        /// The columns of two record sets read into DataTableRecordSets.
+        /// </summary>
+        public QueryKeyFieldsWindow(ISetCompareKeyInfoRecordSet parentLeft, ISetCompareKeyInfoRecordSet parentRight, IEnumerable<string> leftKeys)
+            : this(((DataTableRecordSet)parentLeft).ColumnNames, ((DataTableRecordSet)parentRight).ColumnNames, leftKeys)
+        {
+            _parentLeft = parentLeft;
+            _parentRight = parentRight;
+        }
+
+        /// <summary>
+        /// One entry per column position of the two sides: Name1 the left column, Name2 the right
+        /// one, Name both; the entries of the current key fields (left names) start selected.
+        /// </summary>
+        public QueryKeyFieldsWindow(IList<string> left, IList<string> right, IEnumerable<string> leftKeys)
+        {
+            var keys = new HashSet<string>(leftKeys ?? Enumerable.Empty<string>(), System.StringComparer.OrdinalIgnoreCase);
+            Fields = new ObservableCollection<SelectableItem>(Enumerable.Range(0, System.Math.Min(left.Count, right.Count)).Select(i => new SelectableItem
+            {
+                Name1 = left[i],
+                Name2 = right[i],
+                Name = string.Equals(left[i], right[i], System.StringComparison.OrdinalIgnoreCase) ? left[i] : left[i] + " = " + right[i],
+                IsSelected = keys.Contains(left[i]),
+            }));
+        }
+
+        /// <summary>
+        /// Shows the dialog; true when it was confirmed.
+        /// </summary>
+        internal bool ShowDialog()
+        {
+            var window = new AccdbMerge.QueryKeyFieldsWindow(this) { Owner = System.Windows.Application.Current?.MainWindow };
+            return window.ShowDialog() == true;
+        }
+
+        /// <summary>
+        /// Asks for key fields among the columns, the current keys selected: the chosen names in
+        /// column order, or null when the dialog was cancelled.
+        /// </summary>
+        internal static List<string> Ask(IList<string> columns, IEnumerable<string> keys)
+        {
+            var dialog = new QueryKeyFieldsWindow(columns, columns, keys);
+            return dialog.ShowDialog() ? dialog.SelectedFields.Select(f => f.Name1).ToList() : null;
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace AccdbMerge.ViewModel
     /// implements many view interfaces, so changes to members named by those interfaces must keep
     /// their signatures.
     /// </summary>
-    public class TableDiffTab : TabBase, IDialogWindow, IPagedView, IDiffTable, IResultsetPaged, ISplitViewable, IDiffProfileSavable, IClosable, IFieldMappable, ISelectableRows
+    public partial class TableDiffTab : TabBase, IDialogWindow, IPagedView, IDiffTable, IResultsetPaged, ISplitViewable, IDiffProfileSavable, IClosable, IFieldMappable, ISelectableRows
     {
         ItemListDiffType itemDiffType;
         IRecordSet leftRecordSet;
@@ -115,10 +115,10 @@ namespace AccdbMerge.ViewModel
         public bool IsWaitingForTotal { get; protected set; }
         public DataTable TblData { get; set; }
         public DataTable TblDataRow { get; set; }
-        public int LeftSelectedCount { get; }
-        public int RightSelectedCount { get; }
-        public bool HasLeftSelected { get; }
-        public bool HasRightSelected { get; }
+        public int LeftSelectedCount => selectedCounts[true];
+        public int RightSelectedCount => selectedCounts[false];
+        public bool HasLeftSelected => selectedCounts[true] > 0;
+        public bool HasRightSelected => selectedCounts[false] > 0;
         public long LeftTotalCount { get; private set; }
         public long RightTotalCount { get; private set; }
         public long LeftNewCount { get; private set; }
@@ -127,25 +127,25 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// Derived values with no setter; bindings read them from the stored counts.
         /// </summary>
-        public long LeftNewPlusChangedCount { get; }
-        public long RightNewPlusChangedCount { get; }
+        public long LeftNewPlusChangedCount => LeftNewCount + ChangedCount;
+        public long RightNewPlusChangedCount => RightNewCount + ChangedCount;
         /// <summary>
         /// Derived from the stored totals rather than kept as a separate field.
         /// </summary>
-        public long UnchangedCount { get; }
+        public long UnchangedCount => LeftTotalCount - LeftNewCount - ChangedCount;
         public int TotalPages { get; private set; }
         public int PageLeftTotalCount { get; private set; }
         public int PageRightTotalCount { get; private set; }
         public int PageLeftNewCount { get; private set; }
         public int PageRightNewCount { get; private set; }
         public int PageChangedCount { get; private set; }
-        public int PageLeftNewPlusChangedCount { get; }
-        public int PageRightNewPlusChangedCount { get; }
-        public int PageUnchangedCount { get; }
-        public bool CanPage { get; }
+        public int PageLeftNewPlusChangedCount => PageLeftNewCount + PageChangedCount;
+        public int PageRightNewPlusChangedCount => PageRightNewCount + PageChangedCount;
+        public int PageUnchangedCount => PageLeftTotalCount - PageLeftNewCount - PageChangedCount;
+        public bool CanPage => TotalPages > 1;
         public int SelectedLineNo { get; set; }
         public string ResultWarning { get; set; }
-        public bool HasResultWarningPro { get; }
+        public bool HasResultWarningPro => !string.IsNullOrEmpty(ResultWarning);
         public bool HasResultWarningFree { get; }
         public string LeftWarning { get; }
         public string RightWarning { get; }
@@ -154,20 +154,20 @@ namespace AccdbMerge.ViewModel
         public ImageBrush ScrollBackgroundLeft { get; set; }
         public ImageBrush ScrollBackgroundRight { get; set; }
 
-        public ICommand CmdCompareDefinition { get; }
+        public ICommand CmdCompareDefinition => cmdCompareDefinition;
         public string CmdCompareDefinitionImage { get; }
 
-        public bool HasCompareTextDefinition { get; }
-        public ICommand CmdCompareTextDefinition { get; }
+        public bool HasCompareTextDefinition => cmdCompareTextDefinition != null;
+        public ICommand CmdCompareTextDefinition => cmdCompareTextDefinition;
         public string CmdCompareTextDefinitionImage { get; }
 
         public bool ButtonStateIgnoreCase { get; protected set; }
         public bool ButtonStateIgnoreWhitespace { get; protected set; }
-        public ICommand CmdTextCompareOptionsIgnoreCase { get; }
-        public ICommand CmdTextCompareOptionsIgnoreWhitespace { get; }
+        public ICommand CmdTextCompareOptionsIgnoreCase => cmdTextCompareOptionsIgnoreCase;
+        public ICommand CmdTextCompareOptionsIgnoreWhitespace => cmdTextCompareOptionsIgnoreWhitespace;
 
-        public string LeftMergeColumnsCaption { get; }
-        public string RightMergeColumnsCaption { get; }
+        public string LeftMergeColumnsCaption => string.Join(", ", leftColumns);
+        public string RightMergeColumnsCaption => string.Join(", ", rightColumns);
 
         public Progress ProgressCenter { get; set; }
 

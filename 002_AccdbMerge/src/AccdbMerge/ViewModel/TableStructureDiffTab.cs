@@ -15,7 +15,9 @@ namespace AccdbMerge.ViewModel
 {
 	public partial class TableStructureDiffTab : TabBase, IDialogWindow
 	{
-		internal OpenArg _openArg;
+		// Giving the open argument opens the tab on its table pair (see Open).
+		internal OpenArg _openArg { get => _openArgValue; set { _openArgValue = value; Open(); } }
+		private OpenArg _openArgValue;
 
 		private ImageBrush _iconImage;
 
@@ -481,6 +483,8 @@ namespace AccdbMerge.ViewModel
 							// Executing this command only refreshes the caption through the parent
 							// callback; it starts no comparison itself.
 							_updateTableCaption();
+							// The tab then opens the text diff of the two tables' scripts.
+							OpenTableTextDiff();
 						},
 						canExecute => CanTableTextDiff
 					);
@@ -586,27 +590,151 @@ namespace AccdbMerge.ViewModel
 		{
 			internal static void FillRows(TableStructureDiffTab tab)
 			{
+				// The lists come from the model (TableStructureRows), in export order.
+				var lists = TableStructureRows.All(tab.LeftTable, tab.RightTable, tab.ColumnOrder, AccdbMerge.Common.Settings.Instance.TableStructureDiff);
+				tab.FieldData = lists[0];
+				tab.ConstraintsData = lists[1];
+				tab.IndexData = lists[2];
+				tab.TriggersData = lists[3];
+				tab.ChangeTrackingData = lists[4];
 			}
 		}
+
+		/// <summary>
+		/// The rows last selected in one of the lists; drill down opens their text diff.
+		/// </summary>
+		private DataTable _selectedRows;
 
 		/// <summary>
 		/// Text diff for the row selected in one of the lists; no selection gives no diff.
 		/// </summary>
 		private TextDiffTab InitTextDiff(DataTable selectedRows)
 		{
-			return null;
+			_selectedRows = selectedRows;
+			if (selectedRows == null || selectedRows.Rows.Count == 0)
+				return null;
+			var names = string.Join(", ", selectedRows.Rows.Cast<DataRow>().Select(x => x[TableStructureRows.NameColumn] as string));
+			var tab = new TextDiffTab
+			{
+				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructure, TableCaption + ": " + names),
+				TextLeft = TableStructureRows.SideText(selectedRows, false),
+				TextRight = TableStructureRows.SideText(selectedRows, true),
+			};
+			tab.CreateDiff();
+			return tab;
 		}
 
+		/// <summary>
+		/// The table pair of the open argument: the selected names, each from the side its flag
+		/// names, or the table name on both sides. The lists are built at once, with the columns
+		/// list open.
+		/// </summary>
+		private void Open()
+		{
+			var names = _openArg?.SelectedNames;
+			LeftTable = FindTable(names != null && names.IsRight1, names != null ? names.Name1 : _openArg?.TableName);
+			RightTable = FindTable(names == null || names.IsRight2, names != null ? names.Name2 : _openArg?.TableName);
+			_haveTables = LeftTable != null && RightTable != null;
+			TabKey = _openArg?.TabKey;
+			DisplayName = TableCaption;
+			RowData.FillRows(this);
+			IsColumnsExpanded = true;
+		}
+
+		/// <summary>
+		/// A table of the loaded project of one side by its name, or by schema and name
+		/// ("dbo.Orders"), ignoring case; null when that side has none.
+		/// </summary>
+		private static Table FindTable(bool right, string name)
+		{
+			var project = right ? Project.Right : Project.Left;
+			if (project == null || string.IsNullOrEmpty(name))
+				return null;
+			return project.Tables.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))
+				?? project.Tables.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name, StringComparison.OrdinalIgnoreCase));
+		}
+
+		/// <summary>
+		/// "Orders" for one name, "Orders / Orders2" when the sides differ.
+		/// </summary>
+		private string TableCaption
+		{
+			get
+			{
+				var left = LeftTable?.Name ?? _openArg?.SelectedNames?.Name1 ?? _openArg?.TableName;
+				var right = RightTable?.Name ?? _openArg?.SelectedNames?.Name2 ?? _openArg?.TableName;
+				return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
+			}
+		}
+
+		/// <summary>
+		/// The view joins the callbacks the tab calls on it: select the tab, follow a list
+		/// selection, refresh the caption.
+		/// </summary>
+		internal void JoinView(Func<bool, bool, bool> selectTable, Action<bool, bool> selectField, Action updateTableCaption)
+		{
+			_selectTable = selectTable;
+			_selectField = selectField;
+			_updateTableCaption = updateTableCaption;
+		}
+
+		/// <summary>
+		/// The caption shown for the tab: the table name(s).
+		/// </summary>
+		internal void RefreshCaption()
+		{
+			DisplayName = TableCaption;
+		}
+
+		/// <summary>
+		/// Text diff of the two tables' scripts, as the object list opens it.
+		/// </summary>
+		private void OpenTableTextDiff()
+		{
+			var tab = new TextDiffTab
+			{
+				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructText, TableCaption)
+				{
+					SelectedNames = _openArg?.SelectedNames,
+				},
+				TextLeft = LeftTable?.Text,
+				TextRight = RightTable?.Text,
+			};
+			tab.CreateDiff();
+			Parent.OpenTab(tab);
+		}
+
+		/// <summary>
+		/// Data diff of the table.
+		/// </summary>
 		private void CmdCompareDataExecuted()
 		{
+			var name = LeftTable.Name;
+			Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = name));
 		}
 
+		/// <summary>
+		/// Query diff reading all rows of the table on both sides.
+		/// </summary>
 		private void CmdOpenInQrdExecuted()
 		{
+			var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = TableCaption, Created = DateTime.Now, Text = "SELECT * FROM " + LeftTable.BracketName };
+			Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
 		}
 
+		/// <summary>
+		/// Opens the text diff of the selected rows as a tab of its own; without a selection, the
+		/// text diff of the tables' scripts.
+		/// </summary>
 		private void CmdDrillDownExecuted()
 		{
+			var tab = InitTextDiff(_selectedRows);
+			if (tab == null)
+			{
+				OpenTableTextDiff();
+				return;
+			}
+			Parent.OpenTab(tab);
 		}
 
 	} // TableStructureDiffTab

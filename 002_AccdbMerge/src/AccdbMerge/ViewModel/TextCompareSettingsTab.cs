@@ -9,10 +9,24 @@ namespace AccdbMerge.ViewModel
 	/// </summary>
 	public class TextCompareSettingsTab : TabBase
 	{
-		internal TextDiffTab _textDiffTab;
+		private TextDiffTab _textDiffTabValue;
 		internal Settings.TextDiffSettings _currentCompareOptions;
 		internal bool _hasLayoutOptions;
 		private RelayCommand _cmdApply;
+
+		/// <summary>
+		/// The text diff whose options are edited: one options tab per text diff.
+		/// </summary>
+		internal TextDiffTab _textDiffTab
+		{
+			get { return _textDiffTabValue; }
+			set
+			{
+				_textDiffTabValue = value;
+				TabKey = "TextCompareSettings-" + (value?.TabKey ?? value?.DisplayName);
+				DisplayName = "Compare options" + (value?.DisplayName == null ? string.Empty : ": " + value.DisplayName);
+			}
+		}
 
 		public override string IconPath
 		{
@@ -64,7 +78,11 @@ namespace AccdbMerge.ViewModel
 				stored.ShowLineNumbers = _currentCompareOptions.ShowLineNumbers;
 				Program.SaveSettings(false);
 			}
-			_textDiffTab?.ApplyCompareOptions(_currentCompareOptions, ButtonStateLayoutNoBinary, ButtonStateLayoutNoVersion);
+			if (_textDiffTab == null)
+				return;
+			_textDiffTab.ApplyCompareOptions(_currentCompareOptions, ButtonStateLayoutNoBinary, ButtonStateLayoutNoVersion);
+			// The diff is shown again under the new options.
+			Parent.OpenTab(_textDiffTab);
 		}
 	}
 }

@@ -603,8 +603,8 @@ namespace AccdbMerge.ViewModel
 						obj =>
 						{
 							MergeModel.Graphra(new ViewModelBase[] {
-								ViewModelBase.Constructr<TextDiffTab>(delegate(TextDiffTab t) {
-									t._openArg = _openArg;
+								ViewModelBase.Constructr<ViewDefinitionDiffTab>(delegate(ViewDefinitionDiffTab t) {
+									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, _openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames };
 								}),
 							});
 						},
@@ -622,7 +622,7 @@ namespace AccdbMerge.ViewModel
 				{
 					return false;
 				}
-				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo)
+				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo && this._openArg.ProjectItemType != ProjectItemType.View)
 					return false;
 
 				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
@@ -875,57 +875,8 @@ namespace AccdbMerge.ViewModel
 			{
 				get
 				{
-					if (SelectedNames == null)
-					{
-						return Name;
-					}
-
-					// The key combines item type, mode, and both names. For example, type 3 with
-					// SQL Server and names A and B gives "3-is-A-B", which becomes "view-3-is-A-B"
-					// for view types.
-					string lkeymode = ModelDiff.Coreflow == RdbmsType.SQLSERVER ? "is" : "pg";
-					string lkeyleft = SelectedNames.Name1;
-					string lkeyright = SelectedNames.Name2;
-
-					int itemType = (int)this.ProjectItemType;
-
-					string key = $"{itemType}-{lkeymode}-{lkeyleft}-{lkeyright}";
-
-					string output = key;
-					switch (ProjectItemType)
-					{
-						case MssqlMerge.Data.ProjectItemType.ViewSql:
-						case MssqlMerge.Data.ProjectItemType.ViewsDbo:
-						case MssqlMerge.Data.ProjectItemType.ViewsDefn:
-							{
-								return $"view-{output}";
-							}
-						case MssqlMerge.Data.ProjectItemType.Triggers:
-							{
-								return $"trigger-{output}";
-							}
-						case MssqlMerge.Data.ProjectItemType.StoredProcsDbo:
-						case MssqlMerge.Data.ProjectItemType.StoredProcsSql:
-						case MssqlMerge.Data.ProjectItemType.StoredProcsDefn:
-						case MssqlMerge.Data.ProjectItemType.StoredProcText:
-							{
-								return $"proc-{output}";
-							}
-						case MssqlMerge.Data.ProjectItemType.TablesStructText:
-						case MssqlMerge.Data.ProjectItemType.TablesStructure:
-							{
-								// Both table types share a key built from TablesStructText, so
-								// structure and text tabs for the same pair map to one key.
-								return MssqlMerge.Data.Diffkey.CreateTabkey(ProjectItemType.TablesStructText,
-									SelectedNames.Name1, SelectedNames.Name2);
-							}
-						case MssqlMerge.Data.ProjectItemType.TableData:
-						// TableData and any item type not listed fall back to the "table-" prefix.
-						default:
-							{
-								return $"table-{output}";
-							}
-					}
+					// The rule lives with the other diff keys, where it needs no view model.
+					return MssqlMerge.Data.Diffkey.CreateTextDiffTabkey(ProjectItemType, Name, SelectedNames);
 				}
 			}
 		}
@@ -956,36 +907,27 @@ namespace AccdbMerge.ViewModel
 			internal List<DiffHunk> groups;
 
 			/// <summary>
-			/// Marks every line of the side-by-side model that differs on either side, and groups
-			/// runs of such lines into hunks (0-based, inclusive).
+			/// The diff of the tab: the side-by-side model with its changed lines and hunks
+			/// (0-based, inclusive), taken from the computed text diff.
 			/// </summary>
-			internal TdDiff(TextDiffTab modelDiff, SideBySideDiffModel sxsModel)
+			internal TdDiff(TextDiffTab modelDiff, SideBySideTextDiff result)
 			{
 				ModelDiff = modelDiff;
-				_sxsModel = sxsModel;
-				var oldLines = sxsModel.OldText.Lines;
-				var newLines = sxsModel.NewText.Lines;
-				lineCount = Math.Max(oldLines.Count, newLines.Count);
-				changedFlags = new bool[lineCount];
-				groups = new List<DiffHunk>();
-				for (int i = 0; i < lineCount; i++)
-				{
-					changedFlags[i] = IsChanged(oldLines, i) || IsChanged(newLines, i);
-					if (!changedFlags[i])
-						continue;
-					if (i > 0 && changedFlags[i - 1])
-						groups[groups.Count - 1].EndLine = i;
-					else
-						groups.Add(new DiffHunk { StartLine = i, EndLine = i });
-				}
+				Result = result;
+				_sxsModel = result.Model;
+				lineCount = result.LineCount;
+				changedFlags = result.ChangedFlags.ToArray();
+				groups = result.Hunks.Select(h => new DiffHunk { StartLine = h.StartLine, EndLine = h.EndLine }).ToList();
 			}
 
-			private static bool IsChanged(List<DiffPiece> lines, int i)
-			{
-				return i < lines.Count && lines[i].Type != ChangeType.Unchanged;
-			}
+			/// <summary>
+			/// The computed diff: counts, hunks and navigation.
+			/// </summary>
+			internal SideBySideTextDiff Result { get; }
+			public SideBySideDiffModel Model => _sxsModel;
+			public IReadOnlyList<DiffHunk> Hunks => groups;
 
-			internal class DiffHunk
+			public class DiffHunk
 			{
 				private bool _m_multi;
 				private bool[] _m;
@@ -1128,30 +1070,27 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		public void CreateDiff()
 		{
-			if (_diffPlex == null)
-				_diffPlex = new Differ();
-			var builder = _diffPlexSideBySide as SideBySideDiffBuilder ?? new SideBySideDiffBuilder(_diffPlex);
-			_diffPlexSideBySide = builder;
-
 			// A diff built for an open argument is the tab of that argument.
 			if (TabKey == null && _openArg != null)
 				TabKey = _openArg.TabKey;
+			if (DisplayName == null && _openArg != null)
+				DisplayName = _openArg.Name;
 
-			sideBySideModel = builder.BuildDiffModel(Normalize(_leftInput), Normalize(_rightInput), _buttonIgnoreWhitespace, _buttonIgnoreCase);
+			var options = CompareOptions;
+			var diff = SideBySideTextDiff.Create(_leftInput, _rightInput, options, CustomNormalizers, _buttonIgnoreMysqlFuncParams,
+				_cond && _buttonLayoutNoBinary, _cond && _buttonLayoutNoVersion);
+			sideBySideModel = diff.Model;
 
-			var oldLines = sideBySideModel.OldText.Lines;
-			var newLines = sideBySideModel.NewText.Lines;
-			LeftTotalCount = oldLines.Count(l => l.Type != ChangeType.Imaginary);
-			RightTotalCount = newLines.Count(l => l.Type != ChangeType.Imaginary);
-			LeftNewCount = oldLines.Count(l => l.Type == ChangeType.Deleted);
-			RightNewCount = newLines.Count(l => l.Type == ChangeType.Inserted);
-			ChangedCount = oldLines.Count(l => l.Type == ChangeType.Modified);
-			UnchangedCount = oldLines.Count(l => l.Type == ChangeType.Unchanged);
-			// Padding lines that stand opposite a line of the other side.
-			AdditionalLinesCount = oldLines.Count(l => l.Type == ChangeType.Imaginary) + newLines.Count(l => l.Type == ChangeType.Imaginary);
-			// Room for the digits of the largest line number.
-			LineNoWidth = Math.Max(LeftTotalCount, RightTotalCount).ToString().Length * 8 + 8;
-			Diff = new TdDiff(this, sideBySideModel);
+			LeftTotalCount = diff.LeftTotalCount;
+			RightTotalCount = diff.RightTotalCount;
+			LeftNewCount = diff.LeftNewCount;
+			RightNewCount = diff.RightNewCount;
+			ChangedCount = diff.ChangedCount;
+			UnchangedCount = diff.UnchangedCount;
+			AdditionalLinesCount = diff.AdditionalLinesCount;
+			LineNoWidth = diff.LineNoWidth;
+			Diff = new TdDiff(this, diff);
+			UpdateChangeLineNos();
 
 			OnPropertyChanged(nameof(LeftNewPlusChangedCount));
 			OnPropertyChanged(nameof(RightNewPlusChangedCount));
@@ -1178,37 +1117,45 @@ namespace AccdbMerge.ViewModel
 			CreateDiff();
 		}
 
-		private static readonly System.Text.RegularExpressions.Regex BinaryLine =
-			new System.Text.RegularExpressions.Regex(@"^\s*0x[0-9A-Fa-f]+\s*,?\s*$");
-		private static readonly System.Text.RegularExpressions.Regex VersionLine =
-			new System.Text.RegularExpressions.Regex(@"^\s*Version\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-		private static readonly System.Text.RegularExpressions.Regex FuncParams =
-			new System.Text.RegularExpressions.Regex(@"(\w)\s*\([^()]*\)");
+		/// <summary>
+		/// The lines (1-based, as SelectedLineNo) of the next and previous change from the
+		/// selected line; 0 where there is none.
+		/// </summary>
+		private void UpdateChangeLineNos()
+		{
+			if (_tdDiff == null)
+				return;
+			_nextChangeLineNo = _tdDiff.Result.NextChange(_selectedLineNo - 1) + 1;
+			_prevChangeLineNo = _tdDiff.Result.PrevChange(_selectedLineNo - 1) + 1;
+		}
 
 		/// <summary>
-		/// The text as it is compared: the custom normalizers, then the ignore options that change
-		/// the text itself (case and leading/trailing whitespace are left to the diff builder).
+		/// Moves the selected line to the first, previous, next or last change and scrolls the
+		/// editors there.
 		/// </summary>
-		private string Normalize(string text)
+		internal void NavigateChange(bool forward, bool toEnd)
 		{
-			text = text ?? string.Empty;
-			foreach (var normalizer in CustomNormalizers)
-				text = normalizer(text);
-			if (Settings.Instance.TextDiff?.TrimTrailingSemicolon == true)
-				text = text.TrimEnd().TrimEnd(';');
-			if (_buttonIgnoreMysqlFuncParams)
-				text = FuncParams.Replace(text, "$1()");
+			if (_tdDiff == null)
+				return;
+			UpdateChangeLineNos();
+			int lineNo = toEnd
+				? (forward ? _tdDiff.Result.LastChange() : _tdDiff.Result.FirstChange()) + 1
+				: (forward ? _nextChangeLineNo : _prevChangeLineNo);
+			if (lineNo <= 0)
+				return;
+			SelectedLineNo = lineNo;
+			UpdateChangeLineNos();
+			scrollToLineAction?.Invoke(lineNo);
+		}
 
-			var lines = text.Replace("\r\n", "\n").Split('\n').AsEnumerable();
-			if (_buttonIgnoreAllWhitespace)
-				lines = lines.Select(l => new string(l.Where(c => !char.IsWhiteSpace(c)).ToArray()));
-			if (_buttonIgnoreEmptyLine)
-				lines = lines.Where(l => !string.IsNullOrWhiteSpace(l));
-			if (_cond && _buttonLayoutNoBinary)
-				lines = lines.Where(l => !BinaryLine.IsMatch(l));
-			if (_cond && _buttonLayoutNoVersion)
-				lines = lines.Where(l => !VersionLine.IsMatch(l));
-			return string.Join("\n", lines);
+		internal bool CanNavigateChange(bool forward, bool toEnd)
+		{
+			if (_tdDiff == null || !_tdDiff.Result.HasChanges)
+				return false;
+			if (toEnd)
+				return true;
+			UpdateChangeLineNos();
+			return (forward ? _nextChangeLineNo : _prevChangeLineNo) > 0;
 		}
 
 		#endregion

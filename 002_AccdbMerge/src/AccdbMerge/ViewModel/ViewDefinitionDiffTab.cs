@@ -32,6 +32,16 @@ namespace AccdbMerge.ViewModel
             public CompareSelectedNames SelectedNames { get; set; }
             public CompareSelectedObjects SelectedObjects { get; set; }
 
+            /// <summary>
+            /// The object type and name the tab is opened for; the two views go in
+            /// SelectedObjects (Item1 left, Item2 right) or, by name, in SelectedNames.
+            /// </summary>
+            public OpenArg(ProjectItemType projectItemType, string tableName)
+            {
+                ProjectItemType = projectItemType;
+                TableName = tableName;
+            }
+
             public string TabKey
             {
                 get
@@ -67,7 +77,9 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        private OpenArg _openArg;
+        // Giving the open argument opens the tab on its two views (see Open).
+        internal OpenArg _openArg { get => _openArgValue; set { _openArgValue = value; Open(); } }
+        private OpenArg _openArgValue;
         private ImageBrush _scrollBackground;
         private bool _isInitializing;
         private Func<bool, bool> _canShowOrHide;
@@ -375,7 +387,7 @@ namespace AccdbMerge.ViewModel
                         this.Apply.IsReady = false;
                         // The page size of the current connection limits the row count, with 50
                         // used when there is no connection.
-                        var limit = AccdbMerge.Common.Settings.Instance.DataDiff?.DefaultPageSize ?? 50;
+                        var limit = App.AppInst.MainPage.Tabs.Connection?.PageSize ?? 50;
                         // Columns are read through the left connection but for the right table's
                         // name.
                         this.FieldData = global::GarmeZo.Data.AppState.Instance.Left.SelectTableColumns(
@@ -519,31 +531,147 @@ namespace AccdbMerge.ViewModel
             if (selectedRows == null)
             {
                 this.TextDiff = null;
+                return;
+            }
+            this.TextDiff = this.CreateTextDiff(selectedRows.TableName,
+                TableStructureRows.SideText(selectedRows, false),
+                TableStructureRows.SideText(selectedRows, true));
+        }
+
+        /// <summary>
+        /// The view shows the rows selected in one of its lists in the text preview.
+        /// </summary>
+        internal void ShowRows(DataTable selectedRows)
+        {
+            this.PopulateQueryTextDiff(selectedRows);
+        }
+
+        /// <summary>
+        /// Shows the DDL of both sides of an expanded list in the text preview, and keeps the list
+        /// (one row with both sides' DDL) as the index or trigger data: the index list when the
+        /// indexes are expanded and not yet loaded, else the trigger list.
+        /// </summary>
+        private void HandleExpandList(string sourceText, string sourceName, string targetText, string targetName, DataTable text)
+        {
+            var indexes = this.IsIndexesExpanded && this.IndexData == null;
+            var list = ViewDefinitionRows.Ddl(indexes ? "Indexes" : "Triggers", sourceText, sourceName, targetText, targetName);
+            if (indexes)
+                this.IndexData = list;
+            else
+                this.TriggersData = list;
+            this.TextDiff = this.CreateTextDiff(list.TableName, sourceText, targetText);
+        }
+
+        /// <summary>
+        /// The two views of the open argument: the selected objects, else the selected names (each
+        /// from the side its flag names), else the view name on both sides. The definitions are
+        /// compared at once and shown in the preview.
+        /// </summary>
+        private void Open()
+        {
+            var names = this._openArg?.SelectedNames;
+            this.LeftTable = this._openArg?.SelectedObjects?.Item1 as MssqlMerge.Data.View
+                ?? FindView(names != null && names.IsRight1, names != null ? names.Name1 : this._openArg?.TableName);
+            this.RightTable = this._openArg?.SelectedObjects?.Item2 as MssqlMerge.Data.View
+                ?? FindView(names == null || names.IsRight2, names != null ? names.Name2 : this._openArg?.TableName);
+            this.TabKey = this._openArg == null ? null : this._openArg.TabKey + "-" + this.LeftTable?.Name + "-" + this.RightTable?.Name;
+            this.DisplayName = this.ViewCaption;
+            this.ViewDefinitionData = ViewDefinitionRows.Definition(this.LeftTable, this.RightTable);
+            this._isViewDefinitionExpanded = true;
+            this.PopulateQueryTextDiff(this.ViewDefinitionData);
+        }
+
+        /// <summary>
+        /// A view of the loaded project of one side by its name, or by schema and name, ignoring
+        /// case; null when that side has none.
+        /// </summary>
+        private static MssqlMerge.Data.View FindView(bool right, string name)
+        {
+            var project = right ? Project.Right : Project.Left;
+            if (project == null || string.IsNullOrEmpty(name))
+                return null;
+            return project.Queries.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))
+                ?? project.Queries.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// "Orders_View" for one name, "V1 / V2" when the sides differ.
+        /// </summary>
+        private string ViewCaption
+        {
+            get
+            {
+                var left = this.LeftTable?.Name ?? this._openArg?.SelectedNames?.Name1 ?? this._openArg?.TableName;
+                var right = this.RightTable?.Name ?? this._openArg?.SelectedNames?.Name2 ?? this._openArg?.TableName;
+                return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
             }
         }
 
         /// <summary>
-        /// Shows the DDL of both sides of an expanded list in the text preview.
+        /// A text diff of two texts under the definition layout options, named after the views
+        /// and the list it shows.
         /// </summary>
-        private void HandleExpandList(string sourceText, string sourceName, string targetText, string targetName, DataTable text)
+        private TextDiffTab CreateTextDiff(string listName, string left, string right)
         {
-            this.TextDiff = new TextDiffTab { TextLeft = sourceText, TextRight = targetText };
+            var tab = new TextDiffTab
+            {
+                _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption + ": " + listName),
+                TextLeft = left,
+                TextRight = right,
+            };
+            tab.CreateViewDiff();
+            return tab;
         }
 
+        /// <summary>
+        /// Data diff of the view's rows.
+        /// </summary>
         private void CompareData()
         {
+            var name = this.LeftTable.Name;
+            this.Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = name));
         }
 
+        /// <summary>
+        /// Query diff reading all rows of the view on both sides.
+        /// </summary>
         private void OpenInQrd()
         {
+            var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = this.ViewCaption, Created = DateTime.Now, Text = "SELECT * FROM " + this.LeftTable.BracketName };
+            this.Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
         }
 
+        /// <summary>
+        /// Text diff of the two view definitions, as a tab of its own.
+        /// </summary>
         private void TableTextDiff()
         {
+            var tab = new TextDiffTab
+            {
+                _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption)
+                {
+                    SelectedNames = this._openArg?.SelectedNames,
+                    SelectedObjects = this._openArg?.SelectedObjects,
+                },
+                TextLeft = this.LeftTable?.Text,
+                TextRight = this.RightTable?.Text,
+            };
+            tab.CreateViewDiff();
+            this.Parent.OpenTab(tab);
         }
 
+        /// <summary>
+        /// Opens the text shown in the preview as a tab of its own; without a preview, the diff of
+        /// the definitions.
+        /// </summary>
         private void DrillDown()
         {
+            if (this.TextDiff == null)
+            {
+                this.TableTextDiff();
+                return;
+            }
+            this.Parent.OpenTab(this.TextDiff);
         }
 
         /// <summary>

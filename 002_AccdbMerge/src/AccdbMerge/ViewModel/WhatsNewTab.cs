@@ -6,6 +6,16 @@ namespace AccdbMerge.ViewModel
 	public class WhatsNewTab : TabBase, IDialogWindow
 	{
 		private OpenArg _openArg;
+
+		/// <summary>
+		/// The tab showing an update check's result; one such tab is open at a time.
+		/// </summary>
+		public WhatsNewTab(OpenArg openArg)
+		{
+			_openArg = openArg;
+			TabKey = "WhatsNew";
+			DisplayName = "What's new";
+		}
 		public override string IconPath
 		{
 			get

@@ -5,5 +5,8 @@ namespace GarmeZo.Dal
     /// </summary>
     public enum CustomDataDiffSorting
     {
+        None,
+        Ascending,
+        Descending,
     }
 }

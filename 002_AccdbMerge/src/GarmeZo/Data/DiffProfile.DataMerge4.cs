@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
+using System.Xml;
 using GarmeZo;
 using GarmeZo.Dal;
 using MssqlMerge.Data;
@@ -56,6 +59,79 @@ namespace GarmeZo.Data {
 
     /// <summary>Returns <see cref="Current"/>, but will automatically create an instance if necessary.</summary>
     internal static DiffProfile Default => Current ?? new DiffProfile();
+
+    /// <summary>
+    /// The version this class writes; version 1 files are read through <see cref="DiffProfileV1"/>.
+    /// </summary>
+    internal const int CurrentVersion = 3;
+
+    /// <summary>
+    /// Reads a profile file. The root element's namespace tells the version: a version 1 file is
+    /// read as <see cref="DiffProfileV1"/> and converted. The result remembers its path.
+    /// </summary>
+    internal static DiffProfile Load(string path) {
+      DiffProfile profile;
+      using (var reader = XmlReader.Create(path)) {
+        reader.MoveToContent();
+        if (reader.NamespaceURI == DiffProfileV1.XmlNamespaceV1)
+          profile = ((DiffProfileV1)new DataContractSerializer(typeof(DiffProfileV1)).ReadObject(reader)).ToCurrent();
+        else
+          profile = (DiffProfile)new DataContractSerializer(typeof(DiffProfile)).ReadObject(reader);
+      }
+      profile.SourcePath = path;
+      return profile;
+    }
+
+    /// <summary>
+    /// Reads the profile of a start-page entry whose file name is relative to folder unless rooted:
+    /// on success the entry holds the data and no errors, and the profile becomes the current one;
+    /// on failure the entry holds the error text and no data.
+    /// </summary>
+    internal static bool Load(AccdbMerge.Common.Settings.DiffProfileInfo info, string folder) {
+      var path = Path.IsPathRooted(info.FileName) ? info.FileName : Path.Combine(folder, info.FileName ?? string.Empty);
+      try {
+        info.Data = Load(path);
+        info.Errors = null;
+        Current = info.Data;
+        return true;
+      }
+      catch (System.Exception exc) when (exc is IOException || exc is XmlException || exc is SerializationException
+        || exc is System.UnauthorizedAccessException || exc is System.ArgumentException) {
+        info.Data = null;
+        info.Errors = exc.Message;
+        return false;
+      }
+    }
+
+    /// <summary>
+    /// Writes the profile to path, which it remembers, in the current version.
+    /// </summary>
+    internal void Save(string path) {
+      Version = CurrentVersion;
+      var settings = new XmlWriterSettings { Indent = true };
+      using (var writer = XmlWriter.Create(path, settings))
+        new DataContractSerializer(typeof(DiffProfile)).WriteObject(writer, this);
+      SourcePath = path;
+    }
+
+    /// <summary>
+    /// Writes the profile back to the file it was read from or last saved to.
+    /// </summary>
+    internal void Save() => Save(SourcePath);
+
+    /// <summary>
+    /// Puts a profile file first on the start-page list, making an empty profile there when no file
+    /// exists yet. A file already on the list is not added twice: null is returned.
+    /// </summary>
+    internal static AccdbMerge.Common.Settings.DiffProfileInfo AddToList(List<AccdbMerge.Common.Settings.DiffProfileInfo> list, string path) {
+      if (list.Any(i => string.Equals(i.FileName, path, System.StringComparison.OrdinalIgnoreCase)))
+        return null;
+      if (!System.IO.File.Exists(path))
+        new DiffProfile { TableMappings = new List<TableMapping>(), Queries = new List<Query>(), DataSlices = new List<DataSlice>() }.Save(path);
+      var info = new AccdbMerge.Common.Settings.DiffProfileInfo { FileName = path };
+      list.Insert(0, info);
+      return info;
+    }
 
     [DataContract(Name = "ColumnMapping", Namespace = XmlNamespace)]
     public class ColumnMapping {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using GarmeZo;
@@ -33,6 +34,53 @@ namespace GarmeZo.Data {
     /// Runtime only; not serialized.
     /// </summary>
     internal string SourcePath { get; private set; }
+
+    /// <summary>
+    /// The same profile in version 3 form: a table name "schema.name" is split at its last dot
+    /// (no dot: name only), each mapping and query gets a new Id, and there are no data slices.
+    /// </summary>
+    internal DiffProfile ToCurrent() {
+      return new DiffProfile {
+        Version = DiffProfile.CurrentVersion,
+        TableMappings = TableMappings?.Select(ToCurrent).ToList(),
+        Queries = Queries?.Select(q => new DiffProfile.Query {
+          Id = System.Guid.NewGuid(),
+          Title = q.Title,
+          Created = q.Created,
+          Text = q.Text,
+          Text1 = q.Text1,
+          Text2 = q.Text2,
+          TableMappings = q.TableMappings?.Select(ToCurrent).ToList(),
+          RunAgainst = q.RunAgainst,
+        }).ToList(),
+      };
+    }
+
+    /// <summary>
+    /// A version 1 mapping names one table, which stands for both sides.
+    /// </summary>
+    static DiffProfile.TableMapping ToCurrent(TableMapping m) {
+      return new DiffProfile.TableMapping {
+        Id = System.Guid.NewGuid(),
+        Created = m.Created,
+        TableName1 = ToTableName(m.TableName),
+        TableName2 = ToTableName(m.TableName),
+        ColumnMappings = m.ColumnMappings?.Select(c => new DiffProfile.ColumnMapping {
+          Type = c.Type, SortOrder = c.SortOrder, Name = c.Name, Name1 = c.Name1, Name2 = c.Name2,
+        }).ToList(),
+        OnlyKeys = m.OnlyKeys,
+      };
+    }
+
+    static DiffProfile.TableName ToTableName(string tableName) {
+      if (tableName == null)
+        return null;
+      var dot = tableName.LastIndexOf('.');
+      return new DiffProfile.TableName {
+        Schema = dot < 0 ? null : tableName.Substring(0, dot),
+        Name = dot < 0 ? tableName : tableName.Substring(dot + 1),
+      };
+    }
 
     [DataContract(Name = "ColumnMapping", Namespace = XmlNamespaceV1)]
     public class ColumnMapping {

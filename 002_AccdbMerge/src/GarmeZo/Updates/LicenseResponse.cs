@@ -6,4 +6,19 @@ namespace GarmeZo.Updates;
 /// </summary>
 public class LicenseResponse
 {
+    /// <summary>
+    /// What the server did with the request.
+    /// </summary>
+    public enum ResponseStatus
+    {
+        Refused,
+        Activated,
+    }
+
+    public ResponseStatus Status { get; set; }
+
+    /// <summary>
+    /// The server's words, shown to the user.
+    /// </summary>
+    public string Message { get; set; }
 }

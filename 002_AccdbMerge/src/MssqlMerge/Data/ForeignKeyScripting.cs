@@ -9,9 +9,9 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Ordinals of the key on this side and on the referenced side.
         /// </summary>
-        internal int Ordinal { get; private set; }
-        internal int ReferencedOrdinal { get; private set; }
-        internal new string Name { get => base.Name; private set => base.Name = value; }
+        internal int Ordinal { get; set; }
+        internal int ReferencedOrdinal { get; set; }
+        internal new string Name { get => base.Name; set => base.Name = value; }
         internal Table OwnerTable { get; set; }
         /// <summary>
         /// Settable, so both tables can be linked after loading.
@@ -20,14 +20,14 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Pairs are ordered by their own ordinal.
         /// </summary>
-        internal List<ForeignKey.ForeignKeyColumnPair> ColumnPairs { get; private set; }
+        internal List<ForeignKey.ForeignKeyColumnPair> ColumnPairs { get; set; }
         /// <summary>
         /// Delete and update actions are stored separately.
         /// </summary>
-        internal ForeignKey.CascadeAction DeleteAction { get; private set; }
-        internal ForeignKey.CascadeAction UpdateAction { get; private set; }
-        internal bool IsNotForReplication { get; private set; }
-        internal bool IsDisabled { get; private set; }
+        internal ForeignKey.CascadeAction DeleteAction { get; set; }
+        internal ForeignKey.CascadeAction UpdateAction { get; set; }
+        internal bool IsNotForReplication { get; set; }
+        internal bool IsDisabled { get; set; }
         private string script;
 
         internal partial class ForeignKeyColumnPair : GarmeZo.Data.IFkFieldPair

@@ -143,6 +143,28 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
+        /// The open info a text from the clipboard names: the path of an .acdms file (quotes
+        /// around it allowed) gives the connection saved in it, a connection string with a data
+        /// source gives itself; any other text gives null.
+        /// </summary>
+        internal static ProjectOpenInfo FromClipboardText(string text)
+        {
+            var value = (text ?? string.Empty).Trim().Trim('"').Trim();
+            if (value.Length == 0)
+                return null;
+            if (value.EndsWith(AccdbMerge.Common.Acdms.Extension, StringComparison.OrdinalIgnoreCase))
+                return System.IO.File.Exists(value) ? AccdbMerge.Common.Acdms.Load(value).ToOpenInfo() : null;
+            try
+            {
+                return string.IsNullOrEmpty(new SqlConnectionStringBuilder(value).DataSource) ? null : new ProjectOpenInfo { ConnString = value };
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Maps each canonical object type name to the spellings it accepts; every list also
         /// contains its own key, so "tables" matches "tables".
         /// </summary>

@@ -10,8 +10,8 @@ namespace MssqlMerge.Data
     {
         private string script;
 
-        internal new string Name { get => base.Name; private set => base.Name = value; }
-        internal string Owner { get; private set; }
+        internal new string Name { get => base.Name; set => base.Name = value; }
+        internal string Owner { get; set; }
 
         public Schema()
         {

@@ -24,7 +24,7 @@ namespace MssqlMerge.Data
         public List<string> PrimaryKeyFields { get; set; }
         List<TableColumn> columns;
         internal List<TableColumn> Columns { get; set; }
-        public Project OwnerProject { get; private set; }
+        public Project OwnerProject { get; internal set; }
         Project ownerProject;
         ProjectOpenInfo openInfo;
         IDictionary<string, DataType> dataTypes;
@@ -215,8 +215,8 @@ namespace MssqlMerge.Data
 
         static TableStructureDiffSettings StructureDiffSettings { get; } = new TableStructureDiffSettings();
 
-        public bool PrimaryKeyIsSystemNamed { get; private set; }
-        public PrimaryKeyConstraint PrimaryKey { get; private set; }
+        public bool PrimaryKeyIsSystemNamed { get; internal set; }
+        public PrimaryKeyConstraint PrimaryKey { get; internal set; }
         List<Trigger> triggers;
         List<DefaultConstraint> defaultConstraints;
         List<CheckConstraint> checkConstraints;
@@ -227,7 +227,7 @@ namespace MssqlMerge.Data
         TableChangeTracking changeTracking;
         List<Table> dependentTables;
         string explicitName;
-        public string PrimaryKeyName { get; private set; }
+        public string PrimaryKeyName { get; internal set; }
         bool loadFieldProperties;
         string primaryKeyName;
         bool primaryKeyIsSystemNamed;

@@ -10,11 +10,11 @@ namespace MssqlMerge.Data
     public class TableChangeTracking : ProjectItemBase
     {
         internal Table OwnerTable { get; set; }
-        internal bool IsAutoCleanup { get; private set; }
+        internal bool IsAutoCleanup { get; set; }
         /// <summary>
         /// Kept as text, not as a number.
         /// </summary>
-        internal string RetentionText { get; private set; }
+        internal string RetentionText { get; set; }
 
         public TableChangeTracking()
         {

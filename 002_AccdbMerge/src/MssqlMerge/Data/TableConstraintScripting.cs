@@ -14,6 +14,13 @@ namespace MssqlMerge.Data
         private string script;
         private Table ownerTable;
         /// <summary>
+        /// The key's name, its ALTER TABLE ... ADD CONSTRAINT script and the table it belongs to,
+        /// as the loader reads them.
+        /// </summary>
+        internal string Name { get => name; set => name = value; }
+        internal string Script { get => script; set => script = value; }
+        internal Table OwnerTable { get => ownerTable; set => ownerTable = value; }
+        /// <summary>
         /// The table's columns that make up the key, in key order.
         /// </summary>
         internal List<Table.TableColumn> MemberColumns { get; set; } = new List<Table.TableColumn>();
@@ -23,20 +30,20 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Ordinal position of the constraint; only this class sets it.
         /// </summary>
-        internal int Position { get; private set; }
-        internal new string Name { get => base.Name; private set => base.Name = value; }
+        internal int Position { get; set; }
+        internal new string Name { get => base.Name; set => base.Name = value; }
         /// <summary>
         /// Settable from outside so the owner table can be linked after creation.
         /// </summary>
         internal Table OwnerTable { get; set; }
-        internal string Expression { get; private set; }
-        internal string Notes2 { get; private set; }
-        internal bool IsNotForReplication { get; private set; }
-        internal bool IsDisabled { get; private set; }
+        internal string Expression { get; set; }
+        internal string Notes2 { get; set; }
+        internal bool IsNotForReplication { get; set; }
+        internal bool IsDisabled { get; set; }
         /// <summary>
         /// Stored apart from the disabled flag, so the two can differ.
         /// </summary>
-        internal bool IsWithNoCheck { get; private set; }
+        internal bool IsWithNoCheck { get; set; }
         private string script;
 
         public CheckConstraint()
@@ -49,18 +56,18 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Position among the default constraints; set only inside this class.
         /// </summary>
-        internal int Position { get; private set; }
-        internal new string Name { get => base.Name; private set => base.Name = value; }
+        internal int Position { get; set; }
+        internal new string Name { get => base.Name; set => base.Name = value; }
         internal Table OwnerTable { get; set; }
-        internal string Expression { get; private set; }
+        internal string Expression { get; set; }
         /// <summary>
         /// A default applies to a single column, so one name is held rather than a list.
         /// </summary>
-        internal string ColumnName { get; private set; }
+        internal string ColumnName { get; set; }
         /// <summary>
         /// Set only inside this class, like the other fields here.
         /// </summary>
-        internal bool IsWithValues { get; private set; }
+        internal bool IsWithValues { get; set; }
         private string script;
 
         public DefaultConstraint()

@@ -8,16 +8,16 @@ namespace MssqlMerge.Data
         /// <summary>
         /// The parent name is kept both plain and in brackets.
         /// </summary>
-        public string ParentObjectName { get; private set; }
-        public string ParentObjectBracketName { get; private set; }
-        public bool IsUpdate { get; private set; }
-        public bool IsDelete { get; private set; }
-        public bool IsInsert { get; private set; }
+        public string ParentObjectName { get; internal set; }
+        public string ParentObjectBracketName { get; internal set; }
+        public bool IsUpdate { get; internal set; }
+        public bool IsDelete { get; internal set; }
+        public bool IsInsert { get; internal set; }
         /// <summary>
         /// A flag of its own, separate from the insert, update and delete flags.
         /// </summary>
-        public bool IsInsteadOf { get; private set; }
-        public bool IsDisabled { get; private set; }
+        public bool IsInsteadOf { get; internal set; }
+        public bool IsDisabled { get; internal set; }
 
         /// <summary>
         /// A trigger of a view is a view trigger, any other one a table trigger.

@@ -8,15 +8,15 @@ namespace MssqlMerge.Data
         /// <summary>
         /// The base type is read-only from outside.
         /// </summary>
-        internal DataType BaseType { get; private set; }
-        internal new string Name { get => base.Name; private set => base.Name = value; }
-        internal bool IsNullable { get; private set; }
+        internal DataType BaseType { get; set; }
+        internal new string Name { get => base.Name; set => base.Name = value; }
+        internal bool IsNullable { get; set; }
         /// <summary>
         /// Nullable, so base types without a length, precision or scale can leave these null.
         /// </summary>
-        internal int? Length { get; private set; }
-        internal int? Precision { get; private set; }
-        internal int? Scale { get; private set; }
+        internal int? Length { get; set; }
+        internal int? Precision { get; set; }
+        internal int? Scale { get; set; }
 
         public UdDataType()
         {

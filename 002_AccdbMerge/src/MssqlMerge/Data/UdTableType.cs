@@ -11,18 +11,18 @@ namespace MssqlMerge.Data
     {
         internal List<Table.TableColumn> Columns { get; set; }
         internal List<UdTableType.TableTypeConstraint> Constraints { get; set; }
-        public Project OwnerProject { get; private set; }
-        public ProjectOpenInfo OpenInfo { get; private set; }
+        public Project OwnerProject { get; internal set; }
+        public ProjectOpenInfo OpenInfo { get; internal set; }
 
         /// <summary>
         /// Declared inside the table type, so it has no name of its own.
         /// </summary>
         internal class TableTypeConstraint
         {
-            internal int Ordinal { get; private set; }
-            internal UdTableType.ConstraintKind Kind { get; private set; }
-            internal IndexKind Options { get; private set; }
-            internal List<KeyColumn> Columns { get; private set; }
+            internal int Ordinal { get; set; }
+            internal UdTableType.ConstraintKind Kind { get; set; }
+            internal IndexKind Options { get; set; }
+            internal List<KeyColumn> Columns { get; set; }
         }
 
         /// <summary>

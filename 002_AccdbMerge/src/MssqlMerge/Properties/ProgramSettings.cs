@@ -1,7 +1,7 @@
 namespace MssqlMerge.Properties
 {
     /// <summary>
-    /// Settings of the running program that are not stored in the settings file.
+    /// Settings of the running program, read from the settings file.
     /// </summary>
     public class ProgramSettings
     {
@@ -10,8 +10,13 @@ namespace MssqlMerge.Properties
         public static ProgramSettings Instance => instance ?? (instance = new ProgramSettings());
 
         /// <summary>
-        /// Whether the custom data diff is offered; it is part of the program, so it starts on.
+        /// Whether the custom data diff is offered; kept in the settings file, on from the first
+        /// start.
         /// </summary>
-        public bool DataDiffPluginSet { get; set; } = true;
+        public bool DataDiffPluginSet
+        {
+            get => AccdbMerge.Common.Settings.Instance.DataDiffPluginSet;
+            set => AccdbMerge.Common.Settings.Instance.DataDiffPluginSet = value;
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AccdbMerge.Common;
 using MssqlMerge.Data;
 
@@ -20,5 +21,56 @@ namespace MssqlMerge.Utils
         /// 検索したSQLServerのインスタンス名
         /// </summary>
         public static List<string> DbServerResult { get; private set; }
+
+        /// <summary>
+        /// Searches the servers the open dialog offers: those of the recent pairs first (each
+        /// once, keyed by name ignoring case), then the SQL Server instances installed on this
+        /// computer, as their services name them ("." for the default instance, ".\NAME" for a
+        /// named one). Where the services can't be read, the recent servers alone are given.
+        /// </summary>
+        public static List<string> Search(IEnumerable<Settings.RecentPair> recentPairs)
+        {
+            DefaultInfos = new Dictionary<string, RecentSingle>(System.StringComparer.OrdinalIgnoreCase);
+            foreach (var pair in recentPairs ?? new List<Settings.RecentPair>())
+                foreach (var side in new[] { pair.Left, pair.Right })
+                    if (side != null && side.Type == DataSourceType.MSSQL && !string.IsNullOrWhiteSpace(side.ServerName) && !DefaultInfos.ContainsKey(side.ServerName.Trim()))
+                        DefaultInfos[side.ServerName.Trim()] = side;
+            var result = new List<string>(DefaultInfos.Keys);
+            foreach (var instance in LocalInstances())
+                if (!result.Contains(instance, System.StringComparer.OrdinalIgnoreCase))
+                    result.Add(instance);
+            DbServerResult = result;
+            return result;
+        }
+
+        /// <summary>
+        /// The SQL Server instances of this computer from its services: MSSQLSERVER is the
+        /// default instance, MSSQL$NAME the named instance NAME.
+        /// </summary>
+        static List<string> LocalInstances()
+        {
+            var instances = new List<string>();
+            if (!System.OperatingSystem.IsWindows())
+                return instances;
+            try
+            {
+                using (var searcher = new System.Management.ManagementObjectSearcher("SELECT Name FROM Win32_Service WHERE Name = 'MSSQLSERVER' OR Name LIKE 'MSSQL$%'"))
+                    foreach (var service in searcher.Get())
+                    {
+                        var name = (string)service["Name"];
+                        instances.Add(name.Equals("MSSQLSERVER", System.StringComparison.OrdinalIgnoreCase) ? "." : ".\\" + name.Substring("MSSQL$".Length));
+                    }
+            }
+            catch (System.Management.ManagementException)
+            {
+            }
+            catch (System.UnauthorizedAccessException)
+            {
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+            }
+            return instances;
+        }
     }
 }

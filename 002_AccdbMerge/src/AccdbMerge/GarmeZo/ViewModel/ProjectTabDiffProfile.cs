@@ -47,6 +47,10 @@ namespace AccdbMerge.GarmeZo.ViewModel
             _cmdDelete = new RelayCommand(o => Delete());
             _cmdUnload = new RelayCommand(o => Unload());
             _cmdShowInFolder = new RelayCommand(o => ShowInFolder());
+            _cmdLoad = new RelayCommand(o => Load());
+            _cmdOpen = new RelayCommand(o => Open());
+            if (info.LoadOnAppStart && info.Data == null && info.FileName != null)
+                Load();
         }
 
         /// <summary>
@@ -128,6 +132,29 @@ namespace AccdbMerge.GarmeZo.ViewModel
             global::AccdbMerge.Common.Settings.Instance.FileOpen.DiffProfilesList.Remove(_info);
             Program.SaveSettings(false);
             _onDelete?.Invoke(this);
+        }
+
+        /// <summary>
+        /// Reads the profile file; a failure shows as the row's status.
+        /// </summary>
+        void Load()
+        {
+            global::GarmeZo.Data.DiffProfile.Load(_info, System.AppDomain.CurrentDomain.BaseDirectory);
+            _status = _info.Errors;
+            OnPropertyChanged(nameof(Status));
+            OnPropertyChanged(nameof(CanLoad));
+            OnPropertyChanged(nameof(CanUnload));
+        }
+
+        /// <summary>
+        /// Shows the profile in its tab, loading it first if needed.
+        /// </summary>
+        void Open()
+        {
+            if (_info.Data == null)
+                Load();
+            if (_info.Data != null)
+                global::AccdbMerge.ViewModel.MainWindow.Instance.OpenTab(new global::AccdbMerge.ViewModel.DiffProfileTab(FullPath, _info.Data));
         }
 
         void ShowInFolder()

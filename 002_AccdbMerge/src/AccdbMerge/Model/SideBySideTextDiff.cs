@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AccdbMerge.Common;
+using DiffPlex;
+using DiffPlex.DiffBuilder;
+using DiffPlex.DiffBuilder.Model;
+
+namespace AccdbMerge.Model
+{
+	/// <summary>
+	/// The side-by-side diff of two texts under the text compare options: the DiffPlex model, the
+	/// changed lines, the hunks (runs of changed lines, 0-based and inclusive), the counts and the
+	/// width of the line numbers.
+	/// </summary>
+	public class SideBySideTextDiff
+	{
+		private readonly SideBySideDiffModel _sxsModel;
+		private readonly int lineCount;
+		private readonly bool[] changedFlags;
+		private readonly int[] _p_matchPrev;
+		private readonly List<Hunk> groups;
+
+		/// <summary>
+		/// A run of changed lines.
+		/// </summary>
+		public class Hunk
+		{
+			public int StartLine { get; set; }
+			public int EndLine { get; set; }
+		}
+
+		/// <summary>
+		/// Marks every line of the side-by-side model that differs on either side, and groups
+		/// runs of such lines into hunks (0-based, inclusive).
+		/// </summary>
+		private SideBySideTextDiff(SideBySideDiffModel sxsModel)
+		{
+			_sxsModel = sxsModel;
+			var oldLines = sxsModel.OldText.Lines;
+			var newLines = sxsModel.NewText.Lines;
+			lineCount = Math.Max(oldLines.Count, newLines.Count);
+			changedFlags = new bool[lineCount];
+			_p_matchPrev = new int[lineCount];
+			groups = new List<Hunk>();
+			for (int i = 0; i < lineCount; i++)
+			{
+				changedFlags[i] = IsChanged(oldLines, i) || IsChanged(newLines, i);
+				if (changedFlags[i])
+				{
+					if (i > 0 && changedFlags[i - 1])
+						groups[groups.Count - 1].EndLine = i;
+					else
+						groups.Add(new Hunk { StartLine = i, EndLine = i });
+				}
+				// The last hunk that starts at or before this line.
+				_p_matchPrev[i] = groups.Count - 1;
+			}
+
+			LeftTotalCount = oldLines.Count(l => l.Type != ChangeType.Imaginary);
+			RightTotalCount = newLines.Count(l => l.Type != ChangeType.Imaginary);
+			LeftNewCount = oldLines.Count(l => l.Type == ChangeType.Deleted);
+			RightNewCount = newLines.Count(l => l.Type == ChangeType.Inserted);
+			ChangedCount = oldLines.Count(l => l.Type == ChangeType.Modified);
+			UnchangedCount = oldLines.Count(l => l.Type == ChangeType.Unchanged);
+			// Padding lines that stand opposite a line of the other side.
+			AdditionalLinesCount = oldLines.Count(l => l.Type == ChangeType.Imaginary) + newLines.Count(l => l.Type == ChangeType.Imaginary);
+			// Room for the digits of the largest line number.
+			int maxLineNo = oldLines.Concat(newLines).Select(l => l.Position ?? 0).DefaultIfEmpty(0).Max();
+			LineNoWidth = Math.Max(1, maxLineNo).ToString().Length * 8 + 8;
+		}
+
+		private static bool IsChanged(List<DiffPiece> lines, int i)
+		{
+			return i < lines.Count && lines[i].Type != ChangeType.Unchanged;
+		}
+
+		public SideBySideDiffModel Model => _sxsModel;
+		public int LineCount => lineCount;
+		public IReadOnlyList<bool> ChangedFlags => changedFlags;
+		public IReadOnlyList<Hunk> Hunks => groups;
+		public bool HasChanges => groups.Count > 0;
+		public int LeftTotalCount { get; private set; }
+		public int RightTotalCount { get; private set; }
+		public int LeftNewCount { get; private set; }
+		public int RightNewCount { get; private set; }
+		public int ChangedCount { get; private set; }
+		public int UnchangedCount { get; private set; }
+		public int AdditionalLinesCount { get; private set; }
+		public double LineNoWidth { get; private set; }
+
+		/// <summary>
+		/// The first line (0-based) of the first, last, next or previous hunk from a line; -1
+		/// where there is none.
+		/// </summary>
+		public int FirstChange()
+		{
+			return groups.Count > 0 ? groups[0].StartLine : -1;
+		}
+
+		public int LastChange()
+		{
+			return groups.Count > 0 ? groups[groups.Count - 1].StartLine : -1;
+		}
+
+		public int NextChange(int line)
+		{
+			if (line < 0)
+				return FirstChange();
+			if (line >= lineCount)
+				return -1;
+			int next = _p_matchPrev[line] + 1;
+			return next < groups.Count ? groups[next].StartLine : -1;
+		}
+
+		public int PrevChange(int line)
+		{
+			if (line > lineCount)
+				line = lineCount;
+			for (int h = groups.Count - 1; h >= 0; h--)
+			{
+				if (groups[h].StartLine < line)
+					return groups[h].StartLine;
+			}
+			return -1;
+		}
+
+		private static readonly System.Text.RegularExpressions.Regex LineBreak =
+			new System.Text.RegularExpressions.Regex("\r\n|\r|\n");
+		private static readonly System.Text.RegularExpressions.Regex BinaryLine =
+			new System.Text.RegularExpressions.Regex(@"^\s*0x[0-9A-Fa-f]+\s*,?\s*$");
+		private static readonly System.Text.RegularExpressions.Regex VersionLine =
+			new System.Text.RegularExpressions.Regex(@"^\s*Version\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+		private static readonly System.Text.RegularExpressions.Regex FuncParams =
+			new System.Text.RegularExpressions.Regex(@"(\w)\s*\([^()]*\)");
+
+		/// <summary>
+		/// Diffs two texts line by line under the ignore options: case and leading/trailing
+		/// whitespace go to DiffPlex; all whitespace, function parameters and a trailing
+		/// semicolon are taken out of the compared lines; empty lines (and with the layout
+		/// options, binary and version lines) are left out. The sides keep their own lines and
+		/// line numbers, after the custom normalizers.
+		/// </summary>
+		public static SideBySideTextDiff Create(string left, string right, Settings.TextDiffSettings options,
+			IEnumerable<Func<string, string>> customNormalizers = null, bool ignoreFuncParams = false,
+			bool layoutNoBinary = false, bool layoutNoVersion = false)
+		{
+			options = options ?? new Settings.TextDiffSettings();
+			var leftLines = Prepare(left, options, customNormalizers, ignoreFuncParams, layoutNoBinary, layoutNoVersion);
+			var rightLines = Prepare(right, options, customNormalizers, ignoreFuncParams, layoutNoBinary, layoutNoVersion);
+			var builder = new SideBySideDiffBuilder(new Differ());
+			var model = builder.BuildDiffModel(
+				string.Join("\n", leftLines.Select(l => l.Compared)),
+				string.Join("\n", rightLines.Select(l => l.Compared)),
+				options.WhitespaceInsensitive, options.CaseInsensitive);
+			Restore(model.OldText.Lines, leftLines);
+			Restore(model.NewText.Lines, rightLines);
+			return new SideBySideTextDiff(model);
+		}
+
+		private class PreparedLine
+		{
+			internal string Shown;
+			internal string Compared;
+			internal int LineNo;
+		}
+
+		private static List<PreparedLine> Prepare(string text, Settings.TextDiffSettings options,
+			IEnumerable<Func<string, string>> customNormalizers, bool ignoreFuncParams, bool layoutNoBinary, bool layoutNoVersion)
+		{
+			text = text ?? string.Empty;
+			if (customNormalizers != null)
+			{
+				foreach (var normalizer in customNormalizers)
+					text = normalizer(text) ?? string.Empty;
+			}
+			var result = new List<PreparedLine>();
+			if (text.Length == 0)
+				return result;
+			var lines = LineBreak.Split(text);
+			for (int i = 0; i < lines.Length; i++)
+			{
+				var shown = lines[i];
+				if (options.EmptyLineInsensitive && string.IsNullOrWhiteSpace(shown))
+					continue;
+				if (layoutNoBinary && BinaryLine.IsMatch(shown))
+					continue;
+				if (layoutNoVersion && VersionLine.IsMatch(shown))
+					continue;
+				var compared = shown;
+				if (ignoreFuncParams)
+					compared = FuncParams.Replace(compared, "$1()");
+				if (options.AllWhitespaceInsensitive)
+					compared = new string(compared.Where(c => !char.IsWhiteSpace(c)).ToArray());
+				result.Add(new PreparedLine { Shown = shown, Compared = compared, LineNo = i + 1 });
+			}
+			if (options.TrimTrailingSemicolon)
+			{
+				var last = result.LastOrDefault(l => !string.IsNullOrWhiteSpace(l.Compared));
+				if (last != null)
+					last.Compared = last.Compared.TrimEnd().TrimEnd(';');
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Gives the pieces the side's own line text and line number back.
+		/// </summary>
+		private static void Restore(List<DiffPiece> pieces, List<PreparedLine> lines)
+		{
+			foreach (var piece in pieces)
+			{
+				if (piece.Position is int pos && pos >= 1 && pos <= lines.Count)
+				{
+					var line = lines[pos - 1];
+					if (piece.Text != line.Shown)
+					{
+						piece.Text = line.Shown;
+						piece.SubPieces.Clear();
+					}
+					piece.Position = line.LineNo;
+				}
+			}
+		}
+	}
+}

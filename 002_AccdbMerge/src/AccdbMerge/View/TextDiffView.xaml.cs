@@ -1,0 +1,99 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DiffPlex.DiffBuilder.Model;
+using AccdbMerge.ViewModel;
+
+namespace AccdbMerge.View
+{
+	/// <summary>
+	/// The two sides of a text diff, line against line, each line coloured by its change.
+	/// </summary>
+	public partial class TextDiffView : UserControl
+	{
+		DiffViewState leftState;
+		DiffViewState rightState;
+
+		public TextDiffView()
+		{
+			InitializeComponent();
+			DataContextChanged += OnDataContextChanged;
+			// The line numbers follow the editors' scrolling.
+			LeftEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => LeftLineNumbersScroll.ScrollToVerticalOffset(e.VerticalOffset)));
+			RightEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => RightLineNumbersScroll.ScrollToVerticalOffset(e.VerticalOffset)));
+		}
+
+		TextDiffTab Tab => DataContext as TextDiffTab;
+
+		void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+		{
+			if (e.OldValue is TextDiffTab oldTab)
+			{
+				oldTab.refreshDiffAction = null;
+				oldTab.scrollToLineAction = null;
+				oldTab.focusLeftAction = null;
+				oldTab.focusRightAction = null;
+				oldTab.PropertyChanged -= OnTabPropertyChanged;
+			}
+			var tab = Tab;
+			if (tab == null)
+				return;
+			tab.refreshDiffAction = ShowDiff;
+			tab.scrollToLineAction = ScrollToLine;
+			tab.focusLeftAction = () => LeftEditor.Focus();
+			tab.focusRightAction = () => RightEditor.Focus();
+			tab.PropertyChanged += OnTabPropertyChanged;
+			// A tab shown before its diff was built gets it now.
+			if (tab.Diff == null)
+				tab.CreateDiff();
+			else
+				ShowDiff();
+		}
+
+		void OnTabPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == nameof(TextDiffTab.SelectedLineNo))
+				ScrollToLine(Tab.SelectedLineNo);
+		}
+
+		/// <summary>
+		/// Puts each side's lines, with padding lines where the other side has more, into its
+		/// editor, and sets the renderers that colour them.
+		/// </summary>
+		void ShowDiff()
+		{
+			var diff = Tab?.Diff;
+			if (diff == null)
+				return;
+			leftState = Show(LeftEditor, LeftLineNumbers, new DiffDocumentModel(diff, false));
+			rightState = Show(RightEditor, RightLineNumbers, new DiffDocumentModel(diff, true));
+			if (Tab.SelectedLineNo > 0)
+				ScrollToLine(Tab.SelectedLineNo);
+		}
+
+		DiffViewState Show(BindableAvalonEditor editor, TextBlock lineNumbers, DiffDocumentModel model)
+		{
+			var state = new DiffViewState(model) { SelectedLineNo = Tab.SelectedLineNo };
+			editor.Text = model.Document.Text;
+			var renderers = editor.TextArea.TextView.BackgroundRenderers;
+			renderers.Clear();
+			renderers.Add(new DiffLineRenderer(model));
+			renderers.Add(new EditorBackgroundRenderer(editor, state));
+			lineNumbers.Text = string.Join("\n", model.Pieces.Select(p => p.Type == ChangeType.Imaginary ? string.Empty : p.Position.ToString()));
+			editor.TextArea.TextView.InvalidateVisual();
+			return state;
+		}
+
+		void ScrollToLine(int lineNo)
+		{
+			foreach (var (editor, state) in new[] { (LeftEditor, leftState), (RightEditor, rightState) })
+			{
+				if (state != null)
+					state.SelectedLineNo = lineNo;
+				editor.ScrollToLine(lineNo);
+				editor.TextArea.TextView.InvalidateVisual();
+			}
+		}
+	}
+}

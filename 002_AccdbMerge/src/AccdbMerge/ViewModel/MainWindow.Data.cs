@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using MssqlMerge.Data;
+using GarmeZo.Data;
+
+namespace AccdbMerge.ViewModel
+{
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// CmdMergeToLeft/Right and CmdDeleteLeft/Right go to the active tab: a table data diff
+        /// merges or deletes its rows; an object list replaces the selected objects on that side.
+        /// CmdScripting opens RunScriptWindow with the script of the selected objects.
+        /// </summary>
+        partial void InitDataCommands()
+        {
+            mergeToLeftCommand = new RelayCommand(p => Merge(false, false), p => CanMerge(false, false));
+            mergeToRightCommand = new RelayCommand(p => Merge(true, false), p => CanMerge(true, false));
+            deleteLeftCommand = new RelayCommand(p => Merge(false, true), p => CanMerge(false, true));
+            deleteRightCommand = new RelayCommand(p => Merge(true, true), p => CanMerge(true, true));
+            scriptingCommand = new RelayCommand(p => OpenScripting(), p => AppState.Instance.Left != null || AppState.Instance.Right != null);
+        }
+
+        /// <summary>
+        /// toRight: the right side is written (merge to right, delete right).
+        /// </summary>
+        void Merge(bool toRight, bool delete)
+        {
+            if (ActiveTab is TableDiffTab data)
+                data.Merge(toRight, delete);
+            else if (ActiveTab is ObjectListDiffTab list && !delete)
+                (toRight ? list.CmdReplaceToRight : list.CmdReplaceToLeft).Execute(null);
+        }
+
+        bool CanMerge(bool toRight, bool delete)
+        {
+            if (ActiveTab is TableDiffTab data)
+                return data.CanMerge;
+            if (ActiveTab is ObjectListDiffTab list && !delete)
+                return list.CanReplaceSelected(!toRight);
+            return false;
+        }
+
+        /// <summary>
+        /// The definitions of the objects selected in the active object list (from the left side,
+        /// else the right), one batch each, in the script window.
+        /// </summary>
+        void OpenScripting()
+        {
+            var scripts = new List<string>();
+            if (ActiveTab is ObjectListDiffTab list && list.TblDataRow != null)
+            {
+                foreach (DataRowView row in list.TblDataRow.DefaultView)
+                {
+                    var name = row.Row.Table.Columns.Contains("Name") ? row["Name"] as string : null;
+                    var item = FindItem(AppState.Instance.Left, name) ?? FindItem(AppState.Instance.Right, name);
+                    if (item != null)
+                        scripts.Add(item.Text);
+                }
+            }
+            new AccdbMerge.RunScriptWindow(string.Join(System.Environment.NewLine + "GO" + System.Environment.NewLine, scripts)).ShowDialog();
+        }
+
+        static ProjectItemBase FindItem(Project project, string name)
+        {
+            if (project == null || string.IsNullOrEmpty(name))
+                return null;
+            return project.Projects.SelectMany(p => p.List).FirstOrDefault(i => i.HasText && (i.Name == name || i.BracketName == name));
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+
+namespace AccdbMerge.ViewModel
+{
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// CmdFind opens the search tab for the text given (none: an empty search); CmdSettings
+        /// shows the settings window; CmdLicenseInfo shows the licence of the settings' key.
+        /// </summary>
+        partial void InitFindSettingsLicenseCommands()
+        {
+            findCommand = new RelayCommand(p => OpenTab(new FindTab(new FindTab.OpenArg(p as string))));
+            settingsCommand = new RelayCommand(p =>
+                new global::AccdbMerge.SettingsWindow(new SettingsWindow()) { Owner = Application.Current?.MainWindow }.ShowDialog());
+            licenseInfoCommand = new RelayCommand(p =>
+                new global::AccdbMerge.LicenseInfo(new ServerConnectionInfo()) { Owner = Application.Current?.MainWindow }.ShowDialog());
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using MssqlMerge.Data;
+
+namespace AccdbMerge.ViewModel
+{
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// The commands of the object list and the text diff: show filters, quick filter, row
+        /// selection per side and navigation between changes, each on the active tab.
+        /// </summary>
+        partial void InitObjectListCommands()
+        {
+            showAllCommand = new RelayCommand(p => ActiveTab.ShowAll = true, p => ActiveTab?.DiffType != null);
+            showNewCommand = new RelayCommand(p => ActiveTab.ShowNew = true, p => ActiveTab?.DiffType != null);
+            showChangedCommand = new RelayCommand(p => ActiveTab.ShowChanged = true, p => ActiveTab?.DiffType != null);
+            showNewAndChangedCommand = new RelayCommand(p => ActiveTab.ShowNewAndChanged = true, p => ActiveTab?.DiffType != null);
+            showUnchangedCommand = new RelayCommand(p => ActiveTab.ShowUnchanged = true, p => ActiveTab?.DiffType != null);
+
+            quickFilterCommand = new RelayCommand(
+                p => ((ObjectListDiffTab)ActiveTab).QuickFilter.CmdShowHide.Execute(null),
+                p => ActiveTab is ObjectListDiffTab tab && tab.QuickFilter.CmdShowHide.CanExecute(null));
+
+            selectLeftAllCommand = SelectCommand(false, ObjectListDiff.SelectionChange.All);
+            selectLeftNoneCommand = SelectCommand(false, ObjectListDiff.SelectionChange.None);
+            selectLeftInvertCommand = SelectCommand(false, ObjectListDiff.SelectionChange.Invert);
+            selectRightAllCommand = SelectCommand(true, ObjectListDiff.SelectionChange.All);
+            selectRightNoneCommand = SelectCommand(true, ObjectListDiff.SelectionChange.None);
+            selectRightInvertCommand = SelectCommand(true, ObjectListDiff.SelectionChange.Invert);
+
+            navChangeFirstCommand = NavCommand(false, true);
+            navChangePrevCommand = NavCommand(false, false);
+            navChangeNextCommand = NavCommand(true, false);
+            navChangeLastCommand = NavCommand(true, true);
+        }
+
+        RelayCommand SelectCommand(bool right, ObjectListDiff.SelectionChange change)
+        {
+            return new RelayCommand(
+                p => ((ObjectListDiffTab)ActiveTab).SelectSide(right, change),
+                p => ActiveTab is ObjectListDiffTab);
+        }
+
+        /// <summary>
+        /// Moves to the first, previous, next or last change of the active tab: a new or changed
+        /// row of an object list, a hunk of a text diff (also the preview of an object list).
+        /// </summary>
+        RelayCommand NavCommand(bool forward, bool toEnd)
+        {
+            return new RelayCommand(
+                p =>
+                {
+                    if (ActiveTab is ObjectListDiffTab list)
+                        list.NavigateChange(forward, toEnd);
+                    else
+                        (ActiveTab as TextDiffTab)?.NavigateChange(forward, toEnd);
+                },
+                p =>
+                {
+                    if (ActiveTab is ObjectListDiffTab list)
+                        return list.CanNavigateChange(forward, toEnd);
+                    return ActiveTab is TextDiffTab text && text.CanNavigateChange(forward, toEnd);
+                });
+        }
+    }
+}

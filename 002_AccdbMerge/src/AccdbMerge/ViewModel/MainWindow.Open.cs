@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AccdbMerge.Common;
+using GarmeZo.Common.SettingOptions;
+using MssqlMerge.Data;
+
+namespace AccdbMerge.ViewModel
+{
+    /// <summary>
+    /// The open commands of the main window: open one or both sides through the connection
+    /// dialog or from the clipboard, reopen a side, refresh both; and what follows a load (the
+    /// recent pair, the object counts).
+    /// </summary>
+    public partial class MainWindow
+    {
+        partial void InitOpenCommands()
+        {
+            openFileCommand = new RelayCommand(p => OpenWithDialog(true, true));
+            openLeftCommand = new RelayCommand(p => OpenWithDialog(true, false));
+            openRightCommand = new RelayCommand(p => OpenWithDialog(false, true));
+            openFromClipboardLeftCommand = new RelayCommand(p => _ = OpenFromClipboard(false));
+            openFromClipboardRightCommand = new RelayCommand(p => _ = OpenFromClipboard(true));
+            reopenLeftCommand = new RelayCommand(p => _ = Reopen(false), p => global::GarmeZo.Data.AppState.Instance.Left != null);
+            reopenRightCommand = new RelayCommand(p => _ = Reopen(true), p => global::GarmeZo.Data.AppState.Instance.Right != null);
+            refreshCommand = new RelayCommand(p => _ = Refresh(), p => global::GarmeZo.Data.AppState.Instance.AnySideLoaded);
+        }
+
+        ProjectTab StartTab => Tabs.OfType<ProjectTab>().FirstOrDefault();
+
+        ProjectPanel Panel(bool isRight) => isRight ? StartTab?.RightPanel : StartTab?.LeftPanel;
+
+        static Project Side(bool isRight) => isRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left;
+
+        /// <summary>
+        /// Asks for the connections in the open dialog (filled with the open sides) and opens the
+        /// sides asked for.
+        /// </summary>
+        internal void OpenWithDialog(bool left, bool right)
+        {
+            var dialog = new OpenProtectedWindow(Side(false)?.OpenInfo, Side(true)?.OpenInfo);
+            if (ShowDialogFor.Show(dialog) != true)
+                return;
+            var opens = new List<Task>();
+            if (left && dialog.ResultLeft != null)
+                opens.Add(OpenSide(dialog.ResultLeft, false));
+            if (right && dialog.ResultRight != null)
+                opens.Add(OpenSide(dialog.ResultRight, true));
+            _ = Task.WhenAll(opens);
+        }
+
+        /// <summary>
+        /// Opens one side from the .acdms path or the connection string in the clipboard.
+        /// </summary>
+        internal Task OpenFromClipboard(bool isRight)
+        {
+            ProjectOpenInfo info;
+            try
+            {
+                info = ProjectOpenInfo.FromClipboardText(System.Windows.Clipboard.GetText());
+            }
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
+            {
+                AppMessageBox.Block("Open from clipboard", exc.Message);
+                return Task.CompletedTask;
+            }
+            if (info == null)
+            {
+                AppMessageBox.Block("Open from clipboard", "The clipboard holds neither the path of an .acdms file nor a connection string.");
+                return Task.CompletedTask;
+            }
+            return OpenSide(info, isRight);
+        }
+
+        /// <summary>
+        /// Loads the side's database again.
+        /// </summary>
+        internal Task Reopen(bool isRight)
+        {
+            var info = Side(isRight)?.OpenInfo;
+            return info == null ? Task.CompletedTask : OpenSide(info, isRight);
+        }
+
+        /// <summary>
+        /// Loads both open sides again, asking once how to treat the open tabs.
+        /// </summary>
+        async Task Refresh()
+        {
+            var option = AskReload();
+            if (option == ProjectReloadOption.Cancel)
+                return;
+            var opens = new List<Task>();
+            foreach (var isRight in new[] { false, true })
+                if (Side(isRight) != null)
+                    opens.Add(OpenProject(Side(isRight).OpenInfo, Panel(isRight)));
+            await Task.WhenAll(opens);
+            AfterReload(option);
+        }
+
+        /// <summary>
+        /// Opens one side. While a project is open there, the reload question decides first
+        /// whether to go on and what becomes of the open tabs.
+        /// </summary>
+        async Task OpenSide(ProjectOpenInfo info, bool isRight)
+        {
+            var option = Side(isRight) == null ? ProjectReloadOption.Reload : AskReload();
+            if (option == ProjectReloadOption.Cancel)
+                return;
+            await OpenProject(info, Panel(isRight));
+            AfterReload(option);
+        }
+
+        /// <summary>
+        /// What reloading an open project does with the open tabs: Settings.FileOpen's
+        /// ProjectReloadOption, asked through ProjectReloadConfirm when the option is Ask or
+        /// ProjectReloadAskEveryTime is on; "don't ask me again" stores the answer. Cancel stops
+        /// the reload.
+        /// </summary>
+        ProjectReloadOption AskReload()
+        {
+            var fileOpen = Settings.Instance.FileOpen;
+            var option = fileOpen.ProjectReloadOption;
+            if (!fileOpen.ProjectReloadAskEveryTime && option != ProjectReloadOption.Ask)
+                return option;
+            var confirm = new ProjectReloadConfirm(option == ProjectReloadOption.Ask ? ProjectReloadOption.Reload : option);
+            var window = new ProjectReloadConfirmWindow(confirm);
+            if (ShowDialogFor.Show(window) != true || !window.Result.IsOk)
+                return ProjectReloadOption.Cancel;
+            if (confirm.DontAskMeAgain)
+            {
+                fileOpen.ProjectReloadAskEveryTime = false;
+                fileOpen.ProjectReloadOption = window.Result.Option;
+                Program.SaveSettings(false);
+            }
+            return window.Result.Option;
+        }
+
+        /// <summary>
+        /// After a reload the open object lists read the projects again (Reload), or every tab
+        /// but the start page is closed (LeaveClosed).
+        /// </summary>
+        void AfterReload(ProjectReloadOption option)
+        {
+            foreach (var tab in Tabs.Where(t => !(t is ProjectTab)).ToList())
+            {
+                if (option == ProjectReloadOption.LeaveClosed)
+                    OnTabRequestClose(tab, EventArgs.Empty);
+                else if (tab is ObjectListDiffTab objectList)
+                    objectList.Load();
+            }
+        }
+
+        /// <summary>
+        /// Once both sides are loaded: the pair goes first in the recent list (saved), and each
+        /// panel shows one count row per category the settings load, for its side.
+        /// </summary>
+        void OnProjectsChanged()
+        {
+            var state = global::GarmeZo.Data.AppState.Instance;
+            if (!state.BothSidesLoaded)
+                return;
+            var fileOpen = Settings.Instance.FileOpen;
+            fileOpen.RecentList = fileOpen.RecentList ?? new List<Settings.RecentPair>();
+            RecentHelper.Record(fileOpen.RecentList, state.Left.OpenInfo, state.Right.OpenInfo, DateTime.Now);
+            Program.SaveSettings(false);
+            if (StartTab != null)
+                StartTab.RecentPairs = new System.Collections.ObjectModel.ObservableCollection<Settings.RecentPair>(fileOpen.RecentList);
+
+            var options = Settings.Instance.TextDiff;
+            var objectTypes = Settings.Instance.FileOpen.ObjectTypes;
+            var summaries = ObjectChangeSummary.Categories.Where(c => objectTypes == null || objectTypes.Any(t => t.Type == c && t.Load)).ToDictionary(c => c, c => ObjectChangeSummary.Compute(state.Left, state.Right, c, options));
+            foreach (var isRight in new[] { false, true })
+                Panel(isRight)?.SetCounts(summaries.Select(x => new ProjectItemCountInfo(x.Key, isRight, x.Value)).ToList());
+        }
+    }
+}

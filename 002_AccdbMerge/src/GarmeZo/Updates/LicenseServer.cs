@@ -1,0 +1,21 @@
+namespace GarmeZo.Updates;
+
+
+/// <summary>
+/// Stand-in for the licence server, which cannot be reached from here: it refuses every request.
+/// </summary>
+public static class LicenseServer
+{
+    /// <summary>
+    /// Asks for the key to be activated for the application and e-mail address (a null key asks
+    /// for a key to be sent to the address). The answer is always a refusal.
+    /// </summary>
+    public static LicenseResponse Activate(AppId app, string key, string email)
+    {
+        return new LicenseResponse
+        {
+            Status = LicenseResponse.ResponseStatus.Refused,
+            Message = "The licence server refused the request.",
+        };
+    }
+}

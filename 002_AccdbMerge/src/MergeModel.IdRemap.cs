@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GarmeZo.Data;
+
+/// <summary>
+/// The rules of the ID-remap merge. A table whose IDs follow a parent's (IFkTable.IdParent) sits
+/// one dependency level below it; its rows come with the parent's, so a table and its direct
+/// parent are never merged side by side. Each merged table keeps the source-to-target IDs it gave
+/// out in a mapping table named with the "~map_" prefix.
+/// </summary>
+internal partial class MergeModel
+{
+    internal const string IdRemapTablePrefix = "~map_";
+
+    /// <summary>
+    /// The mapping table of a table: "dbo.Orders" gives "dbo.~map_Orders".
+    /// </summary>
+    internal static string IdRemapTableName(IFkTable table)
+    {
+        string name = table.Name;
+        int dot = name.IndexOf('.');
+        return dot < 0 ? IdRemapTablePrefix + name : name.Substring(0, dot + 1) + IdRemapTablePrefix + name.Substring(dot + 1);
+    }
+
+    /// <summary>
+    /// Whether a table name is that of a mapping table.
+    /// </summary>
+    internal static bool IsIdRemapTable(string name)
+    {
+        int dot = name.IndexOf('.');
+        return (dot < 0 ? name : name.Substring(dot + 1)).TrimStart('[').StartsWith(IdRemapTablePrefix, StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// 0 for a table whose IDs follow no parent, else one more than its parent's; null when the
+    /// chain of parents runs in a circle. A level the table reports itself wins.
+    /// </summary>
+    internal static int? IdRemapLevel(IFkTable table)
+    {
+        if (table.DependencyLevel != null)
+            return table.DependencyLevel;
+        var seen = new HashSet<IFkTable>();
+        int level = 0;
+        for (var parent = table.IdParent; parent != null; parent = parent.IdParent)
+        {
+            if (!seen.Add(parent) || ReferenceEquals(parent, table))
+                return null;
+            level++;
+        }
+        return level;
+    }
+
+    /// <summary>
+    /// The tables among the given ones whose IDs follow this table's.
+    /// </summary>
+    internal static List<IFkTable> IdRemapDirectChildren(IFkTable table, IEnumerable<IFkTable> tables)
+    {
+        return tables.Where(t => !ReferenceEquals(t, table) && ReferenceEquals(t.IdParent, table)).ToList();
+    }
+
+    /// <summary>
+    /// The tables a table refers to other than the one its IDs follow: their IDs in the merged
+    /// rows must be mapped too.
+    /// </summary>
+    internal static List<IFkTable> IdRemapOtherParents(IFkTable table, IEnumerable<IFkTable> tables)
+    {
+        return tables.Where(t => !ReferenceEquals(t, table) && !ReferenceEquals(t, table.IdParent)
+            && t.ChildTables != null && t.ChildTables.Contains(table)).ToList();
+    }
+
+    /// <summary>
+    /// Selecting a table unselects its direct parent and its direct children (they come with it
+    /// or it comes with them); unselecting changes nothing else. Gives back the new selection.
+    /// </summary>
+    internal static HashSet<IFkTable> IdRemapSelect(HashSet<IFkTable> selected, IFkTable table, bool isSelected, IEnumerable<IFkTable> tables)
+    {
+        var result = new HashSet<IFkTable>(selected);
+        if (!isSelected)
+        {
+            result.Remove(table);
+            return result;
+        }
+        result.Add(table);
+        if (table.IdParent != null)
+            result.Remove(table.IdParent);
+        foreach (var child in IdRemapDirectChildren(table, tables))
+            result.Remove(child);
+        return result;
+    }
+
+    /// <summary>
+    /// A merge needs at least one table, and no table together with its direct parent.
+    /// </summary>
+    internal static bool IdRemapCanMerge(ICollection<IFkTable> selected)
+    {
+        if (selected.Count == 0)
+            return false;
+        return !selected.Any(x => selected.Any(y => ReferenceEquals(y, x.IdParent)));
+    }
+
+    /// <summary>
+    /// The selected tables and every table whose IDs follow theirs, down the levels, in the
+    /// order of merging: lower levels first, then by name.
+    /// </summary>
+    internal static List<IFkTable> IdRemapMergeOrder(IEnumerable<IFkTable> selected, IEnumerable<IFkTable> tables)
+    {
+        var all = tables.ToList();
+        var result = new List<IFkTable>();
+        var queue = new Queue<IFkTable>(selected);
+        while (queue.Count > 0)
+        {
+            var table = queue.Dequeue();
+            if (result.Contains(table))
+                continue;
+            result.Add(table);
+            foreach (var child in IdRemapDirectChildren(table, all))
+                queue.Enqueue(child);
+        }
+        return result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
+    }
+
+    /// <summary>
+    /// Why an ID remap can't run over these tables: one has no dependency level (its parents
+    /// run in a circle), or they sit on different levels. Both false when it can run.
+    /// </summary>
+    internal static (bool noLevel, bool differentLevels) IdRemapErrors(IEnumerable<IFkTable> tables)
+    {
+        var levels = tables.Select(IdRemapLevel).ToList();
+        bool noLevel = levels.Any(l => l == null);
+        bool differentLevels = levels.Where(l => l != null).Distinct().Count() > 1;
+        return (noLevel, differentLevels);
+    }
+
+    internal const string IdRemapSourceColumn = "SourceId";
+    internal const string IdRemapTargetColumn = "TargetId";
+
+    /// <summary>
+    /// The merge of rows with new IDs: each row of the source side is inserted into the target
+    /// table with the key the target gives it (one more than the highest there) or, where the key
+    /// follows a parent, the parent's new key; every column that refers to a parent in
+    /// parentMapTables (column name to the parent's mapping table) gets the parent's new ID. The
+    /// mapping table records each source key with its new key; it is made first when
+    /// createMapTable is set, and dropped again at the end when removeMapTable is set.
+    /// </summary>
+    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable)
+    {
+        string table = DataTableRecordSet.BracketTableName(targetTable);
+        string mapTable = DataTableRecordSet.BracketTableName(IdRemapTableNameOf(targetTable));
+        int keyOrdinal = IndexOf(columns, keyColumn);
+        var items = new List<IMergeItem>();
+        if (createMapTable)
+            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + " sql_variant NOT NULL, " + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + " sql_variant NOT NULL);" });
+        var mapping = new TableMapping2 { Kind = MappingKind.Table, SourceText = table, Label = targetTable, ContinuationMode = ContinuationMode.StopScript, IsSelected = true, ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New };
+        foreach (var row in rows)
+        {
+            object[] source = toRight ? row.Left : row.Right;
+            if (source == null)
+                continue;
+            var insert = new ScriptItem();
+            var values = new List<string>();
+            for (int i = 0; i < columns.Count; i++)
+            {
+                if (parentMapTables != null && parentMapTables.TryGetValue(columns[i], out string parentMap) && !(source[i] == null || source[i] is DBNull))
+                    values.Add(MappedId(parentMap, insert.AddParameter(source[i])));
+                else if (i == keyOrdinal)
+                    values.Add("(SELECT COALESCE(MAX(" + DataTableRecordSet.QuoteName(keyColumn) + "), 0) + 1 FROM " + table + ")");
+                else
+                    values.Add(insert.AddParameter(source[i]));
+            }
+            insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", columns.Select(DataTableRecordSet.QuoteName)) + ") SELECT " + string.Join(", ", values) + ";";
+            mapping.Statements.Add(insert);
+
+            var map = new ScriptItem();
+            string sourceKey = map.AddParameter(source[keyOrdinal]);
+            string newKey = parentMapTables != null && parentMapTables.TryGetValue(keyColumn, out string keyParentMap)
+                ? MappedId(keyParentMap, sourceKey)
+                : "(SELECT MAX(" + DataTableRecordSet.QuoteName(keyColumn) + ") FROM " + table + ")";
+            map.Text = "INSERT INTO " + mapTable + " (" + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + ", " + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + ") SELECT " + sourceKey + ", " + newKey + ";";
+            mapping.Statements.Add(map);
+        }
+        items.Add(mapping);
+        if (removeMapTable)
+            items.Add(new ScriptItem { Text = "DROP TABLE " + mapTable + ";" });
+        return new MergeModel { items = items, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Append, StopOnError = true } };
+    }
+
+    /// <summary>
+    /// The new ID a parent's mapping table gives for a source ID.
+    /// </summary>
+    static string MappedId(string mapTable, string sourceId)
+    {
+        return "(SELECT m." + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + " FROM " + DataTableRecordSet.BracketTableName(mapTable)
+            + " m WHERE m." + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + " = " + sourceId + ")";
+    }
+
+    /// <summary>
+    /// The mapping table of a table given by name: "dbo.Orders" gives "dbo.~map_Orders".
+    /// </summary>
+    internal static string IdRemapTableNameOf(string tableName)
+    {
+        string bracketed = DataTableRecordSet.BracketTableName(tableName);
+        int split = bracketed.IndexOf("].[", StringComparison.Ordinal);
+        return bracketed.Substring(1, split - 1).Replace("]]", "]") + "." + IdRemapTablePrefix + bracketed.Substring(split + 3, bracketed.Length - split - 4).Replace("]]", "]");
+    }
+
+    /// <summary>
+    /// One merge of the steps of several, in their order (the tables of an ID-remap merge).
+    /// </summary>
+    internal static MergeModel Combine(IEnumerable<MergeModel> models)
+    {
+        var list = models.ToList();
+        return new MergeModel { items = list.SelectMany(m => m.items).ToList(), MergeOptions = list.FirstOrDefault()?.MergeOptions };
+    }
+
+    /// <summary>
+    /// The rows of a table whose IDs follow a parent's, to be merged with the parent's rows: those
+    /// whose key fields hold one of the parent's merged source keys. Each becomes a diff row
+    /// with its values on the source side only.
+    /// </summary>
+    internal static List<DataDiffRow> IdRemapChildRows(System.Data.DataTable sourceRows, IList<string> keyColumns, ICollection<string> parentKeys, bool sourceIsLeft)
+    {
+        int[] ordinals = keyColumns.Select(k => sourceRows.Columns.IndexOf(k)).ToArray();
+        var result = new List<DataDiffRow>();
+        foreach (System.Data.DataRow row in sourceRows.Rows)
+        {
+            string key = string.Join("\u001f", ordinals.Select(i => Convert.ToString(row[i], System.Globalization.CultureInfo.InvariantCulture)));
+            if (!parentKeys.Contains(key))
+                continue;
+            result.Add(new DataDiffRow
+            {
+                Key = key,
+                KeyValues = ordinals.Select(i => row[i]).ToArray(),
+                Left = sourceIsLeft ? row.ItemArray : null,
+                Right = sourceIsLeft ? null : row.ItemArray,
+                State = sourceIsLeft ? DataDiffRowState.LeftNew : DataDiffRowState.RightNew,
+            });
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Drops the given tables (the mapping tables an ID-remap merge made), one step.
+    /// </summary>
+    internal static MergeModel ForDrop(IEnumerable<string> tables)
+    {
+        var mapping = new TableMapping2 { Kind = MappingKind.Table, Label = "DROP", SourceText = string.Join(", ", tables.Select(DataTableRecordSet.BracketTableName)), ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
+        foreach (var table in tables)
+            mapping.Statements.Add(new ScriptItem { Text = "DROP TABLE " + DataTableRecordSet.BracketTableName(table) + ";" });
+        return new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { StopOnError = true } };
+    }
+}

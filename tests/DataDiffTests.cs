@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using Microsoft.Data.Sqlite;
+using SqlServerStandIn;
+using Xunit;
+
+public class DataDiffTests : IDisposable
+{
+    readonly CatalogDatabase leftDatabase = new CatalogDatabase();
+    readonly CatalogDatabase rightDatabase = new CatalogDatabase();
+    readonly DbConnection left;
+    readonly DbConnection right;
+
+    public DataDiffTests()
+    {
+        left = Database(leftDatabase,
+            "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', 'Berlin')",
+            "INSERT INTO [dbo].[Customer] VALUES (2, 'Bert', 'Hamburg')",
+            "INSERT INTO [dbo].[Customer] VALUES (3, 'Carl', 'Munich')",
+            "INSERT INTO [dbo].[Customer] VALUES (4, 'Dora', 'Bonn')");
+        right = Database(rightDatabase,
+            "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', 'Berlin')",
+            "INSERT INTO [dbo].[Customer] VALUES (2, 'Bert', 'Bremen')",
+            "INSERT INTO [dbo].[Customer] VALUES (3, 'CARL ', 'Munich')",
+            "INSERT INTO [dbo].[Customer] VALUES (5, 'Dora', 'Bonn')");
+    }
+
+    public void Dispose()
+    {
+        left.Dispose();
+        right.Dispose();
+        leftDatabase.Dispose();
+        rightDatabase.Dispose();
+    }
+
+    /// <summary>
+    /// The SQL Server stand-in with one user table, dbo.Customer, known to its catalog.
+    /// </summary>
+    static DbConnection Database(CatalogDatabase database, params string[] inserts)
+    {
+        var connection = database.OpenConnection();
+        Execute(connection, "CREATE TABLE [dbo].[Customer] ([Id] INTEGER PRIMARY KEY, [Name] TEXT, [City] TEXT)");
+        Execute(connection, "INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('dbo', 'Customer')");
+        foreach (var insert in inserts)
+            Execute(connection, insert);
+        return connection;
+    }
+
+    static void Execute(DbConnection connection, string sql)
+    {
+        using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        command.ExecuteNonQuery();
+    }
+
+    static List<string> Keys = new List<string> { "Id" };
+
+    List<DataDiffRow> Compare(bool ignoreCase = false, bool ignoreWhitespace = false)
+    {
+        var comparison = new DataRecordSetComparison(
+            DataTableRecordSet.Read(left, "dbo.Customer", null, Keys),
+            DataTableRecordSet.Read(right, "dbo.Customer", null, Keys))
+        {
+            IgnoreCase = ignoreCase,
+            IgnoreWhitespace = ignoreWhitespace,
+        };
+        return comparison.Compare();
+    }
+
+    [Fact]
+    public void RowsMatchByKeyAndGetTheirStates()
+    {
+        var rows = Compare();
+
+        Assert.Equal(new[] { "1", "2", "3", "4", "5" }, rows.Select(r => r.Key));
+        Assert.Equal(DataDiffRowState.Unchanged, rows[0].State);
+        Assert.Equal(DataDiffRowState.Changed, rows[1].State);
+        Assert.Equal(new[] { false, false, true }, rows[1].ChangedColumns);
+        Assert.Equal(DataDiffRowState.Changed, rows[2].State);
+        // A row whose key changed is new on both sides: its old key on the left, its new one on the right.
+        Assert.Equal(DataDiffRowState.LeftNew, rows[3].State);
+        Assert.Null(rows[3].Right);
+        Assert.Equal(DataDiffRowState.RightNew, rows[4].State);
+        Assert.Null(rows[4].Left);
+    }
+
+    [Fact]
+    public void CaseAndWhitespaceOptionsMakeStringsEqual()
+    {
+        Assert.Equal(DataDiffRowState.Changed, Compare(ignoreCase: true)[2].State);
+        Assert.Equal(DataDiffRowState.Changed, Compare(ignoreWhitespace: true)[2].State);
+        Assert.Equal(DataDiffRowState.Unchanged, Compare(ignoreCase: true, ignoreWhitespace: true)[2].State);
+    }
+
+    [Fact]
+    public void KeysOfDifferentCountsCannotMatch()
+    {
+        var comparison = new DataRecordSetComparison(
+            DataTableRecordSet.Read(left, "dbo.Customer", null, Keys),
+            DataTableRecordSet.Read(right, "dbo.Customer", null, new List<string> { "Id", "Name" }));
+        Assert.Throws<InvalidOperationException>(() => comparison.Compare());
+    }
+
+    [Fact]
+    public void ReadTakesTheChosenColumnsAndWhereClauseWithParameters()
+    {
+        var side = DataTableRecordSet.Read(left, "[dbo].[Customer]", new[] { "Id", "City" }, Keys, "[Id] > @min", new Dictionary<string, object> { ["@min"] = 2 });
+        Assert.Equal(new[] { "Id", "City" }, side.ColumnNames);
+        Assert.Equal(new object[] { 3L, 4L }, side.Table.Rows.Cast<System.Data.DataRow>().Select(r => r[0]));
+    }
+
+    [Fact]
+    public void PagesCutTheFilteredRows()
+    {
+        var rows = Compare();
+        var all = new PageCache(rows, 2);
+        Assert.Equal(3, all.TotalPages);
+        Assert.Equal(new[] { "3", "4" }, all.GetPage(1).Select(r => r.Key));
+        Assert.Single(all.GetPage(2));
+        Assert.Empty(all.GetPage(3));
+        Assert.Equal(1, all.CountOnPage(0, DataDiffRowState.Changed));
+        Assert.Equal(2, all.Count(DataDiffRowState.Changed));
+
+        var newAndChanged = new PageCache(rows, 2, AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged);
+        Assert.Equal(new[] { "2", "3", "4", "5" }, newAndChanged.Rows.Select(r => r.Key));
+        Assert.Equal(2, newAndChanged.TotalPages);
+        Assert.Equal(1, new PageCache(new List<DataDiffRow>(), 2).TotalPages);
+    }
+
+    [Fact]
+    public void MergeToRightScriptsTheSelectedRowsWithParameters()
+    {
+        var rows = Compare();
+        var selected = rows.Where(r => r.Key != "1").ToList();
+        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, selected, toRight: true, delete: false, updateOnlyChanged: true);
+
+        var script = model.BuildScript(null).Split(Environment.NewLine);
+        Assert.Equal(new[]
+        {
+            "-- [dbo].[Customer]: 3 row(s)",
+            "UPDATE [dbo].[Customer] SET [City] = @p0 WHERE [Id] = @p1;",
+            "-- @p0 = N'Hamburg', @p1 = 2",
+            "UPDATE [dbo].[Customer] SET [Name] = @p0 WHERE [Id] = @p1;",
+            "-- @p0 = N'Carl', @p1 = 3",
+            "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (@p0, @p1, @p2);",
+            "-- @p0 = 4, @p1 = N'Dora', @p2 = N'Bonn'",
+        }, script);
+
+        Assert.Equal(3, model.Apply(right));
+        var after = Compare();
+        Assert.Equal(new[] { DataDiffRowState.Unchanged, DataDiffRowState.Unchanged, DataDiffRowState.Unchanged, DataDiffRowState.Unchanged, DataDiffRowState.RightNew }, after.Select(r => r.State));
+    }
+
+    [Fact]
+    public void UpdateOfEveryColumnWritesAllButTheKey()
+    {
+        var row = Compare()[1];
+        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, new[] { row }, toRight: false, delete: false, updateOnlyChanged: false);
+        Assert.Contains("UPDATE [dbo].[Customer] SET [Name] = @p0, [City] = @p1 WHERE [Id] = @p2;", model.BuildScript(null));
+        model.Apply(left);
+        Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
+    }
+
+    [Fact]
+    public void DeleteRemovesTheSelectedRowsOfItsSideOnly()
+    {
+        var rows = Compare();
+        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, rows.Where(r => r.Key == "4" || r.Key == "5"), toRight: false, delete: true, updateOnlyChanged: false);
+        Assert.Equal(1, model.StatementCount);
+        Assert.Equal(1, model.Apply(left));
+        Assert.Equal(new[] { "1", "2", "3", "5" }, Compare().Select(r => r.Key));
+    }
+
+    [Fact]
+    public void AFailingStatementRollsBackTheWholeMerge()
+    {
+        Execute(right, "CREATE TRIGGER [dbo].[NoBonn] BEFORE INSERT ON [Customer] WHEN NEW.[City] = 'Bonn' BEGIN SELECT RAISE(ABORT, 'no'); END");
+        var rows = Compare();
+        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, rows, toRight: true, delete: false, updateOnlyChanged: true);
+        Assert.ThrowsAny<DbException>(() => model.Apply(right));
+        Assert.Equal(DataDiffRowState.Changed, Compare()[1].State);
+    }
+
+    class FkTable : GarmeZo.Data.IFkTable
+    {
+        public FkTable(string name, FkTable idParent = null) { Name = name; IdParent = idParent; }
+        public GarmeZo.Updates.AppId Dbms => default;
+        public string Name { get; }
+        public string BracketName => "[" + Name + "]";
+        public int? DependencyLevel => null;
+        public GarmeZo.Data.IFkTable IdParent { get; set; }
+        public List<GarmeZo.Data.IFkTable> ChildTables { get; } = new List<GarmeZo.Data.IFkTable>();
+        public List<string> PrimaryKeyFields => new List<string> { "Id" };
+    }
+
+    [Fact]
+    public void IdRemapSelectionKeepsATableApartFromItsParentAndChildren()
+    {
+        var order = new FkTable("dbo.Order");
+        var orderExtra = new FkTable("dbo.OrderExtra", order);
+        var orderNote = new FkTable("dbo.OrderNote", orderExtra);
+        var customer = new FkTable("dbo.Customer");
+        var tables = new List<GarmeZo.Data.IFkTable> { order, orderExtra, orderNote, customer };
+
+        Assert.Equal(new int?[] { 0, 1, 2, 0 }, tables.Select(MergeModel.IdRemapLevel));
+        Assert.Equal("dbo.~map_OrderExtra", MergeModel.IdRemapTableName(orderExtra));
+        Assert.True(MergeModel.IsIdRemapTable("[dbo].[~map_OrderExtra]"));
+
+        var selected = MergeModel.IdRemapSelect(new HashSet<GarmeZo.Data.IFkTable> { order, orderNote, customer }, orderExtra, true, tables);
+        Assert.Equal(new GarmeZo.Data.IFkTable[] { orderExtra, customer }, selected.OrderBy(t => t.Name == "dbo.Customer"));
+        Assert.True(MergeModel.IdRemapCanMerge(selected));
+        Assert.False(MergeModel.IdRemapCanMerge(new List<GarmeZo.Data.IFkTable> { order, orderExtra }));
+        Assert.False(MergeModel.IdRemapCanMerge(new List<GarmeZo.Data.IFkTable>()));
+
+        // The children come with their parent, lower levels first.
+        Assert.Equal(new[] { "dbo.Customer", "dbo.OrderExtra", "dbo.OrderNote" }, MergeModel.IdRemapMergeOrder(selected, tables).Select(t => t.Name));
+    }
+
+    [Fact]
+    public void IdRemapReportsCirclesAndMixedLevels()
+    {
+        var a = new FkTable("dbo.A");
+        var b = new FkTable("dbo.B", a);
+        a.IdParent = b;
+        var c = new FkTable("dbo.C");
+        var d = new FkTable("dbo.D", c);
+        c.ChildTables.Add(a);
+
+        Assert.Null(MergeModel.IdRemapLevel(a));
+        Assert.Equal((true, false), MergeModel.IdRemapErrors(new[] { a, c }));
+        Assert.Equal((false, true), MergeModel.IdRemapErrors(new[] { c, d }));
+        Assert.Equal((false, false), MergeModel.IdRemapErrors(new[] { c }));
+        Assert.Equal(new[] { c }, MergeModel.IdRemapOtherParents(a, new GarmeZo.Data.IFkTable[] { a, b, c, d }));
+    }
+
+    [Fact]
+    public void TheSideRestrictionOfTheTextDiffNamesTheTableThroughTheCatalog()
+    {
+        Execute(left, "INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('sales', 'Order')");
+        var info = new AccdbMerge.ViewModel.ConnectionInfo { WhereClause = "c.relname = 'Order'", OrderByClause = "1" };
+        Assert.Equal("sales.Order", info.FindTableName(left));
+        Assert.Null(new AccdbMerge.ViewModel.ConnectionInfo { WhereClause = "c.relname = 'None'" }.FindTableName(left));
+    }
+
+    [Fact]
+    public void ExportWritesEachSidesRowsOfThePageOrOfAllPages()
+    {
+        var cache = new PageCache(Compare(), 2);
+        var columns = new List<string> { "Id", "Name", "City" };
+        var page = cache.ExportTables(2, false, columns, columns);
+        Assert.Empty(page[0].Item2.Rows);
+        Assert.Equal(new object[] { "RightNew", 5L, "Dora", "Bonn" }, page[1].Item2.Rows[0].ItemArray);
+        var all = cache.ExportTables(0, true, columns, columns);
+        Assert.Equal(4, all[0].Item2.Rows.Count);
+        Assert.Equal("Left", all[0].Item1);
+        Assert.Equal(new[] { "State", "Id", "Name", "City" }, all[1].Item2.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+    }
+
+    [Fact]
+    public void TableImportCreatesTheTableWithTheChosenFieldsRowsAndIndexes()
+    {
+        var rows = DataTableRecordSet.Read(left, "dbo.Customer", new[] { "Id", "Name" }, null);
+        var model = MergeModel.ForTableImport("dbo.Person", "CREATE TABLE [dbo].[Person] ([Id] INTEGER PRIMARY KEY, [Name] TEXT, [City] TEXT)", rows,
+            new[] { "CREATE INDEX [dbo].[IX_Person_Name] ON [Person] ([Name])" });
+        Assert.Equal(3, model.Items.Count);
+        model.Apply(right);
+        var imported = DataTableRecordSet.Read(right, "dbo.Person", null, Keys);
+        Assert.Equal(4, imported.Table.Rows.Count);
+        Assert.Equal(new object[] { 1L, "Anna", DBNull.Value }, imported.Table.Rows[0].ItemArray);
+    }
+
+    [Fact]
+    public void IdRemapMergeGivesNewKeysAndMapsTheParentsOfChildRows()
+    {
+        foreach (var db in new[] { left, right })
+            Execute(db, "CREATE TABLE [dbo].[Order] ([Id] INTEGER PRIMARY KEY, [CustomerId] INTEGER, [Total] INTEGER)");
+        Execute(left, "INSERT INTO [dbo].[Order] VALUES (10, 2, 99)");
+        Execute(right, "INSERT INTO [dbo].[Order] VALUES (1, 1, 5)");
+        var customers = Compare().Where(r => r.Key == "2" || r.Key == "4").ToList();
+
+        var parent = MergeModel.ForIdRemapMerge("dbo.Customer", new[] { "Id", "Name", "City" }, "Id", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
+        Assert.Contains("INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) SELECT (SELECT COALESCE(MAX([Id]), 0) + 1 FROM [dbo].[Customer]), @p0, @p1;", parent.BuildScript(null));
+        parent.Apply(right);
+
+        var orders = new DataRecordSetComparison(
+            DataTableRecordSet.Read(left, "dbo.Order", null, Keys),
+            DataTableRecordSet.Read(right, "dbo.Order", null, Keys)).Compare().Where(r => r.HasLeft).ToList();
+        var child = MergeModel.ForIdRemapMerge("dbo.Order", new[] { "Id", "CustomerId", "Total" }, "Id", orders, toRight: true,
+            new Dictionary<string, string> { ["CustomerId"] = "dbo.~map_Customer" }, createMapTable: true, removeMapTable: true);
+        child.Apply(right);
+
+        var customerRows = DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).Table.Rows.Cast<System.Data.DataRow>().Select(r => r.ItemArray).ToList();
+        Assert.Equal(new object[] { 6L, "Bert", "Hamburg" }, customerRows[4]);
+        Assert.Equal(new object[] { 7L, "Dora", "Bonn" }, customerRows[5]);
+        var orderRows = DataTableRecordSet.Read(right, "dbo.Order", null, Keys).Table.Rows.Cast<System.Data.DataRow>().Select(r => r.ItemArray).ToList();
+        Assert.Equal(new object[] { 2L, 6L, 99L }, orderRows[1]);
+        // The order's mapping table was removed; the customers' stays for later merges.
+        Assert.Equal(2L, DataTableRecordSet.Read(right, "dbo.~map_Customer", null, null).Table.Rows.Count);
+        Assert.Throws<SqliteException>(() => DataTableRecordSet.Read(right, "dbo.~map_Order", null, null));
+    }
+
+    [Fact]
+    public void IdRemapTakesTheRowsOfAFollowingTableWhoseKeysWereMergedInItsParent()
+    {
+        Execute(left, "CREATE TABLE [dbo].[CustomerNote] ([Id] INTEGER PRIMARY KEY, [Note] TEXT)");
+        Execute(left, "INSERT INTO [dbo].[CustomerNote] VALUES (2, 'late payer'), (3, 'VIP')");
+        Execute(right, "CREATE TABLE [dbo].[CustomerNote] ([Id] INTEGER PRIMARY KEY, [Note] TEXT)");
+        var notes = DataTableRecordSet.Read(left, "dbo.CustomerNote", null, Keys);
+        var childRows = MergeModel.IdRemapChildRows(notes.Table, Keys, new HashSet<string> { "2" }, sourceIsLeft: true);
+        Assert.Equal(new[] { "2" }, childRows.Select(r => r.Key));
+
+        var customers = Compare().Where(r => r.Key == "2").ToList();
+        var model = MergeModel.Combine(new[]
+        {
+            MergeModel.ForIdRemapMerge("dbo.Customer", new[] { "Id", "Name", "City" }, "Id", customers, true, null, true, false),
+            MergeModel.ForIdRemapMerge("dbo.CustomerNote", new[] { "Id", "Note" }, "Id", childRows, true, new Dictionary<string, string> { ["Id"] = "dbo.~map_Customer" }, true, false),
+            MergeModel.ForDrop(new[] { "dbo.~map_Customer", "dbo.~map_CustomerNote" }),
+        });
+        model.Apply(right);
+        // The note follows its customer's new ID.
+        Assert.Equal(new object[] { 6L, "late payer" }, DataTableRecordSet.Read(right, "dbo.CustomerNote", null, Keys).Table.Rows[0].ItemArray);
+        Assert.Throws<SqliteException>(() => DataTableRecordSet.Read(right, "dbo.~map_Customer", null, null));
+    }
+}
