@@ -323,4 +323,32 @@ public class DataDiffTests : IDisposable
         Assert.Equal(new object[] { 6L, "late payer" }, DataTableRecordSet.Read(right, "dbo.CustomerNote", null, Keys).Table.Rows[0].ItemArray);
         Assert.Throws<SqliteException>(() => DataTableRecordSet.Read(right, "dbo.~map_Customer", null, null));
     }
+
+    [Fact]
+    public void ARepeatedKeyIsComparedOnceAndCounted()
+    {
+        var table = new System.Data.DataTable();
+        table.Columns.Add("Id", typeof(object));
+        table.Columns.Add("Name", typeof(object));
+        table.Rows.Add(1L, "a");
+        table.Rows.Add(1L, "b");
+        var comparison = new DataRecordSetComparison(new DataTableRecordSet("l", table, Keys), new DataTableRecordSet("r", table.Copy(), Keys));
+        var rows = comparison.Compare();
+        Assert.Single(rows);
+        Assert.Equal(DataDiffRowState.Unchanged, rows[0].State);
+        Assert.Equal(1, comparison.LeftDuplicateCount);
+        Assert.Equal(1, comparison.RightDuplicateCount);
+    }
+
+    [Fact]
+    public void AScriptRunsBatchBySplitAtGoInOneTransactionOrEachByItself()
+    {
+        var script = "INSERT INTO [dbo].[Customer] VALUES (8, 'Hugo', 'Kiel')\nGO\nINSERT INTO [dbo].[Customer] VALUES (8, 'Ina', 'Ulm')\n  go  \n";
+        var model = MergeModel.ForScript(script);
+        Assert.Equal(2, model.Items.Count);
+        Assert.ThrowsAny<DbException>(() => model.Apply(right, true));
+        Assert.Equal(4, DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).Table.Rows.Count);
+        Assert.ThrowsAny<DbException>(() => model.Apply(right, false));
+        Assert.Equal(5, DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).Table.Rows.Count);
+    }
 }

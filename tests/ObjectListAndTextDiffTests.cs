@@ -58,6 +58,23 @@ public class ObjectListAndTextDiffTests
         Assert.Equal(ObjectListDiff.StateChanged, diff.Find("[dbo].[Edited]").State);
     }
 
+    [Fact]
+    public void ObjectsOfTheSameNameOnDifferentTablesAreDifferentRows()
+    {
+        var left = new List<ProjectItemBase>
+        {
+            new Trigger { Name = "trg", OwnerSchema = "dbo", ParentObject = NewTable("A", null), Text = "x" },
+            new Trigger { Name = "trg", OwnerSchema = "dbo", ParentObject = NewTable("B", null), Text = "y" },
+        };
+        var right = new List<ProjectItemBase>
+        {
+            new Trigger { Name = "trg", OwnerSchema = "dbo", ParentObject = NewTable("B", null), Text = "y" },
+        };
+        var diff = new ObjectListDiff(left, right, new Settings.TextDiffSettings());
+        Assert.Equal(new[] { "[dbo].[A] [dbo].[trg]", "[dbo].[B] [dbo].[trg]" }, diff.Rows.Select(r => r.Name));
+        Assert.Equal(new[] { ObjectListDiff.StateLeftNew, ObjectListDiff.StateUnchanged }, diff.Rows.Select(r => r.State));
+    }
+
     [Theory]
     [InlineData(ItemListDiffType.All, "Cased,Edited,LeftOnly,RightOnly,Same")]
     [InlineData(ItemListDiffType.New, "LeftOnly,RightOnly")]
@@ -251,6 +268,8 @@ public class ObjectListAndTextDiffTests
         // Table text and table structure of one pair share a key.
         Assert.Equal(TextDiffKey(ProjectItemType.TablesStructText, "t", "a", "b"), TextDiffKey(ProjectItemType.TablesStructure, "u", "a", "b"));
         Assert.Equal(Diffkey.CreateDiffkey(ProjectItemType.TablesStructText, "a", "b"), TextDiffKey(ProjectItemType.TablesStructure, "u", "a", "b"));
+        // A diff key given by the opener is the key.
+        Assert.Equal("k", Diffkey.CreateTextDiffTabkey(ProjectItemType.View, "x", new CompareSelectedNames { Name1 = "a", Name2 = "b" }, "k"));
         // Without names the caption is the key.
         Assert.Equal("caption", TextDiffKey(ProjectItemType.View, "caption", null, null));
     }

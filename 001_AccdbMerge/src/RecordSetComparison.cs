@@ -72,6 +72,13 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 	internal bool IgnoreWhitespace { get; set; }
 
 	/// <summary>
+	/// Rows of a side whose key an earlier row of that side already had; only the first row of a
+	/// key is compared.
+	/// </summary>
+	internal int LeftDuplicateCount { get; private set; }
+	internal int RightDuplicateCount { get; private set; }
+
+	/// <summary>
 	/// The rows of both sides in key order, each once.
 	/// </summary>
 	internal List<DataDiffRow> Compare()
@@ -83,6 +90,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 			throw new System.InvalidOperationException("The rows can't be matched: choose the same number of key fields on both sides.");
 
 		var rows = new Dictionary<string, DataDiffRow>();
+		LeftDuplicateCount = 0;
+		RightDuplicateCount = 0;
 		foreach (System.Data.DataRow row in Left.Table.Rows)
 		{
 			object[] keyValues = leftKeys.Select(i => row[i]).ToArray();
@@ -90,6 +99,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 			// A key met twice on one side keeps its first row.
 			if (!rows.ContainsKey(key))
 				rows[key] = new DataDiffRow { Key = key, KeyValues = keyValues, Left = row.ItemArray, State = DataDiffRowState.LeftNew };
+			else
+				LeftDuplicateCount++;
 		}
 		foreach (System.Data.DataRow row in Right.Table.Rows)
 		{
@@ -98,7 +109,10 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 			if (rows.TryGetValue(key, out DataDiffRow found))
 			{
 				if (found.Right != null)
+				{
+					RightDuplicateCount++;
 					continue;
+				}
 				found.Right = row.ItemArray;
 				found.ChangedColumns = new bool[columnCount];
 				for (int i = 0; i < columnCount; i++)

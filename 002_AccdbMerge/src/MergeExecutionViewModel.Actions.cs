@@ -92,6 +92,12 @@ internal partial class MergeExecutionViewModel
 	MergeModel _model;
 	string[] _results;
 
+	/// <summary>
+	/// Builds the merge again when the identity option changes: with identity values written, or
+	/// without the identity columns so that the target gives the values.
+	/// </summary>
+	internal Func<bool, MergeModel> BuildModel { get; set; }
+
 	internal MergeExecutionViewModel(MergeModel model, ProjectOpenInfo targetOpenInfo, string targetTable, bool isDelete)
 		: this(model, targetOpenInfo, new List<string> { targetTable }, isDelete)
 	{
@@ -124,6 +130,11 @@ internal partial class MergeExecutionViewModel
 		ExecutionStatus = DataRowCount + " row(s) to " + ActionName.ToLowerInvariant();
 		PropertyChanged += (s, e) =>
 		{
+			if (e.PropertyName == nameof(IdentityInsert) && BuildModel != null)
+			{
+				_model = BuildModel(IdentityInsert);
+				DataRowCount = _model.StatementCount;
+			}
 			if (e.PropertyName == nameof(RecordNo) || e.PropertyName == nameof(IdentityInsert) || e.PropertyName == nameof(HasIdentity))
 				ShowObject();
 		};

@@ -87,6 +87,16 @@ internal partial class MergeModel
         return model;
     }
 
+    /// <summary>
+    /// A script as steps: one per batch, the batches split at lines holding only GO.
+    /// </summary>
+    internal static MergeModel ForScript(string script)
+    {
+        var batches = System.Text.RegularExpressions.Regex.Split(script ?? string.Empty, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+            .Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => b.Trim());
+        return new MergeModel { items = batches.Select(b => (IMergeItem)new ScriptItem { Text = b }).ToList(), MergeOptions = new MergeOptions2 { StopOnError = true } };
+    }
+
     static int IndexOf(IList<string> columns, string name)
     {
         for (int i = 0; i < columns.Count; i++)
@@ -139,8 +149,23 @@ internal partial class MergeModel
     /// </summary>
     internal int Apply(DbConnection connection)
     {
+        return Apply(connection, true);
+    }
+
+    /// <summary>
+    /// Without a transaction every step keeps what it did even when a later one fails.
+    /// </summary>
+    internal int Apply(DbConnection connection, bool inTransaction)
+    {
         if (connection.State != ConnectionState.Open)
             connection.Open();
+        if (!inTransaction)
+        {
+            var plain = new ScriptContext(connection, null);
+            foreach (var item in items)
+                item.Apply(plain);
+            return plain.RowsAffected;
+        }
         using (var transaction = connection.BeginTransaction())
         {
             var context = new ScriptContext(connection, transaction);

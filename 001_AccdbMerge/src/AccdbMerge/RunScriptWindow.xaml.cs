@@ -38,15 +38,6 @@ namespace AccdbMerge
 				LeftOption.IsChecked = true;
 		}
 
-		/// <summary>
-		/// The batches of a script: the text between lines holding only GO.
-		/// </summary>
-		internal static List<string> Batches(string script)
-		{
-			return Regex.Split(script ?? string.Empty, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase)
-				.Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => b.Trim()).ToList();
-		}
-
 		void OnRun(object sender, RoutedEventArgs e)
 		{
 			if (isRunning)
@@ -55,37 +46,16 @@ namespace AccdbMerge
 			if (project == null)
 				return;
 			isRunning = true;
-			int done = 0;
 			try
 			{
+				var model = MergeModel.ForScript(ScriptEditor.Text);
 				using (var connection = project.OpenInfo.OpenConnection())
-				{
-					DbTransaction transaction = AutoCommitCheck.IsChecked == true ? null : connection.BeginTransaction();
-					try
-					{
-						foreach (var batch in Batches(ScriptEditor.Text))
-						{
-							using (var command = connection.CreateCommand())
-							{
-								command.CommandText = batch;
-								command.Transaction = transaction;
-								command.ExecuteNonQuery();
-							}
-							done++;
-						}
-						transaction?.Commit();
-					}
-					catch
-					{
-						transaction?.Rollback();
-						throw;
-					}
-				}
-				StatusText.Text = done + " batch(es) run on " + project.OpenInfo.GetDisplayName() + ".";
+					model.Apply(connection, AutoCommitCheck.IsChecked != true);
+				StatusText.Text = model.Items.Count + " batch(es) run on " + project.OpenInfo.GetDisplayName() + ".";
 			}
 			catch (Exception ex) when (ex is DbException || ex is SqlExceptionWithOpenInfo)
 			{
-				StatusText.Text = "Error in batch " + (done + 1) + ": " + ex.Message;
+				StatusText.Text = "Error: " + ex.Message;
 			}
 			finally
 			{

@@ -87,13 +87,23 @@ namespace AccdbMerge.ViewModel
             var tables = arg.Tables.Where(t => !MergeModel.IsIdRemapTable(t.Name)).ToList();
             MergeTables = tables
                 .OrderBy(t => MergeModel.IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase)
-                .Select(t => new MergeTableSelection
+                .Select(t =>
                 {
-                    Table = t,
-                    DirectChildren = MergeModel.IdRemapDirectChildren(t, tables),
-                    OtherParents = MergeModel.IdRemapOtherParents(t, tables),
-                    MapTable = MergeModel.IdRemapTableName(t),
-                    selectionChanged = OnSelectionChanged,
+                    var parentByCol = (t as Table)?.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null)
+                        .GroupBy(k => k.ColumnPairs[0].ParentColumnName, StringComparer.OrdinalIgnoreCase)
+                        .ToDictionary(g => g.Key, g => (IFkTable)g.First().ReferencedTable, StringComparer.OrdinalIgnoreCase);
+                    return new MergeTableSelection
+                    {
+                        Table = t,
+                        DirectChildren = MergeModel.IdRemapDirectChildren(t, tables),
+                        // A table's own foreign keys name its parents; other tables tell theirs by their children.
+                        OtherParents = parentByCol != null
+                            ? parentByCol.Values.Where(p => !ReferenceEquals(p, t) && !ReferenceEquals(p, t.IdParent)).Distinct().ToList()
+                            : MergeModel.IdRemapOtherParents(t, tables),
+                        MapTable = MergeModel.IdRemapTableName(t),
+                        ParentByCol = parentByCol,
+                        selectionChanged = OnSelectionChanged,
+                    };
                 }).ToList();
             MapOtherParents = new List<MapParentSelection>();
         }
@@ -112,7 +122,10 @@ namespace AccdbMerge.ViewModel
                 var all = MergeTables.Select(x => x.Table).ToList();
                 var selected = MergeModel.IdRemapSelect(new HashSet<IFkTable>(MergeTables.Where(x => x.IsSelected && x != row).Select(x => x.Table)), row.Table, value, all);
                 foreach (var other in MergeTables)
+                {
                     other.IsSelected = selected.Contains(other.Table);
+                    other.RefreshSelection();
+                }
                 isApplyingSelection = false;
             }
             var mapTables = openArg.Tables.Where(t => MergeModel.IsIdRemapTable(t.Name)).ToList();
@@ -194,6 +207,14 @@ namespace AccdbMerge.ViewModel
 
             internal Dictionary<string, IFkTable> ParentByCol { get; set; }
             internal string MapTable { get; set; }
+
+            /// <summary>
+            /// Tells the view that the selection changed by a rule rather than by a click.
+            /// </summary>
+            internal void RefreshSelection()
+            {
+                OnPropertyChanged(nameof(IsSelected));
+            }
         }
 
         public class MapParentLookupValue : ViewModelBase

@@ -194,6 +194,8 @@ namespace AccdbMerge.ViewModel
                 _openArg = new TextDiffTab.OpenArg(type, name)
                 {
                     SelectedNames = new CompareSelectedNames { Name1 = left?.Name, Name2 = right?.Name, IsRight2 = true },
+                    // Objects of one name on different tables get tabs of their own.
+                    Diffkey = Diffkey.CreateDiffkey(type, left == null ? null : ObjectListDiff.Key(left), right == null ? null : ObjectListDiff.Key(right)),
                 },
                 TextLeft = left?.Text,
                 TextRight = right?.Text,
@@ -253,6 +255,9 @@ namespace AccdbMerge.ViewModel
                 return;
             var tab = CreateTextDiff(ProjectItemType, rows[0].Name + " / " + rows[1].Name,
                 rows[0].LeftItem ?? rows[0].RightItem, rows[1].RightItem ?? rows[1].LeftItem);
+            // Each name says which side its object comes from.
+            tab._openArg.SelectedNames.IsRight1 = rows[0].LeftItem == null;
+            tab._openArg.SelectedNames.IsRight2 = rows[1].RightItem != null;
             Parent.OpenTab(tab);
         }
 

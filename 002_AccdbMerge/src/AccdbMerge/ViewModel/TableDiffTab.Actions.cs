@@ -41,7 +41,6 @@ namespace AccdbMerge.ViewModel
             cmdSelectRow = new RelayCommand(p => SelectRow(p as string));
             cmdFieldMapping = new RelayCommand(p => ChooseKeyFields(), p => leftRecordSet != null);
             cmdCompareDefinition = new RelayCommand(p => CompareDefinition(), p => leftTable != null);
-            cmdCompareTextDefinition = cmdCompareDefinition;
             cmdTextCompareOptionsIgnoreCase = new RelayCommand(p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase; Settings.Instance.DataDiff.StringCaseInsensitive = ButtonStateIgnoreCase; Recompare(); });
             cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(p => { ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace; Settings.Instance.DataDiff.StringWhitespaceInsensitive = ButtonStateIgnoreWhitespace; Recompare(); });
             ButtonStateIgnoreCase = Settings.Instance.DataDiff.StringCaseInsensitive;
@@ -158,6 +157,8 @@ namespace AccdbMerge.ViewModel
                     IgnoreWhitespace = ButtonStateIgnoreWhitespace,
                 };
                 var rows = comparison.Compare();
+                LeftWarning = comparison.LeftDuplicateCount > 0 ? comparison.LeftDuplicateCount + " row(s) on the left repeat a key; only the first is compared." : null;
+                RightWarning = comparison.RightDuplicateCount > 0 ? comparison.RightDuplicateCount + " row(s) on the right repeat a key; only the first is compared." : null;
                 pageCache = new PageCache(rows, PageSize);
                 ResultWarning = null;
                 selectedKeys[true].Clear();
@@ -384,15 +385,21 @@ namespace AccdbMerge.ViewModel
             var rows = RowsFor(sourceIsLeft, confirm.MergeAllPages);
             if (confirm.EnableIdRemap)
             {
+                // Without a selection only the rows missing on the target get new IDs there.
+                if (selectedKeys[sourceIsLeft].Count == 0)
+                    rows = rows.Where(r => (toRight ? r.Right : r.Left) == null).ToList();
                 MergeWithIdRemap(toRight, rows, target, targetItem);
                 return;
             }
             var skip = targetItem?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression)).Select(c => c.Name).ToList();
+            var identity = targetItem?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
             var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged, skip);
             var execution = new MergeExecutionViewModel(model, target.OpenInfo, targetTable, delete)
             {
-                HasIdentity = targetItem?.Columns?.Any(c => c.IsIdentity) == true,
+                HasIdentity = identity.Count > 0,
                 AfterMergeAction = Load,
+                BuildModel = withIdentity => MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged,
+                    withIdentity ? skip : (skip ?? new List<string>()).Concat(identity).ToList()),
             };
             new RunDataScriptWindow(execution).ShowDialog();
         }
@@ -437,6 +444,17 @@ namespace AccdbMerge.ViewModel
                     var parentMaps = ParentMapTables(target, table);
                     foreach (var key in table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && ordered.Contains(k.ReferencedTable)))
                         parentMaps[key.ColumnPairs[0].ParentColumnName] = MergeModel.IdRemapTableNameOf((key.ReferencedTable.OwnerSchema ?? "dbo") + "." + key.ReferencedTable.Name);
+                    // A parent the user chose to map through another table, or to keep its IDs ("itself").
+                    foreach (var key in table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1))
+                    {
+                        var chosen = dialog.MapOtherParents.FirstOrDefault(p => ReferenceEquals(p.ParentTable, key.ReferencedTable))?.MapTable;
+                        if (chosen == null)
+                            continue;
+                        if (chosen.Title == IdRemapMerge.MapTableItselfTo)
+                            parentMaps.Remove(key.ColumnPairs[0].ParentColumnName);
+                        else
+                            parentMaps[key.ColumnPairs[0].ParentColumnName] = chosen.Title;
+                    }
                     bool createMap = FindTable(target, MergeModel.IdRemapTableNameOf(name)) == null;
                     if (createMap)
                         newMaps.Add(MergeModel.IdRemapTableNameOf(name));

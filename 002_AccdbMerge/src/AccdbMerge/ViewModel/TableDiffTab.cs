@@ -147,9 +147,9 @@ namespace AccdbMerge.ViewModel
         public string ResultWarning { get; set; }
         public bool HasResultWarningPro => !string.IsNullOrEmpty(ResultWarning);
         public bool HasResultWarningFree { get; }
-        public string LeftWarning { get; }
-        public string RightWarning { get; }
-        public bool HasWarning { get; }
+        public string LeftWarning { get; private set; }
+        public string RightWarning { get; private set; }
+        public bool HasWarning => !string.IsNullOrEmpty(LeftWarning) || !string.IsNullOrEmpty(RightWarning);
 
         public ImageBrush ScrollBackgroundLeft { get; set; }
         public ImageBrush ScrollBackgroundRight { get; set; }

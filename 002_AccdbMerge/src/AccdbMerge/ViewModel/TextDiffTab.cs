@@ -876,7 +876,7 @@ namespace AccdbMerge.ViewModel
 				get
 				{
 					// The rule lives with the other diff keys, where it needs no view model.
-					return MssqlMerge.Data.Diffkey.CreateTextDiffTabkey(ProjectItemType, Name, SelectedNames);
+					return MssqlMerge.Data.Diffkey.CreateTextDiffTabkey(ProjectItemType, Name, SelectedNames, Diffkey);
 				}
 			}
 		}

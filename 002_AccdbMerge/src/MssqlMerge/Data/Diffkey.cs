@@ -9,10 +9,16 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Key for the Diffkey that uniquely identifies a text diff tab in the tab collection.
         /// Different versions of the diff and use cases may require opening several tables
-        /// for the same Table name.
+        /// for the same Table name. A diff key given by the opener (the objects' full names) is
+        /// the key itself.
         /// </summary>
-        public static string CreateTextDiffTabkey(ProjectItemType ProjectItemType, string Name, AccdbMerge.ViewModel.CompareSelectedNames SelectedNames)
+        public static string CreateTextDiffTabkey(ProjectItemType ProjectItemType, string Name, AccdbMerge.ViewModel.CompareSelectedNames SelectedNames, string diffkey = null)
         {
+            if (diffkey != null)
+            {
+                return diffkey;
+            }
+
             if (SelectedNames == null)
             {
                 return Name;
