@@ -1,10 +1,5 @@
-// Stand-in for a SQL Server database, which can't run here: a SQLite database (Microsoft.Data.Sqlite)
-// with the schemas `sys`, `INFORMATION_SCHEMA` and `dbo` attached. `sys` and `INFORMATION_SCHEMA`
-// hold the catalog views as plain tables, with the same names and just the columns the program's
-// loader and data diff read; `dbo` holds the user tables. A test fills it with plain SQL
-// (CREATE TABLE dbo.X ..., INSERT INTO sys.objects ...) and hands a connection from
-// CreateConnection to the code under test, which runs its own SQL (bracketed names, @ parameters,
-// plain joins) on it unchanged.
+// Stand-in for a SQL Server database: SQLite with the schemas sys, INFORMATION_SCHEMA (the catalog
+// views as plain tables, with just the columns the program reads) and dbo attached.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -15,19 +10,13 @@ using Microsoft.Data.Sqlite;
 namespace SqlServerStandIn
 {
 	/// <summary>
-	/// One made-up database in temporary files: main.db with sys.db, INFORMATION_SCHEMA.db and
-	/// dbo.db attached. Every connection it gives attaches the three when it opens. Dispose
-	/// deletes the files.
+	/// One made-up database in temporary files, deleted by Dispose.
 	/// </summary>
 	public sealed class CatalogDatabase : IDisposable
 	{
-		/// <summary>
-		/// The schemas every connection attaches, each in a file of its own.
-		/// </summary>
-		public static readonly string[] Schemas = { "sys", "INFORMATION_SCHEMA", "dbo" };
+		static readonly string[] Schemas = { "sys", "INFORMATION_SCHEMA", "dbo" };
 
 		/// <summary>
-		/// The catalog: SQL Server's catalog views as tables, with the columns the program reads.
 		/// Flags are integers 0/1 (bit), codes are text ('U', 'V', 'P', 'FN', 'TR', 'PK', ...).
 		/// </summary>
 		const string CatalogSql = @"
@@ -83,11 +72,7 @@ CREATE TABLE [INFORMATION_SCHEMA].[KEY_COLUMN_USAGE] (CONSTRAINT_SCHEMA TEXT DEF
 ";
 
 		/// <summary>
-		/// The built-in types as sys.types lists them (user_type_id = system_type_id), so that a
-		/// test's columns can name them by id: 56 int, 127 bigint, 52 smallint, 48 tinyint,
-		/// 104 bit, 106 decimal, 108 numeric, 60 money, 62 float, 61 datetime, 42 datetime2,
-		/// 40 date, 167 varchar, 231 nvarchar, 175 char, 239 nchar, 35 text, 99 ntext,
-		/// 165 varbinary, 173 binary, 36 uniqueidentifier, 241 xml.
+		/// The built-in types (user_type_id = system_type_id), so that a test's columns can name them by id.
 		/// </summary>
 		const string BuiltInTypesSql = @"
 INSERT INTO [sys].[types] (user_type_id, system_type_id, name, max_length, precision, scale) VALUES
@@ -103,11 +88,6 @@ INSERT INTO [sys].[schemas] (schema_id, name, principal_id) VALUES (1, 'dbo', 1)
 
 		readonly string folder;
 
-		/// <summary>
-		/// Creates the files and the catalog tables, with the built-in types in sys.types, the
-		/// schemas dbo, sys and INFORMATION_SCHEMA in sys.schemas, and the database itself in
-		/// sys.databases under the name its connections report (Database, "main").
-		/// </summary>
 		public CatalogDatabase()
 		{
 			folder = Path.Combine(Path.GetTempPath(), "catalog-" + Guid.NewGuid().ToString("N"));
@@ -120,16 +100,8 @@ INSERT INTO [sys].[schemas] (schema_id, name, principal_id) VALUES (1, 'dbo', 1)
 			}
 		}
 
-		/// <summary>
-		/// A new connection to this database, not yet open; opening it attaches sys,
-		/// INFORMATION_SCHEMA and dbo. It is a DbConnection like the SqlConnection the program
-		/// makes, so code that takes a DbConnection runs on it as it is.
-		/// </summary>
 		public DbConnection CreateConnection() => new CatalogConnection(this);
 
-		/// <summary>
-		/// A new connection, already open.
-		/// </summary>
 		public DbConnection OpenConnection()
 		{
 			var connection = CreateConnection();
@@ -137,10 +109,6 @@ INSERT INTO [sys].[schemas] (schema_id, name, principal_id) VALUES (1, 'dbo', 1)
 			return connection;
 		}
 
-		/// <summary>
-		/// Runs plain SQL (one or more statements) on the database, for example
-		/// "CREATE TABLE dbo.Orders (...); INSERT INTO sys.objects ...".
-		/// </summary>
 		public void Execute(string sql)
 		{
 			using (var connection = OpenConnection())
@@ -171,7 +139,7 @@ INSERT INTO [sys].[schemas] (schema_id, name, principal_id) VALUES (1, 'dbo', 1)
 		}
 
 		/// <summary>
-		/// A SQLite connection to main.db that attaches the three schema files whenever it opens.
+		/// Attaches the three schema files whenever it opens.
 		/// </summary>
 		sealed class CatalogConnection : SqliteConnection
 		{

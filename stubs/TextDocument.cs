@@ -1,10 +1,6 @@
 // Stand-in for the ICSharpCode.AvalonEdit document model, which no package registry here serves.
-// The program keeps a TextDocument per diff pane; the document holds the pane's text.
 namespace ICSharpCode.AvalonEdit.Document
 {
-	/// <summary>
-	/// The text of one editor pane.
-	/// </summary>
 	public sealed class TextDocument
 	{
 		string text = string.Empty;
@@ -25,7 +21,7 @@ namespace ICSharpCode.AvalonEdit.Document
 		}
 
 		/// <summary>
-		/// The number of lines; an empty document has one.
+		/// An empty document has one line.
 		/// </summary>
 		public int LineCount
 		{

@@ -1,6 +1,5 @@
-// Stand-in for the ICSharpCode.AvalonEdit text editor, which no package registry here serves.
-// The program derives its bindable editor from TextEditor and reads and writes its Text; this
-// editor shows that text in a plain multi-line text box that the user can edit.
+// Stand-in for the ICSharpCode.AvalonEdit text editor, which no package registry here serves:
+// a plain multi-line text box.
 using System;
 using System.Collections;
 using System.Windows;
@@ -10,9 +9,6 @@ using ICSharpCode.AvalonEdit.Utils;
 
 namespace ICSharpCode.AvalonEdit
 {
-	/// <summary>
-	/// A control that shows its text in a monospaced, editable, scrolling text box.
-	/// </summary>
 	public class TextEditor : Control
 	{
 		readonly TextBox textBox;
@@ -45,18 +41,12 @@ namespace ICSharpCode.AvalonEdit
 			textBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => TextArea.TextView.InvalidateVisual()));
 		}
 
-		/// <summary>
-		/// The editing area with the text view that draws the renderers.
-		/// </summary>
 		public Editing.TextArea TextArea { get; }
 
-		/// <summary>
-		/// Raised when the text changes, by the user or by setting Text.
-		/// </summary>
 		public event EventHandler TextChanged;
 
 		/// <summary>
-		/// Scrolls so that the line (1-based) is in view.
+		/// line is 1-based.
 		/// </summary>
 		public void ScrollToLine(int line)
 		{
@@ -64,9 +54,6 @@ namespace ICSharpCode.AvalonEdit
 				textBox.ScrollToLine(line - 1);
 		}
 
-		/// <summary>
-		/// The text shown in the editor, including the user's edits.
-		/// </summary>
 		public string Text
 		{
 			get { return textBox.Text; }
@@ -106,9 +93,6 @@ namespace ICSharpCode.AvalonEdit
 
 namespace ICSharpCode.AvalonEdit.Editing
 {
-	/// <summary>
-	/// The editing area of a TextEditor, holding its text view.
-	/// </summary>
 	public class TextArea
 	{
 		internal TextArea(TextBox textBox)
@@ -123,7 +107,7 @@ namespace ICSharpCode.AvalonEdit.Editing
 namespace ICSharpCode.AvalonEdit.Utils
 {
 	/// <summary>
-	/// Builds the text box inside TextEditor. (The program imports this namespace.)
+	/// The program imports this namespace.
 	/// </summary>
 	internal static class EditorTextBox
 	{

@@ -1,6 +1,4 @@
 // Stand-in for the ICSharpCode.AvalonEdit rendering types, which no package registry here serves.
-// The program's diff renderers implement IBackgroundRenderer: a renderer names the layer it
-// draws on and draws into a DrawingContext for a TextView.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -9,20 +7,13 @@ using ICSharpCode.AvalonEdit.Document;
 
 namespace ICSharpCode.AvalonEdit.Rendering
 {
-	/// <summary>
-	/// The layers of a text view, from back to front.
-	/// </summary>
 	public enum KnownLayer
 	{
-		Background,
-		Selection,
-		Text,
-		Caret
+		Background
 	}
 
 	/// <summary>
-	/// The element that draws an editor's text: here it lies behind the editor's text box and
-	/// draws the background renderers at the box's line positions.
+	/// Lies behind the editor's text box and draws the background renderers at its line positions.
 	/// </summary>
 	public class TextView : FrameworkElement
 	{
@@ -41,9 +32,6 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
 		public TextDocument Document { get; set; } = new TextDocument();
 
-		/// <summary>
-		/// The height of one line of text.
-		/// </summary>
 		public double DefaultLineHeight
 		{
 			get
@@ -58,16 +46,13 @@ namespace ICSharpCode.AvalonEdit.Rendering
 			}
 		}
 
-		/// <summary>
-		/// How far the text is scrolled.
-		/// </summary>
 		public Vector ScrollOffset
 		{
 			get { return textBox == null ? new Vector() : new Vector(textBox.HorizontalOffset, textBox.VerticalOffset); }
 		}
 
 		/// <summary>
-		/// The top of a line (1-based) in the document, before scrolling.
+		/// The top of a line (1-based), before scrolling.
 		/// </summary>
 		public double GetVisualTopByDocumentLine(int line)
 		{
@@ -81,11 +66,6 @@ namespace ICSharpCode.AvalonEdit.Rendering
 			return (line - 1) * DefaultLineHeight;
 		}
 
-		public void InvalidateLayer(KnownLayer knownLayer)
-		{
-			InvalidateVisual();
-		}
-
 		protected override void OnRender(DrawingContext drawingContext)
 		{
 			foreach (var renderer in BackgroundRenderers)
@@ -94,8 +74,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
 	}
 
 	/// <summary>
-	/// Draws behind or over the text of a TextView. The program's renderer classes are
-	/// still declarations only, so the members have defaults: the background layer, drawing nothing.
+	/// The program's renderer classes are still declarations only, so the members have defaults.
 	/// </summary>
 	public interface IBackgroundRenderer
 	{

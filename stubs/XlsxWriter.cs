@@ -1,6 +1,5 @@
-// Stand-in for the LargeXlsx streaming spreadsheet writer, which no package registry here serves.
-// It hands each worksheet, row and cell on to DocumentFormat.OpenXml, so a real .xlsx file is
-// written: worksheets are streamed row by row, strings are stored inline, numbers as numbers.
+// Stand-in for the LargeXlsx streaming spreadsheet writer, which no package registry here serves;
+// it writes a real .xlsx file through DocumentFormat.OpenXml.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,8 +13,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 namespace LargeXlsx
 {
 	/// <summary>
-	/// Writes a workbook front to back: BeginWorksheet, then BeginRow and Write for each row.
-	/// Dispose finishes the workbook; the stream is closed too unless leaveOpen is true.
+	/// BeginWorksheet, then BeginRow and Write for each row; Dispose finishes the workbook.
 	/// </summary>
 	public sealed class XlsxWriter : IDisposable
 	{
@@ -44,9 +42,6 @@ namespace LargeXlsx
 			workbookPart.Workbook = new Workbook(sheets);
 		}
 
-		/// <summary>
-		/// Ends the current worksheet, if any, and starts a new one with the given name.
-		/// </summary>
 		public XlsxWriter BeginWorksheet(string name)
 		{
 			CheckNotDisposed();
@@ -70,9 +65,6 @@ namespace LargeXlsx
 			return this;
 		}
 
-		/// <summary>
-		/// Ends the current row, if any, and starts the next one.
-		/// </summary>
 		public XlsxWriter BeginRow()
 		{
 			CheckNotDisposed();
@@ -96,9 +88,6 @@ namespace LargeXlsx
 			return this;
 		}
 
-		/// <summary>
-		/// Writes a text cell; null leaves the cell empty.
-		/// </summary>
 		public XlsxWriter Write(string value)
 		{
 			if (value == null)
@@ -111,7 +100,7 @@ namespace LargeXlsx
 		}
 
 		/// <summary>
-		/// Writes a number cell. A value a sheet cannot hold (NaN, infinity) is written as text.
+		/// NaN and infinity are written as text.
 		/// </summary>
 		public XlsxWriter Write(double value)
 		{
@@ -124,7 +113,7 @@ namespace LargeXlsx
 		}
 
 		/// <summary>
-		/// Finishes the workbook (an empty workbook gets one empty sheet) and saves it to the stream.
+		/// An empty workbook gets one empty sheet.
 		/// </summary>
 		public void Dispose()
 		{

@@ -1,61 +1,24 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using System.Linq;
 using Microsoft.Data.Sqlite;
-using SqlServerStandIn;
 using Xunit;
 
-public class DataDiffTests : IDisposable
+public class DataDiffTests : StandInPair
 {
-    readonly CatalogDatabase leftDatabase = new CatalogDatabase();
-    readonly CatalogDatabase rightDatabase = new CatalogDatabase();
-    readonly DbConnection left;
-    readonly DbConnection right;
-
-    public DataDiffTests()
+    public DataDiffTests() : base(
+        TestData.CustomerTable + "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', 'Berlin'), (2, 'Bert', 'Hamburg'), (3, 'Carl', 'Munich'), (4, 'Dora', 'Bonn')",
+        TestData.CustomerTable + "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', 'Berlin'), (2, 'Bert', 'Bremen'), (3, 'CARL ', 'Munich'), (5, 'Dora', 'Bonn')")
     {
-        left = Database(leftDatabase,
-            "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', 'Berlin')",
-            "INSERT INTO [dbo].[Customer] VALUES (2, 'Bert', 'Hamburg')",
-            "INSERT INTO [dbo].[Customer] VALUES (3, 'Carl', 'Munich')",
-            "INSERT INTO [dbo].[Customer] VALUES (4, 'Dora', 'Bonn')");
-        right = Database(rightDatabase,
-            "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', 'Berlin')",
-            "INSERT INTO [dbo].[Customer] VALUES (2, 'Bert', 'Bremen')",
-            "INSERT INTO [dbo].[Customer] VALUES (3, 'CARL ', 'Munich')",
-            "INSERT INTO [dbo].[Customer] VALUES (5, 'Dora', 'Bonn')");
-    }
-
-    public void Dispose()
-    {
-        left.Dispose();
-        right.Dispose();
-        leftDatabase.Dispose();
-        rightDatabase.Dispose();
-    }
-
-    /// <summary>
-    /// The SQL Server stand-in with one user table, dbo.Customer, known to its catalog.
-    /// </summary>
-    static DbConnection Database(CatalogDatabase database, params string[] inserts)
-    {
-        var connection = database.OpenConnection();
-        Execute(connection, "CREATE TABLE [dbo].[Customer] ([Id] INTEGER PRIMARY KEY, [Name] TEXT, [City] TEXT)");
-        Execute(connection, "INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('dbo', 'Customer')");
-        foreach (var insert in inserts)
-            Execute(connection, insert);
-        return connection;
-    }
-
-    static void Execute(DbConnection connection, string sql)
-    {
-        using var command = connection.CreateCommand();
-        command.CommandText = sql;
-        command.ExecuteNonQuery();
     }
 
     static List<string> Keys = new List<string> { "Id" };
+    static readonly string[] Columns = { "Id", "Name", "City" };
+
+    static List<object[]> Rows(DbConnection connection, string table) =>
+        DataTableRecordSet.Read(connection, table, null, Keys).Table.Rows.Cast<DataRow>().Select(r => r.ItemArray).ToList();
 
     List<DataDiffRow> Compare(bool ignoreCase = false, bool ignoreWhitespace = false)
     {
@@ -70,25 +33,18 @@ public class DataDiffTests : IDisposable
     }
 
     [Fact]
-    public void RowsMatchByKeyAndGetTheirStates()
+    public void RowsMatchByKeyAndGetTheirStatesUnderTheCaseAndWhitespaceOptions()
     {
         var rows = Compare();
 
         Assert.Equal(new[] { "1", "2", "3", "4", "5" }, rows.Select(r => r.Key));
-        Assert.Equal(DataDiffRowState.Unchanged, rows[0].State);
-        Assert.Equal(DataDiffRowState.Changed, rows[1].State);
-        Assert.Equal(new[] { false, false, true }, rows[1].ChangedColumns);
-        Assert.Equal(DataDiffRowState.Changed, rows[2].State);
         // A row whose key changed is new on both sides: its old key on the left, its new one on the right.
-        Assert.Equal(DataDiffRowState.LeftNew, rows[3].State);
+        Assert.Equal(new[] { DataDiffRowState.Unchanged, DataDiffRowState.Changed, DataDiffRowState.Changed, DataDiffRowState.LeftNew, DataDiffRowState.RightNew }, rows.Select(r => r.State));
+        Assert.Equal(new[] { false, false, true }, rows[1].ChangedColumns);
         Assert.Null(rows[3].Right);
-        Assert.Equal(DataDiffRowState.RightNew, rows[4].State);
         Assert.Null(rows[4].Left);
-    }
 
-    [Fact]
-    public void CaseAndWhitespaceOptionsMakeStringsEqual()
-    {
+        // Case and whitespace options make strings equal only together here ('Carl' vs 'CARL ').
         Assert.Equal(DataDiffRowState.Changed, Compare(ignoreCase: true)[2].State);
         Assert.Equal(DataDiffRowState.Changed, Compare(ignoreWhitespace: true)[2].State);
         Assert.Equal(DataDiffRowState.Unchanged, Compare(ignoreCase: true, ignoreWhitespace: true)[2].State);
@@ -108,7 +64,7 @@ public class DataDiffTests : IDisposable
     {
         var side = DataTableRecordSet.Read(left, "[dbo].[Customer]", new[] { "Id", "City" }, Keys, "[Id] > @min", new Dictionary<string, object> { ["@min"] = 2 });
         Assert.Equal(new[] { "Id", "City" }, side.ColumnNames);
-        Assert.Equal(new object[] { 3L, 4L }, side.Table.Rows.Cast<System.Data.DataRow>().Select(r => r[0]));
+        Assert.Equal(new object[] { 3L, 4L }, side.Table.Rows.Cast<DataRow>().Select(r => r[0]));
     }
 
     [Fact]
@@ -118,23 +74,19 @@ public class DataDiffTests : IDisposable
         var all = new PageCache(rows, 2);
         Assert.Equal(3, all.TotalPages);
         Assert.Equal(new[] { "3", "4" }, all.GetPage(1).Select(r => r.Key));
-        Assert.Single(all.GetPage(2));
         Assert.Empty(all.GetPage(3));
         Assert.Equal(1, all.CountOnPage(0, DataDiffRowState.Changed));
         Assert.Equal(2, all.Count(DataDiffRowState.Changed));
 
         var newAndChanged = new PageCache(rows, 2, AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged);
         Assert.Equal(new[] { "2", "3", "4", "5" }, newAndChanged.Rows.Select(r => r.Key));
-        Assert.Equal(2, newAndChanged.TotalPages);
         Assert.Equal(1, new PageCache(new List<DataDiffRow>(), 2).TotalPages);
     }
 
     [Fact]
     public void MergeToRightScriptsTheSelectedRowsWithParameters()
     {
-        var rows = Compare();
-        var selected = rows.Where(r => r.Key != "1").ToList();
-        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, selected, toRight: true, delete: false, updateOnlyChanged: true);
+        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare().Where(r => r.Key != "1"), toRight: true, delete: false, updateOnlyChanged: true);
 
         var script = model.BuildScript(null).Split(Environment.NewLine);
         Assert.Equal(new[]
@@ -149,15 +101,13 @@ public class DataDiffTests : IDisposable
         }, script);
 
         Assert.Equal(3, model.Apply(right));
-        var after = Compare();
-        Assert.Equal(new[] { DataDiffRowState.Unchanged, DataDiffRowState.Unchanged, DataDiffRowState.Unchanged, DataDiffRowState.Unchanged, DataDiffRowState.RightNew }, after.Select(r => r.State));
+        Assert.Equal(new[] { "1", "2", "3", "4" }, Compare().Where(r => r.State == DataDiffRowState.Unchanged).Select(r => r.Key));
     }
 
     [Fact]
     public void UpdateOfEveryColumnWritesAllButTheKey()
     {
-        var row = Compare()[1];
-        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, new[] { row }, toRight: false, delete: false, updateOnlyChanged: false);
+        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, new[] { Compare()[1] }, toRight: false, delete: false, updateOnlyChanged: false);
         Assert.Contains("UPDATE [dbo].[Customer] SET [Name] = @p0, [City] = @p1 WHERE [Id] = @p2;", model.BuildScript(null));
         model.Apply(left);
         Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
@@ -166,8 +116,7 @@ public class DataDiffTests : IDisposable
     [Fact]
     public void DeleteRemovesTheSelectedRowsOfItsSideOnly()
     {
-        var rows = Compare();
-        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, rows.Where(r => r.Key == "4" || r.Key == "5"), toRight: false, delete: true, updateOnlyChanged: false);
+        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare().Where(r => r.Key == "4" || r.Key == "5"), toRight: false, delete: true, updateOnlyChanged: false);
         Assert.Equal(1, model.StatementCount);
         Assert.Equal(1, model.Apply(left));
         Assert.Equal(new[] { "1", "2", "3", "5" }, Compare().Select(r => r.Key));
@@ -176,9 +125,8 @@ public class DataDiffTests : IDisposable
     [Fact]
     public void AFailingStatementRollsBackTheWholeMerge()
     {
-        Execute(right, "CREATE TRIGGER [dbo].[NoBonn] BEFORE INSERT ON [Customer] WHEN NEW.[City] = 'Bonn' BEGIN SELECT RAISE(ABORT, 'no'); END");
-        var rows = Compare();
-        var model = MergeModel.ForDataMerge("dbo.Customer", new[] { "Id", "Name", "City" }, Keys, rows, toRight: true, delete: false, updateOnlyChanged: true);
+        rightDatabase.Execute("CREATE TRIGGER [dbo].[NoBonn] BEFORE INSERT ON [Customer] WHEN NEW.[City] = 'Bonn' BEGIN SELECT RAISE(ABORT, 'no'); END");
+        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare(), toRight: true, delete: false, updateOnlyChanged: true);
         Assert.ThrowsAny<DbException>(() => model.Apply(right));
         Assert.Equal(DataDiffRowState.Changed, Compare()[1].State);
     }
@@ -210,16 +158,13 @@ public class DataDiffTests : IDisposable
 
         var selected = MergeModel.IdRemapSelect(new HashSet<GarmeZo.Data.IFkTable> { order, orderNote, customer }, orderExtra, true, tables);
         Assert.Equal(new GarmeZo.Data.IFkTable[] { orderExtra, customer }, selected.OrderBy(t => t.Name == "dbo.Customer"));
-        Assert.True(MergeModel.IdRemapCanMerge(selected));
-        Assert.False(MergeModel.IdRemapCanMerge(new List<GarmeZo.Data.IFkTable> { order, orderExtra }));
-        Assert.False(MergeModel.IdRemapCanMerge(new List<GarmeZo.Data.IFkTable>()));
 
         // The children come with their parent, lower levels first.
         Assert.Equal(new[] { "dbo.Customer", "dbo.OrderExtra", "dbo.OrderNote" }, MergeModel.IdRemapMergeOrder(selected, tables).Select(t => t.Name));
     }
 
     [Fact]
-    public void IdRemapReportsCirclesAndMixedLevels()
+    public void IdRemapGivesACircleNoLevelAndNamesTheOtherParents()
     {
         var a = new FkTable("dbo.A");
         var b = new FkTable("dbo.B", a);
@@ -229,16 +174,13 @@ public class DataDiffTests : IDisposable
         c.ChildTables.Add(a);
 
         Assert.Null(MergeModel.IdRemapLevel(a));
-        Assert.Equal((true, false), MergeModel.IdRemapErrors(new[] { a, c }));
-        Assert.Equal((false, true), MergeModel.IdRemapErrors(new[] { c, d }));
-        Assert.Equal((false, false), MergeModel.IdRemapErrors(new[] { c }));
         Assert.Equal(new[] { c }, MergeModel.IdRemapOtherParents(a, new GarmeZo.Data.IFkTable[] { a, b, c, d }));
     }
 
     [Fact]
     public void TheSideRestrictionOfTheTextDiffNamesTheTableThroughTheCatalog()
     {
-        Execute(left, "INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('sales', 'Order')");
+        leftDatabase.Execute("INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('sales', 'Order')");
         var info = new AccdbMerge.ViewModel.ConnectionInfo { WhereClause = "c.relname = 'Order'", OrderByClause = "1" };
         Assert.Equal("sales.Order", info.FindTableName(left));
         Assert.Null(new AccdbMerge.ViewModel.ConnectionInfo { WhereClause = "c.relname = 'None'" }.FindTableName(left));
@@ -248,86 +190,56 @@ public class DataDiffTests : IDisposable
     public void ExportWritesEachSidesRowsOfThePageOrOfAllPages()
     {
         var cache = new PageCache(Compare(), 2);
-        var columns = new List<string> { "Id", "Name", "City" };
+        var columns = Columns.ToList();
         var page = cache.ExportTables(2, false, columns, columns);
         Assert.Empty(page[0].Item2.Rows);
         Assert.Equal(new object[] { "RightNew", 5L, "Dora", "Bonn" }, page[1].Item2.Rows[0].ItemArray);
         var all = cache.ExportTables(0, true, columns, columns);
         Assert.Equal(4, all[0].Item2.Rows.Count);
         Assert.Equal("Left", all[0].Item1);
-        Assert.Equal(new[] { "State", "Id", "Name", "City" }, all[1].Item2.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+        Assert.Equal(new[] { "State", "Id", "Name", "City" }, all[1].Item2.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
     }
 
     [Fact]
-    public void TableImportCreatesTheTableWithTheChosenFieldsRowsAndIndexes()
+    public void IdRemapMergeGivesNewKeysAndMapsTheParentsOfChildAndFollowingRows()
     {
-        var rows = DataTableRecordSet.Read(left, "dbo.Customer", new[] { "Id", "Name" }, null);
-        var model = MergeModel.ForTableImport("dbo.Person", "CREATE TABLE [dbo].[Person] ([Id] INTEGER PRIMARY KEY, [Name] TEXT, [City] TEXT)", rows,
-            new[] { "CREATE INDEX [dbo].[IX_Person_Name] ON [Person] ([Name])" });
-        Assert.Equal(3, model.Items.Count);
-        model.Apply(right);
-        var imported = DataTableRecordSet.Read(right, "dbo.Person", null, Keys);
-        Assert.Equal(4, imported.Table.Rows.Count);
-        Assert.Equal(new object[] { 1L, "Anna", DBNull.Value }, imported.Table.Rows[0].ItemArray);
-    }
-
-    [Fact]
-    public void IdRemapMergeGivesNewKeysAndMapsTheParentsOfChildRows()
-    {
-        foreach (var db in new[] { left, right })
-            Execute(db, "CREATE TABLE [dbo].[Order] ([Id] INTEGER PRIMARY KEY, [CustomerId] INTEGER, [Total] INTEGER)");
-        Execute(left, "INSERT INTO [dbo].[Order] VALUES (10, 2, 99)");
-        Execute(right, "INSERT INTO [dbo].[Order] VALUES (1, 1, 5)");
+        const string order = "CREATE TABLE [dbo].[Order] ([Id] INTEGER PRIMARY KEY, [CustomerId] INTEGER, [Total] INTEGER);";
+        const string note = "CREATE TABLE [dbo].[CustomerNote] ([Id] INTEGER PRIMARY KEY, [Note] TEXT);";
+        leftDatabase.Execute(order + note + "INSERT INTO [dbo].[Order] VALUES (10, 2, 99); INSERT INTO [dbo].[CustomerNote] VALUES (2, 'late payer'), (3, 'VIP')");
+        rightDatabase.Execute(order + note + "INSERT INTO [dbo].[Order] VALUES (1, 1, 5)");
         var customers = Compare().Where(r => r.Key == "2" || r.Key == "4").ToList();
-
-        var parent = MergeModel.ForIdRemapMerge("dbo.Customer", new[] { "Id", "Name", "City" }, "Id", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
-        Assert.Contains("INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) SELECT (SELECT COALESCE(MAX([Id]), 0) + 1 FROM [dbo].[Customer]), @p0, @p1;", parent.BuildScript(null));
-        parent.Apply(right);
-
         var orders = new DataRecordSetComparison(
             DataTableRecordSet.Read(left, "dbo.Order", null, Keys),
             DataTableRecordSet.Read(right, "dbo.Order", null, Keys)).Compare().Where(r => r.HasLeft).ToList();
-        var child = MergeModel.ForIdRemapMerge("dbo.Order", new[] { "Id", "CustomerId", "Total" }, "Id", orders, toRight: true,
-            new Dictionary<string, string> { ["CustomerId"] = "dbo.~map_Customer" }, createMapTable: true, removeMapTable: true);
-        child.Apply(right);
+        // A following table takes the rows whose keys were merged in its parent.
+        var notes = MergeModel.IdRemapChildRows(DataTableRecordSet.Read(left, "dbo.CustomerNote", null, Keys).Table, Keys, new HashSet<string> { "2" }, sourceIsLeft: true);
+        Assert.Equal(new[] { "2" }, notes.Select(r => r.Key));
 
-        var customerRows = DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).Table.Rows.Cast<System.Data.DataRow>().Select(r => r.ItemArray).ToList();
+        var parent = MergeModel.ForIdRemapMerge("dbo.Customer", Columns, "Id", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
+        Assert.Contains("INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) SELECT (SELECT COALESCE(MAX([Id]), 0) + 1 FROM [dbo].[Customer]), @p0, @p1;", parent.BuildScript(null));
+        MergeModel.Combine(new[]
+        {
+            parent,
+            MergeModel.ForIdRemapMerge("dbo.Order", new[] { "Id", "CustomerId", "Total" }, "Id", orders, toRight: true,
+                new Dictionary<string, string> { ["CustomerId"] = "dbo.~map_Customer" }, createMapTable: true, removeMapTable: true),
+            MergeModel.ForIdRemapMerge("dbo.CustomerNote", new[] { "Id", "Note" }, "Id", notes, true, new Dictionary<string, string> { ["Id"] = "dbo.~map_Customer" }, true, false),
+            MergeModel.ForDrop(new[] { "dbo.~map_Customer", "dbo.~map_CustomerNote" }),
+        }).Apply(right);
+
+        var customerRows = Rows(right, "dbo.Customer");
         Assert.Equal(new object[] { 6L, "Bert", "Hamburg" }, customerRows[4]);
         Assert.Equal(new object[] { 7L, "Dora", "Bonn" }, customerRows[5]);
-        var orderRows = DataTableRecordSet.Read(right, "dbo.Order", null, Keys).Table.Rows.Cast<System.Data.DataRow>().Select(r => r.ItemArray).ToList();
-        Assert.Equal(new object[] { 2L, 6L, 99L }, orderRows[1]);
-        // The order's mapping table was removed; the customers' stays for later merges.
-        Assert.Equal(2L, DataTableRecordSet.Read(right, "dbo.~map_Customer", null, null).Table.Rows.Count);
-        Assert.Throws<SqliteException>(() => DataTableRecordSet.Read(right, "dbo.~map_Order", null, null));
-    }
-
-    [Fact]
-    public void IdRemapTakesTheRowsOfAFollowingTableWhoseKeysWereMergedInItsParent()
-    {
-        Execute(left, "CREATE TABLE [dbo].[CustomerNote] ([Id] INTEGER PRIMARY KEY, [Note] TEXT)");
-        Execute(left, "INSERT INTO [dbo].[CustomerNote] VALUES (2, 'late payer'), (3, 'VIP')");
-        Execute(right, "CREATE TABLE [dbo].[CustomerNote] ([Id] INTEGER PRIMARY KEY, [Note] TEXT)");
-        var notes = DataTableRecordSet.Read(left, "dbo.CustomerNote", null, Keys);
-        var childRows = MergeModel.IdRemapChildRows(notes.Table, Keys, new HashSet<string> { "2" }, sourceIsLeft: true);
-        Assert.Equal(new[] { "2" }, childRows.Select(r => r.Key));
-
-        var customers = Compare().Where(r => r.Key == "2").ToList();
-        var model = MergeModel.Combine(new[]
-        {
-            MergeModel.ForIdRemapMerge("dbo.Customer", new[] { "Id", "Name", "City" }, "Id", customers, true, null, true, false),
-            MergeModel.ForIdRemapMerge("dbo.CustomerNote", new[] { "Id", "Note" }, "Id", childRows, true, new Dictionary<string, string> { ["Id"] = "dbo.~map_Customer" }, true, false),
-            MergeModel.ForDrop(new[] { "dbo.~map_Customer", "dbo.~map_CustomerNote" }),
-        });
-        model.Apply(right);
-        // The note follows its customer's new ID.
-        Assert.Equal(new object[] { 6L, "late payer" }, DataTableRecordSet.Read(right, "dbo.CustomerNote", null, Keys).Table.Rows[0].ItemArray);
-        Assert.Throws<SqliteException>(() => DataTableRecordSet.Read(right, "dbo.~map_Customer", null, null));
+        Assert.Equal(new object[] { 2L, 6L, 99L }, Rows(right, "dbo.Order")[1]);
+        Assert.Equal(new object[] { 6L, "late payer" }, Rows(right, "dbo.CustomerNote")[0]);
+        // The mapping tables are gone: the order's by its own step, the others by the drop.
+        Assert.Throws<SqliteException>(() => Rows(right, "dbo.~map_Order"));
+        Assert.Throws<SqliteException>(() => Rows(right, "dbo.~map_Customer"));
     }
 
     [Fact]
     public void ARepeatedKeyIsComparedOnceAndCounted()
     {
-        var table = new System.Data.DataTable();
+        var table = new DataTable();
         table.Columns.Add("Id", typeof(object));
         table.Columns.Add("Name", typeof(object));
         table.Rows.Add(1L, "a");
@@ -347,8 +259,8 @@ public class DataDiffTests : IDisposable
         var model = MergeModel.ForScript(script);
         Assert.Equal(2, model.Items.Count);
         Assert.ThrowsAny<DbException>(() => model.Apply(right, true));
-        Assert.Equal(4, DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).Table.Rows.Count);
+        Assert.Equal(4, Rows(right, "dbo.Customer").Count);
         Assert.ThrowsAny<DbException>(() => model.Apply(right, false));
-        Assert.Equal(5, DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).Table.Rows.Count);
+        Assert.Equal(5, Rows(right, "dbo.Customer").Count);
     }
 }

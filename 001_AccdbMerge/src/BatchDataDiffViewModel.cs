@@ -27,9 +27,6 @@ partial class ServerConnectionInfo : ILicenseSource
 {
 	private string serverName;
 
-	/// <summary>
-	/// The key the user entered, as kept in the settings.
-	/// </summary>
 	public string GetLicenseKey()
 	{
 		return AccdbMerge.Common.Settings.Instance.License?.Key;

@@ -28,8 +28,7 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	public string Name => tableName;
 
 	/// <summary>
-	/// The key fields that match this side's rows with the other side's, in the order of the
-	/// other side's key fields.
+	/// In the order of the other side's key fields.
 	/// </summary>
 	readonly List<string> keyColumns;
 
@@ -46,27 +45,15 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 
 	internal List<string> KeyColumns => keyColumns;
 
-	/// <summary>
-	/// Column names in the order they were read.
-	/// </summary>
 	internal List<string> ColumnNames => table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
 
-	/// <summary>
-	/// The SQL Server data type of each column, as the database named it.
-	/// </summary>
-	internal IReadOnlyDictionary<string, DataType> ColumnTypes => columnTypes;
-
-	/// <summary>
-	/// Brackets a name: "a]b" gives "[a]]b]".
-	/// </summary>
 	internal static string QuoteName(string name)
 	{
 		return "[" + name.Replace("]", "]]") + "]";
 	}
 
 	/// <summary>
-	/// The bracketed, schema-qualified name of a table given as "Orders", "dbo.Orders" or
-	/// "[dbo].[Orders]"; a name without schema is taken as dbo.
+	/// "Orders", "dbo.Orders" or "[dbo].[Orders]" give "[dbo].[Orders]".
 	/// </summary>
 	internal static string BracketTableName(string name)
 	{
@@ -97,8 +84,7 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	}
 
 	/// <summary>
-	/// Reads the rows of one side: the given columns (every column when none are given) of the
-	/// table, restricted by the where clause with its @ parameters, ordered by the key fields.
+	/// Every column when none are given; ordered by the key fields.
 	/// </summary>
 	internal static DataTableRecordSet Read(DbConnection connection, string tableName, IList<string> columns, IList<string> keyColumns, string whereClause = null, IDictionary<string, object> parameters = null)
 	{
@@ -111,28 +97,16 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 		if (connection.State != ConnectionState.Open)
 			connection.Open();
 		var table = new DataTable(tableName);
-		var types = new Dictionary<string, DataType>(StringComparer.OrdinalIgnoreCase);
 		using (var command = connection.CreateCommand())
 		{
 			command.CommandText = sql;
-			if (parameters != null)
-				foreach (var pair in parameters)
-				{
-					var parameter = command.CreateParameter();
-					parameter.ParameterName = pair.Key;
-					parameter.Value = pair.Value ?? DBNull.Value;
-					command.Parameters.Add(parameter);
-				}
+			AddParameters(command, parameters);
 			using (var reader = command.ExecuteReader())
 			{
+				// Every column is read as object: one column may hold values of several types
+				// in the stand-in.
 				for (int i = 0; i < reader.FieldCount; i++)
-				{
-					// Every column is read as object: one column may hold values of several types
-					// in the stand-in.
 					table.Columns.Add(reader.GetName(i), typeof(object));
-					if (Enum.TryParse(reader.GetDataTypeName(i), true, out DataType type))
-						types[reader.GetName(i)] = type;
-				}
 				while (reader.Read())
 				{
 					var values = new object[reader.FieldCount];
@@ -141,9 +115,21 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 				}
 			}
 		}
-		var recordSet = new DataTableRecordSet(tableName, table, keyColumns);
-		foreach (var pair in types)
-			recordSet.columnTypes[pair.Key] = pair.Value;
-		return recordSet;
+		return new DataTableRecordSet(tableName, table, keyColumns);
+	}
+
+	/// <summary>
+	/// A null value is sent as DBNull.
+	/// </summary>
+	internal static void AddParameters(DbCommand command, IEnumerable<KeyValuePair<string, object>> parameters)
+	{
+		if (parameters != null)
+			foreach (var pair in parameters)
+			{
+				var parameter = command.CreateParameter();
+				parameter.ParameterName = pair.Key;
+				parameter.Value = pair.Value ?? DBNull.Value;
+				command.Parameters.Add(parameter);
+			}
 	}
 }

@@ -16,8 +16,7 @@ class DiffDocumentModel
 	TextDocument document;
 
 	/// <summary>
-	/// One pane of a diff: the lines of its side, padding lines empty, so that both panes show
-	/// the same line at the same height.
+	/// Padding lines are empty, so that both panes show the same line at the same height.
 	/// </summary>
 	internal DiffDocumentModel(AccdbMerge.ViewModel.TextDiffTab.TdDiff diff, bool right)
 	{

@@ -29,10 +29,6 @@ partial class DiffLineRenderer : ICSharpCode.AvalonEdit.Rendering.IBackgroundRen
 		HighlightPenStatic.Freeze();
 	}
 
-	/// <summary>
-	/// Colours the lines of one pane by their change: new and changed lines, and the padding
-	/// that stands opposite a line of the other side.
-	/// </summary>
 	internal DiffLineRenderer(DiffDocumentModel model)
 	{
 		this.model = model;

@@ -1,8 +1,5 @@
 global using DiffItem = DiffSession.DiffItem;
 
-/// <summary>
-/// One comparison of two sides; its items are the differences found.
-/// </summary>
 public class DiffSession
 {
 	/// <summary>

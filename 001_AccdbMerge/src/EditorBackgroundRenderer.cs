@@ -12,9 +12,6 @@ partial class EditorBackgroundRenderer : ICSharpCode.AvalonEdit.Rendering.IBackg
 
 	readonly DiffViewState state;
 
-	/// <summary>
-	/// Frames the hunk that holds the selected line of the editor's pane.
-	/// </summary>
 	internal EditorBackgroundRenderer(ICSharpCode.AvalonEdit.TextEditor editor, DiffViewState state)
 	{
 		this.editor = editor;

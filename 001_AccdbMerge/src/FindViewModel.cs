@@ -53,9 +53,6 @@ partial class DefaultShellActions : IShellActions
 		Run(Main.CmdOpenFile, path);
 	}
 
-	/// <summary>
-	/// Brings forward the open tab with that key or caption.
-	/// </summary>
 	public void SelectTab(string tabName)
 	{
 		foreach (AccdbMerge.ViewModel.TabBase tab in Main.Tabs)

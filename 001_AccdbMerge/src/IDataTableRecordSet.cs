@@ -1,6 +1,3 @@
-/// <summary>
-/// A record set that holds its rows in a System.Data.DataTable.
-/// </summary>
 interface IDataTableRecordSet
 {
 }

@@ -1,15 +1,10 @@
 using GarmeZo.Updates;
 using static GarmeZo.Updates.LicenseResponse;
 
-/// <summary>
-/// Activating a licence key: the licence server is asked, and a key it accepts is kept only when
-/// it also reads as valid.
-/// </summary>
 static class LicenseActivation
 {
 	/// <summary>
-	/// Sends the key and e-mail address to the licence server. An accepted key that reads as valid
-	/// goes into the licence settings; otherwise the settings stay as they are.
+	/// A key the server accepts is kept only when it also reads as valid.
 	/// </summary>
 	internal static LicenseResponse Activate(ILicenseSource source, string key, string email, AccdbMerge.Common.Settings.LicenseSettings settings)
 	{

@@ -1,6 +1,3 @@
-/// <summary>
-/// The shell that hosts the view models.
-/// </summary>
 class MainShell
 {
 }

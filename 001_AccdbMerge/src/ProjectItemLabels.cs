@@ -14,9 +14,7 @@ static class ProjectItemLabels
 	internal static Dictionary<MssqlMerge.Data.ProjectItemType, string> ProjectItemLabelMap;
 
 	/// <summary>
-	/// Every item type gets its plural label, the form the settings list and the tab titles show:
-	/// the types named here get the label given, every other one its name split into words, for
-	/// example SchemaInformationSub gives "Schema Information Sub".
+	/// A type not named here gets its name split into words.
 	/// </summary>
 	static ProjectItemLabels()
 	{

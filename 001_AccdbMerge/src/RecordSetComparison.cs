@@ -20,10 +20,6 @@ abstract class RecordSetComparison<TDataType, TOpenInfo, TItemType> : Comparison
 	protected IRecordSet<TDataType, TOpenInfo, TItemType> RightRecords;
 }
 
-/// <summary>
-/// State of one row of a data diff: on both sides with equal or different values, or on one side
-/// only.
-/// </summary>
 internal enum DataDiffRowState
 {
 	Unchanged,
@@ -33,8 +29,7 @@ internal enum DataDiffRowState
 }
 
 /// <summary>
-/// One row of a data diff: the key, each side's values (null where the row is missing on that
-/// side), the state and, for a row on both sides, which columns differ.
+/// One row of a data diff; a side's values are null where the row is missing on that side.
 /// </summary>
 internal class DataDiffRow
 {
@@ -51,9 +46,7 @@ internal class DataDiffRow
 }
 
 /// <summary>
-/// Matches the rows of two DataTableRecordSets by their key fields and tells each row's state.
-/// Columns are paired by position: the n-th column of the left side with the n-th of the right.
-/// Strings compare under the case and whitespace options (Settings.DataDiff); keys too.
+/// Matches the rows of two DataTableRecordSets by their key fields; columns pair by position.
 /// </summary>
 internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOpenInfo, ProjectItemType>
 {
@@ -72,15 +65,11 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 	internal bool IgnoreWhitespace { get; set; }
 
 	/// <summary>
-	/// Rows of a side whose key an earlier row of that side already had; only the first row of a
-	/// key is compared.
+	/// Rows whose key an earlier row of that side already had; only the first is compared.
 	/// </summary>
 	internal int LeftDuplicateCount { get; private set; }
 	internal int RightDuplicateCount { get; private set; }
 
-	/// <summary>
-	/// The rows of both sides in key order, each once.
-	/// </summary>
 	internal List<DataDiffRow> Compare()
 	{
 		int columnCount = System.Math.Min(Left.Table.Columns.Count, Right.Table.Columns.Count);
@@ -143,11 +132,7 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 		return string.Join(KeySeparator.ToString(), keyValues.Select(v => v == null || v is System.DBNull ? "\0" : Normalize(System.Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))));
 	}
 
-	/// <summary>
-	/// A string as the options compare it: upper case when case is ignored; trimmed, with every
-	/// run of whitespace made one space, when whitespace is ignored.
-	/// </summary>
-	internal string Normalize(string text)
+	string Normalize(string text)
 	{
 		if (IgnoreWhitespace)
 			text = System.Text.RegularExpressions.Regex.Replace(text.Trim(), @"\s+", " ");
@@ -157,10 +142,9 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 	}
 
 	/// <summary>
-	/// Two values of one column: nulls equal each other only; strings under the options; numbers
-	/// by value whatever their types; binary by content.
+	/// Numbers compare by value whatever their types; binary by content.
 	/// </summary>
-	internal bool ValuesEqual(object left, object right)
+	bool ValuesEqual(object left, object right)
 	{
 		bool leftNull = left == null || left is System.DBNull;
 		bool rightNull = right == null || right is System.DBNull;

@@ -1,6 +1,3 @@
-/// <summary>
-/// The parse contexts of the script grammar that ScriptSyntaxVisitor fills while it walks a parse.
-/// </summary>
 class ScriptParseContexts
 {
 	internal class SelectClause { }

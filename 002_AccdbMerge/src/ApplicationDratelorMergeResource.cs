@@ -1,6 +1,3 @@
-/// <summary>
-/// Message texts read by key from ResourceStrings, one method per message.
-/// </summary>
 internal class ApplicationDratelorMergeResource
 {
     internal static ApplicationDratelorMergeResource Localized { get; } = new ApplicationDratelorMergeResource();

@@ -29,43 +29,18 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     /// </summary>
     private List<Action> _beforeActions;
     private List<Action> _afterActions;
-    private TextWriter _writer;
 
-    /// <summary>
-    /// Rows of the batch go to the writer as delimited text, fields separated by the separator
-    /// (a comma unless given).
-    /// </summary>
     internal BatchExporter(TextWriter writer, string separator = null)
     {
         _writer = writer;
         _separator = separator ?? DelimitedText.DefaultSeparator;
     }
 
-    public void AddColumn(string header, Func<T, object> getValue)
-    {
-        AddColumn(header, false, false, getValue, null, null);
-    }
-
-    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue)
-    {
-        AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, null, null);
-    }
-
-    public void AddColumn(string header, Func<T, object> getValue, Func<T, object> getExtra)
-    {
-        AddColumn(header, false, false, getValue, getExtra, null);
-    }
-
-    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue, Func<T, object> getExtra)
-    {
-        AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, getExtra, null);
-    }
-
     /// <summary>
     /// A narrow column takes the smallest width; any other is as wide as its header, plus the
     /// padding.
     /// </summary>
-    public void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
+    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
     {
         if (_columns == null)
             _columns = new List<BatchColumnSpec>();
@@ -78,32 +53,16 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     }
 
     /// <summary>
-    /// Runs the before hooks, writes a line per row (hidden columns left out), with flag the line
-    /// of column headers first, then runs the after hooks.
+    /// Hidden columns are left out; the before and after hooks run around the writing.
     /// </summary>
-    public void AddRows(IList<T> rows, bool flag)
+    public override void AddRows(IList<T> rows, bool flag)
     {
         _beforeActions?.ForEach(x => x());
         var columns = (_columns ?? new List<BatchColumnSpec>()).Where(x => !x.IsHidden).ToList();
-        if (flag)
-            _writer.WriteLine(DelimitedText.Line(columns.Select(x => (object)x.Name), _separator));
-        foreach (var row in rows)
-        {
-            _writer.WriteLine(DelimitedText.Line(columns.Select(x => x.Formatters[0]?.Invoke(row)), _separator));
-            _rowCount++;
-        }
-        _writer.Flush();
+        _rowCount += WriteLines(columns.Select(x => x.Name), columns.Select(x => x.Formatters[0]), rows, flag, _separator);
         _afterActions?.ForEach(x => x());
     }
 
-    public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count)
-    {
-        AddRows(new List<T>(rows), flag);
-    }
-
-    /// <summary>
-    /// The exporter owns its session and its target.
-    /// </summary>
     public void Dispose()
     {
         _target?.Dispose();
@@ -128,4 +87,8 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
         internal bool IsRequired { get; set; }
         internal bool IsHidden { get; set; }
     }
+}
+
+internal partial class BatchExporter<T> : DelimitedExporterBase<T>
+{
 }

@@ -1,6 +1,3 @@
-/// <summary>
-/// Sheet names of the lists a structure diff exports.
-/// </summary>
 internal class CompareConstants
 {
     internal const string ColumnsSheetName = "Columns";

@@ -16,17 +16,64 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
     private string _schemaName;
     private static string _separator;
     private List<ColumnSpec> _columns;
-    private TextWriter _writer;
 
-    /// <summary>
-    /// Rows go to the writer as delimited text, fields separated by the separator (a comma unless
-    /// given).
-    /// </summary>
     internal DelimitedExporter(TextWriter writer, string separator = null)
     {
         _writer = writer;
         _separator = separator ?? DelimitedText.DefaultSeparator;
     }
+
+    /// <summary>
+    /// Delimited text has no layout, so center and narrow are not kept.
+    /// </summary>
+    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
+    {
+        if (_columns == null)
+            _columns = new List<ColumnSpec>();
+        _columns.Add(new ColumnSpec
+        {
+            Name = header,
+            Formatters = new[] { getValue, getExtra, getStyle },
+        });
+    }
+
+    public override void AddRows(IList<T> rows, bool flag)
+    {
+        var columns = _columns ?? new List<ColumnSpec>();
+        WriteLines(columns.Select(x => x.Name), columns.Select(x => x.Formatters[0]), rows, flag, _separator);
+    }
+
+    public void Dispose()
+    {
+        _session?.Dispose();
+        _writer?.Dispose();
+    }
+
+    /// <summary>
+    /// One exported column: its header name and the formatters that produce its cell values from a
+    /// row of type T.
+    /// </summary>
+    private class ColumnSpec
+    {
+        private string _name;
+        private Func<T, object>[] _formatters;
+
+        internal string Name { get; set; }
+        internal Func<T, object>[] Formatters { get; set; }
+    }
+}
+
+internal partial class DelimitedExporter<T> : DelimitedExporterBase<T>
+{
+}
+
+/// <summary>
+/// What the delimited exporters share: the short AddColumn overloads and the writing of lines to
+/// a text writer (a comma between fields unless another separator is given).
+/// </summary>
+internal abstract class DelimitedExporterBase<T>
+{
+    protected TextWriter _writer;
 
     public void AddColumn(string header, Func<T, object> getValue)
     {
@@ -48,33 +95,9 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
         AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, getExtra, null);
     }
 
-    /// <summary>
-    /// Delimited text has no layout, so center and narrow are not kept.
-    /// </summary>
-    public void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
-    {
-        if (_columns == null)
-            _columns = new List<ColumnSpec>();
-        _columns.Add(new ColumnSpec
-        {
-            Name = header,
-            Formatters = new[] { getValue, getExtra, getStyle },
-        });
-    }
+    public abstract void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle);
 
-    /// <summary>
-    /// Writes a line per row, each column's value in column order; with flag, the line of column
-    /// headers comes first.
-    /// </summary>
-    public void AddRows(IList<T> rows, bool flag)
-    {
-        var columns = _columns ?? new List<ColumnSpec>();
-        if (flag)
-            _writer.WriteLine(DelimitedText.Line(columns.Select(x => (object)x.Name), _separator));
-        foreach (var row in rows)
-            _writer.WriteLine(DelimitedText.Line(columns.Select(x => x.Formatters[0]?.Invoke(row)), _separator));
-        _writer.Flush();
-    }
+    public abstract void AddRows(IList<T> rows, bool flag);
 
     public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count)
     {
@@ -82,47 +105,31 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
     }
 
     /// <summary>
-    /// The exporter owns its session.
+    /// With flag the line of headers first, then a line per row of each column's value; returns
+    /// the number of rows written.
     /// </summary>
-    public void Dispose()
+    protected int WriteLines(IEnumerable<string> names, IEnumerable<Func<T, object>> values, IList<T> rows, bool flag, string separator)
     {
-        _session?.Dispose();
-        _writer?.Dispose();
-    }
-
-    /// <summary>
-    /// One exported column: its header name and the formatters that produce its cell values from a
-    /// row of type T.
-    /// </summary>
-    private class ColumnSpec
-    {
-        private string _name;
-        private Func<T, object>[] _formatters;
-
-        internal string Name { get; set; }
-        internal Func<T, object>[] Formatters { get; set; }
+        if (flag)
+            _writer.WriteLine(DelimitedText.Line(names, separator));
+        foreach (var row in rows)
+            _writer.WriteLine(DelimitedText.Line(values.Select(x => x?.Invoke(row)), separator));
+        _writer.Flush();
+        return rows.Count;
     }
 }
 
-/// <summary>
-/// Fields and lines of delimited (CSV) text.
-/// </summary>
 internal static class DelimitedText
 {
     internal const string DefaultSeparator = ",";
 
-    /// <summary>
-    /// The fields joined by the separator.
-    /// </summary>
     internal static string Line(IEnumerable<object> values, string separator)
     {
         return string.Join(separator, values.Select(x => Field(x, separator)));
     }
 
     /// <summary>
-    /// A value as a field: null and DBNull give an empty field, a date "yyyy-MM-dd HH:mm:ss",
-    /// other values their invariant text. A field holding the separator, a quote or a line break
-    /// is put in quotes, with its quotes doubled.
+    /// A field holding the separator, a quote or a line break is put in quotes, its quotes doubled.
     /// </summary>
     internal static string Field(object value, string separator)
     {

@@ -11,9 +11,6 @@ internal class DiffViewState
     private List<DiffPiece> pieces;
     private TextDocument document;
 
-    /// <summary>
-    /// The state of one pane shown in an editor: its diff model and the selected line.
-    /// </summary>
     internal DiffViewState(DiffDocumentModel model)
     {
         hunks = model.Diffs;

@@ -33,14 +33,10 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 
 	internal SheetWriter Sheet { get; private set; }
 
-	/// <summary>
-	/// Sheet names are at most this long in a workbook.
-	/// </summary>
 	private const int MaxSheetNameLength = 31;
 
 	/// <summary>
-	/// A workbook to be written to the file; headerOption false leaves out the row of column
-	/// names (unset writes it).
+	/// headerOption false leaves out the row of column names.
 	/// </summary>
 	internal ProjectTarget(string filePath, bool? headerOption = null)
 	{
@@ -49,8 +45,7 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 	}
 
 	/// <summary>
-	/// Writes the tables to a new workbook at the path, one sheet each, in order: the sheet takes
-	/// the name paired with the table, a missing table gives an empty sheet.
+	/// One sheet per table, named as paired; a missing table gives an empty sheet.
 	/// </summary>
 	internal static void Export(string filePath, IEnumerable<Tuple<string, DataTable>> tables)
 	{
@@ -62,9 +57,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		}
 	}
 
-	/// <summary>
-	/// Creates the file (replacing one that exists) and starts the workbook.
-	/// </summary>
 	internal void Open()
 	{
 		stream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
@@ -73,8 +65,7 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 	}
 
 	/// <summary>
-	/// One sheet: the column names (styled bold), unless the header option is false, then a row
-	/// per table row. Numbers stay numbers unless the table's export options say AsText.
+	/// Numbers stay numbers unless the table's export options say AsText.
 	/// </summary>
 	internal void AddSheet(string name, DataTable table)
 	{
@@ -100,9 +91,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		}
 	}
 
-	/// <summary>
-	/// Closes the workbook and its file; a second call does nothing.
-	/// </summary>
 	public void Dispose()
 	{
 		if (disposed)
@@ -131,8 +119,7 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		internal CellStyle Style { get; private set; }
 
 		/// <summary>
-		/// Null and DBNull give an empty cell; a date is written as "yyyy-MM-dd HH:mm:ss" (the
-		/// time left out at midnight); other values as their invariant text.
+		/// A date leaves out the time at midnight.
 		/// </summary>
 		internal CellValue(object value, CellStyle style)
 		{
@@ -146,9 +133,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 				Text = Convert.ToString(Value, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>
-		/// Whether the value is written as a number: a numeric value not formatted as text.
-		/// </summary>
 		internal bool IsNumber
 		{
 			get
@@ -171,9 +155,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 
 		private int column;
 
-		/// <summary>
-		/// Starts the sheet in the workbook.
-		/// </summary>
 		internal SheetWriter(XlsxWriter writer, string name)
 		{
 			this.writer = writer;
@@ -188,9 +169,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 			column = 0;
 		}
 
-		/// <summary>
-		/// Writes the next cell of the row; an empty value leaves the cell empty.
-		/// </summary>
 		internal void Write(CellValue cell)
 		{
 			column++;

@@ -1,6 +1,3 @@
-/// <summary>
-/// A view of project data that its holder releases when done.
-/// </summary>
 internal interface IDisposableView
 {
 }

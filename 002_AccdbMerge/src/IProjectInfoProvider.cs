@@ -1,6 +1,3 @@
-/// <summary>
-/// Supplies information about a project.
-/// </summary>
 internal interface IProjectInfoProvider
 {
 }

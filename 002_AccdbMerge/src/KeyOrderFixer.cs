@@ -1,6 +1,3 @@
-/// <summary>
-/// Puts a side's key order into the form a diff key uses.
-/// </summary>
 internal static class KeyOrderFixer
 {
     /// <summary>

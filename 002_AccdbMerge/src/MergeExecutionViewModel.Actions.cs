@@ -7,9 +7,6 @@ using System.Threading;
 using System.Windows;
 using MssqlMerge.Data;
 
-/// <summary>
-/// The window's actions: the confirmation question, moving between objects, copying and running.
-/// </summary>
 internal partial class MergeExecutionViewModel
 {
 	/// <summary>
@@ -35,7 +32,7 @@ internal partial class MergeExecutionViewModel
 	}
 
 	/// <summary>
-	/// Moves to the first, previous, next or last object; objects are numbered from 1.
+	/// Objects are numbered from 1.
 	/// </summary>
 	void OnClickCmdMove(object parameter)
 	{
@@ -58,9 +55,6 @@ internal partial class MergeExecutionViewModel
 		}
 	}
 
-	/// <summary>
-	/// Copies the current object's script or result to the clipboard.
-	/// </summary>
 	void OnClickCmdCopy(object parameter)
 	{
 		switch (ParameterAs<CopyType>(parameter))
@@ -86,15 +80,11 @@ internal partial class MergeExecutionViewModel
 		}
 	}
 
-	/// <summary>
-	/// The merge whose script the window shows and runs; one object per table.
-	/// </summary>
 	MergeModel _model;
 	string[] _results;
 
 	/// <summary>
-	/// Builds the merge again when the identity option changes: with identity values written, or
-	/// without the identity columns so that the target gives the values.
+	/// Builds the merge again when the identity option changes.
 	/// </summary>
 	internal Func<bool, MergeModel> BuildModel { get; set; }
 
@@ -141,10 +131,6 @@ internal partial class MergeExecutionViewModel
 		RecordNo = ObjectCount > 0 ? 1 : 0;
 	}
 
-	/// <summary>
-	/// Identity values are written as they are (SET IDENTITY_INSERT) when the target table has an
-	/// identity column and the user keeps the option on.
-	/// </summary>
 	bool WritesIdentity => IdentityInsert && HasIdentity && !IsDelete;
 
 	string ScriptOf(int index)
@@ -184,10 +170,7 @@ internal partial class MergeExecutionViewModel
 	}
 
 	/// <summary>
-	/// Runs the script on the target: every object's statements, in one transaction when
-	/// WithTransaction is on (kept only when nothing failed, or when failures may pass), stopping
-	/// at the first error when StopOnFirstError is on. Each object's result is shown, and the
-	/// AfterMergeAction (the tab reading its rows again) follows.
+	/// The transaction is kept only when nothing failed, or when failures may pass.
 	/// </summary>
 	void OnClickCmdRun(object parameter)
 	{

@@ -4,10 +4,8 @@ using System.Linq;
 using GarmeZo.Data;
 
 /// <summary>
-/// The rules of the ID-remap merge. A table whose IDs follow a parent's (IFkTable.IdParent) sits
-/// one dependency level below it; its rows come with the parent's, so a table and its direct
-/// parent are never merged side by side. Each merged table keeps the source-to-target IDs it gave
-/// out in a mapping table named with the "~map_" prefix.
+/// The ID-remap merge: a table whose IDs follow a parent's (IFkTable.IdParent) comes with the
+/// parent's rows, so a table and its direct parent are never merged side by side.
 /// </summary>
 internal partial class MergeModel
 {
@@ -23,9 +21,6 @@ internal partial class MergeModel
         return dot < 0 ? IdRemapTablePrefix + name : name.Substring(0, dot + 1) + IdRemapTablePrefix + name.Substring(dot + 1);
     }
 
-    /// <summary>
-    /// Whether a table name is that of a mapping table.
-    /// </summary>
     internal static bool IsIdRemapTable(string name)
     {
         int dot = name.IndexOf('.');
@@ -33,8 +28,7 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// 0 for a table whose IDs follow no parent, else one more than its parent's; null when the
-    /// chain of parents runs in a circle. A level the table reports itself wins.
+    /// Null when the chain of parents runs in a circle. A level the table reports itself wins.
     /// </summary>
     internal static int? IdRemapLevel(IFkTable table)
     {
@@ -51,17 +45,13 @@ internal partial class MergeModel
         return level;
     }
 
-    /// <summary>
-    /// The tables among the given ones whose IDs follow this table's.
-    /// </summary>
     internal static List<IFkTable> IdRemapDirectChildren(IFkTable table, IEnumerable<IFkTable> tables)
     {
         return tables.Where(t => !ReferenceEquals(t, table) && ReferenceEquals(t.IdParent, table)).ToList();
     }
 
     /// <summary>
-    /// The tables a table refers to other than the one its IDs follow: their IDs in the merged
-    /// rows must be mapped too.
+    /// The tables a table refers to other than its IdParent: their IDs must be mapped too.
     /// </summary>
     internal static List<IFkTable> IdRemapOtherParents(IFkTable table, IEnumerable<IFkTable> tables)
     {
@@ -70,8 +60,7 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// Selecting a table unselects its direct parent and its direct children (they come with it
-    /// or it comes with them); unselecting changes nothing else. Gives back the new selection.
+    /// Selecting a table unselects its direct parent and its direct children.
     /// </summary>
     internal static HashSet<IFkTable> IdRemapSelect(HashSet<IFkTable> selected, IFkTable table, bool isSelected, IEnumerable<IFkTable> tables)
     {
@@ -89,9 +78,6 @@ internal partial class MergeModel
         return result;
     }
 
-    /// <summary>
-    /// A merge needs at least one table, and no table together with its direct parent.
-    /// </summary>
     internal static bool IdRemapCanMerge(ICollection<IFkTable> selected)
     {
         if (selected.Count == 0)
@@ -100,8 +86,7 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// The selected tables and every table whose IDs follow theirs, down the levels, in the
-    /// order of merging: lower levels first, then by name.
+    /// The selected tables and every table whose IDs follow theirs: lower levels first, then by name.
     /// </summary>
     internal static List<IFkTable> IdRemapMergeOrder(IEnumerable<IFkTable> selected, IEnumerable<IFkTable> tables)
     {
@@ -120,10 +105,6 @@ internal partial class MergeModel
         return result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
     }
 
-    /// <summary>
-    /// Why an ID remap can't run over these tables: one has no dependency level (its parents
-    /// run in a circle), or they sit on different levels. Both false when it can run.
-    /// </summary>
     internal static (bool noLevel, bool differentLevels) IdRemapErrors(IEnumerable<IFkTable> tables)
     {
         var levels = tables.Select(IdRemapLevel).ToList();
@@ -136,12 +117,10 @@ internal partial class MergeModel
     internal const string IdRemapTargetColumn = "TargetId";
 
     /// <summary>
-    /// The merge of rows with new IDs: each row of the source side is inserted into the target
-    /// table with the key the target gives it (one more than the highest there) or, where the key
-    /// follows a parent, the parent's new key; every column that refers to a parent in
-    /// parentMapTables (column name to the parent's mapping table) gets the parent's new ID. The
-    /// mapping table records each source key with its new key; it is made first when
-    /// createMapTable is set, and dropped again at the end when removeMapTable is set.
+    /// Each source row gets the key the target gives it (one more than the highest there) or,
+    /// where the key follows a parent, the parent's new key; a column in parentMapTables (column
+    /// name to the parent's mapping table) gets the parent's new ID. The mapping table records
+    /// each source key with its new key.
     /// </summary>
     internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable)
     {
@@ -151,7 +130,8 @@ internal partial class MergeModel
         var items = new List<IMergeItem>();
         if (createMapTable)
             items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + " sql_variant NOT NULL, " + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + " sql_variant NOT NULL);" });
-        var mapping = new TableMapping2 { Kind = MappingKind.Table, SourceText = table, Label = targetTable, ContinuationMode = ContinuationMode.StopScript, IsSelected = true, ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New };
+        var mapping = NewTableMapping(targetTable, table);
+        mapping.ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New;
         foreach (var row in rows)
         {
             object[] source = toRight ? row.Left : row.Right;
@@ -185,18 +165,12 @@ internal partial class MergeModel
         return new MergeModel { items = items, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Append, StopOnError = true } };
     }
 
-    /// <summary>
-    /// The new ID a parent's mapping table gives for a source ID.
-    /// </summary>
     static string MappedId(string mapTable, string sourceId)
     {
         return "(SELECT m." + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + " FROM " + DataTableRecordSet.BracketTableName(mapTable)
             + " m WHERE m." + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + " = " + sourceId + ")";
     }
 
-    /// <summary>
-    /// The mapping table of a table given by name: "dbo.Orders" gives "dbo.~map_Orders".
-    /// </summary>
     internal static string IdRemapTableNameOf(string tableName)
     {
         string bracketed = DataTableRecordSet.BracketTableName(tableName);
@@ -204,9 +178,6 @@ internal partial class MergeModel
         return bracketed.Substring(1, split - 1).Replace("]]", "]") + "." + IdRemapTablePrefix + bracketed.Substring(split + 3, bracketed.Length - split - 4).Replace("]]", "]");
     }
 
-    /// <summary>
-    /// One merge of the steps of several, in their order (the tables of an ID-remap merge).
-    /// </summary>
     internal static MergeModel Combine(IEnumerable<MergeModel> models)
     {
         var list = models.ToList();
@@ -214,9 +185,7 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// The rows of a table whose IDs follow a parent's, to be merged with the parent's rows: those
-    /// whose key fields hold one of the parent's merged source keys. Each becomes a diff row
-    /// with its values on the source side only.
+    /// The rows whose key fields hold one of the parent's merged source keys, on the source side only.
     /// </summary>
     internal static List<DataDiffRow> IdRemapChildRows(System.Data.DataTable sourceRows, IList<string> keyColumns, ICollection<string> parentKeys, bool sourceIsLeft)
     {
@@ -239,12 +208,9 @@ internal partial class MergeModel
         return result;
     }
 
-    /// <summary>
-    /// Drops the given tables (the mapping tables an ID-remap merge made), one step.
-    /// </summary>
     internal static MergeModel ForDrop(IEnumerable<string> tables)
     {
-        var mapping = new TableMapping2 { Kind = MappingKind.Table, Label = "DROP", SourceText = string.Join(", ", tables.Select(DataTableRecordSet.BracketTableName)), ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
+        var mapping = NewTableMapping("DROP", string.Join(", ", tables.Select(DataTableRecordSet.BracketTableName)));
         foreach (var table in tables)
             mapping.Statements.Add(new ScriptItem { Text = "DROP TABLE " + DataTableRecordSet.BracketTableName(table) + ";" });
         return new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { StopOnError = true } };

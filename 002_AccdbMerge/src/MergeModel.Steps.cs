@@ -8,38 +8,23 @@ using System.Text;
 using MssqlMerge.Data;
 
 /// <summary>
-/// The script steps' members, and the data merge built from them: one TableMapping2 per target
-/// table holding a parameterised statement (a ScriptItem) per row, shown as text and run on the
-/// target's connection.
+/// The script steps' members, and the data merge built from them: a parameterised statement per row.
 /// </summary>
 internal partial class MergeModel
 {
     internal List<IMergeItem> Items => items;
 
-    /// <summary>
-    /// Number of row statements over all steps.
-    /// </summary>
     internal int StatementCount => items.OfType<TableMapping2>().Sum(m => m.Statements.Count);
 
     /// <summary>
-    /// Builds the merge of the given diff rows into one table. With toRight the left values go to
-    /// the right side, else the right values to the left. Delete removes the rows from the target
-    /// side instead. A row on the source side only is inserted; a changed row is updated (only its
-    /// changed columns with updateOnlyChanged, else every column but the key); unchanged rows and
-    /// rows missing on the source side are left alone. Columns pair by position; skipColumns (for
-    /// example identity or computed columns) are never written.
+    /// A row on the source side only is inserted; a changed row is updated (only its changed
+    /// columns with updateOnlyChanged, else every column but the key); delete removes the target
+    /// rows instead. Columns pair by position; skipColumns are never written.
     /// </summary>
     internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null)
     {
-        var mapping = new TableMapping2
-        {
-            Kind = MappingKind.Table,
-            SourceText = DataTableRecordSet.BracketTableName(targetTable),
-            Label = targetTable,
-            ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged,
-            ContinuationMode = ContinuationMode.StopScript,
-            IsSelected = true,
-        };
+        var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
+        mapping.ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged;
         int[] keyOrdinals = targetKeyColumns.Select(k => IndexOf(targetColumns, k)).ToArray();
         var writable = Enumerable.Range(0, targetColumns.Count)
             .Where(i => skipColumns == null || !skipColumns.Contains(targetColumns[i], StringComparer.OrdinalIgnoreCase))
@@ -62,13 +47,11 @@ internal partial class MergeModel
                     mapping.Statements.Add(Update(mapping.SourceText, targetColumns, set, keyOrdinals, source, target));
             }
         }
-        var model = new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
-        return model;
+        return new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
     }
 
     /// <summary>
-    /// The import of a table into the other side: its CREATE TABLE script, then (with the rows
-    /// given) an INSERT per row of the fields read, then its index scripts.
+    /// The CREATE TABLE script, an INSERT per row (when rows are given), then the index scripts.
     /// </summary>
     internal static MergeModel ForTableImport(string targetTable, string createScript, DataTableRecordSet rows, IEnumerable<string> indexScripts)
     {
@@ -77,7 +60,7 @@ internal partial class MergeModel
         {
             var columns = rows.ColumnNames;
             var all = Enumerable.Range(0, columns.Count).ToList();
-            var mapping = new TableMapping2 { Kind = MappingKind.Table, SourceText = DataTableRecordSet.BracketTableName(targetTable), Label = targetTable, ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
+            var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
             foreach (DataRow row in rows.Table.Rows)
                 mapping.Statements.Add(Insert(mapping.SourceText, columns, all, row.ItemArray));
             model.items.Add(mapping);
@@ -88,13 +71,21 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// A script as steps: one per batch, the batches split at lines holding only GO.
+    /// One step per batch, the batches split at lines holding only GO.
     /// </summary>
     internal static MergeModel ForScript(string script)
     {
         var batches = System.Text.RegularExpressions.Regex.Split(script ?? string.Empty, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
             .Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => b.Trim());
         return new MergeModel { items = batches.Select(b => (IMergeItem)new ScriptItem { Text = b }).ToList(), MergeOptions = new MergeOptions2 { StopOnError = true } };
+    }
+
+    /// <summary>
+    /// A step of row statements that stops the script at an error.
+    /// </summary>
+    static TableMapping2 NewTableMapping(string label, string sourceText)
+    {
+        return new TableMapping2 { Kind = MappingKind.Table, SourceText = sourceText, Label = label, ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
     }
 
     static int IndexOf(IList<string> columns, string name)
@@ -135,17 +126,13 @@ internal partial class MergeModel
             : DataTableRecordSet.QuoteName(columns[i]) + " = " + item.AddParameter(keyValues[i])));
     }
 
-    /// <summary>
-    /// The whole script as text, one step after the other.
-    /// </summary>
     internal string BuildScript(ScriptContext context)
     {
         return string.Join(Environment.NewLine, items.Select(i => i.BuildScript(context)));
     }
 
     /// <summary>
-    /// Runs every step on the connection in one transaction: all of it is kept, or, when a step
-    /// fails, none of it (the error is thrown on). Returns the number of rows changed.
+    /// All steps in one transaction; returns the number of rows changed.
     /// </summary>
     internal int Apply(DbConnection connection)
     {
@@ -216,12 +203,6 @@ internal partial class MergeModel
             Variables = new Dictionary<string, object>();
         }
 
-        internal DbConnection Connection => _connection;
-        internal DbTransaction Transaction => _transaction;
-
-        /// <summary>
-        /// Rows changed by the statements run so far.
-        /// </summary>
         internal int RowsAffected { get; set; }
 
         /// <summary>
@@ -229,23 +210,13 @@ internal partial class MergeModel
         /// </summary>
         internal List<string> Errors { get; } = new List<string>();
 
-        /// <summary>
-        /// Runs one statement with its parameters in the context's transaction.
-        /// </summary>
         internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters)
         {
             using (var command = _connection.CreateCommand())
             {
                 command.CommandText = sql;
                 command.Transaction = _transaction;
-                if (parameters != null)
-                    foreach (var pair in parameters)
-                    {
-                        var parameter = command.CreateParameter();
-                        parameter.ParameterName = pair.Key;
-                        parameter.Value = pair.Value ?? DBNull.Value;
-                        command.Parameters.Add(parameter);
-                    }
+                DataTableRecordSet.AddParameters(command, parameters);
                 int count = command.ExecuteNonQuery();
                 RowsAffected += Math.Max(0, count);
                 return count;
@@ -256,8 +227,7 @@ internal partial class MergeModel
     internal partial class OrderedSource
     {
         /// <summary>
-        /// The field names kept in the context under this source's key, sorted by name in the
-        /// source's direction when it sorts by name; none when the context has no such entry.
+        /// The field names kept in the context under this source's key.
         /// </summary>
         public List<string> GetFieldNames(ScriptContext context)
         {
@@ -279,9 +249,7 @@ internal partial class MergeModel
         /// </summary>
         public string BuildScript(ScriptContext context)
         {
-            string line = Value ?? string.Empty;
-            if (Inner != null)
-                line += " (" + string.Join(", ", Inner.GetFieldNames(context).Select(DataTableRecordSet.QuoteName)) + ")";
+            string line = BuildLine(context) ?? string.Empty;
             return Next == null ? line : line + Environment.NewLine + Next.BuildScript(context);
         }
 
@@ -305,9 +273,6 @@ internal partial class MergeModel
             return "-- " + Name2 + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
         }
 
-        /// <summary>
-        /// Makes the reference known to later steps under its name.
-        /// </summary>
         public void Apply(ScriptContext context)
         {
             context.Variables[Name2 ?? string.Empty] = Reference;
@@ -349,9 +314,6 @@ internal partial class MergeModel
             return "-- " + Title + (string.IsNullOrEmpty(Description) ? string.Empty : ": " + Description);
         }
 
-        /// <summary>
-        /// Makes the options known to later steps under their title.
-        /// </summary>
         public void Apply(ScriptContext context)
         {
             context.Variables[Title ?? string.Empty] = this;
@@ -361,8 +323,6 @@ internal partial class MergeModel
     internal partial class ScriptItem
     {
         readonly List<KeyValuePair<string, object>> _parameters = new List<KeyValuePair<string, object>>();
-
-        internal List<KeyValuePair<string, object>> Parameters => _parameters;
 
         /// <summary>
         /// Adds a value as the next parameter (@p0, @p1, ...) and gives back its name.
@@ -374,9 +334,6 @@ internal partial class MergeModel
             return name;
         }
 
-        /// <summary>
-        /// A script step's script is its own text, followed by its parameters' values.
-        /// </summary>
         public string BuildScript(ScriptContext context)
         {
             if (_parameters.Count == 0)
@@ -395,10 +352,6 @@ internal partial class MergeModel
         int _left, _top, _right, _bottom, _level;
         readonly List<DiffSetBase> _visited = new List<DiffSetBase>();
 
-        /// <summary>
-        /// The rows (top to bottom) and columns (left to right) the step covers, and its
-        /// dependency level.
-        /// </summary>
         public void SetBounds(int left, int top, int right, int bottom, int level)
         {
             _left = left;
@@ -407,8 +360,6 @@ internal partial class MergeModel
             _bottom = bottom;
             _level = level;
         }
-
-        internal int Level => _level;
 
         /// <summary>
         /// Takes in a diff set; its counts decide whether the step has anything to do.
@@ -419,11 +370,6 @@ internal partial class MergeModel
             _enabled = _visited.Any(s => s.AddedCount + s.ChangedCount + s.RemovedCount + s.MovedCount > 0);
         }
 
-        internal bool Enabled => _enabled;
-
-        /// <summary>
-        /// The bounds must not be reversed and the level not negative.
-        /// </summary>
         public void Validate()
         {
             if (_left > _right || _top > _bottom || _level < 0)
@@ -446,6 +392,18 @@ internal partial class MergeModel
                 context.Errors.Add(Label + ": " + ex.Message);
                 return ContinuationMode == ContinuationMode.Proceed;
             }
+        }
+
+        /// <summary>
+        /// Copies the rows of the source into the target table, under the filter when it is on.
+        /// </summary>
+        protected static string CopyScript(AppReference source, AppReference target, FilterRule filter)
+        {
+            string sql = "INSERT INTO " + DataTableRecordSet.BracketTableName(target.DisplayName)
+                + " SELECT * FROM " + DataTableRecordSet.BracketTableName(source.DisplayName);
+            if (filter != null && filter.IsEnabled && !string.IsNullOrWhiteSpace(filter.FilterText))
+                sql += " WHERE " + filter.FilterText;
+            return sql + ";";
         }
     }
 
@@ -497,14 +455,8 @@ internal partial class MergeModel
     {
         readonly List<ScriptItem> _statements = new List<ScriptItem>();
 
-        /// <summary>
-        /// One statement per row the merge writes, in row order.
-        /// </summary>
         internal List<ScriptItem> Statements => _statements;
 
-        /// <summary>
-        /// A heading naming the table and the count, then each row's statement.
-        /// </summary>
         public override string BuildScript(ScriptContext context)
         {
             var sb = new StringBuilder();
@@ -524,17 +476,9 @@ internal partial class MergeModel
 
     internal partial class ViewMapping
     {
-        /// <summary>
-        /// Copies the rows of the source view into the target table, under the filter when it is
-        /// on.
-        /// </summary>
         public override string BuildScript(ScriptContext context)
         {
-            string sql = "INSERT INTO " + DataTableRecordSet.BracketTableName(TargetReference.DisplayName)
-                + " SELECT * FROM " + DataTableRecordSet.BracketTableName(SourceReference.DisplayName);
-            if (Filter != null && Filter.IsEnabled && !string.IsNullOrWhiteSpace(Filter.FilterText))
-                sql += " WHERE " + Filter.FilterText;
-            return sql + ";";
+            return CopyScript(SourceReference, TargetReference, Filter);
         }
 
         public override void Apply(ScriptContext context)
@@ -545,17 +489,9 @@ internal partial class MergeModel
 
     internal partial class CustomQueryMapping
     {
-        /// <summary>
-        /// Copies the rows of the source query's table into the target table, under the filter
-        /// when it is on.
-        /// </summary>
         public override string BuildScript(ScriptContext context)
         {
-            string sql = "INSERT INTO " + DataTableRecordSet.BracketTableName(TargetReference.DisplayName)
-                + " SELECT * FROM " + DataTableRecordSet.BracketTableName(SourceReference.DisplayName);
-            if (Filter != null && Filter.IsEnabled && !string.IsNullOrWhiteSpace(Filter.FilterText))
-                sql += " WHERE " + Filter.FilterText;
-            return sql + ";";
+            return CopyScript(SourceReference, TargetReference, Filter);
         }
 
         public override void Apply(ScriptContext context)

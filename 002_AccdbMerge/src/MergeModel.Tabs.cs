@@ -1,14 +1,10 @@
 using AccdbMerge.ViewModel;
 
-/// <summary>
-/// Opening the tabs that a command leads to.
-/// </summary>
 internal partial class MergeModel
 {
     /// <summary>
-    /// Opens the given tabs in the main window, in order, so the last one ends up active. A tab
-    /// whose key is already open is not added again: the open tab takes its place. Returns the
-    /// tabs as they are shown.
+    /// Opens the tabs in order, so the last one ends up active; an open tab takes the place of a
+    /// new one with its key.
     /// </summary>
     internal static ViewModelBase[] Graphra(ViewModelBase[] viewModels)
     {

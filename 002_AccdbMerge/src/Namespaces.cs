@@ -4,7 +4,6 @@ namespace AccdbMerge.Controls { }
 namespace AccdbMerge.Data { }
 namespace AccdbMerge.DataHandler { }
 namespace AccdbMerge.ElementExtensions { }
-namespace AccdbMerge.Model { }
 namespace AccdbMerge.Statistics { }
 namespace AccdbMerge.Utility { }
 namespace AccdbMerge.ViewModel.BatchToolUi { }
@@ -12,8 +11,6 @@ namespace DiffPatchCommon.Data { }
 namespace Extensions { }
 namespace GarmeZo.App { }
 namespace GarmeZo.Client { }
-namespace GarmeZo.Common.SettingOptions { }
-namespace GarmeZo.Dal { }
 namespace GarmeZo.Data.BatchTool { }
 namespace GarmeZo.Data.Other { }
 namespace GarmeZo.Dox { }
@@ -26,7 +23,6 @@ namespace GarmeZo.Sql { }
 namespace GarmeZo.Ui.Explorer { }
 namespace GarmeZo.Ui.Tab { }
 namespace GarmeZo.Util { }
-namespace GarmeZo.View { }
 namespace GarmeZo.Xml { }
 namespace MessageFormatter { }
 namespace MssqlMerge.App { }
@@ -35,13 +31,11 @@ namespace MssqlMerge.Controls { }
 namespace MssqlMerge.Data.ProjectFileTypes { }
 namespace MssqlMerge.Data.Queries { }
 namespace MssqlMerge.Ddl { }
-namespace MssqlMerge.Diff.Data.Extensions { }
 namespace MssqlMerge.Dml { }
 namespace MssqlMerge.Extensions { }
 namespace MssqlMerge.Model { }
 namespace MssqlMerge.MvvmTemp { }
 namespace MssqlMerge.Pages.DiffProfile { }
-namespace MssqlMerge.Properties { }
 namespace MssqlMerge.Resources { }
 namespace MssqlMerge.Scripting { }
 namespace MssqlMerge.Splash { }

@@ -55,36 +55,14 @@ internal class ObjectChangeSummary
     internal int? RightTotal => Removed + Changed + Unchanged;
 
     /// <summary>
-    /// Counts one category over both projects: objects are paired by kind, schema, parent and
-    /// name (ignoring case); a pair whose definitions differ under the text diff options is
-    /// changed, otherwise unchanged; an object with no partner is new on its side (Added on
-    /// the left, Removed on the right).
+    /// Counts one category over both projects as its object list pairs and compares them: a
+    /// LeftNew object is Added, a RightNew one Removed.
     /// </summary>
     internal static ObjectChangeSummary Compute(MssqlMerge.Data.Project left, MssqlMerge.Data.Project right, MssqlMerge.Data.ProjectItemType category, AccdbMerge.Common.Settings.TextDiffSettings options)
     {
-        var leftItems = ByKey(left, category);
-        var rightItems = ByKey(right, category);
-        int changed = 0, unchanged = 0;
-        foreach (var pair in leftItems)
-        {
-            if (!rightItems.TryGetValue(pair.Key, out var other))
-                continue;
-            if (string.Equals(Normalize(pair.Value.DiffText, options), Normalize(other.DiffText, options), System.StringComparison.Ordinal))
-                unchanged++;
-            else
-                changed++;
-        }
-        var both = changed + unchanged;
-        return new ObjectChangeSummary(MssqlMerge.Data.ProjectItemTypeExtensions.Pluralize(category), leftItems.Count - both, rightItems.Count - both, changed, unchanged);
-    }
-
-    static System.Collections.Generic.Dictionary<string, MssqlMerge.Data.ProjectItemBase> ByKey(MssqlMerge.Data.Project project, MssqlMerge.Data.ProjectItemType category)
-    {
-        var items = new System.Collections.Generic.Dictionary<string, MssqlMerge.Data.ProjectItemBase>(System.StringComparer.OrdinalIgnoreCase);
-        if (project != null)
-            foreach (var item in project.GetItems(category))
-                items[item.ProjectItemType + "|" + item.ParentName + "|" + item.BracketName] = item;
-        return items;
+        var empty = System.Linq.Enumerable.Empty<MssqlMerge.Data.ProjectItemBase>();
+        var diff = new MssqlMerge.Data.ObjectListDiff(left?.GetItems(category) ?? empty, right?.GetItems(category) ?? empty, options);
+        return new ObjectChangeSummary(MssqlMerge.Data.ProjectItemTypeExtensions.Pluralize(category), diff.LeftNewCount, diff.RightNewCount, diff.ChangedCount, diff.UnchangedCount);
     }
 
     /// <summary>

@@ -168,8 +168,7 @@ internal abstract class DiffSetBase
 }
 
 /// <summary>
-/// The rows of a data diff that the show filter lets through, cut into pages of PageSize rows
-/// (the settings' DefaultPageSize); pages are numbered from zero.
+/// The rows of a data diff that the show filter lets through, in pages numbered from zero.
 /// </summary>
 internal class PageCache : CacheStateBase
 {
@@ -204,16 +203,11 @@ internal class PageCache : CacheStateBase
         }
     }
 
-    internal int RowsPerPage => pageSize;
-
     /// <summary>
     /// Every row of the diff, whatever the filter.
     /// </summary>
     internal List<DataDiffRow> AllRows => allRows;
 
-    /// <summary>
-    /// The rows the filter lets through, over all pages.
-    /// </summary>
     internal List<DataDiffRow> Rows => rows;
 
     /// <summary>
@@ -224,24 +218,18 @@ internal class PageCache : CacheStateBase
         get { return Math.Max(1, (rows.Count + pageSize - 1) / pageSize); }
     }
 
-    /// <summary>
-    /// The rows of one page; a page past the end is empty.
-    /// </summary>
     internal List<DataDiffRow> GetPage(int pageNo)
     {
         return rows.Skip(pageNo * pageSize).Take(pageSize).ToList();
     }
 
-    /// <summary>
-    /// The rows of the page, or of every page.
-    /// </summary>
     internal List<DataDiffRow> RowsOf(int pageNo, bool allPages)
     {
         return allPages ? rows : GetPage(pageNo);
     }
 
     /// <summary>
-    /// Rows of the whole diff in one state.
+    /// Rows of the whole diff.
     /// </summary>
     internal int Count(DataDiffRowState state)
     {
@@ -254,8 +242,7 @@ internal class PageCache : CacheStateBase
     }
 
     /// <summary>
-    /// What an export writes: one table per side ("Left", "Right") with the state of each row
-    /// and the side's columns, holding the rows of that side on the page or on every page.
+    /// One table per side with the state of each row and the side's columns.
     /// </summary>
     internal List<Tuple<string, DataTable>> ExportTables(int pageNo, bool allPages, IList<string> leftColumns, IList<string> rightColumns)
     {

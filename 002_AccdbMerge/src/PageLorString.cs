@@ -1,8 +1,5 @@
 namespace PageLorString
 {
-    /// <summary>
-    /// Page captions read by key from ResourceStrings.
-    /// </summary>
     internal static class PageLor
     {
         internal static string Driller_TableType_Both => ResourceStrings.Get();
@@ -15,9 +12,6 @@ namespace PageLorString
         internal static string PageDataMerge_IdentityTextDisabledComment => ResourceStrings.Get();
     }
 
-    /// <summary>
-    /// Dialog captions read by key from ResourceStrings.
-    /// </summary>
 #pragma warning disable CS8981 // the name is the one its callers use
     internal static class m_lor
 #pragma warning restore CS8981

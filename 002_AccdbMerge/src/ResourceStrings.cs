@@ -31,7 +31,7 @@ internal class ResourceStrings
     }
 
     /// <summary>
-    /// The string stored under the caller's name (or the given key) for the current culture.
+    /// The key is the caller's name unless given.
     /// </summary>
     internal static string Get([CallerMemberName] string key = null)
     {

@@ -20,9 +20,6 @@ internal partial class ScriptWriter : IProjectActions
 
     internal bool IsComplete { get; }
 
-    /// <summary>
-    /// Starts the output; reload clears what was written before.
-    /// </summary>
     public void LoadAll(bool reload = false)
     {
         if (reload)
@@ -33,9 +30,6 @@ internal partial class ScriptWriter : IProjectActions
         _finished = false;
     }
 
-    /// <summary>
-    /// Writes one line; _position keeps where it starts so that Remove can take it back.
-    /// </summary>
     public void Load(string name, bool force = false)
     {
         if (_builder == null)
@@ -58,9 +52,6 @@ internal partial class ScriptWriter : IProjectActions
         _lastLine = null;
     }
 
-    /// <summary>
-    /// Writes the output to the log.
-    /// </summary>
     public void Save()
     {
         GarmeZo.Common.Log.Write.Line(GarmeZo.Common.Log.Level.I, _builder?.ToString());

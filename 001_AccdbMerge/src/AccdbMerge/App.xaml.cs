@@ -24,9 +24,7 @@ namespace AccdbMerge
 		/// </summary>
 		bool isFirstActivation = true;
 
-		/// <summary>
-		/// An error that nothing else handled is logged and shown in the UnknownErrorWindow.
-		/// </summary>
+		/// <summary>An error that nothing else handled is logged and shown in the UnknownErrorWindow.</summary>
 		public App()
 		{
 			DispatcherUnhandledException += OnDispatcherUnhandledException;
@@ -38,9 +36,6 @@ namespace AccdbMerge
 			};
 		}
 
-		/// <summary>
-		/// The user chooses in the error window whether the program goes on, starts again or ends.
-		/// </summary>
 		void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
 			global::GarmeZo.Common.Log.Write.Line(e.Exception);
@@ -55,43 +50,24 @@ namespace AccdbMerge
 				Shutdown();
 		}
 
-		/// <summary>
-		/// The settings are written back when the program ends.
-		/// </summary>
 		protected override void OnExit(ExitEventArgs e)
 		{
 			Program.SaveSettings(false);
 			base.OnExit(e);
 		}
 
-		/// <summary>
-		/// The running application.
-		/// </summary>
 		public static App AppInst => (App)Current;
 
-		/// <summary>
-		/// Name given to database connections and shown as the caption of messages.
-		/// </summary>
+		/// <summary>Name given to database connections and shown as the caption of messages.</summary>
 		public static string ApplicationName => ProductInfo.ProductName;
 
-		/// <summary>
-		/// Position in the recent list of the pair opened last.
-		/// </summary>
+		/// <summary>Position in the recent list of the pair opened last.</summary>
 		public static int RecentIndexe { get; set; }
 
-		/// <summary>
-		/// The main window's model, which holds the tabs.
-		/// </summary>
 		public ViewModel.MainWindow MainPage => ViewModel.MainWindow.Instance;
 
-		/// <summary>
-		/// Column options applied to exported cells.
-		/// </summary>
 		internal ColumnOptions ExportOptions { get; set; }
 
-		/// <summary>
-		/// Runs the action on the UI thread, waiting for it to finish.
-		/// </summary>
 		public void ExecuteInMainThread(System.Action action)
 		{
 			Dispatcher.Invoke(action);

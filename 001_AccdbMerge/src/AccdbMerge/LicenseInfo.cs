@@ -10,9 +10,6 @@ namespace AccdbMerge
 	{
 		readonly ILicenseSource licenseSource;
 
-		/// <summary>
-		/// Shows the key kept in the settings and what the licence check reads from it.
-		/// </summary>
 		internal LicenseInfo(ILicenseSource licenseSource)
 		{
 			this.licenseSource = licenseSource;
@@ -32,9 +29,6 @@ namespace AccdbMerge
 			UsageText.Text = isValid ? "Users: " + count : string.Empty;
 		}
 
-		/// <summary>
-		/// Opens the activation with the key typed here; afterwards the settings' key is shown again.
-		/// </summary>
 		void OnActivate(object sender, RoutedEventArgs e)
 		{
 			new LicenseWindow(licenseSource, KeyTextBox.Text) { Owner = this }.ShowDialog();

@@ -22,9 +22,6 @@ namespace AccdbMerge
 		/// </summary>
 		bool isClosing;
 
-		/// <summary>
-		/// Activation of a key (option one) or a key request for an e-mail address (option two).
-		/// </summary>
 		internal LicenseWindow(ILicenseSource licenseSource, string licenseKey)
 		{
 			this.licenseSource = licenseSource;
@@ -34,10 +31,7 @@ namespace AccdbMerge
 			EmailTextBox.Text = Settings.Instance.Misc?.Email;
 		}
 
-		/// <summary>
-		/// Sends the key to the licence server; only an activated key is kept, and then the
-		/// settings are saved and the window closes.
-		/// </summary>
+		/// <summary>Only an activated key is kept; then the settings are saved and the window closes.</summary>
 		void OnActivate(object sender, RoutedEventArgs e)
 		{
 			licenseKey = KeyTextBox.Text?.Trim();
@@ -52,9 +46,6 @@ namespace AccdbMerge
 			OnClose(sender, e);
 		}
 
-		/// <summary>
-		/// Asks the licence server to send a key to the e-mail address.
-		/// </summary>
 		void OnSubmit(object sender, RoutedEventArgs e)
 		{
 			var response = LicenseServer.Activate(AppId.Mssql, null, EmailTextBox.Text);

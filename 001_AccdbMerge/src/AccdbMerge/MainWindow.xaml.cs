@@ -37,9 +37,7 @@ namespace AccdbMerge
 			MoreButton.ContextMenu.IsOpen = true;
 		}
 
-		/// <summary>
-		/// Scales the window content; without the toolbar only the part below it is scaled.
-		/// </summary>
+		/// <summary>Without the toolbar only the part below it is scaled.</summary>
 		public void ApplyZoom(double scale, bool withoutToolbar)
 		{
 			var transform = new System.Windows.Media.ScaleTransform(scale, scale);
@@ -52,20 +50,11 @@ namespace AccdbMerge
 			Close();
 		}
 
-		/// <summary>
-		/// The start page of the main view model.
-		/// </summary>
 		ViewModel.ProjectTab StartTab => (DataContext as ViewModel.MainWindow)?.Tabs.OfType<ViewModel.ProjectTab>().FirstOrDefault();
 
-		/// <summary>
-		/// The side panels of the start page.
-		/// </summary>
 		public ViewModel.ProjectPanel LeftViewModel => StartTab?.LeftPanel;
 		public ViewModel.ProjectPanel RightViewModel => StartTab?.RightPanel;
 
-		/// <summary>
-		/// Opens both sides from the connections of the given panels.
-		/// </summary>
 		public Task ParseProject(ViewModel.ProjectPanel left, ViewModel.ProjectPanel right)
 		{
 			return ((ViewModel.MainWindow)DataContext).ParseProject(left, right);

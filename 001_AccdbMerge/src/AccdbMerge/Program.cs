@@ -6,10 +6,6 @@ using GarmeZo.Common;
 
 namespace AccdbMerge
 {
-	/// <summary>
-	/// Start of the program: creates the application and the main window with the main view model
-	/// as its data context, and runs it.
-	/// </summary>
 	public static class Program
 	{
 		[STAThread]
@@ -22,10 +18,7 @@ namespace AccdbMerge
 			app.Run(window);
 		}
 
-		/// <summary>
-		/// Writes the settings back to their file. A failure is logged; with showError the user is
-		/// told as well.
-		/// </summary>
+		/// <summary>A failure is logged; with showError the user is told as well.</summary>
 		public static void SaveSettings(bool showError)
 		{
 			try

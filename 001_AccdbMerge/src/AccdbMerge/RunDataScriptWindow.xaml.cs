@@ -7,10 +7,6 @@ using GarmeZo.View;
 
 namespace AccdbMerge
 {
-	/// <summary>
-	/// Shows the generated script of a data merge (MergeExecutionViewModel) object by object, lets
-	/// it be copied or saved, and runs it on the target.
-	/// </summary>
 	public partial class RunDataScriptWindow : Window
 	{
 		internal RunDataScriptWindow(MergeExecutionViewModel viewModel)

@@ -12,11 +12,7 @@ using GarmeZo.Data;
 
 namespace AccdbMerge
 {
-	/// <summary>
-	/// Runs a script (the definitions of the selected objects, or what the user writes) on the
-	/// side chosen, batch by batch (batches split at GO lines), in one transaction unless
-	/// AutoCommitCheck says each batch commits by itself.
-	/// </summary>
+	/// <summary>Batches split at GO lines run in one transaction unless AutoCommitCheck says each commits by itself.</summary>
 	public partial class RunScriptWindow : Window, IDialogWindow
 	{
 		DiffSession session;

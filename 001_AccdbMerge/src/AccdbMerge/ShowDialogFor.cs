@@ -14,11 +14,7 @@ namespace AccdbMerge
 		/// </summary>
 		static bool isShowing = false;
 
-		/// <summary>
-		/// Shows the dialog window for the view model and returns how it was closed: the window
-		/// is the class named after the view model (with or without "Window") that takes the view
-		/// model, or else shows it as its DataContext. While a dialog is shown, another gives null.
-		/// </summary>
+		/// <summary>The window is the class named after the view model (with or without "Window"); while a dialog is shown, another gives null.</summary>
 		public static bool? Show(object viewModel)
 		{
 			if (isShowing)
@@ -37,10 +33,7 @@ namespace AccdbMerge
 			return Show(window);
 		}
 
-		/// <summary>
-		/// Shows the window modally over the main window; while a dialog is shown, another gives
-		/// null without showing.
-		/// </summary>
+		/// <summary>While a dialog is shown, another gives null without showing.</summary>
 		public static bool? Show(Window window)
 		{
 			if (isShowing)

@@ -8,9 +8,6 @@ namespace AccdbMerge
 {
 	public partial class SettingsWindow : Window
 	{
-		/// <summary>
-		/// The window shows the model's pages; the model's close command closes it.
-		/// </summary>
 		public SettingsWindow(ViewModel.SettingsWindow viewModel)
 		{
 			viewModel.Close = Close;

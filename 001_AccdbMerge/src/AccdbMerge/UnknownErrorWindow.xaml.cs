@@ -17,9 +17,6 @@ namespace AccdbMerge
 		readonly string message;
 		readonly string details;
 
-		/// <summary>
-		/// What the user chose: go on (Ignore), start the program again (Retry) or end it (Close).
-		/// </summary>
 		public enum Choice
 		{
 			Close,
@@ -46,9 +43,6 @@ namespace AccdbMerge
 			RetryLink.Click += (s, e) => Choose(Choice.Retry);
 		}
 
-		/// <summary>
-		/// The window for an error that nothing else handled: the message on top, the full text below.
-		/// </summary>
 		public UnknownErrorWindow(System.Exception exc)
 			: this("Unexpected error - " + App.ApplicationName, exc.Message, exc.ToString())
 		{

@@ -5,14 +5,8 @@ using System.Windows;
 
 namespace AccdbMerge
 {
-    /// <summary>
-    /// Modal messages shown in the DratelorDialog window with an OK button.
-    /// </summary>
     public static class AppMessageBox
     {
-        /// <summary>
-        /// Shows the message under the given title and waits until it is closed.
-        /// </summary>
         public static void Block(string title, string message)
         {
             var viewModel = new ViewModel.DratelorDialog
@@ -29,17 +23,12 @@ namespace AccdbMerge
             dialog.ShowDialog();
         }
 
-        /// <summary>
-        /// Shows the message under the application's name.
-        /// </summary>
         public static void BlockButOk(string message)
         {
             Block(App.ApplicationName, message);
         }
 
-        /// <summary>
-        /// One dialog line per line of the message; each line after the first starts a paragraph.
-        /// </summary>
+        /// <summary>Each line after the first starts a paragraph.</summary>
         static List<ViewModel.DratelorDialog.Line> ToLines(string message)
         {
             return (message ?? string.Empty)

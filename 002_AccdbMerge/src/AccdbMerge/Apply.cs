@@ -2,9 +2,6 @@ using System.ComponentModel;
 
 namespace AccdbMerge
 {
-    /// <summary>
-    /// A tab's status line: whether the tab is ready, the last message and its colour.
-    /// </summary>
     public class Apply : INotifyPropertyChanged
     {
         private bool isReady = true;

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Interop;
 
 namespace AccdbMerge
 {
@@ -38,12 +37,7 @@ namespace AccdbMerge
             DataContext = viewModel;
             Result = ViewModel.BatchDataMergeConfirm.Result.Default;
             InitializeComponent();
-            SourceInitialized += (sender, e) =>
-            {
-                // No system menu: the dialog closes through its own links only.
-                var handle = new WindowInteropHelper(this).Handle;
-                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
-            };
+            SystemMenu.Remove(this, GetWindowLong, SetWindowLong);
         }
 
         void OnOk(object sender, RoutedEventArgs e)

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Interop;
 
 namespace AccdbMerge
 {
@@ -37,12 +36,7 @@ namespace AccdbMerge
             DataContext = viewModel;
             Result = ViewModel.BatchObjectScriptError.Result.Default;
             InitializeComponent();
-            SourceInitialized += (sender, e) =>
-            {
-                // No system menu: the dialog closes by proceeding or stopping.
-                var handle = new WindowInteropHelper(this).Handle;
-                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
-            };
+            SystemMenu.Remove(this, GetWindowLong, SetWindowLong);
         }
 
         void OnProceed(object sender, RoutedEventArgs e)

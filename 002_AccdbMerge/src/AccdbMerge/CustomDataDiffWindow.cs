@@ -26,9 +26,6 @@ namespace AccdbMerge
             InitializeComponent();
         }
 
-        /// <summary>
-        /// OK: the view model takes the mapping (and saves it to the diff profile when asked).
-        /// </summary>
         void OnOk(object sender, RoutedEventArgs e)
         {
             var selected = diffGrid.SelectedItem as ViewModel.CustomDataDiffItem;
@@ -37,9 +34,6 @@ namespace AccdbMerge
             DialogResult = true;
         }
 
-        /// <summary>
-        /// Deletes the selected mapping row; the next row becomes selected.
-        /// </summary>
         void OnDelete(object sender, RoutedEventArgs e)
         {
             diffGrid.SelectedIndex = viewModel.DeleteItem(diffGrid.SelectedItem);

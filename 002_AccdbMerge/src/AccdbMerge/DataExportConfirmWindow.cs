@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Interop;
 
 namespace AccdbMerge
 {
@@ -37,11 +36,7 @@ namespace AccdbMerge
             this.viewModel = viewModel;
             DataContext = viewModel;
             InitializeComponent();
-            SourceInitialized += (s, e) =>
-            {
-                var handle = new WindowInteropHelper(this).Handle;
-                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
-            };
+            SystemMenu.Remove(this, GetWindowLong, SetWindowLong);
         }
 
         void OnOk(object sender, RoutedEventArgs e)

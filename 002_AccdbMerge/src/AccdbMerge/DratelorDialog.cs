@@ -49,12 +49,7 @@ namespace AccdbMerge
                 Result = false;
                 DialogResult = false;
             };
-            // The dialog is answered only by its links, so the system menu (and its close box) goes.
-            SourceInitialized += (s, e) =>
-            {
-                var handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
-                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
-            };
+            SystemMenu.Remove(this, GetWindowLong, SetWindowLong);
         }
     }
 }

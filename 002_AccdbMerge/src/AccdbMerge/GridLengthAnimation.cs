@@ -4,10 +4,7 @@ using System.Windows.Media.Animation;
 
 namespace AccdbMerge
 {
-    /// <summary>
-    /// Animates a GridLength, e.g. the height of a row that slides open, from From to To.
-    /// Star and Auto lengths are animated by their value in their own unit.
-    /// </summary>
+    /// <summary>Star and Auto lengths are animated by their value in their own unit.</summary>
     public class GridLengthAnimation : AnimationTimeline
     {
         public static readonly DependencyProperty FromProperty =
@@ -43,10 +40,6 @@ namespace AccdbMerge
             return new GridLength(from + (to - from) * progress, To.GridUnitType);
         }
 
-        /// <summary>
-        /// The length a finished animation toward the given length holds: an animation ends on
-        /// its target, in the target's unit.
-        /// </summary>
         public static GridLength GetCurrentValue(GridLength target)
         {
             return new GridLength(target.Value, target.GridUnitType);

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using MssqlMerge.Data;
 
 namespace AccdbMerge
 {
@@ -12,21 +13,21 @@ namespace AccdbMerge
         private Common.Settings.RecentPair recentPair;
 
         /// <summary>
-        /// The dialog for the view model: the radio buttons set each side's authentication, and
-        /// the view model's close request ends the dialog with its result.
+        /// Each side has its own pair of radio buttons, so the left and right choices are
+        /// independent.
         /// </summary>
         public OpenProtectedWindow(ViewModel.OpenProtectedWindow viewModel)
         {
             DataContext = viewModel;
             InitializeComponent();
-            leftFirstRadio.IsChecked = viewModel.AuthenticationLeft == MssqlMerge.Data.Authentication.Windows;
-            leftSecondRadio.IsChecked = viewModel.AuthenticationLeft == MssqlMerge.Data.Authentication.SqlServer;
-            rightFirstRadio.IsChecked = viewModel.AuthenticationRight == MssqlMerge.Data.Authentication.Windows;
-            rightSecondRadio.IsChecked = viewModel.AuthenticationRight == MssqlMerge.Data.Authentication.SqlServer;
-            leftFirstRadio.Checked += (s, e) => viewModel.AuthenticationLeft = MssqlMerge.Data.Authentication.Windows;
-            leftSecondRadio.Checked += (s, e) => viewModel.AuthenticationLeft = MssqlMerge.Data.Authentication.SqlServer;
-            rightFirstRadio.Checked += (s, e) => viewModel.AuthenticationRight = MssqlMerge.Data.Authentication.Windows;
-            rightSecondRadio.Checked += (s, e) => viewModel.AuthenticationRight = MssqlMerge.Data.Authentication.SqlServer;
+            leftFirstRadio.IsChecked = viewModel.AuthenticationLeft == Authentication.Windows;
+            leftSecondRadio.IsChecked = viewModel.AuthenticationLeft == Authentication.SqlServer;
+            rightFirstRadio.IsChecked = viewModel.AuthenticationRight == Authentication.Windows;
+            rightSecondRadio.IsChecked = viewModel.AuthenticationRight == Authentication.SqlServer;
+            leftFirstRadio.Checked += (s, e) => viewModel.AuthenticationLeft = Authentication.Windows;
+            leftSecondRadio.Checked += (s, e) => viewModel.AuthenticationLeft = Authentication.SqlServer;
+            rightFirstRadio.Checked += (s, e) => viewModel.AuthenticationRight = Authentication.Windows;
+            rightSecondRadio.Checked += (s, e) => viewModel.AuthenticationRight = Authentication.SqlServer;
             viewModel.CloseRequested += ok => DialogResult = ok;
         }
     }

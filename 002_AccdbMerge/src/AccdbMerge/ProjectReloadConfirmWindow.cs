@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Interop;
+using GarmeZo.Common.SettingOptions;
 
 namespace AccdbMerge
 {
@@ -31,25 +31,18 @@ namespace AccdbMerge
         /// </summary>
         public ViewModel.ProjectReloadConfirm.Result Result { get; private set; }
 
-        /// <summary>
-        /// The first choice reloads the open tabs, the second leaves them closed; the one the
-        /// view model holds starts checked.
-        /// </summary>
+        /// <summary>The one the view model holds starts checked.</summary>
         public ProjectReloadConfirmWindow(ViewModel.ProjectReloadConfirm viewModel)
         {
             this.viewModel = viewModel;
             DataContext = viewModel;
             Result = ViewModel.ProjectReloadConfirm.Result.Default;
             InitializeComponent();
-            firstRadio.IsChecked = viewModel.Option != global::GarmeZo.Common.SettingOptions.ProjectReloadOption.LeaveClosed;
+            firstRadio.IsChecked = viewModel.Option != ProjectReloadOption.LeaveClosed;
             secondRadio.IsChecked = !firstRadio.IsChecked;
-            firstRadio.Checked += (s, e) => viewModel.Option = global::GarmeZo.Common.SettingOptions.ProjectReloadOption.Reload;
-            secondRadio.Checked += (s, e) => viewModel.Option = global::GarmeZo.Common.SettingOptions.ProjectReloadOption.LeaveClosed;
-            SourceInitialized += (sender, e) =>
-            {
-                var handle = new WindowInteropHelper(this).Handle;
-                SetWindowLong(handle, GWL_STYLE, GetWindowLong(handle, GWL_STYLE) & ~WS_SYSMENU);
-            };
+            firstRadio.Checked += (s, e) => viewModel.Option = ProjectReloadOption.Reload;
+            secondRadio.Checked += (s, e) => viewModel.Option = ProjectReloadOption.LeaveClosed;
+            SystemMenu.Remove(this, GetWindowLong, SetWindowLong);
         }
 
         void OnOk(object sender, RoutedEventArgs e)

@@ -140,15 +140,4 @@ namespace Dratelor
             return project.Tables.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
         }
     }
-
-    /// <summary>
-    /// Settings items whose values are edited as a list.
-    /// </summary>
-    public static class ConfigSchema
-    {
-        public enum Configitems
-        {
-            TableConstraints,
-        }
-    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using MssqlMerge.Data;
 
 namespace AccdbMerge.Common
 {
@@ -37,52 +38,33 @@ namespace AccdbMerge.Common
 		[DataMember(Name = "Database", EmitDefaultValue = false)]
 		public string Database;
 
-		/// <summary>
-		/// The version this program writes.
-		/// </summary>
 		internal const int CurrentVersion = 1;
 
-		/// <summary>
-		/// The file extension of a saved connection.
-		/// </summary>
 		internal const string Extension = ".acdms";
 
-		/// <summary>
-		/// The file the connection was read from or written to.
-		/// </summary>
 		internal string FilePath { get => filePath; set => filePath = value; }
 
-		/// <summary>
-		/// The connection of one side as the file keeps it: server, database, and for SQL Server
-		/// Authentication the user and, when passwords are saved, the password. A file without a
-		/// user name stands for Windows Authentication.
-		/// </summary>
-		internal static Acdms FromOpenInfo(MssqlMerge.Data.ProjectOpenInfo info, bool savePassword) => new Acdms
+		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are saved.</summary>
+		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword) => new Acdms
 		{
 			Version = CurrentVersion,
 			ServerName = info.ServerName,
 			Database = info.Database,
-			UserName = info.Authentication == MssqlMerge.Data.Authentication.SqlServer ? info.UserName : null,
-			Password = info.Authentication == MssqlMerge.Data.Authentication.SqlServer && savePassword ? info.Password : null,
+			UserName = info.Authentication == Authentication.SqlServer ? info.UserName : null,
+			Password = info.Authentication == Authentication.SqlServer && savePassword ? info.Password : null,
 		};
 
-		/// <summary>
-		/// The open info the file describes; its FilePath is the file.
-		/// </summary>
-		internal MssqlMerge.Data.ProjectOpenInfo ToOpenInfo() => new MssqlMerge.Data.ProjectOpenInfo
+		internal ProjectOpenInfo ToOpenInfo() => new ProjectOpenInfo
 		{
 			ServerName = ServerName,
 			Database = Database,
-			Authentication = string.IsNullOrEmpty(UserName) ? MssqlMerge.Data.Authentication.Windows : MssqlMerge.Data.Authentication.SqlServer,
+			Authentication = string.IsNullOrEmpty(UserName) ? Authentication.Windows : Authentication.SqlServer,
 			UserName = UserName,
 			Password = Password,
 			FilePath = FilePath,
 			OpenedWithSavePasswords = Password != null,
 		};
 
-		/// <summary>
-		/// Writes the connection to the file as the data contract XML.
-		/// </summary>
 		internal void Save(string path)
 		{
 			using (var stream = System.IO.File.Create(path))
@@ -90,9 +72,6 @@ namespace AccdbMerge.Common
 			FilePath = path;
 		}
 
-		/// <summary>
-		/// Reads a connection file written by Save.
-		/// </summary>
 		internal static Acdms Load(string path)
 		{
 			using (var stream = System.IO.File.OpenRead(path))

@@ -12,17 +12,9 @@ namespace AccdbMerge.Common
 		/// </summary>
 		const bool Verbose = false;
 
-		/// <summary>
-		/// The most pairs the recent list keeps, as the settings cap it when they are read.
-		/// </summary>
 		internal const int MaxRecentPairs = 20;
 
-		/// <summary>
-		/// One side as the recent list stores it: server, database, authentication, user,
-		/// password (only when the open saved passwords) and connection string of the open info.
-		/// A side opened by connection string takes server, database, authentication and user
-		/// from it, and keeps its password only when passwords are saved.
-		/// </summary>
+		/// <summary>A side opened by connection string takes server, database, authentication and user from it.</summary>
 		internal static RecentSingle FromOpenInfo(ProjectOpenInfo info)
 		{
 			var save = info.OpenedWithSavePasswords;
@@ -52,11 +44,7 @@ namespace AccdbMerge.Common
 			return single;
 		}
 
-		/// <summary>
-		/// Whether two pairs name the same databases, by the rule the recent list deletes by:
-		/// database of each side, and its server when the side is MSSQL, trimmed and ignoring
-		/// case.
-		/// </summary>
+		/// <summary>Same databases by the recent list's delete rule: database, plus server for MSSQL, trimmed, ignoring case.</summary>
 		internal static bool IsSamePair(Settings.RecentPair a, Settings.RecentPair b) =>
 			SameSide(a.Left, b.Left) && SameSide(a.Right, b.Right);
 
@@ -66,11 +54,7 @@ namespace AccdbMerge.Common
 
 		static string ServerKey(RecentSingle side) => side?.Type == DataSourceType.MSSQL ? side.Server?.Trim() : null;
 
-		/// <summary>
-		/// Records a pair that opened on both sides: the same pair recorded before is taken out,
-		/// the new one goes first with the time of the open, and the list keeps at most
-		/// MaxRecentPairs pairs. Returns the recorded pair.
-		/// </summary>
+		/// <summary>The same pair is taken out, the new one goes first, and at most MaxRecentPairs stay.</summary>
 		internal static Settings.RecentPair Record(System.Collections.Generic.List<Settings.RecentPair> list, ProjectOpenInfo left, ProjectOpenInfo right, System.DateTime time)
 		{
 			var pair = new Settings.RecentPair { DateTime = time, Left = FromOpenInfo(left), Right = FromOpenInfo(right) };

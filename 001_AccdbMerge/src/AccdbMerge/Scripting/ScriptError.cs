@@ -1,8 +1,5 @@
 namespace AccdbMerge.Scripting
 {
-	/// <summary>
-	/// One syntax error found in a script: where it is (line, column) and what it says.
-	/// </summary>
 	public class ScriptError
 	{
 		internal ScriptError(int line, int column, string message)

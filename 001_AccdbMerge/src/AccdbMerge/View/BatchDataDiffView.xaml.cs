@@ -11,9 +11,7 @@ namespace AccdbMerge.View
 			InitializeComponent();
 		}
 
-		/// <summary>
-		/// Checks every shown row, or clears them all when all are checked.
-		/// </summary>
+		/// <summary>Checks every shown row, or clears them all when all are checked.</summary>
 		void OnSelectAll(object sender, RoutedEventArgs e)
 		{
 			var rows = ResultGrid.ItemsSource as System.Collections.Generic.IEnumerable<ViewModel.BatchDataDiffTable>;

@@ -23,9 +23,6 @@ namespace AccdbMerge.View
 			obj.SetValue(IsFocusedProperty, value);
 		}
 
-		/// <summary>
-		/// Turning the property on moves the keyboard focus to the element.
-		/// </summary>
 		private static void OnIsFocusedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			if ((bool)e.NewValue && d is UIElement element)

@@ -22,9 +22,7 @@ namespace AccdbMerge.View
 			obj.SetValue(FocusWhenSelectedProperty, value);
 		}
 
-		/// <summary>
-		/// Only a ListBoxItem can take focus on selection; anywhere else the value stays false.
-		/// </summary>
+		/// <summary>Only a ListBoxItem can take focus on selection; anywhere else the value stays false.</summary>
 		static object QueryFocusWhenSelected(DependencyObject d, object baseValue)
 		{
 			return d is ListBoxItem ? baseValue : false;

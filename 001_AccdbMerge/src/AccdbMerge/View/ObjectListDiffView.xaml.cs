@@ -13,9 +13,7 @@ namespace AccdbMerge.View
 		/// </summary>
 		DataGrid currentGrid;
 
-		/// <summary>
-		/// Set while the grid's selection follows the tab, so that it is not handed back.
-		/// </summary>
+		/// <summary>Set while the grid's selection follows the tab, so that it is not handed back.</summary>
 		bool isSyncingSelection;
 
 		public ObjectListDiffView()
@@ -37,9 +35,6 @@ namespace AccdbMerge.View
 			ShowSelection();
 		}
 
-		/// <summary>
-		/// A selection made by the tab (select all/none/invert, navigation) shows in the grid.
-		/// </summary>
 		void OnTabPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			if (e.PropertyName == nameof(ViewModel.ObjectListDiffTab.TblDataRow) && !isSyncingSelection)
@@ -68,9 +63,6 @@ namespace AccdbMerge.View
 			}
 		}
 
-		/// <summary>
-		/// The rows the user selects become the tab's selected rows.
-		/// </summary>
 		void ListGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			var tab = Tab;

@@ -46,25 +46,13 @@ namespace AccdbMerge.View
 			dp.SetValue(PasswordProperty, value);
 		}
 
-		static bool GetIsUpdating(DependencyObject dp)
-		{
-			return (bool)dp.GetValue(IsUpdatingProperty);
-		}
-
-		static void SetIsUpdating(DependencyObject dp, bool value)
-		{
-			dp.SetValue(IsUpdatingProperty, value);
-		}
-
-		/// <summary>
-		/// A bound value goes into the PasswordBox unless the box itself is the source of the change.
-		/// </summary>
+		/// <summary>A bound value goes into the PasswordBox unless the box itself is the source of the change.</summary>
 		static void OnPasswordPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
 			if (sender is PasswordBox passwordBox)
 			{
 				passwordBox.PasswordChanged -= PasswordChanged;
-				if (!GetIsUpdating(passwordBox))
+				if (!(bool)passwordBox.GetValue(IsUpdatingProperty))
 				{
 					passwordBox.Password = (string)e.NewValue;
 				}
@@ -87,15 +75,12 @@ namespace AccdbMerge.View
 			}
 		}
 
-		/// <summary>
-		/// Copies what the user typed into the bindable Password property.
-		/// </summary>
 		static void PasswordChanged(object sender, RoutedEventArgs e)
 		{
 			var passwordBox = (PasswordBox)sender;
-			SetIsUpdating(passwordBox, true);
+			passwordBox.SetValue(IsUpdatingProperty, true);
 			SetPassword(passwordBox, passwordBox.Password);
-			SetIsUpdating(passwordBox, false);
+			passwordBox.SetValue(IsUpdatingProperty, false);
 		}
 	}
 
@@ -107,17 +92,12 @@ namespace AccdbMerge.View
 		/// </summary>
 		static readonly IFormatProvider formatProvider = CultureInfo.InvariantCulture;
 
-		/// <summary>
-		/// One shared converter serves every use in XAML.
-		/// </summary>
 		public override object ProvideValue(IServiceProvider serviceProvider)
 		{
 			return instance ?? (instance = new PercentageConverter());
 		}
 
-		/// <summary>
-		/// Gives the value times the percentage in the parameter, for example 200 with "50" gives 100.
-		/// </summary>
+		/// <summary>200 with "50" gives 100.</summary>
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			return System.Convert.ToDouble(value, formatProvider) * System.Convert.ToDouble(parameter, formatProvider) / 100.0;

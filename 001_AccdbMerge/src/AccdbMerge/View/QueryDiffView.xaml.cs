@@ -32,9 +32,6 @@ namespace AccdbMerge.View
 
 		ViewModel.QueryDiffTab Tab => DataContext as ViewModel.QueryDiffTab;
 
-		/// <summary>
-		/// A tab shown here puts its query texts in the editors.
-		/// </summary>
 		void ShowQueryTexts()
 		{
 			var tab = Tab;
@@ -46,9 +43,6 @@ namespace AccdbMerge.View
 			((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text = right;
 		}
 
-		/// <summary>
-		/// The selected row of the result is shown field by field.
-		/// </summary>
 		void OnResultSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			var tab = Tab;

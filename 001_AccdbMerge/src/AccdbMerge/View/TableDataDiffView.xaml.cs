@@ -3,10 +3,6 @@ using System.Windows.Controls;
 
 namespace AccdbMerge.View
 {
-	/// <summary>
-	/// The rows of a table data diff (ViewModel.TableDiffTab) with each side's selection boxes,
-	/// the counts, the pages and the selected row column by column.
-	/// </summary>
 	public partial class TableDataDiffView : UserControl
 	{
 		public TableDataDiffView()
@@ -14,10 +10,6 @@ namespace AccdbMerge.View
 			InitializeComponent();
 		}
 
-		/// <summary>
-		/// The grid's columns are headed by the names of the table's columns, which the page
-		/// table keeps as captions.
-		/// </summary>
 		void OnAutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
 		{
 			var table = (DataContext as ViewModel.TableDiffTab)?.TblData;
@@ -26,9 +18,6 @@ namespace AccdbMerge.View
 			e.Column.IsReadOnly = e.PropertyType != typeof(bool);
 		}
 
-		/// <summary>
-		/// Shows the selected row column by column.
-		/// </summary>
 		void OnRowSelected(object sender, SelectionChangedEventArgs e)
 		{
 			(DataContext as ViewModel.TableDiffTab)?.CmdSelectRow.Execute(null);

@@ -1,8 +1,5 @@
 namespace AccdbMerge.Common
 {
-    /// <summary>
-    /// Kind of database one side of a recent pair was opened from.
-    /// </summary>
     public enum DataSourceType
     {
         MSSQL = 0,

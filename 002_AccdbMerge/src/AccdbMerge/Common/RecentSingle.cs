@@ -63,9 +63,6 @@ namespace AccdbMerge.Common
         
         public ICommand CmdOpenRecent { get; }
 
-        /// <summary>
-        /// A SQL Server login whose password was not saved needs it typed again.
-        /// </summary>
         public bool RequiresPassword => this.Sa && string.IsNullOrEmpty(this.Password) && !this.HasConnString;
 
         [DataMember(EmitDefaultValue = false)]
@@ -75,19 +72,12 @@ namespace AccdbMerge.Common
 
         public string Username { get => this.UserName; set => this.UserName = value; }
 
-        /// <summary>
-        /// True for SQL Server Authentication (user and password), false for Windows Authentication.
-        /// </summary>
         public bool Sa => this.Authentication == Authentication.SqlServer;
 
         public bool IsType(DataSourceType type) => this.Type == type;
 
         public bool HasType(DataSourceType type) => this.IsType(type);
 
-        /// <summary>
-        /// The saved connection string when there is one; otherwise one built from server,
-        /// database and credentials, as ProjectOpenInfo builds it.
-        /// </summary>
         public string GetConnectionString() => new ProjectOpenInfo
         {
             ServerName = this.ServerName,

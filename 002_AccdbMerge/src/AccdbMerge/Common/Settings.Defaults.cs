@@ -3,35 +3,15 @@ using GarmeZo.Common.SettingOptions;
 using MssqlMerge.Data;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 
 namespace AccdbMerge.Common
 {
     public partial class Settings
     {
-        /// <summary>
-        /// Object types listed on the database open settings page, in display order.
-        /// </summary>
-        private static readonly ProjectItemType[] DefaultObjectTypes =
-        {
-            ProjectItemType.Tables,
-            ProjectItemType.Views,
-            ProjectItemType.ProceduresAndFunctions,
-            ProjectItemType.Triggers,
-            ProjectItemType.Indexes,
-            ProjectItemType.Keys,
-            ProjectItemType.ForeignKeys,
-            ProjectItemType.Defaults,
-        };
-
-        /// <summary>
-        /// Whether the custom data diff is offered (ProgramSettings.DataDiffPluginSet).
-        /// </summary>
-        [System.Runtime.Serialization.DataMember(Name = "DataDiffPluginSet")]
+        [DataMember(Name = "DataDiffPluginSet")]
         public bool DataDiffPluginSet { get; set; }
 
-        /// <summary>
-        /// First-start defaults: every section is present.
-        /// </summary>
         public Settings()
         {
             this.Version = 1;
@@ -72,7 +52,7 @@ namespace AccdbMerge.Common
             };
             this.FileOpen = new FileOpenSettings
             {
-                ObjectTypes = DefaultObjectTypes.Select(t => new FileOpenItem { Type = t, TypeString = t.ToString(), Load = true }).ToList(),
+                ObjectTypes = ObjectChangeSummary.Categories.Select(t => new FileOpenItem { Type = t, TypeString = t.ToString(), Load = true }).ToList(),
                 ProjectReloadOption = ProjectReloadOption.Reload,
                 ProjectReloadAskEveryTime = true,
                 RecentShow = true,
@@ -109,21 +89,16 @@ namespace AccdbMerge.Common
             };
         }
 
-        /// <summary>
-        /// Reading does not run the constructor: a file without DataDiffPluginSet keeps it on.
-        /// </summary>
-        [System.Runtime.Serialization.OnDeserializing]
-        private void OnDeserializing(System.Runtime.Serialization.StreamingContext context)
+        /// <summary>Reading does not run the constructor: a file without DataDiffPluginSet keeps it on.</summary>
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
         {
             this.DataDiffPluginSet = true;
         }
 
-        /// <summary>
-        /// The file holds an object type by its name (TypeString); after reading, Type is set
-        /// from it again. A name that is no object type leaves Type as read.
-        /// </summary>
-        [System.Runtime.Serialization.OnDeserialized]
-        private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        /// <summary>The file holds an object type by its name (TypeString); a name that is no object type leaves Type as read.</summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             foreach (var item in this.FileOpen?.ObjectTypes ?? new List<FileOpenItem>())
             {

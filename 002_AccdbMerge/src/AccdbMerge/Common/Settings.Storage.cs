@@ -7,10 +7,7 @@ namespace AccdbMerge.Common
 {
     public partial class Settings
     {
-        /// <summary>
-        /// Writes the settings to the file that Instance read (Settings.xml beside the program),
-        /// as the same JSON, holding the file exclusively while writing.
-        /// </summary>
+        /// <summary>Holds the file exclusively while writing.</summary>
         public void Save()
         {
             lock (lockObj)
@@ -21,33 +18,20 @@ namespace AccdbMerge.Common
             }
         }
 
-        /// <summary>
-        /// Writes the settings as JSON to the stream.
-        /// </summary>
         public void Save(Stream stream)
         {
             var ser = new DataContractJsonSerializer(typeof(Settings));
             ser.WriteObject(stream, this);
         }
 
-        /// <summary>
-        /// Removes every double quote, e.g. "\"tbl_*\"" becomes "tbl_*". Null stays null.
-        /// </summary>
         private static string StripQuotes(string s) => s?.Replace("\"", string.Empty);
 
-        /// <summary>
-        /// A recent side keeps its password only with SQL Server Authentication and while saving
-        /// passwords is switched on.
-        /// </summary>
         private static void StripPasswordIfNeeded(RecentSingle rs)
         {
             if (!rs.Sa || instance?.Appearance?.OpenProtectedWindow?.SavePasswords != true)
                 rs.Password = null;
         }
 
-        /// <summary>
-        /// Diff profile files inside the program folder are stored relative to it.
-        /// </summary>
         private static void Correct123016(string executingFolder)
         {
             var folder = executingFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;

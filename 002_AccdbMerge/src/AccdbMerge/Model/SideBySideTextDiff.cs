@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using AccdbMerge.Common;
 using DiffPlex;
 using DiffPlex.DiffBuilder;
@@ -8,11 +9,7 @@ using DiffPlex.DiffBuilder.Model;
 
 namespace AccdbMerge.Model
 {
-	/// <summary>
-	/// The side-by-side diff of two texts under the text compare options: the DiffPlex model, the
-	/// changed lines, the hunks (runs of changed lines, 0-based and inclusive), the counts and the
-	/// width of the line numbers.
-	/// </summary>
+	/// <summary>Hunks are runs of changed lines, 0-based and inclusive.</summary>
 	public class SideBySideTextDiff
 	{
 		private readonly SideBySideDiffModel _sxsModel;
@@ -21,19 +18,12 @@ namespace AccdbMerge.Model
 		private readonly int[] _p_matchPrev;
 		private readonly List<Hunk> groups;
 
-		/// <summary>
-		/// A run of changed lines.
-		/// </summary>
 		public class Hunk
 		{
 			public int StartLine { get; set; }
 			public int EndLine { get; set; }
 		}
 
-		/// <summary>
-		/// Marks every line of the side-by-side model that differs on either side, and groups
-		/// runs of such lines into hunks (0-based, inclusive).
-		/// </summary>
 		private SideBySideTextDiff(SideBySideDiffModel sxsModel)
 		{
 			_sxsModel = sxsModel;
@@ -89,10 +79,6 @@ namespace AccdbMerge.Model
 		public int AdditionalLinesCount { get; private set; }
 		public double LineNoWidth { get; private set; }
 
-		/// <summary>
-		/// The first line (0-based) of the first, last, next or previous hunk from a line; -1
-		/// where there is none.
-		/// </summary>
 		public int FirstChange()
 		{
 			return groups.Count > 0 ? groups[0].StartLine : -1;
@@ -125,22 +111,12 @@ namespace AccdbMerge.Model
 			return -1;
 		}
 
-		private static readonly System.Text.RegularExpressions.Regex LineBreak =
-			new System.Text.RegularExpressions.Regex("\r\n|\r|\n");
-		private static readonly System.Text.RegularExpressions.Regex BinaryLine =
-			new System.Text.RegularExpressions.Regex(@"^\s*0x[0-9A-Fa-f]+\s*,?\s*$");
-		private static readonly System.Text.RegularExpressions.Regex VersionLine =
-			new System.Text.RegularExpressions.Regex(@"^\s*Version\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-		private static readonly System.Text.RegularExpressions.Regex FuncParams =
-			new System.Text.RegularExpressions.Regex(@"(\w)\s*\([^()]*\)");
+		private static readonly Regex LineBreak = new Regex("\r\n|\r|\n");
+		private static readonly Regex BinaryLine = new Regex(@"^\s*0x[0-9A-Fa-f]+\s*,?\s*$");
+		private static readonly Regex VersionLine = new Regex(@"^\s*Version\b", RegexOptions.IgnoreCase);
+		private static readonly Regex FuncParams = new Regex(@"(\w)\s*\([^()]*\)");
 
-		/// <summary>
-		/// Diffs two texts line by line under the ignore options: case and leading/trailing
-		/// whitespace go to DiffPlex; all whitespace, function parameters and a trailing
-		/// semicolon are taken out of the compared lines; empty lines (and with the layout
-		/// options, binary and version lines) are left out. The sides keep their own lines and
-		/// line numbers, after the custom normalizers.
-		/// </summary>
+		/// <summary>Case and leading/trailing whitespace go to DiffPlex; the other ignore options edit the compared lines only.</summary>
 		public static SideBySideTextDiff Create(string left, string right, Settings.TextDiffSettings options,
 			IEnumerable<Func<string, string>> customNormalizers = null, bool ignoreFuncParams = false,
 			bool layoutNoBinary = false, bool layoutNoVersion = false)
@@ -203,9 +179,6 @@ namespace AccdbMerge.Model
 			return result;
 		}
 
-		/// <summary>
-		/// Gives the pieces the side's own line text and line number back.
-		/// </summary>
 		private static void Restore(List<DiffPiece> pieces, List<PreparedLine> lines)
 		{
 			foreach (var piece in pieces)

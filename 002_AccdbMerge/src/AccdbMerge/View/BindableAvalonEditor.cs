@@ -14,10 +14,7 @@ namespace AccdbMerge.View
             DependencyProperty.Register("Text", typeof(string), typeof(BindableAvalonEditor),
                 new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnTextPropertyChanged));
 
-        /// <summary>
-        /// Set while the editor's own text is handed to the bound property, so it is not written
-        /// back into the editor.
-        /// </summary>
+        /// <summary>Set while the editor's own text is handed to the bound property, so it is not written back.</summary>
         bool isUpdatingFromEditor;
 
         public BindableAvalonEditor()
@@ -40,9 +37,6 @@ namespace AccdbMerge.View
             };
         }
 
-        /// <summary>
-        /// A bound text is shown in the editor.
-        /// </summary>
         static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var editor = (BindableAvalonEditor)d;
@@ -53,8 +47,7 @@ namespace AccdbMerge.View
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Hides TextEditor.Text; only this property raises change notifications. It holds the
-        /// editor's text: setting it shows the text, and the user's edits come back through it.
+        /// Hides TextEditor.Text; only this property raises change notifications.
         /// </summary>
         public new string Text
         {

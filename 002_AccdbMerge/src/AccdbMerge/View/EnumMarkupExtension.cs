@@ -18,9 +18,6 @@ namespace AccdbMerge.View
             EnumType = enumType;
         }
 
-        /// <summary>
-        /// Gives XAML the values of the enum, for example as the items of a combo box.
-        /// </summary>
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             return Enum.GetValues(EnumType);

@@ -23,10 +23,6 @@ namespace AccdbMerge.View
 
         public bool IsPasswordVisible { get => (bool)GetValue(IsPasswordVisibleProperty); set => SetValue(IsPasswordVisibleProperty, value); }
 
-        /// <summary>
-        /// Whatever is typed in either box becomes Password; the box in use follows
-        /// IsPasswordVisible.
-        /// </summary>
         public PasswordVisibleBox()
         {
             InitializeComponent();
@@ -35,9 +31,6 @@ namespace AccdbMerge.View
             ShowInput();
         }
 
-        /// <summary>
-        /// Keeps both boxes on the password (a bound value included) and shows the one in use.
-        /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);

@@ -13,8 +13,8 @@ namespace AccdbMerge.View
         private bool isDdChild;
 
         /// <summary>
-        /// itemList lists the individual items while the title, message, count and time lines show
-        /// overall progress; it keeps its newest item in view.
+        /// Lists the individual items while the title, message, count and time lines show overall
+        /// progress.
         /// </summary>
         public ProgressPanel()
         {

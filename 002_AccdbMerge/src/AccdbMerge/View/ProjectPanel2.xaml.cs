@@ -52,10 +52,7 @@ namespace AccdbMerge.View
             ShowPanel();
         }
 
-        /// <summary>
-        /// The side, the opened database (PathBlock shows only what is assigned to Path) and the
-        /// number of object categories.
-        /// </summary>
+        /// <summary>PathBlock shows only what is assigned to Path.</summary>
         void ShowPanel()
         {
             var panel = DataContext as ProjectPanel;

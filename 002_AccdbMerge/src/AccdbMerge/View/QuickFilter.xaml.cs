@@ -37,9 +37,6 @@ namespace AccdbMerge.View
 
         public int FilterMargin { get => (int)GetValue(FilterMarginProperty); set => SetValue(FilterMarginProperty, value); }
 
-        /// <summary>
-        /// Moves focus into the filter box when it appears, and back where it was when it goes.
-        /// </summary>
         private void FilterTextBox_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if ((bool)e.NewValue)

@@ -1,5 +1,6 @@
 namespace AccdbMerge.View
 {
+    using ListType = AccdbMerge.ViewModel.TableStructureDiffTab.ListType;
     using AccdbMerge.ViewModel;
     using MssqlMerge.Data;
     using System;
@@ -37,16 +38,9 @@ namespace AccdbMerge.View
         private DataGrid[][] gridPairs;
         private static readonly Type ownerType;
 
-        /// <summary>
-        /// Guards the selection copied to a grid's partner from copying back.
-        /// </summary>
+        /// <summary>Guards the selection copied to a grid's partner from copying back.</summary>
         private bool syncingSelection;
 
-        /// <summary>
-        /// The grids come from the XAML; each pair shows one list (or, for the constraints, one
-        /// kind of constraint) with the left side's definition in the left grid and the right
-        /// side's in the right one.
-        /// </summary>
         public TableStructureDiffView()
         {
             InitializeComponent();
@@ -62,20 +56,20 @@ namespace AccdbMerge.View
             };
             gridListTypes = new Dictionary<DataGrid, TableStructureDiffTab.ListType>
             {
-                [columnGridLeft] = TableStructureDiffTab.ListType.Columns,
-                [columnGridRight] = TableStructureDiffTab.ListType.Columns,
-                [keyGridLeft] = TableStructureDiffTab.ListType.Constraints,
-                [keyGridRight] = TableStructureDiffTab.ListType.Constraints,
-                [constraintGridLeft] = TableStructureDiffTab.ListType.Constraints,
-                [constraintGridRight] = TableStructureDiffTab.ListType.Constraints,
-                [foreignKeyGridLeft] = TableStructureDiffTab.ListType.Constraints,
-                [foreignKeyGridRight] = TableStructureDiffTab.ListType.Constraints,
-                [indexGridLeft] = TableStructureDiffTab.ListType.Indexes,
-                [indexGridRight] = TableStructureDiffTab.ListType.Indexes,
-                [triggerGridLeft] = TableStructureDiffTab.ListType.Triggers,
-                [triggerGridRight] = TableStructureDiffTab.ListType.Triggers,
-                [structureGridLeft] = TableStructureDiffTab.ListType.ChangeTracking,
-                [structureGridRight] = TableStructureDiffTab.ListType.ChangeTracking,
+                [columnGridLeft] = ListType.Columns,
+                [columnGridRight] = ListType.Columns,
+                [keyGridLeft] = ListType.Constraints,
+                [keyGridRight] = ListType.Constraints,
+                [constraintGridLeft] = ListType.Constraints,
+                [constraintGridRight] = ListType.Constraints,
+                [foreignKeyGridLeft] = ListType.Constraints,
+                [foreignKeyGridRight] = ListType.Constraints,
+                [indexGridLeft] = ListType.Indexes,
+                [indexGridRight] = ListType.Indexes,
+                [triggerGridLeft] = ListType.Triggers,
+                [triggerGridRight] = ListType.Triggers,
+                [structureGridLeft] = ListType.ChangeTracking,
+                [structureGridRight] = ListType.ChangeTracking,
             };
             listTypeElements = gridListTypes.GroupBy(x => x.Value).ToDictionary(x => x.Key, x => x.Select(g => (UIElement)g.Key).ToArray());
             foreach (var grid in gridListTypes.Keys)
@@ -98,9 +92,6 @@ namespace AccdbMerge.View
             contentHost.Content = tab.TextDiff;
         }
 
-        /// <summary>
-        /// The lists are rebuilt when the column order changes.
-        /// </summary>
         private void OnTabPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(TableStructureDiffTab.FieldData) || e.PropertyName == nameof(TableStructureDiffTab.ConstraintsData)
@@ -124,9 +115,6 @@ namespace AccdbMerge.View
             summaryGrid.ItemsSource = TableStructureRows.Summary(new[] { tab.FieldData, tab.ConstraintsData, tab.IndexData, tab.TriggersData, tab.ChangeTrackingData }).DefaultView;
         }
 
-        /// <summary>
-        /// Both grids of the pair show the same rows, so a row has one item in both.
-        /// </summary>
         private void Show(DataGrid left, DataView rows)
         {
             foreach (var grid in gridPairs.First(x => x[0] == left))
@@ -141,10 +129,6 @@ namespace AccdbMerge.View
             return new DataView(constraints, filter, null, DataViewRowState.CurrentRows);
         }
 
-        /// <summary>
-        /// A selection in one grid is copied to its partner and handed to the tab as a table of
-        /// the selected rows; the tab's text diff of those rows is then shown.
-        /// </summary>
         private void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var tab = Tab;
@@ -176,19 +160,19 @@ namespace AccdbMerge.View
             }
             switch (gridListTypes[grid])
             {
-                case TableStructureDiffTab.ListType.Columns:
+                case ListType.Columns:
                     tab.FieldDataRow = rows;
                     break;
-                case TableStructureDiffTab.ListType.Constraints:
+                case ListType.Constraints:
                     tab.ConstraintsDataRow = rows;
                     break;
-                case TableStructureDiffTab.ListType.Indexes:
+                case ListType.Indexes:
                     tab.IndexDataRow = rows;
                     break;
-                case TableStructureDiffTab.ListType.Triggers:
+                case ListType.Triggers:
                     tab.TriggersDataRow = rows;
                     break;
-                case TableStructureDiffTab.ListType.ChangeTracking:
+                case ListType.ChangeTracking:
                     tab.ChangeTrackingDataRow = rows;
                     break;
             }
@@ -196,9 +180,6 @@ namespace AccdbMerge.View
             contentHost.Content = tab.TextDiff;
         }
 
-        /// <summary>
-        /// Callback of the tab: brings the tab forward and focuses the grid last used.
-        /// </summary>
         private bool SelectTable(bool makeCurrent, bool focusControl)
         {
             var tab = Tab;
@@ -211,10 +192,6 @@ namespace AccdbMerge.View
             return true;
         }
 
-        /// <summary>
-        /// Callback of the tab before a list's selection is stored: the elements of that list
-        /// stay in view while it is expanded.
-        /// </summary>
         private void SelectField(bool otherList, bool expanded)
         {
             if (!expanded || activeGrid == null)

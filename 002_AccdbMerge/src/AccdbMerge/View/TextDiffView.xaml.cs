@@ -7,9 +7,6 @@ using AccdbMerge.ViewModel;
 
 namespace AccdbMerge.View
 {
-	/// <summary>
-	/// The two sides of a text diff, line against line, each line coloured by its change.
-	/// </summary>
 	public partial class TextDiffView : UserControl
 	{
 		DiffViewState leftState;
@@ -57,10 +54,6 @@ namespace AccdbMerge.View
 				ScrollToLine(Tab.SelectedLineNo);
 		}
 
-		/// <summary>
-		/// Puts each side's lines, with padding lines where the other side has more, into its
-		/// editor, and sets the renderers that colour them.
-		/// </summary>
 		void ShowDiff()
 		{
 			var diff = Tab?.Diff;

@@ -30,10 +30,7 @@ namespace AccdbMerge.View
         private DataGrid[][] gridGroups;
         private static readonly Type ownerType;
 
-        /// <summary>
-        /// The grids come from the XAML: the definition, index and trigger lists and the columns.
-        /// The tab's lists do not notify, so the view shows them again after each action.
-        /// </summary>
+        /// <summary>The tab's lists do not notify, so the view shows them again after each action.</summary>
         public ViewDefinitionDiffView()
         {
             InitializeComponent();
@@ -53,9 +50,6 @@ namespace AccdbMerge.View
 
         private ViewModel.ViewDefinitionDiffTab Tab => DataContext as ViewModel.ViewDefinitionDiffTab;
 
-        /// <summary>
-        /// Shows the lists that are expanded, the preview and the toggles as the tab has them.
-        /// </summary>
         private void ShowLists()
         {
             var tab = Tab;
@@ -100,10 +94,6 @@ namespace AccdbMerge.View
             ShowLists();
         }
 
-        /// <summary>
-        /// The selected rows of a list go to the preview: their text diff, and the rows with both
-        /// sides' text below the lists.
-        /// </summary>
         private void OnGridSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var tab = Tab;
@@ -118,7 +108,7 @@ namespace AccdbMerge.View
                 rows.ImportRow(item.Row);
             if (gridListTypes[activeGrid] == ViewModel.ViewDefinitionDiffTab.ListType.Indexes)
                 tab.IndexDataRow = rows;
-            tab.ShowRows(rows);
+            tab.PopulateQueryTextDiff(rows);
             scriptGrid.ItemsSource = rows.DefaultView;
             contentHost.Content = tab.TextDiff;
         }

@@ -191,14 +191,8 @@ namespace AccdbMerge.ViewModel
 		}
 		#endregion ----------------------------------------------------------------------
 
-		/// <summary>
-		/// The compare behind the row; Update shows its counts.
-		/// </summary>
 		internal BatchTableComparison                  Comparison { get { return _comparison ; } }
 
-		/// <summary>
-		/// Compared and found without differences.
-		/// </summary>
 		internal bool                                  IsUnchanged { get { return _comparison.IsUnchanged ; } }
 
 		internal BatchDataDiffTable ( BatchTableComparison comparison )
@@ -217,9 +211,7 @@ namespace AccdbMerge.ViewModel
 
 		internal BatchDataDiffTable ( Query query ) : this ( BatchTableComparison.FromQuery ( query ) ) { }
 
-		/// <summary>
-		/// Shows the counts of the last compare; a count not taken stays blank.
-		/// </summary>
+		/// <summary>A count not taken stays blank.</summary>
 		internal void Update ()
 		{
 			HasCommonKey   = _comparison.HasCommonKey ;
@@ -243,9 +235,6 @@ namespace AccdbMerge.ViewModel
 			}
 		}
 
-		/// <summary>
-		/// Opens the data diff of this table pair.
-		/// </summary>
 		private void OnClickCmdDrillDown ( object parameter )
 		{
 			var main = MainWindow.Instance ;

@@ -69,10 +69,6 @@ namespace AccdbMerge.ViewModel
 
         public bool DeleteOnMerge { get => deleteOnMerge; set => Set(ref deleteOnMerge, value); }
 
-        /// <summary>
-        /// Takes the caller's input; the written database is named after the target side's
-        /// project, and updating only changed rows starts as the settings say.
-        /// </summary>
         public BatchDataMergeConfirm(OpenArg arg)
         {
             IsMerge = arg.IsMerge;
@@ -87,9 +83,6 @@ namespace AccdbMerge.ViewModel
             EnableIdRemap = CanEnableIdRemap;
         }
 
-        /// <summary>
-        /// The choices of a confirmed dialog.
-        /// </summary>
         public Result GetResult()
         {
             return new Result

@@ -28,9 +28,6 @@ namespace AccdbMerge.ViewModel
         public bool Proceed { get => proceed; set => Set(ref proceed, value); }
         public string Email { get => email; set => Set(ref email, value); }
 
-        /// <summary>
-        /// The failed items one a line, as the dialog lists them.
-        /// </summary>
         public string FailedItemsText => string.Join(System.Environment.NewLine, FailedItems ?? new List<string>());
 
         public BatchObjectScriptError(OpenArg arg)
@@ -39,9 +36,6 @@ namespace AccdbMerge.ViewModel
             FailedItems = arg.FailedItems ?? new List<string>();
         }
 
-        /// <summary>
-        /// The choice made: proceed only where proceeding is possible.
-        /// </summary>
         public Result GetResult(bool proceed)
         {
             Proceed = proceed && CanProceed;

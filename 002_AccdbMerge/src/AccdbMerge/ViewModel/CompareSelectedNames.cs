@@ -27,14 +27,8 @@ namespace AccdbMerge.ViewModel
 
         public bool IsRight2 { get; set; }
 
-        /// <summary>
-        /// Same as Name1.
-        /// </summary>
         public string LeftSelectedName { get => Name1; set => Name1 = value; }
 
-        /// <summary>
-        /// Same as Name2.
-        /// </summary>
         public string RightSelectedName { get => Name2; set => Name2 = value; }
     }
 }

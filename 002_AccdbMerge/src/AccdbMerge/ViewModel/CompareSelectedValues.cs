@@ -18,14 +18,8 @@ namespace AccdbMerge.ViewModel
 
         public bool IsXml { get; set; }
 
-        /// <summary>
-        /// Value1 as text.
-        /// </summary>
         public string LeftSelectedValue { get => Value1?.ToString(); set => Value1 = value; }
 
-        /// <summary>
-        /// Value2 as text.
-        /// </summary>
         public string RightSelectedValue { get => Value2?.ToString(); set => Value2 = value; }
     }
 }

@@ -7,18 +7,9 @@ namespace AccdbMerge.ViewModel
     using System.ComponentModel;
     using System.Linq;
 
-    /// <summary>
-    /// The rules of the field mapping of a custom data diff, apart from its window: how the
-    /// mapping is filled in automatically, what part a mapped pair plays, how rows move.
-    /// </summary>
     public static class CustomDataDiffMapping
     {
-        /// <summary>
-        /// The pairs of left and right fields the mapping starts with. ByName pairs each left
-        /// field with the right field of the same name (ignoring case) and then adds every right
-        /// field left over; ByPosition pairs the fields in their order, the longer side's rest
-        /// alone; None lists the left fields with no right field yet.
-        /// </summary>
+        /// <summary>ByName pairs equal names then adds the right fields left over; ByPosition pairs in order; None lists the left fields only.</summary>
         public static List<KeyValuePair<CustomDataDiffField, CustomDataDiffField>> AutoFill(IList<CustomDataDiffField> leftFields, IList<CustomDataDiffField> rightFields, CustomDataDiffAutofill autoFill)
         {
             var pairs = new List<KeyValuePair<CustomDataDiffField, CustomDataDiffField>>();
@@ -48,10 +39,6 @@ namespace AccdbMerge.ViewModel
             return pairs;
         }
 
-        /// <summary>
-        /// The part of a pair: a pair missing a side is not mapped; a pair whose left field is one
-        /// of the key fields matches the rows; any other pair is compared.
-        /// </summary>
         public static FieldMapItemType GetMapItemType(CustomDataDiffField left, CustomDataDiffField right, IEnumerable<string> keyFields)
         {
             if (left == null || right == null)
@@ -61,10 +48,6 @@ namespace AccdbMerge.ViewModel
             return FieldMapItemType.Compare;
         }
 
-        /// <summary>
-        /// Moves the row at index to the wanted place, kept within the list (up from the top or
-        /// down from the bottom stays put), and returns where it is now.
-        /// </summary>
         public static int MoveTo<T>(IList<T> items, int index, int wanted)
         {
             if (index < 0 || index >= items.Count)
@@ -79,10 +62,6 @@ namespace AccdbMerge.ViewModel
             return target;
         }
 
-        /// <summary>
-        /// Removes the row at index and returns the row to select next: the one now at that place,
-        /// else the new last row, else -1.
-        /// </summary>
         public static int Delete<T>(IList<T> items, int index)
         {
             if (index < 0 || index >= items.Count)
@@ -91,9 +70,6 @@ namespace AccdbMerge.ViewModel
             return Math.Min(index, items.Count - 1);
         }
 
-        /// <summary>
-        /// The sort direction a mapped field stands for; None is no sorting.
-        /// </summary>
         public static ListSortDirection? ToSortDirection(CustomDataDiffSorting sorting)
         {
             switch (sorting)

@@ -127,8 +127,8 @@ namespace AccdbMerge.ViewModel
             cmdMappingBottom = new RelayCommand(p => Move(p, index => Items.Count - 1), p => p is CustomDataDiffItem);
         }
 
-        Project LeftProject => Project.Left ?? Project.Right;
-        Project RightProject => TablesFromBothProjects ? Project.Right : LeftProject;
+        internal Project LeftProject => Project.Left ?? Project.Right;
+        internal Project RightProject => TablesFromBothProjects ? Project.Right : LeftProject;
 
         /// <summary>
         /// The tables of a project by the name the lists show ("dbo.Orders").

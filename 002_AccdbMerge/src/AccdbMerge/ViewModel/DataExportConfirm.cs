@@ -18,18 +18,11 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public bool ExportAllPagesDontAskEveryTime { get; set; }
 
-        /// <summary>
-        /// Starts at the settings' choice.
-        /// </summary>
         public DataExportConfirm()
         {
             ExportAllPages = AccdbMerge.Common.Settings.Instance.DataDiff.ExportAllPages;
         }
 
-        /// <summary>
-        /// The user's OK: the choice becomes the result, and is kept in the settings when it is
-        /// not to be asked again.
-        /// </summary>
         internal Result Accept()
         {
             if (ExportAllPagesDontAskEveryTime)
@@ -42,10 +35,6 @@ namespace AccdbMerge.ViewModel
             return new Result { IsOk = true, ExportAllPages = ExportAllPages };
         }
 
-        /// <summary>
-        /// Asks in DataExportConfirmWindow when there is more than one page and the settings say
-        /// to ask; else the settings answer (one page: the page is everything).
-        /// </summary>
         internal static Result Ask(bool hasPages)
         {
             var settings = AccdbMerge.Common.Settings.Instance.DataDiff;

@@ -84,10 +84,6 @@ namespace AccdbMerge.ViewModel
 		#endregion ----------------------------------------------------------------------
 
 		#region Asking ------------------------------------------------------------------
-		/// <summary>
-		/// Each option shows when the caller offers it and Settings.DataDiff says to ask every
-		/// time; its value starts at the setting's.
-		/// </summary>
 		public DataMergeConfirm ( OpenArg arg )
 		{
 			var settings = global::AccdbMerge.Common.Settings.Instance.DataDiff ;
@@ -105,15 +101,8 @@ namespace AccdbMerge.ViewModel
 			EnableIdRemap = CanEnableIdRemap ;
 		}
 
-		/// <summary>
-		/// Whether anything is left to ask; with nothing to ask the settings answer.
-		/// </summary>
 		internal bool NeedsAsking { get { return MergeNoDataBackupVisible || MergeAllPagesVisiblePro || UpdateOnlyChangedVisible || HasIdRemap ; } }
 
-		/// <summary>
-		/// The user's OK: the choices become the result, and the ones marked "don't ask every
-		/// time" are kept in the settings.
-		/// </summary>
 		internal Result Accept ()
 		{
 			var settings = global::AccdbMerge.Common.Settings.Instance.DataDiff ;
@@ -137,10 +126,6 @@ namespace AccdbMerge.ViewModel
 			return new Result { IsOk = true , MergeAllPages = MergeAllPages , UpdateOnlyChanged = UpdateOnlyChanged , EnableIdRemap = CanEnableIdRemap && EnableIdRemap } ;
 		}
 
-		/// <summary>
-		/// Asks in DataMergeConfirmWindow, or answers from the settings when nothing is to be
-		/// asked.
-		/// </summary>
 		internal static Result Ask ( OpenArg arg )
 		{
 			var viewModel = new DataMergeConfirm ( arg ) ;

@@ -1,3 +1,4 @@
+using GarmeZo.Dal;
 namespace AccdbMerge.ViewModel
 {
 	using System;
@@ -61,6 +62,12 @@ namespace AccdbMerge.ViewModel
 					t._connRight = new ConnectionInfo { WhereClause = "c.[nspname] = " + SqlText ( string.IsNullOrEmpty ( right.Schema ) ? "dbo" : right.Schema ) + " AND c.[relname] = " + SqlText ( right.Name ) } ;
 				t._selectedLeft  = string.Join ( "," , columns.Select ( c => c.Name1 ?? c.Name ) ) ;
 				t._selectedRight = string.Join ( "," , columns.Select ( c => c.Name2 ?? c.Name ) ) ;
+				var keys = columns.Where ( c => c.Type == FieldMapItemType.Key ).ToList () ;
+				if ( keys.Count > 0 )
+				{
+					t.leftKeys  = keys.Select ( c => c.Name1 ?? c.Name ).ToList () ;
+					t.rightKeys = keys.Select ( c => c.Name2 ?? c.Name ).ToList () ;
+				}
 			} ) ;
 			return Parent.OpenTab ( tab ) as TableDiffTab ;
 		}

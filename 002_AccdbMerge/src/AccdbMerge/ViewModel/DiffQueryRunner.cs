@@ -8,20 +8,11 @@ namespace AccdbMerge.ViewModel
     using System.Diagnostics;
     using System.Threading;
 
-    /// <summary>
-    /// Runs the queries of a query diff.
-    /// </summary>
     public class DiffQueryRunner
     {
-        /// <summary>
-        /// Milliseconds the last Run took, reading included.
-        /// </summary>
         public long ElapsedTime { get; private set; }
 
-        /// <summary>
-        /// Runs the SQL text on the connection (opened here when it is closed) and returns every
-        /// result set it gives, one table each. Cancelling the token cancels the running command.
-        /// </summary>
+        /// <summary>Cancelling the token cancels the running command.</summary>
         public DataSet Run(DbConnection connection, string sql, CancellationToken cancellation = default(CancellationToken))
         {
             var watch = Stopwatch.StartNew();
@@ -53,11 +44,7 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// The rows of the reader's current result set as a table without constraints, its columns
-        /// typed object (a value keeps the type the reader gave it); a column name that repeats
-        /// gets its position added ("ID", "ID_2").
-        /// </summary>
+        /// <summary>Columns typed object; a repeated column name gets its position added ("ID", "ID_2").</summary>
         public static DataTable ReadResultSet(DbDataReader reader, string tableName)
         {
             var table = new DataTable(tableName);
@@ -79,10 +66,7 @@ namespace AccdbMerge.ViewModel
             return table;
         }
 
-        /// <summary>
-        /// The rows of one result set of each side matched on the key fields (the right keys in
-        /// the order of the left ones); columns pair by position.
-        /// </summary>
+        /// <summary>The right keys in the order of the left ones; columns pair by position.</summary>
         internal static List<DataDiffRow> CompareResultset(DataTable left, DataTable right, IList<string> leftKeys, IList<string> rightKeys, bool ignoreCase, bool ignoreWhitespace)
         {
             var comparison = new DataRecordSetComparison(
@@ -95,11 +79,7 @@ namespace AccdbMerge.ViewModel
             return comparison.Compare();
         }
 
-        /// <summary>
-        /// The compared rows side by side as one table: the row's state, then the left columns,
-        /// then the right columns (named "name (right)"); a side the row is missing on stays
-        /// empty.
-        /// </summary>
+        /// <summary>State, left columns, then right columns named "name (right)".</summary>
         internal static DataTable BuildSideBySide(List<DataDiffRow> rows, DataTable left, DataTable right)
         {
             var table = new DataTable("Diff");
@@ -127,10 +107,6 @@ namespace AccdbMerge.ViewModel
             return table;
         }
 
-        /// <summary>
-        /// One compared row field by field: the left and the right name and value of each column
-        /// position and whether they differ.
-        /// </summary>
         internal static DataTable BuildRowDetail(DataDiffRow row, DataTable left, DataTable right)
         {
             var table = new DataTable("Row");

@@ -36,10 +36,6 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// The search tab for a text: the results list is there before the first search, and
-        /// each side with a loaded project is searched.
-        /// </summary>
         public FindTab(OpenArg arg)
         {
             TabKey = arg.TabKey;

@@ -74,11 +74,7 @@ namespace AccdbMerge.ViewModel
 
         OpenArg openArg;
 
-        /// <summary>
-        /// One row per table of the request that is not itself a mapping table, with its direct
-        /// children, other parents and mapping table; the selection rules of MergeModel hold
-        /// between the rows.
-        /// </summary>
+        /// <summary>The selection rules of MergeModel hold between the rows.</summary>
         public IdRemapMerge(OpenArg arg, string database)
         {
             openArg = arg;
@@ -110,10 +106,6 @@ namespace AccdbMerge.ViewModel
 
         bool isApplyingSelection;
 
-        /// <summary>
-        /// Applies the selection rules to the other rows, then lists the parents whose IDs the
-        /// merged rows carry, each with the mapping tables it can be mapped through.
-        /// </summary>
         void OnSelectionChanged(MergeTableSelection row, bool value)
         {
             if (!isApplyingSelection)
@@ -146,9 +138,6 @@ namespace AccdbMerge.ViewModel
             OnPropertyChanged(nameof(CanNotOk));
         }
 
-        /// <summary>
-        /// The user's OK: the selected tables and those whose IDs follow them, in merge order.
-        /// </summary>
         internal Result Accept()
         {
             var all = MergeTables.Select(x => x.Table).ToList();
@@ -208,9 +197,6 @@ namespace AccdbMerge.ViewModel
             internal Dictionary<string, IFkTable> ParentByCol { get; set; }
             internal string MapTable { get; set; }
 
-            /// <summary>
-            /// Tells the view that the selection changed by a rule rather than by a click.
-            /// </summary>
             internal void RefreshSelection()
             {
                 OnPropertyChanged(nameof(IsSelected));

@@ -1,3 +1,4 @@
+using GarmeZo.Dal;
 using System.Linq;
 using GarmeZo.Data;
 using MssqlMerge.Data;
@@ -6,10 +7,6 @@ namespace AccdbMerge.ViewModel
 {
     public partial class MainWindow
     {
-        /// <summary>
-        /// CmdBatchDataDiff opens the batch data diff of the loaded pair, CmdQueryDiff a new query
-        /// diff, CmdCustomDataDiff the custom data diff dialog.
-        /// </summary>
         partial void InitBatchAndQueryCommands()
         {
             batchDataDiffCommand = new RelayCommand(p => OpenTab(new BatchDataDiffTab(new BatchDataDiffTab.OpenArg(ProjectItemType.Table))),
@@ -20,11 +17,6 @@ namespace AccdbMerge.ViewModel
                 p => AppState.Instance.Left != null || AppState.Instance.Right != null);
         }
 
-        /// <summary>
-        /// Asks for two tables and their field mapping; OK opens the table data diff of the two
-        /// tables with the mapped fields in mapping order (the left table by name, the right one
-        /// by its restriction).
-        /// </summary>
         void OpenCustomDataDiff()
         {
             var viewModel = new CustomDataDiffWindow();
@@ -38,6 +30,14 @@ namespace AccdbMerge.ViewModel
                 t._connRight = new ConnectionInfo { WhereClause = "c.[nspname] = " + SqlText(right.OwnerSchema ?? "dbo") + " AND c.[relname] = " + SqlText(right.Name) };
                 t._selectedLeft = string.Join(",", map.Select(f => f.SourceName));
                 t._selectedRight = string.Join(",", map.Select(f => f.TargetName));
+                t.LeftProject = viewModel.LeftProject;
+                t.RightProject = viewModel.RightProject;
+                var keys = map.Where(f => f.ItemType == FieldMapItemType.Key).ToList();
+                if (keys.Count > 0)
+                {
+                    t.leftKeys = keys.Select(f => f.SourceName).ToList();
+                    t.rightKeys = keys.Select(f => f.TargetName).ToList();
+                }
             }));
         }
 

@@ -29,6 +29,8 @@ namespace AccdbMerge.ViewModel
         {
             if (ActiveTab is TableDiffTab data)
                 data.Merge(toRight, delete);
+            else if (ActiveTab is BatchDataDiffTab batch)
+                batch.Merge(toRight, delete);
             else if (ActiveTab is ObjectListDiffTab list && !delete)
                 (toRight ? list.CmdReplaceToRight : list.CmdReplaceToLeft).Execute(null);
         }
@@ -37,6 +39,8 @@ namespace AccdbMerge.ViewModel
         {
             if (ActiveTab is TableDiffTab data)
                 return data.CanMerge;
+            if (ActiveTab is BatchDataDiffTab batch)
+                return batch.CanMerge;
             if (ActiveTab is ObjectListDiffTab list && !delete)
                 return list.CanReplaceSelected(!toRight);
             return false;

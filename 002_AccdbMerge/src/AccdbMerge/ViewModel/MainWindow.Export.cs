@@ -21,7 +21,8 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         static bool HasExportTables(TabBase tab)
         {
-            return tab is TableStructureDiffTab || (tab is ViewDefinitionDiffTab definition && definition.ViewDefinitionData != null);
+            return tab is TableStructureDiffTab || (tab is ViewDefinitionDiffTab definition && definition.ViewDefinitionData != null)
+                || (tab is TableDiffTab data && data.TotalPages > 0);
         }
 
         /// <summary>
@@ -34,6 +35,8 @@ namespace AccdbMerge.ViewModel
                 return structure.ExportData;
             if (tab is ViewDefinitionDiffTab definition && definition.ViewDefinitionData != null)
                 return definition.ExportData;
+            if (tab is TableDiffTab data)
+                return data.ConfirmExportData();
             return null;
         }
 

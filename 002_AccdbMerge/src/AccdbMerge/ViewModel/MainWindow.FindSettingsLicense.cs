@@ -4,10 +4,6 @@ namespace AccdbMerge.ViewModel
 {
     public partial class MainWindow
     {
-        /// <summary>
-        /// CmdFind opens the search tab for the text given (none: an empty search); CmdSettings
-        /// shows the settings window; CmdLicenseInfo shows the licence of the settings' key.
-        /// </summary>
         partial void InitFindSettingsLicenseCommands()
         {
             findCommand = new RelayCommand(p => OpenTab(new FindTab(new FindTab.OpenArg(p as string))));

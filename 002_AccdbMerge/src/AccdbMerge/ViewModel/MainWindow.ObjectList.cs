@@ -17,8 +17,8 @@ namespace AccdbMerge.ViewModel
             showUnchangedCommand = new RelayCommand(p => ActiveTab.ShowUnchanged = true, p => ActiveTab?.DiffType != null);
 
             quickFilterCommand = new RelayCommand(
-                p => ((ObjectListDiffTab)ActiveTab).QuickFilter.CmdShowHide.Execute(null),
-                p => ActiveTab is ObjectListDiffTab tab && tab.QuickFilter.CmdShowHide.CanExecute(null));
+                p => ActiveQuickFilter.CmdShowHide.Execute(null),
+                p => ActiveQuickFilter?.CmdShowHide.CanExecute(null) == true);
 
             selectLeftAllCommand = SelectCommand(false, ObjectListDiff.SelectionChange.All);
             selectLeftNoneCommand = SelectCommand(false, ObjectListDiff.SelectionChange.None);
@@ -33,11 +33,22 @@ namespace AccdbMerge.ViewModel
             navChangeLastCommand = NavCommand(true, true);
         }
 
+        QuickFilter ActiveQuickFilter => (ActiveTab as ObjectListDiffTab)?.QuickFilter ?? (ActiveTab as BatchDataDiffTab)?.QuickFilter;
+
+        /// <summary>
+        /// Selects the rows of one side of an object list or of a table data diff.
+        /// </summary>
         RelayCommand SelectCommand(bool right, ObjectListDiff.SelectionChange change)
         {
             return new RelayCommand(
-                p => ((ObjectListDiffTab)ActiveTab).SelectSide(right, change),
-                p => ActiveTab is ObjectListDiffTab);
+                p =>
+                {
+                    if (ActiveTab is ObjectListDiffTab list)
+                        list.SelectSide(right, change);
+                    else
+                        ((TableDiffTab)ActiveTab).SelectAll(!right, change == ObjectListDiff.SelectionChange.All ? true : change == ObjectListDiff.SelectionChange.None ? false : (bool?)null);
+                },
+                p => ActiveTab is ObjectListDiffTab || ActiveTab is TableDiffTab);
         }
 
         /// <summary>

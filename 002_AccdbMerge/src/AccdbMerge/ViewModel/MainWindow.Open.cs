@@ -4,15 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using AccdbMerge.Common;
 using GarmeZo.Common.SettingOptions;
+using GarmeZo.Data;
 using MssqlMerge.Data;
 
 namespace AccdbMerge.ViewModel
 {
-    /// <summary>
-    /// The open commands of the main window: open one or both sides through the connection
-    /// dialog or from the clipboard, reopen a side, refresh both; and what follows a load (the
-    /// recent pair, the object counts).
-    /// </summary>
     public partial class MainWindow
     {
         partial void InitOpenCommands()
@@ -22,21 +18,17 @@ namespace AccdbMerge.ViewModel
             openRightCommand = new RelayCommand(p => OpenWithDialog(false, true));
             openFromClipboardLeftCommand = new RelayCommand(p => _ = OpenFromClipboard(false));
             openFromClipboardRightCommand = new RelayCommand(p => _ = OpenFromClipboard(true));
-            reopenLeftCommand = new RelayCommand(p => _ = Reopen(false), p => global::GarmeZo.Data.AppState.Instance.Left != null);
-            reopenRightCommand = new RelayCommand(p => _ = Reopen(true), p => global::GarmeZo.Data.AppState.Instance.Right != null);
-            refreshCommand = new RelayCommand(p => _ = Refresh(), p => global::GarmeZo.Data.AppState.Instance.AnySideLoaded);
+            reopenLeftCommand = new RelayCommand(p => _ = Reopen(false), p => AppState.Instance.Left != null);
+            reopenRightCommand = new RelayCommand(p => _ = Reopen(true), p => AppState.Instance.Right != null);
+            refreshCommand = new RelayCommand(p => _ = Refresh(), p => AppState.Instance.AnySideLoaded);
         }
 
         ProjectTab StartTab => Tabs.OfType<ProjectTab>().FirstOrDefault();
 
         ProjectPanel Panel(bool isRight) => isRight ? StartTab?.RightPanel : StartTab?.LeftPanel;
 
-        static Project Side(bool isRight) => isRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left;
+        static Project Side(bool isRight) => isRight ? AppState.Instance.Right : AppState.Instance.Left;
 
-        /// <summary>
-        /// Asks for the connections in the open dialog (filled with the open sides) and opens the
-        /// sides asked for.
-        /// </summary>
         internal void OpenWithDialog(bool left, bool right)
         {
             var dialog = new OpenProtectedWindow(Side(false)?.OpenInfo, Side(true)?.OpenInfo);
@@ -50,21 +42,10 @@ namespace AccdbMerge.ViewModel
             _ = Task.WhenAll(opens);
         }
 
-        /// <summary>
-        /// Opens one side from the .acdms path or the connection string in the clipboard.
-        /// </summary>
         internal Task OpenFromClipboard(bool isRight)
         {
-            ProjectOpenInfo info;
-            try
-            {
-                info = ProjectOpenInfo.FromClipboardText(System.Windows.Clipboard.GetText());
-            }
-            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
-            {
-                AppMessageBox.Block("Open from clipboard", exc.Message);
+            if (!OpenProtectedWindow.TryReadClipboard(out var info))
                 return Task.CompletedTask;
-            }
             if (info == null)
             {
                 AppMessageBox.Block("Open from clipboard", "The clipboard holds neither the path of an .acdms file nor a connection string.");
@@ -73,18 +54,12 @@ namespace AccdbMerge.ViewModel
             return OpenSide(info, isRight);
         }
 
-        /// <summary>
-        /// Loads the side's database again.
-        /// </summary>
         internal Task Reopen(bool isRight)
         {
             var info = Side(isRight)?.OpenInfo;
             return info == null ? Task.CompletedTask : OpenSide(info, isRight);
         }
 
-        /// <summary>
-        /// Loads both open sides again, asking once how to treat the open tabs.
-        /// </summary>
         async Task Refresh()
         {
             var option = AskReload();
@@ -98,10 +73,7 @@ namespace AccdbMerge.ViewModel
             AfterReload(option);
         }
 
-        /// <summary>
-        /// Opens one side. While a project is open there, the reload question decides first
-        /// whether to go on and what becomes of the open tabs.
-        /// </summary>
+        /// <summary>While a project is open there, the reload question decides first.</summary>
         async Task OpenSide(ProjectOpenInfo info, bool isRight)
         {
             var option = Side(isRight) == null ? ProjectReloadOption.Reload : AskReload();
@@ -111,12 +83,7 @@ namespace AccdbMerge.ViewModel
             AfterReload(option);
         }
 
-        /// <summary>
-        /// What reloading an open project does with the open tabs: Settings.FileOpen's
-        /// ProjectReloadOption, asked through ProjectReloadConfirm when the option is Ask or
-        /// ProjectReloadAskEveryTime is on; "don't ask me again" stores the answer. Cancel stops
-        /// the reload.
-        /// </summary>
+        /// <summary>Asked when the option is Ask or ProjectReloadAskEveryTime is on; "don't ask me again" stores the answer.</summary>
         ProjectReloadOption AskReload()
         {
             var fileOpen = Settings.Instance.FileOpen;
@@ -136,10 +103,6 @@ namespace AccdbMerge.ViewModel
             return window.Result.Option;
         }
 
-        /// <summary>
-        /// After a reload the open object lists read the projects again (Reload), or every tab
-        /// but the start page is closed (LeaveClosed).
-        /// </summary>
         void AfterReload(ProjectReloadOption option)
         {
             foreach (var tab in Tabs.Where(t => !(t is ProjectTab)).ToList())
@@ -151,13 +114,10 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// Once both sides are loaded: the pair goes first in the recent list (saved), and each
-        /// panel shows one count row per category the settings load, for its side.
-        /// </summary>
+        /// <summary>Once both sides are loaded, the pair goes first in the recent list and the counts are shown.</summary>
         void OnProjectsChanged()
         {
-            var state = global::GarmeZo.Data.AppState.Instance;
+            var state = AppState.Instance;
             if (!state.BothSidesLoaded)
                 return;
             var fileOpen = Settings.Instance.FileOpen;

@@ -207,9 +207,6 @@ namespace AccdbMerge.ViewModel
         RelayCommand deleteLeftCommand;
         RelayCommand deleteRightCommand;
 
-        /// <summary>
-        /// The tabs start with the start page.
-        /// </summary>
         private MainWindow()
         {
             Tabs = new TabCollection();
@@ -230,10 +227,7 @@ namespace AccdbMerge.ViewModel
             progressCloseBothCommand = new RelayCommand(p => CloseProgress(), p => IsAnyProgressOpen);
         }
 
-        /// <summary>
-        /// Moves the active pane of a split tab to the other side; with no active pane yet the right
-        /// one becomes active.
-        /// </summary>
+        /// <summary>With no active pane yet the right one becomes active.</summary>
         static void SwitchPane(TabBase tab)
         {
             var toRight = tab.IsRightPaneActive != true;
@@ -241,10 +235,7 @@ namespace AccdbMerge.ViewModel
             tab.IsRightPaneActive = toRight;
         }
 
-        /// <summary>
-        /// Zooms by the step (positive in, negative out, 0 back to 100%), keeps the step in the
-        /// settings and scales the window.
-        /// </summary>
+        /// <summary>Zooms by the step: positive in, negative out, 0 back to 100%.</summary>
         void Zoom(int step)
         {
             var appearance = Common.Settings.Instance.Appearance;
@@ -253,19 +244,12 @@ namespace AccdbMerge.ViewModel
             Program.SaveSettings(false);
         }
 
-        /// <summary>
-        /// Scales the window to the zoom step stored in the settings.
-        /// </summary>
         public void ApplyZoom()
         {
             var appearance = Common.Settings.Instance.Appearance;
             (View as AccdbMerge.MainWindow)?.ApplyZoom(Common.ZoomScales.ScaleOf(appearance.ZoomScaleIndex), appearance.ZoomWithoutToolbar);
         }
 
-        /// <summary>
-        /// Full screen hides the window frame and fills the screen; leaving it puts back the frame
-        /// and state the window had.
-        /// </summary>
         void ToggleFullScreen()
         {
             var window = MainWindowView;
@@ -288,9 +272,6 @@ namespace AccdbMerge.ViewModel
             OnPropertyChanged(nameof(IsFullScreen));
         }
 
-        /// <summary>
-        /// Closes every progress pane.
-        /// </summary>
         void CloseProgress()
         {
             ProgressLeft = null;
@@ -298,9 +279,7 @@ namespace AccdbMerge.ViewModel
             ProgressCenter = null;
         }
 
-        /// <summary>
-        /// Shows or closes a progress pane. A shown pane closes itself when its Close is chosen.
-        /// </summary>
+        /// <summary>A shown progress pane closes itself when its Close is chosen.</summary>
         void SetProgress(ref Progress field, Progress value, [CallerMemberName] string propertyName = null)
         {
             var old = field;
@@ -335,10 +314,7 @@ namespace AccdbMerge.ViewModel
         partial void InitBatchAndQueryCommands();
         partial void InitFindSettingsLicenseCommands();
 
-        /// <summary>
-        /// Shows a tab: an open tab with the same key is brought forward instead of adding the new
-        /// one. The shown tab becomes the active tab, which is returned.
-        /// </summary>
+        /// <summary>An open tab with the same key is brought forward instead of adding the new one.</summary>
         public TabBase OpenTab(TabBase tab)
         {
             var shown = tab.TabKey == null ? null : Tabs.FirstOrDefault(t => t.TabKey == tab.TabKey && t.GetType() == tab.GetType());
@@ -361,10 +337,6 @@ namespace AccdbMerge.ViewModel
             ActiveTabChanged?.Invoke(this, new ActiveTabChangedEventArgs { Tab = tab });
         }
 
-        /// <summary>
-        /// The object list of an object type, positioned on the named object: an open list in the
-        /// collection is reused, otherwise a new one is made. With addToTabControl it is shown.
-        /// </summary>
         public TabBase CreateOrChangeProjectTab(ObservableCollection<TabBase> collection, ProjectItemType objectType, string objectName, bool addToTabControl)
         {
             var arg = new ObjectListDiffTab.OpenArg(objectType);
@@ -380,9 +352,6 @@ namespace AccdbMerge.ViewModel
             return tab;
         }
 
-        /// <summary>
-        /// Whether the project can be run in Access: it is an Access database file that exists.
-        /// </summary>
         public static bool GetProjectHasRunInAccess(string fileName)
         {
             if (String.IsNullOrEmpty(fileName) || !File.Exists(fileName))
@@ -392,25 +361,15 @@ namespace AccdbMerge.ViewModel
                 || String.Equals(extension, ".mdb", StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>
-        /// Opens both sides from the connections of their panels, at the same time. A password
-        /// in a panel's connection string was saved, so it stays saved.
-        /// </summary>
+        /// <summary>A password in a panel's connection string was saved, so it stays saved.</summary>
         public Task ParseProject(ProjectPanel left, ProjectPanel right)
         {
-            return Task.WhenAll(
-                OpenProject(new ProjectOpenInfo { ConnString = left.ConnectionString, OpenedWithSavePasswords = HasPassword(left.ConnectionString) }, left),
-                OpenProject(new ProjectOpenInfo { ConnString = right.ConnectionString, OpenedWithSavePasswords = HasPassword(right.ConnectionString) }, right));
+            return Task.WhenAll(OpenFromPanel(left), OpenFromPanel(right));
         }
 
-        static bool HasPassword(string connectionString) => !string.IsNullOrEmpty(new SqlConnectionStringBuilder(connectionString).Password);
+        Task OpenFromPanel(ProjectPanel panel) => OpenProject(new ProjectOpenInfo { ConnString = panel.ConnectionString,
+            OpenedWithSavePasswords = !string.IsNullOrEmpty(new SqlConnectionStringBuilder(panel.ConnectionString).Password) }, panel);
 
-        /// <summary>
-        /// Loads the project off the UI thread (ProjectLoader through the open info's
-        /// connection, the object types the settings load), then makes it the panel's side of the application state and shows its
-        /// name. Once both sides are loaded, the pair goes to the recent list and the object
-        /// counts are shown. A failure is logged and shown, and the side stays as it was.
-        /// </summary>
         async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
         {
             info.ObjectsToLoad = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes?.Where(t => t.Load).Select(t => t.Type).ToList();
@@ -433,10 +392,7 @@ namespace AccdbMerge.ViewModel
             OnProjectsChanged();
         }
 
-        /// <summary>
-        /// A tab asking to close leaves the tabs; if it was active, the tab before it becomes
-        /// active.
-        /// </summary>
+        /// <summary>If the closing tab was active, the tab before it becomes active.</summary>
         void OnTabRequestClose(object sender, EventArgs e)
         {
             var tab = (TabBase)sender;

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Windows;
-using Profile = global::GarmeZo.Data.DiffProfile;
 
 namespace AccdbMerge.ViewModel
 {
@@ -13,10 +12,6 @@ namespace AccdbMerge.ViewModel
     {
         private ObjectListDiff _diff;
 
-        /// <summary>
-        /// The object list of one object type over the loaded projects, showing the rows of the
-        /// argument's diff type.
-        /// </summary>
         public ObjectListDiffTab(OpenArg openArg)
         {
             _openArg = openArg;
@@ -35,28 +30,18 @@ namespace AccdbMerge.ViewModel
             DiffType = openArg.DiffType;
         }
 
-        /// <summary>
-        /// The quick filter bar of the list: rows whose name holds its text.
-        /// </summary>
         public QuickFilter QuickFilter
         {
             get { return _quickFilter; }
         }
 
-        /// <summary>
-        /// Pairs the objects of both sides by name and counts them: new on one side, on both
-        /// sides with a different text (changed) or with the same text (unchanged).
-        /// </summary>
         internal void Load()
         {
             _diff = new ObjectListDiff(Project.Left, Project.Right, ProjectItemType);
             UpdateCounts();
         }
 
-        /// <summary>
-        /// Whether the row of that name (bracketed or plain) is new on one side or differs between
-        /// the sides.
-        /// </summary>
+        /// <summary>Whether the row of that name (bracketed or plain) is new or changed.</summary>
         internal bool IsProjectItemDifferent(string name, StringComparison comparison)
         {
             return _diff.Rows.Any(r => (string.Equals(r.Name, name, comparison) || string.Equals((r.LeftItem ?? r.RightItem).Name, name, comparison)) && !r.IsUnchanged);
@@ -77,17 +62,11 @@ namespace AccdbMerge.ViewModel
             FillTable();
         }
 
-        /// <summary>
-        /// The rows shown under the show filter and the quick filter.
-        /// </summary>
         private List<ObjectListDiff.Row> ShownRows()
         {
             return _diff.Shown(DiffType, _quickFilter?.FilterText).ToList();
         }
 
-        /// <summary>
-        /// One table row per shown object: its name, its state and whether each side has it.
-        /// </summary>
         private void FillTable()
         {
             var table = new DataTable(ProjectItemType.ToString());
@@ -108,9 +87,6 @@ namespace AccdbMerge.ViewModel
             return _diff.Find(view?.Row["Name"] as string);
         }
 
-        /// <summary>
-        /// The object rows of the selected table rows.
-        /// </summary>
         private List<ObjectListDiff.Row> SelectedRows()
         {
             if (TblDataRow == null)
@@ -118,9 +94,6 @@ namespace AccdbMerge.ViewModel
             return TblDataRow.DefaultView.Cast<DataRowView>().Select(RowOf).Where(r => r != null).ToList();
         }
 
-        /// <summary>
-        /// Selects the given object rows (MainWindow's select and navigation commands).
-        /// </summary>
         private void SelectRows(IEnumerable<ObjectListDiff.Row> rows)
         {
             var names = new HashSet<string>(rows.Select(r => r.Name), StringComparer.OrdinalIgnoreCase);
@@ -134,17 +107,11 @@ namespace AccdbMerge.ViewModel
             SelectRow();
         }
 
-        /// <summary>
-        /// Selects all, none or the inverse of the shown rows that the left or right side has.
-        /// </summary>
         internal void SelectSide(bool right, ObjectListDiff.SelectionChange change)
         {
             SelectRows(ObjectListDiff.Select(ShownRows(), SelectedRows(), right, change));
         }
 
-        /// <summary>
-        /// Selects the first, next, previous or last new or changed row from the selected one.
-        /// </summary>
         internal void NavigateChange(bool forward, bool toEnd)
         {
             var shown = ShownRows();
@@ -161,19 +128,13 @@ namespace AccdbMerge.ViewModel
             return ObjectListDiff.NavigateChange(shown, current == null ? -1 : shown.IndexOf(current), forward, toEnd) >= 0;
         }
 
-        /// <summary>
-        /// Selects the row of the named object.
-        /// </summary>
         internal void SelectName(string name)
         {
             var row = _diff.Find(name);
             SelectRows(row == null ? new ObjectListDiff.Row[0] : new[] { row });
         }
 
-        /// <summary>
-        /// Follows the selection the view put into TblDataRow: the preview shows the first
-        /// selected object.
-        /// </summary>
+        /// <summary>Follows the selection the view put into TblDataRow; the preview shows the first one.</summary>
         private void SelectRow()
         {
             if (ObjectListShowTextPreview && TblDataRow != null && TblDataRow.DefaultView.Count > 0)
@@ -184,9 +145,6 @@ namespace AccdbMerge.ViewModel
             OnPropertyChanged(nameof(ObjectListHasShowTableDL));
         }
 
-        /// <summary>
-        /// A text diff of the two sides of one object.
-        /// </summary>
         private TextDiffTab CreateTextDiff(ProjectItemType type, string name, ProjectItemBase left, ProjectItemBase right)
         {
             var tab = new TextDiffTab
@@ -204,9 +162,6 @@ namespace AccdbMerge.ViewModel
             return tab;
         }
 
-        /// <summary>
-        /// Shows the text of the row's object on both sides in the preview.
-        /// </summary>
         private void PopulateQueryTextDiff(DataRowView newRow)
         {
             var row = RowOf(newRow);
@@ -220,10 +175,6 @@ namespace AccdbMerge.ViewModel
             OnPropertyChanged(nameof(ObjectListHasShowTextPreview));
         }
 
-        /// <summary>
-        /// Opens the diff of the selected object: the structure diff for a table, the definition
-        /// diff for a view, the text diff for any other object.
-        /// </summary>
         private void DrillDown()
         {
             var row = SelectedRows().FirstOrDefault();
@@ -245,9 +196,6 @@ namespace AccdbMerge.ViewModel
             Parent.OpenTab(tab);
         }
 
-        /// <summary>
-        /// Text diff of the first selected object's left side against the second one's right side.
-        /// </summary>
         private void CompareSelected()
         {
             var rows = SelectedRows();
@@ -261,9 +209,6 @@ namespace AccdbMerge.ViewModel
             Parent.OpenTab(tab);
         }
 
-        /// <summary>
-        /// Text diff of the scripts of the selected table.
-        /// </summary>
         private void TableTextDiff()
         {
             var row = SelectedRows().FirstOrDefault();
@@ -273,39 +218,24 @@ namespace AccdbMerge.ViewModel
             Parent.OpenTab(tab);
         }
 
-        private void OpenTableData(ObjectListDiff.Row row)
-        {
-            Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = row.Name));
-        }
-
-        /// <summary>
-        /// Data diff of the selected tables.
-        /// </summary>
         private void CompareData()
         {
             foreach (var row in SelectedRows().Where(r => r.LeftItem is Table || r.RightItem is Table))
-                OpenTableData(row);
+                OpenDataDiff(row.Name);
         }
 
-        /// <summary>
-        /// Data diff of every shown table that is new or changed.
-        /// </summary>
         private void CompareDataNewOrChanged()
         {
             foreach (var row in ShownRows().Where(r => !r.IsUnchanged && (r.LeftItem is Table || r.RightItem is Table)))
-                OpenTableData(row);
+                OpenDataDiff(row.Name);
         }
 
-        /// <summary>
-        /// Query diff reading all rows of the selected object on both sides.
-        /// </summary>
         private void OpenInQrd()
         {
             var row = SelectedRows().FirstOrDefault();
             if (row == null)
                 return;
-            var query = new Profile.Query { Id = Guid.NewGuid(), Title = row.Name, Created = DateTime.Now, Text = "SELECT * FROM " + row.Name };
-            Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
+            OpenAllRowsQuery(row.Name, row.Name);
         }
 
         private void ReplaceToLeft()
@@ -318,10 +248,7 @@ namespace AccdbMerge.ViewModel
             Replace(toLeft: false);
         }
 
-        /// <summary>
-        /// The statement that removes an object before its definition from the other side is run;
-        /// null for objects that are not replaced by their definition.
-        /// </summary>
+        /// <summary>Drops an object before the other side's definition is run; null for kinds not replaced so.</summary>
         private static string DropStatement(ProjectItemBase item)
         {
             switch (item.ProjectItemType)
@@ -342,11 +269,7 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// Runs the definition of each selected object of the other side on this side, dropping
-        /// this side's object first, after the user agreed; then this side is loaded again and the
-        /// list rebuilt.
-        /// </summary>
+        /// <summary>After the user agrees, runs the other side's definitions here and reloads this side.</summary>
         private void Replace(bool toLeft)
         {
             var target = toLeft ? Project.Left : Project.Right;
@@ -375,10 +298,6 @@ namespace AccdbMerge.ViewModel
             Load();
         }
 
-        /// <summary>
-        /// An object can be replaced on a side when the other side has its definition text and it
-        /// is an object kind that is replaced by running its definition.
-        /// </summary>
         private static bool CanReplace(ObjectListDiff.Row row, bool toLeft)
         {
             var source = toLeft ? row.RightItem : row.LeftItem;

@@ -5,9 +5,6 @@ namespace AccdbMerge.ViewModel
 {
     public partial class ObjectListDiffTab
     {
-        /// <summary>
-        /// Orders sort keys by primary key, then secondary key, ignoring case.
-        /// </summary>
         private class SortKeyComparer : IComparer<SortKey>
         {
             public int Compare(SortKey x, SortKey y)

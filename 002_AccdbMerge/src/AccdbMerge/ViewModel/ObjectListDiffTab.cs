@@ -518,9 +518,6 @@ namespace AccdbMerge.ViewModel
             public ProjectItemBase LeftItem { get; set; }
             public ProjectItemBase RightItem { get; set; }
 
-            /// <summary>
-            /// The object is on both sides and its text differs.
-            /// </summary>
             public bool IsDifferent { get; set; }
 
             public bool IsChanged

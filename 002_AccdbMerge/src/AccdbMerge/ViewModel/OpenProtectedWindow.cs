@@ -4,6 +4,7 @@ namespace AccdbMerge.ViewModel
     using System;
     using System.Collections.ObjectModel;
     using System.Runtime.CompilerServices;
+    using System.Threading.Tasks;
     using System.Windows.Input;
 
     /// <summary>
@@ -429,16 +430,10 @@ namespace AccdbMerge.ViewModel
 
         #endregion commands
 
-        /// <summary>
-        /// Raised by CmdClose: true for OK (the results are set), false for cancel.
-        /// </summary>
+        /// <summary>True for OK (the results are set), false for cancel.</summary>
         public event Action<bool> CloseRequested;
 
-        /// <summary>
-        /// Starts from the sides given (the open projects, or a recent pair's) and from the
-        /// dialog's settings twin, Settings.Appearance.OpenProtectedWindow; the server list is
-        /// searched in the background.
-        /// </summary>
+        /// <summary>The dialog's settings twin is Settings.Appearance.OpenProtectedWindow; servers are searched in the background.</summary>
         public OpenProtectedWindow(ProjectOpenInfo left, ProjectOpenInfo right)
         {
             var settings = Common.Settings.Instance.Appearance?.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
@@ -466,26 +461,18 @@ namespace AccdbMerge.ViewModel
             _cmdOpenFromPathInClipboard = new RelayCommand(p => OpenFromPathInClipboard(IsRight(p)));
         }
 
-        /// <summary>
-        /// A command parameter names the side: "Right" (or true) is the right side, anything else
-        /// the left.
-        /// </summary>
         static bool IsRight(object parameter) => parameter is bool b ? b : string.Equals(parameter as string, "Right", StringComparison.OrdinalIgnoreCase);
 
         static bool IsTrue(object parameter) => parameter is bool b ? b : string.Equals(parameter as string, "True", StringComparison.OrdinalIgnoreCase);
 
-        async System.Threading.Tasks.Task FillServers()
+        async Task FillServers()
         {
             var recent = Common.Settings.Instance.FileOpen?.RecentList;
-            var servers = await System.Threading.Tasks.Task.Run(() => MssqlMerge.Utils.SqlServerList.Search(recent));
+            var servers = await Task.Run(() => MssqlMerge.Utils.SqlServerList.Search(recent));
             foreach (var server in servers)
                 Servers.Add(server);
         }
 
-        /// <summary>
-        /// Puts an open info into the fields of one side: a connection string switches the dialog
-        /// to connection strings.
-        /// </summary>
         void Fill(bool isRight, ProjectOpenInfo info)
         {
             if (info.HasConnString)
@@ -514,11 +501,7 @@ namespace AccdbMerge.ViewModel
                 OnPropertyChanged(name);
         }
 
-        /// <summary>
-        /// The open info of one side as the fields give it: its connection string when connection
-        /// strings are used; otherwise server, authentication, user and password (the left
-        /// side's when "the same for both" is on) and the side's own database.
-        /// </summary>
+        /// <summary>With "the same for both" on, the left side's server and login serve both sides.</summary>
         internal ProjectOpenInfo CreateOpenInfo(bool isRight)
         {
             if (UseConnStrings)
@@ -536,16 +519,13 @@ namespace AccdbMerge.ViewModel
             };
         }
 
-        /// <summary>
-        /// Connects to one side and reports the server's version, or the error.
-        /// </summary>
-        async System.Threading.Tasks.Task TestConnection(bool isRight)
+        async Task TestConnection(bool isRight)
         {
             var info = CreateOpenInfo(isRight);
             string result;
             try
             {
-                result = await System.Threading.Tasks.Task.Run(() =>
+                result = await Task.Run(() =>
                 {
                     using (var connection = info.OpenConnection())
                         return "Connected: " + info.GetDisplayName() + ", server version " + connection.ServerVersion;
@@ -561,10 +541,7 @@ namespace AccdbMerge.ViewModel
                 ConnectionResultLeft = result;
         }
 
-        /// <summary>
-        /// Saves one side's connection to an .acdms file; the password only when passwords are
-        /// saved.
-        /// </summary>
+        /// <summary>The password only when passwords are saved.</summary>
         void SaveAcdms(bool isRight)
         {
             var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Connection (*.acdms)|*.acdms", DefaultExt = Common.Acdms.Extension };
@@ -592,49 +569,48 @@ namespace AccdbMerge.ViewModel
             Fill(isRight, info);
         }
 
-        /// <summary>
-        /// The clipboard holds the path of an .acdms file (its connection fills the side) or a
-        /// connection string (the dialog switches to connection strings).
-        /// </summary>
-        void OpenFromPathInClipboard(bool isRight)
+        /// <summary>False when the clipboard could not be read (the user is told); info is null when it holds no connection.</summary>
+        internal static bool TryReadClipboard(out ProjectOpenInfo info)
         {
-            ProjectOpenInfo info;
+            info = null;
             try
             {
                 info = ProjectOpenInfo.FromClipboardText(System.Windows.Clipboard.GetText());
+                return true;
             }
             catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
             {
                 AppMessageBox.Block("Open from clipboard", exc.Message);
-                return;
+                return false;
             }
-            if (info == null)
+        }
+
+        void OpenFromPathInClipboard(bool isRight)
+        {
+            if (!TryReadClipboard(out var info) || info == null)
                 return;
             if (!info.HasConnString)
                 UseConnStrings = false;
             Fill(isRight, info);
         }
 
-        /// <summary>
-        /// OK sets both results and stores the dialog's settings; cancel leaves them null.
-        /// </summary>
         void Close(bool ok)
         {
             if (ok)
             {
                 ResultLeft = CreateOpenInfo(false);
                 ResultRight = CreateOpenInfo(true);
-                var settings = Common.Settings.Instance.Appearance;
-                if (settings != null)
+                var appearance = Common.Settings.Instance.Appearance;
+                if (appearance != null)
                 {
-                    settings.OpenProtectedWindow = settings.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
-                    settings.OpenProtectedWindow.ServerLeft = ServerLeft;
-                    settings.OpenProtectedWindow.ServerRight = ServerRight;
-                    settings.OpenProtectedWindow.UseTheSameForBoth = UseTheSameForBoth;
-                    settings.OpenProtectedWindow.DisplayPasswords = DisplayPasswords;
-                    settings.OpenProtectedWindow.SavePasswords = SavePasswords;
-                    settings.OpenProtectedWindow.ShowSaveLoad = ShowSaveLoad;
-                    settings.OpenProtectedWindow.SaveLoadEncryptPasswords = SaveLoadEncryptPasswords;
+                    var settings = appearance.OpenProtectedWindow = appearance.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
+                    settings.ServerLeft = ServerLeft;
+                    settings.ServerRight = ServerRight;
+                    settings.UseTheSameForBoth = UseTheSameForBoth;
+                    settings.DisplayPasswords = DisplayPasswords;
+                    settings.SavePasswords = SavePasswords;
+                    settings.ShowSaveLoad = ShowSaveLoad;
+                    settings.SaveLoadEncryptPasswords = SaveLoadEncryptPasswords;
                     Program.SaveSettings(false);
                 }
             }

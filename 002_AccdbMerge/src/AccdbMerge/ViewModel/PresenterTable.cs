@@ -3,10 +3,6 @@ namespace AccdbMerge.ViewModel
     using global::GarmeZo.Common;
     using System.Windows.Media;
 
-    /// <summary>
-    /// Brushes for new and changed counts: the normal ones are the diff colours, the bright ones
-    /// mark the row whose line is selected.
-    /// </summary>
     public static class PresenterTable
     {
         private static SolidColorBrush newColorBright;
@@ -16,9 +12,7 @@ namespace AccdbMerge.ViewModel
 
         public static SolidColorBrush ChangedColor => DiffColors.Changed;
 
-        /// <summary>
-        /// Fully saturated variants of the diff colours; created on first read, on the UI thread.
-        /// </summary>
+        /// <summary>Created on first read, on the UI thread.</summary>
         public static SolidColorBrush NewColorBright
         {
             get

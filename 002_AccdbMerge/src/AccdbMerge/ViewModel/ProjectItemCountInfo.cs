@@ -35,12 +35,6 @@ namespace AccdbMerge.ViewModel
 
         private int? _new { get; set; }
 
-        /// <summary>
-        /// The row of one category for one side: the side's total, the objects new on that side,
-        /// the changed ones and (derived) the unchanged ones. The drill-down commands open the
-        /// category's object list with that filter; compare data opens the batch data diff for
-        /// tables and the changed objects for the other categories.
-        /// </summary>
         internal ProjectItemCountInfo(ProjectItemType projectItemType, bool isRight, ObjectChangeSummary summary)
         {
             ProjectItemType = projectItemType;
@@ -57,25 +51,14 @@ namespace AccdbMerge.ViewModel
             _cmdCompareData = new RelayCommand(p => CompareData());
         }
 
-        /// <summary>
-        /// The category's label, for example "Procedures and Functions".
-        /// </summary>
         public string DisplayName => Project.GetProjectItemDisplayName(ProjectItemType);
 
-        /// <summary>
-        /// Shows the category's object list with the rows of the filter; an open list is brought
-        /// forward and switched to the filter.
-        /// </summary>
         void DrillDown(ItemListDiffType diffType)
         {
             var tab = (ObjectListDiffTab)MainWindow.Instance.OpenTab(new ObjectListDiffTab(new ObjectListDiffTab.OpenArg(ProjectItemType) { DiffType = diffType }));
             tab.DiffType = diffType;
         }
 
-        /// <summary>
-        /// Tables compare their data in the batch data diff; the other categories show their
-        /// changed objects.
-        /// </summary>
         void CompareData()
         {
             hasCompareData = true;

@@ -259,32 +259,19 @@ namespace AccdbMerge.ViewModel
             _cmdShowAll = new RelayCommand(p => ShowAll());
         }
 
-        /// <summary>
-        /// The open info of the project loaded on this side; null while none is.
-        /// </summary>
         internal ProjectOpenInfo OpenInfo => (IsRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left)?.OpenInfo;
 
-        /// <summary>
-        /// Shows the rows of the object counts, one per category.
-        /// </summary>
         internal void SetCounts(List<ProjectItemCountInfo> counts)
         {
             Counts = counts;
             OnPropertyChanged(nameof(Counts));
         }
 
-        /// <summary>
-        /// Shows the .acdms file the side was opened from, selected in its folder.
-        /// </summary>
         void ShowInFolder()
         {
             System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + OpenInfo.FilePath + "\"");
         }
 
-        /// <summary>
-        /// Takes back every filter of the panel: no row stays selected and no filter can be
-        /// cancelled.
-        /// </summary>
         void ShowAll()
         {
             selectedHistory?.Clear();
@@ -294,14 +281,9 @@ namespace AccdbMerge.ViewModel
             OnPropertyChanged(nameof(Counts));
         }
 
-        /// <summary>
-        /// Connection the side is opened with, e.g. the one of a recent pair.
-        /// </summary>
         public string ConnectionString { get; set; }
 
-        /// <summary>
-        /// The panel as the recent pairs name it when they set its connection.
-        /// </summary>
+        /// <summary>The panel as the recent pairs name it when they set its connection.</summary>
         public ProjectPanel TableDataDiffModel => this;
     }
 }

@@ -70,17 +70,11 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// Starts with the option the settings hold.
-        /// </summary>
         public ProjectReloadConfirm(ProjectReloadOption option)
         {
             _option = option;
         }
 
-        /// <summary>
-        /// The answer when the dialog is confirmed: OK with the chosen option.
-        /// </summary>
         public Result GetResult() => new Result { IsOk = true, Option = Option };
     }
 }

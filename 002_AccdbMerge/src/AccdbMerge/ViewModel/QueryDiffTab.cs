@@ -14,6 +14,7 @@ namespace AccdbMerge.ViewModel
     using MssqlMerge;
     using MssqlMerge.Data;
     using global::GarmeZo.Data;
+    using Profile = global::GarmeZo.Data.DiffProfile;
 
     /// <summary>
     /// Tab that runs a query on each side and compares the result sets, paged one result set at a
@@ -25,7 +26,7 @@ namespace AccdbMerge.ViewModel
 
         public class OpenArg
         {
-            internal global::GarmeZo.Data.DiffProfile.Query ProfileQuery { get; private set; }
+            internal Profile.Query ProfileQuery { get; private set; }
             internal bool IsFromProfile { get; private set; }
             internal ItemListDiffType DiffType { get; private set; }
             internal string LeftQuery { get; private set; }
@@ -75,9 +76,6 @@ namespace AccdbMerge.ViewModel
             get { return HasLeftRecord && HasRightRecord; }
         }
 
-        /// <summary>
-        /// A side has records once its query result is loaded.
-        /// </summary>
         public bool HasLeftRecord
         {
             get { return this._leftRecordSet != null; }
@@ -88,17 +86,12 @@ namespace AccdbMerge.ViewModel
             get { return this._rightRecordSet != null; }
         }
 
-        /// <summary>
-        /// The connection each side's query runs on, and how long its last run took.
-        /// </summary>
         internal class QueryConnection
         {
             internal long ElapsedTime { get; set; }
         }
 
-        /// <summary>
-        /// Connection state of both sides: a side's connection is good once its query has run.
-        /// </summary>
+        /// <summary>A side's connection is good once its query has run.</summary>
         internal class QueryConnections
         {
             internal QueryConnection ConnLeft { get; set; }
@@ -664,9 +657,9 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        global::GarmeZo.Data.DiffProfile.Query diffProfileQuery = null;
+        Profile.Query diffProfileQuery = null;
 
-        internal global::GarmeZo.Data.DiffProfile.Query DiffProfileQuery
+        internal Profile.Query DiffProfileQuery
         {
             get
             {
@@ -684,7 +677,7 @@ namespace AccdbMerge.ViewModel
         {
             get
             {
-                return this._canSaveToDiffProfile && global::GarmeZo.Data.DiffProfile.Current != null;
+                return this._canSaveToDiffProfile && Profile.Current != null;
             }
         }
 
@@ -722,22 +715,15 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// The compared rows of each result set (numbered from 1) and the key fields each side
-        /// matches them on; keys under 0 hold for every result set (MappingLevel Query).
-        /// </summary>
+        /// <summary>Compared rows and key fields per result set (from 1); keys under 0 hold for all (MappingLevel Query).</summary>
         private readonly Dictionary<int, List<DataDiffRow>> resultsetRows = new Dictionary<int, List<DataDiffRow>>();
         private readonly Dictionary<int, List<string>> leftKeys = new Dictionary<int, List<string>>();
         private readonly Dictionary<int, List<string>> rightKeys = new Dictionary<int, List<string>>();
 
-        /// <summary>
-        /// A new query diff of the loaded pair (of the one database open), under the settings' case
-        /// and whitespace options; its query is new until it is saved to the diff profile.
-        /// </summary>
         public QueryDiffTab()
         {
             DisplayName = "Query diff";
-            diffProfileQuery = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Created = DateTime.Now };
+            diffProfileQuery = new Profile.Query { Id = Guid.NewGuid(), Created = DateTime.Now };
             _canSaveToDiffProfile = true;
             // With one database open, both queries run on it.
             _isSameProject = AppState.Instance.Left == null || AppState.Instance.Right == null;
@@ -760,10 +746,7 @@ namespace AccdbMerge.ViewModel
             _cmdSelectRow = new RelayCommand(p => SelectRow(p as int? ?? SelectedLineNo));
         }
 
-        /// <summary>
-        /// A query of the diff profile gives the tab its title, both texts and the key fields of
-        /// its mappings (the first mapping for every result set when it has only one).
-        /// </summary>
+        /// <summary>With one mapping, its key fields hold for every result set.</summary>
         private void LoadProfileQuery()
         {
             var query = diffProfileQuery;
@@ -776,11 +759,11 @@ namespace AccdbMerge.ViewModel
             IsSplitView = query.Text1 == null && query.Text2 == null;
             leftKeys.Clear();
             rightKeys.Clear();
-            var mappings = query.TableMappings ?? new List<global::GarmeZo.Data.DiffProfile.TableMapping>();
+            var mappings = query.TableMappings ?? new List<Profile.TableMapping>();
             MappingLevel = mappings.Count == 0 ? QueryDiffMappingLevel.None : mappings.Count == 1 ? QueryDiffMappingLevel.Query : QueryDiffMappingLevel.Resultset;
             for (var i = 0; i < mappings.Count; i++)
             {
-                var keys = (mappings[i].ColumnMappings ?? new List<global::GarmeZo.Data.DiffProfile.ColumnMapping>()).Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
+                var keys = (mappings[i].ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
                 var no = MappingLevel == QueryDiffMappingLevel.Query ? 0 : i + 1;
                 leftKeys[no] = keys.Select(c => c.Name1 ?? c.Name).ToList();
                 rightKeys[no] = keys.Select(c => c.Name2 ?? c.Name).ToList();
@@ -788,11 +771,6 @@ namespace AccdbMerge.ViewModel
             _isDirty = false;
         }
 
-        /// <summary>
-        /// The project a side's query runs on: both on the left one (IsSameProjectLeft), both on
-        /// the right one (IsSameProjectRight), both on whichever is loaded (IsSameProject), else
-        /// each on its own.
-        /// </summary>
         private Project SideProject(bool isLeft)
         {
             var left = AppState.Instance.Left;
@@ -806,10 +784,6 @@ namespace AccdbMerge.ViewModel
             return isLeft ? left : right;
         }
 
-        /// <summary>
-        /// The right side's SQL: the left text when one editor serves both sides, or when the
-        /// right one is empty.
-        /// </summary>
         private string RightSql()
         {
             if (IsSplitView || String.IsNullOrWhiteSpace(_rightQueryText))
@@ -817,10 +791,6 @@ namespace AccdbMerge.ViewModel
             return ActualRightQueryText;
         }
 
-        /// <summary>
-        /// Runs each side's SQL on its own connection at the same time, keeps the elapsed times,
-        /// then compares every result set; with SaveToDiffProfile the query is saved as well.
-        /// </summary>
         private async void Run()
         {
             IsWaiting = true;
@@ -873,10 +843,6 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// Compares every result set both sides gave, on its key fields (the first column when
-        /// none were chosen), and sums the counts; then shows the current result set.
-        /// </summary>
         private void Recompare()
         {
             resultsetRows.Clear();
@@ -921,9 +887,6 @@ namespace AccdbMerge.ViewModel
             return table.Columns.Count == 0 ? new List<string>() : new List<string> { table.Columns[0].ColumnName };
         }
 
-        /// <summary>
-        /// Shows one result set: its rows side by side in TblData and its own counts.
-        /// </summary>
         private void ShowResultset(int no)
         {
             if (!resultsetRows.TryGetValue(no, out var rows))
@@ -962,10 +925,6 @@ namespace AccdbMerge.ViewModel
             OnPropertyChanged(nameof(TblDataRow));
         }
 
-        /// <summary>
-        /// Asks for the key fields of the current result set (of every result set when there is
-        /// only one) and compares again.
-        /// </summary>
         private void ChooseKeyFields()
         {
             var dialog = new QueryKeyFieldsWindow((ISetCompareKeyInfoRecordSet)_leftRecordSet, (ISetCompareKeyInfoRecordSet)_rightRecordSet, ((DataTableRecordSet)_leftRecordSet).KeyColumns)
@@ -991,27 +950,23 @@ namespace AccdbMerge.ViewModel
                 SaveQueryToDiffProfile();
         }
 
-        /// <summary>
-        /// Keeps the query in the open diff profile: its texts and one mapping of key fields per
-        /// result set (one for all at MappingLevel Query), then writes the profile.
-        /// </summary>
         private void SaveQueryToDiffProfile()
         {
-            var profile = global::GarmeZo.Data.DiffProfile.Current;
+            var profile = Profile.Current;
             if (profile == null)
                 return;
             var query = DiffProfileQuery;
-            profile.Queries = profile.Queries ?? new List<global::GarmeZo.Data.DiffProfile.Query>();
+            profile.Queries = profile.Queries ?? new List<Profile.Query>();
             if (String.IsNullOrEmpty(query.Title))
                 query.Title = "Query " + (profile.Queries.Count + 1);
             query.Text = IsSplitView ? _leftQueryText : null;
             query.Text1 = IsSplitView ? null : _leftQueryText;
             query.Text2 = IsSplitView ? null : RightSql();
-            query.TableMappings = leftKeys.Keys.OrderBy(k => k).Select(no => new global::GarmeZo.Data.DiffProfile.TableMapping
+            query.TableMappings = leftKeys.Keys.OrderBy(k => k).Select(no => new Profile.TableMapping
             {
                 Id = Guid.NewGuid(),
                 Created = DateTime.Now,
-                ColumnMappings = leftKeys[no].Select((name, i) => new global::GarmeZo.Data.DiffProfile.ColumnMapping
+                ColumnMappings = leftKeys[no].Select((name, i) => new Profile.ColumnMapping
                 {
                     Type = global::GarmeZo.Dal.FieldMapItemType.Key,
                     Name1 = name,

@@ -52,9 +52,6 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// The columns of two record sets read into DataTableRecordSets.
-        /// </summary>
         public QueryKeyFieldsWindow(ISetCompareKeyInfoRecordSet parentLeft, ISetCompareKeyInfoRecordSet parentRight, IEnumerable<string> leftKeys)
             : this(((DataTableRecordSet)parentLeft).ColumnNames, ((DataTableRecordSet)parentRight).ColumnNames, leftKeys)
         {
@@ -62,10 +59,6 @@ namespace AccdbMerge.ViewModel
             _parentRight = parentRight;
         }
 
-        /// <summary>
-        /// One entry per column position of the two sides: Name1 the left column, Name2 the right
-        /// one, Name both; the entries of the current key fields (left names) start selected.
-        /// </summary>
         public QueryKeyFieldsWindow(IList<string> left, IList<string> right, IEnumerable<string> leftKeys)
         {
             var keys = new HashSet<string>(leftKeys ?? Enumerable.Empty<string>(), System.StringComparer.OrdinalIgnoreCase);
@@ -78,19 +71,12 @@ namespace AccdbMerge.ViewModel
             }));
         }
 
-        /// <summary>
-        /// Shows the dialog; true when it was confirmed.
-        /// </summary>
         internal bool ShowDialog()
         {
             var window = new AccdbMerge.QueryKeyFieldsWindow(this) { Owner = System.Windows.Application.Current?.MainWindow };
             return window.ShowDialog() == true;
         }
 
-        /// <summary>
-        /// Asks for key fields among the columns, the current keys selected: the chosen names in
-        /// column order, or null when the dialog was cancelled.
-        /// </summary>
         internal static List<string> Ask(IList<string> columns, IEnumerable<string> keys)
         {
             var dialog = new QueryKeyFieldsWindow(columns, columns, keys);

@@ -16,10 +16,6 @@ namespace AccdbMerge.ViewModel
         bool isFilterTextFocused;
         bool isVisible;
 
-        /// <summary>
-        /// The consumer applies the filter in filterApply, reading FilterText; canShowOrHide, when
-        /// given, decides whether the bar may be shown or hidden.
-        /// </summary>
         public QuickFilter(IQuickFilterConsumer consumer, Action filterApply, Func<CanExecuteWithReason> canShowOrHide)
         {
             this.consumer = consumer;

@@ -142,26 +142,17 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         PropertyChangedEventHandler _propertyChanged;
 
-        /// <summary>
-        /// Command that can always execute.
-        /// </summary>
         public RelayCommand(Action<object> execute)
         {
             _execute = execute;
         }
 
-        /// <summary>
-        /// Command whose availability is a plain yes or no.
-        /// </summary>
         public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
         {
             _execute = execute;
             _execution = p => new CanExecuteWithReason { CanExecute = canExecute(p) };
         }
 
-        /// <summary>
-        /// Decides whether the command may run; without a check it always may.
-        /// </summary>
         public bool CanExecute(object parameter)
         {
             if (_execution == null)
@@ -175,9 +166,6 @@ namespace AccdbMerge.ViewModel
             _execute(parameter);
         }
 
-        /// <summary>
-        /// Follows CommandManager.RequerySuggested, so WPF asks again whenever input changes.
-        /// </summary>
         public event EventHandler CanExecuteChanged
         {
             add { CommandManager.RequerySuggested += value; }

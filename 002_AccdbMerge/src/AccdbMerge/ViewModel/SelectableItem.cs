@@ -30,9 +30,6 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// Same flag as IsSelected.
-        /// </summary>
         public bool IsItemSelected { get => IsSelected; set => IsSelected = value; }
     }
 }

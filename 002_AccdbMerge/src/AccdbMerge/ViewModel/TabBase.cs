@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using AccdbMerge.Common;
@@ -31,9 +32,6 @@ namespace AccdbMerge.ViewModel
         }
 
         public string TabKey { get => tabKey; protected set => Set(ref tabKey, value); }
-        /// <summary>
-        /// The main window model holding this tab; the single main window unless one was given.
-        /// </summary>
         public MainWindow Parent { get => parent ?? MainWindow.Instance; protected set => parent = value; }
         internal ItemListDiffType? DiffType
         {
@@ -89,14 +87,8 @@ namespace AccdbMerge.ViewModel
         public ICommand CmdClose => cmdClose;
         public ICommand CmdCloseOthers => cmdCloseOthers;
 
-        /// <summary>
-        /// The tab's status line.
-        /// </summary>
         public Apply Apply { get; } = new Apply();
 
-        /// <summary>
-        /// Asks every other closable tab of the parent to close.
-        /// </summary>
         void CloseOthers()
         {
             foreach (var tab in Parent.Tabs.ToList())
@@ -104,6 +96,31 @@ namespace AccdbMerge.ViewModel
                 if (tab != this && tab.CanClose)
                     tab.RequestClose?.Invoke(tab, EventArgs.Empty);
             }
+        }
+
+        /// <summary>By name, or by schema and name ("dbo.Orders"), ignoring case.</summary>
+        protected static T FindByName<T>(IEnumerable<T> items, string name) where T : MssqlMerge.Data.ProjectItemBase
+        {
+            return items.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))
+                ?? items.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>"Orders" for one name, "Orders / Orders2" when the sides differ.</summary>
+        protected static string PairCaption(string left, string right)
+        {
+            return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
+        }
+
+        protected void OpenDataDiff(string tableName)
+        {
+            Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = tableName));
+        }
+
+        /// <summary>Query diff reading all rows of the table or view on both sides.</summary>
+        protected void OpenAllRowsQuery(string title, string from)
+        {
+            var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = title, Created = DateTime.Now, Text = "SELECT * FROM " + from };
+            Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
         }
     }
 }

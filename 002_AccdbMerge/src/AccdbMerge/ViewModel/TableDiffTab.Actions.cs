@@ -26,8 +26,8 @@ namespace AccdbMerge.ViewModel
         string rightTable;
         List<string> leftColumns = new List<string>();
         List<string> rightColumns = new List<string>();
-        List<string> leftKeys;
-        List<string> rightKeys;
+        internal List<string> leftKeys;
+        internal List<string> rightKeys;
         bool loaded;
 
         public TableDiffTab()
@@ -67,7 +67,14 @@ namespace AccdbMerge.ViewModel
         internal string LeftTable => leftTable;
         internal string RightTable => rightTable;
 
-        static Project Side(bool isLeft) => isLeft ? AppState.Instance.Left : AppState.Instance.Right;
+        /// <summary>
+        /// The projects the tables come from: the loaded sides unless the opener names others, as
+        /// a custom data diff of two tables of one project does.
+        /// </summary>
+        internal Project LeftProject;
+        internal Project RightProject;
+
+        Project Side(bool isLeft) => isLeft ? LeftProject ?? AppState.Instance.Left : RightProject ?? AppState.Instance.Right;
 
         static Table FindTable(Project project, string name)
         {

@@ -583,9 +583,6 @@ namespace AccdbMerge.ViewModel
 		}
 #endregion
 
-		/// <summary>
-		/// Builds the rows of the five lists from the left and right tables.
-		/// </summary>
 		internal static class RowData
 		{
 			internal static void FillRows(TableStructureDiffTab tab)
@@ -600,14 +597,8 @@ namespace AccdbMerge.ViewModel
 			}
 		}
 
-		/// <summary>
-		/// The rows last selected in one of the lists; drill down opens their text diff.
-		/// </summary>
 		private DataTable _selectedRows;
 
-		/// <summary>
-		/// Text diff for the row selected in one of the lists; no selection gives no diff.
-		/// </summary>
 		private TextDiffTab InitTextDiff(DataTable selectedRows)
 		{
 			_selectedRows = selectedRows;
@@ -624,11 +615,6 @@ namespace AccdbMerge.ViewModel
 			return tab;
 		}
 
-		/// <summary>
-		/// The table pair of the open argument: the selected names, each from the side its flag
-		/// names, or the table name on both sides. The lists are built at once, with the columns
-		/// list open.
-		/// </summary>
 		private void Open()
 		{
 			var names = _openArg?.SelectedNames;
@@ -641,36 +627,22 @@ namespace AccdbMerge.ViewModel
 			IsColumnsExpanded = true;
 		}
 
-		/// <summary>
-		/// A table of the loaded project of one side by its name, or by schema and name
-		/// ("dbo.Orders"), ignoring case; null when that side has none.
-		/// </summary>
 		private static Table FindTable(bool right, string name)
 		{
 			var project = right ? Project.Right : Project.Left;
-			if (project == null || string.IsNullOrEmpty(name))
-				return null;
-			return project.Tables.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))
-				?? project.Tables.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name, StringComparison.OrdinalIgnoreCase));
+			return project == null || string.IsNullOrEmpty(name) ? null : FindByName(project.Tables, name);
 		}
 
-		/// <summary>
-		/// "Orders" for one name, "Orders / Orders2" when the sides differ.
-		/// </summary>
 		private string TableCaption
 		{
 			get
 			{
 				var left = LeftTable?.Name ?? _openArg?.SelectedNames?.Name1 ?? _openArg?.TableName;
 				var right = RightTable?.Name ?? _openArg?.SelectedNames?.Name2 ?? _openArg?.TableName;
-				return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
+				return PairCaption(left, right);
 			}
 		}
 
-		/// <summary>
-		/// The view joins the callbacks the tab calls on it: select the tab, follow a list
-		/// selection, refresh the caption.
-		/// </summary>
 		internal void JoinView(Func<bool, bool, bool> selectTable, Action<bool, bool> selectField, Action updateTableCaption)
 		{
 			_selectTable = selectTable;
@@ -678,17 +650,11 @@ namespace AccdbMerge.ViewModel
 			_updateTableCaption = updateTableCaption;
 		}
 
-		/// <summary>
-		/// The caption shown for the tab: the table name(s).
-		/// </summary>
 		internal void RefreshCaption()
 		{
 			DisplayName = TableCaption;
 		}
 
-		/// <summary>
-		/// Text diff of the two tables' scripts, as the object list opens it.
-		/// </summary>
 		private void OpenTableTextDiff()
 		{
 			var tab = new TextDiffTab
@@ -704,28 +670,16 @@ namespace AccdbMerge.ViewModel
 			Parent.OpenTab(tab);
 		}
 
-		/// <summary>
-		/// Data diff of the table.
-		/// </summary>
 		private void CmdCompareDataExecuted()
 		{
-			var name = LeftTable.Name;
-			Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = name));
+			OpenDataDiff(LeftTable.Name);
 		}
 
-		/// <summary>
-		/// Query diff reading all rows of the table on both sides.
-		/// </summary>
 		private void CmdOpenInQrdExecuted()
 		{
-			var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = TableCaption, Created = DateTime.Now, Text = "SELECT * FROM " + LeftTable.BracketName };
-			Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
+			OpenAllRowsQuery(TableCaption, LeftTable.BracketName);
 		}
 
-		/// <summary>
-		/// Opens the text diff of the selected rows as a tab of its own; without a selection, the
-		/// text diff of the tables' scripts.
-		/// </summary>
 		private void CmdDrillDownExecuted()
 		{
 			var tab = InitTextDiff(_selectedRows);

@@ -3,10 +3,6 @@ using AccdbMerge.Common;
 
 namespace AccdbMerge.ViewModel
 {
-	/// <summary>
-	/// Tab with the compare options of a text diff. Applying stores them as the text diff settings
-	/// and builds that diff again.
-	/// </summary>
 	public class TextCompareSettingsTab : TabBase
 	{
 		private TextDiffTab _textDiffTabValue;
@@ -14,9 +10,6 @@ namespace AccdbMerge.ViewModel
 		internal bool _hasLayoutOptions;
 		private RelayCommand _cmdApply;
 
-		/// <summary>
-		/// The text diff whose options are edited: one options tab per text diff.
-		/// </summary>
 		internal TextDiffTab _textDiffTab
 		{
 			get { return _textDiffTabValue; }
@@ -36,9 +29,6 @@ namespace AccdbMerge.ViewModel
 			}
 		}
 
-		/// <summary>
-		/// The options being edited, a copy of the text diff's own.
-		/// </summary>
 		public Settings.TextDiffSettings CompareOptions
 		{
 			get { return _currentCompareOptions; }

@@ -906,10 +906,6 @@ namespace AccdbMerge.ViewModel
 			private int[] _p_matchPrev;
 			internal List<DiffHunk> groups;
 
-			/// <summary>
-			/// The diff of the tab: the side-by-side model with its changed lines and hunks
-			/// (0-based, inclusive), taken from the computed text diff.
-			/// </summary>
 			internal TdDiff(TextDiffTab modelDiff, SideBySideTextDiff result)
 			{
 				ModelDiff = modelDiff;
@@ -920,9 +916,6 @@ namespace AccdbMerge.ViewModel
 				groups = result.Hunks.Select(h => new DiffHunk { StartLine = h.StartLine, EndLine = h.EndLine }).ToList();
 			}
 
-			/// <summary>
-			/// The computed diff: counts, hunks and navigation.
-			/// </summary>
 			internal SideBySideTextDiff Result { get; }
 			public SideBySideDiffModel Model => _sxsModel;
 			public IReadOnlyList<DiffHunk> Hunks => groups;
@@ -967,9 +960,6 @@ namespace AccdbMerge.ViewModel
 
 		#region Diff
 
-		/// <summary>
-		/// The compare options start as the text diff settings.
-		/// </summary>
 		public TextDiffTab()
 		{
 			CustomNormalizers = new List<Func<string, string>>();
@@ -986,9 +976,6 @@ namespace AccdbMerge.ViewModel
 			}
 		}
 
-		/// <summary>
-		/// The lines that differ, on both sides.
-		/// </summary>
 		public IEnumerable<DiffPiece> Items
 		{
 			get
@@ -1000,9 +987,6 @@ namespace AccdbMerge.ViewModel
 			}
 		}
 
-		/// <summary>
-		/// The tab's compare options, as a copy in the form of the text diff settings.
-		/// </summary>
 		public Settings.TextDiffSettings CompareOptions
 		{
 			get
@@ -1022,9 +1006,6 @@ namespace AccdbMerge.ViewModel
 			}
 		}
 
-		/// <summary>
-		/// Takes over compare options and layout options, then builds the diff once.
-		/// </summary>
 		internal void ApplyCompareOptions(Settings.TextDiffSettings options, bool layoutNoBinary, bool layoutNoVersion)
 		{
 			_buttonIgnoreCase = options.CaseInsensitive;
@@ -1047,9 +1028,6 @@ namespace AccdbMerge.ViewModel
 				CreateDiff();
 		}
 
-		/// <summary>
-		/// Stores the tab's compare options as the text diff settings and writes the settings.
-		/// </summary>
 		public void TrySave()
 		{
 			var options = Settings.Instance.TextDiff;
@@ -1064,10 +1042,6 @@ namespace AccdbMerge.ViewModel
 			Program.SaveSettings(false);
 		}
 
-		/// <summary>
-		/// Builds the side-by-side model of TextLeft and TextRight under the ignore options, then
-		/// the counts and the hunks.
-		/// </summary>
 		public void CreateDiff()
 		{
 			// A diff built for an open argument is the tab of that argument.
@@ -1107,20 +1081,12 @@ namespace AccdbMerge.ViewModel
 			refreshDiffAction?.Invoke();
 		}
 
-		/// <summary>
-		/// The diff of a definition shown with the layout options: lines of binary data and
-		/// version lines can be left out.
-		/// </summary>
 		public void CreateViewDiff()
 		{
 			_cond = true;
 			CreateDiff();
 		}
 
-		/// <summary>
-		/// The lines (1-based, as SelectedLineNo) of the next and previous change from the
-		/// selected line; 0 where there is none.
-		/// </summary>
 		private void UpdateChangeLineNos()
 		{
 			if (_tdDiff == null)
@@ -1129,10 +1095,6 @@ namespace AccdbMerge.ViewModel
 			_prevChangeLineNo = _tdDiff.Result.PrevChange(_selectedLineNo - 1) + 1;
 		}
 
-		/// <summary>
-		/// Moves the selected line to the first, previous, next or last change and scrolls the
-		/// editors there.
-		/// </summary>
 		internal void NavigateChange(bool forward, bool toEnd)
 		{
 			if (_tdDiff == null)

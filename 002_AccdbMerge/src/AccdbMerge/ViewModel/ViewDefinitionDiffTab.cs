@@ -32,10 +32,7 @@ namespace AccdbMerge.ViewModel
             public CompareSelectedNames SelectedNames { get; set; }
             public CompareSelectedObjects SelectedObjects { get; set; }
 
-            /// <summary>
-            /// The object type and name the tab is opened for; the two views go in
-            /// SelectedObjects (Item1 left, Item2 right) or, by name, in SelectedNames.
-            /// </summary>
+            /// <summary>The two views go in SelectedObjects (Item1 left, Item2 right) or, by name, in SelectedNames.</summary>
             public OpenArg(ProjectItemType projectItemType, string tableName)
             {
                 ProjectItemType = projectItemType;
@@ -512,9 +509,6 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// The view exists on both sides and its definition text differs.
-        /// </summary>
         internal bool IsDifferent
         {
             get
@@ -523,10 +517,7 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>
-        /// Shows the selected rows in the text preview; null clears it.
-        /// </summary>
-        private void PopulateQueryTextDiff(DataTable selectedRows)
+        internal void PopulateQueryTextDiff(DataTable selectedRows)
         {
             if (selectedRows == null)
             {
@@ -538,19 +529,7 @@ namespace AccdbMerge.ViewModel
                 TableStructureRows.SideText(selectedRows, true));
         }
 
-        /// <summary>
-        /// The view shows the rows selected in one of its lists in the text preview.
-        /// </summary>
-        internal void ShowRows(DataTable selectedRows)
-        {
-            this.PopulateQueryTextDiff(selectedRows);
-        }
-
-        /// <summary>
-        /// Shows the DDL of both sides of an expanded list in the text preview, and keeps the list
-        /// (one row with both sides' DDL) as the index or trigger data: the index list when the
-        /// indexes are expanded and not yet loaded, else the trigger list.
-        /// </summary>
+        /// <summary>Keeps the list as the index data while the indexes are expanded and not yet loaded, else as the trigger data.</summary>
         private void HandleExpandList(string sourceText, string sourceName, string targetText, string targetName, DataTable text)
         {
             var indexes = this.IsIndexesExpanded && this.IndexData == null;
@@ -562,11 +541,6 @@ namespace AccdbMerge.ViewModel
             this.TextDiff = this.CreateTextDiff(list.TableName, sourceText, targetText);
         }
 
-        /// <summary>
-        /// The two views of the open argument: the selected objects, else the selected names (each
-        /// from the side its flag names), else the view name on both sides. The definitions are
-        /// compared at once and shown in the preview.
-        /// </summary>
         private void Open()
         {
             var names = this._openArg?.SelectedNames;
@@ -581,36 +555,23 @@ namespace AccdbMerge.ViewModel
             this.PopulateQueryTextDiff(this.ViewDefinitionData);
         }
 
-        /// <summary>
-        /// A view of the loaded project of one side by its name, or by schema and name, ignoring
-        /// case; null when that side has none.
-        /// </summary>
         private static MssqlMerge.Data.View FindView(bool right, string name)
         {
             var project = right ? Project.Right : Project.Left;
-            if (project == null || string.IsNullOrEmpty(name))
-                return null;
-            return project.Queries.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))
-                ?? project.Queries.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name, StringComparison.OrdinalIgnoreCase));
+            return project == null || string.IsNullOrEmpty(name) ? null : FindByName(project.Queries, name);
         }
 
-        /// <summary>
-        /// "Orders_View" for one name, "V1 / V2" when the sides differ.
-        /// </summary>
+        /// <summary>"Orders_View" for one name, "V1 / V2" when the sides differ.</summary>
         private string ViewCaption
         {
             get
             {
                 var left = this.LeftTable?.Name ?? this._openArg?.SelectedNames?.Name1 ?? this._openArg?.TableName;
                 var right = this.RightTable?.Name ?? this._openArg?.SelectedNames?.Name2 ?? this._openArg?.TableName;
-                return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
+                return PairCaption(left, right);
             }
         }
 
-        /// <summary>
-        /// A text diff of two texts under the definition layout options, named after the views
-        /// and the list it shows.
-        /// </summary>
         private TextDiffTab CreateTextDiff(string listName, string left, string right)
         {
             var tab = new TextDiffTab
@@ -623,27 +584,16 @@ namespace AccdbMerge.ViewModel
             return tab;
         }
 
-        /// <summary>
-        /// Data diff of the view's rows.
-        /// </summary>
         private void CompareData()
         {
-            var name = this.LeftTable.Name;
-            this.Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = name));
+            this.OpenDataDiff(this.LeftTable.Name);
         }
 
-        /// <summary>
-        /// Query diff reading all rows of the view on both sides.
-        /// </summary>
         private void OpenInQrd()
         {
-            var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = this.ViewCaption, Created = DateTime.Now, Text = "SELECT * FROM " + this.LeftTable.BracketName };
-            this.Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
+            this.OpenAllRowsQuery(this.ViewCaption, this.LeftTable.BracketName);
         }
 
-        /// <summary>
-        /// Text diff of the two view definitions, as a tab of its own.
-        /// </summary>
         private void TableTextDiff()
         {
             var tab = new TextDiffTab
@@ -660,10 +610,7 @@ namespace AccdbMerge.ViewModel
             this.Parent.OpenTab(tab);
         }
 
-        /// <summary>
-        /// Opens the text shown in the preview as a tab of its own; without a preview, the diff of
-        /// the definitions.
-        /// </summary>
+        /// <summary>Without a preview, the diff of the definitions.</summary>
         private void DrillDown()
         {
             if (this.TextDiff == null)

@@ -13,14 +13,8 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		/// <summary>
-		/// The view object bound to this view model; callers cast it to the concrete view.
-		/// </summary>
 		public object View { get; set; }
 
-		/// <summary>
-		/// Raises PropertyChanged; every other notifying helper ends here.
-		/// </summary>
 		protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
@@ -36,9 +30,6 @@ namespace AccdbMerge.ViewModel
 			OnPropertyChanged(propertyName);
 		}
 
-		/// <summary>
-		/// Stores the value and notifies when it differs from the old one; returns whether it changed.
-		/// </summary>
 		protected bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
 		{
 			if (EqualityComparer<T>.Default.Equals(field, value))
@@ -53,9 +44,6 @@ namespace AccdbMerge.ViewModel
 			return Set(ref field, value, propertyName);
 		}
 
-		/// <summary>
-		/// Creates a view model of type T and lets the caller fill it before it is handed on.
-		/// </summary>
 		public static T Constructr<T>(Action<T> initialize) where T : ViewModelBase
 		{
 			var viewModel = (T)Activator.CreateInstance(typeof(T), true);

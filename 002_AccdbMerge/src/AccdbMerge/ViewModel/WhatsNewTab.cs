@@ -7,9 +7,7 @@ namespace AccdbMerge.ViewModel
 	{
 		private OpenArg _openArg;
 
-		/// <summary>
-		/// The tab showing an update check's result; one such tab is open at a time.
-		/// </summary>
+		/// <summary>One such tab is open at a time.</summary>
 		public WhatsNewTab(OpenArg openArg)
 		{
 			_openArg = openArg;

@@ -138,9 +138,6 @@ namespace GarmeZo.Common
             }
         }
 
-        /// <summary>
-        /// Horizontal gradient from the first colour on the left to the second on the right.
-        /// </summary>
         private static System.Windows.Media.LinearGradientBrush CreateBrush(System.Windows.Media.Color from, System.Windows.Media.Color to)
         {
             return new System.Windows.Media.LinearGradientBrush(from, to, 0.0);

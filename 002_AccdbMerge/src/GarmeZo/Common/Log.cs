@@ -6,15 +6,14 @@ using System.Text;
 namespace GarmeZo.Common
 {
     /// <summary>
-    /// Appends lines to the error log file named by ProductInfo.ErrorLogFileName, in the
-    /// product's folder under the local application data folder.
+    /// Appends lines to the error log file.
     /// </summary>
     public static class Log
     {
         private static readonly object lockObj = new object();
 
         /// <summary>
-        /// Severity written at the start of each line: V verbose, I information, E error.
+        /// V verbose, I information, E error.
         /// </summary>
         public enum Level
         {
@@ -25,17 +24,11 @@ namespace GarmeZo.Common
 
         public static readonly Writer Write = new Writer();
 
-        /// <summary>
-        /// Full path of the error log file.
-        /// </summary>
         public static string FileName => Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
             ProductInfo.ProductFolderName,
             ProductInfo.ErrorLogFileName);
 
-        /// <summary>
-        /// Escapes the characters that are not allowed as is in XML text (&amp;, &lt;, &gt;, quotes).
-        /// </summary>
         public static string XmlEscape(string s) => SecurityElement.Escape(s);
 
         public class Writer

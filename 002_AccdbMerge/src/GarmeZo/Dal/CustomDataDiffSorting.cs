@@ -1,8 +1,5 @@
 namespace GarmeZo.Dal
 {
-    /// <summary>
-    /// Sorting of a field in a custom data diff.
-    /// </summary>
     public enum CustomDataDiffSorting
     {
         None,

@@ -60,14 +60,10 @@ namespace GarmeZo.Data {
     /// <summary>Returns <see cref="Current"/>, but will automatically create an instance if necessary.</summary>
     internal static DiffProfile Default => Current ?? new DiffProfile();
 
-    /// <summary>
-    /// The version this class writes; version 1 files are read through <see cref="DiffProfileV1"/>.
-    /// </summary>
     internal const int CurrentVersion = 3;
 
     /// <summary>
-    /// Reads a profile file. The root element's namespace tells the version: a version 1 file is
-    /// read as <see cref="DiffProfileV1"/> and converted. The result remembers its path.
+    /// The root element's namespace tells the version; the result remembers its path.
     /// </summary>
     internal static DiffProfile Load(string path) {
       DiffProfile profile;
@@ -83,9 +79,7 @@ namespace GarmeZo.Data {
     }
 
     /// <summary>
-    /// Reads the profile of a start-page entry whose file name is relative to folder unless rooted:
-    /// on success the entry holds the data and no errors, and the profile becomes the current one;
-    /// on failure the entry holds the error text and no data.
+    /// On success the profile becomes the current one; on failure the entry holds the error text.
     /// </summary>
     internal static bool Load(AccdbMerge.Common.Settings.DiffProfileInfo info, string folder) {
       var path = Path.IsPathRooted(info.FileName) ? info.FileName : Path.Combine(folder, info.FileName ?? string.Empty);
@@ -103,9 +97,6 @@ namespace GarmeZo.Data {
       }
     }
 
-    /// <summary>
-    /// Writes the profile to path, which it remembers, in the current version.
-    /// </summary>
     internal void Save(string path) {
       Version = CurrentVersion;
       var settings = new XmlWriterSettings { Indent = true };
@@ -114,14 +105,10 @@ namespace GarmeZo.Data {
       SourcePath = path;
     }
 
-    /// <summary>
-    /// Writes the profile back to the file it was read from or last saved to.
-    /// </summary>
     internal void Save() => Save(SourcePath);
 
     /// <summary>
-    /// Puts a profile file first on the start-page list, making an empty profile there when no file
-    /// exists yet. A file already on the list is not added twice: null is returned.
+    /// Makes an empty profile when no file exists yet; null for a file already on the list.
     /// </summary>
     internal static AccdbMerge.Common.Settings.DiffProfileInfo AddToList(List<AccdbMerge.Common.Settings.DiffProfileInfo> list, string path) {
       if (list.Any(i => string.Equals(i.FileName, path, System.StringComparison.OrdinalIgnoreCase)))
@@ -271,8 +258,7 @@ namespace GarmeZo.Data {
       internal const byte RunAgainstTarget = 2;
 
       /// <summary>
-      /// RunAgainst read as a direction: source is left to right, target is right to left, and
-      /// no value is both. Not a data member; setting it sets RunAgainst.
+      /// RunAgainst as a direction; no value is both.
       /// </summary>
       public QueryDirection QueryDirection {
         get => RunAgainst == RunAgainstSource ? QueryDirection.LeftToRight

@@ -36,8 +36,7 @@ namespace GarmeZo.Data {
     internal string SourcePath { get; private set; }
 
     /// <summary>
-    /// The same profile in version 3 form: a table name "schema.name" is split at its last dot
-    /// (no dot: name only), each mapping and query gets a new Id, and there are no data slices.
+    /// Each mapping and query gets a new Id; there are no data slices.
     /// </summary>
     internal DiffProfile ToCurrent() {
       return new DiffProfile {

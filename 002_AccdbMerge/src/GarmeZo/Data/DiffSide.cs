@@ -6,7 +6,7 @@ namespace GarmeZo.Data;
 
 
 /// <summary>
-/// One side of the current diff: the items of that side's project, read once per item type.
+/// The items of one side's project, read once per item type.
 /// </summary>
 public class DiffSide<TProjectItemType, TProjectItemBase> where TProjectItemType : Enum where TProjectItemBase : XProjectItemBase
 {
@@ -18,9 +18,6 @@ public class DiffSide<TProjectItemType, TProjectItemBase> where TProjectItemType
         _getItems = getItems;
     }
 
-    /// <summary>
-    /// The side's items of one kind; a kind the project does not hold gives an empty list.
-    /// </summary>
     internal List<TProjectItemBase> GetItems(TProjectItemType itemType)
     {
         if (!_items.TryGetValue(itemType, out var items))

@@ -5,14 +5,10 @@ namespace GarmeZo.Data;
 
 
 /// <summary>
-/// A table as the ID-remap merge sees it: its name, primary key and the tables linked to it by
-/// foreign keys.
+/// A table as the ID-remap merge sees it.
 /// </summary>
 public interface IFkTable
 {
-    /// <summary>
-    /// The database system the table belongs to.
-    /// </summary>
     AppId Dbms { get; }
 
     /// <summary>
@@ -27,9 +23,6 @@ public interface IFkTable
     /// </summary>
     int? DependencyLevel { get; }
 
-    /// <summary>
-    /// The parent table whose IDs this table's IDs follow, or null.
-    /// </summary>
     IFkTable IdParent { get; }
 
     List<IFkTable> ChildTables { get; }

@@ -4,9 +4,6 @@ namespace GarmeZo.Data {
   public abstract partial class XProjectItemBase : IComparable, IName {
     private string name;
 
-    /// <summary>
-    /// The item's own name, as the project lists and shows it.
-    /// </summary>
     public string Name { get => name; set => name = value; }
 
     /// <summary>

@@ -1,9 +1,6 @@
 namespace GarmeZo.Updates;
 
 
-/// <summary>
-/// The application a database, a licence or an update belongs to.
-/// </summary>
 public enum AppId
 {
     Mssql,

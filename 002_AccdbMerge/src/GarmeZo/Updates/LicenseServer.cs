@@ -7,8 +7,7 @@ namespace GarmeZo.Updates;
 public static class LicenseServer
 {
     /// <summary>
-    /// Asks for the key to be activated for the application and e-mail address (a null key asks
-    /// for a key to be sent to the address). The answer is always a refusal.
+    /// A null key asks for a key to be sent to the address.
     /// </summary>
     public static LicenseResponse Activate(AppId app, string key, string email)
     {

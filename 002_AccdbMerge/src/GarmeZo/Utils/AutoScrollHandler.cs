@@ -18,9 +18,6 @@ public partial class AutoScrollHandler : DependencyObject, IDisposable
 		ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(AutoScrollHandler), new PropertyMetadata(null, OnItemsSourceChanged));
 	}
 
-	/// <summary>
-	/// Follows the list box's items: whenever an item is added, the last item is scrolled into view.
-	/// </summary>
 	public AutoScrollHandler(ListBox listBox)
 	{
 		this.listBox = listBox;
@@ -64,9 +61,6 @@ public partial class AutoScrollHandler : DependencyObject, IDisposable
 		}
 	}
 
-	/// <summary>
-	/// Drops the binding, which also stops listening to the items.
-	/// </summary>
 	public void Dispose()
 	{
 		BindingOperations.ClearBinding(this, ItemsSourceProperty);

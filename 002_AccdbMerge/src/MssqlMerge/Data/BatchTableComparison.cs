@@ -10,29 +10,20 @@ using Profile = GarmeZo.Data.DiffProfile;
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// One row of a batch data diff: a table (or a view) with the same schema and name on each
-    /// side, a custom table mapping or a query of the diff profile, and the counts its compare
-    /// gave. A table on one side only is counted on that side alone.
+    /// One row of a batch data diff: a table or view pair, a custom mapping or a query, and its counts.
     /// </summary>
     public class BatchTableComparison
     {
         public BatchTableType Type { get; private set; }
-        /// <summary>
-        /// The table or view of each side; null on the side it is missing from.
-        /// </summary>
         public ProjectItemBase LeftTable { get; private set; }
         public ProjectItemBase RightTable { get; private set; }
 
-        /// <summary>
-        /// A pair of views; an indexed view has a clustered index.
-        /// </summary>
         public bool IsView => (LeftTable ?? RightTable) is View;
         public bool IsIndexedView => IsView && new[] { LeftTable, RightTable }.OfType<View>().Any(v => v.ViewIndexList.Any(i => i.IsClustered));
         public Profile.TableMapping Mapping { get; private set; }
         public Profile.Query Query { get; private set; }
         /// <summary>
-        /// Schema-qualified for a table, for example "dbo.Orders"; this is the name a data slice
-        /// keeps.
+        /// Schema-qualified for a table; this is the name a data slice keeps.
         /// </summary>
         public string DisplayName { get; private set; }
         public List<string> KeyFields { get; private set; }
@@ -46,22 +37,15 @@ namespace MssqlMerge.Data
         public long? Unchanged { get; private set; }
         public string Error { get; private set; }
 
-        /// <summary>
-        /// Compared and found without differences.
-        /// </summary>
         public bool IsUnchanged => Error == null && Changed == 0 && (NewInLeft ?? 0) == 0 && (NewInRight ?? 0) == 0;
 
-        /// <summary>
-        /// The name of a table or view as a batch diff and a data slice show it.
-        /// </summary>
         public static string GetDisplayName(ProjectItemBase table)
         {
             return string.IsNullOrEmpty(table.OwnerSchema) ? table.Name : table.OwnerSchema + "." + table.Name;
         }
 
         /// <summary>
-        /// The key fields of a table: its primary key columns; of a view: the columns of its
-        /// unique clustered index.
+        /// A view's key is the columns of its clustered index.
         /// </summary>
         public static List<string> GetKeyFields(ProjectItemBase item)
         {
@@ -74,9 +58,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// One entry per table (or view) name over both sides, in name order: tables on both sides
-        /// pair up (schema and name, ignoring case). With a data slice, only the tables the slice
-        /// names are taken.
+        /// Pairs by schema and name, ignoring case; with a data slice, only the tables it names.
         /// </summary>
         public static List<BatchTableComparison> PairTables(IEnumerable<ProjectItemBase> leftTables, IEnumerable<ProjectItemBase> rightTables, IEnumerable<string> sliceNames = null)
         {
@@ -111,10 +93,6 @@ namespace MssqlMerge.Data
             return result;
         }
 
-        /// <summary>
-        /// A custom mapping of the diff profile: its key columns match the rows, its other mapped
-        /// columns are compared.
-        /// </summary>
         public static BatchTableComparison FromMapping(Profile.TableMapping mapping)
         {
             var keys = KeysOf(mapping);
@@ -129,8 +107,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// A query of the diff profile: its first result set on each side, matched on the key
-        /// columns of its first mapping.
+        /// Its first result set on each side, matched on the key columns of its first mapping.
         /// </summary>
         public static BatchTableComparison FromQuery(Profile.Query query)
         {
@@ -151,10 +128,6 @@ namespace MssqlMerge.Data
                 .Where(c => c.Type == FieldMapItemType.Key).Select(c => c.Name1 ?? c.Name).ToList();
         }
 
-        /// <summary>
-        /// The rows as a named data slice: a table by its name and side, a mapping or query by its
-        /// id.
-        /// </summary>
         public static Profile.DataSlice CreateDataSlice(string name, IEnumerable<BatchTableComparison> rows)
         {
             return new Profile.DataSlice
@@ -171,12 +144,8 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Reads the rows on each side the row exists on and counts them: a table on one side has
-        /// all its rows new there; a pair has the columns both sides have (a mapping its mapped
-        /// columns) compared row by row on its key (DataRecordSetComparison). An error (no common
-        /// key, a failed read) is kept in Error with whatever totals were read. With totalsOnly
-        /// the rows are counted and not compared, from the catalog's partition statistics with
-        /// partitionStats.
+        /// An error is kept in Error with whatever totals were read. With totalsOnly the rows are
+        /// counted, not compared.
         /// </summary>
         public void Run(DbConnection leftConnection, DbConnection rightConnection, bool ignoreCase, bool ignoreWhitespace, bool totalsOnly = false, bool partitionStats = false)
         {
@@ -191,11 +160,12 @@ namespace MssqlMerge.Data
                     return;
                 }
                 DataTable left, right;
+                List<string> rightKeys = null;
                 if (Mapping != null)
                 {
-                    var columns = (Mapping.ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type != FieldMapItemType.None).ToList();
-                    left = DataTableRecordSet.Read(leftConnection, ProfileTableName(Mapping.TableName1), columns.Select(c => c.Name1 ?? c.Name).ToList(), null).Table;
-                    right = DataTableRecordSet.Read(rightConnection, ProfileTableName(Mapping.TableName2 ?? Mapping.TableName1), columns.Select(c => c.Name2 ?? c.Name).ToList(), null).Table;
+                    MappedColumns(out var leftName, out var rightName, out var leftColumns, out var rightColumns, out rightKeys);
+                    left = DataTableRecordSet.Read(leftConnection, leftName, leftColumns, null).Table;
+                    right = DataTableRecordSet.Read(rightConnection, rightName, rightColumns, null).Table;
                 }
                 else if (Query != null)
                 {
@@ -229,9 +199,7 @@ namespace MssqlMerge.Data
                 DataTableRecordSet leftSet, rightSet;
                 if (Mapping != null)
                 {
-                    // The mapped columns were read in the same order on both sides; the right keys
-                    // are the right names of the key columns.
-                    var rightKeys = Mapping.ColumnMappings.Where(c => c.Type == FieldMapItemType.Key).Select(c => c.Name2 ?? c.Name).ToList();
+                    // The mapped columns were read in the same order on both sides.
                     leftSet = new DataTableRecordSet(DisplayName, left, KeyFields);
                     rightSet = new DataTableRecordSet(DisplayName, right, rightKeys);
                 }
@@ -262,17 +230,11 @@ namespace MssqlMerge.Data
             }
         }
 
-        /// <summary>
-        /// A table on both sides with a common key can be merged; a view or a query can't.
-        /// </summary>
         public bool IsMergeable => Query == null && !IsView && Type == BatchTableType.Both && HasCommonKey;
 
         /// <summary>
-        /// Writes one side from the other (toRight: the right side is written) in one transaction
-        /// per table (MergeModel): a merge inserts the rows only the source has and updates the
-        /// changed ones (only their changed fields with updateOnlyChanged), deleting the rows only
-        /// the target has with deleteOnMerge; a delete removes the rows only the target has.
-        /// Returns the number of rows written; an error is thrown on, nothing of the table kept.
+        /// One transaction per table; a delete (or deleteOnMerge) removes the rows only the target
+        /// has. Returns the number of rows written.
         /// </summary>
         public int Merge(DbConnection leftConnection, DbConnection rightConnection, bool toRight, bool delete, bool updateOnlyChanged, bool deleteOnMerge, bool ignoreCase, bool ignoreWhitespace)
         {
@@ -281,14 +243,7 @@ namespace MssqlMerge.Data
             string leftName, rightName;
             List<string> leftColumns, rightColumns, rightKeys;
             if (Mapping != null)
-            {
-                var columns = (Mapping.ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type != FieldMapItemType.None).ToList();
-                leftName = ProfileTableName(Mapping.TableName1);
-                rightName = ProfileTableName(Mapping.TableName2 ?? Mapping.TableName1);
-                leftColumns = columns.Select(c => c.Name1 ?? c.Name).ToList();
-                rightColumns = columns.Select(c => c.Name2 ?? c.Name).ToList();
-                rightKeys = columns.Where(c => c.Type == FieldMapItemType.Key).Select(c => c.Name2 ?? c.Name).ToList();
-            }
+                MappedColumns(out leftName, out rightName, out leftColumns, out rightColumns, out rightKeys);
             else
             {
                 leftName = LeftTable.BracketName;
@@ -319,12 +274,22 @@ namespace MssqlMerge.Data
             return written;
         }
 
-        /// <summary>
-        /// The counts as one line of the run's report.
-        /// </summary>
         public string Report()
         {
             return Error ?? $"left {TotalInLeft}, right {TotalInRight}, new in left {NewInLeft}, new in right {NewInRight}, changed {Changed}, unchanged {Unchanged}";
+        }
+
+        /// <summary>
+        /// The mapping's table and mapped columns on each side, and the right names of its keys.
+        /// </summary>
+        void MappedColumns(out string leftName, out string rightName, out List<string> leftColumns, out List<string> rightColumns, out List<string> rightKeys)
+        {
+            var columns = (Mapping.ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type != FieldMapItemType.None).ToList();
+            leftName = ProfileTableName(Mapping.TableName1);
+            rightName = ProfileTableName(Mapping.TableName2 ?? Mapping.TableName1);
+            leftColumns = columns.Select(c => c.Name1 ?? c.Name).ToList();
+            rightColumns = columns.Select(c => c.Name2 ?? c.Name).ToList();
+            rightKeys = columns.Where(c => c.Type == FieldMapItemType.Key).Select(c => c.Name2 ?? c.Name).ToList();
         }
 
         static string ProfileTableName(Profile.TableName name)
@@ -341,8 +306,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The rows of a table: counted, or read from the catalog's partition statistics (the
-        /// heap or clustered index partitions of the table).
+        /// With partitionStats, the heap or clustered index partitions' row counts.
         /// </summary>
         static long CountRows(DbConnection connection, ProjectItemBase table, bool partitionStats)
         {
@@ -357,8 +321,7 @@ namespace MssqlMerge.Data
                         "JOIN [sys].[objects] o ON o.[object_id] = p.[object_id] " +
                         "JOIN [sys].[schemas] s ON s.[schema_id] = o.[schema_id] " +
                         "WHERE s.[name] = @schema AND o.[name] = @name AND p.[index_id] IN (0, 1)";
-                    AddParameter(command, "@schema", table.OwnerSchema ?? "dbo");
-                    AddParameter(command, "@name", table.Name);
+                    DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@schema"] = table.OwnerSchema ?? "dbo", ["@name"] = table.Name });
                 }
                 else
                 {
@@ -366,14 +329,6 @@ namespace MssqlMerge.Data
                 }
                 return Convert.ToInt64(command.ExecuteScalar());
             }
-        }
-
-        static void AddParameter(DbCommand command, string name, object value)
-        {
-            var parameter = command.CreateParameter();
-            parameter.ParameterName = name;
-            parameter.Value = value;
-            command.Parameters.Add(parameter);
         }
     }
 }

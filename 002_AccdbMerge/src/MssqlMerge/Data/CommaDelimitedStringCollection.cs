@@ -9,9 +9,6 @@ namespace MssqlMerge.Data
     /// </summary>
     public class CommaDelimitedStringCollection : Collection<string>
     {
-        /// <summary>
-        /// Adds every entry of a comma-delimited text, trimmed; null adds nothing.
-        /// </summary>
         public void AddRange(string delimited)
         {
             if (delimited == null)
@@ -20,9 +17,6 @@ namespace MssqlMerge.Data
                 Add(part.Trim());
         }
 
-        /// <summary>
-        /// A copy without the null, empty and blank entries.
-        /// </summary>
         public static CommaDelimitedStringCollection RemoveEmptyStrings(CommaDelimitedStringCollection collection)
         {
             var result = new CommaDelimitedStringCollection();
@@ -31,9 +25,6 @@ namespace MssqlMerge.Data
             return result;
         }
 
-        /// <summary>
-        /// The entries joined by commas.
-        /// </summary>
         public override string ToString()
         {
             return String.Join(",", this);

@@ -2,10 +2,6 @@ using System.Collections.Generic;
 
 namespace MssqlMerge.Data
 {
-    /// <summary>
-    /// The counts of a data diff's rows: the rows new on each side, changed and unchanged. (Each
-    /// side's total is its table's row count: a key met twice on one side is one diff row.)
-    /// </summary>
     internal class DataDiffCounts
     {
         internal long LeftNew { get; private set; }

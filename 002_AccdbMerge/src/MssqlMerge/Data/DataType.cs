@@ -1,8 +1,7 @@
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// SQL Server data type of a column, a parameter or a user-defined type; each member carries
-    /// the type's own name as SQL Server spells it.
+    /// Each member carries the type's own name as SQL Server spells it.
     /// </summary>
     public enum DataType
     {

@@ -1,8 +1,5 @@
 namespace MssqlMerge.Data
 {
-    /// <summary>
-    /// File helpers, imported with <c>using static</c>.
-    /// </summary>
     public static class FileIo
     {
     }

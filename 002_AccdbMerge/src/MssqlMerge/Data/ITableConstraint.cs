@@ -1,8 +1,5 @@
 namespace MssqlMerge.Data
 {
-    /// <summary>
-    /// A constraint that belongs to a table: primary key, unique, check, default or foreign key.
-    /// </summary>
     public interface ITableConstraint
     {
     }

@@ -32,21 +32,10 @@ namespace MssqlMerge.Data
             internal string Alias { get; set; }
         }
 
-        /// <summary>
-        /// An index of a view is a view index, any other one a table index.
-        /// </summary>
         public override ProjectItemType ProjectItemType => Members is View ? ProjectItemType.ViewIndex : ProjectItemType.Index;
 
-        /// <summary>
-        /// The table or view whose index list holds the index, when no parent object is linked.
-        /// </summary>
         public override string ParentName => base.ParentName ?? (Members as ProjectItemBase)?.Name;
 
-        /// <summary>
-        /// The index as its CREATE INDEX statement, for example
-        /// "CREATE NONCLUSTERED INDEX [IX_Date] ON [dbo].[Orders] ([OrderDate] DESC) INCLUDE ([Total])",
-        /// so two indexes differ when any part of their definition does.
-        /// </summary>
         internal override string DiffText
         {
             get

@@ -1,9 +1,5 @@
 namespace MssqlMerge.Data
 {
-    /// <summary>
-    /// Options for a query a project runs on its server: the application name the connection
-    /// reports and the most rows to read.
-    /// </summary>
     public class MssqlOptions
     {
         public string ApplicationName { get; set; }

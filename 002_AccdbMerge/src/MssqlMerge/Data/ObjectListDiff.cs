@@ -7,22 +7,15 @@ using AccdbMerge.ViewModel;
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// The objects of one type over both sides, paired by name, each with its state, and the
-    /// counts the object list shows.
+    /// The objects of one type over both sides, paired by name, with the counts the list shows.
     /// </summary>
     public class ObjectListDiff
     {
-        /// <summary>
-        /// Row states as the State column shows them.
-        /// </summary>
         public const string StateLeftNew = "LeftNew";
         public const string StateRightNew = "RightNew";
         public const string StateChanged = "Changed";
         public const string StateUnchanged = "Unchanged";
 
-        /// <summary>
-        /// One object name over both sides, with the item from each side.
-        /// </summary>
         public class Row
         {
             public string Name { get; set; }
@@ -42,26 +35,18 @@ namespace MssqlMerge.Data
             public string State => IsLeftNew ? StateLeftNew : IsRightNew ? StateRightNew : IsDifferent ? StateChanged : StateUnchanged;
         }
 
-        private readonly Settings.TextDiffSettings _options;
-
         public List<Row> Rows { get; private set; }
 
-        /// <summary>
-        /// The objects of the type on the loaded projects (a side not loaded has none), compared
-        /// under the stored text compare options.
-        /// </summary>
         public ObjectListDiff(Project left, Project right, ProjectItemType itemType)
             : this(Items(left, itemType), Items(right, itemType), Settings.Instance.TextDiff)
         {
         }
 
         /// <summary>
-        /// Pairs the items by kind, parent and schema-qualified name, ignoring case (as the object
-        /// counts do); rows sort by name.
+        /// Pairs the items by kind, parent and schema-qualified name, ignoring case.
         /// </summary>
         public ObjectListDiff(IEnumerable<ProjectItemBase> left, IEnumerable<ProjectItemBase> right, Settings.TextDiffSettings options)
         {
-            _options = options;
             var rows = new Dictionary<string, Row>(StringComparer.OrdinalIgnoreCase);
             foreach (var item in left)
                 rows[PairKey(item)] = new Row { Name = Key(item), LeftItem = item };
@@ -83,8 +68,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The name a row shows: the schema-qualified name, after its table or view for an object
-        /// that belongs to one.
+        /// The schema-qualified name, after its table or view for an object that belongs to one.
         /// </summary>
         public static string Key(ProjectItemBase item)
         {
@@ -97,10 +81,7 @@ namespace MssqlMerge.Data
             return item.ProjectItemType + "|" + Key(item);
         }
 
-        /// <summary>
-        /// Two texts differ when the text diff under the options finds a changed line.
-        /// </summary>
-        public static bool IsTextDifferent(string left, string right, Settings.TextDiffSettings options)
+        private static bool IsTextDifferent(string left, string right, Settings.TextDiffSettings options)
         {
             if (string.Equals(left ?? string.Empty, right ?? string.Empty, StringComparison.Ordinal))
                 return false;
@@ -114,11 +95,7 @@ namespace MssqlMerge.Data
         public int ChangedCount => Rows.Count(r => r.IsDifferent);
         public int UnchangedCount => Rows.Count(r => r.IsUnchanged);
 
-        /// <summary>
-        /// Whether a row is shown under a show filter; no filter shows all rows. New means new on
-        /// either side.
-        /// </summary>
-        public static bool IsShown(Row row, ItemListDiffType? diffType)
+        private static bool IsShown(Row row, ItemListDiffType? diffType)
         {
             switch (diffType)
             {
@@ -135,28 +112,18 @@ namespace MssqlMerge.Data
             }
         }
 
-        /// <summary>
-        /// The quick filter keeps the rows whose name contains the filter text, ignoring case;
-        /// an empty filter keeps every row.
-        /// </summary>
-        public static bool MatchesQuickFilter(Row row, string filterText)
+        private static bool MatchesQuickFilter(Row row, string filterText)
         {
             if (string.IsNullOrWhiteSpace(filterText))
                 return true;
             return row.Name != null && row.Name.IndexOf(filterText.Trim(), StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
-        /// <summary>
-        /// The rows shown under the show filter and the quick filter, in list order.
-        /// </summary>
         public IEnumerable<Row> Shown(ItemListDiffType? diffType, string filterText)
         {
             return Rows.Where(r => IsShown(r, diffType) && MatchesQuickFilter(r, filterText));
         }
 
-        /// <summary>
-        /// The row of a name as the list shows it, or of an object's own name.
-        /// </summary>
         public Row Find(string name)
         {
             return Rows.FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase))
@@ -175,9 +142,6 @@ namespace MssqlMerge.Data
             row.IsDifferent = false;
         }
 
-        /// <summary>
-        /// How the left or right selection changes.
-        /// </summary>
         public enum SelectionChange
         {
             All,
@@ -186,8 +150,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The selection after selecting all, none or the inverse of the rows of one side among
-        /// the shown rows; rows of the other side only keep their selection state.
+        /// Only the shown rows of one side change; the others keep their selection state.
         /// </summary>
         public static List<Row> Select(IEnumerable<Row> shown, IEnumerable<Row> selected, bool right, SelectionChange change)
         {
@@ -219,8 +182,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The first, next, previous or last row that is new or changed, from a row index of the
-        /// shown rows; -1 where there is none.
+        /// The first, next, previous or last row that is new or changed; -1 where there is none.
         /// </summary>
         public static int NavigateChange(IList<Row> shown, int current, bool forward, bool toEnd)
         {

@@ -96,16 +96,9 @@ namespace MssqlMerge.Data
         public List<XmlSchemaCollection> XmlSchemaCollections { get; set; } = new List<XmlSchemaCollection>();
         public CachedList<DdlTrigger> DdlTriggers { get; set; } = new CachedList<DdlTrigger>(ProjectItemType.DdlTrigger);
 
-        /// <summary>
-        /// The loaded left and right projects (AppState.Instance.Left/Right); null while that side
-        /// is not loaded.
-        /// </summary>
         public static Project Left => AppState.Instance.Left;
         public static Project Right => AppState.Instance.Right;
 
-        /// <summary>
-        /// The object kinds a project holds one list for, in the order the lists are declared.
-        /// </summary>
         static readonly ProjectItemType[] listTypes = new[]
         {
             ProjectItemType.Schema, ProjectItemType.Table, ProjectItemType.TableTrigger, ProjectItemType.ViewTrigger,
@@ -116,15 +109,10 @@ namespace MssqlMerge.Data
             ProjectItemType.XmlSchemaCollection, ProjectItemType.DdlTrigger,
         };
 
-        /// <summary>
-        /// Every list of the project, each once, as the find tab walks them.
-        /// </summary>
         public IEnumerable<ProjectTableBase<ProjectItemBase>> Projects => listTypes.Select(x => new ProjectTableBase<ProjectItemBase>(GetItems(x)));
 
         /// <summary>
-        /// The items of one kind: an object kind gives its own list, a category gives every list
-        /// it spans (Triggers gives table and view triggers, ProceduresAndFunctions both lists).
-        /// A type the project holds no objects for gives no items.
+        /// A category gives every list it spans.
         /// </summary>
         internal override IEnumerable<ProjectItemBase> GetItems(ProjectItemType itemType)
         {
@@ -197,11 +185,8 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Reads the columns of a table or view from the catalog of this project's database, one
-        /// row per column in ordinal order: name (MssqlColumnMetadata.ColumnName), position, data
-        /// type, length, precision, scale, nullability and default. At most options.RecordLimit
-        /// rows are read (no limit when it is 0 or less); postPopulate gets the number of rows
-        /// read. On an error, throwOnErrors rethrows it, else null is returned.
+        /// A row per column; at most options.RecordLimit rows (no limit when 0 or less). On an
+        /// error, null unless throwOnErrors.
         /// </summary>
         internal System.Data.DataTable SelectTableColumns(MssqlOptions options, string tableName, bool throwOnErrors, System.Action<int> postPopulate)
         {
@@ -251,16 +236,10 @@ namespace MssqlMerge.Data
             }
         }
 
-        /// <summary>
-        /// The label of an object type in the settings list, for example "Procedures and
-        /// Functions".
-        /// </summary>
         public static string GetProjectItemDisplayName(ProjectItemType itemType) => ProjectItemLabels.ProjectItemLabelMap[itemType];
 
         /// <summary>
-        /// Whether objects of the type can be limited by a name filter when a project is opened:
-        /// objects loaded by their own name can; indexes, keys, foreign keys and defaults follow
-        /// their table and cannot.
+        /// Objects that follow their table cannot be limited by a name filter.
         /// </summary>
         public static bool AllowsFilter(ProjectItemType itemType)
         {

@@ -24,28 +24,20 @@ namespace MssqlMerge.Data
         protected string _bracketNameWithoutSchema;
         public virtual string ParentName { get => ParentObject?.Name; }
         /// <summary>
-        /// The object this item belongs to (the table or view of a trigger, index or constraint);
-        /// null for an object that stands on its own. ParentName reads its name.
+        /// The table or view of a trigger, index or constraint.
         /// </summary>
         public ProjectItemBase ParentObject { get; set; }
         /// <summary>
         /// Only derived classes can set the item type.
         /// </summary>
         public virtual ProjectItemType ProjectItemType { get; protected set; }
-        /// <summary>
-        /// The item type under the name the find tab reads; the same value as ProjectItemType.
-        /// </summary>
         public ProjectItemType ObjectType => ProjectItemType;
         string bracketSchema;
         int objectId;
         public string BracketSchema { get; set; }
-        /// <summary>
-        /// Name of the schema the object belongs to, without brackets, for example "dbo".
-        /// </summary>
         public string OwnerSchema { get; set; }
         /// <summary>
-        /// Schema-qualified name in brackets, for example "[dbo].[Orders]"; an object without a
-        /// schema gives its bracketed name alone.
+        /// For example "[dbo].[Orders]".
         /// </summary>
         public string BracketName
         {
@@ -55,10 +47,6 @@ namespace MssqlMerge.Data
                 return schema == null ? QuoteName(Name) : schema + "." + QuoteName(Name);
             }
         }
-        /// <summary>
-        /// The item's script split into lines, as the find tab searches it; null when the item has
-        /// no text.
-        /// </summary>
         public DocumentLines DocumentLines => HasText ? new DocumentLines(Text) : null;
         /// <summary>
         /// Items that carry script text override this.
@@ -75,20 +63,12 @@ namespace MssqlMerge.Data
         }
         public int ObjectId { get; set; }
 
-        /// <summary>
-        /// Puts a name in square brackets as SQL Server quotes it: "Order Details" gives
-        /// "[Order Details]" and a closing bracket inside the name is doubled.
-        /// </summary>
         internal static string QuoteName(string name) => "[" + (name ?? string.Empty).Replace("]", "]]") + "]";
 
-        /// <summary>
-        /// The text two items of the same kind are compared by; by default the item's Text.
-        /// </summary>
         internal virtual string DiffText => Text;
 
         /// <summary>
-        /// Compares this item with the other side's item of the same kind by their diff text. An
-        /// item missing on the other side counts as a change. Each change gives one diff item.
+        /// An item missing on the other side counts as a change.
         /// </summary>
         internal List<DiffItem> GetDiffItemsByText(IDiffSource other, out bool hasChanges)
         {
@@ -101,8 +81,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Display name of the item: its parent and its own name for an item that belongs to a
-        /// table or view, for example "Orders.IX_Date", else the name alone.
+        /// For example "Orders.IX_Date".
         /// </summary>
         internal string GetItemDisplayName() => string.IsNullOrEmpty(ParentName) ? Name : ParentName + "." + Name;
     }

@@ -1,11 +1,7 @@
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// Kind of a project item. One enum serves every use: the object kinds a project holds a list
-    /// for, the categories of the object counts and the settings, and the kinds of text shown in a
-    /// diff tab. Every member has its own value, so each can stand in one switch with the others;
-    /// Query (the project's list of views, Queries) and StoredProcedure (its list of procedures)
-    /// name the lists whose items are of the kinds View and Procedure.
+    /// Query and StoredProcedure name the lists whose items are of the kinds View and Procedure.
     /// </summary>
     public enum ProjectItemType
     {

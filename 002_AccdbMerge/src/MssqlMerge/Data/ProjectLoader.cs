@@ -6,24 +6,12 @@ using System.Linq;
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// Fills a Project from the catalog of its database: schemas, tables with their columns,
-    /// views, procedures, functions, table and view triggers, indexes, primary keys, unique,
-    /// check and default constraints, foreign keys, sequences, user data and table types, change
-    /// tracking, XML schema collections and DDL triggers; a category (Tables, Views, ...) that
-    /// the open info's ObjectsToLoad leaves out stays empty. Every query reads the catalog views
-    /// (sys.*) by plain joins, with values as @ parameters, so it runs on any connection that
-    /// serves them.
+    /// Fills a Project from the catalog views (sys.*), by plain joins with values as @ parameters.
     /// </summary>
     internal static class ProjectLoader
     {
-        /// <summary>
-        /// sys.objects type codes of the object kinds loaded with their module text.
-        /// </summary>
         const string TableCode = "U", ViewCode = "V", ProcedureCode = "P", ScalarFunctionCode = "FN", InlineFunctionCode = "IF", TableFunctionCode = "TF";
 
-        /// <summary>
-        /// The objects of one database, by object_id, while the lists are being filled.
-        /// </summary>
         sealed class LoadState
         {
             internal Project Project;
@@ -33,20 +21,11 @@ namespace MssqlMerge.Data
             internal Dictionary<int, UdTableType> TableTypes = new Dictionary<int, UdTableType>();
             internal Dictionary<int, UdDataType> UserTypes = new Dictionary<int, UdDataType>();
             internal Dictionary<int, XmlSchemaCollection> XmlCollections = new Dictionary<int, XmlSchemaCollection>();
-            /// <summary>
-            /// Columns by (object_id, column_id), of tables and table types.
-            /// </summary>
             internal Dictionary<(int, int), Table.TableColumn> Columns = new Dictionary<(int, int), Table.TableColumn>();
             internal Dictionary<(int, int), string> ColumnNames = new Dictionary<(int, int), string>();
-            /// <summary>
-            /// The primary key clause of each table's CREATE TABLE script.
-            /// </summary>
             internal Dictionary<Table, string> PrimaryKeyClauses = new Dictionary<Table, string>();
         }
 
-        /// <summary>
-        /// Loads the project's database through the connection its open info makes.
-        /// </summary>
         internal static void Load(Project project)
         {
             using (var connection = project.OpenInfo.OpenConnection())
@@ -54,30 +33,20 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Loads every list of the project from the catalog the open connection reads; the lists
-        /// are replaced, so loading again reloads.
+        /// The lists are replaced, so loading again reloads.
         /// </summary>
         internal static void Load(Project project, DbConnection connection)
         {
             var state = new LoadState { Project = project, Connection = connection };
+            foreach (var category in Categories)
+                Unload(project, category);
             project.Schemas = new List<Schema>();
-            project.Tables = new List<Table>();
-            project.DefaultConstraints = new List<DefaultConstraint>();
             project.CheckConstraints = new List<CheckConstraint>();
-            project.ForeignKeys = new List<ForeignKey>();
-            project.Indexes = new List<Index>();
-            project.ViewIndexes = new List<Index>();
-            project.UniqueConstraints = new List<UniqueConstraint>();
             project.UdDataTypes = new List<UdDataType>();
             project.UdTableTypes = new List<UdTableType>();
             project.TableChangeTrackings = new List<TableChangeTracking>();
             project.Sequences = new List<Sequence>();
             project.XmlSchemaCollections = new List<XmlSchemaCollection>();
-            project.Queries.Items = new List<View>();
-            project.StoredProcedures.Items = new List<TextProjectItem>();
-            project.Functions.Items = new List<TextProjectItem>();
-            project.Triggers.Items = new List<Trigger>();
-            project.ViewTriggers.Items = new List<Trigger>();
             project.DdlTriggers.Items = new List<DdlTrigger>();
 
             LoadSchemas(state);
@@ -96,15 +65,17 @@ namespace MssqlMerge.Data
             foreach (var table in project.Tables)
                 table.Text = ScriptTable(state, table);
             if (project.OpenInfo?.ObjectsToLoad != null)
-                foreach (var category in new[] { ProjectItemType.Tables, ProjectItemType.Views, ProjectItemType.ProceduresAndFunctions, ProjectItemType.Triggers,
-                    ProjectItemType.Indexes, ProjectItemType.Keys, ProjectItemType.ForeignKeys, ProjectItemType.Defaults })
+                foreach (var category in Categories)
                     if (!project.OpenInfo.ObjectsToLoad.Contains(category))
                         Unload(project, category);
         }
 
         /// <summary>
-        /// Empties the lists of a category the open info does not ask for.
+        /// The categories the open info's ObjectsToLoad can leave out.
         /// </summary>
+        static readonly ProjectItemType[] Categories = { ProjectItemType.Tables, ProjectItemType.Views, ProjectItemType.ProceduresAndFunctions, ProjectItemType.Triggers,
+            ProjectItemType.Indexes, ProjectItemType.Keys, ProjectItemType.ForeignKeys, ProjectItemType.Defaults };
+
         static void Unload(Project project, ProjectItemType category)
         {
             switch (category)
@@ -140,9 +111,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The table's CREATE TABLE script: each column with its type, identity, computed
-        /// expression, nullability and default, then the primary key. Two tables differ where
-        /// their scripts do.
+        /// Two tables differ where their CREATE TABLE scripts do.
         /// </summary>
         static string ScriptTable(LoadState state, Table table)
         {
@@ -198,9 +167,6 @@ namespace MssqlMerge.Data
             }, ("@sys", "sys"));
         }
 
-        /// <summary>
-        /// User data types (aliases of a built-in type) and user table types, both from sys.types.
-        /// </summary>
         static void LoadUserTypes(LoadState state)
         {
             const string sql =
@@ -248,9 +214,6 @@ namespace MssqlMerge.Data
             }, ("@userDefined", true));
         }
 
-        /// <summary>
-        /// Tables, views, procedures and functions, with the module text of those that have one.
-        /// </summary>
         static void LoadObjects(LoadState state)
         {
             const string sql =
@@ -297,10 +260,6 @@ namespace MssqlMerge.Data
                 ("@scalarFunction", ScalarFunctionCode), ("@inlineFunction", InlineFunctionCode), ("@tableFunction", TableFunctionCode));
         }
 
-        /// <summary>
-        /// The columns of tables, views and table types in column order, with their type,
-        /// identity, computed expression and default.
-        /// </summary>
         static void LoadColumns(LoadState state)
         {
             const string sql =
@@ -367,10 +326,6 @@ namespace MssqlMerge.Data
             });
         }
 
-        /// <summary>
-        /// Indexes of tables and views, primary keys, unique constraints and the keys of table
-        /// types, from sys.indexes with their columns in key order.
-        /// </summary>
         static void LoadIndexes(LoadState state)
         {
             const string columnSql =
@@ -428,10 +383,11 @@ namespace MssqlMerge.Data
                 if (owner == null)
                     return;
                 var name = Str(r, "name");
-                var columnList = string.Join(", ", columns.Select(x => ProjectItemBase.QuoteName(x.ColumnName) + " " + x.SortDirection));
+                var keyText = (clustered ? "CLUSTERED" : "NONCLUSTERED") + " (" + string.Join(", ", columns.Select(x => ProjectItemBase.QuoteName(x.ColumnName) + " " + x.SortDirection)) + ")";
                 if (table != null && isPrimaryKey)
                 {
-                    state.PrimaryKeyClauses[table] = "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " PRIMARY KEY " + (clustered ? "CLUSTERED" : "NONCLUSTERED") + " (" + columnList + ")";
+                    var clause = "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " PRIMARY KEY " + keyText;
+                    state.PrimaryKeyClauses[table] = clause;
                     table.PrimaryKeyName = name;
                     table.PrimaryKeyIsSystemNamed = Bool(r, "is_system_named");
                     table.PrimaryKeyFields = columns.Select(x => x.ColumnName).ToList();
@@ -440,8 +396,7 @@ namespace MssqlMerge.Data
                         Name = name,
                         OwnerTable = table,
                         MemberColumns = columns.Select(x => table.Columns.FirstOrDefault(c => c.Name == x.ColumnName)).Where(x => x != null).ToList(),
-                        Script = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(name) + " PRIMARY KEY "
-                            + (clustered ? "CLUSTERED" : "NONCLUSTERED") + " (" + columnList + ")",
+                        Script = "ALTER TABLE " + table.BracketName + " ADD " + clause,
                     };
                     return;
                 }
@@ -458,8 +413,7 @@ namespace MssqlMerge.Data
                         Columns = columns,
                         IsClustered = clustered,
                     };
-                    unique.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(name) + " UNIQUE "
-                        + (clustered ? "CLUSTERED" : "NONCLUSTERED") + " (" + columnList + ")";
+                    unique.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(name) + " UNIQUE " + keyText;
                     table.UniqueList.Add(unique);
                     state.Project.UniqueConstraints.Add(unique);
                     return;
@@ -607,8 +561,8 @@ namespace MssqlMerge.Data
                     + string.Join(", ", item.ColumnPairs.Select(x => ProjectItemBase.QuoteName(x.ParentColumnName))) + ") REFERENCES "
                     + (referenced?.BracketName ?? "") + " ("
                     + string.Join(", ", item.ColumnPairs.Select(x => ProjectItemBase.QuoteName(x.ReferencedColumnName))) + ")"
-                    + (item.DeleteAction == ForeignKey.CascadeAction.NoAction ? "" : " ON DELETE " + ActionText(item.DeleteAction))
-                    + (item.UpdateAction == ForeignKey.CascadeAction.NoAction ? "" : " ON UPDATE " + ActionText(item.UpdateAction))
+                    + (item.DeleteAction == ForeignKey.CascadeAction.NoAction ? "" : " ON DELETE " + TableStructureRows.ActionText(item.DeleteAction))
+                    + (item.UpdateAction == ForeignKey.CascadeAction.NoAction ? "" : " ON UPDATE " + TableStructureRows.ActionText(item.UpdateAction))
                     + (item.IsNotForReplication ? " NOT FOR REPLICATION" : "");
                 table.ForeignKeyList.Add(item);
                 referenced?.ReferencingKeys.Add(item);
@@ -616,24 +570,6 @@ namespace MssqlMerge.Data
             });
         }
 
-        static string ActionText(ForeignKey.CascadeAction action)
-        {
-            switch (action)
-            {
-                case ForeignKey.CascadeAction.Cascade:
-                    return "CASCADE";
-                case ForeignKey.CascadeAction.SetNull:
-                    return "SET NULL";
-                case ForeignKey.CascadeAction.SetDefault:
-                    return "SET DEFAULT";
-                default:
-                    return "NO ACTION";
-            }
-        }
-
-        /// <summary>
-        /// The events each trigger fires on (INSERT, UPDATE, DELETE or a DDL event), by trigger.
-        /// </summary>
         static Dictionary<int, List<string>> ReadTriggerEvents(LoadState state)
         {
             const string sql = "SELECT e.[object_id], e.[type_desc] FROM [sys].[trigger_events] e ORDER BY e.[object_id]";
@@ -648,9 +584,6 @@ namespace MssqlMerge.Data
             return events;
         }
 
-        /// <summary>
-        /// Triggers on tables and views, with their text and events.
-        /// </summary>
         static void LoadTriggers(LoadState state)
         {
             var events = ReadTriggerEvents(state);
@@ -749,10 +682,6 @@ namespace MssqlMerge.Data
             });
         }
 
-        /// <summary>
-        /// The tables with change tracking on, with the database's cleanup and retention settings
-        /// (sys.change_tracking_databases, for the database the connection is in).
-        /// </summary>
         static void LoadChangeTracking(LoadState state)
         {
             const string databaseSql =
@@ -792,20 +721,14 @@ namespace MssqlMerge.Data
         /// The type as a column definition writes it: "nvarchar(50)", "varchar(max)",
         /// "decimal(10, 2)", "datetime2(7)" or the bare name.
         /// </summary>
-        internal static string FormatSqlType(string typeName, int maxLength, int precision, int scale)
+        static string FormatSqlType(string typeName, int maxLength, int precision, int scale)
         {
+            if (HasLength(typeName))
+                return typeName + "(" + (maxLength == -1 ? "max" : CharLength(typeName, maxLength).ToString()) + ")";
+            if (HasPrecision(typeName))
+                return typeName + "(" + precision + ", " + scale + ")";
             switch (typeName)
             {
-                case "varchar":
-                case "char":
-                case "varbinary":
-                case "binary":
-                case "nvarchar":
-                case "nchar":
-                    return typeName + "(" + (maxLength == -1 ? "max" : CharLength(typeName, maxLength).ToString()) + ")";
-                case "decimal":
-                case "numeric":
-                    return typeName + "(" + precision + ", " + scale + ")";
                 case "datetime2":
                 case "datetimeoffset":
                 case "time":
@@ -815,9 +738,9 @@ namespace MssqlMerge.Data
             }
         }
 
-        static bool HasLength(string typeName) => typeName == "varchar" || typeName == "char" || typeName == "varbinary" || typeName == "binary" || typeName == "nvarchar" || typeName == "nchar";
+        internal static bool HasLength(string typeName) => typeName == "varchar" || typeName == "char" || typeName == "varbinary" || typeName == "binary" || typeName == "nvarchar" || typeName == "nchar";
 
-        static bool HasPrecision(string typeName) => typeName == "decimal" || typeName == "numeric";
+        internal static bool HasPrecision(string typeName) => typeName == "decimal" || typeName == "numeric";
 
         /// <summary>
         /// The length in characters: sys.columns gives bytes, two per character for nchar and
@@ -827,21 +750,12 @@ namespace MssqlMerge.Data
 
         static DataType ParseDataType(string typeName) => Enum.TryParse<DataType>(typeName, out var type) ? type : DataType.sql_variant;
 
-        /// <summary>
-        /// Runs one catalog query with its parameters and hands each row to read.
-        /// </summary>
         static void Read(DbConnection connection, string sql, Action<DbDataReader> read, params (string Name, object Value)[] parameters)
         {
             using (var command = connection.CreateCommand())
             {
                 command.CommandText = sql;
-                foreach (var (name, value) in parameters)
-                {
-                    var parameter = command.CreateParameter();
-                    parameter.ParameterName = name;
-                    parameter.Value = value;
-                    command.Parameters.Add(parameter);
-                }
+                DataTableRecordSet.AddParameters(command, parameters.Select(x => new KeyValuePair<string, object>(x.Name, x.Value)));
                 using (var reader = command.ExecuteReader())
                     while (reader.Read())
                         read(reader);

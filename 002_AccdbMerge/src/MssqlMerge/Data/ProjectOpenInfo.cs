@@ -42,15 +42,10 @@ namespace MssqlMerge.Data
         public string SavedSettingsFile { get; set; }
         public List<ProjectItemType> ObjectsToLoad { get; set; }
 
-        /// <summary>
-        /// Counts the operations run through StartOperation, so each result gets its own revision.
-        /// </summary>
         private static int operationCount;
 
         /// <summary>
-        /// The connection string for this database: the given one when there is one, else one
-        /// built from server, authentication, user, password and database. withoutDatabase leaves
-        /// the database out, so the login's default database is used.
+        /// withoutDatabase leaves the database out, so the login's default database is used.
         /// </summary>
         internal string GetConnectionString(bool withoutDatabase = false)
         {
@@ -75,10 +70,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Makes the SqlConnection for this database and opens it. p0 connects without the
-        /// database (to test a server or list its databases); p1 returns the connection unopened.
-        /// p2, the project the connection is for, is not needed to connect. A failed open throws
-        /// SqlExceptionWithOpenInfo, which carries this open info.
+        /// p0 connects without the database; p1 returns the connection unopened; p2 is not needed.
         /// </summary>
         internal override DbConnection OpenConnection(bool p0 = false, bool p1 = false, IProjectActions p2 = null)
         {
@@ -98,8 +90,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Database and server as the user sees them, for example "Northwind (SQLPROD01)". With a
-        /// connection string, both are read from it.
+        /// For example "Northwind (SQLPROD01)".
         /// </summary>
         internal override string GetDisplayName()
         {
@@ -115,9 +106,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Runs the SQL text p0 on this database and returns every result set it gives, one table
-        /// each, with a new revision number. Cancelling p1 cancels the running command; the
-        /// server's messages (PRINT, row counts) go to p2.
+        /// Runs the SQL p0, giving every result set; p1 cancels it; the server's messages go to p2.
         /// </summary>
         internal override DataSetState StartOperation(string p0, CancellationTokenSource p1, Action<string> p2)
         {
@@ -143,9 +132,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The open info a text from the clipboard names: the path of an .acdms file (quotes
-        /// around it allowed) gives the connection saved in it, a connection string with a data
-        /// source gives itself; any other text gives null.
+        /// The path of an .acdms file or a connection string with a data source; else null.
         /// </summary>
         internal static ProjectOpenInfo FromClipboardText(string text)
         {

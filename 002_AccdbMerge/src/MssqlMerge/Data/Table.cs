@@ -264,7 +264,7 @@ namespace MssqlMerge.Data
         /// Each call builds a new list from ReferencedTable of every referencing key; a key whose
         /// ReferencedTable is not an IFkTable adds a null entry.
         /// </summary>
-        List<GarmeZo.Data.IFkTable> GarmeZo.Data.IFkTable.ChildTables => ReferencingKeys.Select(x => x.ReferencedTable as GarmeZo.Data.IFkTable).ToList();
+        List<GarmeZo.Data.IFkTable> GarmeZo.Data.IFkTable.ChildTables => ReferencingKeys.Select(x => x.OwnerTable as GarmeZo.Data.IFkTable).ToList();
 
         List<string> GarmeZo.Data.IFkTable.PrimaryKeyFields
         {

@@ -13,16 +13,9 @@ namespace MssqlMerge.Data
         private string name;
         private string script;
         private Table ownerTable;
-        /// <summary>
-        /// The key's name, its ALTER TABLE ... ADD CONSTRAINT script and the table it belongs to,
-        /// as the loader reads them.
-        /// </summary>
         internal string Name { get => name; set => name = value; }
         internal string Script { get => script; set => script = value; }
         internal Table OwnerTable { get => ownerTable; set => ownerTable = value; }
-        /// <summary>
-        /// The table's columns that make up the key, in key order.
-        /// </summary>
         internal List<Table.TableColumn> MemberColumns { get; set; } = new List<Table.TableColumn>();
     }
     public partial class CheckConstraint : ProjectItemBase, ITableConstraint

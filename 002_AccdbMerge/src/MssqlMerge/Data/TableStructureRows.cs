@@ -9,33 +9,21 @@ using AccdbMerge.ViewModel;
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// The rows of a table structure diff: one list each for the columns, constraints, indexes,
-    /// triggers and change tracking of a table pair. Items of a list are matched by name (case
-    /// ignored); each row holds its state and the definition text of each side, which the per-row
-    /// text diff compares.
+    /// The rows of a table structure diff; items of a list are matched by name (case ignored).
     /// </summary>
     internal static class TableStructureRows
     {
-        /// <summary>
-        /// Row states, as the State column shows them.
-        /// </summary>
         internal const string StateLeftNew = "LeftNew";
         internal const string StateRightNew = "RightNew";
         internal const string StateChanged = "Changed";
         internal const string StateUnchanged = "Unchanged";
 
-        /// <summary>
-        /// Kinds of constraint, as the Kind column of the constraints list shows them.
-        /// </summary>
         internal const string KindPrimaryKey = "PRIMARY KEY";
         internal const string KindUnique = "UNIQUE";
         internal const string KindCheck = "CHECK";
         internal const string KindDefault = "DEFAULT";
         internal const string KindForeignKey = "FOREIGN KEY";
 
-        /// <summary>
-        /// Column names of every list; the columns list adds each side's position.
-        /// </summary>
         internal const string StateColumn = "State";
         internal const string NameColumn = "Name";
         internal const string KindColumn = "Kind";
@@ -44,9 +32,6 @@ namespace MssqlMerge.Data
         internal const string LeftPositionColumn = "LeftPosition";
         internal const string RightPositionColumn = "RightPosition";
 
-        /// <summary>
-        /// One item of a list on one side: the key it is matched by, its name and its definition.
-        /// </summary>
         private class Entry
         {
             internal string Key;
@@ -57,8 +42,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The columns of both tables in the given order. With checkColumnOrder, a column whose
-        /// position differs counts as changed.
+        /// With checkColumnOrder, a column whose position differs counts as changed.
         /// </summary>
         internal static DataTable Columns(Table left, Table right, ColumnOrderType order, bool checkColumnOrder)
         {
@@ -82,9 +66,8 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Primary key, unique, check, default and foreign key constraints, each kind only when
-        /// the settings check it. The primary key is matched as the table's one primary key and a
-        /// default by its column, whatever their names; the others by name.
+        /// The primary key is matched as the table's one primary key and a default by its column,
+        /// whatever their names; the others by name.
         /// </summary>
         internal static DataTable Constraints(Table left, Table right, Settings.TableStructureDiffSettings settings)
         {
@@ -96,10 +79,6 @@ namespace MssqlMerge.Data
             return table;
         }
 
-        /// <summary>
-        /// The indexes, compared by their CREATE INDEX statements; empty when the settings do not
-        /// check indexes.
-        /// </summary>
         internal static DataTable Indexes(Table left, Table right, Settings.TableStructureDiffSettings settings)
         {
             Func<Table, IEnumerable<Entry>> entries = t => settings?.CheckIndexes == false || t == null
@@ -108,10 +87,6 @@ namespace MssqlMerge.Data
             return ByName(CompareConstants.IndexesSheetName, entries(left), entries(right));
         }
 
-        /// <summary>
-        /// The triggers, compared by their scripts and disabled state; empty when the settings do
-        /// not check triggers.
-        /// </summary>
         internal static DataTable Triggers(Table left, Table right, Settings.TableStructureDiffSettings settings)
         {
             Func<Table, IEnumerable<Entry>> entries = t => settings?.CheckTriggers == false || t == null
@@ -120,10 +95,6 @@ namespace MssqlMerge.Data
             return ByName(CompareConstants.TriggersSheetName, entries(left), entries(right));
         }
 
-        /// <summary>
-        /// One row for change tracking when either table has it on; empty when the settings do not
-        /// check change tracking.
-        /// </summary>
         internal static DataTable ChangeTracking(Table left, Table right, Settings.TableStructureDiffSettings settings)
         {
             Func<Table, IEnumerable<Entry>> entries = t => settings?.CheckChangeTracking == false || t?.ChangeTrackingInfo == null
@@ -132,10 +103,6 @@ namespace MssqlMerge.Data
             return ByName(CompareConstants.CtSheetName, entries(left), entries(right));
         }
 
-        /// <summary>
-        /// The five lists of a table pair, in export order: columns, constraints, indexes,
-        /// triggers, change tracking.
-        /// </summary>
         internal static DataTable[] All(Table left, Table right, ColumnOrderType order, Settings.TableStructureDiffSettings settings)
         {
             return new[]
@@ -149,8 +116,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// How many rows of each list are new on each side, changed and unchanged: a row per list,
-        /// named after the list.
+        /// A row per list with the count of rows in each state.
         /// </summary>
         internal static DataTable Summary(IEnumerable<DataTable> lists)
         {
@@ -169,10 +135,6 @@ namespace MssqlMerge.Data
             return table;
         }
 
-        /// <summary>
-        /// The definition text of one side of the given rows, one row's text after the other; the
-        /// text a row's text diff shows for that side.
-        /// </summary>
         internal static string SideText(DataTable rows, bool right)
         {
             if (rows == null || !rows.Columns.Contains(right ? RightColumn : LeftColumn))
@@ -183,11 +145,9 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The definition of a column as a CREATE TABLE line gives it, for example
-        /// "[Id] int IDENTITY(1,1) NOT NULL" or "[Total] AS ([Qty]*[Price]) PERSISTED". Defaults are
-        /// compared in the constraints list.
+        /// Defaults are compared in the constraints list.
         /// </summary>
-        internal static string ColumnText(Table.TableColumn column)
+        private static string ColumnText(Table.TableColumn column)
         {
             var text = ProjectItemBase.QuoteName(column.Name) + " ";
             if (!string.IsNullOrEmpty(column.ComputedExpression))
@@ -198,27 +158,18 @@ namespace MssqlMerge.Data
             return text + (column.IsNullable ? " NULL" : " NOT NULL");
         }
 
-        /// <summary>
-        /// The type with its length ("nvarchar(50)", "varbinary(max)"), precision and scale
-        /// ("decimal(18,2)") or fractional seconds ("datetime2(3)") where the type takes them.
-        /// </summary>
         private static string TypeText(Table.TableColumn column)
         {
             var type = column.SqlType ?? column.UserType?.Name ?? string.Empty;
             if (type.Contains("("))
                 return type;
-            switch (type.ToLowerInvariant())
+            var lower = type.ToLowerInvariant();
+            if (ProjectLoader.HasLength(lower))
+                return type + "(" + (column.Length < 0 ? "max" : column.Length.ToString(CultureInfo.InvariantCulture)) + ")";
+            if (ProjectLoader.HasPrecision(lower))
+                return type + "(" + column.Precision.ToString(CultureInfo.InvariantCulture) + "," + (column.Scale ?? 0).ToString(CultureInfo.InvariantCulture) + ")";
+            switch (lower)
             {
-                case "char":
-                case "varchar":
-                case "nchar":
-                case "nvarchar":
-                case "binary":
-                case "varbinary":
-                    return type + "(" + (column.Length < 0 ? "max" : column.Length.ToString(CultureInfo.InvariantCulture)) + ")";
-                case "decimal":
-                case "numeric":
-                    return type + "(" + column.Precision.ToString(CultureInfo.InvariantCulture) + "," + (column.Scale ?? 0).ToString(CultureInfo.InvariantCulture) + ")";
                 case "datetime2":
                 case "datetimeoffset":
                 case "time":
@@ -322,7 +273,7 @@ namespace MssqlMerge.Data
             return text;
         }
 
-        private static string ActionText(ForeignKey.CascadeAction action)
+        internal static string ActionText(ForeignKey.CascadeAction action)
         {
             switch (action)
             {
@@ -337,10 +288,6 @@ namespace MssqlMerge.Data
             }
         }
 
-        /// <summary>
-        /// "CHANGE_TRACKING = ON (AUTO_CLEANUP = ON, RETENTION = 2 DAYS)"; the retention as the
-        /// database states it.
-        /// </summary>
         private static string ChangeTrackingText(TableChangeTracking tracking)
         {
             var text = "CHANGE_TRACKING = ON (AUTO_CLEANUP = " + (tracking.IsAutoCleanup ? "ON" : "OFF");
@@ -349,9 +296,6 @@ namespace MssqlMerge.Data
             return text + ")";
         }
 
-        /// <summary>
-        /// A list whose rows are sorted by name.
-        /// </summary>
         private static DataTable ByName(string name, IEnumerable<Entry> left, IEnumerable<Entry> right)
         {
             var table = NewTable(name, false);
@@ -361,8 +305,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Pairs the entries of both sides by key, ignoring case: the left entries in their order,
-        /// then those only on the right.
+        /// The left entries in their order, then those only on the right.
         /// </summary>
         private static List<Tuple<Entry, Entry>> Match(IEnumerable<Entry> left, IEnumerable<Entry> right)
         {

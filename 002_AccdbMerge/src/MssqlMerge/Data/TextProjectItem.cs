@@ -44,9 +44,6 @@ namespace MssqlMerge.Data
         {
         }
 
-        /// <summary>
-        /// A procedure or a function: the type tells which.
-        /// </summary>
         public TextProjectItem(ProjectItemType itemType)
         {
             ProjectItemType = itemType;

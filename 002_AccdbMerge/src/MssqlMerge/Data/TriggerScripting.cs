@@ -19,15 +19,8 @@ namespace MssqlMerge.Data
         public bool IsInsteadOf { get; internal set; }
         public bool IsDisabled { get; internal set; }
 
-        /// <summary>
-        /// A trigger of a view is a view trigger, any other one a table trigger.
-        /// </summary>
         public override ProjectItemType ProjectItemType => ParentObject is View ? ProjectItemType.ViewTrigger : ProjectItemType.TableTrigger;
 
-        /// <summary>
-        /// The table or view the trigger is on, by the name kept for it when no parent object is
-        /// linked.
-        /// </summary>
         public override string ParentName => base.ParentName ?? ParentObjectName;
 
         List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);

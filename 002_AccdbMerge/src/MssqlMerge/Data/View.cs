@@ -64,16 +64,8 @@ namespace MssqlMerge.Data
             ProjectItemType = ProjectItemType.View;
         }
 
-        /// <summary>
-        /// The CREATE INDEX statements of the view's indexes in name order, separated by GO lines;
-        /// empty for a view without indexes.
-        /// </summary>
         internal string DDLForIndexes() => JoinScripts(ViewIndexList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.DiffText));
 
-        /// <summary>
-        /// The scripts of the view's triggers in name order, separated by GO lines; empty for a view
-        /// without triggers.
-        /// </summary>
         internal string DDLForTriggers() => JoinScripts(TriggerList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.Text));
 
         static string JoinScripts(IEnumerable<string> scripts) => string.Join(Environment.NewLine + "GO" + Environment.NewLine, scripts.Where(x => !string.IsNullOrEmpty(x)).Select(x => x.TrimEnd()));

@@ -4,26 +4,20 @@ using System.Data;
 namespace MssqlMerge.Data
 {
     /// <summary>
-    /// The lists of a view definition diff that come from the loaded views: the definitions and
-    /// the index and trigger DDL of both views, one row each, with the state of the pair.
+    /// The lists of a view definition diff, one row each with the state of the pair.
     /// </summary>
     internal static class ViewDefinitionRows
     {
         internal const string LeftNameColumn = "LeftName";
         internal const string RightNameColumn = "RightName";
 
-        /// <summary>
-        /// The definitions (the views' CREATE VIEW text) of both views.
-        /// </summary>
         internal static DataTable Definition(View left, View right)
         {
             return Ddl("Data", left?.Text, left?.Name, right?.Text, right?.Name);
         }
 
         /// <summary>
-        /// One row holding each side's name and DDL and their state: a side without DDL is missing
-        /// there (LeftNew or RightNew), equal texts are unchanged, other texts changed. Without DDL
-        /// on either side the list has no rows.
+        /// A side without DDL is missing there; without DDL on either side the list has no rows.
         /// </summary>
         internal static DataTable Ddl(string listName, string sourceText, string sourceName, string targetText, string targetName)
         {

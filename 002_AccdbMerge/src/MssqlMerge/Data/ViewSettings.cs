@@ -1,8 +1,5 @@
 namespace MssqlMerge.Data
 {
-    /// <summary>
-    /// Settings that belong to one view.
-    /// </summary>
     public class ViewSettings
     {
     }

@@ -1,8 +1,5 @@
 namespace MssqlMerge.Data
 {
-    /// <summary>
-    /// An XML schema collection of the database; typed xml columns refer to one.
-    /// </summary>
     public class XmlSchemaCollection : ProjectItemBase
     {
         public XmlSchemaCollection()

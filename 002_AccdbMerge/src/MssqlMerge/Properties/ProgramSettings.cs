@@ -1,8 +1,5 @@
 namespace MssqlMerge.Properties
 {
-    /// <summary>
-    /// Settings of the running program, read from the settings file.
-    /// </summary>
     public class ProgramSettings
     {
         private static ProgramSettings instance;
@@ -10,8 +7,7 @@ namespace MssqlMerge.Properties
         public static ProgramSettings Instance => instance ?? (instance = new ProgramSettings());
 
         /// <summary>
-        /// Whether the custom data diff is offered; kept in the settings file, on from the first
-        /// start.
+        /// Whether the custom data diff is offered.
         /// </summary>
         public bool DataDiffPluginSet
         {

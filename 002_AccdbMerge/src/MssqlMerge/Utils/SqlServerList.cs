@@ -23,10 +23,7 @@ namespace MssqlMerge.Utils
         public static List<string> DbServerResult { get; private set; }
 
         /// <summary>
-        /// Searches the servers the open dialog offers: those of the recent pairs first (each
-        /// once, keyed by name ignoring case), then the SQL Server instances installed on this
-        /// computer, as their services name them ("." for the default instance, ".\NAME" for a
-        /// named one). Where the services can't be read, the recent servers alone are given.
+        /// The servers of the recent pairs first, then the SQL Server instances on this computer.
         /// </summary>
         public static List<string> Search(IEnumerable<Settings.RecentPair> recentPairs)
         {
@@ -44,8 +41,7 @@ namespace MssqlMerge.Utils
         }
 
         /// <summary>
-        /// The SQL Server instances of this computer from its services: MSSQLSERVER is the
-        /// default instance, MSSQL$NAME the named instance NAME.
+        /// MSSQLSERVER is the default instance ("."), MSSQL$NAME the named instance ".\NAME".
         /// </summary>
         static List<string> LocalInstances()
         {

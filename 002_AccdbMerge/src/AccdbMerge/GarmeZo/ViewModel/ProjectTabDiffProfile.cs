@@ -27,16 +27,9 @@ namespace AccdbMerge.GarmeZo.ViewModel
         RelayCommand _cmdUnload;
         RelayCommand _cmdShowInFolder;
         RelayCommand _cmdOpen;
-        /// <summary>
-        /// The settings entry this row stands for, and what takes the row off the shown list when it
-        /// is deleted.
-        /// </summary>
         readonly global::AccdbMerge.Common.Settings.DiffProfileInfo _info;
         readonly System.Action<ProjectTabDiffProfile> _onDelete;
 
-        /// <summary>
-        /// Wraps one entry of Settings.FileOpen.DiffProfilesList.
-        /// </summary>
         public ProjectTabDiffProfile(global::AccdbMerge.Common.Settings.DiffProfileInfo info, System.Action<ProjectTabDiffProfile> onDelete = null)
         {
             _info = info;
@@ -106,14 +99,8 @@ namespace AccdbMerge.GarmeZo.ViewModel
         /// </summary>
         public ICommand CmdOpen { get { return _cmdOpen; } }
 
-        /// <summary>
-        /// The profile file's full path; a relative file name is taken from the program's folder.
-        /// </summary>
         string FullPath => Path.IsPathRooted(_fileName) ? _fileName : Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, _fileName);
 
-        /// <summary>
-        /// Drops the loaded profile data; the profile in use stops being used.
-        /// </summary>
         void Unload()
         {
             if (global::GarmeZo.Data.DiffProfile.Current == _info.Data)
@@ -123,9 +110,6 @@ namespace AccdbMerge.GarmeZo.ViewModel
             OnPropertyChanged(nameof(CanUnload));
         }
 
-        /// <summary>
-        /// Takes the profile off the list and saves the settings; the file itself stays.
-        /// </summary>
         void Delete()
         {
             Unload();
@@ -134,9 +118,6 @@ namespace AccdbMerge.GarmeZo.ViewModel
             _onDelete?.Invoke(this);
         }
 
-        /// <summary>
-        /// Reads the profile file; a failure shows as the row's status.
-        /// </summary>
         void Load()
         {
             global::GarmeZo.Data.DiffProfile.Load(_info, System.AppDomain.CurrentDomain.BaseDirectory);
@@ -146,9 +127,6 @@ namespace AccdbMerge.GarmeZo.ViewModel
             OnPropertyChanged(nameof(CanUnload));
         }
 
-        /// <summary>
-        /// Shows the profile in its tab, loading it first if needed.
-        /// </summary>
         void Open()
         {
             if (_info.Data == null)

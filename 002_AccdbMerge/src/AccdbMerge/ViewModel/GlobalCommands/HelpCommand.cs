@@ -39,17 +39,11 @@ namespace AccdbMerge.ViewModel.GlobalCommands
             remove { _canExecuteChanged -= value; }
         }
 
-        /// <summary>
-        /// Help can be opened while a help address is set.
-        /// </summary>
         public bool CanExecute(object parameter)
         {
             return !String.IsNullOrWhiteSpace(Settings.Instance.Misc?.HelpBaseUrl);
         }
 
-        /// <summary>
-        /// Opens the help address in the browser; a text parameter names the page under it.
-        /// </summary>
         public void Execute(object parameter)
         {
             var url = Settings.Instance.Misc.HelpBaseUrl;

@@ -186,9 +186,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 			this.onChanged = onChanged;
 		}
 
-		/// <summary>
-		/// Adds one line; an error line also marks the whole log as having an error.
-		/// </summary>
 		internal void Append(string line, bool isError)
 		{
 			builder.AppendLine(line);
@@ -209,10 +206,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 		}
 	}
 
-	/// <summary>
-	/// The cancellation source is the one the worker watches; onCancel runs when the user cancels
-	/// and onClose when the panel is to be closed.
-	/// </summary>
 	public Progress(CancellationTokenSource cancellationTokenSource = null, Action onCancel = null, Action onClose = null)
 	{
 		this.cancellationTokenSource = cancellationTokenSource;
@@ -252,14 +245,10 @@ public partial class Progress : ViewModelBase, IProjectActions
 		}
 	}
 
-	/// <summary>
-	/// Every message of this panel, one per line, as copied by CmdCopyAll.
-	/// </summary>
 	public string AllMessages => logState.Text;
 
 	/// <summary>
-	/// Asks the running worker to stop; the panel then waits for the worker's Close and closes
-	/// itself.
+	/// The panel then waits for the worker's Close and closes itself.
 	/// </summary>
 	private void Wait()
 	{
@@ -270,10 +259,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 		RaisePropertyChanged("IsWaitingToClose");
 	}
 
-	/// <summary>
-	/// A worker starts: the panel shows its progress. With reload the messages of an earlier run
-	/// are cleared first.
-	/// </summary>
 	public void LoadAll(bool reload = false)
 	{
 		OnUiThread(delegate
@@ -292,7 +277,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 	}
 
 	/// <summary>
-	/// Adds a message line; force marks it as an error.
+	/// force marks the line as an error.
 	/// </summary>
 	public void Load(string name, bool force = false)
 	{
@@ -308,9 +293,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 		});
 	}
 
-	/// <summary>
-	/// Takes back the message lines with this text.
-	/// </summary>
 	public void Remove(string name)
 	{
 		OnUiThread(delegate
@@ -325,9 +307,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 		});
 	}
 
-	/// <summary>
-	/// Writes the messages to the error log, the file that CmdOpenLog opens.
-	/// </summary>
 	public void Save()
 	{
 		GarmeZo.Common.Log.Write.Line(logState.HasError ? GarmeZo.Common.Log.Level.E : GarmeZo.Common.Log.Level.I, logState.Text);
@@ -335,8 +314,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 	}
 
 	/// <summary>
-	/// The worker has ended. A panel whose cancel was waiting for this closes now; otherwise it stays
-	/// open with its messages until the user closes it.
+	/// A panel whose cancel was waiting closes now; otherwise it stays open with its messages.
 	/// </summary>
 	public void Close()
 	{
@@ -382,7 +360,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 }
 
 /// <summary>
-/// Where the error log is written (St is its full path, the file Log writes).
+/// St is the full path of the error log.
 /// </summary>
 internal static class vp
 {

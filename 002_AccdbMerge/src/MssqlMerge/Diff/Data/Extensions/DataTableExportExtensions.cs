@@ -4,8 +4,7 @@ using System.Data;
 namespace MssqlMerge.Diff.Data.Extensions
 {
     /// <summary>
-    /// Prepares a diff table for export: the table's name becomes the sheet name, and the export
-    /// options travel with the table in its extended properties.
+    /// The export options travel with the table in its extended properties.
     /// </summary>
     internal static class DataTableExportExtensions
     {
@@ -15,8 +14,7 @@ namespace MssqlMerge.Diff.Data.Extensions
         internal const string TitleKey = "Title";
 
         /// <summary>
-        /// A list that was never filled is exported as an empty sheet of that name. All sheets of
-        /// one export share the time in created.
+        /// A list that was never filled is exported as an empty sheet of that name.
         /// </summary>
         internal static DataTable WithExportCellNames(this DataTable table, string name, ColumnOptions options, bool autoWidth, ref DateTime created, Func<DataTable, string> getTitle = null)
         {
