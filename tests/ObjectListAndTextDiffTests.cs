@@ -127,8 +127,7 @@ public class ObjectListAndTextDiffTests
         Assert.True(Diff("SELECT a", "select A").HasChanges);
 
         var whitespace = new Settings.TextDiffSettings { WhitespaceInsensitive = true };
-        Assert.False(Diff("select a", "select   a", whitespace).HasChanges);
-        Assert.False(Diff("select a", "  select a ", whitespace).HasChanges);
+        Assert.False(Diff("select a", "  select   a ", whitespace).HasChanges);
         // A blank that splits a word still counts.
         Assert.True(Diff("selecta", "select a", whitespace).HasChanges);
 

@@ -9,8 +9,6 @@ using Antlr4.Runtime;
 using GarmeZo.Data;
 using GarmeZo.Updates;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecordSet, MssqlMerge.Data.IRecordSet, GarmeZo.Data.IRecordSet<DataType, ProjectOpenInfo, ProjectItemType>, GarmeZo.Data.IName
 {
 	/// <summary>

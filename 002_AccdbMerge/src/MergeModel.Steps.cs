@@ -70,6 +70,13 @@ internal partial class MergeModel
         return model;
     }
 
+    /// <summary>A source table's import: the chosen fields' rows (all when null) when data goes too, its indexes when they do.</summary>
+    internal static MergeModel ForTableImport(Table source, DbConnection sourceConnection, IList<string> fields, bool data, bool indexes)
+    {
+        string name = (source.OwnerSchema ?? "dbo") + "." + source.Name;
+        return ForTableImport(name, source.Text, data ? DataTableRecordSet.Read(sourceConnection, name, fields, null) : null, indexes ? source.IndexList.Select(i => i.DiffText) : null);
+    }
+
     /// <summary>
     /// One step per batch, the batches split at lines holding only GO.
     /// </summary>

@@ -64,30 +64,4 @@ internal class ObjectChangeSummary
         var diff = new MssqlMerge.Data.ObjectListDiff(left?.GetItems(category) ?? empty, right?.GetItems(category) ?? empty, options);
         return new ObjectChangeSummary(MssqlMerge.Data.ProjectItemTypeExtensions.Pluralize(category), diff.LeftNewCount, diff.RightNewCount, diff.ChangedCount, diff.UnchangedCount);
     }
-
-    /// <summary>
-    /// The definition as the text diff options compare it: line ends made equal, then case,
-    /// whitespace within lines, all whitespace, empty lines and a trailing semicolon ignored as
-    /// the options say.
-    /// </summary>
-    internal static string Normalize(string text, AccdbMerge.Common.Settings.TextDiffSettings options)
-    {
-        var lines = (text ?? string.Empty).Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
-        var result = new System.Collections.Generic.List<string>();
-        foreach (var line in lines)
-        {
-            var value = line;
-            if (options?.AllWhitespaceInsensitive == true)
-                value = System.Text.RegularExpressions.Regex.Replace(value, @"\s+", string.Empty);
-            else if (options?.WhitespaceInsensitive == true)
-                value = System.Text.RegularExpressions.Regex.Replace(value.Trim(), @"\s+", " ");
-            if (options?.EmptyLineInsensitive == true && value.Trim().Length == 0)
-                continue;
-            result.Add(value);
-        }
-        var normalized = string.Join("\n", result).Trim();
-        if (options?.TrimTrailingSemicolon == true)
-            normalized = normalized.TrimEnd(';').TrimEnd();
-        return options?.CaseInsensitive == true ? normalized.ToUpperInvariant() : normalized;
-    }
 }

@@ -112,6 +112,7 @@ namespace AccdbMerge.Model
 		}
 
 		private static readonly Regex LineBreak = new Regex("\r\n|\r|\n");
+		private static readonly Regex Whitespace = new Regex(@"\s+");
 		private static readonly Regex BinaryLine = new Regex(@"^\s*0x[0-9A-Fa-f]+\s*,?\s*$");
 		private static readonly Regex VersionLine = new Regex(@"^\s*Version\b", RegexOptions.IgnoreCase);
 		private static readonly Regex FuncParams = new Regex(@"(\w)\s*\([^()]*\)");
@@ -168,6 +169,8 @@ namespace AccdbMerge.Model
 					compared = FuncParams.Replace(compared, "$1()");
 				if (options.AllWhitespaceInsensitive)
 					compared = new string(compared.Where(c => !char.IsWhiteSpace(c)).ToArray());
+				else if (options.WhitespaceInsensitive)
+					compared = Whitespace.Replace(compared.Trim(), " ");
 				result.Add(new PreparedLine { Shown = shown, Compared = compared, LineNo = i + 1 });
 			}
 			if (options.TrimTrailingSemicolon)

@@ -110,5 +110,46 @@ namespace AccdbMerge.ViewModel
 				return _selectedFields;
 			}
 		}
+
+		/// <summary>
+		/// The tables to import; the field list shows for a single table, every field selected at
+		/// first. Data can be imported when the source has rows to give.
+		/// </summary>
+		public ImportTablesWindow(List<string> tables, IEnumerable<string> fields, bool canImportData)
+		{
+			Tables = tables;
+			_selectedFields = new List<string>();
+			ShowFields = tables.Count == 1 && fields != null;
+			CanImportData = canImportData;
+			ImportData = canImportData;
+			ImportIndexes = true;
+			Fields = new ObservableCollection<SelectableItem>();
+			if (ShowFields)
+			{
+				foreach (var field in fields)
+				{
+					var item = new SelectableItem { Name = field, IsSelected = true };
+					item.PropertyChanged += (s, e) => UpdateSelectedFields();
+					Fields.Add(item);
+				}
+			}
+			UpdateSelectedFields();
+		}
+
+		void UpdateSelectedFields()
+		{
+			_selectedFields = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(Fields, f => f.IsSelected), f => f.Name));
+			OnPropertyChanged(nameof(SelectedFields));
+			OnPropertyChanged(nameof(CanOK));
+		}
+
+		/// <summary>
+		/// Imports a table from the source into the target in one transaction: its definition,
+		/// the selected fields' rows when data is imported, and its indexes when they are.
+		/// </summary>
+		internal int Import(Table source, System.Data.Common.DbConnection sourceConnection, System.Data.Common.DbConnection targetConnection)
+		{
+			return MergeModel.ForTableImport(source, sourceConnection, ShowFields ? _selectedFields : null, ImportData && CanImportData, ImportIndexes).Apply(targetConnection);
+		}
 	}
 }
