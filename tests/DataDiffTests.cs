@@ -263,4 +263,17 @@ public class DataDiffTests : StandInPair
         Assert.ThrowsAny<DbException>(() => model.Apply(right, false));
         Assert.Equal(5, Rows(right, "dbo.Customer").Count);
     }
+
+    [Fact]
+    public void ATableImportCreatesTheTableWithTheChosenFieldsRows()
+    {
+        using (var database = new SqlServerStandIn.CatalogDatabase())
+        using (var target = database.OpenConnection())
+        {
+            var source = TestData.NewTable("Customer", TestData.CustomerTable, "Id");
+            Assert.Equal(4, MergeModel.ForTableImport(source, left, new[] { "Id", "City" }, true, true).Apply(target));
+            var rows = Rows(target, "dbo.Customer");
+            Assert.Equal(new object[] { 2L, DBNull.Value, "Hamburg" }, rows[1]);
+        }
+    }
 }

@@ -201,4 +201,20 @@ public class OpenAndLoadTests
             Assert.Empty(project.Indexes);
         }
     }
+
+    [Fact]
+    public void ANameFilterKeepsOnlyMatchingObjectsAndWhatFollowsThem()
+    {
+        using (var database = MadeUpDatabases.Create(false))
+        {
+            var filters = new Dictionary<ProjectItemType, string> { [ProjectItemType.Tables] = "%ORD?RS", [ProjectItemType.ProceduresAndFunctions] = "p*", [ProjectItemType.Views] = "NULL" };
+            var project = new Project { OpenInfo = new StandInOpenInfo(database, "Left") { ObjectFilters = filters } };
+            ProjectLoader.Load(project);
+            Assert.Equal("Orders", Assert.Single(project.Tables).Name);
+            Assert.Equal("IX_Orders_Customer", Assert.Single(project.Indexes).Name);
+            Assert.Equal("pGetOrders", Assert.Single(project.StoredProcedures).Name);
+            Assert.Empty(project.Functions);
+            Assert.Single(project.Queries);
+        }
+    }
 }

@@ -206,4 +206,24 @@ public class StructureAndExportTests
             File.Delete(path);
         }
     }
+
+    [Fact]
+    public void ASideTableGoesToCsvWithHeaderAndQuotedFields()
+    {
+        var table = new DataTable("Left");
+        table.Columns.Add("State", typeof(string));
+        table.Columns.Add("Name", typeof(object));
+        table.Rows.Add("Changed", "Smith, \"Jr\"");
+        table.Rows.Add("LeftNew", DBNull.Value);
+        var path = TestData.TempFile("left.csv");
+        try
+        {
+            DelimitedText.WriteFile(path, table);
+            Assert.Equal(new[] { "State,Name", "Changed,\"Smith, \"\"Jr\"\"\"", "LeftNew," }, File.ReadAllLines(path));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }

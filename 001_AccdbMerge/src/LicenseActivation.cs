@@ -8,13 +8,12 @@ static class LicenseActivation
 	/// </summary>
 	internal static LicenseResponse Activate(ILicenseSource source, string key, string email, AccdbMerge.Common.Settings.LicenseSettings settings)
 	{
-		var response = LicenseServer.Activate(AppId.Mssql, key, email);
-		if (response.Status != ResponseStatus.Activated)
-			return response;
+		if (!LicenseServer.Activate(AppId.Mssql.ToString(), key, email, out string message))
+			return new LicenseResponse { Status = ResponseStatus.Refused, Message = message };
 		source.TryReadLicense(key, out string owner, out bool isValid, out System.DateTime expiry, out int count);
 		if (!isValid)
 			return new LicenseResponse { Status = ResponseStatus.Refused, Message = "The licence key is not valid." };
 		settings.Key = key;
-		return response;
+		return new LicenseResponse { Status = ResponseStatus.Activated, Message = message };
 	}
 }

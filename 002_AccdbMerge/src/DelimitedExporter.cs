@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -122,6 +123,17 @@ internal abstract class DelimitedExporterBase<T>
 internal static class DelimitedText
 {
     internal const string DefaultSeparator = ",";
+
+    /// <summary>A table to a CSV file: a line of column names, then a line per row.</summary>
+    internal static void WriteFile(string path, DataTable table)
+    {
+        using (var exporter = new DelimitedExporter<DataRow>(new StreamWriter(path)))
+        {
+            foreach (DataColumn column in table.Columns)
+                exporter.AddColumn(column.ColumnName, r => r[column]);
+            exporter.AddRows(table.Rows.Cast<DataRow>().ToList(), true);
+        }
+    }
 
     internal static string Line(IEnumerable<object> values, string separator)
     {

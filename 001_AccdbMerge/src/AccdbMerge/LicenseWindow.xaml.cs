@@ -48,8 +48,8 @@ namespace AccdbMerge
 
 		void OnSubmit(object sender, RoutedEventArgs e)
 		{
-			var response = LicenseServer.Activate(AppId.Mssql, null, EmailTextBox.Text);
-			AppMessageBox.Block("License", response.Message);
+			LicenseServer.Activate(AppId.Mssql.ToString(), null, EmailTextBox.Text, out string message);
+			AppMessageBox.Block("License", message);
 		}
 
 		void OnClose(object sender, RoutedEventArgs e)

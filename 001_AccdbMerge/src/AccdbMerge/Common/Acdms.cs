@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
 using MssqlMerge.Data;
 
 namespace AccdbMerge.Common
@@ -44,14 +46,16 @@ namespace AccdbMerge.Common
 
 		internal string FilePath { get => filePath; set => filePath = value; }
 
-		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are saved.</summary>
-		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword) => new Acdms
+		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are saved, encrypted for the current Windows user when asked.</summary>
+		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword, bool encrypt = false) => new Acdms
 		{
 			Version = CurrentVersion,
 			ServerName = info.ServerName,
 			Database = info.Database,
 			UserName = info.Authentication == Authentication.SqlServer ? info.UserName : null,
-			Password = info.Authentication == Authentication.SqlServer && savePassword ? info.Password : null,
+			Password = info.Authentication == Authentication.SqlServer && savePassword && !encrypt ? info.Password : null,
+			EncryptedPassword = info.Authentication == Authentication.SqlServer && savePassword && encrypt && info.Password != null
+				? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(info.Password), null, DataProtectionScope.CurrentUser)) : null,
 		};
 
 		internal ProjectOpenInfo ToOpenInfo() => new ProjectOpenInfo
@@ -60,9 +64,10 @@ namespace AccdbMerge.Common
 			Database = Database,
 			Authentication = string.IsNullOrEmpty(UserName) ? Authentication.Windows : Authentication.SqlServer,
 			UserName = UserName,
-			Password = Password,
+			Password = Password ?? (EncryptedPassword == null ? null
+				: Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(EncryptedPassword), null, DataProtectionScope.CurrentUser))),
 			FilePath = FilePath,
-			OpenedWithSavePasswords = Password != null,
+			OpenedWithSavePasswords = Password != null || EncryptedPassword != null,
 		};
 
 		internal void Save(string path)

@@ -52,7 +52,7 @@ namespace AccdbMerge.ViewModel
                 return;
             var dialog = new SaveFileDialog
             {
-                Filter = "Excel workbook (*.xlsx)|*.xlsx",
+                Filter = "Excel workbook (*.xlsx)|*.xlsx" + (tab is TableDiffTab ? "|CSV (*.csv)|*.csv" : ""),
                 DefaultExt = ".xlsx",
                 FileName = ExportFileName(tab.DisplayName),
                 OverwritePrompt = true,
@@ -61,7 +61,15 @@ namespace AccdbMerge.ViewModel
                 return;
             try
             {
-                ProjectTarget.Export(dialog.FileName, tables);
+                // CSV: a file per side, named by the opener or after the chosen file.
+                if (dialog.FilterIndex == 2 && tab is TableDiffTab data)
+                {
+                    string folder = Path.GetDirectoryName(dialog.FileName), name = Path.GetFileNameWithoutExtension(dialog.FileName);
+                    DelimitedText.WriteFile(Path.Combine(folder, data.FileToExportLeft ?? name + "_Left.csv"), tables[0].Item2);
+                    DelimitedText.WriteFile(Path.Combine(folder, data.FileToExportRight ?? name + "_Right.csv"), tables[1].Item2);
+                }
+                else
+                    ProjectTarget.Export(dialog.FileName, tables);
             }
             catch (Exception exc) when (exc is IOException || exc is UnauthorizedAccessException)
             {

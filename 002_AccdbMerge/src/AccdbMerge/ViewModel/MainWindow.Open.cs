@@ -39,7 +39,7 @@ namespace AccdbMerge.ViewModel
                 opens.Add(OpenSide(dialog.ResultLeft, false));
             if (right && dialog.ResultRight != null)
                 opens.Add(OpenSide(dialog.ResultRight, true));
-            _ = Task.WhenAll(opens);
+            _ = Opened(opens.ToArray());
         }
 
         internal Task OpenFromClipboard(bool isRight)
@@ -51,13 +51,13 @@ namespace AccdbMerge.ViewModel
                 AppMessageBox.Block("Open from clipboard", "The clipboard holds neither the path of an .acdms file nor a connection string.");
                 return Task.CompletedTask;
             }
-            return OpenSide(info, isRight);
+            return Opened(OpenSide(info, isRight));
         }
 
         internal Task Reopen(bool isRight)
         {
             var info = Side(isRight)?.OpenInfo;
-            return info == null ? Task.CompletedTask : OpenSide(info, isRight);
+            return info == null ? Task.CompletedTask : Opened(OpenSide(info, isRight));
         }
 
         async Task Refresh()
@@ -69,7 +69,7 @@ namespace AccdbMerge.ViewModel
             foreach (var isRight in new[] { false, true })
                 if (Side(isRight) != null)
                     opens.Add(OpenProject(Side(isRight).OpenInfo, Panel(isRight)));
-            await Task.WhenAll(opens);
+            await Opened(opens.ToArray());
             AfterReload(option);
         }
 
@@ -112,6 +112,12 @@ namespace AccdbMerge.ViewModel
                 else if (tab is ObjectListDiffTab objectList)
                     objectList.Load();
             }
+        }
+
+        async Task Opened(params Task[] opens)
+        {
+            await Task.WhenAll(opens);
+            OnProjectsChanged();
         }
 
         /// <summary>Once both sides are loaded, the pair goes first in the recent list and the counts are shown.</summary>

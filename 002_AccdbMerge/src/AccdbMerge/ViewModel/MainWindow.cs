@@ -364,7 +364,7 @@ namespace AccdbMerge.ViewModel
         /// <summary>A password in a panel's connection string was saved, so it stays saved.</summary>
         public Task ParseProject(ProjectPanel left, ProjectPanel right)
         {
-            return Task.WhenAll(OpenFromPanel(left), OpenFromPanel(right));
+            return Opened(OpenFromPanel(left), OpenFromPanel(right));
         }
 
         Task OpenFromPanel(ProjectPanel panel) => OpenProject(new ProjectOpenInfo { ConnString = panel.ConnectionString,
@@ -373,7 +373,14 @@ namespace AccdbMerge.ViewModel
         async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
         {
             info.ObjectsToLoad = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes?.Where(t => t.Load).Select(t => t.Type).ToList();
+            info.ObjectFilters = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes?.ToDictionary(t => t.Type, t => t.Filter);
             var project = new Project { OpenInfo = info };
+            // The side's progress panel shows the load; cancel leaves the side as it was.
+            var cancel = new System.Threading.CancellationTokenSource();
+            var progress = new Progress(cancel, onClose: () => SetSideProgress(panel.IsRight, null));
+            SetSideProgress(panel.IsRight, progress);
+            progress.LoadAll();
+            progress.Load("Loading " + info.GetDisplayName());
             try
             {
                 await Task.Run(() => ProjectLoader.Load(project));
@@ -381,15 +388,28 @@ namespace AccdbMerge.ViewModel
             catch (Exception exc) when (exc is System.Data.Common.DbException || exc is SqlExceptionWithOpenInfo || exc is InvalidOperationException || exc is ArgumentException)
             {
                 global::GarmeZo.Common.Log.Write.Line(exc);
-                AppMessageBox.Block(info.GetDisplayName(), exc.Message);
+                progress.Load(exc.Message, true);
+                progress.Save();
+                progress.Close();
                 return;
             }
+            progress.Close();
+            if (cancel.IsCancellationRequested)
+                return;
+            SetSideProgress(panel.IsRight, null);
             if (panel.IsRight)
                 global::GarmeZo.Data.AppState.Instance.Right = project;
             else
                 global::GarmeZo.Data.AppState.Instance.Left = project;
             panel.FileName = info.GetDisplayName();
-            OnProjectsChanged();
+        }
+
+        void SetSideProgress(bool isRight, Progress progress)
+        {
+            if (isRight)
+                ProgressRight = progress;
+            else
+                ProgressLeft = progress;
         }
 
         /// <summary>If the closing tab was active, the tab before it becomes active.</summary>

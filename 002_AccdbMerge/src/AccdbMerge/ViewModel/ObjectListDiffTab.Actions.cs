@@ -269,31 +269,44 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>After the user agrees, runs the other side's definitions here and reloads this side.</summary>
+        /// <summary>After the user agrees, runs the other side's definitions here and reloads this side; tables new on the other side are imported.</summary>
         private void Replace(bool toLeft)
         {
             var target = toLeft ? Project.Left : Project.Right;
             var rows = SelectedRows().Where(r => CanReplace(r, toLeft)).ToList();
             if (target == null || rows.Count == 0)
                 return;
+            var tables = rows.Select(r => (toLeft ? r.RightItem : r.LeftItem) as Table).Where(t => t != null).ToList();
             var side = toLeft ? "left" : "right";
-            if (MessageBox.Show($"Replace {rows.Count} object(s) on the {side} side with their definition from the other side?",
-                App.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
-                return;
-            using (var connection = target.OpenInfo.OpenConnection())
+            using (var sourceConnection = tables.Count == 0 ? null : (toLeft ? Project.Right : Project.Left).OpenInfo.OpenConnection())
             {
-                if (connection.State != ConnectionState.Open)
-                    connection.Open();
-                foreach (var row in rows)
+                var import = tables.Count == 0 ? null : new ImportTablesWindow(tables.Select(t => t.BracketName).ToList(),
+                    tables[0].Columns?.Select(c => c.Name), tables.Any(t => BatchTableComparison.CountRows(sourceConnection, t, false) > 0));
+                if (import != null && new AccdbMerge.ImportTablesDialog(import).ShowDialog() != true)
+                    return;
+                if (rows.Count > tables.Count && MessageBox.Show($"Replace {rows.Count - tables.Count} object(s) on the {side} side with their definition from the other side?",
+                    App.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                    return;
+                using (var connection = target.OpenInfo.OpenConnection())
                 {
-                    var source = toLeft ? row.RightItem : row.LeftItem;
-                    var existing = toLeft ? row.LeftItem : row.RightItem;
-                    if (existing != null)
-                        Execute(connection, DropStatement(existing));
-                    Execute(connection, source.Text);
-                    _diff.Replaced(row, toLeft);
+                    if (connection.State != ConnectionState.Open)
+                        connection.Open();
+                    foreach (var row in rows)
+                    {
+                        var source = toLeft ? row.RightItem : row.LeftItem;
+                        var existing = toLeft ? row.LeftItem : row.RightItem;
+                        if (source is Table table)
+                            import.Import(table, sourceConnection, connection);
+                        else
+                        {
+                            if (existing != null)
+                                Execute(connection, DropStatement(existing));
+                            Execute(connection, source.Text);
+                        }
+                        _diff.Replaced(row, toLeft);
+                    }
+                    ProjectLoader.Load(target, connection);
                 }
-                ProjectLoader.Load(target, connection);
             }
             Load();
         }
@@ -301,6 +314,8 @@ namespace AccdbMerge.ViewModel
         private static bool CanReplace(ObjectListDiff.Row row, bool toLeft)
         {
             var source = toLeft ? row.RightItem : row.LeftItem;
+            if (source is Table)
+                return (toLeft ? row.LeftItem : row.RightItem) == null;
             return source != null && source.HasText && DropStatement(source) != null && !row.IsUnchanged;
         }
 

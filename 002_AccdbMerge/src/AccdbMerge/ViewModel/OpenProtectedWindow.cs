@@ -541,13 +541,13 @@ namespace AccdbMerge.ViewModel
                 ConnectionResultLeft = result;
         }
 
-        /// <summary>The password only when passwords are saved.</summary>
+        /// <summary>The password only when passwords are saved; encrypted when SaveLoadEncryptPasswords is on.</summary>
         void SaveAcdms(bool isRight)
         {
             var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Connection (*.acdms)|*.acdms", DefaultExt = Common.Acdms.Extension };
             if (dialog.ShowDialog() != true)
                 return;
-            Common.Acdms.FromOpenInfo(CreateOpenInfo(isRight), SavePasswords).Save(dialog.FileName);
+            Common.Acdms.FromOpenInfo(CreateOpenInfo(isRight), SavePasswords, SaveLoadEncryptPasswords).Save(dialog.FileName);
         }
 
         void LoadAcdms(bool isRight)
@@ -560,7 +560,7 @@ namespace AccdbMerge.ViewModel
             {
                 info = Common.Acdms.Load(dialog.FileName).ToOpenInfo();
             }
-            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException || exc is System.Security.Cryptography.CryptographicException)
             {
                 AppMessageBox.Block(dialog.FileName, exc.Message);
                 return;
@@ -578,7 +578,7 @@ namespace AccdbMerge.ViewModel
                 info = ProjectOpenInfo.FromClipboardText(System.Windows.Clipboard.GetText());
                 return true;
             }
-            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException)
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException || exc is System.Security.Cryptography.CryptographicException)
             {
                 AppMessageBox.Block("Open from clipboard", exc.Message);
                 return false;

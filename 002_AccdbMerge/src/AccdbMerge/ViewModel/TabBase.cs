@@ -31,7 +31,7 @@ namespace AccdbMerge.ViewModel
             cmdCloseOthers = new RelayCommand(p => CloseOthers(), p => CanCloseOthers);
         }
 
-        public string TabKey { get => tabKey; protected set => Set(ref tabKey, value); }
+        public virtual string TabKey { get => tabKey; protected set => Set(ref tabKey, value); }
         public MainWindow Parent { get => parent ?? MainWindow.Instance; protected set => parent = value; }
         internal ItemListDiffType? DiffType
         {

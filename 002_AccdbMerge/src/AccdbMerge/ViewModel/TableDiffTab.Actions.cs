@@ -67,6 +67,9 @@ namespace AccdbMerge.ViewModel
         internal string LeftTable => leftTable;
         internal string RightTable => rightTable;
 
+        /// <summary>From what the opener set, before the rows are read, so an open tab of the same pair is reused.</summary>
+        public override string TabKey => base.TabKey ?? string.Join("|", "Data", _tableName, _connLeft?.WhereClause, _connRight?.WhereClause, _selectedLeft, _selectedRight);
+
         /// <summary>
         /// The projects the tables come from: the loaded sides unless the opener names others, as
         /// a custom data diff of two tables of one project does.
@@ -106,9 +109,7 @@ namespace AccdbMerge.ViewModel
                     leftTable = (_connLeft != null ? _connLeft.FindTableName(left) : null) ?? _tableName;
                     rightTable = (_connRight != null ? _connRight.FindTableName(right) : null) ?? _tableName ?? leftTable;
                     leftTable = leftTable ?? rightTable;
-                    if (TabKey == null)
-                        TabKey = "Data: " + leftTable + (rightTable == leftTable ? string.Empty : " - " + rightTable);
-                    DisplayName = TabKey;
+                    DisplayName = "Data: " + leftTable + (rightTable == leftTable ? string.Empty : " - " + rightTable);
                     var selectedLeft = ColumnList(_selectedLeft);
                     var selectedRight = ColumnList(_selectedRight);
                     if (selectedRight.Count == 0)

@@ -308,7 +308,7 @@ namespace MssqlMerge.Data
         /// <summary>
         /// With partitionStats, the heap or clustered index partitions' row counts.
         /// </summary>
-        static long CountRows(DbConnection connection, ProjectItemBase table, bool partitionStats)
+        internal static long CountRows(DbConnection connection, ProjectItemBase table, bool partitionStats)
         {
             if (connection.State != ConnectionState.Open)
                 connection.Open();

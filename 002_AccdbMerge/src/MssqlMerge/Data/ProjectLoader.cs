@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace MssqlMerge.Data
 {
@@ -207,7 +208,7 @@ namespace MssqlMerge.Data
                     Precision = HasPrecision(baseType) ? Int(r, "precision") : (int?)null,
                     Scale = HasPrecision(baseType) ? Int(r, "scale") : (int?)null,
                 };
-                item.Text = "CREATE TYPE " + item.BracketName + " FROM " + FormatSqlType(baseType, maxLength, Int(r, "precision"), Int(r, "scale"))
+                item.Text = "CREATE TYPE " + item.BracketName + " FROM " + FormatSqlType(baseType, CharLength(baseType, maxLength), Int(r, "precision"), Int(r, "scale"))
                     + (item.IsNullable ? " NULL" : " NOT NULL");
                 state.UserTypes[item.ObjectId] = item;
                 state.Project.UdDataTypes.Add(item);
@@ -227,6 +228,8 @@ namespace MssqlMerge.Data
             {
                 ProjectItemBase item;
                 var type = Str(r, "type").Trim();
+                if (!PassesFilter(state, type == TableCode ? ProjectItemType.Tables : type == ViewCode ? ProjectItemType.Views : ProjectItemType.ProceduresAndFunctions, Str(r, "name")))
+                    return;
                 var definition = NullableStr(r, "definition");
                 switch (type)
                 {
@@ -299,7 +302,7 @@ namespace MssqlMerge.Data
                     Ordinal = columns.Count,
                     Position = columnId,
                     Name = name,
-                    SqlType = isUserType ? Str(r, "type_name") : FormatSqlType(typeName, maxLength, Int(r, "precision"), Int(r, "scale")),
+                    SqlType = isUserType ? Str(r, "type_name") : FormatSqlType(typeName, CharLength(typeName, maxLength), Int(r, "precision"), Int(r, "scale")),
                     TypeInfo = ParseDataType(typeName),
                     Length = CharLength(typeName, maxLength),
                     Precision = Int(r, "precision"),
@@ -599,7 +602,7 @@ namespace MssqlMerge.Data
                 state.Tables.TryGetValue(parentId, out var table);
                 state.Views.TryGetValue(parentId, out var view);
                 var owner = (ProjectItemBase)table ?? view;
-                if (owner == null)
+                if (owner == null || !PassesFilter(state, ProjectItemType.Triggers, Str(r, "name")))
                     return;
                 events.TryGetValue(Int(r, "object_id"), out var triggerEvents);
                 triggerEvents = triggerEvents ?? new List<string>();
@@ -718,21 +721,36 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The type as a column definition writes it: "nvarchar(50)", "varchar(max)",
-        /// "decimal(10, 2)", "datetime2(7)" or the bare name.
+        /// No filter ("", "NULL", "NO") passes every name; else the whole name must match, case-insensitive,
+        /// with * and % for any run of characters and ? for one character.
         /// </summary>
-        static string FormatSqlType(string typeName, int maxLength, int precision, int scale)
+        static bool PassesFilter(LoadState state, ProjectItemType category, string name)
+        {
+            string filter = null;
+            state.Project.OpenInfo?.ObjectFilters?.TryGetValue(category, out filter);
+            filter = (filter ?? string.Empty).Trim();
+            if (filter.Length == 0 || filter == "NULL" || filter == "NO")
+                return true;
+            var pattern = "^" + Regex.Escape(filter).Replace(Regex.Escape(WildcardValue.Wildcard), ".*").Replace("%", ".*").Replace(@"\?", ".") + "$";
+            return Regex.IsMatch(name, pattern, RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>
+        /// The type as a column definition writes it: "nvarchar(50)", "varchar(max)",
+        /// "decimal(10, 2)", "datetime2(7)" or the bare name; length in characters (-1 is max). The structure rows use it too.
+        /// </summary>
+        internal static string FormatSqlType(string typeName, int length, int precision, int? scale)
         {
             if (HasLength(typeName))
-                return typeName + "(" + (maxLength == -1 ? "max" : CharLength(typeName, maxLength).ToString()) + ")";
+                return typeName + "(" + (length == -1 ? "max" : length.ToString()) + ")";
             if (HasPrecision(typeName))
-                return typeName + "(" + precision + ", " + scale + ")";
+                return typeName + "(" + precision + ", " + (scale ?? 0) + ")";
             switch (typeName)
             {
                 case "datetime2":
                 case "datetimeoffset":
                 case "time":
-                    return typeName + "(" + scale + ")";
+                    return scale.HasValue ? typeName + "(" + scale + ")" : typeName;
                 default:
                     return typeName;
             }

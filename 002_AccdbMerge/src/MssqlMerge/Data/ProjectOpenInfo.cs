@@ -41,6 +41,10 @@ namespace MssqlMerge.Data
         public bool HasConnString => !string.IsNullOrEmpty(ConnString);
         public string SavedSettingsFile { get; set; }
         public List<ProjectItemType> ObjectsToLoad { get; set; }
+        /// <summary>
+        /// A name filter per object type (the settings' FileOpenItem.Filter); see ProjectLoader.PassesFilter.
+        /// </summary>
+        public Dictionary<ProjectItemType, string> ObjectFilters { get; set; }
 
         private static int operationCount;
 

@@ -161,22 +161,7 @@ namespace MssqlMerge.Data
         private static string TypeText(Table.TableColumn column)
         {
             var type = column.SqlType ?? column.UserType?.Name ?? string.Empty;
-            if (type.Contains("("))
-                return type;
-            var lower = type.ToLowerInvariant();
-            if (ProjectLoader.HasLength(lower))
-                return type + "(" + (column.Length < 0 ? "max" : column.Length.ToString(CultureInfo.InvariantCulture)) + ")";
-            if (ProjectLoader.HasPrecision(lower))
-                return type + "(" + column.Precision.ToString(CultureInfo.InvariantCulture) + "," + (column.Scale ?? 0).ToString(CultureInfo.InvariantCulture) + ")";
-            switch (lower)
-            {
-                case "datetime2":
-                case "datetimeoffset":
-                case "time":
-                    return column.Scale.HasValue ? type + "(" + column.Scale.Value.ToString(CultureInfo.InvariantCulture) + ")" : type;
-                default:
-                    return type;
-            }
+            return type.Contains("(") ? type : ProjectLoader.FormatSqlType(type, column.Length, column.Precision, column.Scale);
         }
 
         private static IEnumerable<Entry> ColumnEntries(Table table)
