@@ -169,8 +169,8 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
     public void QueryRunKeepsEveryResultSetAndComparesThemOnTheKeyFieldsSideBySide()
     {
         var runner = new DiffQueryRunner();
-        var result = runner.Run(left, "SELECT [Id], [Name], [City] FROM [dbo].[Customer]; SELECT [Text] AS [X], [Text] AS [X] FROM [dbo].[Note];");
-        var rightResult = new DiffQueryRunner().Run(right, "SELECT [Id], [Name], [City] FROM [dbo].[Customer]");
+        var result = runner.Time(() => new StandInOpenInfo(leftDatabase, "Left").StartOperation("SELECT [Id], [Name], [City] FROM [dbo].[Customer]; SELECT [Text] AS [X], [Text] AS [X] FROM [dbo].[Note];", null, null).Data);
+        var rightResult = new StandInOpenInfo(rightDatabase, "Right").StartOperation("SELECT [Id], [Name], [City] FROM [dbo].[Customer]", null, null).Data;
 
         Assert.True(runner.ElapsedTime >= 0);
         Assert.Equal(2, result.Tables.Count);

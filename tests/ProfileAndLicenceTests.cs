@@ -158,4 +158,11 @@ public class ProfileAndLicenceTests
         Assert.False(string.IsNullOrEmpty(response.Message));
         Assert.Null(settings.Key);
     }
+
+    [Fact]
+    public void HelpOpensTheBaseAddressOrThePageNamedUnderIt()
+    {
+        Assert.Equal("https://help.example/docs", AccdbMerge.ViewModel.GlobalCommands.HelpCommand.PageUrl("https://help.example/docs", null));
+        Assert.Equal("https://help.example/docs/find.html", AccdbMerge.ViewModel.GlobalCommands.HelpCommand.PageUrl("https://help.example/docs/", "/find.html"));
+    }
 }

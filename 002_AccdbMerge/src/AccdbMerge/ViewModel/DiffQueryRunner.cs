@@ -44,6 +44,20 @@ namespace AccdbMerge.ViewModel
             }
         }
 
+        /// <summary>Runs a query as ElapsedTime measures it.</summary>
+        public DataSet Time(Func<DataSet> run)
+        {
+            var watch = Stopwatch.StartNew();
+            try
+            {
+                return run();
+            }
+            finally
+            {
+                ElapsedTime = watch.ElapsedMilliseconds;
+            }
+        }
+
         /// <summary>Columns typed object; a repeated column name gets its position added ("ID", "ID_2").</summary>
         public static DataTable ReadResultSet(DbDataReader reader, string tableName)
         {

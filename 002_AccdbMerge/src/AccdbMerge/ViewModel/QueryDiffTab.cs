@@ -795,7 +795,6 @@ namespace AccdbMerge.ViewModel
         {
             IsWaiting = true;
             cancellationTokenSource = new CancellationTokenSource();
-            var token = cancellationTokenSource.Token;
             var leftInfo = SideProject(true).OpenInfo;
             var rightInfo = SideProject(false).OpenInfo;
             var leftSql = _leftQueryText;
@@ -806,8 +805,8 @@ namespace AccdbMerge.ViewModel
             RightResultWarning = null;
             try
             {
-                var leftTask = Task.Run(() => { using (var connection = leftInfo.OpenConnection()) return leftRunner.Run(connection, leftSql, token); });
-                var rightTask = Task.Run(() => { using (var connection = rightInfo.OpenConnection()) return rightRunner.Run(connection, rightSql, token); });
+                var leftTask = Task.Run(() => leftRunner.Time(() => leftInfo.StartOperation(leftSql, cancellationTokenSource, null).Data));
+                var rightTask = Task.Run(() => rightRunner.Time(() => rightInfo.StartOperation(rightSql, cancellationTokenSource, null).Data));
                 await Task.WhenAll(leftTask.ContinueWith(t => { }), rightTask.ContinueWith(t => { }));
                 Connections.ConnLeft = new QueryConnection { ElapsedTime = leftRunner.ElapsedTime };
                 Connections.ConnRight = new QueryConnection { ElapsedTime = rightRunner.ElapsedTime };

@@ -41,6 +41,7 @@ namespace AccdbMerge.ViewModel
             cmdSelectRow = new RelayCommand(p => SelectRow(p as string));
             cmdFieldMapping = new RelayCommand(p => ChooseKeyFields(), p => leftRecordSet != null);
             cmdCompareDefinition = new RelayCommand(p => CompareDefinition(), p => leftTable != null);
+            cmdCompareTextDefinition = new RelayCommand(p => CompareTextDefinition(), p => leftTable != null);
             cmdTextCompareOptionsIgnoreCase = new RelayCommand(p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase; Settings.Instance.DataDiff.StringCaseInsensitive = ButtonStateIgnoreCase; Recompare(); });
             cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(p => { ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace; Settings.Instance.DataDiff.StringWhitespaceInsensitive = ButtonStateIgnoreWhitespace; Recompare(); });
             ButtonStateIgnoreCase = Settings.Instance.DataDiff.StringCaseInsensitive;
@@ -347,6 +348,25 @@ namespace AccdbMerge.ViewModel
         {
             var names = new CompareSelectedNames { Name1 = FindTable(Side(true), leftTable)?.Name, Name2 = FindTable(Side(false), rightTable)?.Name, IsRight2 = true };
             Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
+        }
+
+        /// <summary>
+        /// The text diff of both tables' scripts.
+        /// </summary>
+        void CompareTextDefinition()
+        {
+            Table left = FindTable(Side(true), leftTable), right = FindTable(Side(false), rightTable);
+            var tab = new TextDiffTab
+            {
+                _openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructText, DisplayName)
+                {
+                    SelectedNames = new CompareSelectedNames { Name1 = left?.Name, Name2 = right?.Name, IsRight2 = true },
+                },
+                TextLeft = left?.Text,
+                TextRight = right?.Text,
+            };
+            tab.CreateDiff();
+            Parent.OpenTab(tab);
         }
 
         /// <summary>

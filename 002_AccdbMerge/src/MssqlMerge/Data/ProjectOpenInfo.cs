@@ -115,22 +115,10 @@ namespace MssqlMerge.Data
         internal override DataSetState StartOperation(string p0, CancellationTokenSource p1, Action<string> p2)
         {
             using (var connection = OpenConnection())
-            using (var command = connection.CreateCommand())
             {
                 if (p2 != null && connection is SqlConnection sqlConnection)
                     sqlConnection.InfoMessage += (sender, e) => p2(e.Message);
-                command.CommandText = p0;
-                var dataSet = new DataSet();
-                using (p1 == null ? default(CancellationTokenRegistration) : p1.Token.Register(command.Cancel))
-                using (var reader = command.ExecuteReader())
-                {
-                    while (!reader.IsClosed)
-                    {
-                        var table = new DataTable();
-                        table.Load(reader);
-                        dataSet.Tables.Add(table);
-                    }
-                }
+                var dataSet = new AccdbMerge.ViewModel.DiffQueryRunner().Run(connection, p0, p1?.Token ?? CancellationToken.None);
                 return new DataSetState { Data = dataSet, Revision = Interlocked.Increment(ref operationCount) };
             }
         }

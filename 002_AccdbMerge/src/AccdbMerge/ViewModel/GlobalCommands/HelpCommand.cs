@@ -46,10 +46,17 @@ namespace AccdbMerge.ViewModel.GlobalCommands
 
         public void Execute(object parameter)
         {
-            var url = Settings.Instance.Misc.HelpBaseUrl;
+            Process.Start(new ProcessStartInfo(PageUrl(Settings.Instance.Misc.HelpBaseUrl, parameter)) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// The help page: a page name given as the parameter goes after the base address.
+        /// </summary>
+        internal static string PageUrl(string baseUrl, object parameter)
+        {
             if (parameter is string page && !String.IsNullOrWhiteSpace(page))
-                url = url.TrimEnd('/') + "/" + page.TrimStart('/');
-            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                return baseUrl.TrimEnd('/') + "/" + page.TrimStart('/');
+            return baseUrl;
         }
     }
 }
