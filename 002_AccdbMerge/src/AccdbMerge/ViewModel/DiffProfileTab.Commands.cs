@@ -59,7 +59,7 @@ namespace AccdbMerge.ViewModel
 				t._tableName     = TableDisplayName ( mapping.TableName1 ) ;
 				// A second table of its own is found on the right side by its schema and name.
 				if ( right?.Name != null && TableDisplayName ( right ) != t._tableName )
-					t._connRight = new ConnectionInfo { WhereClause = "c.[nspname] = " + SqlText ( string.IsNullOrEmpty ( right.Schema ) ? "dbo" : right.Schema ) + " AND c.[relname] = " + SqlText ( right.Name ) } ;
+					t.RightTableName = TableDisplayName ( right ) ;
 				t._selectedLeft  = string.Join ( "," , columns.Select ( c => c.Name1 ?? c.Name ) ) ;
 				t._selectedRight = string.Join ( "," , columns.Select ( c => c.Name2 ?? c.Name ) ) ;
 				var keys = columns.Where ( c => c.Type == FieldMapItemType.Key ).ToList () ;
@@ -78,14 +78,6 @@ namespace AccdbMerge.ViewModel
 		private static string TableDisplayName ( Profile.TableName name )
 		{
 			return name == null ? null : string.IsNullOrEmpty ( name.Schema ) ? name.Name : name.Schema + "." + name.Name ;
-		}
-
-		/// <summary>
-		/// A text as an SQL string literal.
-		/// </summary>
-		private static string SqlText ( string text )
-		{
-			return "'" + text.Replace ( "'" , "''" ) + "'" ;
 		}
 
 		public partial class TableMapping

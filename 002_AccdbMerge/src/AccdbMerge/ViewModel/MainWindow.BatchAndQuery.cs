@@ -27,7 +27,7 @@ namespace AccdbMerge.ViewModel
             OpenTab(Constructr<TableDiffTab>(t =>
             {
                 t._tableName = BatchTableComparison.GetDisplayName(left);
-                t._connRight = new ConnectionInfo { WhereClause = "c.[nspname] = " + SqlText(right.OwnerSchema ?? "dbo") + " AND c.[relname] = " + SqlText(right.Name) };
+                t.RightTableName = BatchTableComparison.GetDisplayName(right);
                 t._selectedLeft = string.Join(",", map.Select(f => f.SourceName));
                 t._selectedRight = string.Join(",", map.Select(f => f.TargetName));
                 t.LeftProject = viewModel.LeftProject;
@@ -41,9 +41,5 @@ namespace AccdbMerge.ViewModel
             }));
         }
 
-        static string SqlText(string value)
-        {
-            return "'" + value.Replace("'", "''") + "'";
-        }
     }
 }

@@ -69,7 +69,12 @@ namespace AccdbMerge.ViewModel
         internal string RightTable => rightTable;
 
         /// <summary>From what the opener set, before the rows are read, so an open tab of the same pair is reused.</summary>
-        public override string TabKey => base.TabKey ?? string.Join("|", "Data", _tableName, _connLeft?.WhereClause, _connRight?.WhereClause, _selectedLeft, _selectedRight);
+        public override string TabKey => base.TabKey ?? string.Join("|", "Data", _tableName, RightTableName, _connLeft?.WhereClause, _connRight?.WhereClause, _selectedLeft, _selectedRight);
+
+        /// <summary>
+        /// The right table as "schema.name" when it is not the left one's namesake.
+        /// </summary>
+        internal string RightTableName;
 
         /// <summary>
         /// The projects the tables come from: the loaded sides unless the opener names others, as
@@ -108,7 +113,7 @@ namespace AccdbMerge.ViewModel
                 using (var right = Side(false).OpenInfo.OpenConnection())
                 {
                     leftTable = (_connLeft != null ? _connLeft.FindTableName(left) : null) ?? _tableName;
-                    rightTable = (_connRight != null ? _connRight.FindTableName(right) : null) ?? _tableName ?? leftTable;
+                    rightTable = (_connRight != null ? _connRight.FindTableName(right) : null) ?? RightTableName ?? _tableName ?? leftTable;
                     leftTable = leftTable ?? rightTable;
                     DisplayName = "Data: " + leftTable + (rightTable == leftTable ? string.Empty : " - " + rightTable);
                     var selectedLeft = ColumnList(_selectedLeft);
