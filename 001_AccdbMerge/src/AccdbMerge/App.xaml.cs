@@ -50,6 +50,30 @@ namespace AccdbMerge
 				Shutdown();
 		}
 
+		/// <summary>
+		/// On the first activation, when update checks are on, a version newer than the one last
+		/// reported opens the what's new tab.
+		/// </summary>
+		protected override void OnActivated(System.EventArgs e)
+		{
+			base.OnActivated(e);
+			if (!isFirstActivation)
+				return;
+			isFirstActivation = false;
+			var misc = Common.Settings.Instance.Misc;
+			var current = typeof(App).Assembly.GetName().Version?.ToString();
+			if (misc == null || !misc.CheckForUpdates
+				|| !UpdateServer.TryGetNewerVersion(ProductInfo.ProductName, current, out var version, out var releaseDate, out var whatsNew, out var downloadLink, out var whatsNewLink)
+				|| version == misc.CheckForUpdatesVerifiedVersion)
+				return;
+			misc.CheckForUpdatesVerifiedVersion = version;
+			Program.SaveSettings(false);
+			MainPage.OpenTab(new ViewModel.WhatsNewTab(new ViewModel.WhatsNewTab.OpenArg { UpdatesResult = new UpdatesResult
+			{
+				VersionText = version, ReleaseDateText = releaseDate, WhatsNew = whatsNew, DownloadLink = downloadLink, WhatsNewLink = whatsNewLink,
+			} }));
+		}
+
 		protected override void OnExit(ExitEventArgs e)
 		{
 			Program.SaveSettings(false);

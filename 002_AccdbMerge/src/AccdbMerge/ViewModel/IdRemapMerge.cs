@@ -195,7 +195,7 @@ namespace AccdbMerge.ViewModel
             }
 
             internal Dictionary<string, IFkTable> ParentByCol { get; set; }
-            internal string MapTable { get; set; }
+            public string MapTable { get; set; }
 
             internal void RefreshSelection()
             {

@@ -227,12 +227,14 @@ namespace AccdbMerge.ViewModel
             progressCloseBothCommand = new RelayCommand(p => CloseProgress(), p => IsAnyProgressOpen);
         }
 
-        /// <summary>With no active pane yet the right one becomes active.</summary>
+        /// <summary>With no active pane yet the right one becomes active; a text diff moves the focus to its editor.</summary>
         static void SwitchPane(TabBase tab)
         {
             var toRight = tab.IsRightPaneActive != true;
             tab.IsLeftPaneActive = !toRight;
             tab.IsRightPaneActive = toRight;
+            if (tab is TextDiffTab text)
+                (toRight ? text.focusRightAction : text.focusLeftAction)?.Invoke();
         }
 
         /// <summary>Zooms by the step: positive in, negative out, 0 back to 100%.</summary>
