@@ -124,7 +124,7 @@ namespace Dratelor
         {
             left = null;
             right = null;
-            var names = (MainWindow.Instance.ActiveTab as TextDiffTab)?._openArg?.SelectedNames;
+            var names = ((MainWindow.Instance.ActiveTab as TextDiffTab) ?? (MainWindow.Instance.ActiveTab as ObjectListDiffTab)?.TextDiff)?._openArg?.SelectedNames; // also the object list's preview
             if (names == null)
                 return false;
             left = FindTable(names.IsRight1 ? AppState.Instance?.Right : AppState.Instance?.Left, names.Name1);

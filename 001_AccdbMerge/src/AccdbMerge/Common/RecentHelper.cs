@@ -23,7 +23,7 @@ namespace AccdbMerge.Common
 				{
 					Type = DataSourceType.MSSQL,
 					ServerName = info.ServerName,
-					Database = info.Database,
+					Database = info.Database ?? string.Empty, // a server's default database: the recent list matches and deletes by name
 					Authentication = info.Authentication,
 					UserName = info.UserName,
 					Password = save ? info.Password : null,

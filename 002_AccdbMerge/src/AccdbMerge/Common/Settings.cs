@@ -411,8 +411,9 @@ namespace AccdbMerge.Common
         }
 
         [DataContract(Namespace = Settings.SettingsNamespace, Name = "Item")]
-        public class FileOpenItem
+        public class FileOpenItem : System.ComponentModel.INotifyPropertyChanged
         {
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
             /// <summary>
             /// Not a data member, so it is never persisted. Only TypeString is written to the file,
             /// and Type is left at its default value after loading.
@@ -430,7 +431,8 @@ namespace AccdbMerge.Common
             public bool Load { get; set; }
 
             [DataMember(Name = "Filter", EmitDefaultValue = false)]
-            public string Filter { get; set; }
+            public string Filter { get => filter; set { filter = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(HasInvalidFilter))); } }
+            string filter;
 
             public string DisplayName => Project.GetProjectItemDisplayName(Type);
             public bool AllowsFilter => Project.AllowsFilter(Type);

@@ -242,6 +242,10 @@ namespace AccdbMerge.ViewModel
 				main.OpenTab ( Constructr<QueryDiffTab> ( t => t.DiffProfileQuery = DiffProfileQuery ) ) ;
 				return ;
 			}
+			if ( DiffProfileMapping != null ) {
+				DiffProfileTab.OpenMappingData ( DiffProfileMapping ) ;
+				return ;
+			}
 			var columns = DiffProfileMapping?.ColumnMappings ;
 			main.OpenTab ( Constructr<TablesDataDiffTab> ( t =>
 			{

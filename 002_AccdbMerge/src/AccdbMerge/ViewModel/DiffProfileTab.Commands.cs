@@ -50,7 +50,7 @@ namespace AccdbMerge.ViewModel
 		/// Opens the data diff of a table mapping: the mapped columns of the first table against
 		/// those of the second.
 		/// </summary>
-		private TableDiffTab OpenMappingData ( Profile.TableMapping mapping )
+		internal static TableDiffTab OpenMappingData ( Profile.TableMapping mapping )
 		{
 			var columns = mapping.ColumnMappings ?? new List<Profile.ColumnMapping> () ;
 			var right   = mapping.TableName2 ;
@@ -69,7 +69,7 @@ namespace AccdbMerge.ViewModel
 					t.rightKeys = keys.Select ( c => c.Name2 ?? c.Name ).ToList () ;
 				}
 			} ) ;
-			return Parent.OpenTab ( tab ) as TableDiffTab ;
+			return MainWindow.Instance.OpenTab ( tab ) as TableDiffTab ;
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ namespace AccdbMerge.ViewModel
 
 			private void OnOpenData ( object arg )
 			{
-				Owner.OpenMappingData ( Object ) ;
+				OpenMappingData ( Object ) ;
 			}
 
 			private void OnDeleteMapping ( object arg )
@@ -147,6 +147,7 @@ namespace AccdbMerge.ViewModel
 
 			private void OnOpenQuery ( object arg )
 			{
+				Profile.Current = Owner._profile ;
 				Owner.Parent.OpenTab ( Constructr<QueryDiffTab> ( t => t.DiffProfileQuery = Object ) ) ;
 			}
 

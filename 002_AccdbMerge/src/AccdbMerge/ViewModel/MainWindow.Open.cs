@@ -118,10 +118,12 @@ namespace AccdbMerge.ViewModel
         {
             await Task.WhenAll(opens);
             OnProjectsChanged();
+            // Nothing the user did ends the load, so the commands that wait for a project ask again.
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         /// <summary>Once both sides are loaded, the pair goes first in the recent list and the counts are shown.</summary>
-        void OnProjectsChanged()
+        internal void OnProjectsChanged()
         {
             var state = AppState.Instance;
             if (!state.BothSidesLoaded)

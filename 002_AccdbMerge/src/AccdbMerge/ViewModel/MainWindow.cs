@@ -369,8 +369,8 @@ namespace AccdbMerge.ViewModel
             return Opened(OpenFromPanel(left), OpenFromPanel(right));
         }
 
-        Task OpenFromPanel(ProjectPanel panel) => OpenProject(new ProjectOpenInfo { ConnString = panel.ConnectionString,
-            OpenedWithSavePasswords = !string.IsNullOrEmpty(new SqlConnectionStringBuilder(panel.ConnectionString).Password) }, panel);
+        Task OpenFromPanel(ProjectPanel panel) => OpenSide(new ProjectOpenInfo { ConnString = panel.ConnectionString,
+            OpenedWithSavePasswords = !string.IsNullOrEmpty(new SqlConnectionStringBuilder(panel.ConnectionString).Password) }, panel.IsRight);
 
         async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
         {

@@ -28,6 +28,7 @@ namespace AccdbMerge.ViewModel
             };
             Load();
             DiffType = openArg.DiffType;
+            ObjectListShowTextPreview = Common.Settings.Instance.Appearance?.ObjectListShowTextPreview ?? false;
         }
 
         public QuickFilter QuickFilter
@@ -309,6 +310,8 @@ namespace AccdbMerge.ViewModel
                 }
             }
             Load();
+            // The start page counts follow the reloaded side.
+            Parent.OnProjectsChanged();
         }
 
         private static bool CanReplace(ObjectListDiff.Row row, bool toLeft)

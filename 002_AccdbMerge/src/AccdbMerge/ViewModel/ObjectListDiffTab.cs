@@ -344,6 +344,8 @@ namespace AccdbMerge.ViewModel
             set
             {
                 this._objectListShowTextPreview = value;
+                // The bottom grid shows the preview only while the preview row has a height.
+                this._forceShowTextPreviewHeight = value ? new GridLength(Common.Settings.Instance.Appearance?.ObjectListShowTextPreviewHeight ?? Common.Settings.AppearanceSettings.DefaultViewPreviewHeight) : _gridLengthZero;
                 this.OnPropertyChanged(nameof(this.ObjectListShowTextPreview));
                 this.OnPropertyChanged(nameof(this.ObjectListHasShowTextPreview));
                 this.OnPropertyChanged(nameof(this.ShowBottomGrid));

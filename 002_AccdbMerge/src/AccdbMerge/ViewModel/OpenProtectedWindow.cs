@@ -487,6 +487,8 @@ namespace AccdbMerge.ViewModel
                 _userRight = info.UserName;
                 _userPasswordRight = info.Password;
                 _databaseRight = info.Database;
+                // A right side on another server or login is not the left one's: it opens with its own.
+                UseTheSameForBoth = UseTheSameForBoth && string.Equals(info.ServerName, _serverLeft, StringComparison.OrdinalIgnoreCase) && info.Authentication == _authenticationLeft && (info.Authentication == Authentication.Windows || info.UserName == _userLeft);
             }
             else
             {
@@ -539,6 +541,7 @@ namespace AccdbMerge.ViewModel
                 ConnectionResultRight = result;
             else
                 ConnectionResultLeft = result;
+            CommandManager.InvalidateRequerySuggested();
         }
 
         /// <summary>The password only when passwords are saved; encrypted when SaveLoadEncryptPasswords is on.</summary>

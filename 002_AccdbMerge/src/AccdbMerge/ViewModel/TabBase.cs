@@ -111,9 +111,9 @@ namespace AccdbMerge.ViewModel
             return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
         }
 
-        protected void OpenDataDiff(string tableName)
+        protected void OpenDataDiff(string tableName, string rightTableName = null)
         {
-            Parent.OpenTab(Constructr<TablesDataDiffTab>(t => t._tableName = tableName));
+            Parent.OpenTab(Constructr<TablesDataDiffTab>(t => { t._tableName = tableName; t.RightTableName = rightTableName; }));
         }
 
         /// <summary>Query diff reading all rows of the table or view on both sides.</summary>

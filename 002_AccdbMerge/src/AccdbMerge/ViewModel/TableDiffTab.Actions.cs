@@ -338,7 +338,7 @@ namespace AccdbMerge.ViewModel
                 return;
             }
             leftKeys = chosen;
-            rightKeys = chosen.Select(k => rightColumns[leftColumns.IndexOf(k)]).ToList();
+            rightKeys = chosen.Select(k => (string.IsNullOrEmpty(_selectedLeft) ? rightColumns.FirstOrDefault(c => string.Equals(c, k, StringComparison.OrdinalIgnoreCase)) : null) ?? rightColumns[leftColumns.IndexOf(k)]).ToList();
             ((DataTableRecordSet)leftRecordSet).KeyColumns.Clear();
             ((DataTableRecordSet)leftRecordSet).KeyColumns.AddRange(leftKeys);
             ((DataTableRecordSet)rightRecordSet).KeyColumns.Clear();
@@ -351,7 +351,7 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         void CompareDefinition()
         {
-            var names = new CompareSelectedNames { Name1 = FindTable(Side(true), leftTable)?.Name, Name2 = FindTable(Side(false), rightTable)?.Name, IsRight2 = true };
+            var names = new CompareSelectedNames { Name1 = FindTable(Side(true), leftTable)?.Name, Name2 = FindTable(Side(false), rightTable)?.Name, IsRight1 = Side(true) != AppState.Instance.Left, IsRight2 = Side(false) != AppState.Instance.Left };
             Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
         }
 

@@ -672,7 +672,7 @@ namespace AccdbMerge.ViewModel
 
 		private void CmdCompareDataExecuted()
 		{
-			OpenDataDiff(LeftTable.Name);
+			OpenDataDiff(MssqlMerge.Data.BatchTableComparison.GetDisplayName(LeftTable), MssqlMerge.Data.BatchTableComparison.GetDisplayName(RightTable));
 		}
 
 		private void CmdOpenInQrdExecuted()

@@ -548,7 +548,7 @@ namespace AccdbMerge.ViewModel
 								},
 							});
 						},
-						canExecute => _cond
+						canExecute => _cond && _openArg.SelectedValues != null // the two names to compare come only from SelectedValues
 					);
 				return _cmdCompareDataNewChgd;
 			}

@@ -324,8 +324,8 @@ namespace AccdbMerge.ViewModel
                     if (this.IndexData == null)
                     {
                         this.HandleExpandList(
-                                    sourceText: this.LeftTable.DDLForIndexes(), LeftTable.Name,
-                                    targetText: this.RightTable.DDLForIndexes(), RightTable.Name,
+                                    sourceText: this.LeftTable?.DDLForIndexes(), LeftTable?.Name,
+                                    targetText: this.RightTable?.DDLForIndexes(), RightTable?.Name,
                                     text: this.IndexData);
                     }
                 }
@@ -353,8 +353,8 @@ namespace AccdbMerge.ViewModel
                     if (this.TriggersData == null)
                     {
                         this.HandleExpandList(
-                            sourceText: this.LeftTable.DDLForTriggers(), LeftTable.Name,
-                            targetText: this.RightTable.DDLForTriggers(), RightTable.Name,
+                            sourceText: this.LeftTable?.DDLForTriggers(), LeftTable?.Name,
+                            targetText: this.RightTable?.DDLForTriggers(), RightTable?.Name,
                             text: this.TriggersData);
                     }
                 }
@@ -393,7 +393,7 @@ namespace AccdbMerge.ViewModel
                                 ApplicationName = App.ApplicationName,
                                 RecordLimit = limit
                             },
-                            tableName: this.RightTable.Name,
+                            tableName: (this.RightTable ?? this.LeftTable).Name,
                             throwOnErrors: true,
                             postPopulate: rowCount =>
                             {
@@ -586,7 +586,7 @@ namespace AccdbMerge.ViewModel
 
         private void CompareData()
         {
-            this.OpenDataDiff(this.LeftTable.Name);
+            this.OpenDataDiff(MssqlMerge.Data.BatchTableComparison.GetDisplayName(this.LeftTable), MssqlMerge.Data.BatchTableComparison.GetDisplayName(this.RightTable));
         }
 
         private void OpenInQrd()

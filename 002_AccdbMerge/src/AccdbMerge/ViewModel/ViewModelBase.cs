@@ -53,7 +53,8 @@ namespace AccdbMerge.ViewModel
 
 		#region DisplayName
 
-		public virtual string DisplayName { get; protected set; }
+		public virtual string DisplayName { get => displayName; protected set => Set(ref displayName, value); }
+		string displayName;
 
 		#endregion
 

@@ -35,8 +35,8 @@ namespace AccdbMerge.ViewModel.GlobalCommands
 
         public event EventHandler CanExecuteChanged
         {
-            add { _canExecuteChanged += value; }
-            remove { _canExecuteChanged -= value; }
+            add { _canExecuteChanged += value; CommandManager.RequerySuggested += value; }
+            remove { _canExecuteChanged -= value; CommandManager.RequerySuggested -= value; }
         }
 
         public bool CanExecute(object parameter)
