@@ -261,8 +261,8 @@ namespace MssqlMerge.Data
             }
         }
         /// <summary>
-        /// Each call builds a new list from ReferencedTable of every referencing key; a key whose
-        /// ReferencedTable is not an IFkTable adds a null entry.
+        /// Each call builds a new list from OwnerTable (the table holding the key) of every
+        /// referencing key; a key whose OwnerTable is not an IFkTable adds a null entry.
         /// </summary>
         List<GarmeZo.Data.IFkTable> GarmeZo.Data.IFkTable.ChildTables => ReferencingKeys.Select(x => x.OwnerTable as GarmeZo.Data.IFkTable).ToList();
 
