@@ -45,11 +45,6 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 
 	internal List<string> ColumnNames => table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
 
-	internal static string QuoteName(string name)
-	{
-		return "[" + name.Replace("]", "]]") + "]";
-	}
-
 	/// <summary>
 	/// "Orders", "dbo.Orders" or "[dbo].[Orders]" give "[dbo].[Orders]".
 	/// </summary>
@@ -78,7 +73,7 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 				table = trimmed.Substring(dot + 1);
 			}
 		}
-		return QuoteName(schema) + "." + QuoteName(table);
+		return ProjectItemBase.QuoteName(schema) + "." + ProjectItemBase.QuoteName(table);
 	}
 
 	/// <summary>
@@ -86,12 +81,12 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	/// </summary>
 	internal static DataTableRecordSet Read(DbConnection connection, string tableName, IList<string> columns, IList<string> keyColumns, string whereClause = null, IDictionary<string, object> parameters = null)
 	{
-		string columnList = columns == null || columns.Count == 0 ? "*" : string.Join(", ", columns.Select(QuoteName));
+		string columnList = columns == null || columns.Count == 0 ? "*" : string.Join(", ", columns.Select(ProjectItemBase.QuoteName));
 		string sql = "SELECT " + columnList + " FROM " + BracketTableName(tableName);
 		if (!string.IsNullOrWhiteSpace(whereClause))
 			sql += " WHERE " + whereClause;
 		if (keyColumns != null && keyColumns.Count > 0)
-			sql += " ORDER BY " + string.Join(", ", keyColumns.Select(QuoteName));
+			sql += " ORDER BY " + string.Join(", ", keyColumns.Select(ProjectItemBase.QuoteName));
 		if (connection.State != ConnectionState.Open)
 			connection.Open();
 		var table = new DataTable(tableName);

@@ -78,13 +78,6 @@ internal partial class MergeModel
         return result;
     }
 
-    internal static bool IdRemapCanMerge(ICollection<IFkTable> selected)
-    {
-        if (selected.Count == 0)
-            return false;
-        return !selected.Any(x => selected.Any(y => ReferenceEquals(y, x.IdParent)));
-    }
-
     /// <summary>
     /// The selected tables and every table whose IDs follow theirs: lower levels first, then by name.
     /// </summary>
@@ -105,14 +98,6 @@ internal partial class MergeModel
         return result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
     }
 
-    internal static (bool noLevel, bool differentLevels) IdRemapErrors(IEnumerable<IFkTable> tables)
-    {
-        var levels = tables.Select(IdRemapLevel).ToList();
-        bool noLevel = levels.Any(l => l == null);
-        bool differentLevels = levels.Where(l => l != null).Distinct().Count() > 1;
-        return (noLevel, differentLevels);
-    }
-
     internal const string IdRemapSourceColumn = "SourceId";
     internal const string IdRemapTargetColumn = "TargetId";
 
@@ -129,7 +114,7 @@ internal partial class MergeModel
         int keyOrdinal = IndexOf(columns, keyColumn);
         var items = new List<IMergeItem>();
         if (createMapTable)
-            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + " sql_variant NOT NULL, " + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + " sql_variant NOT NULL);" });
+            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " sql_variant NOT NULL, " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " sql_variant NOT NULL);" });
         var mapping = NewTableMapping(targetTable, table);
         mapping.ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New;
         foreach (var row in rows)
@@ -144,19 +129,19 @@ internal partial class MergeModel
                 if (parentMapTables != null && parentMapTables.TryGetValue(columns[i], out string parentMap) && !(source[i] == null || source[i] is DBNull))
                     values.Add(MappedId(parentMap, insert.AddParameter(source[i])));
                 else if (i == keyOrdinal)
-                    values.Add("(SELECT COALESCE(MAX(" + DataTableRecordSet.QuoteName(keyColumn) + "), 0) + 1 FROM " + table + ")");
+                    values.Add("(SELECT COALESCE(MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn) + "), 0) + 1 FROM " + table + ")");
                 else
                     values.Add(insert.AddParameter(source[i]));
             }
-            insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", columns.Select(DataTableRecordSet.QuoteName)) + ") SELECT " + string.Join(", ", values) + ";";
+            insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", columns.Select(MssqlMerge.Data.ProjectItemBase.QuoteName)) + ") SELECT " + string.Join(", ", values) + ";";
             mapping.Statements.Add(insert);
 
             var map = new ScriptItem();
             string sourceKey = map.AddParameter(source[keyOrdinal]);
             string newKey = parentMapTables != null && parentMapTables.TryGetValue(keyColumn, out string keyParentMap)
                 ? MappedId(keyParentMap, sourceKey)
-                : "(SELECT MAX(" + DataTableRecordSet.QuoteName(keyColumn) + ") FROM " + table + ")";
-            map.Text = "INSERT INTO " + mapTable + " (" + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + ", " + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + ") SELECT " + sourceKey + ", " + newKey + ";";
+                : "(SELECT MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn) + ") FROM " + table + ")";
+            map.Text = "INSERT INTO " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + ", " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + ") SELECT " + sourceKey + ", " + newKey + ";";
             mapping.Statements.Add(map);
         }
         items.Add(mapping);
@@ -167,8 +152,8 @@ internal partial class MergeModel
 
     static string MappedId(string mapTable, string sourceId)
     {
-        return "(SELECT m." + DataTableRecordSet.QuoteName(IdRemapTargetColumn) + " FROM " + DataTableRecordSet.BracketTableName(mapTable)
-            + " m WHERE m." + DataTableRecordSet.QuoteName(IdRemapSourceColumn) + " = " + sourceId + ")";
+        return "(SELECT m." + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " FROM " + DataTableRecordSet.BracketTableName(mapTable)
+            + " m WHERE m." + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " = " + sourceId + ")";
     }
 
     internal static string IdRemapTableNameOf(string tableName)

@@ -106,7 +106,7 @@ internal partial class MergeModel
     static ScriptItem Insert(string table, IList<string> columns, List<int> ordinals, object[] values)
     {
         var item = new ScriptItem();
-        item.Text = "INSERT INTO " + table + " (" + string.Join(", ", ordinals.Select(i => DataTableRecordSet.QuoteName(columns[i]))) + ") VALUES ("
+        item.Text = "INSERT INTO " + table + " (" + string.Join(", ", ordinals.Select(i => ProjectItemBase.QuoteName(columns[i]))) + ") VALUES ("
             + string.Join(", ", ordinals.Select(i => item.AddParameter(values[i]))) + ");";
         return item;
     }
@@ -114,7 +114,7 @@ internal partial class MergeModel
     static ScriptItem Update(string table, IList<string> columns, List<int> set, int[] keyOrdinals, object[] values, object[] keyValues)
     {
         var item = new ScriptItem();
-        string assignments = string.Join(", ", set.Select(i => DataTableRecordSet.QuoteName(columns[i]) + " = " + item.AddParameter(values[i])));
+        string assignments = string.Join(", ", set.Select(i => ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(values[i])));
         item.Text = "UPDATE " + table + " SET " + assignments + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues) + ";";
         return item;
     }
@@ -129,8 +129,8 @@ internal partial class MergeModel
     static string KeyCondition(ScriptItem item, IList<string> columns, int[] keyOrdinals, object[] keyValues)
     {
         return string.Join(" AND ", keyOrdinals.Select(i => keyValues[i] == null || keyValues[i] is DBNull
-            ? DataTableRecordSet.QuoteName(columns[i]) + " IS NULL"
-            : DataTableRecordSet.QuoteName(columns[i]) + " = " + item.AddParameter(keyValues[i])));
+            ? ProjectItemBase.QuoteName(columns[i]) + " IS NULL"
+            : ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(keyValues[i])));
     }
 
     internal string BuildScript(ScriptContext context)
@@ -269,7 +269,7 @@ internal partial class MergeModel
 
         string BuildLine(ScriptContext context)
         {
-            return Inner == null ? Value : Value + " (" + string.Join(", ", Inner.GetFieldNames(context).Select(DataTableRecordSet.QuoteName)) + ")";
+            return Inner == null ? Value : Value + " (" + string.Join(", ", Inner.GetFieldNames(context).Select(ProjectItemBase.QuoteName)) + ")";
         }
     }
 
