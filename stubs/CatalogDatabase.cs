@@ -35,7 +35,8 @@ CREATE TABLE [sys].[columns] (object_id INTEGER, column_id INTEGER, name TEXT, u
     is_identity INTEGER DEFAULT 0, is_computed INTEGER DEFAULT 0, default_object_id INTEGER DEFAULT 0, xml_collection_id INTEGER DEFAULT 0);
 CREATE TABLE [sys].[identity_columns] (object_id INTEGER, column_id INTEGER, seed_value INTEGER, increment_value INTEGER);
 CREATE TABLE [sys].[computed_columns] (object_id INTEGER, column_id INTEGER, definition TEXT, is_persisted INTEGER DEFAULT 0);
-CREATE TABLE [sys].[default_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, parent_column_id INTEGER, definition TEXT);
+CREATE TABLE [sys].[default_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, parent_column_id INTEGER, definition TEXT,
+    is_system_named INTEGER DEFAULT 0);
 CREATE TABLE [sys].[check_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, parent_column_id INTEGER DEFAULT 0,
     definition TEXT, is_disabled INTEGER DEFAULT 0, is_not_for_replication INTEGER DEFAULT 0, is_not_trusted INTEGER DEFAULT 0);
 CREATE TABLE [sys].[key_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, type TEXT, unique_index_id INTEGER,

@@ -29,9 +29,12 @@ public class OpenAndLoadTests
                 "CREATE TABLE [dbo].[Customers] (",
                 "    [Id] int IDENTITY(1, 1) NOT NULL,",
                 "    [Name] nvarchar(50) NOT NULL,",
-                "    [Created] datetime NULL CONSTRAINT [DF_Customers_Created] DEFAULT (getdate()),",
+                "    [Created] datetime NULL DEFAULT (getdate()),",
                 "    CONSTRAINT [PK_Customers] PRIMARY KEY CLUSTERED ([Id] ASC)",
                 ")"), customers.Text);
+            // A system-generated name is left out; Find searches the script line by line.
+            Assert.EndsWith("    PRIMARY KEY CLUSTERED ([Id] ASC)" + Environment.NewLine + ")", project.Tables[1].Text);
+            Assert.Equal("    [Name] nvarchar(50) NOT NULL,", customers.DocumentLines.LineArray[2].Text);
 
             var view = Assert.Single(project.Queries);
             Assert.EndsWith("vOrders AS SELECT Id, Name FROM dbo.Customers", view.Text);
@@ -47,7 +50,8 @@ public class OpenAndLoadTests
             Assert.Equal("trDdl", Assert.Single(project.DdlTriggers).Name);
 
             var index = Assert.Single(project.Indexes);
-            Assert.Equal("CREATE NONCLUSTERED INDEX [IX_Orders_Customer] ON [dbo].[Orders] ([CustomerId] DESC) INCLUDE ([Total])", index.DiffText);
+            // The text shown is the one compared.
+            Assert.Equal("CREATE NONCLUSTERED INDEX [IX_Orders_Customer] ON [dbo].[Orders] ([CustomerId] DESC) INCLUDE ([Total])", index.Text);
             Assert.Equal("CK_Orders_Total", Assert.Single(project.CheckConstraints).Name);
             Assert.Equal("Created", Assert.Single(project.DefaultConstraints).ColumnName);
             var foreignKey = Assert.Single(project.ForeignKeys);
@@ -77,10 +81,13 @@ public class OpenAndLoadTests
                 var s = ObjectChangeSummary.Compute(left, right, category, new Settings.TextDiffSettings());
                 return $"{s.LeftTotal}/{s.RightTotal} new {s.Added}/{s.Removed} changed {s.Changed} unchanged {s.Unchanged}";
             }
+            // Orders differs only in its primary key's system-generated name.
             Assert.Equal("2/3 new 0/1 changed 0 unchanged 2", Row(ProjectItemType.Tables));
             Assert.Equal("1/1 new 0/0 changed 1 unchanged 0", Row(ProjectItemType.Views));
             Assert.Equal("2/1 new 1/0 changed 0 unchanged 1", Row(ProjectItemType.ProceduresAndFunctions));
             Assert.Equal("1/1 new 0/0 changed 0 unchanged 1", Row(ProjectItemType.Triggers));
+            // The right's IX_Orders_Customer is unique.
+            Assert.Equal("1/1 new 0/0 changed 1 unchanged 0", Row(ProjectItemType.Indexes));
             Assert.Equal("0/0 new 0/0 changed 0 unchanged 0", Row(ProjectItemType.Keys));
             // A -1 length is max.
             Assert.Equal("varchar(max)", right.Tables[2].Columns[1].SqlType);

@@ -100,18 +100,25 @@ public class StructureAndExportTests
     public void ConstraintsMatchThePrimaryKeyAndDefaultsWhateverTheirNames()
     {
         var id = Column("Id", "int", false);
-        Table Side(int n)
+        Table Side(int n, bool systemNamed = false, bool clustered = true)
         {
-            var table = new Table { Name = "T", Columns = new List<Table.TableColumn> { id }, PrimaryKey = new PrimaryKeyConstraint { Name = "PK__T__" + n } };
-            table.PrimaryKey.MemberColumns.Add(id);
-            table.DefaultConstraintList.Add(new DefaultConstraint { Name = "DF__T__Id__" + n, ColumnName = "Id", Expression = "((" + n + "))" });
+            var table = new Table { Name = "T", Columns = new List<Table.TableColumn> { id }, PrimaryKeyIsSystemNamed = systemNamed,
+                PrimaryKey = new PrimaryKeyConstraint { Name = "PK__T__" + n, IsClustered = clustered } };
+            table.PrimaryKey.Columns.Add(new KeyColumn { ColumnName = "Id" });
+            table.DefaultConstraintList.Add(new DefaultConstraint { Name = "DF__T__Id__" + n, ColumnName = "Id", Expression = "((" + n + "))", IsSystemNamed = systemNamed });
             return table;
         }
+        var settings = new Settings().TableStructureDiff;
 
-        var constraints = TableStructureRows.Constraints(Side(0), Side(1), new Settings().TableStructureDiff);
+        var constraints = TableStructureRows.Constraints(Side(0), Side(1), settings);
 
         Assert.Equal(new[] { "Changed", "Changed" }, constraints.Rows.Cast<DataRow>().Select(x => (string)x["State"]));
         Assert.Equal("CONSTRAINT [DF__T__Id__0] DEFAULT ((0)) FOR [Id]", constraints.Rows[1]["Left"]);
+        // Names the server generated are left out; a clustered key still differs from a nonclustered one.
+        constraints = TableStructureRows.Constraints(Side(0, true), Side(1, true), settings);
+        Assert.Equal(new[] { "Unchanged", "Changed" }, constraints.Rows.Cast<DataRow>().Select(x => (string)x["State"]));
+        Assert.Equal(("PRIMARY KEY CLUSTERED ([Id] ASC)", "DEFAULT ((0)) FOR [Id]"), ((string)constraints.Rows[0]["Left"], (string)constraints.Rows[1]["Left"]));
+        Assert.Equal("Changed", TableStructureRows.Constraints(Side(0, true), Side(0, true, false), settings).Rows[0]["State"]);
     }
 
     [Fact]
@@ -153,14 +160,18 @@ public class StructureAndExportTests
         right.TriggerList.Add(new Trigger { Name = "TR_V", Text = "CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 2" });
 
         Assert.Equal("CREATE CLUSTERED INDEX [IX_V] ON [dbo].[V_Orders] ([Id] ASC)", left.DDLForIndexes());
-        var indexes = ViewDefinitionRows.Ddl("Indexes", left.DDLForIndexes(), left.Name, right.DDLForIndexes(), right.Name);
+        var settings = new Settings().ViewDefinitionDiff;
+        var indexes = ViewDefinitionRows.Indexes(left, right, settings);
         Assert.Equal("LeftNew", indexes.Rows[0]["State"]);
         Assert.Equal(DBNull.Value, indexes.Rows[0]["Right"]);
-        var triggers = ViewDefinitionRows.Ddl("Triggers", left.DDLForTriggers(), left.Name, right.DDLForTriggers(), right.Name);
+        var triggers = ViewDefinitionRows.Triggers(left, right, settings);
         Assert.Equal("Changed", triggers.Rows[0]["State"]);
         Assert.Equal("CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 1", triggers.Rows[0]["Left"]);
         Assert.Equal("Unchanged", ViewDefinitionRows.Definition(left, right).Rows[0]["State"]);
         Assert.Empty(ViewDefinitionRows.Ddl("Indexes", "", "A", null, "B").Rows);
+        // Kinds the settings do not check are left out.
+        settings.CheckTriggers = false;
+        Assert.Empty(ViewDefinitionRows.Triggers(left, right, settings).Rows);
     }
 
     [Fact]
@@ -169,9 +180,10 @@ public class StructureAndExportTests
         using (var db = new CatalogDatabase())
         {
             db.Execute(@"INSERT INTO INFORMATION_SCHEMA.COLUMNS (TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION, DATA_TYPE, IS_NULLABLE) VALUES
-                ('V_Orders', 'Total', 2, 'money', 'YES'), ('V_Orders', 'Id', 1, 'int', 'NO'), ('V_Orders', 'Extra', 3, 'bit', 'YES'), ('Orders', 'Other', 1, 'int', 'NO');");
+                ('V_Orders', 'Total', 2, 'money', 'YES'), ('V_Orders', 'Id', 1, 'int', 'NO'), ('V_Orders', 'Extra', 3, 'bit', 'YES'), ('Orders', 'Other', 1, 'int', 'NO');
+                INSERT INTO INFORMATION_SCHEMA.COLUMNS (TABLE_SCHEMA, TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION) VALUES ('sales', 'V_Orders', 'Code', 0);");
             int? count = null;
-            var columns = new Project { OpenInfo = new StandInOpenInfo(db, "main") }.SelectTableColumns(new MssqlOptions { RecordLimit = 2 }, "V_Orders", true, x => count = x);
+            var columns = new Project { OpenInfo = new StandInOpenInfo(db, "main") }.SelectTableColumns(new MssqlOptions { RecordLimit = 2 }, "dbo", "V_Orders", true, x => count = x);
 
             Assert.Equal(new[] { "Id", "Total" }, columns.Rows.Cast<DataRow>().Select(x => (string)x[MssqlColumnMetadata.ColumnName]));
             Assert.Equal(2, count);

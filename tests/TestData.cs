@@ -24,7 +24,8 @@ public class StandInOpenInfo : ProjectOpenInfo
         => p1 ? database.CreateConnection() : database.OpenConnection();
 }
 
-/// <summary>Two made-up databases: the right one adds table Products, changes view vOrders and lacks procedure pGetOrders.</summary>
+/// <summary>Two made-up databases: the right one adds table Products, changes view vOrders, makes IX_Orders_Customer unique,
+/// gives Orders' system-named primary key another name and lacks procedure pGetOrders.</summary>
 public static class MadeUpDatabases
 {
     const string Common = @"
@@ -39,11 +40,11 @@ INSERT INTO sys.columns (object_id, column_id, name, user_type_id, max_length, p
  (102, 1, 'Id', 56, 4, 10, 0, 0, 0, 0), (102, 2, 'CustomerId', 56, 4, 10, 0, 1, 0, 0), (102, 3, 'Total', 106, 9, 10, 2, 1, 0, 0),
  (201, 1, 'Id', 56, 4, 10, 0, 0, 0, 0), (201, 2, 'Name', 231, 100, 0, 0, 0, 0, 0);
 INSERT INTO sys.identity_columns (object_id, column_id, seed_value, increment_value) VALUES (101, 1, 1, 1);
-INSERT INTO sys.default_constraints (object_id, name, parent_object_id, parent_column_id, definition) VALUES (501, 'DF_Customers_Created', 101, 3, '(getdate())');
+INSERT INTO sys.default_constraints (object_id, name, parent_object_id, parent_column_id, definition, is_system_named) VALUES (501, 'DF_Customers_Created', 101, 3, '(getdate())', 1);
 INSERT INTO sys.check_constraints (object_id, name, parent_object_id, parent_column_id, definition) VALUES (502, 'CK_Orders_Total', 102, 3, '([Total]>=(0))');
 INSERT INTO sys.indexes (object_id, index_id, name, type, is_unique, is_primary_key) VALUES
  (101, 1, 'PK_Customers', 1, 1, 1), (102, 1, 'PK_Orders', 1, 1, 1), (102, 2, 'IX_Orders_Customer', 2, 0, 0);
-INSERT INTO sys.key_constraints (object_id, name, parent_object_id, type, unique_index_id) VALUES (503, 'PK_Customers', 101, 'PK', 1), (504, 'PK_Orders', 102, 'PK', 1);
+INSERT INTO sys.key_constraints (object_id, name, parent_object_id, type, unique_index_id, is_system_named) VALUES (503, 'PK_Customers', 101, 'PK', 1, 0), (504, 'PK_Orders', 102, 'PK', 1, 1);
 INSERT INTO sys.index_columns (object_id, index_id, index_column_id, column_id, key_ordinal, is_descending_key, is_included_column) VALUES
  (101, 1, 1, 1, 1, 0, 0), (102, 1, 1, 1, 1, 0, 0), (102, 2, 1, 2, 1, 1, 0), (102, 2, 2, 3, 0, 0, 1);
 INSERT INTO sys.foreign_keys (object_id, name, parent_object_id, referenced_object_id, delete_referential_action) VALUES (505, 'FK_Orders_Customers', 102, 101, 1);
@@ -76,6 +77,8 @@ INSERT INTO sys.sql_modules (object_id, definition) VALUES
 CREATE TABLE dbo.Products (Id INTEGER PRIMARY KEY, Title TEXT);
 INSERT INTO sys.objects (object_id, name, type) VALUES (103, 'Products', 'U');
 INSERT INTO sys.columns (object_id, column_id, name, user_type_id, max_length, is_nullable) VALUES (103, 1, 'Id', 56, 4, 0), (103, 2, 'Title', 167, -1, 1);
+UPDATE sys.indexes SET is_unique = 1 WHERE object_id = 102 AND index_id = 2;
+UPDATE sys.indexes SET name = 'PK__Orders__3214EC07' WHERE object_id = 102 AND index_id = 1;
 INSERT INTO sys.sql_modules (object_id, definition) VALUES
  (201, 'CREATE VIEW dbo.vOrders AS SELECT Id, Name FROM dbo.Customers WHERE Name IS NOT NULL');
 ";

@@ -160,7 +160,7 @@ namespace AccdbMerge.ViewModel
                 return new List<CustomDataDiffField>();
             if (table.Columns != null && table.Columns.Count > 0)
                 return table.Columns.Select(c => new CustomDataDiffField { Name = c.Name, Type = c.TypeInfo }).ToList();
-            var columns = project.SelectTableColumns(null, table.Name, false, null);
+            var columns = project.SelectTableColumns(null, table.OwnerSchema, table.Name, false, null);
             if (columns == null)
                 return new List<CustomDataDiffField>();
             return columns.Rows.Cast<DataRow>().Select(r => new CustomDataDiffField

@@ -53,24 +53,9 @@ namespace AccdbMerge.ViewModel
         void OpenScripting()
         {
             var scripts = new List<string>();
-            if (ActiveTab is ObjectListDiffTab list && list.TblDataRow != null)
-            {
-                foreach (DataRowView row in list.TblDataRow.DefaultView)
-                {
-                    var name = row.Row.Table.Columns.Contains("Name") ? row["Name"] as string : null;
-                    var item = FindItem(AppState.Instance.Left, name) ?? FindItem(AppState.Instance.Right, name);
-                    if (item != null)
-                        scripts.Add(item.Text);
-                }
-            }
+            if (ActiveTab is ObjectListDiffTab list)
+                scripts.AddRange(list.SelectedRows().Select(r => (r.LeftItem ?? r.RightItem).Text).Where(t => !string.IsNullOrEmpty(t)));
             new AccdbMerge.RunScriptWindow(string.Join(System.Environment.NewLine + "GO" + System.Environment.NewLine, scripts)).ShowDialog();
-        }
-
-        static ProjectItemBase FindItem(Project project, string name)
-        {
-            if (project == null || string.IsNullOrEmpty(name))
-                return null;
-            return project.Projects.SelectMany(p => p.List).FirstOrDefault(i => i.HasText && (i.Name == name || i.BracketName == name));
         }
     }
 }

@@ -88,7 +88,7 @@ namespace AccdbMerge.ViewModel
             return _diff.Find(view?.Row["Name"] as string);
         }
 
-        private List<ObjectListDiff.Row> SelectedRows()
+        internal List<ObjectListDiff.Row> SelectedRows()
         {
             if (TblDataRow == null)
                 return new List<ObjectListDiff.Row>();

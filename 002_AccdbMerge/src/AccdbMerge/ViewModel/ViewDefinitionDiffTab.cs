@@ -141,7 +141,7 @@ namespace AccdbMerge.ViewModel
         {
             get
             {
-                return this.IsDifferent;
+                return this.LeftTable != null && this.RightTable != null;
             }
         }
 
@@ -162,7 +162,7 @@ namespace AccdbMerge.ViewModel
         {
             get
             {
-                return this.IsDifferent;
+                return this.LeftTable != null && this.RightTable != null;
             }
         }
 
@@ -323,10 +323,8 @@ namespace AccdbMerge.ViewModel
                 {
                     if (this.IndexData == null)
                     {
-                        this.HandleExpandList(
-                                    sourceText: this.LeftTable?.DDLForIndexes(), LeftTable?.Name,
-                                    targetText: this.RightTable?.DDLForIndexes(), RightTable?.Name,
-                                    text: this.IndexData);
+                        this.IndexData = ViewDefinitionRows.Indexes(this.LeftTable, this.RightTable, Common.Settings.Instance.ViewDefinitionDiff);
+                        this.PopulateQueryTextDiff(this.IndexData);
                     }
                 }
                 else
@@ -352,10 +350,8 @@ namespace AccdbMerge.ViewModel
                 {
                     if (this.TriggersData == null)
                     {
-                        this.HandleExpandList(
-                            sourceText: this.LeftTable?.DDLForTriggers(), LeftTable?.Name,
-                            targetText: this.RightTable?.DDLForTriggers(), RightTable?.Name,
-                            text: this.TriggersData);
+                        this.TriggersData = ViewDefinitionRows.Triggers(this.LeftTable, this.RightTable, Common.Settings.Instance.ViewDefinitionDiff);
+                        this.PopulateQueryTextDiff(this.TriggersData);
                     }
                 }
                 else
@@ -379,33 +375,7 @@ namespace AccdbMerge.ViewModel
                 {
                     if (this.FieldData == null)
                     {
-                        // The tab is marked not ready while the columns are loaded, and ready
-                        // again afterwards. An exception in between leaves it not ready.
-                        this.Apply.IsReady = false;
-                        // The page size of the current connection limits the row count, with 50
-                        // used when there is no connection.
-                        var limit = App.AppInst.MainPage.Tabs.Connection?.PageSize ?? 50;
-                        // Columns are read through the left connection but for the right table's
-                        // name.
-                        this.FieldData = global::GarmeZo.Data.AppState.Instance.Left.SelectTableColumns(
-                            options: new MssqlOptions()
-                            {
-                                ApplicationName = App.ApplicationName,
-                                RecordLimit = limit
-                            },
-                            tableName: (this.RightTable ?? this.LeftTable).Name,
-                            throwOnErrors: true,
-                            postPopulate: rowCount =>
-                            {
-                                // A row count at the limit is treated as cut short, so the status
-                                // says only the first rows are shown.
-                                if (rowCount >= limit)
-                                {
-                                    this.Apply.StatusMessage = $"First {limit} fields shown.";
-                                }
-                            }
-                        );
-                        this.Apply.IsReady = true;
+                        this.FieldData = this.ReadFieldData();
                         if (this.ColumnOrder == ColumnOrderType.AscendingOrdinalPosition
                             ||
                             this.ColumnOrder == ColumnOrderType.AscendingName)
@@ -438,6 +408,40 @@ namespace AccdbMerge.ViewModel
                     this.FieldDataRow = null;
                 }
             }
+        }
+
+        private DataTable ReadFieldData()
+        {
+            // The tab is marked not ready while the columns are loaded, and ready
+            // again afterwards. An exception in between leaves it not ready.
+            this.Apply.IsReady = false;
+            // The page size of the current connection limits the row count, with 50
+            // used when there is no connection.
+            var limit = App.AppInst.MainPage.Tabs.Connection?.PageSize ?? 50;
+            // Columns are read through the left connection but for the right table's
+            // name.
+            var view = this.RightTable ?? this.LeftTable;
+            var columns = global::GarmeZo.Data.AppState.Instance.Left.SelectTableColumns(
+                options: new MssqlOptions()
+                {
+                    ApplicationName = App.ApplicationName,
+                    RecordLimit = limit
+                },
+                schemaName: view.OwnerSchema,
+                tableName: view.Name,
+                throwOnErrors: true,
+                postPopulate: rowCount =>
+                {
+                    // A row count at the limit is treated as cut short, so the status
+                    // says only the first rows are shown.
+                    if (rowCount >= limit)
+                    {
+                        this.Apply.StatusMessage = $"First {limit} fields shown.";
+                    }
+                }
+            );
+            this.Apply.IsReady = true;
+            return columns;
         }
 
         private RelayCommand _cmdTableTextDiff;
@@ -488,11 +492,13 @@ namespace AccdbMerge.ViewModel
                 }
                 // One timestamp is taken and passed by ref to all four sheets, so they share it.
                 var created = DateTime.UtcNow;
+                // Lists not expanded yet are built for the export; the read columns are kept.
+                var settings = Common.Settings.Instance.ViewDefinitionDiff;
                 return new[] {
                     this.ViewDefinitionData.WithExportCellNames("Data", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
-                    this.IndexData.WithExportCellNames("Indexes", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
-                    this.TriggersData.WithExportCellNames("Triggers", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
-                    this.FieldData.WithExportCellNames("Columns", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null)
+                    (this.IndexData ?? ViewDefinitionRows.Indexes(this.LeftTable, this.RightTable, settings)).WithExportCellNames("Indexes", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    (this.TriggersData ?? ViewDefinitionRows.Triggers(this.LeftTable, this.RightTable, settings)).WithExportCellNames("Triggers", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    (this.FieldData ?? (this.FieldData = this.ReadFieldData())).WithExportCellNames("Columns", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null)
                 };
             }
         }
@@ -509,14 +515,6 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        internal bool IsDifferent
-        {
-            get
-            {
-                return this.LeftTable != null && this.RightTable != null && !string.Equals(this.LeftTable.Text, this.RightTable.Text);
-            }
-        }
-
         internal void PopulateQueryTextDiff(DataTable selectedRows)
         {
             if (selectedRows == null)
@@ -527,18 +525,6 @@ namespace AccdbMerge.ViewModel
             this.TextDiff = this.CreateTextDiff(selectedRows.TableName,
                 TableStructureRows.SideText(selectedRows, false),
                 TableStructureRows.SideText(selectedRows, true));
-        }
-
-        /// <summary>Keeps the list as the index data while the indexes are expanded and not yet loaded, else as the trigger data.</summary>
-        private void HandleExpandList(string sourceText, string sourceName, string targetText, string targetName, DataTable text)
-        {
-            var indexes = this.IsIndexesExpanded && this.IndexData == null;
-            var list = ViewDefinitionRows.Ddl(indexes ? "Indexes" : "Triggers", sourceText, sourceName, targetText, targetName);
-            if (indexes)
-                this.IndexData = list;
-            else
-                this.TriggersData = list;
-            this.TextDiff = this.CreateTextDiff(list.TableName, sourceText, targetText);
         }
 
         private void Open()

@@ -21,6 +21,7 @@ namespace MssqlMerge.Data
         /// </summary>
         internal List<Index.IndexIncludedColumn> IncludedColumns { get; set; }
         internal bool IsClustered { get; set; }
+        internal bool IsUnique { get; set; }
         /// <summary>
         /// Filter text is stored as given.
         /// </summary>
@@ -36,11 +37,14 @@ namespace MssqlMerge.Data
 
         public override string ParentName => base.ParentName ?? (Members as ProjectItemBase)?.Name;
 
-        internal override string DiffText
+        /// <summary>
+        /// Built from the index's parts; this is the text compared and shown.
+        /// </summary>
+        public override string Text
         {
             get
             {
-                var sb = new StringBuilder("CREATE ");
+                var sb = new StringBuilder(IsUnique ? "CREATE UNIQUE " : "CREATE ");
                 switch (Options)
                 {
                     case IndexKind.ColumnstoreClustered:

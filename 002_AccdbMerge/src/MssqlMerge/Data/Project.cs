@@ -188,13 +188,13 @@ namespace MssqlMerge.Data
         /// A row per column; at most options.RecordLimit rows (no limit when 0 or less). On an
         /// error, null unless throwOnErrors.
         /// </summary>
-        internal System.Data.DataTable SelectTableColumns(MssqlOptions options, string tableName, bool throwOnErrors, System.Action<int> postPopulate)
+        internal System.Data.DataTable SelectTableColumns(MssqlOptions options, string schemaName, string tableName, bool throwOnErrors, System.Action<int> postPopulate)
         {
             const string sql =
                 "SELECT c.[COLUMN_NAME], c.[ORDINAL_POSITION], c.[DATA_TYPE], c.[CHARACTER_MAXIMUM_LENGTH], " +
                 "c.[NUMERIC_PRECISION], c.[NUMERIC_SCALE], c.[IS_NULLABLE], c.[COLUMN_DEFAULT] " +
                 "FROM [INFORMATION_SCHEMA].[COLUMNS] c " +
-                "WHERE c.[TABLE_NAME] = @tableName " +
+                "WHERE c.[TABLE_SCHEMA] = @schemaName AND c.[TABLE_NAME] = @tableName " +
                 "ORDER BY c.[ORDINAL_POSITION]";
             try
             {
@@ -206,10 +206,7 @@ namespace MssqlMerge.Data
                     using (var command = connection.CreateCommand())
                     {
                         command.CommandText = sql;
-                        var parameter = command.CreateParameter();
-                        parameter.ParameterName = "@tableName";
-                        parameter.Value = tableName;
-                        command.Parameters.Add(parameter);
+                        DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@schemaName"] = schemaName, ["@tableName"] = tableName });
                         var table = new System.Data.DataTable(tableName);
                         var rowCount = 0;
                         var limit = options?.RecordLimit ?? 0;

@@ -130,7 +130,7 @@ namespace MssqlMerge.Data
                     line += column.IsNullable ? " NULL" : " NOT NULL";
                     var columnDefault = table.DefaultConstraintList.FirstOrDefault(x => x.ColumnName == column.Name);
                     if (columnDefault != null)
-                        line += " CONSTRAINT " + ProjectItemBase.QuoteName(columnDefault.Name) + " DEFAULT " + columnDefault.Expression;
+                        line += (columnDefault.IsSystemNamed ? "" : " CONSTRAINT " + ProjectItemBase.QuoteName(columnDefault.Name)) + " DEFAULT " + columnDefault.Expression;
                 }
                 lines.Add(line);
             }
@@ -390,7 +390,8 @@ namespace MssqlMerge.Data
                 if (table != null && isPrimaryKey)
                 {
                     var clause = "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " PRIMARY KEY " + keyText;
-                    state.PrimaryKeyClauses[table] = clause;
+                    // A name the server generated differs in every database: the compared script leaves it out.
+                    state.PrimaryKeyClauses[table] = Bool(r, "is_system_named") ? "PRIMARY KEY " + keyText : clause;
                     table.PrimaryKeyName = name;
                     table.PrimaryKeyIsSystemNamed = Bool(r, "is_system_named");
                     table.PrimaryKeyFields = columns.Select(x => x.ColumnName).ToList();
@@ -399,6 +400,8 @@ namespace MssqlMerge.Data
                         Name = name,
                         OwnerTable = table,
                         MemberColumns = columns.Select(x => table.Columns.FirstOrDefault(c => c.Name == x.ColumnName)).Where(x => x != null).ToList(),
+                        Columns = columns,
+                        IsClustered = clustered,
                         Script = "ALTER TABLE " + table.BracketName + " ADD " + clause,
                     };
                     return;
@@ -433,6 +436,7 @@ namespace MssqlMerge.Data
                     Columns = columns,
                     IncludedColumns = included ?? new List<Index.IndexIncludedColumn>(),
                     IsClustered = clustered,
+                    IsUnique = Bool(r, "is_unique"),
                     FilterText = filter,
                 };
                 index.Ordinal = ((IIndexList)owner).Indexes.Count;
@@ -483,7 +487,7 @@ namespace MssqlMerge.Data
         static void LoadDefaultConstraints(LoadState state)
         {
             const string sql =
-                "SELECT d.[object_id], d.[name], d.[parent_object_id], d.[parent_column_id], d.[definition] " +
+                "SELECT d.[object_id], d.[name], d.[parent_object_id], d.[parent_column_id], d.[definition], d.[is_system_named] " +
                 "FROM [sys].[default_constraints] d ORDER BY d.[parent_object_id], d.[name]";
             Read(state.Connection, sql, r =>
             {
@@ -500,6 +504,7 @@ namespace MssqlMerge.Data
                     Position = table.DefaultConstraintList.Count,
                     Expression = NullableStr(r, "definition"),
                     ColumnName = columnName,
+                    IsSystemNamed = Bool(r, "is_system_named"),
                 };
                 item.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(item.Name) + " DEFAULT "
                     + item.Expression + " FOR " + ProjectItemBase.QuoteName(columnName);

@@ -278,6 +278,11 @@ namespace MssqlMerge.Data
             }
         }
 
+        /// <summary>
+        /// The loader gives every table its CREATE TABLE script.
+        /// </summary>
+        public override bool HasText => !string.IsNullOrEmpty(Text);
+
         public Table()
         {
             ProjectItemType = ProjectItemType.Table;

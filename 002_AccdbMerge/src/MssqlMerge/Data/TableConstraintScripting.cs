@@ -17,6 +17,8 @@ namespace MssqlMerge.Data
         internal string Script { get => script; set => script = value; }
         internal Table OwnerTable { get => ownerTable; set => ownerTable = value; }
         internal List<Table.TableColumn> MemberColumns { get; set; } = new List<Table.TableColumn>();
+        internal List<KeyColumn> Columns { get; set; } = new List<KeyColumn>();
+        internal bool IsClustered { get; set; }
     }
     public partial class CheckConstraint : ProjectItemBase, ITableConstraint
     {
@@ -61,6 +63,7 @@ namespace MssqlMerge.Data
         /// Set only inside this class, like the other fields here.
         /// </summary>
         internal bool IsWithValues { get; set; }
+        internal bool IsSystemNamed { get; set; }
         private string script;
 
         public DefaultConstraint()

@@ -67,7 +67,7 @@ namespace MssqlMerge.Data
 
         /// <summary>
         /// The primary key is matched as the table's one primary key and a default by its column,
-        /// whatever their names; the others by name.
+        /// whatever their names; the others by name. A name the server generated is left out of the text.
         /// </summary>
         internal static DataTable Constraints(Table left, Table right, Settings.TableStructureDiffSettings settings)
         {
@@ -191,8 +191,9 @@ namespace MssqlMerge.Data
                     Kind = KindPrimaryKey,
                     Name = name,
                     Position = 0,
-                    Text = "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " PRIMARY KEY ("
-                        + string.Join(", ", table.PrimaryKey.MemberColumns.Select(x => ProjectItemBase.QuoteName(x.Name))) + ")",
+                    Text = (table.PrimaryKeyIsSystemNamed ? string.Empty : "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " ") + "PRIMARY KEY "
+                        + (table.PrimaryKey.IsClustered ? "CLUSTERED" : "NONCLUSTERED")
+                        + " (" + string.Join(", ", table.PrimaryKey.Columns.Select(x => ProjectItemBase.QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC"))) + ")",
                 });
             }
             if (settings?.CheckUniqueConstraints != false)
@@ -223,7 +224,7 @@ namespace MssqlMerge.Data
                     Kind = KindDefault,
                     Name = x.Name,
                     Position = 3,
-                    Text = "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " DEFAULT " + x.Expression + " FOR " + ProjectItemBase.QuoteName(x.ColumnName),
+                    Text = (x.IsSystemNamed ? string.Empty : "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " ") + "DEFAULT " + x.Expression + " FOR " + ProjectItemBase.QuoteName(x.ColumnName),
                 }));
             if (settings?.CheckFkConstraints != false)
                 entries.AddRange(table.ForeignKeyList.Select(x => new Entry

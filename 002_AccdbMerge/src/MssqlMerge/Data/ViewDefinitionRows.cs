@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using AccdbMerge.Common;
 
 namespace MssqlMerge.Data
 {
@@ -14,6 +15,21 @@ namespace MssqlMerge.Data
         internal static DataTable Definition(View left, View right)
         {
             return Ddl("Data", left?.Text, left?.Name, right?.Text, right?.Name);
+        }
+
+        /// <summary>
+        /// The index scripts of both views; none when the settings leave indexes out, as for tables.
+        /// </summary>
+        internal static DataTable Indexes(View left, View right, Settings.ViewDefinitionDiffSettings settings)
+        {
+            var check = settings?.CheckIndexes != false;
+            return Ddl("Indexes", check ? left?.DDLForIndexes() : null, left?.Name, check ? right?.DDLForIndexes() : null, right?.Name);
+        }
+
+        internal static DataTable Triggers(View left, View right, Settings.ViewDefinitionDiffSettings settings)
+        {
+            var check = settings?.CheckTriggers != false;
+            return Ddl("Triggers", check ? left?.DDLForTriggers() : null, left?.Name, check ? right?.DDLForTriggers() : null, right?.Name);
         }
 
         /// <summary>
