@@ -2,8 +2,10 @@
 // a plain multi-line text box.
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using ICSharpCode.AvalonEdit.Utils;
 
@@ -16,8 +18,19 @@ namespace ICSharpCode.AvalonEdit
 
 		static TextEditor()
 		{
-			// Focus goes straight to the inner text box.
-			FocusableProperty.OverrideMetadata(typeof(TextEditor), new FrameworkPropertyMetadata(false));
+			// As in the real editor, focus given to the editor goes on to its text (the inner text box).
+			FocusableProperty.OverrideMetadata(typeof(TextEditor), new FrameworkPropertyMetadata(true));
+			IsTabStopProperty.OverrideMetadata(typeof(TextEditor), new FrameworkPropertyMetadata(false));
+		}
+
+		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+		{
+			base.OnGotKeyboardFocus(e);
+			if (e.NewFocus == this)
+			{
+				Keyboard.Focus(textBox);
+				e.Handled = true;
+			}
 		}
 
 		public TextEditor()
@@ -25,6 +38,8 @@ namespace ICSharpCode.AvalonEdit
 			textBox = EditorTextBox.Create();
 			// The text view draws the background renderers behind the (transparent) text box.
 			TextArea = new Editing.TextArea(textBox);
+			TextArea.TextView.Options = Options;
+			Options.PropertyChanged += (sender, e) => TextArea.TextView.InvalidateVisual();
 			textBox.Background = Brushes.Transparent;
 			host = new Grid();
 			host.Children.Add(TextArea.TextView);
@@ -42,6 +57,8 @@ namespace ICSharpCode.AvalonEdit
 		}
 
 		public Editing.TextArea TextArea { get; }
+
+		public TextEditorOptions Options { get; } = new TextEditorOptions();
 
 		public event EventHandler TextChanged;
 
@@ -87,6 +104,32 @@ namespace ICSharpCode.AvalonEdit
 		{
 			host.Arrange(new Rect(arrangeBounds));
 			return arrangeBounds;
+		}
+	}
+}
+
+namespace ICSharpCode.AvalonEdit
+{
+	/// <summary>
+	/// The options the program sets; the text view marks tabs and spaces while they are on.
+	/// </summary>
+	public class TextEditorOptions : INotifyPropertyChanged
+	{
+		bool showTabs;
+		bool showSpaces;
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		public bool ShowTabs
+		{
+			get { return showTabs; }
+			set { showTabs = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowTabs))); }
+		}
+
+		public bool ShowSpaces
+		{
+			get { return showSpaces; }
+			set { showSpaces = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowSpaces))); }
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the ICSharpCode.AvalonEdit rendering types, which no package registry here serves.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -31,6 +32,8 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		public IList<IBackgroundRenderer> BackgroundRenderers { get; } = new List<IBackgroundRenderer>();
 
 		public TextDocument Document { get; set; } = new TextDocument();
+
+		internal TextEditorOptions Options { get; set; }
 
 		public double DefaultLineHeight
 		{
@@ -70,6 +73,24 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		{
 			foreach (var renderer in BackgroundRenderers)
 				renderer.Draw(this, drawingContext);
+			if (textBox == null || Options == null || !(Options.ShowTabs || Options.ShowSpaces))
+				return;
+			// Tabs and spaces of the lines in view are marked where the text box lays them out.
+			int first = textBox.GetFirstVisibleLineIndex(), last = textBox.GetLastVisibleLineIndex();
+			if (first < 0 || last < first)
+				return;
+			var typeface = new Typeface(textBox.FontFamily, textBox.FontStyle, textBox.FontWeight, textBox.FontStretch);
+			int end = textBox.GetCharacterIndexFromLineIndex(last) + textBox.GetLineLength(last);
+			string text = textBox.Text;
+			for (int i = textBox.GetCharacterIndexFromLineIndex(first); i < end; i++)
+			{
+				char c = text[i];
+				string mark = c == '\t' && Options.ShowTabs ? "\u2192" : c == ' ' && Options.ShowSpaces ? "\u00B7" : null;
+				var rect = mark == null ? Rect.Empty : textBox.GetRectFromCharacterIndex(i);
+				if (!rect.IsEmpty)
+					drawingContext.DrawText(new FormattedText(mark, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, typeface,
+						textBox.FontSize, Brushes.Gray, VisualTreeHelper.GetDpi(this).PixelsPerDip), rect.TopLeft);
+			}
 		}
 	}
 

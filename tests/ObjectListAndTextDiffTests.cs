@@ -116,6 +116,9 @@ public class ObjectListAndTextDiffTests
         Assert.Equal((1, 6), (diff.FirstChange(), diff.LastChange()));
         Assert.Equal((1, 6, -1), (diff.NextChange(0), diff.NextChange(1), diff.NextChange(6)));
         Assert.Equal((1, -1), (diff.PrevChange(6), diff.PrevChange(1)));
+        // A line of one side is on its own row of the side-by-side view, padding rows above counted.
+        var padded = Diff("a\nc", "a\nb\nc");
+        Assert.Equal((3, 3, 2, 0), (padded.RowOfLine(2, false), padded.RowOfLine(3, true), padded.RowOfLine(2, true), padded.RowOfLine(0, false)));
     }
 
     [Fact]
@@ -147,6 +150,8 @@ public class ObjectListAndTextDiffTests
         var empty = Diff("a\nb", "a\n\n  \nb", new Settings.TextDiffSettings { EmptyLineInsensitive = true });
         Assert.False(empty.HasChanges);
         Assert.Equal(4, empty.Model.NewText.Lines[1].Position);
+        // A left-out line leads to the next line shown.
+        Assert.Equal((2, 2), (empty.RowOfLine(4, true), empty.RowOfLine(2, true)));
         Assert.True(Diff("a\nb", "a\n\nc", new Settings.TextDiffSettings { EmptyLineInsensitive = true }).HasChanges);
     }
 

@@ -79,6 +79,12 @@ namespace AccdbMerge.Model
 		public int AdditionalLinesCount { get; private set; }
 		public double LineNoWidth { get; private set; }
 
+		/// <summary>The 1-based row that shows a line of one side's text, or the next line shown; 0 for none.</summary>
+		public int RowOfLine(int lineNo, bool right)
+		{
+			return lineNo <= 0 ? 0 : (right ? _sxsModel.NewText : _sxsModel.OldText).Lines.FindIndex(p => p.Position >= lineNo) + 1;
+		}
+
 		public int FirstChange()
 		{
 			return groups.Count > 0 ? groups[0].StartLine : -1;

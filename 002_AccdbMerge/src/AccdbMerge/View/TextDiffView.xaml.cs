@@ -1,7 +1,9 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using DiffPlex.DiffBuilder.Model;
 using AccdbMerge.ViewModel;
 
@@ -69,6 +71,7 @@ namespace AccdbMerge.View
 		{
 			var state = new DiffViewState(model) { SelectedLineNo = Tab.SelectedLineNo };
 			editor.Text = model.Document.Text;
+			editor.Options.ShowTabs = editor.Options.ShowSpaces = Tab.ButtonStateShowTabsAndWhitespaces;
 			var renderers = editor.TextArea.TextView.BackgroundRenderers;
 			renderers.Clear();
 			renderers.Add(new DiffLineRenderer(model));
@@ -78,13 +81,15 @@ namespace AccdbMerge.View
 			return state;
 		}
 
+		/// <summary>lineNo is a row of both panes, padding rows included.</summary>
 		void ScrollToLine(int lineNo)
 		{
 			foreach (var (editor, state) in new[] { (LeftEditor, leftState), (RightEditor, rightState) })
 			{
 				if (state != null)
 					state.SelectedLineNo = lineNo;
-				editor.ScrollToLine(lineNo);
+				// The editor scrolls once it has its layout: a text just set has none yet.
+				Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() => editor.ScrollToLine(lineNo)));
 				editor.TextArea.TextView.InvalidateVisual();
 			}
 		}

@@ -351,7 +351,7 @@ namespace AccdbMerge.ViewModel
                     TryAddFindResult(
                         projectName: projectName,
                         objectType: value.ObjectType,
-                        objectName: value.Name,
+                        objectName: ObjectListDiff.Key(value),
                         parentObjectName: null,
                         lineNo: 0,
                         occurence: value.Name
@@ -387,7 +387,7 @@ namespace AccdbMerge.ViewModel
                         this.TryAddFindResult(
                             projectName: projectName,
                             objectType: value.ObjectType,
-                            objectName: value.Name,
+                            objectName: ObjectListDiff.Key(value),
                             parentObjectName: value.ParentObject?.Name,
                             lineNo: foundLineNo,
                             occurence: occurence
@@ -562,8 +562,9 @@ namespace AccdbMerge.ViewModel
                                 {
                                     return;
                                 }
-                                // The line number goes to the tab as the line to select; name-only
-                                // matches pass line 0.
+                                // The line number goes to the tab as the line to select, on the side
+                                // it was found on; name-only matches pass line 0.
+                                page.SelectedLineIsRight = false;
                                 page.SelectedLineNo = this.LineNo;
                                 return;
                             }
@@ -582,6 +583,7 @@ namespace AccdbMerge.ViewModel
                                 {
                                     return;
                                 }
+                                page.SelectedLineIsRight = true;
                                 page.SelectedLineNo = this.LineNo;
                                 return;
                             }

@@ -153,6 +153,7 @@ namespace AccdbMerge.ViewModel
                 _openArg = new TextDiffTab.OpenArg(type, name)
                 {
                     SelectedNames = new CompareSelectedNames { Name1 = left?.Name, Name2 = right?.Name, IsRight2 = true },
+                    SelectedObjects = new CompareSelectedObjects { Item1 = left, Item2 = right },
                     // Objects of one name on different tables get tabs of their own.
                     Diffkey = Diffkey.CreateDiffkey(type, left == null ? null : ObjectListDiff.Key(left), right == null ? null : ObjectListDiff.Key(right)),
                 },
@@ -170,7 +171,7 @@ namespace AccdbMerge.ViewModel
                 return;
             var preview = CreateTextDiff(ProjectItemType, row.Name, row.LeftItem, row.RightItem);
             preview.IsFromObjectList = true;
-            preview.SelectedLineNo = SelectedLineNo;
+            preview.SelectSourceLine(SelectedLineNo, SelectedLineIsRight);
             TextDiff = preview;
             OnPropertyChanged(nameof(TextDiff));
             OnPropertyChanged(nameof(ObjectListHasShowTextPreview));
@@ -183,7 +184,7 @@ namespace AccdbMerge.ViewModel
                 return;
             if (row.LeftItem is Table || row.RightItem is Table)
             {
-                var names = new CompareSelectedNames { Name1 = row.LeftItem?.Name, Name2 = row.RightItem?.Name, IsRight2 = true };
+                var names = new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(row.LeftItem), Name2 = BatchTableComparison.GetDisplayName(row.RightItem), IsRight2 = true };
                 Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
                 return;
             }
@@ -236,8 +237,10 @@ namespace AccdbMerge.ViewModel
             var row = SelectedRows().FirstOrDefault();
             if (row == null)
                 return;
-            OpenAllRowsQuery(row.Name, row.Name);
+            OpenAllRowsQuery(row.Name, (row.LeftItem ?? row.RightItem).BracketName, (row.RightItem ?? row.LeftItem).BracketName);
         }
+
+        internal bool CanOpenInQrd => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row && (row.LeftItem ?? row.RightItem) is Table or MssqlMerge.Data.View;
 
         private void ReplaceToLeft()
         {
@@ -300,9 +303,22 @@ namespace AccdbMerge.ViewModel
                             import.Import(table, sourceConnection, connection);
                         else
                         {
-                            if (existing != null)
-                                Execute(connection, DropStatement(existing));
-                            Execute(connection, source.Text);
+                            // Drop and create go in one transaction: a failing definition leaves the object as it was.
+                            using (var transaction = connection.BeginTransaction())
+                            {
+                                try
+                                {
+                                    if (existing != null)
+                                        Execute(transaction, DropStatement(existing));
+                                    Execute(transaction, source.Text);
+                                    transaction.Commit();
+                                }
+                                catch (DbException exc)
+                                {
+                                    MessageBox.Show($"{source.Name} was not replaced on the {side} side: {exc.Message}", App.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Error);
+                                    continue;
+                                }
+                            }
                         }
                         _diff.Replaced(row, toLeft);
                     }
@@ -327,10 +343,11 @@ namespace AccdbMerge.ViewModel
             return SelectedRows().Any(r => CanReplace(r, toLeft));
         }
 
-        private static void Execute(DbConnection connection, string sql)
+        private static void Execute(DbTransaction transaction, string sql)
         {
-            using (var command = connection.CreateCommand())
+            using (var command = transaction.Connection.CreateCommand())
             {
+                command.Transaction = transaction;
                 command.CommandText = sql;
                 command.ExecuteNonQuery();
             }

@@ -211,6 +211,9 @@ namespace AccdbMerge.ViewModel
         }
 
         private int _selectedLineNo;
+        /// <summary>Whether SelectedLineNo is a line of the right object's text.</summary>
+        internal bool SelectedLineIsRight;
+        /// <summary>A line of the object's text (1-based), selected in the preview.</summary>
         public int SelectedLineNo
         {
             get
@@ -222,7 +225,7 @@ namespace AccdbMerge.ViewModel
                 this._selectedLineNo = value;
                 this.OnPropertyChanged(nameof(this.SelectedLineNo));
                 if (this.TextDiff != null)
-                    this.TextDiff.SelectedLineNo = value;
+                    this.TextDiff.SelectSourceLine(value, SelectedLineIsRight);
             }
         }
 
@@ -469,7 +472,7 @@ namespace AccdbMerge.ViewModel
             {
                 if (_cmdOpenInQrd == null)
                 {
-                    _cmdOpenInQrd = new RelayCommand(arg => this.OpenInQrd());
+                    _cmdOpenInQrd = new RelayCommand(arg => this.OpenInQrd(), arg => this.CanOpenInQrd);
                 }
                 return _cmdOpenInQrd;
             }

@@ -116,10 +116,15 @@ namespace AccdbMerge.ViewModel
             Parent.OpenTab(Constructr<TablesDataDiffTab>(t => { t._tableName = tableName; t.RightTableName = rightTableName; }));
         }
 
-        /// <summary>Query diff reading all rows of the table or view on both sides.</summary>
-        protected void OpenAllRowsQuery(string title, string from)
+        /// <summary>Query diff reading all rows of the table or view of each side.</summary>
+        protected void OpenAllRowsQuery(string title, string from, string rightFrom)
         {
             var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = title, Created = DateTime.Now, Text = "SELECT * FROM " + from };
+            if (rightFrom != from)
+            {
+                query.Text1 = query.Text;
+                query.Text2 = "SELECT * FROM " + rightFrom;
+            }
             Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
         }
     }

@@ -351,7 +351,7 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         void CompareDefinition()
         {
-            var names = new CompareSelectedNames { Name1 = FindTable(Side(true), leftTable)?.Name, Name2 = FindTable(Side(false), rightTable)?.Name, IsRight1 = Side(true) != AppState.Instance.Left, IsRight2 = Side(false) != AppState.Instance.Left };
+            var names = new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(FindTable(Side(true), leftTable)), Name2 = BatchTableComparison.GetDisplayName(FindTable(Side(false), rightTable)), IsRight1 = Side(true) != AppState.Instance.Left, IsRight2 = Side(false) != AppState.Instance.Left };
             Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
         }
 

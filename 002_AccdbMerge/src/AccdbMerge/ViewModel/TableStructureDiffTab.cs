@@ -661,7 +661,8 @@ namespace AccdbMerge.ViewModel
 			{
 				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructText, TableCaption)
 				{
-					SelectedNames = _openArg?.SelectedNames,
+					// Text diffs name their tables bare, as their data compare reads them.
+					SelectedNames = _openArg?.SelectedNames == null ? null : new CompareSelectedNames { Name1 = LeftTable?.Name, Name2 = RightTable?.Name, IsRight1 = _openArg.SelectedNames.IsRight1, IsRight2 = _openArg.SelectedNames.IsRight2 },
 				},
 				TextLeft = LeftTable?.Text,
 				TextRight = RightTable?.Text,
@@ -677,7 +678,7 @@ namespace AccdbMerge.ViewModel
 
 		private void CmdOpenInQrdExecuted()
 		{
-			OpenAllRowsQuery(TableCaption, LeftTable.BracketName);
+			OpenAllRowsQuery(TableCaption, LeftTable.BracketName, RightTable.BracketName);
 		}
 
 		private void CmdDrillDownExecuted()

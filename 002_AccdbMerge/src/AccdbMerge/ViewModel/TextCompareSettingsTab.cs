@@ -71,8 +71,9 @@ namespace AccdbMerge.ViewModel
 			if (_textDiffTab == null)
 				return;
 			_textDiffTab.ApplyCompareOptions(_currentCompareOptions, ButtonStateLayoutNoBinary, ButtonStateLayoutNoVersion);
-			// The diff is shown again under the new options.
-			Parent.OpenTab(_textDiffTab);
+			// The diff is shown again under the new options; a preview is re-run where it stands.
+			if (!_textDiffTab.IsFromObjectList)
+				Parent.OpenTab(_textDiffTab);
 		}
 	}
 }

@@ -75,7 +75,7 @@ namespace AccdbMerge.ViewModel
 		#region Properties
 
 		/// <summary>
-		/// line number selected in the UI
+		/// Row of the side-by-side view selected in the UI (1-based, padding rows included)
 		/// </summary>
 		public int SelectedLineNo
 		{
@@ -586,7 +586,7 @@ namespace AccdbMerge.ViewModel
 				{
 					return false;
 				}
-				if (this._openArg.ProjectItemType == ProjectItemType.SchemaScript)
+				if (this._openArg.ProjectItemType != ProjectItemType.Table && this._openArg.ProjectItemType != ProjectItemType.Tables && this._openArg.ProjectItemType != ProjectItemType.TablesStructText)
 					return false;
 
 				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
@@ -604,7 +604,7 @@ namespace AccdbMerge.ViewModel
 						{
 							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<ViewDefinitionDiffTab>(delegate(ViewDefinitionDiffTab t) {
-									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, _openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames };
+									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, _openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames, SelectedObjects = _openArg.SelectedObjects };
 								}),
 							});
 						},
@@ -622,7 +622,7 @@ namespace AccdbMerge.ViewModel
 				{
 					return false;
 				}
-				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo && this._openArg.ProjectItemType != ProjectItemType.View)
+				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo && this._openArg.ProjectItemType != ProjectItemType.View && this._openArg.ProjectItemType != ProjectItemType.Views)
 					return false;
 
 				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
@@ -1085,6 +1085,12 @@ namespace AccdbMerge.ViewModel
 		{
 			_cond = true;
 			CreateDiff();
+		}
+
+		/// <summary>Selects the row that shows a line (1-based) of one side's text.</summary>
+		internal void SelectSourceLine(int lineNo, bool right)
+		{
+			SelectedLineNo = _tdDiff == null ? lineNo : _tdDiff.Result.RowOfLine(lineNo, right);
 		}
 
 		private void UpdateChangeLineNos()

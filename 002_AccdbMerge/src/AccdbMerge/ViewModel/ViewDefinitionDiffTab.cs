@@ -548,7 +548,7 @@ namespace AccdbMerge.ViewModel
                 ?? FindView(names != null && names.IsRight1, names != null ? names.Name1 : this._openArg?.TableName);
             this.RightTable = this._openArg?.SelectedObjects?.Item2 as MssqlMerge.Data.View
                 ?? FindView(names == null || names.IsRight2, names != null ? names.Name2 : this._openArg?.TableName);
-            this.TabKey = this._openArg == null ? null : this._openArg.TabKey + "-" + this.LeftTable?.Name + "-" + this.RightTable?.Name;
+            this.TabKey = this._openArg == null ? null : this._openArg.TabKey + "-" + this.LeftTable?.BracketName + "-" + this.RightTable?.BracketName;
             this.DisplayName = this.ViewCaption;
             this.ViewDefinitionData = ViewDefinitionRows.Definition(this.LeftTable, this.RightTable);
             this._isViewDefinitionExpanded = true;
@@ -572,11 +572,14 @@ namespace AccdbMerge.ViewModel
             }
         }
 
+        /// <summary>The names the text diff's data compare reads the two views by.</summary>
+        private CompareSelectedValues SelectedViews => this.LeftTable == null || this.RightTable == null ? null : new CompareSelectedValues { Value1 = this.LeftTable.Name, Value2 = this.RightTable.Name };
+
         private TextDiffTab CreateTextDiff(string listName, string left, string right)
         {
             var tab = new TextDiffTab
             {
-                _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption + ": " + listName),
+                _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption + ": " + listName) { SelectedValues = this.SelectedViews },
                 TextLeft = left,
                 TextRight = right,
             };
@@ -591,7 +594,7 @@ namespace AccdbMerge.ViewModel
 
         private void OpenInQrd()
         {
-            this.OpenAllRowsQuery(this.ViewCaption, this.LeftTable.BracketName);
+            this.OpenAllRowsQuery(this.ViewCaption, this.LeftTable.BracketName, this.RightTable.BracketName);
         }
 
         private void TableTextDiff()
@@ -602,6 +605,7 @@ namespace AccdbMerge.ViewModel
                 {
                     SelectedNames = this._openArg?.SelectedNames,
                     SelectedObjects = this._openArg?.SelectedObjects,
+                    SelectedValues = this.SelectedViews,
                 },
                 TextLeft = this.LeftTable?.Text,
                 TextRight = this.RightTable?.Text,

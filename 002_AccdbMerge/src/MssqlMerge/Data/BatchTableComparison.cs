@@ -39,9 +39,10 @@ namespace MssqlMerge.Data
 
         public bool IsUnchanged => Error == null && Changed == 0 && (NewInLeft ?? 0) == 0 && (NewInRight ?? 0) == 0;
 
+        /// <summary>"schema.name", as FindByName takes it; null for no table.</summary>
         public static string GetDisplayName(ProjectItemBase table)
         {
-            return string.IsNullOrEmpty(table.OwnerSchema) ? table.Name : table.OwnerSchema + "." + table.Name;
+            return table == null ? null : string.IsNullOrEmpty(table.OwnerSchema) ? table.Name : table.OwnerSchema + "." + table.Name;
         }
 
         /// <summary>
