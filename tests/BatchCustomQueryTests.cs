@@ -127,6 +127,14 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
 
         Assert.True(customer.IsUnchanged);
         Assert.Equal(4, customer.TotalInRight);
+
+        // As in the data tab, a rowversion (or computed) column of the loaded target table is not written.
+        leftDatabase.Execute("UPDATE [dbo].[Customer] SET [Name] = 'Berta', [City] = 'Kiel' WHERE [Id] = 2");
+        var table = TestData.NewTable("Customer", null, "Id");
+        table.Columns = new List<Table.TableColumn> { new() { Name = "Id" }, new() { Name = "Name" }, new() { Name = "City", TypeInfo = DataType.timestamp } };
+        var stamped = BatchTableComparison.PairTables(new[] { table }, new[] { table })[0];
+        stamped.Merge(left, right, true, false, false, false, false, false);
+        Assert.Equal(new object[] { 2L, "Berta", "Hamburg" }, DataTableRecordSet.Read(right, "dbo.Customer", null, null).Table.Rows[1].ItemArray);
     }
 
     static List<CustomDataDiffField> Fields(params string[] names) =>

@@ -100,6 +100,11 @@ public class DataDiffTests : StandInPair
             "-- @p0 = 4, @p1 = N'Dora', @p2 = N'Bonn'",
         }, script);
 
+        // Written identity values go in under IDENTITY_INSERT of the table; a delete writes none.
+        var identity = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare(), true, false, true, null, new[] { "Id" }).BuildScript(null).Split(Environment.NewLine);
+        Assert.Equal(("SET IDENTITY_INSERT [dbo].[Customer] ON;", "SET IDENTITY_INSERT [dbo].[Customer] OFF;"), (identity[1], identity[^1]));
+        Assert.DoesNotContain("IDENTITY_INSERT", MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare(), true, true, false, null, new[] { "Id" }).BuildScript(null));
+
         Assert.Equal(3, model.Apply(right));
         Assert.Equal(new[] { "1", "2", "3", "4" }, Compare().Where(r => r.State == DataDiffRowState.Unchanged).Select(r => r.Key));
     }
@@ -159,8 +164,10 @@ public class DataDiffTests : StandInPair
         var selected = MergeModel.IdRemapSelect(new HashSet<GarmeZo.Data.IFkTable> { order, orderNote, customer }, orderExtra, true, tables);
         Assert.Equal(new GarmeZo.Data.IFkTable[] { orderExtra, customer }, selected.OrderBy(t => t.Name == "dbo.Customer"));
 
-        // The children come with their parent, lower levels first.
-        Assert.Equal(new[] { "dbo.Customer", "dbo.OrderExtra", "dbo.OrderNote" }, MergeModel.IdRemapMergeOrder(selected, tables).Select(t => t.Name));
+        // The children come with their parent, lower levels first; a table after a table it refers to.
+        var account = new FkTable("dbo.Account");
+        orderExtra.ChildTables.Add(account);
+        Assert.Equal(new[] { "dbo.Customer", "dbo.OrderExtra", "dbo.Account", "dbo.OrderNote" }, MergeModel.IdRemapMergeOrder(selected.Append(account), tables).Select(t => t.Name));
     }
 
     [Fact]
@@ -215,21 +222,25 @@ public class DataDiffTests : StandInPair
         var notes = MergeModel.IdRemapChildRows(DataTableRecordSet.Read(left, "dbo.CustomerNote", null, Keys).Table, Keys, new HashSet<string> { "2" }, sourceIsLeft: true);
         Assert.Equal(new[] { "2" }, notes.Select(r => r.Key));
 
-        var parent = MergeModel.ForIdRemapMerge("dbo.Customer", Columns, "Id", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
+        var parent = MergeModel.ForIdRemapMerge("dbo.Customer", Columns, "Id", "int", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
+        Assert.Contains("CREATE TABLE [dbo].[~map_Customer] ([SourceId] int NOT NULL, [TargetId] int NOT NULL);", parent.BuildScript(null));
         Assert.Contains("INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) SELECT (SELECT COALESCE(MAX([Id]), 0) + 1 FROM [dbo].[Customer]), @p0, @p1;", parent.BuildScript(null));
+        // An identity key goes in under IDENTITY_INSERT of its table: the rows' step only, not the mapping table's CREATE and DROP.
+        var identity = MergeModel.ForIdRemapMerge("dbo.Customer", Columns, "Id", "int", customers, true, null, true, true, null, new[] { "Id" });
+        Assert.Equal(new[] { false, true, false }, identity.Items.Select(i => i.BuildScript(null).Contains("SET IDENTITY_INSERT [dbo].[Customer] ON;")));
         MergeModel.Combine(new[]
         {
             parent,
-            MergeModel.ForIdRemapMerge("dbo.Order", new[] { "Id", "CustomerId", "Total" }, "Id", orders, toRight: true,
-                new Dictionary<string, string> { ["CustomerId"] = "dbo.~map_Customer" }, createMapTable: true, removeMapTable: true),
-            MergeModel.ForIdRemapMerge("dbo.CustomerNote", new[] { "Id", "Note" }, "Id", notes, true, new Dictionary<string, string> { ["Id"] = "dbo.~map_Customer" }, true, false),
+            MergeModel.ForIdRemapMerge("dbo.Order", new[] { "Id", "CustomerId", "Total" }, "Id", "int", orders, toRight: true,
+                new Dictionary<string, string> { ["CustomerId"] = "dbo.~map_Customer" }, createMapTable: true, removeMapTable: true, skipColumns: new[] { "Total" }),
+            MergeModel.ForIdRemapMerge("dbo.CustomerNote", new[] { "Id", "Note" }, "Id", "int", notes, true, new Dictionary<string, string> { ["Id"] = "dbo.~map_Customer" }, true, false),
             MergeModel.ForDrop(new[] { "dbo.~map_Customer", "dbo.~map_CustomerNote" }),
         }).Apply(right);
 
         var customerRows = Rows(right, "dbo.Customer");
         Assert.Equal(new object[] { 6L, "Bert", "Hamburg" }, customerRows[4]);
         Assert.Equal(new object[] { 7L, "Dora", "Bonn" }, customerRows[5]);
-        Assert.Equal(new object[] { 2L, 6L, 99L }, Rows(right, "dbo.Order")[1]);
+        Assert.Equal(new object[] { 2L, 6L, DBNull.Value }, Rows(right, "dbo.Order")[1]);
         Assert.Equal(new object[] { 6L, "late payer" }, Rows(right, "dbo.CustomerNote")[0]);
         // The mapping tables are gone: the order's by its own step, the others by the drop.
         Assert.Throws<SqliteException>(() => Rows(right, "dbo.~map_Order"));
@@ -274,6 +285,12 @@ public class DataDiffTests : StandInPair
             Assert.Equal(4, MergeModel.ForTableImport(source, left, new[] { "Id", "City" }, true, true).Apply(target));
             var rows = Rows(target, "dbo.Customer");
             Assert.Equal(new object[] { 2L, DBNull.Value, "Hamburg" }, rows[1]);
+
+            // Computed and rowversion columns are left out; identity values go in under IDENTITY_INSERT.
+            source.Columns = new List<MssqlMerge.Data.Table.TableColumn> { new() { Name = "Id", IsIdentity = true }, new() { Name = "Name", ComputedExpression = "[City]" }, new() { Name = "City", TypeInfo = MssqlMerge.Data.DataType.timestamp } };
+            var script = MergeModel.ForTableImport(source, left, null, true, false).BuildScript(null);
+            Assert.Contains("SET IDENTITY_INSERT [dbo].[Customer] ON;" + Environment.NewLine + "INSERT INTO [dbo].[Customer] ([Id]) VALUES (@p0);", script);
+            Assert.EndsWith("SET IDENTITY_INSERT [dbo].[Customer] OFF;", script);
         }
     }
 }

@@ -131,17 +131,12 @@ internal partial class MergeExecutionViewModel
 		RecordNo = ObjectCount > 0 ? 1 : 0;
 	}
 
-	bool WritesIdentity => IdentityInsert && HasIdentity && !IsDelete;
-
+	/// <summary>
+	/// An item that writes an identity column turns IDENTITY_INSERT on for its own table.
+	/// </summary>
 	string ScriptOf(int index)
 	{
-		string script = _model.Items[index].BuildScript(null);
-		if (!WritesIdentity)
-			return script;
-		string table = DataTableRecordSet.BracketTableName(TargetTables[index < TargetTables.Count ? index : 0]);
-		IdentityScriptPrefix[index + 1] = "SET IDENTITY_INSERT " + table + " ON;";
-		IdentityScriptSuffix[index + 1] = "SET IDENTITY_INSERT " + table + " OFF;";
-		return IdentityScriptPrefix[index + 1] + Environment.NewLine + script + Environment.NewLine + IdentityScriptSuffix[index + 1];
+		return _model.Items[index].BuildScript(null);
 	}
 
 	void ShowObject()
@@ -192,12 +187,7 @@ internal partial class MergeExecutionViewModel
 					int before = context.RowsAffected;
 					try
 					{
-						ScriptOf(i);
-						if (WritesIdentity)
-							context.Execute(IdentityScriptPrefix[i + 1], null);
 						_model.Items[i].Apply(context);
-						if (WritesIdentity)
-							context.Execute(IdentityScriptSuffix[i + 1], null);
 						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)";
 					}
 					catch (DbException ex)

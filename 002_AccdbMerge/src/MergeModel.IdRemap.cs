@@ -79,7 +79,8 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// The selected tables and every table whose IDs follow theirs: lower levels first, then by name.
+    /// The selected tables and every table whose IDs follow theirs: a table after those of them it
+    /// refers to (its IdParent, or a table whose ChildTables hold it), else lower levels first, then by name.
     /// </summary>
     internal static List<IFkTable> IdRemapMergeOrder(IEnumerable<IFkTable> selected, IEnumerable<IFkTable> tables)
     {
@@ -95,7 +96,15 @@ internal partial class MergeModel
             foreach (var child in IdRemapDirectChildren(table, all))
                 queue.Enqueue(child);
         }
-        return result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
+        var left = result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
+        result.Clear();
+        while (left.Count > 0)
+        {
+            var next = left.FirstOrDefault(t => !left.Any(p => !ReferenceEquals(p, t) && (ReferenceEquals(t.IdParent, p) || p.ChildTables?.Contains(t) == true))) ?? left[0];
+            result.Add(next);
+            left.Remove(next);
+        }
+        return result;
     }
 
     internal const string IdRemapSourceColumn = "SourceId";
@@ -105,18 +114,21 @@ internal partial class MergeModel
     /// Each source row gets the key the target gives it (one more than the highest there) or,
     /// where the key follows a parent, the parent's new key; a column in parentMapTables (column
     /// name to the parent's mapping table) gets the parent's new ID. The mapping table records
-    /// each source key with its new key.
+    /// each source key with its new key, both of the key's SQL type (keyType). skipColumns are
+    /// never written; written identityColumns run under IDENTITY_INSERT.
     /// </summary>
-    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable)
+    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, string keyType, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null)
     {
         string table = DataTableRecordSet.BracketTableName(targetTable);
         string mapTable = DataTableRecordSet.BracketTableName(IdRemapTableNameOf(targetTable));
         int keyOrdinal = IndexOf(columns, keyColumn);
+        var written = Writable(columns, skipColumns);
         var items = new List<IMergeItem>();
         if (createMapTable)
-            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " sql_variant NOT NULL, " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " sql_variant NOT NULL);" });
+            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " " + keyType + " NOT NULL, " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " " + keyType + " NOT NULL);" });
         var mapping = NewTableMapping(targetTable, table);
         mapping.ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New;
+        mapping.IdentityInsert = WritesAny(columns, written, identityColumns);
         foreach (var row in rows)
         {
             object[] source = toRight ? row.Left : row.Right;
@@ -124,7 +136,7 @@ internal partial class MergeModel
                 continue;
             var insert = new ScriptItem();
             var values = new List<string>();
-            for (int i = 0; i < columns.Count; i++)
+            foreach (int i in written)
             {
                 if (parentMapTables != null && parentMapTables.TryGetValue(columns[i], out string parentMap) && !(source[i] == null || source[i] is DBNull))
                     values.Add(MappedId(parentMap, insert.AddParameter(source[i])));
@@ -133,7 +145,7 @@ internal partial class MergeModel
                 else
                     values.Add(insert.AddParameter(source[i]));
             }
-            insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", columns.Select(MssqlMerge.Data.ProjectItemBase.QuoteName)) + ") SELECT " + string.Join(", ", values) + ";";
+            insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", written.Select(i => MssqlMerge.Data.ProjectItemBase.QuoteName(columns[i]))) + ") SELECT " + string.Join(", ", values) + ";";
             mapping.Statements.Add(insert);
 
             var map = new ScriptItem();

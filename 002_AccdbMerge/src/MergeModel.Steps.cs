@@ -19,9 +19,10 @@ internal partial class MergeModel
     /// <summary>
     /// A row on the source side only is inserted; a changed row is updated (only its changed
     /// columns with updateOnlyChanged, else every column but the key); delete removes the target
-    /// rows instead. Columns pair by position; skipColumns are never written.
+    /// rows instead. Columns pair by position; skipColumns are never written; written
+    /// identityColumns run under IDENTITY_INSERT.
     /// </summary>
-    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null)
+    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null)
     {
         var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
         mapping.ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged;
@@ -29,6 +30,7 @@ internal partial class MergeModel
         var writable = Enumerable.Range(0, targetColumns.Count)
             .Where(i => skipColumns == null || !skipColumns.Contains(targetColumns[i], StringComparer.OrdinalIgnoreCase))
             .ToList();
+        mapping.IdentityInsert = !delete && WritesAny(targetColumns, writable, identityColumns);
         foreach (var row in rows)
         {
             object[] source = toRight ? row.Left : row.Right;
@@ -51,16 +53,18 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// The CREATE TABLE script, an INSERT per row (when rows are given), then the index scripts.
+    /// The CREATE TABLE script, an INSERT per row (when rows are given) of all but skipColumns,
+    /// under IDENTITY_INSERT when it writes identityColumns, then the index scripts.
     /// </summary>
-    internal static MergeModel ForTableImport(string targetTable, string createScript, DataTableRecordSet rows, IEnumerable<string> indexScripts)
+    internal static MergeModel ForTableImport(string targetTable, string createScript, DataTableRecordSet rows, IEnumerable<string> indexScripts, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null)
     {
         var model = new MergeModel { items = new List<IMergeItem> { new ScriptItem { Text = createScript } }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
         if (rows != null)
         {
             var columns = rows.ColumnNames;
-            var all = Enumerable.Range(0, columns.Count).ToList();
+            var all = Writable(columns, skipColumns);
             var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
+            mapping.IdentityInsert = WritesAny(columns, all, identityColumns);
             foreach (DataRow row in rows.Table.Rows)
                 mapping.Statements.Add(Insert(mapping.SourceText, columns, all, row.ItemArray));
             model.items.Add(mapping);
@@ -74,8 +78,20 @@ internal partial class MergeModel
     internal static MergeModel ForTableImport(Table source, DbConnection sourceConnection, IList<string> fields, bool data, bool indexes)
     {
         string name = (source.OwnerSchema ?? "dbo") + "." + source.Name;
-        return ForTableImport(name, source.Text, data ? DataTableRecordSet.Read(sourceConnection, name, fields, null) : null, indexes ? source.IndexList.Select(i => i.DiffText) : null);
+        return ForTableImport(name, source.Text, data ? DataTableRecordSet.Read(sourceConnection, name, fields, null) : null, indexes ? source.IndexList.Select(i => i.DiffText) : null, ReadOnlyColumns(source), IdentityColumns(source));
     }
+
+    /// <summary>The columns of a table no statement writes: computed and rowversion (timestamp) ones.</summary>
+    internal static List<string> ReadOnlyColumns(Table table) =>
+        table?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression) || c.TypeInfo == DataType.timestamp).Select(c => c.Name).ToList();
+
+    internal static List<string> IdentityColumns(Table table) => table?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
+
+    static List<int> Writable(IList<string> columns, ICollection<string> skipColumns) =>
+        Enumerable.Range(0, columns.Count).Where(i => skipColumns == null || !skipColumns.Contains(columns[i], StringComparer.OrdinalIgnoreCase)).ToList();
+
+    static bool WritesAny(IList<string> columns, IEnumerable<int> written, ICollection<string> names) =>
+        names != null && written.Any(i => names.Contains(columns[i], StringComparer.OrdinalIgnoreCase));
 
     /// <summary>
     /// One step per batch, the batches split at lines holding only GO.
@@ -464,20 +480,33 @@ internal partial class MergeModel
 
         internal List<ScriptItem> Statements => _statements;
 
+        /// <summary>The statements write the identity column of the table (SourceText): SET IDENTITY_INSERT is on around them.</summary>
+        internal bool IdentityInsert { get; set; }
+
+        string IdentityInsertText(string state) => "SET IDENTITY_INSERT " + SourceText + " " + state + ";";
+
         public override string BuildScript(ScriptContext context)
         {
             var sb = new StringBuilder();
             sb.Append("-- ").Append(SourceText).Append(": ").Append(_statements.Count).Append(" row(s)");
+            if (IdentityInsert)
+                sb.AppendLine().Append(IdentityInsertText("ON"));
             foreach (var statement in _statements)
                 sb.AppendLine().Append(statement.BuildScript(context));
+            if (IdentityInsert)
+                sb.AppendLine().Append(IdentityInsertText("OFF"));
             return sb.ToString();
         }
 
         public override void Apply(ScriptContext context)
         {
+            if (IdentityInsert)
+                context.Execute(IdentityInsertText("ON"), null);
             foreach (var statement in _statements)
                 if (!Run(context, statement))
                     break;
+            if (IdentityInsert)
+                context.Execute(IdentityInsertText("OFF"), null);
         }
     }
 

@@ -121,8 +121,10 @@ namespace AccdbMerge.ViewModel
                 isApplyingSelection = false;
             }
             var mapTables = openArg.Tables.Where(t => MergeModel.IsIdRemapTable(t.Name)).ToList();
+            // A parent merged in this run always maps through its new mapping table.
+            var merged = MergeModel.IdRemapMergeOrder(MergeTables.Where(x => x.IsSelected).Select(x => x.Table), MergeTables.Select(x => x.Table));
             MapOtherParents = MergeTables.Where(x => x.IsSelected).SelectMany(x => x.OtherParents ?? new List<IFkTable>())
-                .Distinct().OfType<Table>()
+                .Distinct().Where(p => !merged.Contains(p)).OfType<Table>()
                 .Select(parent => new MapParentSelection
                 {
                     ParentTable = parent,
@@ -173,10 +175,9 @@ namespace AccdbMerge.ViewModel
 
             public IFkTable Table { get; set; }
             /// <summary>
-            /// Depth mirrors the table's dependency level, so rows nest under their parents by that
-            /// value.
+            /// The level the merge orders by (MergeModel.IdRemapLevel); empty for a circle of parents.
             /// </summary>
-            public int Depth => Table.DependencyLevel ?? 0;
+            public int? Depth => MergeModel.IdRemapLevel(Table);
 
             public List<IFkTable> DirectChildren { get; set; }
             public string DirectChildrenDesc

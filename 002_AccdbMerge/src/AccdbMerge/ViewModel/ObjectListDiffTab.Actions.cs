@@ -297,7 +297,19 @@ namespace AccdbMerge.ViewModel
                         var source = toLeft ? row.RightItem : row.LeftItem;
                         var existing = toLeft ? row.LeftItem : row.RightItem;
                         if (source is Table table)
-                            import.Import(table, sourceConnection, connection);
+                        {
+                            try
+                            {
+                                import.Import(table, sourceConnection, connection);
+                            }
+                            catch (DbException exc)
+                            {
+                                // The import of a table runs in one transaction: nothing of it stays.
+                                global::GarmeZo.Common.Log.Write.Line(exc);
+                                AppMessageBox.Block(DisplayName, table.BracketName + ": " + exc.Message);
+                                break;
+                            }
+                        }
                         else
                         {
                             if (existing != null)

@@ -424,15 +424,15 @@ namespace AccdbMerge.ViewModel
                 MergeWithIdRemap(toRight, rows, target, targetItem);
                 return;
             }
-            var skip = targetItem?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression)).Select(c => c.Name).ToList();
-            var identity = targetItem?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
-            var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged, skip);
+            var skip = MergeModel.ReadOnlyColumns(targetItem);
+            var identity = MergeModel.IdentityColumns(targetItem);
+            var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged, skip, identity);
             var execution = new MergeExecutionViewModel(model, target.OpenInfo, targetTable, delete)
             {
                 HasIdentity = identity.Count > 0,
                 AfterMergeAction = Load,
                 BuildModel = withIdentity => MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged,
-                    withIdentity ? skip : (skip ?? new List<string>()).Concat(identity).ToList()),
+                    withIdentity ? skip : (skip ?? new List<string>()).Concat(identity).ToList(), identity),
             };
             new RunDataScriptWindow(execution).ShowDialog();
         }
@@ -491,7 +491,8 @@ namespace AccdbMerge.ViewModel
                     bool createMap = FindTable(target, MergeModel.IdRemapTableNameOf(name)) == null;
                     if (createMap)
                         newMaps.Add(MergeModel.IdRemapTableNameOf(name));
-                    models.Add(MergeModel.ForIdRemapMerge(name, sourceRows.ColumnNames, keys[0], tableRows, toRight, parentMaps, createMap, false));
+                    string keyType = table.Columns.First(c => string.Equals(c.Name, keys[0], StringComparison.OrdinalIgnoreCase)).SqlType;
+                    models.Add(MergeModel.ForIdRemapMerge(name, sourceRows.ColumnNames, keys[0], keyType, tableRows, toRight, parentMaps, createMap, false, MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table)));
                     names.Add(name);
                 }
             }
@@ -503,7 +504,16 @@ namespace AccdbMerge.ViewModel
             var execution = new MergeExecutionViewModel(MergeModel.Combine(models), target.OpenInfo, names, false)
             {
                 HasIdentity = ordered.Any(t => t.Columns?.Any(c => c.IsIdentity) == true),
-                AfterMergeAction = Load,
+                // Mapping tables made and kept by this run are read in, so the next remap finds them.
+                AfterMergeAction = () =>
+                {
+                    if (newMaps.Count > 0 && !window.Result.RemoveNewMappingTables)
+                    {
+                        ProjectLoader.Load(target);
+                        Parent.OnProjectsChanged();
+                    }
+                    Load();
+                },
             };
             new RunDataScriptWindow(execution).ShowDialog();
         }

@@ -234,7 +234,8 @@ namespace MssqlMerge.Data
 
         /// <summary>
         /// One transaction per table; a delete (or deleteOnMerge) removes the rows only the target
-        /// has. Returns the number of rows written.
+        /// has. As in the data tab, a loaded target table's computed and rowversion columns are not
+        /// written and its identity values go in under IDENTITY_INSERT. Returns the number of rows written.
         /// </summary>
         public int Merge(DbConnection leftConnection, DbConnection rightConnection, bool toRight, bool delete, bool updateOnlyChanged, bool deleteOnMerge, bool ignoreCase, bool ignoreWhitespace)
         {
@@ -266,9 +267,11 @@ namespace MssqlMerge.Data
             var targetColumns = toRight ? rightColumns : leftColumns;
             var targetKeys = toRight ? rightKeys : KeyFields;
             var target = toRight ? rightConnection : leftConnection;
+            var targetTable = (toRight ? RightTable : LeftTable) as Table;
             var written = 0;
             if (!delete)
-                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false, updateOnlyChanged).Apply(target);
+                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false, updateOnlyChanged,
+                    MergeModel.ReadOnlyColumns(targetTable), MergeModel.IdentityColumns(targetTable)).Apply(target);
             if (delete || deleteOnMerge)
                 written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State == targetOnly), toRight, true, false).Apply(target);
             return written;
