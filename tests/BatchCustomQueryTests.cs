@@ -116,6 +116,15 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
 
         // Matched on Name: Anna and Carl unchanged, Bert changed, Dora only left, Emil and Fred only right.
         Assert.Equal(new long?[] { 1, 2, 1, 2 }, new[] { row.NewInLeft, row.NewInRight, row.Changed, row.Unchanged });
+
+        // A profile query whose key fields are saved for its second result set only: the first is
+        // matched on its first column (Id: Bert changed), not on City.
+        mapping.Resultset = 2;
+        mapping.ColumnMappings[0].Name1 = "City";
+        var query = BatchTableComparison.FromQuery(new DiffProfile.Query { Text = "SELECT [Id], [Name], [City] FROM [dbo].[Customer]", TableMappings = new List<DiffProfile.TableMapping> { mapping } });
+        query.Run(left, right, false, false);
+        Assert.Equal(new long?[] { 1, 2, 1, 2 }, new[] { query.NewInLeft, query.NewInRight, query.Changed, query.Unchanged });
+        Assert.Equal(new[] { "Id" }, query.KeyFields);
     }
 
     [Fact]

@@ -25,7 +25,8 @@ public class ProfileAndLicenceTests
                 },
             },
         },
-        Queries = new List<DiffProfile.Query> { new DiffProfile.Query { Title = "Open orders", QueryDirection = QueryDirection.RightToLeft } },
+        Queries = new List<DiffProfile.Query> { new DiffProfile.Query { Title = "Open orders", QueryDirection = QueryDirection.RightToLeft,
+            TableMappings = new List<DiffProfile.TableMapping> { new DiffProfile.TableMapping { Resultset = 2 } } } },
         DataSlices = new List<DiffProfile.DataSlice>
         {
             new DiffProfile.DataSlice
@@ -52,7 +53,7 @@ public class ProfileAndLicenceTests
             var column = Assert.Single(mapping.ColumnMappings);
             Assert.Equal((FieldMapItemType.Key, (ListSortDirection?)ListSortDirection.Ascending, "Id", "OrderId"), (column.Type, column.SortOrder, column.Name1, column.Name2));
             var query = Assert.Single(read.Queries);
-            Assert.Equal((QueryDirection.RightToLeft, DiffProfile.Query.RunAgainstTarget), (query.QueryDirection, query.RunAgainst));
+            Assert.Equal((QueryDirection.RightToLeft, DiffProfile.Query.RunAgainstTarget, 2), (query.QueryDirection, query.RunAgainst, Assert.Single(query.TableMappings).Resultset));
             var item = Assert.Single(Assert.Single(read.DataSlices).Items);
             Assert.Equal((BatchTableType.Left, "Orders", mappingId), (item.Type, item.DisplayName, item.CustomItemId));
 

@@ -23,8 +23,7 @@ public class SettingsTests
     {
         var pair = new Settings.RecentPair { Left = Side("srv1", "db1", "sa", true), Right = Side("srv2", "db2", null, false) };
         Assert.Equal("db1 (srv1, SQL Server Authentication)", pair.LeftCaption);
-        // The right caption takes its authentication from the left side when that is MSSQL.
-        Assert.Equal("db2 (srv2, SQL Server Authentication)", pair.RightCaption);
+        Assert.Equal("db2 (srv2, Windows Authentication)", pair.RightCaption);
         var windowsUser = Environment.UserDomainName.ToUpper() + @"\" + Environment.UserName;
         Assert.Equal(
             "db1 (srv1, SQL Server Authentication, User:sa) vs. db2 (srv2, Windows Authentication, User:" + windowsUser + ")",

@@ -22,10 +22,20 @@ namespace AccdbMerge.View
 		public QueryDiffView()
 		{
 			InitializeComponent();
-			DataContextChanged += (sender, e) => ShowQueryTexts();
+			DataContextChanged += (sender, e) =>
+			{
+				if (e.OldValue is ViewModel.QueryDiffTab oldTab)
+					oldTab.focusLeftAction = oldTab.focusRightAction = null;
+				if (Tab != null)
+				{
+					Tab.focusLeftAction = () => LeftEditor.Focus();
+					Tab.focusRightAction = () => RightEditor.Focus();
+				}
+				ShowQueryTexts();
+			};
 			// The editors' own text goes to the tab as the user types.
-			LeftEditor.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, e) => { if (Tab != null) Tab.LeftQueryText = ((ICSharpCode.AvalonEdit.TextEditor)LeftEditor).Text; }));
-			RightEditor.AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((sender, e) => { if (Tab != null) Tab.RightQueryText = ((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text; }));
+			LeftEditor.TextChanged += (sender, e) => { if (Tab != null) Tab.LeftQueryText = ((ICSharpCode.AvalonEdit.TextEditor)LeftEditor).Text; };
+			RightEditor.TextChanged += (sender, e) => { if (Tab != null) Tab.RightQueryText = ((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text; };
 			ResultGrid.GotFocus += (sender, e) => currentGrid = ResultGrid;
 			DetailGridA.GotFocus += (sender, e) => currentGrid = DetailGridA;
 		}

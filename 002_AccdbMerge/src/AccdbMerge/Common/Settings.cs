@@ -541,15 +541,11 @@ namespace AccdbMerge.Common
                     var sb = new StringBuilder();
                     sb.Append(this.Right.Database);
 
-                    // The server is shown only when the right side is MSSQL, even though
-                    // authentication may come from the left side.
+                    // The server and authentication are shown only when the right side is MSSQL.
                     if (this.Right.HasType(DataSourceType.MSSQL))
                     {
                         sb.Append(" (").Append(this.Right.Server);
-                        // Authentication is taken from the left side when it is MSSQL, and
-                        // otherwise from the right side.
-                        var rs = this.Left.IsType(DataSourceType.MSSQL) ? this.Left : this.Right;
-                        if (this.UseSameServerAndCreds || rs.Sa)
+                        if (this.UseSameServerAndCreds || this.Right.Sa)
                         {
                             sb.Append(", SQL Server Authentication");
                         }

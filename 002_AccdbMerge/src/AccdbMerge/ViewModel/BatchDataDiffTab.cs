@@ -16,7 +16,7 @@ using AppState = global::GarmeZo.Data.AppState;
 
 namespace AccdbMerge.ViewModel
 {
-    public partial class BatchDataDiffTab : TabBase, ISplitViewable, IQuickFilterConsumer, IDialogWindow
+    public partial class BatchDataDiffTab : TabBase, IQuickFilterConsumer, IDialogWindow
     {
         /// <summary>
         /// Type name spelled as declared elsewhere; keep it as it stands.
@@ -292,8 +292,12 @@ namespace AccdbMerge.ViewModel
             if (profile == null)
                 return;
             profile.DataSlices = profile.DataSlices ?? new List<DataSlice>();
+            // A number no slice has, so that the name (and the tab key built from it) stays unique.
+            var no = profile.DataSlices.Count + 1;
+            while (profile.DataSlices.Any(s => s.Name == "Data slice " + no))
+                no++;
             profile.DataSlices.Add(BatchTableComparison.CreateDataSlice(
-                "Data slice " + (profile.DataSlices.Count + 1),
+                "Data slice " + no,
                 allTables.Where(t => t.Checked).Select(t => t.Comparison)));
             profile.Save();
         }

@@ -250,6 +250,11 @@ namespace AccdbMerge.ViewModel
 			main.OpenTab ( Constructr<TablesDataDiffTab> ( t =>
 			{
 				t._tableName = DiffProfileMapping?.TableName1?.Name ?? TableName ;
+				// A view's key (its clustered index) is not found among the tables: the batch's is passed.
+				if ( _comparison.IsView && HasCommonKey ) {
+					t.leftKeys  = _comparison.KeyFields ;
+					t.rightKeys = _comparison.KeyFields ;
+				}
 				if ( columns != null ) {
 					t._selectedLeft  = string.Join ( "," , columns.Select ( c => c.Name1 ?? c.Name ) ) ;
 					t._selectedRight = string.Join ( "," , columns.Select ( c => c.Name2 ?? c.Name ) ) ;

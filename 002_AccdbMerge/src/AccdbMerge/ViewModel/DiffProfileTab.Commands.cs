@@ -28,10 +28,10 @@ namespace AccdbMerge.ViewModel
 			TableMappings = ( profile.TableMappings ?? new List<Profile.TableMapping> () )
 				.Select ( m => new TableMapping { Owner = this , Object = m , TableName = m.DisplayName ?? m.TableName1?.Name ,
 					ColumnsInfo = string.Join ( ", " , ( m.ColumnMappings ?? new List<Profile.ColumnMapping> () ).Select ( c => c.Name ?? c.Name1 ) ) ,
-					Created = m.Created , ShowInBatchDD = m.ShowInBatchDD } )
+					Created = m.Created } )
 				.ToList () ;
 			Queries = ( profile.Queries ?? new List<Profile.Query> () )
-				.Select ( q => new Query { Owner = this , Object = q , Title = q.Title , Text = q.Text ?? q.Text1 , Created = q.Created , ShowInBatchDD = q.ShowInBatchDD } )
+				.Select ( q => new Query { Owner = this , Object = q , Title = q.Title , Text = q.Text ?? q.Text1 , Created = q.Created } )
 				.ToList () ;
 			DataSlices = ( profile.DataSlices ?? new List<Profile.DataSlice> () )
 				.Select ( s => new DataSlice { Owner = this , Object = s , Name = s.Name , ItemCount = s.Items?.Count ?? 0 , Created = s.Created } )

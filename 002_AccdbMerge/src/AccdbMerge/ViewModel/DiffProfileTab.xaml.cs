@@ -47,7 +47,6 @@ namespace AccdbMerge.ViewModel
 			/// </summary>
 			private global::GarmeZo.Data.DiffProfile.TableMapping _object ;
 			private DateTime             _created ;
-			private bool                 _showInBatchDD ;
 			private RelayCommand         _cmdEditMapping ;
 			private RelayCommand         _cmdOpenData ;
 			private RelayCommand         _cmdDeleteMapping ;
@@ -56,7 +55,8 @@ namespace AccdbMerge.ViewModel
 			public string                ColumnsInfo { get { return _columns ; } set { _columns = value ; } }
 			internal global::GarmeZo.Data.DiffProfile.TableMapping Object { get { return _object ; } set { _object = value ; } }
 			public DateTime              Created { get { return _created ; } set { _created = value ; } }
-			public bool                  ShowInBatchDD { get { return _showInBatchDD ; } set { _showInBatchDD = value ; } }
+			/// <summary>The profile's own value: the batch reads it there, so a change is saved at once.</summary>
+			public bool                  ShowInBatchDD { get { return _object.ShowInBatchDD ; } set { _object.ShowInBatchDD = value ; Owner.SaveProfile () ; } }
 			/// <summary>
 			/// Inverse of ShowInBatchDD, exposed so the view can bind to it directly. It is never
 			/// raised on its own, so it only refreshes when the whole row is rebound.
@@ -107,7 +107,6 @@ namespace AccdbMerge.ViewModel
 			private string                _text ;
 			private global::GarmeZo.Data.DiffProfile.Query _object ;
 			private DateTime              _created ;
-			private bool                  _showInBatchDD ;
 			private RelayCommand          _cmdOpenQuery ;
 			private RelayCommand          _cmdDeleteQuery ;
 
@@ -119,7 +118,7 @@ namespace AccdbMerge.ViewModel
 			/// </summary>
 			public global::GarmeZo.Data.DiffProfile.Query Object { get { return _object ; } internal set { _object = value ; } }
 			public DateTime               Created { get { return _created ; } set { _created = value ; } }
-			public bool                   ShowInBatchDD { get { return _showInBatchDD ; } set { _showInBatchDD = value ; } }
+			public bool                   ShowInBatchDD { get { return _object.ShowInBatchDD ; } set { _object.ShowInBatchDD = value ; Owner.SaveProfile () ; } }
 			public bool                   DontShowInBatchDD { get { return ! ShowInBatchDD ; } }
 
 			public ICommand CmdOpenQuery

@@ -227,7 +227,7 @@ namespace AccdbMerge.ViewModel
             progressCloseBothCommand = new RelayCommand(p => CloseProgress(), p => IsAnyProgressOpen);
         }
 
-        /// <summary>With no active pane yet the right one becomes active; a text diff moves the focus to its editor.</summary>
+        /// <summary>With no active pane yet the right one becomes active; a text or query diff moves the focus to its editor.</summary>
         static void SwitchPane(TabBase tab)
         {
             var toRight = tab.IsRightPaneActive != true;
@@ -235,6 +235,8 @@ namespace AccdbMerge.ViewModel
             tab.IsRightPaneActive = toRight;
             if (tab is TextDiffTab text)
                 (toRight ? text.focusRightAction : text.focusLeftAction)?.Invoke();
+            else if (tab is QueryDiffTab query)
+                (toRight ? query.focusRightAction : query.focusLeftAction)?.Invoke();
         }
 
         /// <summary>Zooms by the step: positive in, negative out, 0 back to 100%.</summary>

@@ -16,7 +16,7 @@ using DataRowView = System.Data.DataRowView;
 
 namespace AccdbMerge.ViewModel
 {
-    public partial class ObjectListDiffTab : TabBase, IDialogWindow, IQuickFilterConsumer, IResultsetPaged, ISplitViewable
+    public partial class ObjectListDiffTab : TabBase, IDialogWindow, IQuickFilterConsumer, IResultsetPaged
     {
         /// <summary>
         /// Open argument for the object list tab; the tab key is the plural of the object type.

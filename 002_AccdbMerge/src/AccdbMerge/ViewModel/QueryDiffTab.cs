@@ -36,6 +36,9 @@ namespace AccdbMerge.ViewModel
 
         #endregion inner classes
 
+        /// <summary>Set by the view: focus the left or right query editor (F6).</summary>
+        internal Action focusLeftAction;
+        internal Action focusRightAction;
         private int resultsetCount = 0;
         private int resultsetNo = 0;
         private DiffQueryRunner queryRunner;
@@ -746,7 +749,7 @@ namespace AccdbMerge.ViewModel
             _cmdSelectRow = new RelayCommand(p => SelectRow(p as int? ?? SelectedLineNo));
         }
 
-        /// <summary>With one mapping, its key fields hold for every result set.</summary>
+        /// <summary>Each mapping's key fields hold for its result set, or for every one (0).</summary>
         private void LoadProfileQuery()
         {
             var query = diffProfileQuery;
@@ -760,11 +763,11 @@ namespace AccdbMerge.ViewModel
             leftKeys.Clear();
             rightKeys.Clear();
             var mappings = query.TableMappings ?? new List<Profile.TableMapping>();
-            MappingLevel = mappings.Count == 0 ? QueryDiffMappingLevel.None : mappings.Count == 1 ? QueryDiffMappingLevel.Query : QueryDiffMappingLevel.Resultset;
-            for (var i = 0; i < mappings.Count; i++)
+            MappingLevel = mappings.Count == 0 ? QueryDiffMappingLevel.None : mappings.Any(m => m.Resultset > 0) ? QueryDiffMappingLevel.Resultset : QueryDiffMappingLevel.Query;
+            foreach (var mapping in mappings)
             {
-                var keys = (mappings[i].ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
-                var no = MappingLevel == QueryDiffMappingLevel.Query ? 0 : i + 1;
+                var keys = (mapping.ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
+                var no = mapping.Resultset;
                 leftKeys[no] = keys.Select(c => c.Name1 ?? c.Name).ToList();
                 rightKeys[no] = keys.Select(c => c.Name2 ?? c.Name).ToList();
             }
@@ -965,6 +968,7 @@ namespace AccdbMerge.ViewModel
             {
                 Id = Guid.NewGuid(),
                 Created = DateTime.Now,
+                Resultset = no,
                 ColumnMappings = leftKeys[no].Select((name, i) => new Profile.ColumnMapping
                 {
                     Type = global::GarmeZo.Dal.FieldMapItemType.Key,

@@ -68,8 +68,9 @@ namespace AccdbMerge.ViewModel
         internal string LeftTable => leftTable;
         internal string RightTable => rightTable;
 
-        /// <summary>From what the opener set, before the rows are read, so an open tab of the same pair is reused.</summary>
-        public override string TabKey => base.TabKey ?? string.Join("|", "Data", _tableName, RightTableName, _connLeft?.WhereClause, _connRight?.WhereClause, _selectedLeft, _selectedRight);
+        /// <summary>From what the opener set (projects, tables, where-clauses, columns, key fields), kept once the rows are read, so an open tab of the same compare is reused.</summary>
+        public override string TabKey => base.TabKey ?? string.Join("|", "Data", Side(true)?.OpenInfo?.GetDisplayName(), Side(false)?.OpenInfo?.GetDisplayName(), _tableName, RightTableName,
+            _connLeft?.WhereClause, _connRight?.WhereClause, _selectedLeft, _selectedRight, leftKeys == null ? null : string.Join(",", leftKeys), rightKeys == null ? null : string.Join(",", rightKeys));
 
         /// <summary>
         /// The right table as "schema.name" when it is not the left one's namesake.
@@ -106,6 +107,7 @@ namespace AccdbMerge.ViewModel
         internal void Load()
         {
             loaded = true;
+            base.TabKey = TabKey;
             IsWaiting = true;
             try
             {

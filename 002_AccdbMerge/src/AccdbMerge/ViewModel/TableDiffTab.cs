@@ -15,7 +15,7 @@ namespace AccdbMerge.ViewModel
     /// implements many view interfaces, so changes to members named by those interfaces must keep
     /// their signatures.
     /// </summary>
-    public partial class TableDiffTab : TabBase, IDialogWindow, IPagedView, IDiffTable, IResultsetPaged, ISplitViewable, IDiffProfileSavable, IClosable, IFieldMappable, ISelectableRows
+    public partial class TableDiffTab : TabBase, IDialogWindow, IPagedView, IDiffTable, IResultsetPaged, IDiffProfileSavable, IClosable, IFieldMappable, ISelectableRows
     {
         ItemListDiffType itemDiffType;
         IRecordSet leftRecordSet;

@@ -185,6 +185,12 @@ namespace GarmeZo.Data {
 
       [DataMember(Name = "ShowInBatchDD", EmitDefaultValue = false)]
       public bool ShowInBatchDD { get; set; }
+
+      /// <summary>
+      /// Of a query's key fields: the result set (from 1) they hold for; 0 for every result set.
+      /// </summary>
+      [DataMember(Name = "Resultset", EmitDefaultValue = false)]
+      public int Resultset { get; set; }
     }
 
     /// <summary>

@@ -107,18 +107,19 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Its first result set on each side, matched on the key columns of its first mapping.
+        /// Its first result set on each side, matched on the key columns saved for it (or for
+        /// every result set), else on its first column, as in the query diff.
         /// </summary>
         public static BatchTableComparison FromQuery(Profile.Query query)
         {
-            var keys = KeysOf(query.TableMappings?.FirstOrDefault());
+            var mappings = query.TableMappings ?? new List<Profile.TableMapping>();
             return new BatchTableComparison
             {
                 Query = query,
                 Type = BatchTableType.Both,
                 DisplayName = query.Title,
-                KeyFields = keys,
-                HasCommonKey = keys.Count > 0,
+                KeyFields = KeysOf(mappings.FirstOrDefault(m => m.Resultset == 1) ?? mappings.FirstOrDefault(m => m.Resultset == 0)),
+                HasCommonKey = true,
             };
         }
 
@@ -171,6 +172,8 @@ namespace MssqlMerge.Data
                 {
                     left = FirstResultset(leftConnection, Query.Text1 ?? Query.Text);
                     right = FirstResultset(rightConnection, Query.Text2 ?? Query.Text);
+                    if (KeyFields.Count == 0)
+                        KeyFields = left.Columns.Cast<DataColumn>().Take(1).Select(c => c.ColumnName).ToList();
                 }
                 else
                 {
