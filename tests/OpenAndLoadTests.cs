@@ -57,7 +57,9 @@ public class OpenAndLoadTests
 
             Assert.Equal(("Phone", 20), (Assert.Single(project.UdDataTypes).Name, project.UdDataTypes[0].Length));
             Assert.Equal("Id", Assert.Single(Assert.Single(project.UdTableTypes).Columns).Name);
-            Assert.Equal(1000, Assert.Single(project.Sequences).StartValue);
+            var sequence = Assert.Single(project.Sequences);
+            // A bound past the range of long, as a numeric sequence's may be, loads too.
+            Assert.Equal(("1000", true), (sequence.StartValue, sequence.MaxValue != null));
             Assert.Equal("OrderSchema", Assert.Single(project.XmlSchemaCollections).Name);
             var tracking = Assert.Single(project.TableChangeTrackings);
             Assert.Equal((project.Tables[1], "3 DAYS"), (tracking.OwnerTable, tracking.RetentionText));
@@ -136,10 +138,13 @@ public class OpenAndLoadTests
         Assert.Equal("A (srv1, SQL Server Authentication)", pair.LeftCaption);
         Assert.Equal(("sa", (string)null), (pair.Left.UserName, pair.Left.Password));
         Assert.Equal(Authentication.Windows, pair.Right.Authentication);
+        // Its stored connection string lacks the password, so opening the pair asks for it.
+        Assert.Equal((true, false), (pair.Left.RequiresPassword, pair.Right.RequiresPassword));
         left.OpenedWithSavePasswords = true;
         pair = RecentHelper.Record(list, left, right, DateTime.Now);
         Assert.Single(list);
         Assert.Equal("secret", new SqlConnectionStringBuilder(pair.Left.GetConnectionString()).Password);
+        Assert.False(pair.Left.RequiresPassword);
     }
 
     [Fact]
@@ -172,6 +177,11 @@ public class OpenAndLoadTests
 
             // The path in the clipboard, quoted as Explorer copies it, opens the file's connection.
             Assert.Equal("srv", ProjectOpenInfo.FromClipboardText("\"" + path + "\"\r\n").ServerName);
+
+            // A connection opened by connection string keeps its server, database and login.
+            Acdms.FromOpenInfo(new ProjectOpenInfo { ConnString = "Data Source=srv2;Initial Catalog=db2;User ID=u2;Password=p2" }, true).Save(path);
+            loaded = Acdms.Load(path).ToOpenInfo();
+            Assert.Equal(("srv2", "db2", Authentication.SqlServer, "u2", "p2"), (loaded.ServerName, loaded.Database, loaded.Authentication, loaded.UserName, loaded.Password));
         }
         finally
         {

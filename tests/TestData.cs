@@ -59,7 +59,7 @@ INSERT INTO sys.types (user_type_id, system_type_id, name, schema_id, max_length
 INSERT INTO sys.types (user_type_id, system_type_id, name, schema_id, is_user_defined, is_table_type) VALUES (258, 243, 'IdList', 1, 1, 1);
 INSERT INTO sys.table_types (user_type_id, type_table_object_id, name) VALUES (258, 601, 'IdList');
 INSERT INTO sys.columns (object_id, column_id, name, user_type_id, max_length, is_nullable) VALUES (601, 1, 'Id', 56, 4, 0);
-INSERT INTO sys.sequences (object_id, name, start_value, increment, cache_size) VALUES (701, 'OrderNumbers', 1000, 5, 50);
+INSERT INTO sys.sequences (object_id, name, start_value, increment, maximum_value, cache_size) VALUES (701, 'OrderNumbers', 1000, 5, 99999999999999999999, 50);
 INSERT INTO sys.xml_schema_collections (xml_collection_id, name) VALUES (65536, 'OrderSchema');
 INSERT INTO sys.change_tracking_databases (database_id, retention_period) VALUES (1, 3);
 INSERT INTO sys.change_tracking_tables (object_id) VALUES (102);

@@ -46,8 +46,9 @@ namespace AccdbMerge.Common
 
 		internal string FilePath { get => filePath; set => filePath = value; }
 
-		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are saved, encrypted for the current Windows user when asked.</summary>
-		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword, bool encrypt = false) => new Acdms
+		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are saved, encrypted for the current Windows user when asked.
+		/// A connection string gives its server, database and login.</summary>
+		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword, bool encrypt = false) => info.HasConnString ? FromOpenInfo(FromConnString(info.ConnString), savePassword, encrypt) : new Acdms
 		{
 			Version = CurrentVersion,
 			ServerName = info.ServerName,
@@ -57,6 +58,13 @@ namespace AccdbMerge.Common
 			EncryptedPassword = info.Authentication == Authentication.SqlServer && savePassword && encrypt && info.Password != null
 				? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(info.Password), null, DataProtectionScope.CurrentUser)) : null,
 		};
+
+		static ProjectOpenInfo FromConnString(string connString)
+		{
+			var builder = new System.Data.SqlClient.SqlConnectionStringBuilder(connString);
+			return new ProjectOpenInfo { ServerName = builder.DataSource, Database = builder.InitialCatalog, UserName = builder.UserID, Password = builder.Password,
+				Authentication = builder.IntegratedSecurity ? Authentication.Windows : Authentication.SqlServer };
+		}
 
 		internal ProjectOpenInfo ToOpenInfo() => new ProjectOpenInfo
 		{

@@ -63,7 +63,8 @@ namespace AccdbMerge.Common
         
         public ICommand CmdOpenRecent { get; }
 
-        public bool RequiresPassword => this.Sa && string.IsNullOrEmpty(this.Password) && !this.HasConnString;
+        /// <summary>A password not saved is left out of the stored connection string too.</summary>
+        public bool RequiresPassword => this.Sa && string.IsNullOrEmpty(this.Password);
 
         [DataMember(EmitDefaultValue = false)]
         public DataSourceType Type { get; set; }
@@ -78,7 +79,9 @@ namespace AccdbMerge.Common
 
         public bool HasType(DataSourceType type) => this.IsType(type);
 
-        public string GetConnectionString() => new ProjectOpenInfo
+        public string GetConnectionString() => this.ToOpenInfo().GetConnectionString();
+
+        internal ProjectOpenInfo ToOpenInfo() => new ProjectOpenInfo
         {
             ServerName = this.ServerName,
             Authentication = this.Authentication,
@@ -86,6 +89,6 @@ namespace AccdbMerge.Common
             Password = this.Password,
             Database = this.Database,
             ConnString = this.ConnString,
-        }.GetConnectionString();
+        };
     }
 }

@@ -694,9 +694,12 @@ namespace AccdbMerge.Common
                                 App.RecentIndexe = Settings.Instance.FileOpen.RecentList.IndexOf(this);
 
                                 var wnd = App.Current.MainWindow;
+                                // A side whose password was not saved is opened through the open dialog, filled from the pair.
+                                if (this.Left.RequiresPassword || this.Right.RequiresPassword)
+                                    AccdbMerge.ViewModel.MainWindow.Instance.OpenWithDialog(true, true, this.Left.ToOpenInfo(), this.Right.ToOpenInfo());
                                 // Does nothing unless the main window shows project lists on both
                                 // sides.
-                                if (wnd is MainWindow win && win.LeftViewModel is ProjectList lp && win.RightViewModel is ProjectList rp)
+                                else if (wnd is MainWindow win && win.LeftViewModel is ProjectList lp && win.RightViewModel is ProjectList rp)
                                 {
                                     lp.TableDataDiffModel.ConnectionString = this.Left.GetConnectionString();
                                     rp.TableDataDiffModel.ConnectionString = this.Right.GetConnectionString();

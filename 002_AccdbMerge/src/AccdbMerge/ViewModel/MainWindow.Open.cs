@@ -29,17 +29,13 @@ namespace AccdbMerge.ViewModel
 
         static Project Side(bool isRight) => isRight ? AppState.Instance.Right : AppState.Instance.Left;
 
-        internal void OpenWithDialog(bool left, bool right)
+        /// <summary>The dialog comes up filled from the given sides (a recent pair's), else from the loaded ones.</summary>
+        internal void OpenWithDialog(bool left, bool right, ProjectOpenInfo leftInfo = null, ProjectOpenInfo rightInfo = null)
         {
-            var dialog = new OpenProtectedWindow(Side(false)?.OpenInfo, Side(true)?.OpenInfo);
+            var dialog = new OpenProtectedWindow(leftInfo ?? Side(false)?.OpenInfo, rightInfo ?? Side(true)?.OpenInfo);
             if (ShowDialogFor.Show(dialog) != true)
                 return;
-            var opens = new List<Task>();
-            if (left && dialog.ResultLeft != null)
-                opens.Add(OpenSide(dialog.ResultLeft, false));
-            if (right && dialog.ResultRight != null)
-                opens.Add(OpenSide(dialog.ResultRight, true));
-            _ = Opened(opens.ToArray());
+            _ = OpenSides(left ? dialog.ResultLeft : null, right ? dialog.ResultRight : null);
         }
 
         internal Task OpenFromClipboard(bool isRight)
@@ -51,35 +47,24 @@ namespace AccdbMerge.ViewModel
                 AppMessageBox.Block("Open from clipboard", "The clipboard holds neither the path of an .acdms file nor a connection string.");
                 return Task.CompletedTask;
             }
-            return Opened(OpenSide(info, isRight));
+            return OpenSides(isRight ? null : info, isRight ? info : null);
         }
 
         internal Task Reopen(bool isRight)
         {
             var info = Side(isRight)?.OpenInfo;
-            return info == null ? Task.CompletedTask : Opened(OpenSide(info, isRight));
+            return info == null ? Task.CompletedTask : OpenSides(isRight ? null : info, isRight ? info : null);
         }
 
-        async Task Refresh()
-        {
-            var option = AskReload();
-            if (option == ProjectReloadOption.Cancel)
-                return;
-            var opens = new List<Task>();
-            foreach (var isRight in new[] { false, true })
-                if (Side(isRight) != null)
-                    opens.Add(OpenProject(Side(isRight).OpenInfo, Panel(isRight)));
-            await Opened(opens.ToArray());
-            AfterReload(option);
-        }
+        Task Refresh() => OpenSides(Side(false)?.OpenInfo, Side(true)?.OpenInfo);
 
-        /// <summary>While a project is open there, the reload question decides first.</summary>
-        async Task OpenSide(ProjectOpenInfo info, bool isRight)
+        /// <summary>A null side is not opened. While a project is open on a side to open, the reload question decides first, once for the pair; the tabs reload once every side has opened.</summary>
+        async Task OpenSides(ProjectOpenInfo left, ProjectOpenInfo right)
         {
-            var option = Side(isRight) == null ? ProjectReloadOption.Reload : AskReload();
+            var option = (left == null || Side(false) == null) && (right == null || Side(true) == null) ? ProjectReloadOption.Reload : AskReload();
             if (option == ProjectReloadOption.Cancel)
                 return;
-            await OpenProject(info, Panel(isRight));
+            await Opened(new[] { left, right }.Select((info, i) => info == null ? Task.CompletedTask : OpenProject(info, Panel(i == 1))).ToArray());
             AfterReload(option);
         }
 

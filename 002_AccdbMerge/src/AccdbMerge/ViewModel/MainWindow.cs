@@ -366,11 +366,11 @@ namespace AccdbMerge.ViewModel
         /// <summary>A password in a panel's connection string was saved, so it stays saved.</summary>
         public Task ParseProject(ProjectPanel left, ProjectPanel right)
         {
-            return Opened(OpenFromPanel(left), OpenFromPanel(right));
+            return OpenSides(FromPanel(left), FromPanel(right));
         }
 
-        Task OpenFromPanel(ProjectPanel panel) => OpenSide(new ProjectOpenInfo { ConnString = panel.ConnectionString,
-            OpenedWithSavePasswords = !string.IsNullOrEmpty(new SqlConnectionStringBuilder(panel.ConnectionString).Password) }, panel.IsRight);
+        static ProjectOpenInfo FromPanel(ProjectPanel panel) => new ProjectOpenInfo { ConnString = panel.ConnectionString,
+            OpenedWithSavePasswords = !string.IsNullOrEmpty(new SqlConnectionStringBuilder(panel.ConnectionString).Password) };
 
         async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
         {
@@ -387,7 +387,7 @@ namespace AccdbMerge.ViewModel
             {
                 await Task.Run(() => ProjectLoader.Load(project));
             }
-            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is SqlExceptionWithOpenInfo || exc is InvalidOperationException || exc is ArgumentException)
+            catch (Exception exc)
             {
                 global::GarmeZo.Common.Log.Write.Line(exc);
                 progress.Load(exc.Message, true);

@@ -473,13 +473,13 @@ namespace AccdbMerge.ViewModel
                 Servers.Add(server);
         }
 
+        /// <summary>A side opened by fields fills its connection string box too, for when the other side switches the dialog to connection strings.</summary>
         void Fill(bool isRight, ProjectOpenInfo info)
         {
+            var connString = info.HasConnString ? info.ConnString : info.GetConnectionString();
+            if (isRight) _connStringRight = connString; else _connStringLeft = connString;
             if (info.HasConnString)
-            {
                 UseConnStrings = true;
-                if (isRight) _connStringRight = info.ConnString; else _connStringLeft = info.ConnString;
-            }
             else if (isRight)
             {
                 _serverRight = info.ServerName;

@@ -54,10 +54,12 @@ namespace AccdbMerge.ViewModel
             ViewDefinitionDiff = Copy(settings.ViewDefinitionDiff);
             Appearance = Copy(settings.Appearance);
             Misc = Copy(settings.Misc);
-            // Type is not written, so the copies take it from the items they copy.
+            // Type and the backup question are not written, so the copies take them from what they copy.
             if (FileOpen?.ObjectTypes != null && settings.FileOpen?.ObjectTypes != null)
                 for (int i = 0; i < FileOpen.ObjectTypes.Count && i < settings.FileOpen.ObjectTypes.Count; i++)
                     FileOpen.ObjectTypes[i].Type = settings.FileOpen.ObjectTypes[i].Type;
+            if (DataDiff != null && settings.DataDiff != null)
+                DataDiff.MergeNoDataBackupAskEveryTime = settings.DataDiff.MergeNoDataBackupAskEveryTime;
             CmdClose = new RelayCommand(p =>
             {
                 if (Equals(p, true) || Equals(p as string, bool.TrueString))

@@ -70,7 +70,9 @@ namespace AccdbMerge.ViewModel
         /// Read-only counterpart of IsWaiting for bindings that need the inverse.
         /// </summary>
         public bool IsNotWaiting => !IsWaiting;
-        public int MaxHeaderWidth => Settings.Instance.Appearance.MaxTabHeaderWidth;
+        public int MaxHeaderWidth => Math.Max(Settings.Instance.Appearance.MaxTabHeaderWidth, Settings.AppearanceSettings.MinTabHeaderWidth);
+
+        internal void OnSettingsChanged() => OnPropertyChanged(nameof(MaxHeaderWidth));
 
         public virtual bool CanClose => true;
         public virtual bool CanCloseOthers => true;

@@ -649,8 +649,9 @@ namespace MssqlMerge.Data
         {
             const string sql =
                 "SELECT q.[object_id], q.[name], s.[name] AS [schema_name], t.[name] AS [type_name], t.[is_user_defined], " +
-                "b.[name] AS [base_type], t.[user_type_id], q.[precision], q.[start_value], q.[increment], q.[minimum_value], " +
-                "q.[maximum_value], q.[is_cycling], q.[is_cached], q.[cache_size] " +
+                "b.[name] AS [base_type], t.[user_type_id], q.[precision], CAST(q.[start_value] AS nvarchar(40)) AS [start_value], " +
+                "CAST(q.[increment] AS nvarchar(40)) AS [increment], CAST(q.[minimum_value] AS nvarchar(40)) AS [minimum_value], " +
+                "CAST(q.[maximum_value] AS nvarchar(40)) AS [maximum_value], q.[is_cycling], q.[is_cached], q.[cache_size] " +
                 "FROM [sys].[sequences] q JOIN [sys].[schemas] s ON s.[schema_id] = q.[schema_id] " +
                 "JOIN [sys].[types] t ON t.[user_type_id] = q.[user_type_id] " +
                 "LEFT JOIN [sys].[types] b ON b.[user_type_id] = t.[system_type_id] " +
@@ -665,10 +666,10 @@ namespace MssqlMerge.Data
                     OwnerSchema = Str(r, "schema_name"),
                     ValueType = ParseDataType(isUserType ? Str(r, "base_type") : Str(r, "type_name")),
                     Precision = Int(r, "precision"),
-                    StartValue = NullableLong(r, "start_value") ?? 0,
-                    Increment = NullableLong(r, "increment") ?? 0,
-                    MinValue = NullableLong(r, "minimum_value"),
-                    MaxValue = NullableLong(r, "maximum_value"),
+                    StartValue = Str(r, "start_value"),
+                    Increment = Str(r, "increment"),
+                    MinValue = NullableStr(r, "minimum_value"),
+                    MaxValue = NullableStr(r, "maximum_value"),
                     IsCycling = Bool(r, "is_cycling"),
                     IsCached = Bool(r, "is_cached"),
                     CacheSize = NullableInt(r, "cache_size"),
@@ -677,8 +678,8 @@ namespace MssqlMerge.Data
                     item.UserDataType = userType;
                 item.Text = "CREATE SEQUENCE " + item.BracketName + " AS " + Str(r, "type_name")
                     + " START WITH " + item.StartValue + " INCREMENT BY " + item.Increment
-                    + (item.MinValue.HasValue ? " MINVALUE " + item.MinValue : " NO MINVALUE")
-                    + (item.MaxValue.HasValue ? " MAXVALUE " + item.MaxValue : " NO MAXVALUE")
+                    + (item.MinValue != null ? " MINVALUE " + item.MinValue : " NO MINVALUE")
+                    + (item.MaxValue != null ? " MAXVALUE " + item.MaxValue : " NO MAXVALUE")
                     + (item.IsCycling ? " CYCLE" : " NO CYCLE")
                     + (item.IsCached ? (item.CacheSize.HasValue ? " CACHE " + item.CacheSize : " CACHE") : " NO CACHE");
                 state.Project.Sequences.Add(item);

@@ -7,18 +7,18 @@ namespace MssqlMerge.Data
     public class Sequence : ProjectItemBase
     {
         internal DataType ValueType { get; set; }
-        /// <summary>
-        /// This is an int, while the value fields are long.
-        /// </summary>
         internal int Precision { get; set; }
         internal UdDataType UserDataType { get; set; }
-        internal long StartValue { get; set; }
-        internal long Increment { get; set; }
         /// <summary>
-        /// Nullable; null means no bound value is held.
+        /// The values as the server writes them: a numeric sequence's pass the range of any .NET number.
         /// </summary>
-        internal long? MinValue { get; set; }
-        internal long? MaxValue { get; set; }
+        internal string StartValue { get; set; }
+        internal string Increment { get; set; }
+        /// <summary>
+        /// Null means no bound value is held.
+        /// </summary>
+        internal string MinValue { get; set; }
+        internal string MaxValue { get; set; }
         internal bool IsCycling { get; set; }
         internal bool IsCached { get; set; }
         /// <summary>
