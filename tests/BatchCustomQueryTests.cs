@@ -169,7 +169,7 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
     public void QueryRunKeepsEveryResultSetAndComparesThemOnTheKeyFieldsSideBySide()
     {
         var runner = new DiffQueryRunner();
-        var result = runner.Time(() => new StandInOpenInfo(leftDatabase, "Left").StartOperation("SELECT [Id], [Name], [City] FROM [dbo].[Customer]; SELECT [Text] AS [X], [Text] AS [X] FROM [dbo].[Note];", null, null).Data);
+        var result = runner.Time(() => new StandInOpenInfo(leftDatabase, "Left").StartOperation("SELECT [Id], [Name], [City] AS [State] FROM [dbo].[Customer]; SELECT [Text] AS [X], [Text] AS [X] FROM [dbo].[Note];", null, null).Data);
         var rightResult = new StandInOpenInfo(rightDatabase, "Right").StartOperation("SELECT [Id], [Name], [City] FROM [dbo].[Customer]", null, null).Data;
 
         Assert.True(runner.ElapsedTime >= 0);
@@ -181,8 +181,9 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
         Assert.Equal(DataDiffRowState.Changed, rows.Single(r => Convert.ToInt64(r.KeyValues[0]) == 2).State);
 
         var table = DiffQueryRunner.BuildSideBySide(rows, result.Tables[0], rightResult.Tables[0]);
-        Assert.Equal(new[] { "State", "Id", "Name", "City", "Id (right)", "Name (right)", "City (right)" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-        var onlyLeft = table.Rows.Cast<DataRow>().Single(r => (string)r["State"] == "LeftNew");
+        // A result column named State stands beside the added state column.
+        Assert.Equal(new[] { "State", "Id", "Name", "State", "Id (right)", "Name (right)", "City (right)" }, table.Columns.Cast<DataColumn>().Select(c => c.Caption));
+        var onlyLeft = table.Rows.Cast<DataRow>().Single(r => (string)r[PageCache.StateColumn] == "LeftNew");
         Assert.Equal("Dora", onlyLeft["Name"]);
         Assert.Equal(DBNull.Value, onlyLeft["Name (right)"]);
     }

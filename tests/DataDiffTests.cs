@@ -65,6 +65,12 @@ public class DataDiffTests : StandInPair
         var side = DataTableRecordSet.Read(left, "[dbo].[Customer]", new[] { "Id", "City" }, Keys, "[Id] > @min", new Dictionary<string, object> { ["@min"] = 2 });
         Assert.Equal(new[] { "Id", "City" }, side.ColumnNames);
         Assert.Equal(new object[] { 3L, 4L }, side.Table.Rows.Cast<DataRow>().Select(r => r[0]));
+
+        // A value goes as its column's type: on SQL Server a datetime2 keeps its precision, a text column takes varchar.
+        var command = new System.Data.SqlClient.SqlCommand();
+        DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@p0"] = DateTime.Now, ["@p1"] = "Bonn" },
+            new Dictionary<string, MssqlMerge.Data.DataType> { ["@p0"] = MssqlMerge.Data.DataType.datetime2, ["@p1"] = side.ColumnTypes["City"] });
+        Assert.Equal(new[] { SqlDbType.DateTime2, SqlDbType.VarChar }, command.Parameters.Cast<System.Data.SqlClient.SqlParameter>().Select(p => p.SqlDbType));
     }
 
     [Fact]
@@ -86,29 +92,31 @@ public class DataDiffTests : StandInPair
     [Fact]
     public void MergeToRightScriptsTheSelectedRowsWithParameters()
     {
-        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare().Where(r => r.Key != "1"), toRight: true, delete: false, updateOnlyChanged: true);
+        var emil = new DataDiffRow { Key = "6", Left = new object[] { 6L, "Emil's", DBNull.Value }, State = DataDiffRowState.LeftNew };
+        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare().Where(r => r.Key != "1").Append(emil), toRight: true, delete: false, updateOnlyChanged: true);
 
+        // The script holds the values, so that it runs by itself; the run sends them as parameters, NULL as it is.
         var script = model.BuildScript(null).Split(Environment.NewLine);
         Assert.Equal(new[]
         {
-            "-- [dbo].[Customer]: 3 row(s)",
-            "UPDATE [dbo].[Customer] SET [City] = @p0 WHERE [Id] = @p1;",
-            "-- @p0 = N'Hamburg', @p1 = 2",
-            "UPDATE [dbo].[Customer] SET [Name] = @p0 WHERE [Id] = @p1;",
-            "-- @p0 = N'Carl', @p1 = 3",
-            "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (@p0, @p1, @p2);",
-            "-- @p0 = 4, @p1 = N'Dora', @p2 = N'Bonn'",
+            "-- [dbo].[Customer]: 4 row(s)",
+            "UPDATE [dbo].[Customer] SET [City] = N'Hamburg' WHERE [Id] = 2;",
+            "UPDATE [dbo].[Customer] SET [Name] = N'Carl' WHERE [Id] = 3;",
+            "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (4, N'Dora', N'Bonn');",
+            "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (6, N'Emil''s', NULL);",
         }, script);
+        Assert.Equal("'2024-02-29T13:14:15.1234567'", MergeModel.Literal(new DateTime(2024, 2, 29, 13, 14, 15).AddTicks(1234567)));
 
-        Assert.Equal(3, model.Apply(right));
+        Assert.Equal(4, model.Apply(right));
         Assert.Equal(new[] { "1", "2", "3", "4" }, Compare().Where(r => r.State == DataDiffRowState.Unchanged).Select(r => r.Key));
+        Assert.Equal(new object[] { 6L, "Emil's", DBNull.Value }, Rows(right, "dbo.Customer").Last());
     }
 
     [Fact]
     public void UpdateOfEveryColumnWritesAllButTheKey()
     {
         var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, new[] { Compare()[1] }, toRight: false, delete: false, updateOnlyChanged: false);
-        Assert.Contains("UPDATE [dbo].[Customer] SET [Name] = @p0, [City] = @p1 WHERE [Id] = @p2;", model.BuildScript(null));
+        Assert.Contains("UPDATE [dbo].[Customer] SET [Name] = N'Bert', [City] = N'Bremen' WHERE [Id] = 2;", model.BuildScript(null));
         model.Apply(left);
         Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
     }
@@ -129,6 +137,11 @@ public class DataDiffTests : StandInPair
         var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare(), toRight: true, delete: false, updateOnlyChanged: true);
         Assert.ThrowsAny<DbException>(() => model.Apply(right));
         Assert.Equal(DataDiffRowState.Changed, Compare()[1].State);
+
+        // Not stopping at the first error: the failing row is left out, the others are written.
+        model.SetStopOnError(false);
+        Assert.Equal(2, model.Apply(right));
+        Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
     }
 
     class FkTable : GarmeZo.Data.IFkTable
@@ -194,10 +207,11 @@ public class DataDiffTests : StandInPair
         var page = cache.ExportTables(2, false, columns, columns);
         Assert.Empty(page[0].Item2.Rows);
         Assert.Equal(new object[] { "RightNew", 5L, "Dora", "Bonn" }, page[1].Item2.Rows[0].ItemArray);
-        var all = cache.ExportTables(0, true, columns, columns);
+        // A column of the table named State stands beside the added state column.
+        var all = cache.ExportTables(0, true, columns, new List<string> { "Id", "Name", "State" });
         Assert.Equal(4, all[0].Item2.Rows.Count);
         Assert.Equal("Left", all[0].Item1);
-        Assert.Equal(new[] { "State", "Id", "Name", "City" }, all[1].Item2.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+        Assert.Equal(new[] { "State", "Id", "Name", "State" }, all[1].Item2.Columns.Cast<DataColumn>().Select(c => c.Caption));
     }
 
     [Fact]
@@ -216,7 +230,7 @@ public class DataDiffTests : StandInPair
         Assert.Equal(new[] { "2" }, notes.Select(r => r.Key));
 
         var parent = MergeModel.ForIdRemapMerge("dbo.Customer", Columns, "Id", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
-        Assert.Contains("INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) SELECT (SELECT COALESCE(MAX([Id]), 0) + 1 FROM [dbo].[Customer]), @p0, @p1;", parent.BuildScript(null));
+        Assert.Contains("INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) SELECT (SELECT COALESCE(MAX([Id]), 0) + 1 FROM [dbo].[Customer]), N'Bert', N'Hamburg';", parent.BuildScript(null));
         MergeModel.Combine(new[]
         {
             parent,

@@ -46,6 +46,11 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	internal List<string> ColumnNames => table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
 
 	/// <summary>
+	/// The SQL type of each column read, where its name is one of DataType's.
+	/// </summary>
+	internal Dictionary<string, DataType> ColumnTypes => columnTypes;
+
+	/// <summary>
 	/// "Orders", "dbo.Orders" or "[dbo].[Orders]" give "[dbo].[Orders]".
 	/// </summary>
 	internal static string BracketTableName(string name)
@@ -90,6 +95,7 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 		if (connection.State != ConnectionState.Open)
 			connection.Open();
 		var table = new DataTable(tableName);
+		var result = new DataTableRecordSet(tableName, table, keyColumns);
 		using (var command = connection.CreateCommand())
 		{
 			command.CommandText = sql;
@@ -99,7 +105,11 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 				// Every column is read as object: one column may hold values of several types
 				// in the stand-in.
 				for (int i = 0; i < reader.FieldCount; i++)
+				{
 					table.Columns.Add(reader.GetName(i), typeof(object));
+					if (Enum.TryParse(reader.GetDataTypeName(i), true, out DataType type))
+						result.columnTypes[reader.GetName(i)] = type;
+				}
 				while (reader.Read())
 				{
 					var values = new object[reader.FieldCount];
@@ -108,13 +118,14 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 				}
 			}
 		}
-		return new DataTableRecordSet(tableName, table, keyColumns);
+		return result;
 	}
 
 	/// <summary>
-	/// A null value is sent as DBNull.
+	/// A null value is sent as DBNull. A parameter named in types takes its column's type where
+	/// the value alone would give another (DateTime would go as datetime, a string as nvarchar).
 	/// </summary>
-	internal static void AddParameters(DbCommand command, IEnumerable<KeyValuePair<string, object>> parameters)
+	internal static void AddParameters(DbCommand command, IEnumerable<KeyValuePair<string, object>> parameters, IDictionary<string, DataType> types = null)
 	{
 		if (parameters != null)
 			foreach (var pair in parameters)
@@ -122,7 +133,21 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 				var parameter = command.CreateParameter();
 				parameter.ParameterName = pair.Key;
 				parameter.Value = pair.Value ?? DBNull.Value;
+				if (types != null && types.TryGetValue(pair.Key, out var type) && DbTypeOf(type) is DbType dbType)
+					parameter.DbType = dbType;
 				command.Parameters.Add(parameter);
 			}
 	}
+
+	static DbType? DbTypeOf(DataType type) => type switch
+	{
+		DataType.datetime2 => DbType.DateTime2,
+		DataType.datetime or DataType.smalldatetime => DbType.DateTime,
+		DataType.date => DbType.Date,
+		DataType.time => DbType.Time,
+		DataType.datetimeoffset => DbType.DateTimeOffset,
+		DataType.@char or DataType.varchar or DataType.text => DbType.AnsiString,
+		DataType.binary or DataType.varbinary or DataType.image => DbType.Binary,
+		_ => null,
+	};
 }

@@ -124,13 +124,13 @@ internal static class DelimitedText
 {
     internal const string DefaultSeparator = ",";
 
-    /// <summary>A table to a CSV file: a line of column names, then a line per row.</summary>
+    /// <summary>A table to a CSV file: a line of column captions, then a line per row.</summary>
     internal static void WriteFile(string path, DataTable table)
     {
         using (var exporter = new DelimitedExporter<DataRow>(new StreamWriter(path)))
         {
             foreach (DataColumn column in table.Columns)
-                exporter.AddColumn(column.ColumnName, r => r[column]);
+                exporter.AddColumn(column.Caption, r => r[column]);
             exporter.AddRows(table.Rows.Cast<DataRow>().ToList(), true);
         }
     }

@@ -80,7 +80,7 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		{
 			Sheet.BeginRow();
 			foreach (DataColumn column in table.Columns)
-				Sheet.Write(new CellValue(column.ColumnName, CellStyle.Bold));
+				Sheet.Write(new CellValue(column.Caption, CellStyle.Bold));
 		}
 		foreach (DataRow row in table.Rows)
 		{

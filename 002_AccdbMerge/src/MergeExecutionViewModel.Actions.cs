@@ -187,9 +187,10 @@ internal partial class MergeExecutionViewModel
 			{
 				DbTransaction transaction = WithTransaction ? connection.BeginTransaction() : null;
 				var context = new MergeModel.ScriptContext(connection, transaction);
+				_model.SetStopOnError(StopOnFirstError);
 				for (int i = 0; i < _model.Items.Count && !_cts.IsCancellationRequested; i++)
 				{
-					int before = context.RowsAffected;
+					int before = context.RowsAffected, errors = context.Errors.Count;
 					try
 					{
 						ScriptOf(i);
@@ -198,7 +199,8 @@ internal partial class MergeExecutionViewModel
 						_model.Items[i].Apply(context);
 						if (WritesIdentity)
 							context.Execute(IdentityScriptSuffix[i + 1], null);
-						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)";
+						_hasErrors |= context.Errors.Count > errors;
+						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)" + string.Concat(context.Errors.Skip(errors).Select(e => Environment.NewLine + "Error: " + e));
 					}
 					catch (DbException ex)
 					{

@@ -19,9 +19,10 @@ internal partial class MergeModel
     /// <summary>
     /// A row on the source side only is inserted; a changed row is updated (only its changed
     /// columns with updateOnlyChanged, else every column but the key); delete removes the target
-    /// rows instead. Columns pair by position; skipColumns are never written.
+    /// rows instead. Columns pair by position; skipColumns are never written; each value goes
+    /// with its target column's type from columnTypes.
     /// </summary>
-    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null)
+    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null, IDictionary<string, DataType> columnTypes = null)
     {
         var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
         mapping.ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged;
@@ -36,15 +37,15 @@ internal partial class MergeModel
             if (delete)
             {
                 if (target != null)
-                    mapping.Statements.Add(Delete(mapping.SourceText, targetColumns, keyOrdinals, target));
+                    mapping.Statements.Add(Delete(mapping.SourceText, targetColumns, keyOrdinals, target, columnTypes));
             }
             else if (source != null && target == null)
-                mapping.Statements.Add(Insert(mapping.SourceText, targetColumns, writable, source));
+                mapping.Statements.Add(Insert(mapping.SourceText, targetColumns, writable, source, columnTypes));
             else if (source != null && row.State == DataDiffRowState.Changed)
             {
                 var set = writable.Where(i => !keyOrdinals.Contains(i) && (!updateOnlyChanged || row.ChangedColumns[i])).ToList();
                 if (set.Count > 0)
-                    mapping.Statements.Add(Update(mapping.SourceText, targetColumns, set, keyOrdinals, source, target));
+                    mapping.Statements.Add(Update(mapping.SourceText, targetColumns, set, keyOrdinals, source, target, columnTypes));
             }
         }
         return new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
@@ -62,7 +63,7 @@ internal partial class MergeModel
             var all = Enumerable.Range(0, columns.Count).ToList();
             var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
             foreach (DataRow row in rows.Table.Rows)
-                mapping.Statements.Add(Insert(mapping.SourceText, columns, all, row.ItemArray));
+                mapping.Statements.Add(Insert(mapping.SourceText, columns, all, row.ItemArray, rows.ColumnTypes));
             model.items.Add(mapping);
         }
         foreach (var script in indexScripts ?? Enumerable.Empty<string>())
@@ -88,11 +89,21 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// A step of row statements that stops the script at an error.
+    /// A step of row statements that stops the script at an error (until SetStopOnError says otherwise).
     /// </summary>
     static TableMapping2 NewTableMapping(string label, string sourceText)
     {
         return new TableMapping2 { Kind = MappingKind.Table, SourceText = sourceText, Label = label, ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
+    }
+
+    /// <summary>
+    /// The run window's "Stop at the first error": a failing row stops the script, or its error
+    /// is noted in the context and the other rows go on.
+    /// </summary>
+    internal void SetStopOnError(bool stop)
+    {
+        foreach (var step in items.OfType<DiffStepBase>())
+            step.ContinuationMode = stop ? ContinuationMode.StopScript : ContinuationMode.Proceed;
     }
 
     static int IndexOf(IList<string> columns, string name)
@@ -103,35 +114,38 @@ internal partial class MergeModel
         throw new InvalidOperationException($"The key field {name} is not among the columns of the target.");
     }
 
-    static ScriptItem Insert(string table, IList<string> columns, List<int> ordinals, object[] values)
+    static ScriptItem Insert(string table, IList<string> columns, List<int> ordinals, object[] values, IDictionary<string, DataType> types)
     {
         var item = new ScriptItem();
         item.Text = "INSERT INTO " + table + " (" + string.Join(", ", ordinals.Select(i => ProjectItemBase.QuoteName(columns[i]))) + ") VALUES ("
-            + string.Join(", ", ordinals.Select(i => item.AddParameter(values[i]))) + ");";
+            + string.Join(", ", ordinals.Select(i => item.AddParameter(values[i], TypeOf(types, columns[i])))) + ");";
         return item;
     }
 
-    static ScriptItem Update(string table, IList<string> columns, List<int> set, int[] keyOrdinals, object[] values, object[] keyValues)
+    static ScriptItem Update(string table, IList<string> columns, List<int> set, int[] keyOrdinals, object[] values, object[] keyValues, IDictionary<string, DataType> types)
     {
         var item = new ScriptItem();
-        string assignments = string.Join(", ", set.Select(i => ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(values[i])));
-        item.Text = "UPDATE " + table + " SET " + assignments + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues) + ";";
+        string assignments = string.Join(", ", set.Select(i => ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(values[i], TypeOf(types, columns[i]))));
+        item.Text = "UPDATE " + table + " SET " + assignments + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues, types) + ";";
         return item;
     }
 
-    static ScriptItem Delete(string table, IList<string> columns, int[] keyOrdinals, object[] keyValues)
+    static ScriptItem Delete(string table, IList<string> columns, int[] keyOrdinals, object[] keyValues, IDictionary<string, DataType> types)
     {
         var item = new ScriptItem();
-        item.Text = "DELETE FROM " + table + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues) + ";";
+        item.Text = "DELETE FROM " + table + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues, types) + ";";
         return item;
     }
 
-    static string KeyCondition(ScriptItem item, IList<string> columns, int[] keyOrdinals, object[] keyValues)
+    static string KeyCondition(ScriptItem item, IList<string> columns, int[] keyOrdinals, object[] keyValues, IDictionary<string, DataType> types)
     {
         return string.Join(" AND ", keyOrdinals.Select(i => keyValues[i] == null || keyValues[i] is DBNull
             ? ProjectItemBase.QuoteName(columns[i]) + " IS NULL"
-            : ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(keyValues[i])));
+            : ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(keyValues[i], TypeOf(types, columns[i]))));
     }
+
+    static DataType? TypeOf(IDictionary<string, DataType> types, string column) =>
+        types != null && types.TryGetValue(column, out var type) ? type : null;
 
     internal string BuildScript(ScriptContext context)
     {
@@ -192,8 +206,10 @@ internal partial class MergeModel
         if (value is bool flag)
             return flag ? "1" : "0";
         if (value is DateTime date)
-            return "'" + date.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
-        if (value is IFormattable formattable && !(value is Guid))
+            return "'" + date.ToString("yyyy-MM-ddTHH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) + "'";
+        if (value is DateTimeOffset offset)
+            return "'" + offset.ToString("yyyy-MM-ddTHH:mm:ss.FFFFFFFzzz", CultureInfo.InvariantCulture) + "'";
+        if (value is IFormattable formattable && !(value is Guid || value is TimeSpan))
             return formattable.ToString(null, CultureInfo.InvariantCulture);
         return "N'" + value.ToString().Replace("'", "''") + "'";
     }
@@ -217,13 +233,13 @@ internal partial class MergeModel
         /// </summary>
         internal List<string> Errors { get; } = new List<string>();
 
-        internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters)
+        internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters, IDictionary<string, DataType> types = null)
         {
             using (var command = _connection.CreateCommand())
             {
                 command.CommandText = sql;
                 command.Transaction = _transaction;
-                DataTableRecordSet.AddParameters(command, parameters);
+                DataTableRecordSet.AddParameters(command, parameters, types);
                 int count = command.ExecuteNonQuery();
                 RowsAffected += Math.Max(0, count);
                 return count;
@@ -330,27 +346,38 @@ internal partial class MergeModel
     internal partial class ScriptItem
     {
         readonly List<KeyValuePair<string, object>> _parameters = new List<KeyValuePair<string, object>>();
+        readonly Dictionary<string, DataType> _types = new Dictionary<string, DataType>();
 
         /// <summary>
-        /// Adds a value as the next parameter (@p0, @p1, ...) and gives back its name.
+        /// Adds a value as the next parameter (@p0, @p1, ...), of its column's type where given,
+        /// and gives back its name; NULL goes as it is, untyped.
         /// </summary>
-        internal string AddParameter(object value)
+        internal string AddParameter(object value, DataType? type = null)
         {
+            if (value == null || value is DBNull)
+                return "NULL";
             string name = "@p" + _parameters.Count.ToString(CultureInfo.InvariantCulture);
             _parameters.Add(new KeyValuePair<string, object>(name, value));
+            if (type != null)
+                _types[name] = type.Value;
             return name;
         }
 
+        /// <summary>
+        /// The statement with its values written in, to run by itself; names and quoted text in
+        /// it stay as they are.
+        /// </summary>
         public string BuildScript(ScriptContext context)
         {
             if (_parameters.Count == 0)
                 return Text;
-            return Text + Environment.NewLine + "-- " + string.Join(", ", _parameters.Select(p => p.Key + " = " + Literal(p.Value)));
+            var values = _parameters.ToDictionary(p => p.Key, p => p.Value);
+            return System.Text.RegularExpressions.Regex.Replace(Text, @"\[(?:[^\]]|\]\])*\]|'(?:[^']|'')*'|@p\d+\b", m => values.TryGetValue(m.Value, out var value) ? Literal(value) : m.Value);
         }
 
         public void Apply(ScriptContext context)
         {
-            context.Execute(Text, _parameters);
+            context.Execute(Text, _parameters, _types);
         }
     }
 

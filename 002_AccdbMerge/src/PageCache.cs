@@ -176,6 +176,13 @@ internal class PageCache : CacheStateBase
     readonly List<DataDiffRow> rows;
     readonly int pageSize;
 
+    /// <summary>
+    /// The name of the state column added before the columns read: longer than the 128
+    /// characters a SQL Server column name may have, so no column read can take it. Its caption,
+    /// State, is what the grid and the export show.
+    /// </summary>
+    internal static readonly string StateColumn = "State" + new string('_', 124);
+
     internal PageCache(List<DataDiffRow> allRows, int pageSize, AccdbMerge.ViewModel.ItemListDiffType filter = AccdbMerge.ViewModel.ItemListDiffType.All)
     {
         this.allRows = allRows;
@@ -257,7 +264,7 @@ internal class PageCache : CacheStateBase
     static DataTable ExportTable(string name, List<DataDiffRow> source, IList<string> columns, bool isLeft)
     {
         var table = new DataTable(name);
-        table.Columns.Add("State", typeof(string));
+        table.Columns.Add(StateColumn, typeof(string)).Caption = "State";
         foreach (var column in columns)
             table.Columns.Add(column, typeof(object));
         foreach (var row in source)

@@ -43,6 +43,13 @@ namespace AccdbMerge.View
 			((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text = right;
 		}
 
+		void OnAutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+		{
+			var table = Tab?.TblData;
+			if (table != null && table.Columns.Contains(e.PropertyName))
+				e.Column.Header = table.Columns[e.PropertyName].Caption;
+		}
+
 		void OnResultSelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			var tab = Tab;

@@ -80,7 +80,6 @@ namespace AccdbMerge.ViewModel
             var target = arg.TargetIsRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left;
             Database = target?.OpenInfo?.GetDisplayName();
             UpdateOnlyChanged = AccdbMerge.Common.Settings.Instance.DataDiff.UpdateOnlyChanged;
-            EnableIdRemap = CanEnableIdRemap;
         }
 
         public Result GetResult()

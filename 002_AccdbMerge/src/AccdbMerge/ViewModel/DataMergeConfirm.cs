@@ -98,7 +98,6 @@ namespace AccdbMerge.ViewModel
 			HasIdRemap = arg.HasIdRemap ;
 			HasIdRemapError_DifferenDLs = arg.HasIdRemapError_DifferenDLs ;
 			HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL ;
-			EnableIdRemap = CanEnableIdRemap ;
 		}
 
 		internal bool NeedsAsking { get { return MergeNoDataBackupVisible || MergeAllPagesVisiblePro || UpdateOnlyChangedVisible || HasIdRemap ; } }

@@ -97,7 +97,7 @@ namespace AccdbMerge.ViewModel
         internal static DataTable BuildSideBySide(List<DataDiffRow> rows, DataTable left, DataTable right)
         {
             var table = new DataTable("Diff");
-            table.Columns.Add("State", typeof(string));
+            table.Columns.Add(PageCache.StateColumn, typeof(string)).Caption = "State";
             var leftNames = left.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
             foreach (var name in leftNames)
                 table.Columns.Add(name, typeof(object));

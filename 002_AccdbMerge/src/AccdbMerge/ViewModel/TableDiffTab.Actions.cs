@@ -50,7 +50,7 @@ namespace AccdbMerge.ViewModel
             DiffType = ItemListDiffType.All;
             PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == nameof(DiffType) && loaded)
+                if (e.PropertyName == nameof(DiffType) && pageCache != null)
                     Repage(0);
             };
             // The opener fills the fields after construction; the rows are read once the tab is
@@ -118,6 +118,12 @@ namespace AccdbMerge.ViewModel
                     DisplayName = "Data: " + leftTable + (rightTable == leftTable ? string.Empty : " - " + rightTable);
                     var selectedLeft = ColumnList(_selectedLeft);
                     var selectedRight = ColumnList(_selectedRight);
+                    // Without chosen columns both sides read the columns they share by name, in the left's order.
+                    if (selectedLeft.Count == 0 && selectedRight.Count == 0)
+                    {
+                        var rightNames = DataTableRecordSet.Read(right, rightTable, null, null, "1 = 0").ColumnNames;
+                        selectedLeft = DataTableRecordSet.Read(left, leftTable, null, null, "1 = 0").ColumnNames.Where(c => rightNames.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
+                    }
                     if (selectedRight.Count == 0)
                         selectedRight = selectedLeft;
                     if (leftKeys == null)
@@ -400,10 +406,12 @@ namespace AccdbMerge.ViewModel
             var target = Side(!toRight);
             string targetTable = toRight ? rightTable : leftTable;
             var targetColumns = toRight ? rightColumns : leftColumns;
+            var targetTypes = ((DataTableRecordSet)(toRight ? rightRecordSet : leftRecordSet)).ColumnTypes;
             var targetKeys = toRight ? rightKeys : leftKeys;
             var targetItem = FindTable(target, targetTable);
-            // New IDs can be given where one key column identifies the rows.
-            bool hasIdRemap = !delete && targetKeys.Count == 1 && targetItem != null;
+            // New IDs can be given where one key column, an identity or integer one, identifies the rows.
+            bool hasIdRemap = !delete && targetKeys.Count == 1 && targetItem?.Columns?.Any(c => string.Equals(c.Name, targetKeys[0], StringComparison.OrdinalIgnoreCase)
+                && (c.IsIdentity || c.TypeInfo is DataType.@int or DataType.bigint or DataType.smallint or DataType.tinyint)) == true;
             var confirm = DataMergeConfirm.Ask(new DataMergeConfirm.OpenArg
             {
                 TargetDb = target?.OpenInfo?.GetDisplayName(),
@@ -426,13 +434,13 @@ namespace AccdbMerge.ViewModel
             }
             var skip = targetItem?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression)).Select(c => c.Name).ToList();
             var identity = targetItem?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
-            var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged, skip);
+            var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged, skip, targetTypes);
             var execution = new MergeExecutionViewModel(model, target.OpenInfo, targetTable, delete)
             {
                 HasIdentity = identity.Count > 0,
                 AfterMergeAction = Load,
                 BuildModel = withIdentity => MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged,
-                    withIdentity ? skip : (skip ?? new List<string>()).Concat(identity).ToList()),
+                    withIdentity ? skip : (skip ?? new List<string>()).Concat(identity).ToList(), targetTypes),
             };
             new RunDataScriptWindow(execution).ShowDialog();
         }

@@ -182,6 +182,8 @@ namespace AccdbMerge.ViewModel
         /// Paging position and size are plain settable ints; no range is enforced here.
         /// </summary>
         public int PageNo { get; set; }
+        /// <summary>The page as the label shows it, counted from 1.</summary>
+        public int PageNumber => PageNo + 1;
         public int PageSize { get; set; }
 
         /// <summary>

@@ -266,11 +266,12 @@ namespace MssqlMerge.Data
             var targetColumns = toRight ? rightColumns : leftColumns;
             var targetKeys = toRight ? rightKeys : KeyFields;
             var target = toRight ? rightConnection : leftConnection;
+            var targetTypes = (toRight ? comparison.Right : comparison.Left).ColumnTypes;
             var written = 0;
             if (!delete)
-                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false, updateOnlyChanged).Apply(target);
+                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false, updateOnlyChanged, columnTypes: targetTypes).Apply(target);
             if (delete || deleteOnMerge)
-                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State == targetOnly), toRight, true, false).Apply(target);
+                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State == targetOnly), toRight, true, false, columnTypes: targetTypes).Apply(target);
             return written;
         }
 
