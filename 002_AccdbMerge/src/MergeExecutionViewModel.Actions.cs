@@ -182,13 +182,15 @@ internal partial class MergeExecutionViewModel
 			{
 				DbTransaction transaction = WithTransaction ? connection.BeginTransaction() : null;
 				var context = new MergeModel.ScriptContext(connection, transaction);
+				_model.SetStopOnError(StopOnFirstError);
 				for (int i = 0; i < _model.Items.Count && !_cts.IsCancellationRequested; i++)
 				{
-					int before = context.RowsAffected;
+					int before = context.RowsAffected, errors = context.Errors.Count;
 					try
 					{
 						_model.Items[i].Apply(context);
-						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)";
+						_hasErrors |= context.Errors.Count > errors;
+						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)" + string.Concat(context.Errors.Skip(errors).Select(e => Environment.NewLine + "Error: " + e));
 					}
 					catch (DbException ex)
 					{

@@ -272,12 +272,13 @@ namespace MssqlMerge.Data
             var targetKeys = toRight ? rightKeys : KeyFields;
             var target = toRight ? rightConnection : leftConnection;
             var targetTable = (toRight ? RightTable : LeftTable) as Table;
+            var targetTypes = (toRight ? comparison.Right : comparison.Left).ColumnTypes;
             var written = 0;
             if (!delete)
                 written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false, updateOnlyChanged,
-                    MergeModel.ReadOnlyColumns(targetTable), MergeModel.IdentityColumns(targetTable)).Apply(target);
+                    MergeModel.ReadOnlyColumns(targetTable), MergeModel.IdentityColumns(targetTable), targetTypes).Apply(target);
             if (delete || deleteOnMerge)
-                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State == targetOnly), toRight, true, false).Apply(target);
+                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State == targetOnly), toRight, true, false, columnTypes: targetTypes).Apply(target);
             return written;
         }
 
