@@ -154,7 +154,9 @@ internal partial class MergeExecutionViewModel
 
 	string AllResults()
 	{
-		return string.Join(Environment.NewLine, _results.Select((r, i) => TargetTables[Math.Min(i, TargetTables.Count - 1)] + ": " + (r ?? "not run")));
+		// Each result is named by its own step: the model may hold more steps than target tables.
+		return string.Join(Environment.NewLine, _results.Select((r, i) => ((_model.Items[i] as MergeModel.DiffStepBase)?.Label
+			?? (_model.Items[i] as MergeModel.ScriptItem)?.Text.Split('\n')[0].Trim()) + ": " + (r ?? "not run")));
 	}
 
 	static void SaveToFile(string text, string fileName, string filter)

@@ -502,7 +502,8 @@ namespace AccdbMerge.ViewModel
                     if (createMap)
                         newMaps.Add(MergeModel.IdRemapTableNameOf(name));
                     string keyType = table.Columns.First(c => string.Equals(c.Name, keys[0], StringComparison.OrdinalIgnoreCase)).SqlType;
-                    models.Add(MergeModel.ForIdRemapMerge(name, sourceRows.ColumnNames, keys[0], keyType, tableRows, toRight, parentMaps, createMap, false, MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table)));
+                    // This table's rows are the tab's, paired by position with the target's columns.
+                    models.Add(MergeModel.ForIdRemapMerge(name, table == targetItem ? (toRight ? rightColumns : leftColumns) : sourceRows.ColumnNames, keys[0], keyType, tableRows, toRight, parentMaps, createMap, false, MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table)));
                     names.Add(name);
                 }
             }

@@ -565,8 +565,11 @@ namespace AccdbMerge.ViewModel
 						{
 							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<TableStructureDiffTab>(t => {
+									var objects = this._openArg.SelectedObjects;
+									var names = this._openArg.SelectedNames;
+									// The compared tables' own schemas, where the opener handed them on.
 									t._openArg = new TableStructureDiffTab.OpenArg {
-										SelectedNames = this._openArg.SelectedNames
+										SelectedNames = objects == null ? names : new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(objects.Item1), Name2 = BatchTableComparison.GetDisplayName(objects.Item2), IsRight1 = names.IsRight1, IsRight2 = names.IsRight2 }
 									};
 								}),
 							});
