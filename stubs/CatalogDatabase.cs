@@ -61,15 +61,10 @@ CREATE TABLE [sys].[change_tracking_databases] (database_id INTEGER, is_auto_cle
 CREATE TABLE [sys].[change_tracking_tables] (object_id INTEGER);
 CREATE TABLE [sys].[partitions] (object_id INTEGER, index_id INTEGER DEFAULT 0, rows INTEGER DEFAULT 0);
 CREATE TABLE [sys].[xml_schema_collections] (xml_collection_id INTEGER, name TEXT, schema_id INTEGER DEFAULT 1);
-CREATE TABLE [INFORMATION_SCHEMA].[TABLES] (TABLE_CATALOG TEXT, TABLE_SCHEMA TEXT DEFAULT 'dbo', TABLE_NAME TEXT,
-    TABLE_TYPE TEXT DEFAULT 'BASE TABLE');
-CREATE TABLE [INFORMATION_SCHEMA].[COLUMNS] (TABLE_CATALOG TEXT, TABLE_SCHEMA TEXT DEFAULT 'dbo', TABLE_NAME TEXT, COLUMN_NAME TEXT,
+CREATE TABLE [INFORMATION_SCHEMA].[TABLES] (TABLE_SCHEMA TEXT DEFAULT 'dbo', TABLE_NAME TEXT);
+CREATE TABLE [INFORMATION_SCHEMA].[COLUMNS] (TABLE_SCHEMA TEXT DEFAULT 'dbo', TABLE_NAME TEXT, COLUMN_NAME TEXT,
     ORDINAL_POSITION INTEGER, COLUMN_DEFAULT TEXT, IS_NULLABLE TEXT DEFAULT 'YES', DATA_TYPE TEXT,
     CHARACTER_MAXIMUM_LENGTH INTEGER, NUMERIC_PRECISION INTEGER, NUMERIC_SCALE INTEGER);
-CREATE TABLE [INFORMATION_SCHEMA].[TABLE_CONSTRAINTS] (CONSTRAINT_SCHEMA TEXT DEFAULT 'dbo', CONSTRAINT_NAME TEXT,
-    TABLE_SCHEMA TEXT DEFAULT 'dbo', TABLE_NAME TEXT, CONSTRAINT_TYPE TEXT);
-CREATE TABLE [INFORMATION_SCHEMA].[KEY_COLUMN_USAGE] (CONSTRAINT_SCHEMA TEXT DEFAULT 'dbo', CONSTRAINT_NAME TEXT,
-    TABLE_SCHEMA TEXT DEFAULT 'dbo', TABLE_NAME TEXT, COLUMN_NAME TEXT, ORDINAL_POSITION INTEGER);
 ";
 
 		/// <summary>
@@ -93,11 +88,13 @@ INSERT INTO [sys].[schemas] (schema_id, name, principal_id) VALUES (1, 'dbo', 1)
 		{
 			folder = Path.Combine(Path.GetTempPath(), "catalog-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
-			using (var connection = CreateConnection())
+			using (var connection = new CatalogConnection(this))
+			using (var command = connection.CreateCommand())
 			{
 				connection.Open();
-				Execute(connection, CatalogSql + BuiltInTypesSql
-					+ "INSERT INTO [sys].[databases] (database_id, name) VALUES (1, '" + connection.Database + "');");
+				command.CommandText = CatalogSql + BuiltInTypesSql + "INSERT INTO [sys].[databases] (database_id, name) VALUES (1, @p0);";
+				command.Parameters.AddWithValue("@p0", connection.Database);
+				command.ExecuteNonQuery();
 			}
 		}
 

@@ -3,29 +3,11 @@ namespace ICSharpCode.AvalonEdit.Document
 {
 	public sealed class TextDocument
 	{
-		string text = string.Empty;
-
-		public TextDocument()
-		{
-		}
-
 		public TextDocument(string text)
 		{
-			Text = text;
+			Text = text ?? string.Empty;
 		}
 
-		public string Text
-		{
-			get { return text; }
-			set { text = value ?? string.Empty; }
-		}
-
-		/// <summary>
-		/// An empty document has one line.
-		/// </summary>
-		public int LineCount
-		{
-			get { return text.Split('\n').Length; }
-		}
+		public string Text { get; }
 	}
 }

@@ -49,7 +49,6 @@ namespace ICSharpCode.AvalonEdit
 			SetCurrentValue(FontFamilyProperty, EditorTextBox.MonospaceFont);
 			textBox.TextChanged += (sender, e) =>
 			{
-				TextArea.TextView.Document.Text = textBox.Text;
 				TextArea.TextView.InvalidateVisual();
 				TextChanged?.Invoke(this, EventArgs.Empty);
 			};

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ICSharpCode.AvalonEdit.Document;
 
 namespace ICSharpCode.AvalonEdit.Rendering
 {
@@ -20,10 +19,6 @@ namespace ICSharpCode.AvalonEdit.Rendering
 	{
 		readonly TextBox textBox;
 
-		public TextView()
-		{
-		}
-
 		internal TextView(TextBox textBox)
 		{
 			this.textBox = textBox;
@@ -31,15 +26,13 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
 		public IList<IBackgroundRenderer> BackgroundRenderers { get; } = new List<IBackgroundRenderer>();
 
-		public TextDocument Document { get; set; } = new TextDocument();
-
 		internal TextEditorOptions Options { get; set; }
 
 		public double DefaultLineHeight
 		{
 			get
 			{
-				if (textBox != null && textBox.LineCount > 0)
+				if (textBox.LineCount > 0)
 				{
 					var rect = textBox.GetRectFromCharacterIndex(0);
 					if (!rect.IsEmpty && rect.Height > 0)
@@ -51,7 +44,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
 		public Vector ScrollOffset
 		{
-			get { return textBox == null ? new Vector() : new Vector(textBox.HorizontalOffset, textBox.VerticalOffset); }
+			get { return new Vector(textBox.HorizontalOffset, textBox.VerticalOffset); }
 		}
 
 		/// <summary>
@@ -59,7 +52,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		/// </summary>
 		public double GetVisualTopByDocumentLine(int line)
 		{
-			if (textBox != null && line >= 1 && line <= textBox.LineCount)
+			if (line >= 1 && line <= textBox.LineCount)
 			{
 				int index = textBox.GetCharacterIndexFromLineIndex(line - 1);
 				var rect = index < 0 ? Rect.Empty : textBox.GetRectFromCharacterIndex(index);
@@ -73,7 +66,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		{
 			foreach (var renderer in BackgroundRenderers)
 				renderer.Draw(this, drawingContext);
-			if (textBox == null || Options == null || !(Options.ShowTabs || Options.ShowSpaces))
+			if (Options == null || !(Options.ShowTabs || Options.ShowSpaces))
 				return;
 			// Tabs and spaces of the lines in view are marked where the text box lays them out.
 			int first = textBox.GetFirstVisibleLineIndex(), last = textBox.GetLastVisibleLineIndex();
@@ -94,18 +87,10 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		}
 	}
 
-	/// <summary>
-	/// The program's renderer classes are still declarations only, so the members have defaults.
-	/// </summary>
 	public interface IBackgroundRenderer
 	{
-		KnownLayer Layer
-		{
-			get { return KnownLayer.Background; }
-		}
+		KnownLayer Layer { get; }
 
-		void Draw(TextView textView, DrawingContext drawingContext)
-		{
-		}
+		void Draw(TextView textView, DrawingContext drawingContext);
 	}
 }

@@ -20,7 +20,6 @@ namespace LargeXlsx
 		const int MaxSheetNameLength = 31;
 
 		readonly Stream stream;
-		readonly bool leaveOpen;
 		readonly SpreadsheetDocument document;
 		readonly Sheets sheets;
 		readonly HashSet<string> sheetNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -30,12 +29,11 @@ namespace LargeXlsx
 		int columnNumber;
 		bool disposed;
 
-		public XlsxWriter(Stream stream, bool leaveOpen = false)
+		public XlsxWriter(Stream stream)
 		{
 			if (stream == null)
 				throw new ArgumentNullException(nameof(stream));
 			this.stream = stream;
-			this.leaveOpen = leaveOpen;
 			document = SpreadsheetDocument.Create(stream, SpreadsheetDocumentType.Workbook);
 			WorkbookPart workbookPart = document.AddWorkbookPart();
 			sheets = new Sheets();
@@ -130,8 +128,7 @@ namespace LargeXlsx
 			{
 				disposed = true;
 				document.Dispose();
-				if (!leaveOpen)
-					stream.Dispose();
+				stream.Dispose();
 			}
 		}
 

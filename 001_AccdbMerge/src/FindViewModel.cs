@@ -38,40 +38,23 @@ partial class DefaultShellActions : IShellActions
 			command.Execute(parameter);
 	}
 
-	public void ReloadProject(bool force = false)
-	{
-		Run(Main.CmdRefresh, force);
-	}
+	public void ReloadProject(bool force = false) => Run(Main.CmdRefresh, force);
 
-	public void Refresh()
-	{
-		Run(Main.CmdRefresh, null);
-	}
+	public void Refresh() => Run(Main.CmdRefresh, null);
 
-	public void OpenPath(string path, bool newTab = false)
-	{
-		Run(Main.CmdOpenFile, path);
-	}
+	public void OpenPath(string path, bool newTab = false) => Run(Main.CmdOpenFile, path);
 
 	public void SelectTab(string tabName)
 	{
-		foreach (AccdbMerge.ViewModel.TabBase tab in Main.Tabs)
-		{
+		foreach (var tab in Main.Tabs)
 			if (tab.TabKey == tabName || tab.DisplayName == tabName)
 			{
 				Main.OpenTab(tab);
 				return;
 			}
-		}
 	}
 
-	public void CloseTab()
-	{
-		Run(Main.CmdCloseTab, null);
-	}
+	public void CloseTab() => Run(Main.CmdCloseTab, null);
 
-	public void ShowHelp()
-	{
-		Run(AccdbMerge.ViewModel.GlobalCommands.HelpCommand.Instance, null);
-	}
+	public void ShowHelp() => Run(AccdbMerge.ViewModel.GlobalCommands.HelpCommand.Instance, null);
 }

@@ -2,17 +2,11 @@ using System;
 using System.Collections;
 using System.Data.Common;
 
-/// <summary>
-/// Wraps a data reader and hands every call on to it.
-/// </summary>
 partial class SqlDataReaderWrapper
 {
 	readonly DbDataReader reader;
 
-	internal SqlDataReaderWrapper(DbDataReader reader)
-	{
-		this.reader = reader;
-	}
+	internal SqlDataReaderWrapper(DbDataReader reader) => this.reader = reader;
 
 	public override object this[int ordinal] => reader[ordinal];
 	public override object this[string name] => reader[name];

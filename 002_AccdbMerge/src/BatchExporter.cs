@@ -36,25 +36,14 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
         _separator = separator ?? DelimitedText.DefaultSeparator;
     }
 
-    /// <summary>
-    /// A narrow column takes the smallest width; any other is as wide as its header, plus the
-    /// padding.
-    /// </summary>
-    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
-    {
-        if (_columns == null)
-            _columns = new List<BatchColumnSpec>();
-        _columns.Add(new BatchColumnSpec
+    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle) =>
+        (_columns ??= new List<BatchColumnSpec>()).Add(new BatchColumnSpec
         {
             Name = header,
             Width = (narrow ? MinWidth : Math.Max(header?.Length ?? 0, MinWidth)) + WidthPadding,
             Formatters = new[] { getValue, getExtra, getStyle },
         });
-    }
 
-    /// <summary>
-    /// Hidden columns are left out; the before and after hooks run around the writing.
-    /// </summary>
     public override void AddRows(IList<T> rows, bool flag)
     {
         _beforeActions?.ForEach(x => x());

@@ -3,7 +3,7 @@ using DiffPlex.DiffBuilder.Model;
 using ICSharpCode.AvalonEdit.Document;
 
 /// <summary>
-/// Keeps the diff hunks, the DiffPlex pieces and the AvalonEdit document for one diff view.
+/// Keeps the diff hunks and the selected line for one diff view.
 /// </summary>
 internal class DiffViewState
 {
@@ -14,13 +14,9 @@ internal class DiffViewState
     internal DiffViewState(DiffDocumentModel model)
     {
         hunks = model.Diffs;
-        pieces = model.Pieces;
-        document = model.Document;
     }
 
     internal List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> Hunks => hunks;
-    internal List<DiffPiece> Pieces => pieces;
-    internal TextDocument Document => document;
 
     /// <summary>
     /// The selected line, 1-based; 0 for none.

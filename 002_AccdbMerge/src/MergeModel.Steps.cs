@@ -265,32 +265,19 @@ internal partial class MergeModel
 
     internal partial class OrderedSource
     {
-        /// <summary>
-        /// The field names kept in the context under this source's key.
-        /// </summary>
         public List<string> GetFieldNames(ScriptContext context)
         {
-            object value = null;
-            context?.Variables?.TryGetValue(Key ?? string.Empty, out value);
-            var names = (value as IEnumerable<string>)?.ToList() ?? new List<string>();
+            var names = (context?.Variables?.GetValueOrDefault(Key ?? string.Empty) as IEnumerable<string>)?.ToList() ?? new List<string>();
             if (SortKey == SortKey.Name)
-                names = SortDirection == SortDirection.Desc
-                    ? names.OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase).ToList()
-                    : names.OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList();
+                names.Sort((a, b) => (SortDirection == SortDirection.Desc ? -1 : 1) * StringComparer.OrdinalIgnoreCase.Compare(a, b));
             return names;
         }
     }
 
     internal partial class ChainedItem
     {
-        /// <summary>
-        /// Its own line (with the inner provider's field names), then the next step's script.
-        /// </summary>
-        public string BuildScript(ScriptContext context)
-        {
-            string line = BuildLine(context) ?? string.Empty;
-            return Next == null ? line : line + Environment.NewLine + Next.BuildScript(context);
-        }
+        public string BuildScript(ScriptContext context) =>
+            (BuildLine(context) ?? string.Empty) + (Next == null ? string.Empty : Environment.NewLine + Next.BuildScript(context));
 
         public void Apply(ScriptContext context)
         {
@@ -299,64 +286,36 @@ internal partial class MergeModel
             Next?.Apply(context);
         }
 
-        string BuildLine(ScriptContext context)
-        {
-            return Inner == null ? Value : Value + " (" + string.Join(", ", Inner.GetFieldNames(context).Select(ProjectItemBase.QuoteName)) + ")";
-        }
+        string BuildLine(ScriptContext context) =>
+            Inner == null ? Value : Value + " (" + string.Join(", ", Inner.GetFieldNames(context).Select(ProjectItemBase.QuoteName)) + ")";
     }
 
     internal partial class NamedReference
     {
-        public string BuildScript(ScriptContext context)
-        {
-            return "-- " + Name2 + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
-        }
+        public string BuildScript(ScriptContext context) => "-- " + Name2 + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
 
-        public void Apply(ScriptContext context)
-        {
-            context.Variables[Name2 ?? string.Empty] = Reference;
-        }
+        public void Apply(ScriptContext context) => context.Variables[Name2 ?? string.Empty] = Reference;
     }
 
     internal partial class TargetReference
     {
-        internal const string VariableName = "Target";
+        public string BuildScript(ScriptContext context) => "-- Target: " + (Reference?.DisplayName ?? Reference?.FilePath);
 
-        public string BuildScript(ScriptContext context)
-        {
-            return "-- " + VariableName + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
-        }
-
-        public void Apply(ScriptContext context)
-        {
-            context.Variables[VariableName] = Reference;
-        }
+        public void Apply(ScriptContext context) => context.Variables["Target"] = Reference;
     }
 
     internal partial class DiffStatusItem
     {
-        public string BuildScript(ScriptContext context)
-        {
-            return "-- " + ChangeType + ": " + Status;
-        }
+        public string BuildScript(ScriptContext context) => "-- " + ChangeType + ": " + Status;
 
-        public void Apply(ScriptContext context)
-        {
-            context.Variables[ChangeType.ToString()] = Status;
-        }
+        public void Apply(ScriptContext context) => context.Variables[ChangeType.ToString()] = Status;
     }
 
     internal partial class ItemOptions
     {
-        public string BuildScript(ScriptContext context)
-        {
-            return "-- " + Title + (string.IsNullOrEmpty(Description) ? string.Empty : ": " + Description);
-        }
+        public string BuildScript(ScriptContext context) => "-- " + Title + (string.IsNullOrEmpty(Description) ? string.Empty : ": " + Description);
 
-        public void Apply(ScriptContext context)
-        {
-            context.Variables[Title ?? string.Empty] = this;
-        }
+        public void Apply(ScriptContext context) => context.Variables[Title ?? string.Empty] = this;
     }
 
     internal partial class ScriptItem
@@ -400,25 +359,10 @@ internal partial class MergeModel
     internal abstract partial class DiffStepBase
     {
         int _left, _top, _right, _bottom, _level;
-        readonly List<DiffSetBase> _visited = new List<DiffSetBase>();
 
-        public void SetBounds(int left, int top, int right, int bottom, int level)
-        {
-            _left = left;
-            _top = top;
-            _right = right;
-            _bottom = bottom;
-            _level = level;
-        }
+        public void SetBounds(int left, int top, int right, int bottom, int level) => (_left, _top, _right, _bottom, _level) = (left, top, right, bottom, level);
 
-        /// <summary>
-        /// Takes in a diff set; its counts decide whether the step has anything to do.
-        /// </summary>
-        public void Visit(DiffSetBase diffSet)
-        {
-            _visited.Add(diffSet);
-            _enabled = _visited.Any(s => s.AddedCount + s.ChangedCount + s.RemovedCount + s.MovedCount > 0);
-        }
+        public void Visit(DiffSetBase diffSet) => _enabled |= diffSet.AddedCount + diffSet.ChangedCount + diffSet.RemovedCount + diffSet.MovedCount > 0;
 
         public void Validate()
         {
@@ -444,61 +388,32 @@ internal partial class MergeModel
             }
         }
 
-        /// <summary>
-        /// Copies the rows of the source into the target table, under the filter when it is on.
-        /// </summary>
-        protected static string CopyScript(AppReference source, AppReference target, FilterRule filter)
-        {
-            string sql = "INSERT INTO " + DataTableRecordSet.BracketTableName(target.DisplayName)
-                + " SELECT * FROM " + DataTableRecordSet.BracketTableName(source.DisplayName);
-            if (filter != null && filter.IsEnabled && !string.IsNullOrWhiteSpace(filter.FilterText))
-                sql += " WHERE " + filter.FilterText;
-            return sql + ";";
-        }
+        protected static string CopyScript(AppReference source, AppReference target, FilterRule filter) =>
+            "INSERT INTO " + DataTableRecordSet.BracketTableName(target.DisplayName) + " SELECT * FROM " + DataTableRecordSet.BracketTableName(source.DisplayName)
+            + (filter != null && filter.IsEnabled && !string.IsNullOrWhiteSpace(filter.FilterText) ? " WHERE " + filter.FilterText : string.Empty) + ";";
     }
 
     internal partial class RenameItem
     {
-        public override string BuildScript(ScriptContext context)
-        {
-            return "EXEC sp_rename " + Literal(OldReference?.DisplayName) + ", " + Literal(NewReference?.DisplayName) + ";";
-        }
+        public override string BuildScript(ScriptContext context) =>
+            "EXEC sp_rename " + Literal(OldReference?.DisplayName) + ", " + Literal(NewReference?.DisplayName) + ";";
 
-        public override void Apply(ScriptContext context)
-        {
-            context.Execute("EXEC sp_rename @p0, @p1", new[]
-            {
-                new KeyValuePair<string, object>("@p0", OldReference?.DisplayName),
-                new KeyValuePair<string, object>("@p1", NewReference?.DisplayName),
-            });
-        }
+        public override void Apply(ScriptContext context) =>
+            context.Execute("EXEC sp_rename @p0, @p1", new Dictionary<string, object> { ["@p0"] = OldReference?.DisplayName, ["@p1"] = NewReference?.DisplayName });
     }
 
     internal partial class RemoveItem
     {
-        static string Keyword(ProjectItemType type)
+        public override string BuildScript(ScriptContext context) => "DROP " + (ItemType switch
         {
-            switch (type)
-            {
-                case ProjectItemType.View: return "VIEW";
-                case ProjectItemType.Procedure:
-                case ProjectItemType.StoredProcedure: return "PROCEDURE";
-                case ProjectItemType.Function: return "FUNCTION";
-                case ProjectItemType.TableTrigger:
-                case ProjectItemType.ViewTrigger: return "TRIGGER";
-                default: return "TABLE";
-            }
-        }
+            ProjectItemType.View => "VIEW",
+            ProjectItemType.Procedure or ProjectItemType.StoredProcedure => "PROCEDURE",
+            ProjectItemType.Function => "FUNCTION",
+            ProjectItemType.TableTrigger or ProjectItemType.ViewTrigger => "TRIGGER",
+            _ => "TABLE",
+        }) + " " + DataTableRecordSet.BracketTableName(Reference.DisplayName) + ";";
 
-        public override string BuildScript(ScriptContext context)
-        {
-            return "DROP " + Keyword(ItemType) + " " + DataTableRecordSet.BracketTableName(Reference.DisplayName) + ";";
-        }
-
-        public override void Apply(ScriptContext context)
-        {
-            context.Execute(BuildScript(context), null);
-        }
+        public override void Apply(ScriptContext context) => context.Execute(BuildScript(context), null);
     }
 
     internal partial class TableMapping2
@@ -539,27 +454,15 @@ internal partial class MergeModel
 
     internal partial class ViewMapping
     {
-        public override string BuildScript(ScriptContext context)
-        {
-            return CopyScript(SourceReference, TargetReference, Filter);
-        }
+        public override string BuildScript(ScriptContext context) => CopyScript(SourceReference, TargetReference, Filter);
 
-        public override void Apply(ScriptContext context)
-        {
-            Run(context, new ScriptItem { Text = BuildScript(context) });
-        }
+        public override void Apply(ScriptContext context) => Run(context, new ScriptItem { Text = BuildScript(context) });
     }
 
     internal partial class CustomQueryMapping
     {
-        public override string BuildScript(ScriptContext context)
-        {
-            return CopyScript(SourceReference, TargetReference, Filter);
-        }
+        public override string BuildScript(ScriptContext context) => CopyScript(SourceReference, TargetReference, Filter);
 
-        public override void Apply(ScriptContext context)
-        {
-            Run(context, new ScriptItem { Text = BuildScript(context) });
-        }
+        public override void Apply(ScriptContext context) => Run(context, new ScriptItem { Text = BuildScript(context) });
     }
 }

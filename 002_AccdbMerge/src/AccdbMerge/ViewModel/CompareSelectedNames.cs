@@ -26,9 +26,5 @@ namespace AccdbMerge.ViewModel
         public string DiffKey2 { get; set; }
 
         public bool IsRight2 { get; set; }
-
-        public string LeftSelectedName { get => Name1; set => Name1 = value; }
-
-        public string RightSelectedName { get => Name2; set => Name2 = value; }
     }
 }

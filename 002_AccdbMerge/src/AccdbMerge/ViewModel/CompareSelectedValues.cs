@@ -17,9 +17,5 @@ namespace AccdbMerge.ViewModel
         public string Title { get; set; }
 
         public bool IsXml { get; set; }
-
-        public string LeftSelectedValue { get => Value1?.ToString(); set => Value1 = value; }
-
-        public string RightSelectedValue { get => Value2?.ToString(); set => Value2 = value; }
     }
 }

@@ -23,7 +23,7 @@ namespace MssqlMerge.Data
     public partial class CheckConstraint : ProjectItemBase, ITableConstraint
     {
         /// <summary>
-        /// Ordinal position of the constraint; only this class sets it.
+        /// Ordinal position of the constraint; the loader sets it.
         /// </summary>
         internal int Position { get; set; }
         internal new string Name { get => base.Name; set => base.Name = value; }
@@ -49,7 +49,7 @@ namespace MssqlMerge.Data
     public partial class DefaultConstraint : ProjectItemBase, ITableConstraint
     {
         /// <summary>
-        /// Position among the default constraints; set only inside this class.
+        /// Position among the default constraints; the loader sets it.
         /// </summary>
         internal int Position { get; set; }
         internal new string Name { get => base.Name; set => base.Name = value; }
@@ -60,7 +60,7 @@ namespace MssqlMerge.Data
         /// </summary>
         internal string ColumnName { get; set; }
         /// <summary>
-        /// Set only inside this class, like the other fields here.
+        /// The loader leaves it false; it sets the other fields here.
         /// </summary>
         internal bool IsWithValues { get; set; }
         internal bool IsSystemNamed { get; set; }

@@ -6,7 +6,7 @@ namespace MssqlMerge.Data
     public class UdDataType : ProjectItemBase
     {
         /// <summary>
-        /// The base type is read-only from outside.
+        /// The loader sets the base type.
         /// </summary>
         internal DataType BaseType { get; set; }
         internal new string Name { get => base.Name; set => base.Name = value; }

@@ -7,13 +7,13 @@ namespace MssqlMerge.Data
     public partial class UniqueConstraint : ProjectItemBase, ITableConstraint
     {
         /// <summary>
-        /// Read-only from outside; only this class sets the ordinal.
+        /// The loader sets the ordinal.
         /// </summary>
         internal int Ordinal { get; set; }
         internal new string Name { get => base.Name; set => base.Name = value; }
         internal Table OwnerTable { get; set; }
         /// <summary>
-        /// Unlike the columns, the options can be changed from outside.
+        /// The loader sets the options and the columns.
         /// </summary>
         internal IndexKind Options { get; set; }
         internal List<KeyColumn> Columns { get; set; }
