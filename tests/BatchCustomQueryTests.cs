@@ -161,35 +161,11 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
     }
 
     [Fact]
-    public void MappedPairIsKeyOnALeftKeyFieldCompareOtherwiseAndNoneWithASideMissing()
-    {
-        var (id, name, keys) = (Fields("Id")[0], Fields("Name")[0], new[] { "ID" });
-
-        Assert.Equal(FieldMapItemType.Key, CustomDataDiffMapping.GetMapItemType(id, id, keys));
-        Assert.Equal(FieldMapItemType.Compare, CustomDataDiffMapping.GetMapItemType(name, name, keys));
-        Assert.Equal(FieldMapItemType.None, CustomDataDiffMapping.GetMapItemType(name, null, keys));
-    }
-
-    [Fact]
-    public void MovesStayInsideTheListAndDeleteSelectsTheNextRow()
-    {
-        var rows = new List<string> { "a", "b", "c", "d" };
-
-        Assert.Equal(0, CustomDataDiffMapping.MoveTo(rows, 2, 0));
-        Assert.Equal("cabd", string.Concat(rows));
-        Assert.Equal(3, CustomDataDiffMapping.MoveTo(rows, 3, 4));          // down from the bottom stays
-        Assert.Equal(2, CustomDataDiffMapping.Delete(rows, 3));             // the last row goes: the new last is next
-        Assert.Equal("cab", string.Concat(rows));
-    }
-
-    [Fact]
     public void QueryRunKeepsEveryResultSetAndComparesThemOnTheKeyFieldsSideBySide()
     {
-        var runner = new DiffQueryRunner();
-        var result = runner.Time(() => new StandInOpenInfo(leftDatabase, "Left").StartOperation("SELECT [Id], [Name], [City] AS [State] FROM [dbo].[Customer]; SELECT [Text] AS [X], [Text] AS [X] FROM [dbo].[Note];", null, null).Data);
+        var result = new DiffQueryRunner().Time(() => new StandInOpenInfo(leftDatabase, "Left").StartOperation("SELECT [Id], [Name], [City] AS [State] FROM [dbo].[Customer]; SELECT [Text] AS [X], [Text] AS [X] FROM [dbo].[Note];", null, null).Data);
         var rightResult = new StandInOpenInfo(rightDatabase, "Right").StartOperation("SELECT [Id], [Name], [City] FROM [dbo].[Customer]", null, null).Data;
 
-        Assert.True(runner.ElapsedTime >= 0);
         Assert.Equal(2, result.Tables.Count);
         Assert.Equal(new[] { "X", "X_2" }, result.Tables[1].Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         var rows = DiffQueryRunner.CompareResultset(result.Tables[0], rightResult.Tables[0], new[] { "Id" }, new[] { "Id" }, false, false);

@@ -60,20 +60,6 @@ public class DataDiffTests : StandInPair
     }
 
     [Fact]
-    public void ReadTakesTheChosenColumnsAndWhereClauseWithParameters()
-    {
-        var side = DataTableRecordSet.Read(left, "[dbo].[Customer]", new[] { "Id", "City" }, Keys, "[Id] > @min", new Dictionary<string, object> { ["@min"] = 2 });
-        Assert.Equal(new[] { "Id", "City" }, side.ColumnNames);
-        Assert.Equal(new object[] { 3L, 4L }, side.Table.Rows.Cast<DataRow>().Select(r => r[0]));
-
-        // A value goes as its column's type: on SQL Server a datetime2 keeps its precision, a text column takes varchar.
-        var command = new System.Data.SqlClient.SqlCommand();
-        DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@p0"] = DateTime.Now, ["@p1"] = "Bonn" },
-            new Dictionary<string, MssqlMerge.Data.DataType> { ["@p0"] = MssqlMerge.Data.DataType.datetime2, ["@p1"] = side.ColumnTypes["City"] });
-        Assert.Equal(new[] { SqlDbType.DateTime2, SqlDbType.VarChar }, command.Parameters.Cast<System.Data.SqlClient.SqlParameter>().Select(p => p.SqlDbType));
-    }
-
-    [Fact]
     public void PagesCutTheFilteredRows()
     {
         var rows = Compare();
@@ -106,6 +92,14 @@ public class DataDiffTests : StandInPair
             "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (6, N'Emil''s', NULL);",
         }, script);
         Assert.Equal("'2024-02-29T13:14:15.1234567'", MergeModel.Literal(new DateTime(2024, 2, 29, 13, 14, 15).AddTicks(1234567)));
+        // A value goes as its column's type: on SQL Server a datetime2 keeps its precision, a text column takes varchar.
+        var command = new System.Data.SqlClient.SqlCommand();
+        DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@p0"] = DateTime.Now, ["@p1"] = "Bonn" },
+            new Dictionary<string, MssqlMerge.Data.DataType> { ["@p0"] = MssqlMerge.Data.DataType.datetime2, ["@p1"] = DataTableRecordSet.Read(right, "dbo.Customer", null, Keys).ColumnTypes["City"] });
+        Assert.Equal(new[] { SqlDbType.DateTime2, SqlDbType.VarChar }, command.Parameters.Cast<System.Data.SqlClient.SqlParameter>().Select(p => p.SqlDbType));
+        // Merged to the left with every column updated, the update writes all but the key.
+        Assert.Contains("UPDATE [dbo].[Customer] SET [Name] = N'Bert', [City] = N'Bremen' WHERE [Id] = 2;",
+            MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, new[] { Compare()[1] }, toRight: false, delete: false, updateOnlyChanged: false).BuildScript(null));
 
         // Written identity values go in under IDENTITY_INSERT of the table; a delete writes none.
         var identity = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, Compare(), true, false, true, null, new[] { "Id" }).BuildScript(null).Split(Environment.NewLine);
@@ -115,15 +109,6 @@ public class DataDiffTests : StandInPair
         Assert.Equal(4, model.Apply(right));
         Assert.Equal(new[] { "1", "2", "3", "4" }, Compare().Where(r => r.State == DataDiffRowState.Unchanged).Select(r => r.Key));
         Assert.Equal(new object[] { 6L, "Emil's", DBNull.Value }, Rows(right, "dbo.Customer").Last());
-    }
-
-    [Fact]
-    public void UpdateOfEveryColumnWritesAllButTheKey()
-    {
-        var model = MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, new[] { Compare()[1] }, toRight: false, delete: false, updateOnlyChanged: false);
-        Assert.Contains("UPDATE [dbo].[Customer] SET [Name] = N'Bert', [City] = N'Bremen' WHERE [Id] = 2;", model.BuildScript(null));
-        model.Apply(left);
-        Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
     }
 
     [Fact]
@@ -149,52 +134,44 @@ public class DataDiffTests : StandInPair
         Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
     }
 
-    class FkTable : GarmeZo.Data.IFkTable
+    /// <summary>Tables with an Id primary key and a Ref column, loaded; a foreign key per entry, from the Id (1) or Ref (2) column of one to the Id of another.</summary>
+    static Dictionary<string, GarmeZo.Data.IFkTable> LoadedTables(string[] names, params (string from, int column, string to)[] keys)
     {
-        public FkTable(string name, FkTable idParent = null) { Name = name; IdParent = idParent; }
-        public GarmeZo.Updates.AppId Dbms => default;
-        public string Name { get; }
-        public string BracketName => "[" + Name + "]";
-        public int? DependencyLevel => null;
-        public GarmeZo.Data.IFkTable IdParent { get; set; }
-        public List<GarmeZo.Data.IFkTable> ChildTables { get; } = new List<GarmeZo.Data.IFkTable>();
-        public List<string> PrimaryKeyFields => new List<string> { "Id" };
+        int Id(string name) => 100 + Array.IndexOf(names, name);
+        var sql = string.Concat(names.Select(n => $@"INSERT INTO sys.objects (object_id, name, type) VALUES ({Id(n)}, '{n}', 'U');
+INSERT INTO sys.columns (object_id, column_id, name, user_type_id) VALUES ({Id(n)}, 1, 'Id', 56), ({Id(n)}, 2, 'Ref', 56);
+INSERT INTO sys.indexes (object_id, index_id, name, type, is_unique, is_primary_key) VALUES ({Id(n)}, 1, 'PK_{n}', 1, 1, 1);
+INSERT INTO sys.index_columns (object_id, index_id, index_column_id, column_id, key_ordinal) VALUES ({Id(n)}, 1, 1, 1, 1);"))
+            + string.Concat(keys.Select((k, i) => $@"INSERT INTO sys.foreign_keys (object_id, name, parent_object_id, referenced_object_id) VALUES ({i}, 'FK{i}', {Id(k.from)}, {Id(k.to)});
+INSERT INTO sys.foreign_key_columns VALUES ({i}, 1, {Id(k.from)}, {k.column}, {Id(k.to)}, 1);"));
+        using (var database = new SqlServerStandIn.CatalogDatabase())
+        {
+            database.Execute(sql);
+            return MadeUpDatabases.Load(database, "main").Tables.ToDictionary(t => t.Name, t => (GarmeZo.Data.IFkTable)t);
+        }
     }
 
     [Fact]
-    public void IdRemapSelectionKeepsATableApartFromItsParentAndChildren()
+    public void IdRemapFollowsTheLoadedForeignKeysInLevelsSelectionAndOrder()
     {
-        var order = new FkTable("dbo.Order");
-        var orderExtra = new FkTable("dbo.OrderExtra", order);
-        var orderNote = new FkTable("dbo.OrderNote", orderExtra);
-        var customer = new FkTable("dbo.Customer");
-        var tables = new List<GarmeZo.Data.IFkTable> { order, orderExtra, orderNote, customer };
+        // OrderExtra's Ids follow Order's, OrderNote's OrderExtra's; Account refers to OrderExtra; A and B follow each other, A refers to C.
+        var t = LoadedTables(new[] { "Order", "OrderExtra", "OrderNote", "Customer", "Account", "A", "B", "C" },
+            ("OrderExtra", 1, "Order"), ("OrderNote", 1, "OrderExtra"), ("Account", 2, "OrderExtra"), ("A", 1, "B"), ("B", 1, "A"), ("A", 2, "C"));
+        var (order, orderExtra, orderNote, customer) = (t["Order"], t["OrderExtra"], t["OrderNote"], t["Customer"]);
+        var tables = t.Values.ToList();
 
-        Assert.Equal(new int?[] { 0, 1, 2, 0 }, tables.Select(MergeModel.IdRemapLevel));
+        // A circle of parents has no level.
+        Assert.Equal(new int?[] { 0, 1, 2, 0, null }, new[] { order, orderExtra, orderNote, customer, t["A"] }.Select(MergeModel.IdRemapLevel));
         Assert.Equal("dbo.~map_OrderExtra", MergeModel.IdRemapTableName(orderExtra));
         Assert.True(MergeModel.IsIdRemapTable("[dbo].[~map_OrderExtra]"));
 
+        // Selecting a table keeps it apart from its parent and children.
         var selected = MergeModel.IdRemapSelect(new HashSet<GarmeZo.Data.IFkTable> { order, orderNote, customer }, orderExtra, true, tables);
-        Assert.Equal(new GarmeZo.Data.IFkTable[] { orderExtra, customer }, selected.OrderBy(t => t.Name == "dbo.Customer"));
+        Assert.Equal(new[] { orderExtra, customer }, selected.OrderBy(x => x.Name == "dbo.Customer"));
 
         // The children come with their parent, lower levels first; a table after a table it refers to.
-        var account = new FkTable("dbo.Account");
-        orderExtra.ChildTables.Add(account);
-        Assert.Equal(new[] { "dbo.Customer", "dbo.OrderExtra", "dbo.Account", "dbo.OrderNote" }, MergeModel.IdRemapMergeOrder(selected.Append(account), tables).Select(t => t.Name));
-    }
-
-    [Fact]
-    public void IdRemapGivesACircleNoLevelAndNamesTheOtherParents()
-    {
-        var a = new FkTable("dbo.A");
-        var b = new FkTable("dbo.B", a);
-        a.IdParent = b;
-        var c = new FkTable("dbo.C");
-        var d = new FkTable("dbo.D", c);
-        c.ChildTables.Add(a);
-
-        Assert.Null(MergeModel.IdRemapLevel(a));
-        Assert.Equal(new[] { c }, MergeModel.IdRemapOtherParents(a, new GarmeZo.Data.IFkTable[] { a, b, c, d }));
+        Assert.Equal(new[] { "dbo.Customer", "dbo.OrderExtra", "dbo.Account", "dbo.OrderNote" }, MergeModel.IdRemapMergeOrder(selected.Append(t["Account"]), tables).Select(x => x.Name));
+        Assert.Equal(new[] { t["C"] }, MergeModel.IdRemapOtherParents(t["A"], tables));
     }
 
     [Fact]

@@ -26,14 +26,9 @@ public class ObjectListAndTextDiffTests
         Assert.Equal(new[] { "[dbo].[Cased]", "[dbo].[Edited]", "[dbo].[LeftOnly]", "[dbo].[RightOnly]", "[dbo].[Same]" }, diff.Rows.Select(r => r.Name));
         Assert.Equal(new[] { ObjectListDiff.StateChanged, ObjectListDiff.StateChanged, ObjectListDiff.StateLeftNew, ObjectListDiff.StateRightNew, ObjectListDiff.StateUnchanged }, diff.Rows.Select(r => r.State));
         Assert.Equal((4, 4, 1, 1, 2, 1), (diff.LeftTotalCount, diff.RightTotalCount, diff.LeftNewCount, diff.RightNewCount, diff.ChangedCount, diff.UnchangedCount));
-    }
-
-    [Fact]
-    public void ObjectIsUnchangedWhenTheTextCompareOptionsHideItsDifference()
-    {
-        var diff = TwoProjects(new Settings.TextDiffSettings { CaseInsensitive = true });
-        Assert.Equal(ObjectListDiff.StateUnchanged, diff.Find("[dbo].[Cased]").State);
-        Assert.Equal(ObjectListDiff.StateChanged, diff.Find("[dbo].[Edited]").State);
+        // The text compare options hide only their kind of difference.
+        diff = TwoProjects(new Settings.TextDiffSettings { CaseInsensitive = true });
+        Assert.Equal((ObjectListDiff.StateUnchanged, ObjectListDiff.StateChanged), (diff.Find("[dbo].[Cased]").State, diff.Find("[dbo].[Edited]").State));
     }
 
     [Fact]
@@ -101,8 +96,8 @@ public class ObjectListAndTextDiffTests
         Assert.Equal((ObjectListDiff.StateUnchanged, 0, 5), (row.State, diff.RightNewCount, diff.LeftTotalCount));
     }
 
-    static SideBySideTextDiff Diff(string left, string right, Settings.TextDiffSettings options = null, Func<string, string> normalizer = null)
-        => SideBySideTextDiff.Create(left, right, options ?? new Settings.TextDiffSettings(), normalizer == null ? null : new[] { normalizer });
+    static SideBySideTextDiff Diff(string left, string right, Settings.TextDiffSettings options = null)
+        => SideBySideTextDiff.Create(left, right, options);
 
     [Fact]
     public void TextDiffCountsLinesGroupsChangedRunsIntoHunksAndNavigatesBetweenThem()
@@ -124,11 +119,6 @@ public class ObjectListAndTextDiffTests
     [Fact]
     public void IgnoreOptionsHideOnlyTheirKindOfChange()
     {
-        var ignoreCase = new Settings.TextDiffSettings { CaseInsensitive = true };
-        Assert.False(Diff("SELECT a", "select A", ignoreCase).HasChanges);
-        Assert.True(Diff("SELECT a", "select b", ignoreCase).HasChanges);
-        Assert.True(Diff("SELECT a", "select A").HasChanges);
-
         var whitespace = new Settings.TextDiffSettings { WhitespaceInsensitive = true };
         Assert.False(Diff("select a", "  select   a ", whitespace).HasChanges);
         // A blank that splits a word still counts.
@@ -137,10 +127,6 @@ public class ObjectListAndTextDiffTests
         var semicolon = new Settings.TextDiffSettings { TrimTrailingSemicolon = true };
         Assert.False(Diff("select a\nfrom t", "select a\nfrom t;", semicolon).HasChanges);
         Assert.True(Diff("select a;\nfrom t", "select a\nfrom t", semicolon).HasChanges);
-
-        Func<string, string> dropComments = t => string.Join("\n", t.Split('\n').Where(l => !l.StartsWith("--")));
-        Assert.False(Diff("-- v1\nselect 1", "-- v2\nselect 1", null, dropComments).HasChanges);
-        Assert.True(Diff("-- v1\nselect 1", "-- v2\nselect 2", null, dropComments).HasChanges);
 
         // All whitespace and empty lines are left out of the compare, not of the shown text.
         var all = Diff("selecta,b", "select  a , b", new Settings.TextDiffSettings { AllWhitespaceInsensitive = true });

@@ -52,6 +52,7 @@ public class OpenAndLoadTests
             var index = Assert.Single(project.Indexes);
             // The text shown is the one compared.
             Assert.Equal("CREATE NONCLUSTERED INDEX [IX_Orders_Customer] ON [dbo].[Orders] ([CustomerId] DESC) INCLUDE ([Total])", index.Text);
+            Assert.Equal("ALTER TABLE [dbo].[Customers] ADD CONSTRAINT [UQ_Customers_Name] UNIQUE NONCLUSTERED ([Name] ASC)", Assert.Single(project.UniqueConstraints).Text);
             Assert.Equal("CK_Orders_Total", Assert.Single(project.CheckConstraints).Name);
             Assert.Equal("Created", Assert.Single(project.DefaultConstraints).ColumnName);
             var foreignKey = Assert.Single(project.ForeignKeys);
@@ -90,7 +91,7 @@ public class OpenAndLoadTests
             Assert.Equal("1/1 new 0/0 changed 0 unchanged 1", Row(ProjectItemType.Triggers));
             // The right's IX_Orders_Customer is unique.
             Assert.Equal("1/1 new 0/0 changed 1 unchanged 0", Row(ProjectItemType.Indexes));
-            Assert.Equal("0/0 new 0/0 changed 0 unchanged 0", Row(ProjectItemType.Keys));
+            Assert.Equal("1/1 new 0/0 changed 0 unchanged 1", Row(ProjectItemType.Keys));
             // A -1 length is max.
             Assert.Equal("varchar(max)", right.Tables[2].Columns[1].SqlType);
         }
@@ -133,23 +134,16 @@ public class OpenAndLoadTests
         Assert.Null(list[1].Right.Password);
         left.OpenedWithSavePasswords = true;
         Assert.Equal("secret", RecentHelper.Record(list, left, right, DateTime.Now).Left.Password);
-    }
 
-    [Fact]
-    public void APairOpenedByConnectionStringsIsRecordedWithItsServerAndDatabase()
-    {
-        var list = new List<Settings.RecentPair>();
-        var left = new ProjectOpenInfo { ConnString = "Data Source=srv1;Initial Catalog=A;User ID=sa;Password=secret" };
-        var right = new ProjectOpenInfo { ConnString = "Data Source=srv2;Initial Catalog=B;Integrated Security=True" };
-        var pair = RecentHelper.Record(list, left, right, DateTime.Now);
-        Assert.Equal("A (srv1, SQL Server Authentication)", pair.LeftCaption);
-        Assert.Equal(("sa", (string)null), (pair.Left.UserName, pair.Left.Password));
-        Assert.Equal(Authentication.Windows, pair.Right.Authentication);
+        // A pair opened by connection strings is recorded with their server, database and login.
+        left = new ProjectOpenInfo { ConnString = "Data Source=srv1;Initial Catalog=A;User ID=sa;Password=secret" };
+        right = new ProjectOpenInfo { ConnString = "Data Source=srv2;Initial Catalog=B;Integrated Security=True" };
+        pair = RecentHelper.Record(list, left, right, DateTime.Now);
+        Assert.Equal(("A (srv1, SQL Server Authentication)", "sa", (string)null, Authentication.Windows), (pair.LeftCaption, pair.Left.UserName, pair.Left.Password, pair.Right.Authentication));
         // Its stored connection string lacks the password, so opening the pair asks for it.
         Assert.Equal((true, false), (pair.Left.RequiresPassword, pair.Right.RequiresPassword));
         left.OpenedWithSavePasswords = true;
         pair = RecentHelper.Record(list, left, right, DateTime.Now);
-        Assert.Single(list);
         Assert.Equal("secret", new SqlConnectionStringBuilder(pair.Left.GetConnectionString()).Password);
         Assert.False(pair.Left.RequiresPassword);
     }

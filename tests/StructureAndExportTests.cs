@@ -70,6 +70,13 @@ public class StructureAndExportTests
         var columns = TableStructureRows.Summary(lists).Rows[0];
         Assert.Equal("Columns", columns["List"]);
         Assert.Equal(new object[] { 0, 1, 1, 2 }, new[] { columns["LeftNew"], columns["RightNew"], columns["Changed"], columns["Unchanged"] });
+
+        // Kinds the settings do not check are left out of the lists.
+        var settings = new Settings().TableStructureDiff;
+        settings.CheckIndexes = settings.CheckUniqueConstraints = false;
+        lists = Lists(settings);
+        Assert.Empty(lists[2].Rows);
+        Assert.Equal(new[] { "CK_Qty" }, States(lists[1]).Keys);
     }
 
     [Fact]
@@ -83,17 +90,6 @@ public class StructureAndExportTests
         var pair = OrdersPair();
         var byName = TableStructureRows.Columns(pair[0], pair[1], ColumnOrderType.AscendingName, true);
         Assert.Equal(new[] { "Added", "Date", "Id", "Name" }, byName.Rows.Cast<DataRow>().Select(x => (string)x["Name"]));
-    }
-
-    [Fact]
-    public void KindsTheSettingsDoNotCheckAreLeftOutOfTheLists()
-    {
-        var settings = new Settings().TableStructureDiff;
-        settings.CheckIndexes = false;
-        settings.CheckUniqueConstraints = false;
-        var lists = Lists(settings);
-        Assert.Empty(lists[2].Rows);
-        Assert.Equal(new[] { "CK_Qty" }, States(lists[1]).Keys);
     }
 
     [Fact]

@@ -44,9 +44,10 @@ INSERT INTO sys.default_constraints (object_id, name, parent_object_id, parent_c
 INSERT INTO sys.check_constraints (object_id, name, parent_object_id, parent_column_id, definition) VALUES (502, 'CK_Orders_Total', 102, 3, '([Total]>=(0))');
 INSERT INTO sys.indexes (object_id, index_id, name, type, is_unique, is_primary_key) VALUES
  (101, 1, 'PK_Customers', 1, 1, 1), (102, 1, 'PK_Orders', 1, 1, 1), (102, 2, 'IX_Orders_Customer', 2, 0, 0);
+INSERT INTO sys.indexes (object_id, index_id, name, is_unique, is_unique_constraint) VALUES (101, 2, 'UQ_Customers_Name', 1, 1);
 INSERT INTO sys.key_constraints (object_id, name, parent_object_id, type, unique_index_id, is_system_named) VALUES (503, 'PK_Customers', 101, 'PK', 1, 0), (504, 'PK_Orders', 102, 'PK', 1, 1);
 INSERT INTO sys.index_columns (object_id, index_id, index_column_id, column_id, key_ordinal, is_descending_key, is_included_column) VALUES
- (101, 1, 1, 1, 1, 0, 0), (102, 1, 1, 1, 1, 0, 0), (102, 2, 1, 2, 1, 1, 0), (102, 2, 2, 3, 0, 0, 1);
+ (101, 1, 1, 1, 1, 0, 0), (101, 2, 1, 2, 1, 0, 0), (102, 1, 1, 1, 1, 0, 0), (102, 2, 1, 2, 1, 1, 0), (102, 2, 2, 3, 0, 0, 1);
 INSERT INTO sys.foreign_keys (object_id, name, parent_object_id, referenced_object_id, delete_referential_action) VALUES (505, 'FK_Orders_Customers', 102, 101, 1);
 INSERT INTO sys.foreign_key_columns (constraint_object_id, constraint_column_id, parent_object_id, parent_column_id, referenced_object_id, referenced_column_id)
  VALUES (505, 1, 102, 2, 101, 1);

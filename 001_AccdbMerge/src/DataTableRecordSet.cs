@@ -84,7 +84,7 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	/// <summary>
 	/// Every column when none are given; ordered by the key fields.
 	/// </summary>
-	internal static DataTableRecordSet Read(DbConnection connection, string tableName, IList<string> columns, IList<string> keyColumns, string whereClause = null, IDictionary<string, object> parameters = null)
+	internal static DataTableRecordSet Read(DbConnection connection, string tableName, IList<string> columns, IList<string> keyColumns, string whereClause = null)
 	{
 		string columnList = columns == null || columns.Count == 0 ? "*" : string.Join(", ", columns.Select(ProjectItemBase.QuoteName));
 		string sql = "SELECT " + columnList + " FROM " + BracketTableName(tableName);
@@ -99,7 +99,6 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 		using (var command = connection.CreateCommand())
 		{
 			command.CommandText = sql;
-			AddParameters(command, parameters);
 			using (var reader = command.ExecuteReader())
 			{
 				// Every column is read as object: one column may hold values of several types
