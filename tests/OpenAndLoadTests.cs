@@ -146,14 +146,10 @@ public class OpenAndLoadTests
         pair = RecentHelper.Record(list, left, right, DateTime.Now);
         Assert.Equal("secret", new SqlConnectionStringBuilder(pair.Left.GetConnectionString()).Password);
         Assert.False(pair.Left.RequiresPassword);
-    }
 
-    [Fact]
-    public void TheRecentListKeepsAtMostTwentyPairs()
-    {
-        var list = new List<Settings.RecentPair>();
+        // The list keeps at most twenty pairs, the newest first.
         for (var i = 0; i < 25; i++)
-            RecentHelper.Record(list, new ProjectOpenInfo { ServerName = "s", Database = "db" + i }, new ProjectOpenInfo { ServerName = "s", Database = "x" }, DateTime.Now);
+            RecentHelper.Record(list, new ProjectOpenInfo { ServerName = "s", Database = "db" + i }, right, DateTime.Now);
         Assert.Equal((20, "db24", "db5"), (list.Count, list[0].Left.Database, list[19].Left.Database));
     }
 

@@ -108,8 +108,6 @@ internal partial class MergeExecutionViewModel
 		ObjectCount = model.Items.Count;
 		DataRowCount = model.StatementCount;
 		_results = new string[model.Items.Count];
-		IdentityScriptPrefix = new Dictionary<long, string>();
-		IdentityScriptSuffix = new Dictionary<long, string>();
 		IdentityInsert = true;
 		WithTransaction = true;
 		StopOnFirstError = true;
@@ -131,25 +129,17 @@ internal partial class MergeExecutionViewModel
 		RecordNo = ObjectCount > 0 ? 1 : 0;
 	}
 
-	/// <summary>
-	/// An item that writes an identity column turns IDENTITY_INSERT on for its own table.
-	/// </summary>
-	string ScriptOf(int index)
-	{
-		return _model.Items[index].BuildScript(null);
-	}
-
 	void ShowObject()
 	{
 		if (RecordNo < 1 || RecordNo > ObjectCount)
 			return;
-		ScriptText = ScriptOf((int)RecordNo - 1);
+		ScriptText = _model.Items[(int)RecordNo - 1].BuildScript(null);
 		ResultText = _results[RecordNo - 1];
 	}
 
 	string AllScripts()
 	{
-		return string.Join(Environment.NewLine + Environment.NewLine, Enumerable.Range(0, _model.Items.Count).Select(ScriptOf));
+		return string.Join(Environment.NewLine + Environment.NewLine, _model.Items.Select(i => i.BuildScript(null)));
 	}
 
 	string AllResults()
