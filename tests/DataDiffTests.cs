@@ -91,7 +91,8 @@ public class DataDiffTests : StandInPair
             "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (4, N'Dora', N'Bonn');",
             "INSERT INTO [dbo].[Customer] ([Id], [Name], [City]) VALUES (6, N'Emil''s', NULL);",
         }, script);
-        Assert.Equal("'2024-02-29T13:14:15.1234567'", MergeModel.Literal(new DateTime(2024, 2, 29, 13, 14, 15).AddTicks(1234567)));
+        var time = new DateTime(2024, 2, 29, 13, 14, 15).AddTicks(1234567);
+        Assert.Equal(("'2024-02-29T13:14:15.1234567'", "'2024-02-29T13:14:15.123'"), (MergeModel.Literal(time), MergeModel.Literal(time, MssqlMerge.Data.DataType.datetime)));
         // A value goes as its column's type: on SQL Server a datetime2 keeps its precision, a text column takes varchar.
         var command = new System.Data.SqlClient.SqlCommand();
         DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@p0"] = DateTime.Now, ["@p1"] = "Bonn" },

@@ -211,7 +211,8 @@ internal partial class MergeModel
     /// <summary>
     /// A value as the script text shows it: NULL, a number, N'text' or 0x bytes.
     /// </summary>
-    internal static string Literal(object value)
+    /// <summary>A datetime or smalldatetime column takes at most milliseconds in a literal.</summary>
+    internal static string Literal(object value, DataType? type = null)
     {
         if (value == null || value is DBNull)
             return "NULL";
@@ -222,7 +223,7 @@ internal partial class MergeModel
         if (value is bool flag)
             return flag ? "1" : "0";
         if (value is DateTime date)
-            return "'" + date.ToString("yyyy-MM-ddTHH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) + "'";
+            return "'" + date.ToString(type is DataType.datetime or DataType.smalldatetime ? "yyyy-MM-ddTHH:mm:ss.fff" : "yyyy-MM-ddTHH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) + "'";
         if (value is DateTimeOffset offset)
             return "'" + offset.ToString("yyyy-MM-ddTHH:mm:ss.FFFFFFFzzz", CultureInfo.InvariantCulture) + "'";
         if (value is IFormattable formattable && !(value is Guid || value is TimeSpan))
@@ -347,7 +348,7 @@ internal partial class MergeModel
             if (_parameters.Count == 0)
                 return Text;
             var values = _parameters.ToDictionary(p => p.Key, p => p.Value);
-            return System.Text.RegularExpressions.Regex.Replace(Text, @"\[(?:[^\]]|\]\])*\]|'(?:[^']|'')*'|@p\d+\b", m => values.TryGetValue(m.Value, out var value) ? Literal(value) : m.Value);
+            return System.Text.RegularExpressions.Regex.Replace(Text, @"\[(?:[^\]]|\]\])*\]|'(?:[^']|'')*'|@p\d+\b", m => values.TryGetValue(m.Value, out var value) ? Literal(value, _types.TryGetValue(m.Value, out var type) ? type : null) : m.Value);
         }
 
         public void Apply(ScriptContext context)
