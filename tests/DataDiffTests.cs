@@ -204,7 +204,7 @@ INSERT INTO sys.foreign_key_columns VALUES ({i}, 1, {Id(k.from)}, {k.column}, {I
     {
         const string order = "CREATE TABLE [dbo].[Order] ([Id] INTEGER PRIMARY KEY, [CustomerId] INTEGER, [Total] INTEGER);";
         const string note = "CREATE TABLE [dbo].[CustomerNote] ([Id] INTEGER PRIMARY KEY, [Note] TEXT);";
-        leftDatabase.Execute(order + note + "INSERT INTO [dbo].[Order] VALUES (10, 2, 99); INSERT INTO [dbo].[CustomerNote] VALUES (2, 'late payer'), (3, 'VIP')");
+        leftDatabase.Execute(order + note + "INSERT INTO [dbo].[Order] VALUES (10, 2, 99), (11, 1, 7); INSERT INTO [dbo].[CustomerNote] VALUES (2, 'late payer'), (3, 'VIP')");
         rightDatabase.Execute(order + note + "INSERT INTO [dbo].[Order] VALUES (1, 1, 5)");
         var customers = Compare().Where(r => r.Key == "2" || r.Key == "4").ToList();
         var orders = new DataRecordSetComparison(
@@ -232,7 +232,8 @@ INSERT INTO sys.foreign_key_columns VALUES ({i}, 1, {Id(k.from)}, {k.column}, {I
         var customerRows = Rows(right, "dbo.Customer");
         Assert.Equal(new object[] { 6L, "Bert", "Hamburg" }, customerRows[4]);
         Assert.Equal(new object[] { 7L, "Dora", "Bonn" }, customerRows[5]);
-        Assert.Equal(new object[] { 2L, 6L, DBNull.Value }, Rows(right, "dbo.Order")[1]);
+        // An order of a customer not remapped keeps its customer.
+        Assert.Equal(new[] { new object[] { 2L, 6L, DBNull.Value }, new object[] { 3L, 1L, DBNull.Value } }, Rows(right, "dbo.Order").Skip(1));
         Assert.Equal(new object[] { 6L, "late payer" }, Rows(right, "dbo.CustomerNote")[0]);
         // The mapping tables are gone: the order's by its own step, the others by the drop.
         Assert.Throws<SqliteException>(() => Rows(right, "dbo.~map_Order"));

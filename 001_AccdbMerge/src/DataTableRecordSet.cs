@@ -138,12 +138,12 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 			}
 	}
 
+	/// <summary>A date goes as datetime2, which holds its whole range (SqlClient sends DbType.Date as datetime); a time value's own type is time.</summary>
 	static DbType? DbTypeOf(DataType type) => type switch
 	{
 		DataType.datetime2 => DbType.DateTime2,
 		DataType.datetime or DataType.smalldatetime => DbType.DateTime,
-		DataType.date => DbType.Date,
-		DataType.time => DbType.Time,
+		DataType.date => DbType.DateTime2,
 		DataType.datetimeoffset => DbType.DateTimeOffset,
 		DataType.@char or DataType.varchar or DataType.text => DbType.AnsiString,
 		DataType.binary or DataType.varbinary or DataType.image => DbType.Binary,

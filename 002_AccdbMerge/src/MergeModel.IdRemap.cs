@@ -113,11 +113,13 @@ internal partial class MergeModel
     /// <summary>
     /// Each source row gets the key the target gives it (one more than the highest there) or,
     /// where the key follows a parent, the parent's new key; a column in parentMapTables (column
-    /// name to the parent's mapping table) gets the parent's new ID. The mapping table records
-    /// each source key with its new key, both of the key's SQL type (keyType). skipColumns are
-    /// never written; written identityColumns run under IDENTITY_INSERT.
+    /// name to the parent's mapping table) gets the parent's new ID, or keeps its own where the
+    /// parent was not remapped. The mapping table records each source key with its new key, both
+    /// of the key's SQL type (keyType). skipColumns are never written; written identityColumns run
+    /// under IDENTITY_INSERT; values go with their columnTypes. A failing row stops the step, so
+    /// that no later mapping records another row's key.
     /// </summary>
-    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, string keyType, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null)
+    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, string keyType, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null, IDictionary<string, MssqlMerge.Data.DataType> columnTypes = null)
     {
         string table = DataTableRecordSet.BracketTableName(targetTable);
         string mapTable = DataTableRecordSet.BracketTableName(IdRemapTableNameOf(targetTable));
@@ -129,6 +131,7 @@ internal partial class MergeModel
         var mapping = NewTableMapping(targetTable, table);
         mapping.ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New;
         mapping.IdentityInsert = WritesAny(columns, written, identityColumns);
+        mapping.IsLocked = true;
         foreach (var row in rows)
         {
             object[] source = toRight ? row.Left : row.Right;
@@ -139,17 +142,20 @@ internal partial class MergeModel
             foreach (int i in written)
             {
                 if (parentMapTables != null && parentMapTables.TryGetValue(columns[i], out string parentMap) && !(source[i] == null || source[i] is DBNull))
-                    values.Add(MappedId(parentMap, insert.AddParameter(source[i])));
+                {
+                    string value = insert.AddParameter(source[i], TypeOf(columnTypes, columns[i]));
+                    values.Add(i == keyOrdinal ? MappedId(parentMap, value) : "COALESCE(" + MappedId(parentMap, value) + ", " + value + ")");
+                }
                 else if (i == keyOrdinal)
                     values.Add("(SELECT COALESCE(MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn) + "), 0) + 1 FROM " + table + ")");
                 else
-                    values.Add(insert.AddParameter(source[i]));
+                    values.Add(insert.AddParameter(source[i], TypeOf(columnTypes, columns[i])));
             }
             insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", written.Select(i => MssqlMerge.Data.ProjectItemBase.QuoteName(columns[i]))) + ") SELECT " + string.Join(", ", values) + ";";
             mapping.Statements.Add(insert);
 
             var map = new ScriptItem();
-            string sourceKey = map.AddParameter(source[keyOrdinal]);
+            string sourceKey = map.AddParameter(source[keyOrdinal], TypeOf(columnTypes, keyColumn));
             string newKey = parentMapTables != null && parentMapTables.TryGetValue(keyColumn, out string keyParentMap)
                 ? MappedId(keyParentMap, sourceKey)
                 : "(SELECT MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn) + ") FROM " + table + ")";

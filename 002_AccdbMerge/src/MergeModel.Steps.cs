@@ -114,11 +114,11 @@ internal partial class MergeModel
 
     /// <summary>
     /// The run window's "Stop at the first error": a failing row stops the script, or its error
-    /// is noted in the context and the other rows go on.
+    /// is noted in the context and the other rows go on. A locked step keeps its mode.
     /// </summary>
     internal void SetStopOnError(bool stop)
     {
-        foreach (var step in items.OfType<DiffStepBase>())
+        foreach (var step in items.OfType<DiffStepBase>().Where(s => !s.IsLocked))
             step.ContinuationMode = stop ? ContinuationMode.StopScript : ContinuationMode.Proceed;
     }
 

@@ -292,7 +292,7 @@ namespace AccdbMerge.ViewModel
             if (profile == null)
                 return;
             profile.DataSlices = profile.DataSlices ?? new List<DataSlice>();
-            // A number no slice has, so that the name (and the tab key built from it) stays unique.
+            // A number no slice has, so that each name stays its own.
             var no = profile.DataSlices.Count + 1;
             while (profile.DataSlices.Any(s => s.Name == "Data slice " + no))
                 no++;
@@ -313,7 +313,7 @@ namespace AccdbMerge.ViewModel
             internal ProjectItemType ItemType { get => itemType; private set => itemType = value; }
             internal DataSlice DataSlice2 { get => dataSlice; private set => dataSlice = value; }
 
-            public string TabKey { get => "BatchDataDiff" + (DataSlice2 == null ? string.Empty : ":" + DataSlice2.Name); }
+            public string TabKey { get => "BatchDataDiff" + (DataSlice2 == null ? string.Empty : ":" + DataSlice2.Name + ":" + DataSlice2.Created.Ticks); }
 
             public OpenArg(ProjectItemType itemType, DataSlice dataSlice = null)
             {

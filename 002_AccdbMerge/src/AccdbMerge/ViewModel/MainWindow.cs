@@ -384,9 +384,9 @@ namespace AccdbMerge.ViewModel
             var progress = new Progress(cancel, onClose: () => SetSideProgress(panel.IsRight, null));
             SetSideProgress(panel.IsRight, progress);
             progress.LoadAll();
-            progress.Load("Loading " + info.GetDisplayName());
             try
             {
+                progress.Load("Loading " + info.GetDisplayName());
                 await Task.Run(() => ProjectLoader.Load(project));
             }
             catch (Exception exc)

@@ -295,46 +295,39 @@ namespace AccdbMerge.ViewModel
                 {
                     if (connection.State != ConnectionState.Open)
                         connection.Open();
-                    foreach (var row in rows)
+                    try
                     {
-                        var source = toLeft ? row.RightItem : row.LeftItem;
-                        var existing = toLeft ? row.LeftItem : row.RightItem;
-                        if (source is Table table)
+                        foreach (var row in rows)
                         {
+                            var source = toLeft ? row.RightItem : row.LeftItem;
+                            var existing = toLeft ? row.LeftItem : row.RightItem;
+                            // A table is imported, another object dropped and created, each in one transaction:
+                            // a failure leaves the object as it was, and the user is told.
                             try
                             {
-                                import.Import(table, sourceConnection, connection);
+                                if (source is Table table)
+                                    import.Import(table, sourceConnection, connection);
+                                else
+                                    using (var transaction = connection.BeginTransaction())
+                                    {
+                                        if (existing != null)
+                                            Execute(transaction, DropStatement(existing));
+                                        Execute(transaction, source.Text);
+                                        transaction.Commit();
+                                    }
+                                _diff.Replaced(row, toLeft);
                             }
                             catch (DbException exc)
                             {
-                                // The import of a table runs in one transaction: nothing of it stays.
                                 global::GarmeZo.Common.Log.Write.Line(exc);
-                                AppMessageBox.Block(DisplayName, table.BracketName + ": " + exc.Message);
-                                break;
+                                AppMessageBox.Block(DisplayName, $"{source.BracketName} was not replaced on the {side} side: {exc.Message}");
                             }
                         }
-                        else
-                        {
-                            // Drop and create go in one transaction: a failing definition leaves the object as it was.
-                            using (var transaction = connection.BeginTransaction())
-                            {
-                                try
-                                {
-                                    if (existing != null)
-                                        Execute(transaction, DropStatement(existing));
-                                    Execute(transaction, source.Text);
-                                    transaction.Commit();
-                                }
-                                catch (DbException exc)
-                                {
-                                    MessageBox.Show($"{source.Name} was not replaced on the {side} side: {exc.Message}", App.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Error);
-                                    continue;
-                                }
-                            }
-                        }
-                        _diff.Replaced(row, toLeft);
                     }
-                    ProjectLoader.Load(target, connection);
+                    finally
+                    {
+                        ProjectLoader.Load(target, connection);
+                    }
                 }
             }
             Load();

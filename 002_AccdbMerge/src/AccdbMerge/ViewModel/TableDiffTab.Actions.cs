@@ -374,6 +374,7 @@ namespace AccdbMerge.ViewModel
                 _openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructText, DisplayName)
                 {
                     SelectedNames = new CompareSelectedNames { Name1 = left?.Name, Name2 = right?.Name, IsRight2 = true },
+                    SelectedObjects = new CompareSelectedObjects { Item1 = left, Item2 = right },
                 },
                 TextLeft = left?.Text,
                 TextRight = right?.Text,
@@ -411,8 +412,8 @@ namespace AccdbMerge.ViewModel
             var targetTypes = ((DataTableRecordSet)(toRight ? rightRecordSet : leftRecordSet)).ColumnTypes;
             var targetKeys = toRight ? rightKeys : leftKeys;
             var targetItem = FindTable(target, targetTable);
-            // New IDs can be given where one key column, an identity or integer one, identifies the rows.
-            bool hasIdRemap = !delete && targetKeys.Count == 1 && targetItem?.Columns?.Any(c => string.Equals(c.Name, targetKeys[0], StringComparison.OrdinalIgnoreCase)
+            // New IDs can be given where one key column, the primary key and an identity or integer one, identifies the rows.
+            bool hasIdRemap = !delete && targetKeys.Count == 1 && ((IFkTable)targetItem)?.PrimaryKeyFields?.SequenceEqual(targetKeys, StringComparer.OrdinalIgnoreCase) == true && targetItem.Columns?.Any(c => string.Equals(c.Name, targetKeys[0], StringComparison.OrdinalIgnoreCase)
                 && (c.IsIdentity || c.TypeInfo is DataType.@int or DataType.bigint or DataType.smallint or DataType.tinyint)) == true;
             var confirm = DataMergeConfirm.Ask(new DataMergeConfirm.OpenArg
             {
@@ -503,7 +504,8 @@ namespace AccdbMerge.ViewModel
                         newMaps.Add(MergeModel.IdRemapTableNameOf(name));
                     string keyType = table.Columns.First(c => string.Equals(c.Name, keys[0], StringComparison.OrdinalIgnoreCase)).SqlType;
                     // This table's rows are the tab's, paired by position with the target's columns.
-                    models.Add(MergeModel.ForIdRemapMerge(name, table == targetItem ? (toRight ? rightColumns : leftColumns) : sourceRows.ColumnNames, keys[0], keyType, tableRows, toRight, parentMaps, createMap, false, MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table)));
+                    models.Add(MergeModel.ForIdRemapMerge(name, table == targetItem ? (toRight ? rightColumns : leftColumns) : sourceRows.ColumnNames, keys[0], keyType, tableRows, toRight, parentMaps, createMap, false, MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table),
+                        table == targetItem ? ((DataTableRecordSet)(toRight ? rightRecordSet : leftRecordSet)).ColumnTypes : sourceRows.ColumnTypes));
                     names.Add(name);
                 }
             }
@@ -514,7 +516,6 @@ namespace AccdbMerge.ViewModel
             }
             var execution = new MergeExecutionViewModel(MergeModel.Combine(models), target.OpenInfo, names, false)
             {
-                HasIdentity = ordered.Any(t => t.Columns?.Any(c => c.IsIdentity) == true),
                 // Mapping tables made and kept by this run are read in, so the next remap finds them.
                 AfterMergeAction = () =>
                 {

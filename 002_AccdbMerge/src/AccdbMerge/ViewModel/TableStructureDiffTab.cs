@@ -663,6 +663,7 @@ namespace AccdbMerge.ViewModel
 				{
 					// Text diffs name their tables bare, as their data compare reads them.
 					SelectedNames = _openArg?.SelectedNames == null ? null : new CompareSelectedNames { Name1 = LeftTable?.Name, Name2 = RightTable?.Name, IsRight1 = _openArg.SelectedNames.IsRight1, IsRight2 = _openArg.SelectedNames.IsRight2 },
+					SelectedObjects = new CompareSelectedObjects { Item1 = LeftTable, Item2 = RightTable },
 				},
 				TextLeft = LeftTable?.Text,
 				TextRight = RightTable?.Text,

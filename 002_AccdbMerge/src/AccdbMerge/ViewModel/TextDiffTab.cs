@@ -540,10 +540,9 @@ namespace AccdbMerge.ViewModel
 								new TablesDataDiffTab {
 									_connLeft = connLeft,
 									_connRight = connRight,
-									_selectedLeft = this._leftInput,
-									_selectedRight = this._rightInput,
-									FileToExportLeft = $"TableData_{leftvalues[0]}_Left_{ModelDiff.DbName.Left}.csv",
-									FileToExportRight = $"TableData_{rightvalues[0]}_Right_{ModelDiff.DbName.Right}.csv",
+									// The texts compared are definitions, not column lists: both sides read the columns they share.
+									FileToExportLeft = $"TableData_{left[0]}_Left_{ModelDiff.DbName.Left}.csv",
+									FileToExportRight = $"TableData_{right[0]}_Right_{ModelDiff.DbName.Right}.csv",
 									_tableName = TabKey,
 								},
 							});

@@ -418,10 +418,12 @@ namespace AccdbMerge.ViewModel
             // The page size of the current connection limits the row count, with 50
             // used when there is no connection.
             var limit = App.AppInst.MainPage.Tabs.Connection?.PageSize ?? 50;
-            // Columns are read through the left connection but for the right table's
-            // name.
+            // The right view's columns (the left's where the right has none) are read
+            // through the side it comes from.
             var view = this.RightTable ?? this.LeftTable;
-            var columns = global::GarmeZo.Data.AppState.Instance.Left.SelectTableColumns(
+            var names = this._openArg?.SelectedNames;
+            var project = (this.RightTable != null ? names == null || names.IsRight2 : names != null && names.IsRight1) ? Project.Right : Project.Left;
+            var columns = project.SelectTableColumns(
                 options: new MssqlOptions()
                 {
                     ApplicationName = App.ApplicationName,

@@ -238,7 +238,7 @@ namespace MssqlMerge.Data
 
         /// <summary>
         /// One transaction per table; a delete (or deleteOnMerge) removes the rows only the target
-        /// has. As in the data tab, a loaded target table's computed and rowversion columns are not
+        /// has. As in the data tab, the loaded target table's computed and rowversion columns are not
         /// written and its identity values go in under IDENTITY_INSERT. Returns the number of rows written.
         /// </summary>
         public int Merge(DbConnection leftConnection, DbConnection rightConnection, bool toRight, bool delete, bool updateOnlyChanged, bool deleteOnMerge, bool ignoreCase, bool ignoreWhitespace)
@@ -253,8 +253,8 @@ namespace MssqlMerge.Data
             {
                 leftName = LeftTable.BracketName;
                 rightName = RightTable.BracketName;
-                var right = DataTableRecordSet.Read(rightConnection, rightName, null, null).ColumnNames;
-                leftColumns = DataTableRecordSet.Read(leftConnection, leftName, null, null).ColumnNames.Where(c => right.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
+                var right = DataTableRecordSet.Read(rightConnection, rightName, null, null, "1 = 0").ColumnNames;
+                leftColumns = DataTableRecordSet.Read(leftConnection, leftName, null, null, "1 = 0").ColumnNames.Where(c => right.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
                 rightColumns = leftColumns;
                 rightKeys = KeyFields;
             }
@@ -271,7 +271,8 @@ namespace MssqlMerge.Data
             var targetColumns = toRight ? rightColumns : leftColumns;
             var targetKeys = toRight ? rightKeys : KeyFields;
             var target = toRight ? rightConnection : leftConnection;
-            var targetTable = (toRight ? RightTable : LeftTable) as Table;
+            var targetTable = (toRight ? RightTable : LeftTable) as Table
+                ?? (toRight ? Project.Right : Project.Left)?.Tables.FirstOrDefault(t => t.BracketName == DataTableRecordSet.BracketTableName(targetName));
             var targetTypes = (toRight ? comparison.Right : comparison.Left).ColumnTypes;
             var written = 0;
             if (!delete)
