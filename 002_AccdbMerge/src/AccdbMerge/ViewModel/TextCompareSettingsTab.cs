@@ -71,8 +71,8 @@ namespace AccdbMerge.ViewModel
 			if (_textDiffTab == null)
 				return;
 			_textDiffTab.ApplyCompareOptions(_currentCompareOptions, ButtonStateLayoutNoBinary, ButtonStateLayoutNoVersion);
-			// The diff is shown again under the new options; a preview is re-run where it stands.
-			if (!_textDiffTab.IsFromObjectList)
+			// The diff is shown again under the new options; a preview inside another tab is re-run where it stands.
+			if (Parent.Tabs.Contains(_textDiffTab))
 				Parent.OpenTab(_textDiffTab);
 		}
 	}
