@@ -92,6 +92,8 @@ public class OpenAndLoadTests
             // The right's IX_Orders_Customer is unique.
             Assert.Equal("1/1 new 0/0 changed 1 unchanged 0", Row(ProjectItemType.Indexes));
             Assert.Equal("1/1 new 0/0 changed 0 unchanged 1", Row(ProjectItemType.Keys));
+            // Customers' default differs only in its system-generated name.
+            Assert.Equal("1/1 new 0/0 changed 0 unchanged 1", Row(ProjectItemType.Defaults));
             // A -1 length is max.
             Assert.Equal("varchar(max)", right.Tables[2].Columns[1].SqlType);
         }

@@ -25,7 +25,7 @@ public class StandInOpenInfo : ProjectOpenInfo
 }
 
 /// <summary>Two made-up databases: the right one adds table Products, changes view vOrders, makes IX_Orders_Customer unique,
-/// gives Orders' system-named primary key another name and lacks procedure pGetOrders.</summary>
+/// gives Orders' system-named primary key and Customers' system-named default other names and lacks procedure pGetOrders.</summary>
 public static class MadeUpDatabases
 {
     const string Common = @"
@@ -80,6 +80,7 @@ INSERT INTO sys.objects (object_id, name, type) VALUES (103, 'Products', 'U');
 INSERT INTO sys.columns (object_id, column_id, name, user_type_id, max_length, is_nullable) VALUES (103, 1, 'Id', 56, 4, 0), (103, 2, 'Title', 167, -1, 1);
 UPDATE sys.indexes SET is_unique = 1 WHERE object_id = 102 AND index_id = 2;
 UPDATE sys.indexes SET name = 'PK__Orders__3214EC07' WHERE object_id = 102 AND index_id = 1;
+UPDATE sys.default_constraints SET name = 'DF__Customers__Creat__3B75D760' WHERE object_id = 501;
 INSERT INTO sys.sql_modules (object_id, definition) VALUES
  (201, 'CREATE VIEW dbo.vOrders AS SELECT Id, Name FROM dbo.Customers WHERE Name IS NOT NULL');
 ";

@@ -72,7 +72,9 @@ namespace MssqlMerge.Data
         /// </summary>
         public static string Key(ProjectItemBase item)
         {
-            var name = item.BracketName ?? item.Name;
+            // A name the server generated differs in every database: such a default goes by its column.
+            var name = item is DefaultConstraint { IsSystemNamed: true } d ? "DEFAULT FOR " + ProjectItemBase.QuoteName(d.ColumnName)
+                : item.BracketName ?? item.Name;
             return item.ParentObject == null ? name : item.ParentObject.BracketName + " " + name;
         }
 

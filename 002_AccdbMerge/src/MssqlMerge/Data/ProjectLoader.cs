@@ -506,7 +506,9 @@ namespace MssqlMerge.Data
                     ColumnName = columnName,
                     IsSystemNamed = Bool(r, "is_system_named"),
                 };
-                item.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(item.Name) + " DEFAULT "
+                // A name the server generated differs in every database: the compared script leaves it out.
+                item.Text = "ALTER TABLE " + table.BracketName + " ADD "
+                    + (item.IsSystemNamed ? "" : "CONSTRAINT " + ProjectItemBase.QuoteName(item.Name) + " ") + "DEFAULT "
                     + item.Expression + " FOR " + ProjectItemBase.QuoteName(columnName);
                 table.DefaultConstraintList.Add(item);
                 state.Project.DefaultConstraints.Add(item);
