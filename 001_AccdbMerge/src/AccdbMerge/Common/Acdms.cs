@@ -59,7 +59,7 @@ namespace AccdbMerge.Common
 				? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(info.Password), null, DataProtectionScope.CurrentUser)) : null,
 		};
 
-		static ProjectOpenInfo FromConnString(string connString)
+		internal static ProjectOpenInfo FromConnString(string connString)
 		{
 			var builder = new System.Data.SqlClient.SqlConnectionStringBuilder(connString);
 			return new ProjectOpenInfo { ServerName = builder.DataSource, Database = builder.InitialCatalog, UserName = builder.UserID, Password = builder.Password,

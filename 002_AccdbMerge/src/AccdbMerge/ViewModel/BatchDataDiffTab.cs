@@ -148,6 +148,13 @@ namespace AccdbMerge.ViewModel
             ApplyFilter();
         }
 
+        /// <summary>Opened again, the rows are read anew, with the mappings and queries the profile shows in a batch since.</summary>
+        internal override void Reopen(TabBase tab)
+        {
+            if (!IsRunning)
+                LoadTables();
+        }
+
         /// <summary>
         /// Shows the rows of the checked kinds (tables, views, indexed views, custom mappings,
         /// custom queries) whose name holds the quick filter text; rows without differences only

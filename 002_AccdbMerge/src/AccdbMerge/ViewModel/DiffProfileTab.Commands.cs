@@ -14,7 +14,7 @@ namespace AccdbMerge.ViewModel
 
 	public partial class DiffProfileTab
 	{
-		private readonly Profile _profile ;
+		private Profile _profile ;
 
 		/// <summary>
 		/// Shows the profile read from fileName: one row per table mapping, query and data slice.
@@ -25,6 +25,21 @@ namespace AccdbMerge.ViewModel
 			FileName     = fileName ;
 			TabKey       = fileName ;
 			DisplayName  = Path.GetFileNameWithoutExtension ( fileName ) ;
+			LoadLists () ;
+		}
+
+		/// <summary>
+		/// Opened again, the tab shows the profile as it is loaded now, with the items saved since.
+		/// </summary>
+		internal override void Reopen ( TabBase tab )
+		{
+			_profile = ( ( DiffProfileTab ) tab )._profile ;
+			LoadLists () ;
+		}
+
+		private void LoadLists ()
+		{
+			var profile = _profile ;
 			TableMappings = ( profile.TableMappings ?? new List<Profile.TableMapping> () )
 				.Select ( m => new TableMapping { Owner = this , Object = m , TableName = m.DisplayName ?? m.TableName1?.Name ,
 					ColumnsInfo = string.Join ( ", " , ( m.ColumnMappings ?? new List<Profile.ColumnMapping> () ).Select ( c => c.Name ?? c.Name1 ) ) ,
@@ -36,6 +51,7 @@ namespace AccdbMerge.ViewModel
 			DataSlices = ( profile.DataSlices ?? new List<Profile.DataSlice> () )
 				.Select ( s => new DataSlice { Owner = this , Object = s , Name = s.Name , ItemCount = s.Items?.Count ?? 0 , Created = s.Created } )
 				.ToList () ;
+			OnPropertyChanged ( string.Empty ) ;
 		}
 
 		/// <summary>

@@ -28,12 +28,12 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		public  string                 FileName     { get ; }
 		/// <summary>
-		/// Row models built from the profile, one list per kind of saved item; the getters return
-		/// the same list instance for the whole life of the tab.
+		/// Row models built from the profile, one list per kind of saved item; built anew when the
+		/// tab is opened again.
 		/// </summary>
-		public  List<TableMapping>     TableMappings { get ; }
-		public  List<Query>            Queries      { get ; }
-		public  List<DataSlice>        DataSlices   { get ; }
+		public  List<TableMapping>     TableMappings { get ; private set ; }
+		public  List<Query>            Queries      { get ; private set ; }
+		public  List<DataSlice>        DataSlices   { get ; private set ; }
 		#endregion ----------------------------------------------------------------------
 
 		#region Nested data types -------------------------------------------------------

@@ -328,6 +328,8 @@ namespace AccdbMerge.ViewModel
                 shown.RequestClose += OnTabRequestClose;
                 Tabs.Add(shown);
             }
+            else
+                shown.Reopen(tab);
             SetActiveTab(shown);
             return shown;
         }

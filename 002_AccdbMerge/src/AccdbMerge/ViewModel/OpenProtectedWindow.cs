@@ -568,8 +568,21 @@ namespace AccdbMerge.ViewModel
                 AppMessageBox.Block(dialog.FileName, exc.Message);
                 return;
             }
-            UseConnStrings = false;
+            UseFields();
             Fill(isRight, info);
+        }
+
+        /// <summary>Leaving connection strings, a side's fields are read from its connection string, as OK opens the fields.</summary>
+        void UseFields()
+        {
+            if (UseConnStrings)
+                foreach (var isRight in new[] { false, true })
+                {
+                    var connString = isRight ? _connStringRight : _connStringLeft;
+                    if (!string.IsNullOrEmpty(connString))
+                        Fill(isRight, Common.Acdms.FromConnString(connString));
+                }
+            UseConnStrings = false;
         }
 
         /// <summary>False when the clipboard could not be read (the user is told); info is null when it holds no connection.</summary>
@@ -593,7 +606,7 @@ namespace AccdbMerge.ViewModel
             if (!TryReadClipboard(out var info) || info == null)
                 return;
             if (!info.HasConnString)
-                UseConnStrings = false;
+                UseFields();
             Fill(isRight, info);
         }
 

@@ -944,6 +944,12 @@ namespace AccdbMerge.ViewModel
             }
             MappingLevel = ResultsetCount > 1 ? QueryDiffMappingLevel.Resultset : QueryDiffMappingLevel.Query;
             var no = MappingLevel == QueryDiffMappingLevel.Query ? 0 : ResultsetNo;
+            // keys for all sets (0) replace every set's own entry, which KeysOf would read first
+            if (no == 0)
+            {
+                leftKeys.Clear();
+                rightKeys.Clear();
+            }
             leftKeys[no] = chosen.Select(f => f.Name1).ToList();
             rightKeys[no] = chosen.Select(f => f.Name2).ToList();
             _isDirty = true;

@@ -77,6 +77,9 @@ namespace AccdbMerge.ViewModel
         public virtual bool CanClose => true;
         public virtual bool CanCloseOthers => true;
 
+        /// <summary>OpenTab brings this tab back for tab, a new one of the same key; lists built once are built anew here.</summary>
+        internal virtual void Reopen(TabBase tab) { }
+
         /// <summary>
         /// Raised to ask the owner to close this tab.
         /// </summary>
