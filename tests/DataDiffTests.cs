@@ -178,9 +178,12 @@ INSERT INTO sys.foreign_key_columns VALUES ({i}, 1, {Id(k.from)}, {k.column}, {I
     [Fact]
     public void TheSideRestrictionOfTheTextDiffNamesTheTableThroughTheCatalog()
     {
-        leftDatabase.Execute("INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('sales', 'Order')");
+        leftDatabase.Execute("INSERT INTO [INFORMATION_SCHEMA].[TABLES] ([TABLE_SCHEMA], [TABLE_NAME]) VALUES ('sales', 'Order'), ('stock', 'Order')");
         var info = new AccdbMerge.ViewModel.ConnectionInfo { WhereClause = "c.relname = 'Order'", OrderByClause = "1" };
         Assert.Equal("sales.Order", info.FindTableName(left));
+        // With the diffed object's schema, its own table of that name.
+        info.Schema = "stock";
+        Assert.Equal("stock.Order", info.FindTableName(left));
         Assert.Null(new AccdbMerge.ViewModel.ConnectionInfo { WhereClause = "c.relname = 'None'" }.FindTableName(left));
     }
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace AccdbMerge.ViewModel
 {
     public class ConnectionInfo
@@ -6,11 +8,17 @@ namespace AccdbMerge.ViewModel
 
         public string OrderByClause { get; set; }
 
+        /// <summary>The schema of the diffed object; null finds the name in any schema.</summary>
+        public string Schema { get; set; }
+
         /// <summary>The clauses name the catalog's tables as "c" (relname, nspname); they run on INFORMATION_SCHEMA.TABLES.</summary>
         internal string FindTableName(System.Data.Common.DbConnection connection)
         {
             string sql = "SELECT c.[nspname], c.[relname] FROM (SELECT t.[TABLE_SCHEMA] AS [nspname], t.[TABLE_NAME] AS [relname] FROM [INFORMATION_SCHEMA].[TABLES] t) c";
-            if (!string.IsNullOrWhiteSpace(WhereClause))
+            if (Schema != null)
+                sql += " WHERE c.[nspname] = @schema"
+                    + (string.IsNullOrWhiteSpace(WhereClause) ? string.Empty : " AND (" + WhereClause + ")");
+            else if (!string.IsNullOrWhiteSpace(WhereClause))
                 sql += " WHERE " + WhereClause;
             if (!string.IsNullOrWhiteSpace(OrderByClause))
                 sql += " ORDER BY " + OrderByClause;
@@ -19,6 +27,8 @@ namespace AccdbMerge.ViewModel
             using (var command = connection.CreateCommand())
             {
                 command.CommandText = sql;
+                if (Schema != null)
+                    DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@schema"] = Schema });
                 using (var reader = command.ExecuteReader())
                 {
                     if (!reader.Read())

@@ -132,12 +132,21 @@ namespace AccdbMerge.ViewModel
         internal void SelectName(string name)
         {
             var row = _diff.Find(name);
+            // A found object the filters hide is shown first, so that it is selected.
+            if (row != null && !ShownRows().Contains(row))
+            {
+                _quickFilter.FilterText = null;
+                DiffType = ItemListDiffType.All;
+                FillTable();
+            }
             SelectRows(row == null ? new ObjectListDiff.Row[0] : new[] { row });
         }
 
         /// <summary>Follows the selection the view put into TblDataRow; the preview shows the first one.</summary>
         private void SelectRow()
         {
+            // A line found by Find is for its drill-down only: a row selected afterwards opens at its top.
+            _selectedLineNo = 0;
             if (ObjectListShowTextPreview && TblDataRow != null && TblDataRow.DefaultView.Count > 0)
                 PopulateQueryTextDiff(TblDataRow.DefaultView[0]);
             OnPropertyChanged(nameof(HasLeftSelected));
@@ -239,6 +248,8 @@ namespace AccdbMerge.ViewModel
                 return;
             OpenAllRowsQuery(row.Name, (row.LeftItem ?? row.RightItem).BracketName, (row.RightItem ?? row.LeftItem).BracketName);
         }
+
+        internal bool CanTableTextDiff => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row && (row.LeftItem is Table || row.RightItem is Table);
 
         internal bool CanOpenInQrd => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row && (row.LeftItem ?? row.RightItem) is Table or MssqlMerge.Data.View;
 

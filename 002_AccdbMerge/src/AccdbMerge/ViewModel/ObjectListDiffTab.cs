@@ -461,7 +461,7 @@ namespace AccdbMerge.ViewModel
             {
                 if (_cmdTableTextDiff == null)
                 {
-                    _cmdTableTextDiff = new RelayCommand(arg => this.TableTextDiff());
+                    _cmdTableTextDiff = new RelayCommand(arg => this.TableTextDiff(), arg => this.CanTableTextDiff);
                 }
                 return _cmdTableTextDiff;
             }

@@ -70,7 +70,8 @@ namespace AccdbMerge.ViewModel
 
         /// <summary>From what the opener set (projects, tables, where-clauses, columns, key fields), kept once the rows are read, so an open tab of the same compare is reused.</summary>
         public override string TabKey => base.TabKey ?? string.Join("|", "Data", Side(true)?.OpenInfo?.GetDisplayName(), Side(false)?.OpenInfo?.GetDisplayName(), _tableName, RightTableName,
-            _connLeft?.WhereClause, _connRight?.WhereClause, _selectedLeft, _selectedRight, leftKeys == null ? null : string.Join(",", leftKeys), rightKeys == null ? null : string.Join(",", rightKeys));
+            _connLeft?.WhereClause, _connLeft?.Schema, _connRight?.WhereClause, _connRight?.Schema, _selectedLeft, _selectedRight,
+            leftKeys == null ? null : string.Join(",", leftKeys), rightKeys == null ? null : string.Join(",", rightKeys));
 
         /// <summary>
         /// The right table as "schema.name" when it is not the left one's namesake.
@@ -375,6 +376,7 @@ namespace AccdbMerge.ViewModel
                 {
                     SelectedNames = new CompareSelectedNames { Name1 = left?.Name, Name2 = right?.Name, IsRight2 = true },
                     SelectedObjects = new CompareSelectedObjects { Item1 = left, Item2 = right },
+                    Diffkey = Diffkey.CreateTabkey(ProjectItemType.TablesStructText, left?.BracketName, right?.BracketName),
                 },
                 TextLeft = left?.Text,
                 TextRight = right?.Text,

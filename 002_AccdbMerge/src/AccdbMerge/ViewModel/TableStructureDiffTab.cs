@@ -607,7 +607,10 @@ namespace AccdbMerge.ViewModel
 			var names = string.Join(", ", selectedRows.Rows.Cast<DataRow>().Select(x => x[TableStructureRows.NameColumn] as string));
 			var tab = new TextDiffTab
 			{
-				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructure, TableCaption + ": " + names),
+				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructure, TableCaption + ": " + names)
+				{
+					Diffkey = Diffkey.CreateDiffkey(ProjectItemType.TablesStructure, LeftTable?.BracketName, RightTable?.BracketName) + ": " + names,
+				},
 				TextLeft = TableStructureRows.SideText(selectedRows, false),
 				TextRight = TableStructureRows.SideText(selectedRows, true),
 			};
@@ -664,6 +667,7 @@ namespace AccdbMerge.ViewModel
 					// Text diffs name their tables bare, as their data compare reads them.
 					SelectedNames = _openArg?.SelectedNames == null ? null : new CompareSelectedNames { Name1 = LeftTable?.Name, Name2 = RightTable?.Name, IsRight1 = _openArg.SelectedNames.IsRight1, IsRight2 = _openArg.SelectedNames.IsRight2 },
 					SelectedObjects = new CompareSelectedObjects { Item1 = LeftTable, Item2 = RightTable },
+					Diffkey = Diffkey.CreateTabkey(ProjectItemType.TablesStructText, LeftTable?.BracketName, RightTable?.BracketName),
 				},
 				TextLeft = LeftTable?.Text,
 				TextRight = RightTable?.Text,

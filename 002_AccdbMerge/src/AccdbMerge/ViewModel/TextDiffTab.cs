@@ -389,11 +389,13 @@ namespace AccdbMerge.ViewModel
 								{
 									WhereClause = $"c.relname = '{_openArg.SelectedNames.Name1?.Replace("'", "''")}'",
 									OrderByClause = "1",
+									Schema = _openArg.SelectedObjects?.Item1?.OwnerSchema,
 								};
 								connRight = new ConnectionInfo
 								{
 									WhereClause = $"c.relname = '{_openArg.SelectedNames.Name2?.Replace("'", "''")}'",
 									OrderByClause = "1",
+									Schema = _openArg.SelectedObjects?.Item2?.OwnerSchema,
 								};
 
 								fileLeft = $"TableData_{_openArg.SelectedNames.Name1}_Left_{ModelDiff.DbName.Left}.csv";
@@ -529,11 +531,13 @@ namespace AccdbMerge.ViewModel
 							{
 								WhereClause = $"c.relname = '{left[0]?.Replace("'", "''")}'",
 								OrderByClause = "1",
+								Schema = _openArg.SelectedObjects?.Item1?.OwnerSchema,
 							};
 							connRight = new ConnectionInfo
 							{
 								WhereClause = $"c.relname = '{right[0]?.Replace("'", "''")}'",
 								OrderByClause = "1",
+								Schema = _openArg.SelectedObjects?.Item2?.OwnerSchema,
 							};
 
 							ViewModelBase[] objcxvD = MergeModel.Graphra(new ViewModelBase[] {

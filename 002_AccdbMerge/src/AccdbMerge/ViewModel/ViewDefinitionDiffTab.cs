@@ -567,7 +567,13 @@ namespace AccdbMerge.ViewModel
         {
             var tab = new TextDiffTab
             {
-                _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption + ": " + listName) { SelectedValues = this.SelectedViews },
+                _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption + ": " + listName)
+                {
+                    SelectedValues = this.SelectedViews,
+                    SelectedObjects = new CompareSelectedObjects { Item1 = this.LeftTable, Item2 = this.RightTable },
+                    Diffkey = Diffkey.CreateDiffkey(ProjectItemType.ViewsDbo, this.LeftTable?.BracketName, this.RightTable?.BracketName)
+                        + ": " + listName,
+                },
                 TextLeft = left,
                 TextRight = right,
             };
@@ -592,8 +598,9 @@ namespace AccdbMerge.ViewModel
                 _openArg = new TextDiffTab.OpenArg(ProjectItemType.ViewsDbo, this.ViewCaption)
                 {
                     SelectedNames = this._openArg?.SelectedNames,
-                    SelectedObjects = this._openArg?.SelectedObjects,
+                    SelectedObjects = new CompareSelectedObjects { Item1 = this.LeftTable, Item2 = this.RightTable },
                     SelectedValues = this.SelectedViews,
+                    Diffkey = Diffkey.CreateTabkey(ProjectItemType.ViewsDbo, this.LeftTable?.BracketName, this.RightTable?.BracketName),
                 },
                 TextLeft = this.LeftTable?.Text,
                 TextRight = this.RightTable?.Text,
