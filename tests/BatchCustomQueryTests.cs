@@ -137,13 +137,16 @@ INSERT INTO [dbo].[Note] VALUES ('a'), ('b');")
         Assert.True(customer.IsUnchanged);
         Assert.Equal(4, customer.TotalInRight);
 
-        // As in the data tab, a rowversion (or computed) column of the loaded target table is not written.
-        leftDatabase.Execute("UPDATE [dbo].[Customer] SET [Name] = 'Berta', [City] = 'Kiel' WHERE [Id] = 2");
+        // As in the data tab, a rowversion (or computed) column of the loaded target table is not written; nor is
+        // it compared, so a row differing there only (Carl) is unchanged, and the pair too after the merge.
+        leftDatabase.Execute("UPDATE [dbo].[Customer] SET [Name] = 'Berta', [City] = 'Kiel' WHERE [Id] = 2; UPDATE [dbo].[Customer] SET [City] = 'Ulm' WHERE [Id] = 3");
         var table = TestData.NewTable("Customer", null, "Id");
         table.Columns = new List<Table.TableColumn> { new() { Name = "Id" }, new() { Name = "Name" }, new() { Name = "City", TypeInfo = DataType.timestamp } };
         var stamped = BatchTableComparison.PairTables(new[] { table }, new[] { table })[0];
-        stamped.Merge(left, right, true, false, false, false, false, false);
+        Assert.Equal(1, stamped.Merge(left, right, true, false, false, false, false, false));
         Assert.Equal(new object[] { 2L, "Berta", "Hamburg" }, DataTableRecordSet.Read(right, "dbo.Customer", null, null).Table.Rows[1].ItemArray);
+        stamped.Run(left, right, false, false);
+        Assert.True(stamped.IsUnchanged);
     }
 
     static List<CustomDataDiffField> Fields(params string[] names) =>

@@ -133,6 +133,16 @@ public class DataDiffTests : StandInPair
         model.SetStopOnError(false);
         Assert.Equal(2, model.Apply(right));
         Assert.Equal(DataDiffRowState.Unchanged, Compare()[1].State);
+
+        // SET options outlive the rollback: after an identity table's failing row the next identity table on that
+        // connection still goes in under IDENTITY_INSERT.
+        using (var session = new IdentityInsertConnection(TestData.CustomerTable
+            + "INSERT INTO [dbo].[Customer] VALUES (1, 'Anna', NULL); CREATE TABLE [dbo].[Note] ([Id] INTEGER PRIMARY KEY, [Text] TEXT);"))
+        {
+            DataDiffRow New(params object[] values) => new DataDiffRow { Key = "1", Left = values, State = DataDiffRowState.LeftNew };
+            Assert.ThrowsAny<DbException>(() => MergeModel.ForDataMerge("dbo.Customer", Columns, Keys, new[] { New(1L, "Anna", null) }, true, false, true, null, new[] { "Id" }).Apply(session));
+            Assert.Equal(1, MergeModel.ForDataMerge("dbo.Note", new[] { "Id", "Text" }, Keys, new[] { New(1L, "a") }, true, false, true, null, new[] { "Id" }).Apply(session));
+        }
     }
 
     /// <summary>Tables with an Id primary key and a Ref column, loaded; a foreign key per entry, from the Id (1) or Ref (2) column of one to the Id of another.</summary>
@@ -210,9 +220,15 @@ INSERT INTO sys.foreign_key_columns VALUES ({i}, 1, {Id(k.from)}, {k.column}, {I
         var orders = new DataRecordSetComparison(
             DataTableRecordSet.Read(left, "dbo.Order", null, Keys),
             DataTableRecordSet.Read(right, "dbo.Order", null, Keys)).Compare().Where(r => r.HasLeft).ToList();
-        // A following table takes the rows whose keys were merged in its parent.
-        var notes = MergeModel.IdRemapChildRows(DataTableRecordSet.Read(left, "dbo.CustomerNote", null, Keys).Table, Keys, new HashSet<string> { "2" }, sourceIsLeft: true);
+        // A following table takes the rows whose keys were merged in its parent; another chosen table (Order, by its
+        // loaded foreign key from Ref) the rows whose one-column foreign key refers to a key merged in this run.
+        var t = LoadedTables(new[] { "Customer", "Order", "CustomerNote" }, ("Order", 2, "Customer"), ("CustomerNote", 1, "Customer"));
+        var merged = new Dictionary<MssqlMerge.Data.Table, HashSet<string>> { [(MssqlMerge.Data.Table)t["Customer"]] = new HashSet<string> { "2" } };
+        var notes = MergeModel.IdRemapChildRows(DataTableRecordSet.Read(left, "dbo.CustomerNote", null, Keys).Table, Keys, (MssqlMerge.Data.Table)t["CustomerNote"], merged, sourceIsLeft: true);
         Assert.Equal(new[] { "2" }, notes.Select(r => r.Key));
+        var orderRows = DataTableRecordSet.Read(left, "dbo.Order", null, Keys).Table;
+        orderRows.Columns["CustomerId"].ColumnName = "Ref";
+        Assert.Equal(new[] { "10" }, MergeModel.IdRemapChildRows(orderRows, Keys, (MssqlMerge.Data.Table)t["Order"], merged, true).Select(r => r.Key));
 
         var parent = MergeModel.ForIdRemapMerge("dbo.Customer", Columns, "Id", "int", customers, toRight: true, null, createMapTable: true, removeMapTable: false);
         Assert.Contains("CREATE TABLE [dbo].[~map_Customer] ([SourceId] int NOT NULL, [TargetId] int NOT NULL);", parent.BuildScript(null));

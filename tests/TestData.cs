@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using AccdbMerge.Common;
 using GarmeZo.Data;
+using Microsoft.Data.Sqlite;
 using MssqlMerge.Data;
 using SqlServerStandIn;
 
@@ -122,6 +124,36 @@ public abstract class StandInPair : IDisposable
         right.Dispose();
         leftDatabase.Dispose();
         rightDatabase.Dispose();
+    }
+}
+
+/// <summary>An open SQLite connection with dbo in memory, built from the given SQL, that takes SET IDENTITY_INSERT as SQL
+/// Server does: ON for one table of the session at a time, kept through a rollback.</summary>
+public sealed class IdentityInsertConnection : SqliteConnection
+{
+    string identityInsertOn;
+
+    public IdentityInsertConnection(string sql) : base("Data Source=:memory:")
+    {
+        Open();
+        new SqliteCommand("ATTACH DATABASE ':memory:' AS [dbo];" + sql, this).ExecuteNonQuery();
+    }
+
+    public override SqliteCommand CreateCommand() => new Command { Connection = this, Transaction = Transaction };
+
+    sealed class Command : SqliteCommand
+    {
+        public override int ExecuteNonQuery()
+        {
+            var set = Regex.Match(CommandText, @"^SET IDENTITY_INSERT (\S+) (ON|OFF);$");
+            if (!set.Success)
+                return base.ExecuteNonQuery();
+            var connection = (IdentityInsertConnection)Connection;
+            if (set.Groups[2].Value == "ON" && connection.identityInsertOn != null && connection.identityInsertOn != set.Groups[1].Value)
+                throw new SqliteException("IDENTITY_INSERT is already ON for table " + connection.identityInsertOn + ".", 1);
+            connection.identityInsertOn = set.Groups[2].Value == "ON" ? set.Groups[1].Value : null;
+            return -1;
+        }
     }
 }
 

@@ -188,16 +188,23 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// The rows whose key fields hold one of the parent's merged source keys, on the source side only.
+    /// The rows of a table merged after the tables in mergedKeys (each with its merged source keys), on the
+    /// source side only: where the table's IDs follow a merged parent's, the rows whose key holds one of the
+    /// parent's keys; else the rows whose one-column foreign key refers to a key merged in this run.
     /// </summary>
-    internal static List<DataDiffRow> IdRemapChildRows(System.Data.DataTable sourceRows, IList<string> keyColumns, ICollection<string> parentKeys, bool sourceIsLeft)
+    internal static List<DataDiffRow> IdRemapChildRows(System.Data.DataTable sourceRows, IList<string> keyColumns, MssqlMerge.Data.Table table, IDictionary<MssqlMerge.Data.Table, HashSet<string>> mergedKeys, bool sourceIsLeft)
     {
+        var parent = ((IFkTable)table).IdParent as MssqlMerge.Data.Table;
+        var referred = parent != null && mergedKeys.ContainsKey(parent)
+            ? new[] { (Column: keyColumns[0], Keys: mergedKeys[parent]) }
+            : table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null && mergedKeys.ContainsKey(k.ReferencedTable))
+                .Select(k => (Column: k.ColumnPairs[0].ParentColumnName, Keys: mergedKeys[k.ReferencedTable])).ToArray();
         int[] ordinals = keyColumns.Select(k => sourceRows.Columns.IndexOf(k)).ToArray();
         var result = new List<DataDiffRow>();
         foreach (System.Data.DataRow row in sourceRows.Rows)
         {
             string key = string.Join("\u001f", ordinals.Select(i => Convert.ToString(row[i], System.Globalization.CultureInfo.InvariantCulture)));
-            if (!parentKeys.Contains(key))
+            if (!referred.Any(r => r.Keys.Contains(Convert.ToString(row[r.Column], System.Globalization.CultureInfo.InvariantCulture))))
                 continue;
             result.Add(new DataDiffRow
             {

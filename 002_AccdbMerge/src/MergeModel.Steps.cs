@@ -86,6 +86,10 @@ internal partial class MergeModel
     internal static List<string> ReadOnlyColumns(Table table) =>
         table?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression) || c.TypeInfo == DataType.timestamp).Select(c => c.Name).ToList();
 
+    /// <summary>The rowversion (timestamp) columns of the tables: their values differ between databases, so no compare reads them.</summary>
+    internal static List<string> RowVersionColumns(params ProjectItemBase[] tables) =>
+        tables.OfType<Table>().SelectMany(t => t.Columns ?? new List<Table.TableColumn>()).Where(c => c.TypeInfo == DataType.timestamp).Select(c => c.Name).ToList();
+
     internal static List<string> IdentityColumns(Table table) => table?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
 
     static List<int> Writable(IList<string> columns, ICollection<string> skipColumns) =>
@@ -244,6 +248,8 @@ internal partial class MergeModel
         }
 
         internal int RowsAffected { get; set; }
+
+        internal bool IsOpen => _connection.State == ConnectionState.Open;
 
         /// <summary>
         /// Errors of steps whose continuation mode let the script go on.
@@ -445,11 +451,19 @@ internal partial class MergeModel
         {
             if (IdentityInsert)
                 context.Execute(IdentityInsertText("ON"), null);
-            foreach (var statement in _statements)
-                if (!Run(context, statement))
-                    break;
-            if (IdentityInsert)
-                context.Execute(IdentityInsertText("OFF"), null);
+            try
+            {
+                foreach (var statement in _statements)
+                    if (!Run(context, statement))
+                        break;
+            }
+            finally
+            {
+                // SET options outlive a rollback: OFF follows a failed row too, so that the next identity table
+                // of the connection can go in; on a connection the error broke (closed) the row's error stays.
+                if (IdentityInsert && context.IsOpen)
+                    context.Execute(IdentityInsertText("OFF"), null);
+            }
         }
     }
 

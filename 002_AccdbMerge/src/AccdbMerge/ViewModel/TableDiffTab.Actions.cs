@@ -120,10 +120,12 @@ namespace AccdbMerge.ViewModel
                     DisplayName = "Data: " + leftTable + (rightTable == leftTable ? string.Empty : " - " + rightTable);
                     var selectedLeft = ColumnList(_selectedLeft);
                     var selectedRight = ColumnList(_selectedRight);
-                    // Without chosen columns both sides read the columns they share by name, in the left's order.
+                    // Without chosen columns both sides read the columns they share by name, in the left's order,
+                    // but for rowversion ones: their values differ between databases, and no merge writes them.
                     if (selectedLeft.Count == 0 && selectedRight.Count == 0)
                     {
-                        var rightNames = DataTableRecordSet.Read(right, rightTable, null, null, "1 = 0").ColumnNames;
+                        var rightNames = DataTableRecordSet.Read(right, rightTable, null, null, "1 = 0").ColumnNames
+                            .Except(MergeModel.RowVersionColumns(FindTable(Side(true), leftTable), FindTable(Side(false), rightTable)), StringComparer.OrdinalIgnoreCase).ToList();
                         selectedLeft = DataTableRecordSet.Read(left, leftTable, null, null, "1 = 0").ColumnNames.Where(c => rightNames.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
                     }
                     if (selectedRight.Count == 0)
@@ -452,8 +454,10 @@ namespace AccdbMerge.ViewModel
         /// The merge with new IDs: IdRemapMerge shows the target's tables (this one selected)
         /// with their mapping tables, levels and parents; the tables chosen, and those whose IDs
         /// follow them, are merged in order: this table's rows as chosen, a following table's
-        /// rows where its key holds a merged parent key. Each table's new IDs go to its mapping
-        /// table, which children and referring columns read.
+        /// rows where its key holds a merged parent key, another chosen table's rows where a
+        /// one-column foreign key refers to a merged key. Each table's new IDs go to its mapping
+        /// table, which children and referring columns read. A table the source side lacks is shown,
+        /// and nothing runs.
         /// </summary>
         void MergeWithIdRemap(bool toRight, List<DataDiffRow> rows, Project target, Table targetItem)
         {
@@ -478,11 +482,20 @@ namespace AccdbMerge.ViewModel
                     var keys = ((IFkTable)table).PrimaryKeyFields;
                     if (keys == null || keys.Count != 1)
                         continue;
-                    var sourceRows = DataTableRecordSet.Read(source, name, null, keys);
-                    var parent = ((IFkTable)table).IdParent as Table;
+                    DataTableRecordSet sourceRows;
+                    try
+                    {
+                        sourceRows = DataTableRecordSet.Read(source, name, null, keys);
+                    }
+                    catch (DbException exc)
+                    {
+                        global::GarmeZo.Common.Log.Write.Line(exc);
+                        AppMessageBox.Block(DisplayName, $"{name} can't be read on the source side, so nothing was merged: {exc.Message}");
+                        return;
+                    }
                     List<DataDiffRow> tableRows = table == targetItem
                         ? rows
-                        : MergeModel.IdRemapChildRows(sourceRows.Table, keys, parent != null && mergedKeys.TryGetValue(parent, out var parentKeys) ? parentKeys : new HashSet<string>(), toRight);
+                        : MergeModel.IdRemapChildRows(sourceRows.Table, keys, table, mergedKeys, toRight);
                     mergedKeys[table] = new HashSet<string>(tableRows.Where(r => (toRight ? r.Left : r.Right) != null).Select(r => string.Join("\u001f", r.KeyValues.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)))));
                     // Columns that refer to a table merged now, or that has a mapping table, are mapped.
                     var parentMaps = ParentMapTables(target, table);

@@ -214,6 +214,8 @@ namespace MssqlMerge.Data
                     var leftColumns = left.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList();
                     var common = leftColumns.Where(right.Columns.Contains).ToList();
                     ChangedColumns = common.Count != leftColumns.Count || common.Count != right.Columns.Count;
+                    // A rowversion column's values differ between databases, and no merge writes them: it is not compared.
+                    common = common.Except(MergeModel.RowVersionColumns(LeftTable, RightTable), StringComparer.OrdinalIgnoreCase).ToList();
                     leftSet = new DataTableRecordSet(DisplayName, left.DefaultView.ToTable(false, common.ToArray()), KeyFields);
                     rightSet = new DataTableRecordSet(DisplayName, right.DefaultView.ToTable(false, common.ToArray()), KeyFields);
                 }
@@ -253,7 +255,8 @@ namespace MssqlMerge.Data
             {
                 leftName = LeftTable.BracketName;
                 rightName = RightTable.BracketName;
-                var right = DataTableRecordSet.Read(rightConnection, rightName, null, null, "1 = 0").ColumnNames;
+                var right = DataTableRecordSet.Read(rightConnection, rightName, null, null, "1 = 0").ColumnNames
+                    .Except(MergeModel.RowVersionColumns(LeftTable, RightTable), StringComparer.OrdinalIgnoreCase).ToList();
                 leftColumns = DataTableRecordSet.Read(leftConnection, leftName, null, null, "1 = 0").ColumnNames.Where(c => right.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
                 rightColumns = leftColumns;
                 rightKeys = KeyFields;
