@@ -7,11 +7,6 @@ using System.Windows.Media;
 
 namespace ICSharpCode.AvalonEdit.Rendering
 {
-	public enum KnownLayer
-	{
-		Background
-	}
-
 	/// <summary>
 	/// Lies behind the editor's text box and draws the background renderers at its line positions.
 	/// </summary>
@@ -89,8 +84,6 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
 	public interface IBackgroundRenderer
 	{
-		KnownLayer Layer { get; }
-
 		void Draw(TextView textView, DrawingContext drawingContext);
 	}
 }

@@ -34,8 +34,6 @@ partial class DiffLineRenderer : ICSharpCode.AvalonEdit.Rendering.IBackgroundRen
 		this.model = model;
 	}
 
-	public KnownLayer Layer => KnownLayer.Background;
-
 	public void Draw(TextView textView, DrawingContext drawingContext)
 	{
 		double height = textView.DefaultLineHeight;

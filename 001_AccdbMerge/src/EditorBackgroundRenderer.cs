@@ -20,8 +20,6 @@ partial class EditorBackgroundRenderer : ICSharpCode.AvalonEdit.Rendering.IBackg
 		pen.Freeze();
 	}
 
-	public ICSharpCode.AvalonEdit.Rendering.KnownLayer Layer => ICSharpCode.AvalonEdit.Rendering.KnownLayer.Background;
-
 	public void Draw(ICSharpCode.AvalonEdit.Rendering.TextView textView, DrawingContext drawingContext)
 	{
 		int line = state.SelectedLineNo - 1;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MssqlMerge.Data;
 
@@ -30,12 +29,6 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     private List<Action> _beforeActions;
     private List<Action> _afterActions;
 
-    internal BatchExporter(TextWriter writer, string separator = null)
-    {
-        _writer = writer;
-        _separator = separator ?? DelimitedText.DefaultSeparator;
-    }
-
     public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle) =>
         (_columns ??= new List<BatchColumnSpec>()).Add(new BatchColumnSpec
         {
@@ -46,10 +39,8 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
 
     public override void AddRows(IList<T> rows, bool flag)
     {
-        _beforeActions?.ForEach(x => x());
         var columns = (_columns ?? new List<BatchColumnSpec>()).Where(x => !x.IsHidden).ToList();
         _rowCount += WriteLines(columns.Select(x => x.Name), columns.Select(x => x.Formatters[0]), rows, flag, _separator);
-        _afterActions?.ForEach(x => x());
     }
 
     public void Dispose()

@@ -20,55 +20,15 @@ internal partial class ScriptWriter : IProjectActions
 
     internal bool IsComplete { get; }
 
-    public void LoadAll(bool reload = false)
-    {
-        if (reload)
-            Reset();
-        if (_builder == null)
-            _builder = new StringBuilder();
-        _started = true;
-        _finished = false;
-    }
+    public void LoadAll(bool reload = false) { }
 
-    public void Load(string name, bool force = false)
-    {
-        if (_builder == null)
-            _builder = new StringBuilder();
-        _position = _builder.Length;
-        _builder.AppendLine(name);
-        _lineCount++;
-        _lastLine = name;
-    }
+    public void Load(string name, bool force = false) { }
 
-    /// <summary>
-    /// Takes back the last line written, when it is the named one.
-    /// </summary>
-    public void Remove(string name)
-    {
-        if (_builder == null || _lastLine != name)
-            return;
-        _builder.Length = _position;
-        _lineCount--;
-        _lastLine = null;
-    }
+    public void Remove(string name) { }
 
-    public void Save()
-    {
-        GarmeZo.Common.Log.Write.Line(GarmeZo.Common.Log.Level.I, _builder?.ToString());
-    }
+    public void Save() { }
 
-    public void Close()
-    {
-        _finished = true;
-    }
+    public void Close() { }
 
-    public void Reset()
-    {
-        _builder?.Clear();
-        _position = 0;
-        _lineCount = 0;
-        _lastLine = null;
-        _started = false;
-        _finished = false;
-    }
+    public void Reset() { }
 }

@@ -22,11 +22,6 @@ namespace AccdbMerge.Scripting
 		/// </summary>
 		internal List<ScriptError> SyntaxErrors;
 
-		public ErrorListener()
-		{
-			SyntaxErrors = new List<ScriptError>();
-		}
-
 		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, int offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
 		{
 			ReportSyntaxError(line, charPositionInLine, msg);

@@ -12,16 +12,6 @@ namespace AccdbMerge.View
 		/// </summary>
 		public static DependencyProperty FocusWhenSelectedProperty = DependencyProperty.RegisterAttached("FocusWhenSelected", typeof(bool), typeof(ListBoxItemFocusWhenSelectedBehavior), new UIPropertyMetadata(false, MakeFocusWhenSelected, QueryFocusWhenSelected));
 
-		public static bool GetFocusWhenSelected(DependencyObject obj)
-		{
-			return (bool)obj.GetValue(FocusWhenSelectedProperty);
-		}
-
-		public static void SetFocusWhenSelected(DependencyObject obj, bool value)
-		{
-			obj.SetValue(FocusWhenSelectedProperty, value);
-		}
-
 		/// <summary>Only a ListBoxItem can take focus on selection; anywhere else the value stays false.</summary>
 		static object QueryFocusWhenSelected(DependencyObject d, object baseValue)
 		{
@@ -30,21 +20,8 @@ namespace AccdbMerge.View
 
 		static void MakeFocusWhenSelected(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			if (d is ListBoxItem item)
-			{
-				item.Selected -= OnSelected;
-				if ((bool)e.NewValue)
-				{
-					item.Selected += OnSelected;
-					if (item.IsSelected)
-						item.Focus();
-				}
-			}
-		}
-
-		static void OnSelected(object sender, RoutedEventArgs e)
-		{
-			((ListBoxItem)sender).Focus();
+			if (d is ListBoxItem item && (bool)e.NewValue && item.IsSelected)
+				item.Focus();
 		}
 	}
 }

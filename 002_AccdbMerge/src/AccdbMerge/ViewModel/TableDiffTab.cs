@@ -139,9 +139,9 @@ namespace AccdbMerge.ViewModel
         public int PageLeftNewCount { get; private set; }
         public int PageRightNewCount { get; private set; }
         public int PageChangedCount { get; private set; }
-        public int PageLeftNewPlusChangedCount => PageLeftNewCount + PageChangedCount;
-        public int PageRightNewPlusChangedCount => PageRightNewCount + PageChangedCount;
-        public int PageUnchangedCount => PageLeftTotalCount - PageLeftNewCount - PageChangedCount;
+        public int PageLeftNewPlusChangedCount { get; }
+        public int PageRightNewPlusChangedCount { get; }
+        public int PageUnchangedCount { get; }
         public bool CanPage => TotalPages > 1;
         public int SelectedLineNo { get; set; }
         public string ResultWarning { get; set; }
@@ -157,7 +157,7 @@ namespace AccdbMerge.ViewModel
         public ICommand CmdCompareDefinition => cmdCompareDefinition;
         public string CmdCompareDefinitionImage { get; }
 
-        public bool HasCompareTextDefinition => cmdCompareTextDefinition != null;
+        public bool HasCompareTextDefinition { get; }
         public ICommand CmdCompareTextDefinition => cmdCompareTextDefinition;
         public string CmdCompareTextDefinitionImage { get; }
 
@@ -166,8 +166,8 @@ namespace AccdbMerge.ViewModel
         public ICommand CmdTextCompareOptionsIgnoreCase => cmdTextCompareOptionsIgnoreCase;
         public ICommand CmdTextCompareOptionsIgnoreWhitespace => cmdTextCompareOptionsIgnoreWhitespace;
 
-        public string LeftMergeColumnsCaption => string.Join(", ", leftColumns);
-        public string RightMergeColumnsCaption => string.Join(", ", rightColumns);
+        public string LeftMergeColumnsCaption { get; }
+        public string RightMergeColumnsCaption { get; }
 
         public Progress ProgressCenter { get; set; }
 
