@@ -213,9 +213,9 @@ internal partial class MergeModel
     }
 
     /// <summary>
-    /// A value as the script text shows it: NULL, a number, N'text' or 0x bytes.
+    /// A value as the script text shows it: NULL, a number, N'text' or 0x bytes; a datetime or
+    /// smalldatetime column takes at most milliseconds.
     /// </summary>
-    /// <summary>A datetime or smalldatetime column takes at most milliseconds in a literal.</summary>
     internal static string Literal(object value, DataType? type = null)
     {
         if (value == null || value is DBNull)
