@@ -148,19 +148,11 @@ namespace AccdbMerge.ViewModel
             ApplyFilter();
         }
 
-        /// <summary>
-        /// Opened again, the rows are read anew, with the mappings and queries the profile shows in a
-        /// batch since; a row already there keeps its results.
-        /// </summary>
+        /// <summary>Opened again, the rows are read anew, with the mappings and queries the profile shows in a batch since.</summary>
         internal override void Reopen(TabBase tab)
         {
-            if (IsRunning)
-                return;
-            var old = allTables;
-            LoadTables();
-            allTables = allTables.Select(t => old.FirstOrDefault(o => o.TableName == t.TableName
-                && o.DiffProfileMapping == t.DiffProfileMapping && o.DiffProfileQuery == t.DiffProfileQuery) ?? t).ToList();
-            ApplyFilter();
+            if (!IsRunning)
+                LoadTables();
         }
 
         /// <summary>
