@@ -579,8 +579,15 @@ namespace AccdbMerge.ViewModel
                 foreach (var isRight in new[] { false, true })
                 {
                     var connString = isRight ? _connStringRight : _connStringLeft;
-                    if (!string.IsNullOrEmpty(connString))
-                        Fill(isRight, Common.Acdms.FromConnString(connString));
+                    try
+                    {
+                        if (!string.IsNullOrEmpty(connString))
+                            Fill(isRight, Common.Acdms.FromConnString(connString));
+                    }
+                    catch (ArgumentException)
+                    {
+                        // a connection string that can't be read leaves that side's fields as they are
+                    }
                 }
             UseConnStrings = false;
         }

@@ -43,7 +43,7 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Pairs the items by kind, parent and schema-qualified name, ignoring case.
+        /// Pairs the items by kind, parent and Key, ignoring case.
         /// </summary>
         public ObjectListDiff(IEnumerable<ProjectItemBase> left, IEnumerable<ProjectItemBase> right, Settings.TextDiffSettings options)
         {
@@ -68,11 +68,11 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// The schema-qualified name, after its table or view for an object that belongs to one.
+        /// The schema-qualified name, after its table or view for an object that belongs to one; a
+        /// default whose name the server generated (it differs in every database) goes by its column.
         /// </summary>
         public static string Key(ProjectItemBase item)
         {
-            // A name the server generated differs in every database: such a default goes by its column.
             var name = item is DefaultConstraint { IsSystemNamed: true } d ? "DEFAULT FOR " + ProjectItemBase.QuoteName(d.ColumnName)
                 : item.BracketName ?? item.Name;
             return item.ParentObject == null ? name : item.ParentObject.BracketName + " " + name;
