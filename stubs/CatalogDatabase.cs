@@ -32,17 +32,20 @@ CREATE TABLE [sys].[types] (user_type_id INTEGER, system_type_id INTEGER, name T
 CREATE TABLE [sys].[table_types] (user_type_id INTEGER, type_table_object_id INTEGER, name TEXT, schema_id INTEGER DEFAULT 1);
 CREATE TABLE [sys].[columns] (object_id INTEGER, column_id INTEGER, name TEXT, user_type_id INTEGER,
     max_length INTEGER DEFAULT 0, precision INTEGER DEFAULT 0, scale INTEGER DEFAULT 0, is_nullable INTEGER DEFAULT 1,
-    is_identity INTEGER DEFAULT 0, is_computed INTEGER DEFAULT 0, default_object_id INTEGER DEFAULT 0, xml_collection_id INTEGER DEFAULT 0);
+    is_identity INTEGER DEFAULT 0, is_computed INTEGER DEFAULT 0, default_object_id INTEGER DEFAULT 0,
+    xml_collection_id INTEGER DEFAULT 0);
 CREATE TABLE [sys].[identity_columns] (object_id INTEGER, column_id INTEGER, seed_value INTEGER, increment_value INTEGER);
 CREATE TABLE [sys].[computed_columns] (object_id INTEGER, column_id INTEGER, definition TEXT, is_persisted INTEGER DEFAULT 0);
-CREATE TABLE [sys].[default_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, parent_column_id INTEGER, definition TEXT,
-    is_system_named INTEGER DEFAULT 0);
-CREATE TABLE [sys].[check_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, parent_column_id INTEGER DEFAULT 0,
-    definition TEXT, is_disabled INTEGER DEFAULT 0, is_not_for_replication INTEGER DEFAULT 0, is_not_trusted INTEGER DEFAULT 0);
+CREATE TABLE [sys].[default_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER,
+    parent_column_id INTEGER, definition TEXT, is_system_named INTEGER DEFAULT 0);
+CREATE TABLE [sys].[check_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER,
+    parent_column_id INTEGER DEFAULT 0, definition TEXT, is_disabled INTEGER DEFAULT 0,
+    is_not_for_replication INTEGER DEFAULT 0, is_not_trusted INTEGER DEFAULT 0);
 CREATE TABLE [sys].[key_constraints] (object_id INTEGER, name TEXT, parent_object_id INTEGER, type TEXT, unique_index_id INTEGER,
     is_system_named INTEGER DEFAULT 0);
 CREATE TABLE [sys].[indexes] (object_id INTEGER, index_id INTEGER, name TEXT, type INTEGER DEFAULT 2, is_unique INTEGER DEFAULT 0,
-    is_primary_key INTEGER DEFAULT 0, is_unique_constraint INTEGER DEFAULT 0, has_filter INTEGER DEFAULT 0, filter_definition TEXT);
+    is_primary_key INTEGER DEFAULT 0, is_unique_constraint INTEGER DEFAULT 0, has_filter INTEGER DEFAULT 0,
+    filter_definition TEXT);
 CREATE TABLE [sys].[index_columns] (object_id INTEGER, index_id INTEGER, index_column_id INTEGER, column_id INTEGER,
     key_ordinal INTEGER DEFAULT 0, is_descending_key INTEGER DEFAULT 0, is_included_column INTEGER DEFAULT 0);
 CREATE TABLE [sys].[foreign_keys] (object_id INTEGER, name TEXT, parent_object_id INTEGER, referenced_object_id INTEGER,
@@ -54,8 +57,8 @@ CREATE TABLE [sys].[triggers] (object_id INTEGER, name TEXT, parent_class INTEGE
     is_disabled INTEGER DEFAULT 0, is_instead_of_trigger INTEGER DEFAULT 0);
 CREATE TABLE [sys].[trigger_events] (object_id INTEGER, type_desc TEXT);
 CREATE TABLE [sys].[sequences] (object_id INTEGER, name TEXT, schema_id INTEGER DEFAULT 1, user_type_id INTEGER DEFAULT 127,
-    precision INTEGER DEFAULT 19, start_value INTEGER DEFAULT 1, increment INTEGER DEFAULT 1, minimum_value INTEGER, maximum_value INTEGER,
-    is_cycling INTEGER DEFAULT 0, is_cached INTEGER DEFAULT 1, cache_size INTEGER);
+    precision INTEGER DEFAULT 19, start_value INTEGER DEFAULT 1, increment INTEGER DEFAULT 1, minimum_value INTEGER,
+    maximum_value INTEGER, is_cycling INTEGER DEFAULT 0, is_cached INTEGER DEFAULT 1, cache_size INTEGER);
 CREATE TABLE [sys].[change_tracking_databases] (database_id INTEGER, is_auto_cleanup_on INTEGER DEFAULT 1,
     retention_period INTEGER DEFAULT 2, retention_period_units_desc TEXT DEFAULT 'DAYS');
 CREATE TABLE [sys].[change_tracking_tables] (object_id INTEGER);
@@ -92,7 +95,8 @@ INSERT INTO [sys].[schemas] (schema_id, name, principal_id) VALUES (1, 'dbo', 1)
 			using (var command = connection.CreateCommand())
 			{
 				connection.Open();
-				command.CommandText = CatalogSql + BuiltInTypesSql + "INSERT INTO [sys].[databases] (database_id, name) VALUES (1, @p0);";
+				command.CommandText = CatalogSql + BuiltInTypesSql
+					+ "INSERT INTO [sys].[databases] (database_id, name) VALUES (1, @p0);";
 				command.Parameters.AddWithValue("@p0", connection.Database);
 				command.ExecuteNonQuery();
 			}

@@ -52,7 +52,8 @@ namespace ICSharpCode.AvalonEdit
 				TextArea.TextView.InvalidateVisual();
 				TextChanged?.Invoke(this, EventArgs.Empty);
 			};
-			textBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => TextArea.TextView.InvalidateVisual()));
+			textBox.AddHandler(ScrollViewer.ScrollChangedEvent,
+				new ScrollChangedEventHandler((sender, e) => TextArea.TextView.InvalidateVisual()));
 		}
 
 		public Editing.TextArea TextArea { get; }

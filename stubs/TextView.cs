@@ -76,8 +76,9 @@ namespace ICSharpCode.AvalonEdit.Rendering
 				string mark = c == '\t' && Options.ShowTabs ? "\u2192" : c == ' ' && Options.ShowSpaces ? "\u00B7" : null;
 				var rect = mark == null ? Rect.Empty : textBox.GetRectFromCharacterIndex(i);
 				if (!rect.IsEmpty)
-					drawingContext.DrawText(new FormattedText(mark, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, typeface,
-						textBox.FontSize, Brushes.Gray, VisualTreeHelper.GetDpi(this).PixelsPerDip), rect.TopLeft);
+					drawingContext.DrawText(new FormattedText(mark, CultureInfo.CurrentUICulture,
+						FlowDirection.LeftToRight, typeface, textBox.FontSize, Brushes.Gray,
+						VisualTreeHelper.GetDpi(this).PixelsPerDip), rect.TopLeft);
 			}
 		}
 	}

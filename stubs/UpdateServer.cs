@@ -7,7 +7,8 @@ namespace GarmeZo.Updates
 		/// The newest version of the product when it is newer than currentVersion, with its
 		/// release date, what's new and the links; false when there is none.
 		/// </summary>
-		public static bool TryGetNewerVersion(string product, string currentVersion, out string version, out string releaseDate, out string whatsNew, out string downloadLink, out string whatsNewLink)
+		public static bool TryGetNewerVersion(string product, string currentVersion, out string version,
+			out string releaseDate, out string whatsNew, out string downloadLink, out string whatsNewLink)
 		{
 			version = releaseDate = whatsNew = downloadLink = whatsNewLink = null;
 			return false;

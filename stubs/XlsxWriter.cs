@@ -92,7 +92,8 @@ namespace LargeXlsx
 				return Write();
 			Cell cell = NextCell();
 			cell.DataType = CellValues.InlineString;
-			cell.InlineString = new InlineString(new Text(RemoveInvalidXmlChars(value)) { Space = SpaceProcessingModeValues.Preserve });
+			cell.InlineString = new InlineString(new Text(RemoveInvalidXmlChars(value))
+				{ Space = SpaceProcessingModeValues.Preserve });
 			sheetWriter.WriteElement(cell);
 			return this;
 		}

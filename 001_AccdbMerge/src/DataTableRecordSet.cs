@@ -84,9 +84,11 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	/// <summary>
 	/// Every column when none are given; ordered by the key fields.
 	/// </summary>
-	internal static DataTableRecordSet Read(DbConnection connection, string tableName, IList<string> columns, IList<string> keyColumns, string whereClause = null)
+	internal static DataTableRecordSet Read(DbConnection connection, string tableName, IList<string> columns,
+		IList<string> keyColumns, string whereClause = null)
 	{
-		string columnList = columns == null || columns.Count == 0 ? "*" : string.Join(", ", columns.Select(ProjectItemBase.QuoteName));
+		string columnList = columns == null || columns.Count == 0 ? "*"
+			: string.Join(", ", columns.Select(ProjectItemBase.QuoteName));
 		string sql = "SELECT " + columnList + " FROM " + BracketTableName(tableName);
 		if (!string.IsNullOrWhiteSpace(whereClause))
 			sql += " WHERE " + whereClause;
@@ -124,7 +126,8 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 	/// A null value is sent as DBNull. A parameter named in types takes its column's type where
 	/// the value alone would give another (DateTime would go as datetime, a string as nvarchar).
 	/// </summary>
-	internal static void AddParameters(DbCommand command, IEnumerable<KeyValuePair<string, object>> parameters, IDictionary<string, DataType> types = null)
+	internal static void AddParameters(DbCommand command, IEnumerable<KeyValuePair<string, object>> parameters,
+		IDictionary<string, DataType> types = null)
 	{
 		if (parameters != null)
 			foreach (var pair in parameters)
@@ -138,7 +141,10 @@ partial class DataTableRecordSet : IDataTableRecordSet, ISetCompareKeyInfoRecord
 			}
 	}
 
-	/// <summary>A date goes as datetime2, which holds its whole range (SqlClient sends DbType.Date as datetime); a time value's own type is time.</summary>
+	/// <summary>
+	/// A date goes as datetime2, which holds its whole range (SqlClient sends DbType.Date as datetime); a time value's
+	/// own type is time.
+	/// </summary>
 	static DbType? DbTypeOf(DataType type) => type switch
 	{
 		DataType.datetime2 => DbType.DateTime2,

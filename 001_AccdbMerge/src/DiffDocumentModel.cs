@@ -22,7 +22,8 @@ class DiffDocumentModel
 	{
 		pieces = right ? diff.Model.NewText.Lines : diff.Model.OldText.Lines;
 		diffs = diff.Hunks.ToList();
-		document = new TextDocument(string.Join("\n", pieces.Select(p => p.Type == ChangeType.Imaginary ? string.Empty : p.Text)));
+		document = new TextDocument(string.Join("\n",
+			pieces.Select(p => p.Type == ChangeType.Imaginary ? string.Empty : p.Text)));
 	}
 
 	internal List<AccdbMerge.ViewModel.TextDiffTab.TdDiff.DiffHunk> Diffs => diffs;

@@ -35,6 +35,7 @@ partial class EditorBackgroundRenderer : ICSharpCode.AvalonEdit.Rendering.IBackg
 		}
 		double top = textView.GetVisualTopByDocumentLine(hunk.StartLine + 1) - offset;
 		double bottom = textView.GetVisualTopByDocumentLine(hunk.EndLine + 1) - offset + height;
-		drawingContext.DrawRectangle(null, pen, new System.Windows.Rect(0.5, top + 0.5, System.Math.Max(0, editor.ActualWidth - 1), System.Math.Max(0, bottom - top - 1)));
+		drawingContext.DrawRectangle(null, pen, new System.Windows.Rect(0.5, top + 0.5,
+			System.Math.Max(0, editor.ActualWidth - 1), System.Math.Max(0, bottom - top - 1)));
 	}
 }

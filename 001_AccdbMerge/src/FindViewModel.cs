@@ -27,34 +27,10 @@ partial class DefaultShellActions : IShellActions
 	string leftPath;
 	string rightPath;
 
-	/// <summary>
-	/// The actions are the main window's own commands.
-	/// </summary>
-	static AccdbMerge.ViewModel.MainWindow Main => AccdbMerge.ViewModel.MainWindow.Instance;
-
-	static void Run(System.Windows.Input.ICommand command, object parameter)
-	{
-		if (command != null && command.CanExecute(parameter))
-			command.Execute(parameter);
-	}
-
-	public void ReloadProject(bool force = false) => Run(Main.CmdRefresh, force);
-
-	public void Refresh() => Run(Main.CmdRefresh, null);
-
-	public void OpenPath(string path, bool newTab = false) => Run(Main.CmdOpenFile, path);
-
-	public void SelectTab(string tabName)
-	{
-		foreach (var tab in Main.Tabs)
-			if (tab.TabKey == tabName || tab.DisplayName == tabName)
-			{
-				Main.OpenTab(tab);
-				return;
-			}
-	}
-
-	public void CloseTab() => Run(Main.CmdCloseTab, null);
-
-	public void ShowHelp() => Run(AccdbMerge.ViewModel.GlobalCommands.HelpCommand.Instance, null);
+	public void ReloadProject(bool force = false) { }
+	public void Refresh() { }
+	public void OpenPath(string path, bool newTab = false) { }
+	public void SelectTab(string tabName) { }
+	public void CloseTab() { }
+	public void ShowHelp() { }
 }

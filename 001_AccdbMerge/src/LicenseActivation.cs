@@ -6,7 +6,8 @@ static class LicenseActivation
 	/// <summary>
 	/// A key the server accepts is kept only when it also reads as valid.
 	/// </summary>
-	internal static LicenseResponse Activate(ILicenseSource source, string key, string email, AccdbMerge.Common.Settings.LicenseSettings settings)
+	internal static LicenseResponse Activate(ILicenseSource source, string key, string email,
+		AccdbMerge.Common.Settings.LicenseSettings settings)
 	{
 		if (!LicenseServer.Activate(AppId.Mssql.ToString(), key, email, out string message))
 			return new LicenseResponse { Status = ResponseStatus.Refused, Message = message };

@@ -76,7 +76,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 		int[] leftKeys = KeyOrdinals(Left);
 		int[] rightKeys = KeyOrdinals(Right);
 		if (leftKeys.Length == 0 || leftKeys.Length != rightKeys.Length)
-			throw new System.InvalidOperationException("The rows can't be matched: choose the same number of key fields on both sides.");
+			throw new System.InvalidOperationException(
+				"The rows can't be matched: choose the same number of key fields on both sides.");
 
 		var rows = new Dictionary<string, DataDiffRow>();
 		LeftDuplicateCount = 0;
@@ -87,7 +88,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 			string key = KeyText(keyValues);
 			// A key met twice on one side keeps its first row.
 			if (!rows.ContainsKey(key))
-				rows[key] = new DataDiffRow { Key = key, KeyValues = keyValues, Left = row.ItemArray, State = DataDiffRowState.LeftNew };
+				rows[key] = new DataDiffRow { Key = key, KeyValues = keyValues, Left = row.ItemArray,
+					State = DataDiffRowState.LeftNew };
 			else
 				LeftDuplicateCount++;
 		}
@@ -109,7 +111,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 				found.State = found.ChangedColumns.Any(c => c) ? DataDiffRowState.Changed : DataDiffRowState.Unchanged;
 			}
 			else
-				rows[key] = new DataDiffRow { Key = key, KeyValues = keyValues, Right = row.ItemArray, State = DataDiffRowState.RightNew };
+				rows[key] = new DataDiffRow { Key = key, KeyValues = keyValues, Right = row.ItemArray,
+					State = DataDiffRowState.RightNew };
 		}
 		var result = rows.Values.ToList();
 		result.Sort((a, b) => CompareKeys(a.KeyValues, b.KeyValues));
@@ -129,7 +132,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 
 	string KeyText(object[] keyValues)
 	{
-		return string.Join(KeySeparator.ToString(), keyValues.Select(v => v == null || v is System.DBNull ? "\0" : Normalize(System.Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))));
+		return string.Join(KeySeparator.ToString(), keyValues.Select(v => v == null || v is System.DBNull ? "\0"
+			: Normalize(System.Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))));
 	}
 
 	string Normalize(string text)
@@ -161,7 +165,8 @@ internal class DataRecordSetComparison : RecordSetComparison<DataType, ProjectOp
 
 	static bool IsNumber(object value)
 	{
-		return value is int || value is long || value is short || value is byte || value is decimal || value is double || value is float || value is bool;
+		return value is int || value is long || value is short || value is byte || value is decimal || value is double
+			|| value is float || value is bool;
 	}
 
 	static int CompareKeys(object[] a, object[] b)

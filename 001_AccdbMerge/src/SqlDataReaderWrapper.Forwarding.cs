@@ -1,44 +1,38 @@
 using System;
 using System.Collections;
-using System.Data.Common;
 
 partial class SqlDataReaderWrapper
 {
-	readonly DbDataReader reader;
+	public override object this[int ordinal] => default;
+	public override object this[string name] => default;
+	public override int Depth => default;
+	public override int FieldCount => default;
+	public override bool HasRows => default;
+	public override bool IsClosed => default;
+	public override int RecordsAffected => default;
 
-	internal SqlDataReaderWrapper(DbDataReader reader) => this.reader = reader;
-
-	public override object this[int ordinal] => reader[ordinal];
-	public override object this[string name] => reader[name];
-	public override int Depth => reader.Depth;
-	public override int FieldCount => reader.FieldCount;
-	public override bool HasRows => reader.HasRows;
-	public override bool IsClosed => reader.IsClosed;
-	public override int RecordsAffected => reader.RecordsAffected;
-
-	public override bool GetBoolean(int ordinal) => reader.GetBoolean(ordinal);
-	public override byte GetByte(int ordinal) => reader.GetByte(ordinal);
-	public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => reader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
-	public override char GetChar(int ordinal) => reader.GetChar(ordinal);
-	public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => reader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
-	public override string GetDataTypeName(int ordinal) => reader.GetDataTypeName(ordinal);
-	public override DateTime GetDateTime(int ordinal) => reader.GetDateTime(ordinal);
-	public override decimal GetDecimal(int ordinal) => reader.GetDecimal(ordinal);
-	public override double GetDouble(int ordinal) => reader.GetDouble(ordinal);
-	public override IEnumerator GetEnumerator() => reader.GetEnumerator();
-	public override Type GetFieldType(int ordinal) => reader.GetFieldType(ordinal);
-	public override float GetFloat(int ordinal) => reader.GetFloat(ordinal);
-	public override Guid GetGuid(int ordinal) => reader.GetGuid(ordinal);
-	public override short GetInt16(int ordinal) => reader.GetInt16(ordinal);
-	public override int GetInt32(int ordinal) => reader.GetInt32(ordinal);
-	public override long GetInt64(int ordinal) => reader.GetInt64(ordinal);
-	public override string GetName(int ordinal) => reader.GetName(ordinal);
-	public override int GetOrdinal(string name) => reader.GetOrdinal(name);
-	public override string GetString(int ordinal) => reader.GetString(ordinal);
-	public override object GetValue(int ordinal) => reader.GetValue(ordinal);
-	public override int GetValues(object[] values) => reader.GetValues(values);
-	public override bool IsDBNull(int ordinal) => reader.IsDBNull(ordinal);
-	public override bool NextResult() => reader.NextResult();
-	public override bool Read() => reader.Read();
-	public override void Close() => reader.Close();
+	public override bool GetBoolean(int ordinal) => default;
+	public override byte GetByte(int ordinal) => default;
+	public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => default;
+	public override char GetChar(int ordinal) => default;
+	public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => default;
+	public override string GetDataTypeName(int ordinal) => default;
+	public override DateTime GetDateTime(int ordinal) => default;
+	public override decimal GetDecimal(int ordinal) => default;
+	public override double GetDouble(int ordinal) => default;
+	public override IEnumerator GetEnumerator() => default;
+	public override Type GetFieldType(int ordinal) => default;
+	public override float GetFloat(int ordinal) => default;
+	public override Guid GetGuid(int ordinal) => default;
+	public override short GetInt16(int ordinal) => default;
+	public override int GetInt32(int ordinal) => default;
+	public override long GetInt64(int ordinal) => default;
+	public override string GetName(int ordinal) => default;
+	public override int GetOrdinal(string name) => default;
+	public override string GetString(int ordinal) => default;
+	public override object GetValue(int ordinal) => default;
+	public override int GetValues(object[] values) => default;
+	public override bool IsDBNull(int ordinal) => default;
+	public override bool NextResult() => default;
+	public override bool Read() => default;
 }

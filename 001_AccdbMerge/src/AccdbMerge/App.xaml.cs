@@ -28,7 +28,8 @@ namespace AccdbMerge
 		public App()
 		{
 			DispatcherUnhandledException += OnDispatcherUnhandledException;
-			System.AppDomain.CurrentDomain.UnhandledException += (s, e) => global::GarmeZo.Common.Log.Write.Line(e.ExceptionObject as System.Exception);
+			System.AppDomain.CurrentDomain.UnhandledException += (s, e) =>
+				global::GarmeZo.Common.Log.Write.Line(e.ExceptionObject as System.Exception);
 			System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (s, e) =>
 			{
 				global::GarmeZo.Common.Log.Write.Line(e.Exception);
@@ -63,14 +64,16 @@ namespace AccdbMerge
 			var misc = Common.Settings.Instance.Misc;
 			var current = typeof(App).Assembly.GetName().Version?.ToString();
 			if (misc == null || !misc.CheckForUpdates
-				|| !UpdateServer.TryGetNewerVersion(ProductInfo.ProductName, current, out var version, out var releaseDate, out var whatsNew, out var downloadLink, out var whatsNewLink)
+				|| !UpdateServer.TryGetNewerVersion(ProductInfo.ProductName, current, out var version,
+					out var releaseDate, out var whatsNew, out var downloadLink, out var whatsNewLink)
 				|| version == misc.CheckForUpdatesVerifiedVersion)
 				return;
 			misc.CheckForUpdatesVerifiedVersion = version;
 			Program.SaveSettings(false);
 			MainPage.OpenTab(new ViewModel.WhatsNewTab(new ViewModel.WhatsNewTab.OpenArg { UpdatesResult = new UpdatesResult
 			{
-				VersionText = version, ReleaseDateText = releaseDate, WhatsNew = whatsNew, DownloadLink = downloadLink, WhatsNewLink = whatsNewLink,
+				VersionText = version, ReleaseDateText = releaseDate, WhatsNew = whatsNew, DownloadLink = downloadLink,
+				WhatsNewLink = whatsNewLink,
 			} }));
 		}
 

@@ -24,7 +24,8 @@ namespace AccdbMerge
 			ProductText.Text = App.ApplicationName;
 			KeyValueText.Text = string.IsNullOrEmpty(key) ? "(none)" : key;
 			KeyTextBox.Text = key;
-			TitleText.Text = isValid ? "Licensed to " + owner : string.IsNullOrEmpty(key) ? "No licence key" : "The licence key is not valid";
+			TitleText.Text = isValid ? "Licensed to " + owner
+				: string.IsNullOrEmpty(key) ? "No licence key" : "The licence key is not valid";
 			ExpiryText.Text = isValid ? "Expires: " + expiry.ToShortDateString() : string.Empty;
 			UsageText.Text = isValid ? "Users: " + count : string.Empty;
 		}

@@ -50,7 +50,8 @@ namespace AccdbMerge
 			Close();
 		}
 
-		ViewModel.ProjectTab StartTab => (DataContext as ViewModel.MainWindow)?.Tabs.OfType<ViewModel.ProjectTab>().FirstOrDefault();
+		ViewModel.ProjectTab StartTab => (DataContext as ViewModel.MainWindow)?.Tabs.OfType<ViewModel.ProjectTab>()
+			.FirstOrDefault();
 
 		public ViewModel.ProjectPanel LeftViewModel => StartTab?.LeftPanel;
 		public ViewModel.ProjectPanel RightViewModel => StartTab?.RightPanel;

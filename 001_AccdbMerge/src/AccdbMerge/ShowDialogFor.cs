@@ -14,7 +14,10 @@ namespace AccdbMerge
 		/// </summary>
 		static bool isShowing = false;
 
-		/// <summary>The window is the class named after the view model (with or without "Window"); while a dialog is shown, another gives null.</summary>
+		/// <summary>
+		/// The window is the class named after the view model (with or without "Window"); while a dialog is shown,
+		/// another gives null.
+		/// </summary>
 		public static bool? Show(object viewModel)
 		{
 			if (isShowing)

@@ -36,8 +36,10 @@ namespace AccdbMerge
 			MessageText.Text = message;
 			DetailsBox.Text = details;
 			HintText.Text = "The error was written to the log " + global::GarmeZo.Common.Log.FileName;
-			CopyLink.Click += (s, e) => Clipboard.SetText(this.title + System.Environment.NewLine + this.message + System.Environment.NewLine + this.details);
-			ReportLink.Click += (s, e) => System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(global::GarmeZo.Common.Log.FileName) { UseShellExecute = true });
+			CopyLink.Click += (s, e) => Clipboard.SetText(this.title + System.Environment.NewLine + this.message
+				+ System.Environment.NewLine + this.details);
+			ReportLink.Click += (s, e) => System.Diagnostics.Process.Start(
+				new System.Diagnostics.ProcessStartInfo(global::GarmeZo.Common.Log.FileName) { UseShellExecute = true });
 			CloseLink.Click += (s, e) => Choose(Choice.Close);
 			IgnoreLink.Click += (s, e) => Choose(Choice.Ignore);
 			RetryLink.Click += (s, e) => Choose(Choice.Retry);

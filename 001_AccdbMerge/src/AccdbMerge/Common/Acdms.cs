@@ -46,23 +46,28 @@ namespace AccdbMerge.Common
 
 		internal string FilePath { get => filePath; set => filePath = value; }
 
-		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are saved, encrypted for the current Windows user when asked.
+		/// <summary>A file without a user name stands for Windows Authentication; the password only when passwords are
+		/// saved, encrypted for the current Windows user when asked.
 		/// A connection string gives its server, database and login.</summary>
-		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword, bool encrypt = false) => info.HasConnString ? FromOpenInfo(FromConnString(info.ConnString), savePassword, encrypt) : new Acdms
+		internal static Acdms FromOpenInfo(ProjectOpenInfo info, bool savePassword, bool encrypt = false) =>
+			info.HasConnString ? FromOpenInfo(FromConnString(info.ConnString), savePassword, encrypt) : new Acdms
 		{
 			Version = CurrentVersion,
 			ServerName = info.ServerName,
 			Database = info.Database,
 			UserName = info.Authentication == Authentication.SqlServer ? info.UserName : null,
 			Password = info.Authentication == Authentication.SqlServer && savePassword && !encrypt ? info.Password : null,
-			EncryptedPassword = info.Authentication == Authentication.SqlServer && savePassword && encrypt && info.Password != null
-				? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(info.Password), null, DataProtectionScope.CurrentUser)) : null,
+			EncryptedPassword = info.Authentication == Authentication.SqlServer && savePassword && encrypt
+				&& info.Password != null
+				? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(info.Password), null,
+					DataProtectionScope.CurrentUser)) : null,
 		};
 
 		internal static ProjectOpenInfo FromConnString(string connString)
 		{
 			var builder = new System.Data.SqlClient.SqlConnectionStringBuilder(connString);
-			return new ProjectOpenInfo { ServerName = builder.DataSource, Database = builder.InitialCatalog, UserName = builder.UserID, Password = builder.Password,
+			return new ProjectOpenInfo { ServerName = builder.DataSource, Database = builder.InitialCatalog,
+				UserName = builder.UserID, Password = builder.Password,
 				Authentication = builder.IntegratedSecurity ? Authentication.Windows : Authentication.SqlServer };
 		}
 
@@ -73,7 +78,8 @@ namespace AccdbMerge.Common
 			Authentication = string.IsNullOrEmpty(UserName) ? Authentication.Windows : Authentication.SqlServer,
 			UserName = UserName,
 			Password = Password ?? (EncryptedPassword == null ? null
-				: Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(EncryptedPassword), null, DataProtectionScope.CurrentUser))),
+				: Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(EncryptedPassword), null,
+					DataProtectionScope.CurrentUser))),
 			FilePath = FilePath,
 			OpenedWithSavePasswords = Password != null || EncryptedPassword != null,
 		};

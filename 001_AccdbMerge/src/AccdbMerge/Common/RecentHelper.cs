@@ -23,7 +23,8 @@ namespace AccdbMerge.Common
 				{
 					Type = DataSourceType.MSSQL,
 					ServerName = info.ServerName,
-					Database = info.Database ?? string.Empty, // a server's default database: the recent list matches and deletes by name
+					// a server's default database: the recent list matches and deletes by name
+					Database = info.Database ?? string.Empty,
 					Authentication = info.Authentication,
 					UserName = info.UserName,
 					Password = save ? info.Password : null,
@@ -44,7 +45,9 @@ namespace AccdbMerge.Common
 			return single;
 		}
 
-		/// <summary>Same databases by the recent list's delete rule: database, plus server for MSSQL, trimmed, ignoring case.</summary>
+		/// <summary>
+		/// Same databases by the recent list's delete rule: database, plus server for MSSQL, trimmed, ignoring case.
+		/// </summary>
 		internal static bool IsSamePair(Settings.RecentPair a, Settings.RecentPair b) =>
 			SameSide(a.Left, b.Left) && SameSide(a.Right, b.Right);
 
@@ -55,7 +58,8 @@ namespace AccdbMerge.Common
 		static string ServerKey(RecentSingle side) => side?.Type == DataSourceType.MSSQL ? side.Server?.Trim() : null;
 
 		/// <summary>The same pair is taken out, the new one goes first, and at most MaxRecentPairs stay.</summary>
-		internal static Settings.RecentPair Record(System.Collections.Generic.List<Settings.RecentPair> list, ProjectOpenInfo left, ProjectOpenInfo right, System.DateTime time)
+		internal static Settings.RecentPair Record(System.Collections.Generic.List<Settings.RecentPair> list,
+			ProjectOpenInfo left, ProjectOpenInfo right, System.DateTime time)
 		{
 			var pair = new Settings.RecentPair { DateTime = time, Left = FromOpenInfo(left), Right = FromOpenInfo(right) };
 			list.RemoveAll(x => IsSamePair(x, pair));

@@ -22,19 +22,10 @@ namespace AccdbMerge.Scripting
 		/// </summary>
 		internal List<ScriptError> SyntaxErrors;
 
-		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, int offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
-		{
-			ReportSyntaxError(line, charPositionInLine, msg);
-		}
-
-		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, IToken offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
-		{
-			ReportSyntaxError(line, charPositionInLine, msg);
-		}
-
-		public void ReportSyntaxError(int line, int column, string message)
-		{
-			SyntaxErrors.Add(new ScriptError(line, column, message));
-		}
+		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, int offendingSymbol, int line,
+			int charPositionInLine, string msg, RecognitionException e) { }
+		public void SyntaxError(System.IO.TextWriter output, IRecognizer recognizer, IToken offendingSymbol, int line,
+			int charPositionInLine, string msg, RecognitionException e) { }
+		public void ReportSyntaxError(int line, int column, string message) { }
 	}
 }

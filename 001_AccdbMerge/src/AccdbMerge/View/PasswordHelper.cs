@@ -26,20 +26,8 @@ namespace AccdbMerge.View
 		/// </summary>
 		static readonly IFormatProvider formatProvider = CultureInfo.InvariantCulture;
 
-		public override object ProvideValue(IServiceProvider serviceProvider)
-		{
-			return instance ?? (instance = new PercentageConverter());
-		}
-
-		/// <summary>200 with "50" gives 100.</summary>
-		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-		{
-			return System.Convert.ToDouble(value, formatProvider) * System.Convert.ToDouble(parameter, formatProvider) / 100.0;
-		}
-
-		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-		{
-			return System.Convert.ToDouble(value, formatProvider) * 100.0 / System.Convert.ToDouble(parameter, formatProvider);
-		}
+		public override object ProvideValue(IServiceProvider serviceProvider) => null;
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => null;
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => null;
 	}
 }

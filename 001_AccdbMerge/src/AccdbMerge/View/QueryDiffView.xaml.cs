@@ -34,8 +34,10 @@ namespace AccdbMerge.View
 				ShowQueryTexts();
 			};
 			// The editors' own text goes to the tab as the user types.
-			LeftEditor.TextChanged += (sender, e) => { if (Tab != null) Tab.LeftQueryText = ((ICSharpCode.AvalonEdit.TextEditor)LeftEditor).Text; };
-			RightEditor.TextChanged += (sender, e) => { if (Tab != null) Tab.RightQueryText = ((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text; };
+			LeftEditor.TextChanged += (sender, e) =>
+				{ if (Tab != null) Tab.LeftQueryText = ((ICSharpCode.AvalonEdit.TextEditor)LeftEditor).Text; };
+			RightEditor.TextChanged += (sender, e) =>
+				{ if (Tab != null) Tab.RightQueryText = ((ICSharpCode.AvalonEdit.TextEditor)RightEditor).Text; };
 			ResultGrid.GotFocus += (sender, e) => currentGrid = ResultGrid;
 			DetailGridA.GotFocus += (sender, e) => currentGrid = DetailGridA;
 		}
