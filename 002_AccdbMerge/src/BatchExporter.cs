@@ -29,7 +29,8 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     private List<Action> _beforeActions;
     private List<Action> _afterActions;
 
-    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle) =>
+    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue,
+        Func<T, object> getExtra, Func<T, object> getStyle) =>
         (_columns ??= new List<BatchColumnSpec>()).Add(new BatchColumnSpec
         {
             Name = header,
@@ -46,7 +47,6 @@ internal partial class BatchExporter<T> : IDisposable, IColumnMapper<T>
     public void Dispose()
     {
         _target?.Dispose();
-        _session?.Dispose();
         _writer?.Dispose();
     }
 

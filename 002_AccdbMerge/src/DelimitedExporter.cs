@@ -27,7 +27,8 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
     /// <summary>
     /// Delimited text has no layout, so center and narrow are not kept.
     /// </summary>
-    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle)
+    public override void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue,
+        Func<T, object> getExtra, Func<T, object> getStyle)
     {
         if (_columns == null)
             _columns = new List<ColumnSpec>();
@@ -46,7 +47,6 @@ internal partial class DelimitedExporter<T> : IDisposable, IColumnMapper<T>
 
     public void Dispose()
     {
-        _session?.Dispose();
         _writer?.Dispose();
     }
 
@@ -81,35 +81,25 @@ internal abstract class DelimitedExporterBase<T>
         AddColumn(header, false, false, getValue, null, null);
     }
 
-    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue)
-    {
-        AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, null, null);
-    }
+    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue) { }
 
-    public void AddColumn(string header, Func<T, object> getValue, Func<T, object> getExtra)
-    {
-        AddColumn(header, false, false, getValue, getExtra, null);
-    }
+    public void AddColumn(string header, Func<T, object> getValue, Func<T, object> getExtra) { }
 
-    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue, Func<T, object> getExtra)
-    {
-        AddColumn(header, (options & ColumnOptions.Center) != 0, (options & ColumnOptions.Narrow) != 0, getValue, getExtra, null);
-    }
+    public void AddColumn(string header, ColumnOptions options, Func<T, object> getValue, Func<T, object> getExtra) { }
 
-    public abstract void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue, Func<T, object> getExtra, Func<T, object> getStyle);
+    public abstract void AddColumn(string header, bool center, bool narrow, Func<T, object> getValue,
+        Func<T, object> getExtra, Func<T, object> getStyle);
 
     public abstract void AddRows(IList<T> rows, bool flag);
 
-    public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count)
-    {
-        AddRows(new List<T>(rows), flag);
-    }
+    public void AddRowsWithShell(IEnumerable<T> rows, bool flag, IShellActions shell, long count) { }
 
     /// <summary>
     /// With flag the line of headers first, then a line per row of each column's value; returns
     /// the number of rows written.
     /// </summary>
-    protected int WriteLines(IEnumerable<string> names, IEnumerable<Func<T, object>> values, IList<T> rows, bool flag, string separator)
+    protected int WriteLines(IEnumerable<string> names, IEnumerable<Func<T, object>> values, IList<T> rows,
+        bool flag, string separator)
     {
         if (flag)
             _writer.WriteLine(DelimitedText.Line(names, separator));

@@ -6,7 +6,6 @@ using System.IO.Compression;
 using System.Data;
 using System.Globalization;
 using LargeXlsx;
-using MssqlMerge.Diff.Data.Extensions;
 
 internal partial class ProjectTarget : IDisposableView, IDisposable
 {
@@ -35,13 +34,9 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 
 	private const int MaxSheetNameLength = 31;
 
-	/// <summary>
-	/// headerOption false leaves out the row of column names.
-	/// </summary>
-	internal ProjectTarget(string filePath, bool? headerOption = null)
+	internal ProjectTarget(string filePath)
 	{
 		this.filePath = filePath;
-		this.headerOption = headerOption;
 	}
 
 	/// <summary>
@@ -61,12 +56,8 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 	{
 		stream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
 		writer = new XlsxWriter(stream);
-		IsOpen = true;
 	}
 
-	/// <summary>
-	/// Numbers stay numbers unless the table's export options say AsText.
-	/// </summary>
 	internal void AddSheet(string name, DataTable table)
 	{
 		if (name != null && name.Length > MaxSheetNameLength)
@@ -74,20 +65,14 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		Sheet = new SheetWriter(writer, name);
 		if (table == null)
 			return;
-		var options = table.ExtendedProperties[DataTableExportExtensions.ExportOptionsKey] as ColumnOptions? ?? ColumnOptions.None;
-		var style = (options & ColumnOptions.AsText) != 0 ? CellStyle.FormatAsText : CellStyle.None;
-		if (headerOption != false)
-		{
-			Sheet.BeginRow();
-			foreach (DataColumn column in table.Columns)
-				Sheet.Write(new CellValue(column.Caption, CellStyle.Bold));
-		}
+		Sheet.BeginRow();
+		foreach (DataColumn column in table.Columns)
+			Sheet.Write(new CellValue(column.Caption, CellStyle.Bold));
 		foreach (DataRow row in table.Rows)
 		{
 			Sheet.BeginRow();
 			foreach (DataColumn column in table.Columns)
-				Sheet.Write(new CellValue(row[column], style));
-			rowCount++;
+				Sheet.Write(new CellValue(row[column], CellStyle.None));
 		}
 	}
 
@@ -97,7 +82,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 			return;
 		writer?.Dispose();
 		stream?.Dispose();
-		IsOpen = false;
 		disposed = true;
 	}
 
@@ -124,9 +108,9 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		internal CellValue(object value, CellStyle style)
 		{
 			Value = value is DBNull ? null : value;
-			Style = style;
 			if (Value is DateTime date)
-				Text = date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+				Text = date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss",
+					CultureInfo.InvariantCulture);
 			else if (Value is byte[] bytes)
 				Text = "0x" + BitConverter.ToString(bytes).Replace("-", string.Empty);
 			else
@@ -137,10 +121,9 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		{
 			get
 			{
-				if ((Style & CellStyle.FormatAsText) != 0)
-					return false;
 				return Value is byte || Value is short || Value is int || Value is long || Value is float
-					|| Value is double || Value is decimal || Value is sbyte || Value is ushort || Value is uint || Value is ulong;
+					|| Value is double || Value is decimal || Value is sbyte
+					|| Value is ushort || Value is uint || Value is ulong;
 			}
 		}
 	}
@@ -158,20 +141,16 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 		internal SheetWriter(XlsxWriter writer, string name)
 		{
 			this.writer = writer;
-			cells = new List<Point>();
 			writer.BeginWorksheet(name);
 		}
 
 		internal void BeginRow()
 		{
 			writer.BeginRow();
-			row++;
-			column = 0;
 		}
 
 		internal void Write(CellValue cell)
 		{
-			column++;
 			if (cell.Value == null)
 			{
 				writer.Write();
@@ -181,7 +160,6 @@ internal partial class ProjectTarget : IDisposableView, IDisposable
 				writer.Write(Convert.ToDouble(cell.Value, CultureInfo.InvariantCulture));
 			else
 				writer.Write(cell.Text);
-			cells.Add(new Point(column, row));
 		}
 	}
 

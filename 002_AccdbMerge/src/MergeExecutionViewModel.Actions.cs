@@ -123,7 +123,8 @@ internal partial class MergeExecutionViewModel
 				_model = BuildModel(IdentityInsert);
 				DataRowCount = _model.StatementCount;
 			}
-			if (e.PropertyName == nameof(RecordNo) || e.PropertyName == nameof(IdentityInsert) || e.PropertyName == nameof(HasIdentity))
+			if (e.PropertyName == nameof(RecordNo) || e.PropertyName == nameof(IdentityInsert)
+				|| e.PropertyName == nameof(HasIdentity))
 				ShowObject();
 		};
 		RecordNo = ObjectCount > 0 ? 1 : 0;
@@ -182,7 +183,8 @@ internal partial class MergeExecutionViewModel
 					{
 						_model.Items[i].Apply(context);
 						_hasErrors |= context.Errors.Count > errors;
-						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)" + string.Concat(context.Errors.Skip(errors).Select(e => Environment.NewLine + "Error: " + e));
+						_results[i] = "OK: " + (context.RowsAffected - before) + " row(s)"
+							+ string.Concat(context.Errors.Skip(errors).Select(e => Environment.NewLine + "Error: " + e));
 					}
 					catch (DbException ex)
 					{

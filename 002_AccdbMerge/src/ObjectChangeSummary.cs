@@ -29,7 +29,8 @@ internal class ObjectChangeSummary
     /// </summary>
     internal static readonly MssqlMerge.Data.ProjectItemType[] Categories =
     {
-        MssqlMerge.Data.ProjectItemType.Tables, MssqlMerge.Data.ProjectItemType.Views, MssqlMerge.Data.ProjectItemType.ProceduresAndFunctions,
+        MssqlMerge.Data.ProjectItemType.Tables, MssqlMerge.Data.ProjectItemType.Views,
+        MssqlMerge.Data.ProjectItemType.ProceduresAndFunctions,
         MssqlMerge.Data.ProjectItemType.Triggers, MssqlMerge.Data.ProjectItemType.Indexes, MssqlMerge.Data.ProjectItemType.Keys,
         MssqlMerge.Data.ProjectItemType.ForeignKeys, MssqlMerge.Data.ProjectItemType.Defaults,
     };
@@ -58,10 +59,13 @@ internal class ObjectChangeSummary
     /// Counts one category over both projects as its object list pairs and compares them: a
     /// LeftNew object is Added, a RightNew one Removed.
     /// </summary>
-    internal static ObjectChangeSummary Compute(MssqlMerge.Data.Project left, MssqlMerge.Data.Project right, MssqlMerge.Data.ProjectItemType category, AccdbMerge.Common.Settings.TextDiffSettings options)
+    internal static ObjectChangeSummary Compute(MssqlMerge.Data.Project left, MssqlMerge.Data.Project right,
+        MssqlMerge.Data.ProjectItemType category, AccdbMerge.Common.Settings.TextDiffSettings options)
     {
         var empty = System.Linq.Enumerable.Empty<MssqlMerge.Data.ProjectItemBase>();
-        var diff = new MssqlMerge.Data.ObjectListDiff(left?.GetItems(category) ?? empty, right?.GetItems(category) ?? empty, options);
-        return new ObjectChangeSummary(MssqlMerge.Data.ProjectItemTypeExtensions.Pluralize(category), diff.LeftNewCount, diff.RightNewCount, diff.ChangedCount, diff.UnchangedCount);
+        var diff = new MssqlMerge.Data.ObjectListDiff(left?.GetItems(category) ?? empty,
+            right?.GetItems(category) ?? empty, options);
+        return new ObjectChangeSummary(MssqlMerge.Data.ProjectItemTypeExtensions.Pluralize(category), diff.LeftNewCount,
+            diff.RightNewCount, diff.ChangedCount, diff.UnchangedCount);
     }
 }

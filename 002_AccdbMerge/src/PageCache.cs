@@ -183,7 +183,8 @@ internal class PageCache : CacheStateBase
     /// </summary>
     internal static readonly string StateColumn = "State" + new string('_', 124);
 
-    internal PageCache(List<DataDiffRow> allRows, int pageSize, AccdbMerge.ViewModel.ItemListDiffType filter = AccdbMerge.ViewModel.ItemListDiffType.All)
+    internal PageCache(List<DataDiffRow> allRows, int pageSize,
+        AccdbMerge.ViewModel.ItemListDiffType filter = AccdbMerge.ViewModel.ItemListDiffType.All)
     {
         this.allRows = allRows;
         this.pageSize = pageSize > 0 ? pageSize : PageSize;
@@ -251,7 +252,8 @@ internal class PageCache : CacheStateBase
     /// <summary>
     /// One table per side with the state of each row and the side's columns.
     /// </summary>
-    internal List<Tuple<string, DataTable>> ExportTables(int pageNo, bool allPages, IList<string> leftColumns, IList<string> rightColumns)
+    internal List<Tuple<string, DataTable>> ExportTables(int pageNo, bool allPages, IList<string> leftColumns,
+        IList<string> rightColumns)
     {
         var source = RowsOf(pageNo, allPages);
         return new List<Tuple<string, DataTable>>

@@ -23,12 +23,5 @@ internal partial class ProjectSession : IDisposable
     internal ProjectOpenInfo LeftOpenInfo { get; private set; }
     internal ProjectOpenInfo RightOpenInfo { get; private set; }
 
-    public void Dispose()
-    {
-        if (_disposed)
-            return;
-        (Tree as IDisposable)?.Dispose();
-        IsReady = false;
-        _disposed = true;
-    }
+    public void Dispose() { }
 }

@@ -4,17 +4,11 @@ namespace AccdbMerge
 {
     public class Apply : INotifyPropertyChanged
     {
-        private bool isReady = true;
         private string statusMessage;
-        private Enumerations.MessageColor statusMessageColor;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public bool IsReady
-        {
-            get { return isReady; }
-            set { isReady = value; OnPropertyChanged(nameof(IsReady)); }
-        }
+        public bool IsReady { get; set; }
 
         public string StatusMessage
         {
@@ -22,11 +16,7 @@ namespace AccdbMerge
             set { statusMessage = value; OnPropertyChanged(nameof(StatusMessage)); }
         }
 
-        public Enumerations.MessageColor StatusMessageColor
-        {
-            get { return statusMessageColor; }
-            set { statusMessageColor = value; OnPropertyChanged(nameof(StatusMessageColor)); }
-        }
+        public Enumerations.MessageColor StatusMessageColor { get; set; }
 
         void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
     }

@@ -13,7 +13,8 @@ namespace AccdbMerge
 
         internal static Side Left => global::GarmeZo.Data.AppState.Instance.Left == null ? null : new Side();
 
-        internal static bool AlwaysAutoWidthExport() => (App.AppInst?.ExportOptions & ColumnOptions.Narrow) != ColumnOptions.Narrow;
+        internal static bool AlwaysAutoWidthExport() =>
+            (App.AppInst?.ExportOptions & ColumnOptions.Narrow) != ColumnOptions.Narrow;
 
         internal class Side
         {

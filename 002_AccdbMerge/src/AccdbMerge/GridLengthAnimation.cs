@@ -32,7 +32,8 @@ namespace AccdbMerge
             return new GridLengthAnimation();
         }
 
-        public override object GetCurrentValue(object defaultOriginValue, object defaultDestinationValue, AnimationClock animationClock)
+        public override object GetCurrentValue(object defaultOriginValue, object defaultDestinationValue,
+            AnimationClock animationClock)
         {
             var progress = animationClock.CurrentProgress ?? 1.0;
             var from = From.Value;

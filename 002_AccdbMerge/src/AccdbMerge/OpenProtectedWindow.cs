@@ -30,8 +30,11 @@ namespace AccdbMerge
             rightSecondRadio.Checked += (s, e) => viewModel.AuthenticationRight = Authentication.SqlServer;
             viewModel.CloseRequested += ok => DialogResult = ok;
             // A loaded .acdms or clipboard connection changes the authentication: the radios follow it.
-            viewModel.PropertyChanged += (s, e) => { leftFirstRadio.IsChecked = viewModel.AuthenticationLeft == Authentication.Windows; leftSecondRadio.IsChecked = viewModel.AuthenticationLeft == Authentication.SqlServer;
-                rightFirstRadio.IsChecked = viewModel.AuthenticationRight == Authentication.Windows; rightSecondRadio.IsChecked = viewModel.AuthenticationRight == Authentication.SqlServer; };
+            viewModel.PropertyChanged += (s, e) => {
+                leftFirstRadio.IsChecked = viewModel.AuthenticationLeft == Authentication.Windows;
+                leftSecondRadio.IsChecked = viewModel.AuthenticationLeft == Authentication.SqlServer;
+                rightFirstRadio.IsChecked = viewModel.AuthenticationRight == Authentication.Windows;
+                rightSecondRadio.IsChecked = viewModel.AuthenticationRight == Authentication.SqlServer; };
         }
     }
 }

@@ -8,15 +8,6 @@ using MssqlMerge.Data;
 namespace Dratelor
 {
     /// <summary>
-    /// Database engine the compared projects run on.
-    /// </summary>
-    public enum RdbmsType
-    {
-        SQLSERVER,
-        POSTGRESQL,
-    }
-
-    /// <summary>
     /// Column names of a table pair: ColumnsColl pairs a left column with its right counterpart;
     /// LeftCol and RightCol list the names of each side.
     /// </summary>
@@ -45,11 +36,6 @@ namespace Dratelor
         public static DbNames DbName { get; } = new DbNames();
 
         /// <summary>
-        /// The projects are opened through SQL Server connections.
-        /// </summary>
-        public static RdbmsType Coreflow { get; set; } = RdbmsType.SQLSERVER;
-
-        /// <summary>
         /// While a compare or a report runs, no data compare is started from a text diff.
         /// </summary>
         public static bool IsInCompareMode { get; set; }
@@ -73,7 +59,8 @@ namespace Dratelor
                 return result;
             foreach (var pair in PairColumns(left, right))
             {
-                if (newOnly && !(left.PrimaryKeyFields ?? new List<string>()).Contains(pair.Item1.Name, StringComparer.OrdinalIgnoreCase))
+                if (newOnly && !(left.PrimaryKeyFields ?? new List<string>())
+                    .Contains(pair.Item1.Name, StringComparer.OrdinalIgnoreCase))
                     continue;
                 if (changedOnly && string.Equals(pair.Item1.SqlType, pair.Item2.SqlType, StringComparison.OrdinalIgnoreCase)
                     && pair.Item1.Length == pair.Item2.Length)
@@ -91,19 +78,7 @@ namespace Dratelor
         /// All columns of the left table and of the right table that have a namesake on the other
         /// side.
         /// </summary>
-        public static LeftRightColumns GetComparableColumnsLeftRight()
-        {
-            var result = new LeftRightColumns();
-            if (!GetTablePair(out var left, out var right))
-                return result;
-            foreach (var pair in PairColumns(left, right))
-            {
-                result.ColumnsColl.Add(Tuple.Create(pair.Item1.Name, pair.Item2.Name));
-                result.LeftCol.Add(pair.Item1.Name);
-                result.RightCol.Add(pair.Item2.Name);
-            }
-            return result;
-        }
+        public static LeftRightColumns GetComparableColumnsLeftRight() => GetSortedLeftRightColumns(false, false, false);
 
         private static IEnumerable<Tuple<Table.TableColumn, Table.TableColumn>> PairColumns(Table left, Table right)
         {
@@ -124,12 +99,15 @@ namespace Dratelor
         {
             left = null;
             right = null;
-            var names = ((MainWindow.Instance.ActiveTab as TextDiffTab) ?? (MainWindow.Instance.ActiveTab as ObjectListDiffTab)?.TextDiff)?._openArg?.SelectedNames; // also the object list's preview
+            var names = ((MainWindow.Instance.ActiveTab as TextDiffTab)
+                ?? (MainWindow.Instance.ActiveTab as ObjectListDiffTab)?.TextDiff) // also the object list's preview
+                ?._openArg?.SelectedNames;
             if (names == null)
                 return false;
             left = FindTable(names.IsRight1 ? AppState.Instance?.Right : AppState.Instance?.Left, names.Name1);
             // The second entry comes from the right unless the first one does and it is not marked.
-            right = FindTable(names.IsRight2 || !names.IsRight1 ? AppState.Instance?.Right : AppState.Instance?.Left, names.Name2);
+            right = FindTable(names.IsRight2 || !names.IsRight1 ? AppState.Instance?.Right : AppState.Instance?.Left,
+                names.Name2);
             return left != null && right != null;
         }
 

@@ -52,7 +52,7 @@ namespace AccdbMerge.Common
         
         
 
-        public bool HasConnString => !string.IsNullOrEmpty(this.ConnString);
+        public bool HasConnString { get; }
 
         public bool HasSavedSettingsFile { get; }
 

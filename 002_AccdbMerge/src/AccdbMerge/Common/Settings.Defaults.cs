@@ -52,7 +52,8 @@ namespace AccdbMerge.Common
             };
             this.FileOpen = new FileOpenSettings
             {
-                ObjectTypes = ObjectChangeSummary.Categories.Select(t => new FileOpenItem { Type = t, TypeString = t.ToString(), Load = true }).ToList(),
+                ObjectTypes = ObjectChangeSummary.Categories
+                    .Select(t => new FileOpenItem { Type = t, TypeString = t.ToString(), Load = true }).ToList(),
                 ProjectReloadOption = ProjectReloadOption.Reload,
                 ProjectReloadAskEveryTime = true,
                 RecentShow = true,
@@ -96,7 +97,9 @@ namespace AccdbMerge.Common
             this.DataDiffPluginSet = true;
         }
 
-        /// <summary>The file holds an object type by its name (TypeString); a name that is no object type leaves Type as read.</summary>
+        /// <summary>
+        /// The file holds an object type by its name (TypeString); a name that is no object type leaves Type as read.
+        /// </summary>
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {

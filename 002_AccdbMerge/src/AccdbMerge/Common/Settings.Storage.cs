@@ -37,10 +37,12 @@ namespace AccdbMerge.Common
             var folder = executingFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var it in instance.FileOpen.DiffProfilesList)
             {
-                if (it.FileName != null && Path.IsPathRooted(it.FileName) && it.FileName.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+                if (it.FileName != null && Path.IsPathRooted(it.FileName)
+                    && it.FileName.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                 {
                     var relative = Path.GetRelativePath(executingFolder, it.FileName);
-                    Log.Write.Line(Log.Level.I, nameof(Settings), nameof(Correct123016), Quote(it.FileName), "->", Quote(relative));
+                    Log.Write.Line(Log.Level.I, nameof(Settings), nameof(Correct123016),
+                        Quote(it.FileName), "->", Quote(relative));
                     it.FileName = relative;
                 }
             }

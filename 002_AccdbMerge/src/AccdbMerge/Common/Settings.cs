@@ -431,7 +431,8 @@ namespace AccdbMerge.Common
             public bool Load { get; set; }
 
             [DataMember(Name = "Filter", EmitDefaultValue = false)]
-            public string Filter { get => filter; set { filter = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(HasInvalidFilter))); } }
+            public string Filter { get => filter; set { filter = value; PropertyChanged?.Invoke(this,
+                new System.ComponentModel.PropertyChangedEventArgs(nameof(HasInvalidFilter))); } }
             string filter;
 
             public string DisplayName => Project.GetProjectItemDisplayName(Type);
@@ -692,10 +693,12 @@ namespace AccdbMerge.Common
                                 var wnd = App.Current.MainWindow;
                                 // A side whose password was not saved is opened through the open dialog, filled from the pair.
                                 if (this.Left.RequiresPassword || this.Right.RequiresPassword)
-                                    AccdbMerge.ViewModel.MainWindow.Instance.OpenWithDialog(true, true, this.Left.ToOpenInfo(), this.Right.ToOpenInfo());
+                                    AccdbMerge.ViewModel.MainWindow.Instance.OpenWithDialog(true, true,
+                                        this.Left.ToOpenInfo(), this.Right.ToOpenInfo());
                                 // Does nothing unless the main window shows project lists on both
                                 // sides.
-                                else if (wnd is MainWindow win && win.LeftViewModel is ProjectList lp && win.RightViewModel is ProjectList rp)
+                                else if (wnd is MainWindow win && win.LeftViewModel is ProjectList lp
+                                    && win.RightViewModel is ProjectList rp)
                                 {
                                     lp.TableDataDiffModel.ConnectionString = this.Left.GetConnectionString();
                                     rp.TableDataDiffModel.ConnectionString = this.Right.GetConnectionString();
@@ -725,7 +728,9 @@ namespace AccdbMerge.Common
                                 // while the command is running.
                                 Application.Current.Dispatcher.BeginInvoke((Action<RecentPair>)DeleteRecent, this);
                                 // The start page stops showing the pair too.
-                                Application.Current.Dispatcher.BeginInvoke((Action)(() => AccdbMerge.ViewModel.MainWindow.Instance.Tabs.OfType<ProjectTab>().FirstOrDefault()?.RecentPairs?.Remove(this)));
+                                Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                                    AccdbMerge.ViewModel.MainWindow.Instance.Tabs.OfType<ProjectTab>().FirstOrDefault()
+                                    ?.RecentPairs?.Remove(this)));
                             });
                     }
 

@@ -54,7 +54,8 @@ namespace AccdbMerge.Model
 			ChangedCount = oldLines.Count(l => l.Type == ChangeType.Modified);
 			UnchangedCount = oldLines.Count(l => l.Type == ChangeType.Unchanged);
 			// Padding lines that stand opposite a line of the other side.
-			AdditionalLinesCount = oldLines.Count(l => l.Type == ChangeType.Imaginary) + newLines.Count(l => l.Type == ChangeType.Imaginary);
+			AdditionalLinesCount = oldLines.Count(l => l.Type == ChangeType.Imaginary)
+				+ newLines.Count(l => l.Type == ChangeType.Imaginary);
 			// Room for the digits of the largest line number.
 			int maxLineNo = oldLines.Concat(newLines).Select(l => l.Position ?? 0).DefaultIfEmpty(0).Max();
 			LineNoWidth = Math.Max(1, maxLineNo).ToString().Length * 8 + 8;
@@ -82,7 +83,8 @@ namespace AccdbMerge.Model
 		/// <summary>The 1-based row that shows a line of one side's text, or the next line shown; 0 for none.</summary>
 		public int RowOfLine(int lineNo, bool right)
 		{
-			return lineNo <= 0 ? 0 : (right ? _sxsModel.NewText : _sxsModel.OldText).Lines.FindIndex(p => p.Position >= lineNo) + 1;
+			return lineNo <= 0 ? 0
+				: (right ? _sxsModel.NewText : _sxsModel.OldText).Lines.FindIndex(p => p.Position >= lineNo) + 1;
 		}
 
 		public int FirstChange()
@@ -123,7 +125,9 @@ namespace AccdbMerge.Model
 		private static readonly Regex VersionLine = new Regex(@"^\s*Version\b", RegexOptions.IgnoreCase);
 		private static readonly Regex FuncParams = new Regex(@"(\w)\s*\([^()]*\)");
 
-		/// <summary>Case and leading/trailing whitespace go to DiffPlex; the other ignore options edit the compared lines only.</summary>
+		/// <summary>
+		/// Case and leading/trailing whitespace go to DiffPlex; the other ignore options edit the compared lines only.
+		/// </summary>
 		public static SideBySideTextDiff Create(string left, string right, Settings.TextDiffSettings options,
 			IEnumerable<Func<string, string>> customNormalizers = null, bool ignoreFuncParams = false,
 			bool layoutNoBinary = false, bool layoutNoVersion = false)

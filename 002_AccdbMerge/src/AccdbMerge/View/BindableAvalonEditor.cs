@@ -12,7 +12,8 @@ namespace AccdbMerge.View
         /// </summary>
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(BindableAvalonEditor),
-                new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnTextPropertyChanged));
+                new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                    OnTextPropertyChanged));
 
         /// <summary>Set while the editor's own text is handed to the bound property, so it is not written back.</summary>
         bool isUpdatingFromEditor;

@@ -21,7 +21,8 @@ namespace AccdbMerge.View
         /// </summary>
         public string Password { get => (string)GetValue(PasswordProperty); set => SetValue(PasswordProperty, value); }
 
-        public bool IsPasswordVisible { get => (bool)GetValue(IsPasswordVisibleProperty); set => SetValue(IsPasswordVisibleProperty, value); }
+        public bool IsPasswordVisible { get => (bool)GetValue(IsPasswordVisibleProperty);
+            set => SetValue(IsPasswordVisibleProperty, value); }
 
         public PasswordVisibleBox()
         {

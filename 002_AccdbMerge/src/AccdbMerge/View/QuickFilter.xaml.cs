@@ -33,7 +33,8 @@ namespace AccdbMerge.View
 
         public int TextBoxWidth { get => (int)GetValue(TextBoxWidthProperty); set => SetValue(TextBoxWidthProperty, value); }
 
-        public Orientation ControlOrientation { get => (Orientation)GetValue(ControlOrientationProperty); set => SetValue(ControlOrientationProperty, value); }
+        public Orientation ControlOrientation { get => (Orientation)GetValue(ControlOrientationProperty);
+            set => SetValue(ControlOrientationProperty, value); }
 
         public int FilterMargin { get => (int)GetValue(FilterMarginProperty); set => SetValue(FilterMarginProperty, value); }
 

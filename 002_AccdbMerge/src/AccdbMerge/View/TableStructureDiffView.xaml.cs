@@ -71,7 +71,8 @@ namespace AccdbMerge.View
                 [structureGridLeft] = ListType.ChangeTracking,
                 [structureGridRight] = ListType.ChangeTracking,
             };
-            listTypeElements = gridListTypes.GroupBy(x => x.Value).ToDictionary(x => x.Key, x => x.Select(g => (UIElement)g.Key).ToArray());
+            listTypeElements = gridListTypes.GroupBy(x => x.Value)
+                .ToDictionary(x => x.Key, x => x.Select(g => (UIElement)g.Key).ToArray());
             foreach (var grid in gridListTypes.Keys)
                 grid.SelectionChanged += OnGridSelectionChanged;
             DataContextChanged += OnDataContextChanged;
@@ -94,8 +95,10 @@ namespace AccdbMerge.View
 
         private void OnTabPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(TableStructureDiffTab.FieldData) || e.PropertyName == nameof(TableStructureDiffTab.ConstraintsData)
-                || e.PropertyName == nameof(TableStructureDiffTab.IndexData) || e.PropertyName == nameof(TableStructureDiffTab.TriggersData)
+            if (e.PropertyName == nameof(TableStructureDiffTab.FieldData)
+                || e.PropertyName == nameof(TableStructureDiffTab.ConstraintsData)
+                || e.PropertyName == nameof(TableStructureDiffTab.IndexData)
+                || e.PropertyName == nameof(TableStructureDiffTab.TriggersData)
                 || e.PropertyName == nameof(TableStructureDiffTab.ChangeTrackingData))
                 ShowLists();
         }
@@ -112,7 +115,8 @@ namespace AccdbMerge.View
             Show(indexGridLeft, tab.IndexData?.DefaultView);
             Show(triggerGridLeft, tab.TriggersData?.DefaultView);
             Show(structureGridLeft, tab.ChangeTrackingData?.DefaultView);
-            summaryGrid.ItemsSource = TableStructureRows.Summary(new[] { tab.FieldData, tab.ConstraintsData, tab.IndexData, tab.TriggersData, tab.ChangeTrackingData }).DefaultView;
+            summaryGrid.ItemsSource = TableStructureRows.Summary(new[] { tab.FieldData, tab.ConstraintsData,
+                tab.IndexData, tab.TriggersData, tab.ChangeTrackingData }).DefaultView;
         }
 
         private void Show(DataGrid left, DataView rows)

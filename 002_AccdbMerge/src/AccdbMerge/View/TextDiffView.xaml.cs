@@ -19,8 +19,10 @@ namespace AccdbMerge.View
 			InitializeComponent();
 			DataContextChanged += OnDataContextChanged;
 			// The line numbers follow the editors' scrolling.
-			LeftEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => LeftLineNumbersScroll.ScrollToVerticalOffset(e.VerticalOffset)));
-			RightEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) => RightLineNumbersScroll.ScrollToVerticalOffset(e.VerticalOffset)));
+			LeftEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) =>
+				LeftLineNumbersScroll.ScrollToVerticalOffset(e.VerticalOffset)));
+			RightEditor.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler((sender, e) =>
+				RightLineNumbersScroll.ScrollToVerticalOffset(e.VerticalOffset)));
 		}
 
 		TextDiffTab Tab => DataContext as TextDiffTab;
@@ -76,7 +78,8 @@ namespace AccdbMerge.View
 			renderers.Clear();
 			renderers.Add(new DiffLineRenderer(model));
 			renderers.Add(new EditorBackgroundRenderer(editor, state));
-			lineNumbers.Text = string.Join("\n", model.Pieces.Select(p => p.Type == ChangeType.Imaginary ? string.Empty : p.Position.ToString()));
+			lineNumbers.Text = string.Join("\n",
+				model.Pieces.Select(p => p.Type == ChangeType.Imaginary ? string.Empty : p.Position.ToString()));
 			editor.TextArea.TextView.InvalidateVisual();
 			return state;
 		}

@@ -138,7 +138,8 @@ namespace GarmeZo.Common
             }
         }
 
-        private static System.Windows.Media.LinearGradientBrush CreateBrush(System.Windows.Media.Color from, System.Windows.Media.Color to)
+        private static System.Windows.Media.LinearGradientBrush CreateBrush(System.Windows.Media.Color from,
+            System.Windows.Media.Color to)
         {
             return new System.Windows.Media.LinearGradientBrush(from, to, 0.0);
         }

@@ -42,7 +42,8 @@ namespace GarmeZo.Common
             /// </summary>
             public void Line(Level level, params string[] parts)
             {
-                var text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level + " " + string.Join(" ", parts) + Environment.NewLine;
+                var text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level + " "
+                    + string.Join(" ", parts) + Environment.NewLine;
                 var file = FileName;
                 lock (lockObj)
                 {

@@ -26,26 +26,18 @@ public class AppState : XAppState<ProjectOpenInfo, ProjectItemType, ProjectItemB
     public new Project Left
     {
         get => (Project)base.Left;
-        set { base.Left = value; OnSidesChanged(); }
+        set => base.Left = value;
     }
 
     public new Project Right
     {
         get => (Project)base.Right;
-        set { base.Right = value; OnSidesChanged(); }
+        set => base.Right = value;
     }
 
     public Diff<ProjectOpenInfo, ProjectItemType, ProjectItemBase> Diff
     {
-        get => _diff;
-        private set => _diff = value;
-    }
-
-    /// <summary>
-    /// A new diff is made whenever a side changes; with a side missing there is none.
-    /// </summary>
-    private void OnSidesChanged()
-    {
-        Diff = BothSidesLoaded ? new Diff<ProjectOpenInfo, ProjectItemType, ProjectItemBase>(base.Left, base.Right) : null;
+        get;
+        private set;
     }
 }

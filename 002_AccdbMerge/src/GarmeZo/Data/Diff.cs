@@ -13,23 +13,15 @@ public class Diff<TProjectOpenInfo, TProjectItemType, TProjectItemBase> where TP
     private XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> _left;
     private XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> _right;
 
-    internal Diff(XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> left, XProject<TProjectOpenInfo, TProjectItemType, TProjectItemBase> right)
-    {
-        _left = left;
-        _right = right;
-        DiffA = new DiffSide<TProjectItemType, TProjectItemBase>(left.GetItems);
-        DiffB = new DiffSide<TProjectItemType, TProjectItemBase>(right.GetItems);
-    }
-
     public DiffSide<TProjectItemType, TProjectItemBase> DiffA
     {
-        get => _diffA;
-        private set => _diffA = value;
+        get;
+        private set;
     }
 
     public DiffSide<TProjectItemType, TProjectItemBase> DiffB
     {
-        get => _diffB;
-        private set => _diffB = value;
+        get;
+        private set;
     }
 }

@@ -110,11 +110,13 @@ namespace GarmeZo.Data {
     /// <summary>
     /// Makes an empty profile when no file exists yet; null for a file already on the list.
     /// </summary>
-    internal static AccdbMerge.Common.Settings.DiffProfileInfo AddToList(List<AccdbMerge.Common.Settings.DiffProfileInfo> list, string path) {
+    internal static AccdbMerge.Common.Settings.DiffProfileInfo AddToList(
+      List<AccdbMerge.Common.Settings.DiffProfileInfo> list, string path) {
       if (list.Any(i => string.Equals(i.FileName, path, System.StringComparison.OrdinalIgnoreCase)))
         return null;
       if (!System.IO.File.Exists(path))
-        new DiffProfile { TableMappings = new List<TableMapping>(), Queries = new List<Query>(), DataSlices = new List<DataSlice>() }.Save(path);
+        new DiffProfile { TableMappings = new List<TableMapping>(), Queries = new List<Query>(),
+          DataSlices = new List<DataSlice>() }.Save(path);
       var info = new AccdbMerge.Common.Settings.DiffProfileInfo { FileName = path };
       list.Insert(0, info);
       return info;

@@ -15,7 +15,8 @@ public partial class AutoScrollHandler : DependencyObject, IDisposable
 
 	static AutoScrollHandler()
 	{
-		ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(AutoScrollHandler), new PropertyMetadata(null, OnItemsSourceChanged));
+		ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(AutoScrollHandler),
+			new PropertyMetadata(null, OnItemsSourceChanged));
 	}
 
 	public AutoScrollHandler(ListBox listBox)

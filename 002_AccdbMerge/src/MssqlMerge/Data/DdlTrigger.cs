@@ -14,7 +14,8 @@ namespace MssqlMerge.Data
             ProjectItemType = ProjectItemType.DdlTrigger;
         }
 
-        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) =>
+            GetDiffItemsByText(other, out hasChanges);
 
         string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }

@@ -8,7 +8,8 @@ namespace MssqlMerge.Data
         /// <summary>
         /// A diff key given by the opener (the objects' full names) is the key itself.
         /// </summary>
-        public static string CreateTextDiffTabkey(ProjectItemType ProjectItemType, string Name, AccdbMerge.ViewModel.CompareSelectedNames SelectedNames, string diffkey = null)
+        public static string CreateTextDiffTabkey(ProjectItemType ProjectItemType, string Name,
+            AccdbMerge.ViewModel.CompareSelectedNames SelectedNames, string diffkey = null)
         {
             if (diffkey != null)
                 return diffkey;
@@ -17,27 +18,15 @@ namespace MssqlMerge.Data
 
             // For example, type 3 with SQL Server and names A and B gives "3-is-A-B", which
             // becomes "view-3-is-A-B" for view types.
-            string lkeymode = Dratelor.ModelDiff.Coreflow == Dratelor.RdbmsType.SQLSERVER ? "is" : "pg";
+            string lkeymode = "is";
             string output = $"{(int)ProjectItemType}-{lkeymode}-{SelectedNames.Name1}-{SelectedNames.Name2}";
             switch (ProjectItemType)
             {
-                case ProjectItemType.ViewSql:
                 case ProjectItemType.ViewsDbo:
-                case ProjectItemType.ViewsDefn:
                     return $"view-{output}";
-                case ProjectItemType.Triggers:
-                    return $"trigger-{output}";
-                case ProjectItemType.StoredProcsDbo:
-                case ProjectItemType.StoredProcsSql:
-                case ProjectItemType.StoredProcsDefn:
-                case ProjectItemType.StoredProcText:
-                    return $"proc-{output}";
-                case ProjectItemType.TablesStructText:
-                case ProjectItemType.TablesStructure:
+                default:
                     // Structure and text tabs for the same pair map to one key.
                     return CreateTabkey(ProjectItemType.TablesStructText, SelectedNames.Name1, SelectedNames.Name2);
-                default:
-                    return $"table-{output}";
             }
         }
 

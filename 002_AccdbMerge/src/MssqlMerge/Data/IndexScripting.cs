@@ -60,7 +60,8 @@ namespace MssqlMerge.Data
                 sb.Append("INDEX ").Append(QuoteName(Name)).Append(" ON ")
                     .Append(Members is ProjectItemBase owner ? owner.BracketName : QuoteName(ParentName));
                 if (Columns?.Count > 0)
-                    sb.Append(" (").Append(string.Join(", ", Columns.Select(x => QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC")))).Append(")");
+                    sb.Append(" (").Append(string.Join(", ",
+                        Columns.Select(x => QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC")))).Append(")");
                 if (IncludedColumns?.Count > 0)
                     sb.Append(" INCLUDE (").Append(string.Join(", ", IncludedColumns.Select(x => QuoteName(x.Name)))).Append(")");
                 if (!string.IsNullOrEmpty(FilterText))
@@ -69,7 +70,8 @@ namespace MssqlMerge.Data
             }
         }
 
-        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) =>
+            GetDiffItemsByText(other, out hasChanges);
 
         string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }

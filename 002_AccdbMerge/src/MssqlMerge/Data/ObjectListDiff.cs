@@ -32,7 +32,8 @@ namespace MssqlMerge.Data
             public bool IsNew => IsLeftNew || IsRightNew;
             public bool IsUnchanged => !IsNew && !IsDifferent;
 
-            public string State => IsLeftNew ? StateLeftNew : IsRightNew ? StateRightNew : IsDifferent ? StateChanged : StateUnchanged;
+            public string State => IsLeftNew ? StateLeftNew : IsRightNew ? StateRightNew
+                : IsDifferent ? StateChanged : StateUnchanged;
         }
 
         public List<Row> Rows { get; private set; }
@@ -45,7 +46,8 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Pairs the items by kind, parent and Key, ignoring case.
         /// </summary>
-        public ObjectListDiff(IEnumerable<ProjectItemBase> left, IEnumerable<ProjectItemBase> right, Settings.TextDiffSettings options)
+        public ObjectListDiff(IEnumerable<ProjectItemBase> left, IEnumerable<ProjectItemBase> right,
+            Settings.TextDiffSettings options)
         {
             var rows = new Dictionary<string, Row>(StringComparer.OrdinalIgnoreCase);
             foreach (var item in left)
@@ -64,7 +66,8 @@ namespace MssqlMerge.Data
 
         private static IEnumerable<ProjectItemBase> Items(Project project, ProjectItemType itemType)
         {
-            return project == null ? Enumerable.Empty<ProjectItemBase>() : project.GetItems(itemType) ?? Enumerable.Empty<ProjectItemBase>();
+            return project == null ? Enumerable.Empty<ProjectItemBase>()
+                : project.GetItems(itemType) ?? Enumerable.Empty<ProjectItemBase>();
         }
 
         /// <summary>
@@ -73,7 +76,8 @@ namespace MssqlMerge.Data
         /// </summary>
         public static string Key(ProjectItemBase item)
         {
-            var name = item is DefaultConstraint { IsSystemNamed: true } d ? "DEFAULT FOR " + ProjectItemBase.QuoteName(d.ColumnName)
+            var name = item is DefaultConstraint { IsSystemNamed: true } d
+                ? "DEFAULT FOR " + ProjectItemBase.QuoteName(d.ColumnName)
                 : item.BracketName ?? item.Name;
             return item.ParentObject == null ? name : item.ParentObject.BracketName + " " + name;
         }
@@ -129,7 +133,8 @@ namespace MssqlMerge.Data
         public Row Find(string name)
         {
             return Rows.FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase))
-                ?? Rows.FirstOrDefault(r => string.Equals((r.LeftItem ?? r.RightItem).Name, name, StringComparison.OrdinalIgnoreCase));
+                ?? Rows.FirstOrDefault(r => string.Equals((r.LeftItem ?? r.RightItem).Name, name,
+                    StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>

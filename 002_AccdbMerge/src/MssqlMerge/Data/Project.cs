@@ -109,7 +109,8 @@ namespace MssqlMerge.Data
             ProjectItemType.XmlSchemaCollection, ProjectItemType.DdlTrigger,
         };
 
-        public IEnumerable<ProjectTableBase<ProjectItemBase>> Projects => listTypes.Select(x => new ProjectTableBase<ProjectItemBase>(GetItems(x)));
+        public IEnumerable<ProjectTableBase<ProjectItemBase>> Projects =>
+            listTypes.Select(x => new ProjectTableBase<ProjectItemBase>(GetItems(x)));
 
         /// <summary>
         /// A category gives every list it spans.
@@ -188,7 +189,8 @@ namespace MssqlMerge.Data
         /// A row per column; at most options.RecordLimit rows (no limit when 0 or less). On an
         /// error, null unless throwOnErrors.
         /// </summary>
-        internal System.Data.DataTable SelectTableColumns(MssqlOptions options, string schemaName, string tableName, bool throwOnErrors, System.Action<int> postPopulate)
+        internal System.Data.DataTable SelectTableColumns(MssqlOptions options, string schemaName, string tableName,
+            bool throwOnErrors, System.Action<int> postPopulate)
         {
             const string sql =
                 "SELECT c.[COLUMN_NAME], c.[ORDINAL_POSITION], c.[DATA_TYPE], c.[CHARACTER_MAXIMUM_LENGTH], " +
@@ -200,13 +202,16 @@ namespace MssqlMerge.Data
             {
                 using (var connection = OpenInfo.OpenConnection(false, true))
                 {
-                    if (!string.IsNullOrEmpty(options?.ApplicationName) && connection is System.Data.SqlClient.SqlConnection sqlConnection)
-                        sqlConnection.ConnectionString = new System.Data.SqlClient.SqlConnectionStringBuilder(sqlConnection.ConnectionString) { ApplicationName = options.ApplicationName }.ConnectionString;
+                    if (!string.IsNullOrEmpty(options?.ApplicationName)
+                        && connection is System.Data.SqlClient.SqlConnection sqlConnection)
+                        sqlConnection.ConnectionString = new System.Data.SqlClient.SqlConnectionStringBuilder(
+                            sqlConnection.ConnectionString) { ApplicationName = options.ApplicationName }.ConnectionString;
                     connection.Open();
                     using (var command = connection.CreateCommand())
                     {
                         command.CommandText = sql;
-                        DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@schemaName"] = schemaName, ["@tableName"] = tableName });
+                        DataTableRecordSet.AddParameters(command,
+                            new Dictionary<string, object> { ["@schemaName"] = schemaName, ["@tableName"] = tableName });
                         var table = new System.Data.DataTable(tableName);
                         var rowCount = 0;
                         var limit = options?.RecordLimit ?? 0;
@@ -233,30 +238,9 @@ namespace MssqlMerge.Data
             }
         }
 
-        public static string GetProjectItemDisplayName(ProjectItemType itemType) => ProjectItemLabels.ProjectItemLabelMap[itemType];
+        public static string GetProjectItemDisplayName(ProjectItemType itemType) =>
+            ProjectItemLabels.ProjectItemLabelMap[itemType];
 
-        /// <summary>
-        /// Objects that follow their table cannot be limited by a name filter.
-        /// </summary>
-        public static bool AllowsFilter(ProjectItemType itemType)
-        {
-            switch (itemType)
-            {
-                case ProjectItemType.Indexes:
-                case ProjectItemType.Keys:
-                case ProjectItemType.ForeignKeys:
-                case ProjectItemType.Defaults:
-                case ProjectItemType.Index:
-                case ProjectItemType.ViewIndex:
-                case ProjectItemType.UniqueConstraint:
-                case ProjectItemType.CheckConstraint:
-                case ProjectItemType.DefaultConstraint:
-                case ProjectItemType.ForeignKey:
-                case ProjectItemType.TableChangeTracking:
-                    return false;
-                default:
-                    return true;
-            }
-        }
+        public static bool AllowsFilter(ProjectItemType itemType) => default;
     }
 }

@@ -53,7 +53,8 @@ namespace MssqlMerge.Data
         /// </summary>
         internal string GetConnectionString(bool withoutDatabase = false)
         {
-            var builder = HasConnString ? new SqlConnectionStringBuilder(ConnString) : new SqlConnectionStringBuilder { DataSource = ServerName ?? string.Empty };
+            var builder = HasConnString ? new SqlConnectionStringBuilder(ConnString)
+                : new SqlConnectionStringBuilder { DataSource = ServerName ?? string.Empty };
             if (!HasConnString)
             {
                 if (Authentication == Authentication.SqlServer)
@@ -135,7 +136,8 @@ namespace MssqlMerge.Data
                 return System.IO.File.Exists(value) ? AccdbMerge.Common.Acdms.Load(value).ToOpenInfo() : null;
             try
             {
-                return string.IsNullOrEmpty(new SqlConnectionStringBuilder(value).DataSource) ? null : new ProjectOpenInfo { ConnString = value };
+                return string.IsNullOrEmpty(new SqlConnectionStringBuilder(value).DataSource) ? null
+                    : new ProjectOpenInfo { ConnString = value };
             }
             catch (ArgumentException)
             {

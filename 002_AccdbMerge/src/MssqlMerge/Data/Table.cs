@@ -257,7 +257,8 @@ namespace MssqlMerge.Data
                     return null;
                 return ForeignKeyList.FirstOrDefault(x => x.ColumnPairs != null
                     && x.ColumnPairs.Count == keyFields.Count
-                    && x.ColumnPairs.All(p => keyFields.Contains(p.ParentColumnName, StringComparer.OrdinalIgnoreCase)))?.ReferencedTable;
+                    && x.ColumnPairs.All(p => keyFields.Contains(p.ParentColumnName, StringComparer.OrdinalIgnoreCase)))
+                    ?.ReferencedTable;
             }
         }
         /// <summary>

@@ -19,11 +19,13 @@ namespace MssqlMerge.Data
         public bool IsInsteadOf { get; internal set; }
         public bool IsDisabled { get; internal set; }
 
-        public override ProjectItemType ProjectItemType => ParentObject is View ? ProjectItemType.ViewTrigger : ProjectItemType.TableTrigger;
+        public override ProjectItemType ProjectItemType =>
+            ParentObject is View ? ProjectItemType.ViewTrigger : ProjectItemType.TableTrigger;
 
         public override string ParentName => base.ParentName ?? ParentObjectName;
 
-        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) =>
+            GetDiffItemsByText(other, out hasChanges);
 
         string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }

@@ -64,13 +64,17 @@ namespace MssqlMerge.Data
             ProjectItemType = ProjectItemType.View;
         }
 
-        internal string DDLForIndexes() => JoinScripts(ViewIndexList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.DiffText));
+        internal string DDLForIndexes() =>
+            JoinScripts(ViewIndexList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.DiffText));
 
-        internal string DDLForTriggers() => JoinScripts(TriggerList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.Text));
+        internal string DDLForTriggers() =>
+            JoinScripts(TriggerList.OrderBy(x => x.Name, StringComparer.OrdinalIgnoreCase).Select(x => x.Text));
 
-        static string JoinScripts(IEnumerable<string> scripts) => string.Join(Environment.NewLine + "GO" + Environment.NewLine, scripts.Where(x => !string.IsNullOrEmpty(x)).Select(x => x.TrimEnd()));
+        static string JoinScripts(IEnumerable<string> scripts) => string.Join(Environment.NewLine + "GO"
+            + Environment.NewLine, scripts.Where(x => !string.IsNullOrEmpty(x)).Select(x => x.TrimEnd()));
 
-        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) => GetDiffItemsByText(other, out hasChanges);
+        List<DiffItem> IDiffSource.GetDiffItems(IDiffSource other, out bool hasChanges) =>
+            GetDiffItemsByText(other, out hasChanges);
 
         string IDiffSource.GetDisplayName() => GetItemDisplayName();
     }

@@ -23,13 +23,15 @@ namespace MssqlMerge.Data
         internal static DataTable Indexes(View left, View right, Settings.ViewDefinitionDiffSettings settings)
         {
             var check = settings?.CheckIndexes != false;
-            return Ddl("Indexes", check ? left?.DDLForIndexes() : null, left?.Name, check ? right?.DDLForIndexes() : null, right?.Name);
+            return Ddl("Indexes", check ? left?.DDLForIndexes() : null, left?.Name,
+                check ? right?.DDLForIndexes() : null, right?.Name);
         }
 
         internal static DataTable Triggers(View left, View right, Settings.ViewDefinitionDiffSettings settings)
         {
             var check = settings?.CheckTriggers != false;
-            return Ddl("Triggers", check ? left?.DDLForTriggers() : null, left?.Name, check ? right?.DDLForTriggers() : null, right?.Name);
+            return Ddl("Triggers", check ? left?.DDLForTriggers() : null, left?.Name,
+                check ? right?.DDLForTriggers() : null, right?.Name);
         }
 
         /// <summary>
@@ -53,7 +55,8 @@ namespace MssqlMerge.Data
             else if (!hasLeft)
                 state = TableStructureRows.StateRightNew;
             else
-                state = string.Equals(sourceText, targetText, StringComparison.Ordinal) ? TableStructureRows.StateUnchanged : TableStructureRows.StateChanged;
+                state = string.Equals(sourceText, targetText, StringComparison.Ordinal)
+                    ? TableStructureRows.StateUnchanged : TableStructureRows.StateChanged;
             table.Rows.Add(state, sourceName, hasLeft ? sourceText : null, targetName, hasRight ? targetText : null);
             return table;
         }

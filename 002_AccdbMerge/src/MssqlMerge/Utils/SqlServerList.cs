@@ -30,7 +30,8 @@ namespace MssqlMerge.Utils
             DefaultInfos = new Dictionary<string, RecentSingle>(System.StringComparer.OrdinalIgnoreCase);
             foreach (var pair in recentPairs ?? new List<Settings.RecentPair>())
                 foreach (var side in new[] { pair.Left, pair.Right })
-                    if (side != null && side.Type == DataSourceType.MSSQL && !string.IsNullOrWhiteSpace(side.ServerName) && !DefaultInfos.ContainsKey(side.ServerName.Trim()))
+                    if (side != null && side.Type == DataSourceType.MSSQL && !string.IsNullOrWhiteSpace(side.ServerName)
+                        && !DefaultInfos.ContainsKey(side.ServerName.Trim()))
                         DefaultInfos[side.ServerName.Trim()] = side;
             var result = new List<string>(DefaultInfos.Keys);
             foreach (var instance in LocalInstances())
@@ -50,11 +51,13 @@ namespace MssqlMerge.Utils
                 return instances;
             try
             {
-                using (var searcher = new System.Management.ManagementObjectSearcher("SELECT Name FROM Win32_Service WHERE Name = 'MSSQLSERVER' OR Name LIKE 'MSSQL$%'"))
+                using (var searcher = new System.Management.ManagementObjectSearcher(
+                    "SELECT Name FROM Win32_Service WHERE Name = 'MSSQLSERVER' OR Name LIKE 'MSSQL$%'"))
                     foreach (var service in searcher.Get())
                     {
                         var name = (string)service["Name"];
-                        instances.Add(name.Equals("MSSQLSERVER", System.StringComparison.OrdinalIgnoreCase) ? "." : ".\\" + name.Substring("MSSQL$".Length));
+                        instances.Add(name.Equals("MSSQLSERVER", System.StringComparison.OrdinalIgnoreCase)
+                            ? "." : ".\\" + name.Substring("MSSQL$".Length));
                     }
             }
             catch (System.Management.ManagementException)

@@ -30,7 +30,8 @@ namespace AccdbMerge.GarmeZo.ViewModel
         readonly global::AccdbMerge.Common.Settings.DiffProfileInfo _info;
         readonly System.Action<ProjectTabDiffProfile> _onDelete;
 
-        public ProjectTabDiffProfile(global::AccdbMerge.Common.Settings.DiffProfileInfo info, System.Action<ProjectTabDiffProfile> onDelete = null)
+        public ProjectTabDiffProfile(global::AccdbMerge.Common.Settings.DiffProfileInfo info,
+            System.Action<ProjectTabDiffProfile> onDelete = null)
         {
             _info = info;
             _onDelete = onDelete;
@@ -99,7 +100,8 @@ namespace AccdbMerge.GarmeZo.ViewModel
         /// </summary>
         public ICommand CmdOpen { get { return _cmdOpen; } }
 
-        string FullPath => Path.IsPathRooted(_fileName) ? _fileName : Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, _fileName);
+        string FullPath => Path.IsPathRooted(_fileName) ? _fileName
+            : Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, _fileName);
 
         void Unload()
         {
@@ -132,7 +134,8 @@ namespace AccdbMerge.GarmeZo.ViewModel
             if (_info.Data == null)
                 Load();
             if (_info.Data != null)
-                global::AccdbMerge.ViewModel.MainWindow.Instance.OpenTab(new global::AccdbMerge.ViewModel.DiffProfileTab(FullPath, _info.Data));
+                global::AccdbMerge.ViewModel.MainWindow.Instance.OpenTab(
+                    new global::AccdbMerge.ViewModel.DiffProfileTab(FullPath, _info.Data));
         }
 
         void ShowInFolder()

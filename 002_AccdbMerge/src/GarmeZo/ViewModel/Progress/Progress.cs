@@ -196,14 +196,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 			}
 			onChanged?.Invoke();
 		}
-
-		internal void Clear()
-		{
-			builder.Clear();
-			Text = string.Empty;
-			HasError = false;
-			onChanged?.Invoke();
-		}
 	}
 
 	public Progress(CancellationTokenSource cancellationTokenSource = null, Action onCancel = null, Action onClose = null)
@@ -263,10 +255,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 	{
 		OnUiThread(delegate
 		{
-			if (reload)
-			{
-				Reset();
-			}
 			worker = WorkerState.Running;
 			isWaitingToClose = false;
 			progressAction = null;
@@ -334,12 +322,6 @@ public partial class Progress : ViewModelBase, IProjectActions
 
 	public void Reset()
 	{
-		OnUiThread(delegate
-		{
-			progressItems.Clear();
-			logState.Clear();
-			StatusText = null;
-		});
 	}
 
 	/// <summary>
