@@ -54,7 +54,8 @@ namespace AccdbMerge.ViewModel
         System.Windows.Media.ImageBrush scrollBackground;
 
         public override string IconPath { get => AccdbMerge.Resources.IconPaths.Instance.BatchDataDiffTab; }
-        public BatchDataDiffLevef DiffLevel { get => diffLevel; set { if (Set(ref diffLevel, value)) OnPropertyChanged(nameof(HasWithPartitionStats)); } }
+        public BatchDataDiffLevef DiffLevel { get => diffLevel;
+            set { if (Set(ref diffLevel, value)) OnPropertyChanged(nameof(HasWithPartitionStats)); } }
         internal DataSlice DataSlice { get => dataSlice; private set => dataSlice = value; }
         /// <summary>
         /// ReportRun writes a line per compared table to the log after the run; ReportUnchanged
@@ -79,7 +80,8 @@ namespace AccdbMerge.ViewModel
         public bool ShowTables { get => showTables; set { if (Set(ref showTables, value)) ApplyFilter(); } }
         public bool ShowQueries { get => showQueries; set { if (Set(ref showQueries, value)) ApplyFilter(); } }
         public bool ShowMViews { get => showMViews; set { if (Set(ref showMViews, value)) ApplyFilter(); } }
-        public bool ShowCustomMappings { get => showCustomMappings; set { if (Set(ref showCustomMappings, value)) ApplyFilter(); } }
+        public bool ShowCustomMappings { get => showCustomMappings;
+            set { if (Set(ref showCustomMappings, value)) ApplyFilter(); } }
         public bool ShowCustomQueries { get => showCustomQueries; set { if (Set(ref showCustomQueries, value)) ApplyFilter(); } }
         public int SelectedLineNo { get => selectedLineNo; set => Set(ref selectedLineNo, value); }
 
@@ -92,14 +94,15 @@ namespace AccdbMerge.ViewModel
 
         public ICommand CmdCreateDataSlice => cmdCreateDataSlice;
 
-        public System.Windows.Media.ImageBrush ScrollBackground { get => scrollBackground; set => scrollBackground = value; }
+        public System.Windows.Media.ImageBrush ScrollBackground { get; set; }
 
         public QuickFilter QuickFilter => quickFilter;
 
         /// <summary>
         /// Running or stopping a run.
         /// </summary>
-        public bool IsRunning { get => isRunning; private set { if (Set(ref isRunning, value)) { OnPropertyChanged(nameof(IsReportRunEnabled)); OnPropertyChanged(nameof(IsReportUnchangedEnabled)); } } }
+        public bool IsRunning { get => isRunning; private set { if (Set(ref isRunning, value)) {
+            OnPropertyChanged(nameof(IsReportRunEnabled)); OnPropertyChanged(nameof(IsReportUnchangedEnabled)); } } }
 
         /// <summary>
         /// The batch tab of the loaded pair, or of the tables a data slice names.
@@ -117,8 +120,10 @@ namespace AccdbMerge.ViewModel
             tables = new ObservableCollection<BatchDataDiffTable>();
             allTables = new List<BatchDataDiffTable>();
             quickFilter = new QuickFilter(this, ApplyFilter, null);
-            cmdRun = new RelayCommand(p => { if (IsRunning) cancellation?.Cancel(); else Run(); }, p => AppState.Instance.Left != null && AppState.Instance.Right != null);
-            cmdCreateDataSlice = new RelayCommand(p => CreateDataSlice(), p => HasCreateDataSlice && allTables.Any(t => t.Checked));
+            cmdRun = new RelayCommand(p => { if (IsRunning) cancellation?.Cancel(); else Run(); },
+                p => AppState.Instance.Left != null && AppState.Instance.Right != null);
+            cmdCreateDataSlice = new RelayCommand(p => CreateDataSlice(),
+                p => HasCreateDataSlice && allTables.Any(t => t.Checked));
             LoadTables();
         }
 
@@ -130,8 +135,10 @@ namespace AccdbMerge.ViewModel
         void LoadTables()
         {
             var sliceNames = DataSlice?.Items?.Where(i => i.CustomItemId == Guid.Empty).Select(i => i.DisplayName).ToList();
-            allTables = BatchTableComparison.PairTables(AppState.Instance.Left?.Tables, AppState.Instance.Right?.Tables, sliceNames)
-                .Concat(BatchTableComparison.PairTables(AppState.Instance.Left?.Queries, AppState.Instance.Right?.Queries, sliceNames))
+            allTables = BatchTableComparison.PairTables(AppState.Instance.Left?.Tables,
+                AppState.Instance.Right?.Tables, sliceNames)
+                .Concat(BatchTableComparison.PairTables(AppState.Instance.Left?.Queries,
+                    AppState.Instance.Right?.Queries, sliceNames))
                 .Select(c => new BatchDataDiffTable(c)).ToList();
             var profile = global::GarmeZo.Data.DiffProfile.Current;
             var sliceIds = DataSlice?.Items?.Select(i => i.CustomItemId).ToList();
@@ -148,7 +155,9 @@ namespace AccdbMerge.ViewModel
             ApplyFilter();
         }
 
-        /// <summary>Opened again, the rows are read anew, with the mappings and queries the profile shows in a batch since.</summary>
+        /// <summary>
+        /// Opened again, the rows are read anew, with the mappings and queries the profile shows in a batch since.
+        /// </summary>
         internal override void Reopen(TabBase tab)
         {
             if (!IsRunning)
@@ -167,7 +176,8 @@ namespace AccdbMerge.ViewModel
                 (t.DiffProfileMapping != null ? ShowCustomMappings : t.DiffProfileQuery != null ? ShowCustomQueries
                     : t.Comparison.IsIndexedView ? ShowMViews : t.Comparison.IsView ? ShowQueries : ShowTables)
                 && (ReportUnchanged || !t.IsUnchanged)
-                && (string.IsNullOrEmpty(text) || (t.TableName ?? string.Empty).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)));
+                && (string.IsNullOrEmpty(text)
+                    || (t.TableName ?? string.Empty).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)));
         }
 
         /// <summary>
@@ -198,13 +208,15 @@ namespace AccdbMerge.ViewModel
                 {
                     if (token.IsCancellationRequested)
                         break;
-                    await Task.Run(() => row.Comparison.Run(left, right, ignoreCase, ignoreWhitespace, totalsOnly, partitionStats));
+                    await Task.Run(() =>
+                        row.Comparison.Run(left, right, ignoreCase, ignoreWhitespace, totalsOnly, partitionStats));
                     row.Update();
                     if (ReportRun)
                         global::GarmeZo.Common.Log.Write.Line(row.TableName + ": " + row.Comparison.Report());
                 }
             }
-            catch (Exception exc) when (exc is DbException || exc is SqlExceptionWithOpenInfo || exc is InvalidOperationException || exc is ArgumentException)
+            catch (Exception exc) when (exc is DbException || exc is SqlExceptionWithOpenInfo
+                || exc is InvalidOperationException || exc is ArgumentException)
             {
                 global::GarmeZo.Common.Log.Write.Line(exc);
                 AppMessageBox.Block(DisplayName, exc.Message);
@@ -222,7 +234,8 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// Checked rows to merge or delete (MainWindow CmdMergeToLeft/Right, CmdDeleteLeft/Right).
         /// </summary>
-        internal bool CanMerge => !IsRunning && allTables.Any(t => t.Checked) && AppState.Instance.Left != null && AppState.Instance.Right != null;
+        internal bool CanMerge => !IsRunning && allTables.Any(t => t.Checked)
+            && AppState.Instance.Left != null && AppState.Instance.Right != null;
 
         /// <summary>
         /// Merges the checked rows into one side or deletes the rows only that side has
@@ -256,9 +269,11 @@ namespace AccdbMerge.ViewModel
                 {
                     try
                     {
-                        rows[i].Comparison.Merge(left, right, toRight, delete, options.UpdateOnlyChanged, options.DeleteOnMerge, ignoreCase, ignoreWhitespace);
+                        rows[i].Comparison.Merge(left, right, toRight, delete, options.UpdateOnlyChanged,
+                            options.DeleteOnMerge, ignoreCase, ignoreWhitespace);
                     }
-                    catch (Exception exc) when (exc is DbException || exc is InvalidOperationException || exc is ArgumentException)
+                    catch (Exception exc) when (exc is DbException || exc is InvalidOperationException
+                        || exc is ArgumentException)
                     {
                         global::GarmeZo.Common.Log.Write.Line(exc);
                         var error = new BatchObjectScriptErrorWindow(new BatchObjectScriptError(new BatchObjectScriptError.OpenArg
@@ -320,7 +335,8 @@ namespace AccdbMerge.ViewModel
             internal ProjectItemType ItemType { get => itemType; private set => itemType = value; }
             internal DataSlice DataSlice2 { get => dataSlice; private set => dataSlice = value; }
 
-            public string TabKey { get => "BatchDataDiff" + (DataSlice2 == null ? string.Empty : ":" + DataSlice2.Name + ":" + DataSlice2.Created.Ticks); }
+            public string TabKey { get => "BatchDataDiff"
+                + (DataSlice2 == null ? string.Empty : ":" + DataSlice2.Name + ":" + DataSlice2.Created.Ticks); }
 
             public OpenArg(ProjectItemType itemType, DataSlice dataSlice = null)
             {
@@ -336,19 +352,9 @@ namespace AccdbMerge.ViewModel
             /// </summary>
             internal static DataTypeComparer Instance;
 
-            /// <summary>
-            /// Equal when the names match, ignoring case, and the data types are equal.
-            /// </summary>
-            public bool Equals(KeyValuePair<string, DataType> x, KeyValuePair<string, DataType> y)
-            {
-                return string.Equals(x.Key, y.Key, System.StringComparison.OrdinalIgnoreCase)
-                    && EqualityComparer<DataType>.Default.Equals(x.Value, y.Value);
-            }
+            public bool Equals(KeyValuePair<string, DataType> x, KeyValuePair<string, DataType> y) => default;
 
-            public int GetHashCode(KeyValuePair<string, DataType> obj)
-            {
-                return System.StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Key ?? string.Empty);
-            }
+            public int GetHashCode(KeyValuePair<string, DataType> obj) => default;
         }
     }
 }

@@ -36,7 +36,8 @@ namespace AccdbMerge.ViewModel
 
         public bool HasIdRemap { get => hasIdRemap; private set => hasIdRemap = value; }
 
-        public bool HasIdRemapError_DifferenDLs { get => hasIdRemapErrorDifferentDLs; set => hasIdRemapErrorDifferentDLs = value; }
+        public bool HasIdRemapError_DifferenDLs { get => hasIdRemapErrorDifferentDLs;
+            set => hasIdRemapErrorDifferentDLs = value; }
 
         public bool HasIdRemapError_NoDL { get => hasIdRemapErrorNoDL; set => hasIdRemapErrorNoDL = value; }
 
@@ -51,9 +52,11 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public bool CanEnableIdRemap { get => HasIdRemap && !HasIdRemapError; }
 
-        public bool EnableIdRemap { get => enableIdRemap; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref enableIdRemap, value); }
+        public bool EnableIdRemap { get => enableIdRemap;
+            [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref enableIdRemap, value); }
 
-        public string IdRemapAutoIncTitle { [MethodImpl(MethodImplOptions.NoInlining)] get => "Remap the IDs of auto-increment fields"; }
+        public string IdRemapAutoIncTitle
+            { [MethodImpl(MethodImplOptions.NoInlining)] get => "Remap the IDs of auto-increment fields"; }
 
         public PageType DiffType { get => diffType; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref diffType, value); }
 
@@ -77,7 +80,8 @@ namespace AccdbMerge.ViewModel
             HasIdRemap = arg.HasIdRemap;
             HasIdRemapError_DifferenDLs = arg.HasIdRemapError_DifferenDLs;
             HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL;
-            var target = arg.TargetIsRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left;
+            var target = arg.TargetIsRight ? global::GarmeZo.Data.AppState.Instance.Right
+                : global::GarmeZo.Data.AppState.Instance.Left;
             Database = target?.OpenInfo?.GetDisplayName();
             UpdateOnlyChanged = AccdbMerge.Common.Settings.Instance.DataDiff.UpdateOnlyChanged;
         }

@@ -11,10 +11,13 @@ namespace AccdbMerge.ViewModel
         /// <summary>The schema of the diffed object; null finds the name in any schema.</summary>
         public string Schema { get; set; }
 
-        /// <summary>The clauses name the catalog's tables as "c" (relname, nspname); they run on INFORMATION_SCHEMA.TABLES.</summary>
+        /// <summary>
+        /// The clauses name the catalog's tables as "c" (relname, nspname); they run on INFORMATION_SCHEMA.TABLES.
+        /// </summary>
         internal string FindTableName(System.Data.Common.DbConnection connection)
         {
-            string sql = "SELECT c.[nspname], c.[relname] FROM (SELECT t.[TABLE_SCHEMA] AS [nspname], t.[TABLE_NAME] AS [relname] FROM [INFORMATION_SCHEMA].[TABLES] t) c";
+            string sql = "SELECT c.[nspname], c.[relname] FROM (SELECT t.[TABLE_SCHEMA] AS [nspname],"
+                + " t.[TABLE_NAME] AS [relname] FROM [INFORMATION_SCHEMA].[TABLES] t) c";
             if (Schema != null)
                 sql += " WHERE c.[nspname] = @schema"
                     + (string.IsNullOrWhiteSpace(WhereClause) ? string.Empty : " AND (" + WhereClause + ")");

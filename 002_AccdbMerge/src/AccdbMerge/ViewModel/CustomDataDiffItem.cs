@@ -42,12 +42,16 @@ namespace AccdbMerge.ViewModel
 
         public bool CanSort { get => canSort; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref canSort, value); }
 
-        public CustomDataDiffField LeftField { get => leftField; [MethodImpl(MethodImplOptions.NoInlining)] set { if (Set(ref leftField, value)) CanMap = CanSort = leftField != null && rightField != null; } }
+        public CustomDataDiffField LeftField { get => leftField; [MethodImpl(MethodImplOptions.NoInlining)]
+            set { if (Set(ref leftField, value)) CanMap = CanSort = leftField != null && rightField != null; } }
 
-        public CustomDataDiffField RightField { get => rightField; [MethodImpl(MethodImplOptions.NoInlining)] set { if (Set(ref rightField, value)) CanMap = CanSort = leftField != null && rightField != null; } }
+        public CustomDataDiffField RightField { get => rightField; [MethodImpl(MethodImplOptions.NoInlining)]
+            set { if (Set(ref rightField, value)) CanMap = CanSort = leftField != null && rightField != null; } }
 
-        public FieldMapItemType MapItemType { get => mapItemType; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref mapItemType, value); }
+        public FieldMapItemType MapItemType { get => mapItemType;
+            [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref mapItemType, value); }
 
-        public CustomDataDiffSorting SortDirection { get => sortDirection; [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref sortDirection, value); }
+        public CustomDataDiffSorting SortDirection { get => sortDirection;
+            [MethodImpl(MethodImplOptions.NoInlining)] set => Set(ref sortDirection, value); }
     }
 }

@@ -9,8 +9,13 @@ namespace AccdbMerge.ViewModel
 
     public static class CustomDataDiffMapping
     {
-        /// <summary>ByName pairs equal names then adds the right fields left over; ByPosition pairs in order; None lists the left fields only.</summary>
-        public static List<KeyValuePair<CustomDataDiffField, CustomDataDiffField>> AutoFill(IList<CustomDataDiffField> leftFields, IList<CustomDataDiffField> rightFields, CustomDataDiffAutofill autoFill)
+        /// <summary>
+        /// ByName pairs equal names then adds the right fields left over; ByPosition pairs in order; None lists the
+        /// left fields only.
+        /// </summary>
+        public static List<KeyValuePair<CustomDataDiffField, CustomDataDiffField>> AutoFill(
+            IList<CustomDataDiffField> leftFields, IList<CustomDataDiffField> rightFields,
+            CustomDataDiffAutofill autoFill)
         {
             var pairs = new List<KeyValuePair<CustomDataDiffField, CustomDataDiffField>>();
             switch (autoFill)
@@ -19,7 +24,8 @@ namespace AccdbMerge.ViewModel
                     var used = new HashSet<CustomDataDiffField>();
                     foreach (var left in leftFields)
                     {
-                        var right = rightFields.FirstOrDefault(r => !used.Contains(r) && string.Equals(r.Name, left.Name, StringComparison.OrdinalIgnoreCase));
+                        var right = rightFields.FirstOrDefault(r => !used.Contains(r)
+                            && string.Equals(r.Name, left.Name, StringComparison.OrdinalIgnoreCase));
                         if (right != null)
                             used.Add(right);
                         pairs.Add(new KeyValuePair<CustomDataDiffField, CustomDataDiffField>(left, right));
@@ -29,7 +35,9 @@ namespace AccdbMerge.ViewModel
                     break;
                 case CustomDataDiffAutofill.ByPosition:
                     for (var i = 0; i < Math.Max(leftFields.Count, rightFields.Count); i++)
-                        pairs.Add(new KeyValuePair<CustomDataDiffField, CustomDataDiffField>(i < leftFields.Count ? leftFields[i] : null, i < rightFields.Count ? rightFields[i] : null));
+                        pairs.Add(new KeyValuePair<CustomDataDiffField, CustomDataDiffField>(
+                            i < leftFields.Count ? leftFields[i] : null,
+                            i < rightFields.Count ? rightFields[i] : null));
                     break;
                 default:
                     foreach (var left in leftFields)
@@ -39,7 +47,8 @@ namespace AccdbMerge.ViewModel
             return pairs;
         }
 
-        public static FieldMapItemType GetMapItemType(CustomDataDiffField left, CustomDataDiffField right, IEnumerable<string> keyFields)
+        public static FieldMapItemType GetMapItemType(CustomDataDiffField left, CustomDataDiffField right,
+            IEnumerable<string> keyFields)
         {
             if (left == null || right == null)
                 return FieldMapItemType.None;

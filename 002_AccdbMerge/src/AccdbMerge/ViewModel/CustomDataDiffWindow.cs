@@ -55,8 +55,10 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// Choosing a table reads its fields and fills the mapping anew.
         /// </summary>
-        public string LeftTable { get => leftTable; set { if (Set(ref leftTable, value)) { leftFields = FieldsOf(LeftProject, value); OnPropertyChanged(nameof(LeftFields)); FillItems(); } } }
-        public string RightTable { get => rightTable; set { if (Set(ref rightTable, value)) { rightFields = FieldsOf(RightProject, value); OnPropertyChanged(nameof(RightFields)); FillItems(); } } }
+        public string LeftTable { get => leftTable; set { if (Set(ref leftTable, value)) {
+            leftFields = FieldsOf(LeftProject, value); OnPropertyChanged(nameof(LeftFields)); FillItems(); } } }
+        public string RightTable { get => rightTable; set { if (Set(ref rightTable, value)) {
+            rightFields = FieldsOf(RightProject, value); OnPropertyChanged(nameof(RightFields)); FillItems(); } } }
         public IEnumerable<string> LeftTables { get => leftTables; }
         public IEnumerable<string> RightTables { get => rightTables; }
         public IEnumerable<CustomDataDiffField> LeftFields { get => leftFields; }
@@ -65,10 +67,12 @@ namespace AccdbMerge.ViewModel
         /// Off, both tables come from the left project; on, the right table comes from the right
         /// project.
         /// </summary>
-        public bool TablesFromBothProjects { get => tablesFromBothProjects; set { if (Set(ref tablesFromBothProjects, value)) LoadRightTables(); } }
+        public bool TablesFromBothProjects { get => tablesFromBothProjects;
+            set { if (Set(ref tablesFromBothProjects, value)) LoadRightTables(); } }
         public bool TablesFromBothProjectsEnabled { get => tablesFromBothProjectsEnabled; }
         public CustomDataDiffAutofill AutoFill { get => autoFill; set { if (Set(ref autoFill, value)) FillItems(); } }
-        public bool SaveToDiffProfile { get => saveToDiffProfile || _mustSaveToDiffProfile; set => Set(ref saveToDiffProfile, value); }
+        public bool SaveToDiffProfile { get => saveToDiffProfile || _mustSaveToDiffProfile;
+            set => Set(ref saveToDiffProfile, value); }
         /// <summary>
         /// The box can be changed while a diff profile is open and saving is allowed and not
         /// required.
@@ -85,8 +89,10 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// Results read by the caller after the dialog closes; internal to the assembly.
         /// </summary>
-        internal IRecordSet ResultLeftTable { get => LeftTable != null && leftRecordSets.TryGetValue(LeftTable, out var table) ? table : null; }
-        internal IRecordSet ResultRightTable { get => RightTable != null && rightRecordSets.TryGetValue(RightTable, out var table) ? table : null; }
+        internal IRecordSet ResultLeftTable
+            { get => LeftTable != null && leftRecordSets.TryGetValue(LeftTable, out var table) ? table : null; }
+        internal IRecordSet ResultRightTable
+            { get => RightTable != null && rightRecordSets.TryGetValue(RightTable, out var table) ? table : null; }
         /// <summary>
         /// The mapped rows in their order: a pair with both fields and a part other than None.
         /// </summary>
@@ -113,7 +119,8 @@ namespace AccdbMerge.ViewModel
             canChooseTables = true;
             autoFill = Settings.Instance.DataDiff.DefaultCustomDataDiffAutofill;
             tablesFromBothProjectsEnabled = Project.Left != null && Project.Right != null;
-            tablesFromBothProjects = tablesFromBothProjectsEnabled && Settings.Instance.DataDiff.DefaultCustomDataDiffTablesFromBothProjects;
+            tablesFromBothProjects = tablesFromBothProjectsEnabled
+                && Settings.Instance.DataDiff.DefaultCustomDataDiffTablesFromBothProjects;
             leftFields = new List<CustomDataDiffField>();
             rightFields = new List<CustomDataDiffField>();
             leftRecordSets = TablesOf(LeftProject);
@@ -136,7 +143,8 @@ namespace AccdbMerge.ViewModel
         static Dictionary<string, IRecordSet> TablesOf(Project project)
         {
             var tables = new Dictionary<string, IRecordSet>(StringComparer.OrdinalIgnoreCase);
-            foreach (var table in (project?.Tables ?? new List<Table>()).OrderBy(BatchTableComparison.GetDisplayName, StringComparer.OrdinalIgnoreCase))
+            foreach (var table in (project?.Tables ?? new List<Table>())
+                .OrderBy(BatchTableComparison.GetDisplayName, StringComparer.OrdinalIgnoreCase))
                 tables[BatchTableComparison.GetDisplayName(table)] = table;
             return tables;
         }
@@ -155,7 +163,8 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         List<CustomDataDiffField> FieldsOf(Project project, string tableName)
         {
-            var recordSets = project == LeftProject && tableName != null && leftRecordSets.ContainsKey(tableName) ? leftRecordSets : rightRecordSets;
+            var recordSets = project == LeftProject && tableName != null && leftRecordSets.ContainsKey(tableName)
+                ? leftRecordSets : rightRecordSets;
             if (tableName == null || !recordSets.TryGetValue(tableName, out var recordSet) || !(recordSet is Table table))
                 return new List<CustomDataDiffField>();
             if (table.Columns != null && table.Columns.Count > 0)
@@ -213,7 +222,8 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         internal void Accept()
         {
-            CustomMappingName = string.Equals(LeftTable, RightTable, StringComparison.OrdinalIgnoreCase) ? LeftTable : LeftTable + " - " + RightTable;
+            CustomMappingName = string.Equals(LeftTable, RightTable, StringComparison.OrdinalIgnoreCase)
+                ? LeftTable : LeftTable + " - " + RightTable;
             var profile = Profile.Current;
             if (!SaveToDiffProfile || profile == null)
                 return;
@@ -225,7 +235,8 @@ namespace AccdbMerge.ViewModel
                 Created = DateTime.Now,
                 TableName1 = ToProfileName(ResultLeftTable as Table),
                 TableName2 = ToProfileName(ResultRightTable as Table),
-                ColumnMappings = ResultFieldMap.Select(f => new Profile.ColumnMapping { Type = f.ItemType, SortOrder = f.SortDirection, Name1 = f.SourceName, Name2 = f.TargetName }).ToList(),
+                ColumnMappings = ResultFieldMap.Select(f => new Profile.ColumnMapping { Type = f.ItemType,
+                    SortOrder = f.SortDirection, Name1 = f.SourceName, Name2 = f.TargetName }).ToList(),
             });
             profile.Save();
         }

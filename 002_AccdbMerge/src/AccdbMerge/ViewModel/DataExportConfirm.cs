@@ -40,7 +40,8 @@ namespace AccdbMerge.ViewModel
             var settings = AccdbMerge.Common.Settings.Instance.DataDiff;
             if (!hasPages || !settings.ExportAllPagesAskEveryTime)
                 return new Result { IsOk = true, ExportAllPages = settings.ExportAllPages };
-            var window = new AccdbMerge.DataExportConfirmWindow(new DataExportConfirm()) { Owner = Application.Current?.MainWindow };
+            var window = new AccdbMerge.DataExportConfirmWindow(new DataExportConfirm())
+                { Owner = Application.Current?.MainWindow };
             window.ShowDialog();
             return window.Result ?? new Result { IsOk = false };
         }

@@ -100,7 +100,8 @@ namespace AccdbMerge.ViewModel
 			HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL ;
 		}
 
-		internal bool NeedsAsking { get { return MergeNoDataBackupVisible || MergeAllPagesVisiblePro || UpdateOnlyChangedVisible || HasIdRemap ; } }
+		internal bool NeedsAsking { get { return MergeNoDataBackupVisible || MergeAllPagesVisiblePro
+			|| UpdateOnlyChangedVisible || HasIdRemap ; } }
 
 		internal Result Accept ()
 		{
@@ -122,7 +123,8 @@ namespace AccdbMerge.ViewModel
 			}
 			if ( changed )
 				global::AccdbMerge.Program.SaveSettings ( false ) ;
-			return new Result { IsOk = true , MergeAllPages = MergeAllPages , UpdateOnlyChanged = UpdateOnlyChanged , EnableIdRemap = CanEnableIdRemap && EnableIdRemap } ;
+			return new Result { IsOk = true , MergeAllPages = MergeAllPages , UpdateOnlyChanged = UpdateOnlyChanged ,
+				EnableIdRemap = CanEnableIdRemap && EnableIdRemap } ;
 		}
 
 		internal static Result Ask ( OpenArg arg )

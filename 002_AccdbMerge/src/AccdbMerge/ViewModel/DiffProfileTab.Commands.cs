@@ -42,14 +42,17 @@ namespace AccdbMerge.ViewModel
 			var profile = _profile ;
 			TableMappings = ( profile.TableMappings ?? new List<Profile.TableMapping> () )
 				.Select ( m => new TableMapping { Owner = this , Object = m , TableName = m.DisplayName ?? m.TableName1?.Name ,
-					ColumnsInfo = string.Join ( ", " , ( m.ColumnMappings ?? new List<Profile.ColumnMapping> () ).Select ( c => c.Name ?? c.Name1 ) ) ,
+					ColumnsInfo = string.Join ( ", " , ( m.ColumnMappings ?? new List<Profile.ColumnMapping> () )
+						.Select ( c => c.Name ?? c.Name1 ) ) ,
 					Created = m.Created } )
 				.ToList () ;
 			Queries = ( profile.Queries ?? new List<Profile.Query> () )
-				.Select ( q => new Query { Owner = this , Object = q , Title = q.Title , Text = q.Text ?? q.Text1 , Created = q.Created } )
+				.Select ( q => new Query { Owner = this , Object = q , Title = q.Title , Text = q.Text ?? q.Text1 ,
+					Created = q.Created } )
 				.ToList () ;
 			DataSlices = ( profile.DataSlices ?? new List<Profile.DataSlice> () )
-				.Select ( s => new DataSlice { Owner = this , Object = s , Name = s.Name , ItemCount = s.Items?.Count ?? 0 , Created = s.Created } )
+				.Select ( s => new DataSlice { Owner = this , Object = s , Name = s.Name ,
+					ItemCount = s.Items?.Count ?? 0 , Created = s.Created } )
 				.ToList () ;
 			OnPropertyChanged ( string.Empty ) ;
 		}
@@ -113,25 +116,32 @@ namespace AccdbMerge.ViewModel
 				window.RightTable = TableDisplayName ( Object.TableName2 ?? Object.TableName1 ) ;
 				foreach ( var item in window.Items )
 				{
-					var column = columns.FirstOrDefault ( c => string.Equals ( c.Name1 ?? c.Name , item.LeftField?.Name , StringComparison.OrdinalIgnoreCase ) ) ;
+					var column = columns.FirstOrDefault ( c => string.Equals ( c.Name1 ?? c.Name ,
+						item.LeftField?.Name , StringComparison.OrdinalIgnoreCase ) ) ;
 					if ( column == null )
 					{
 						item.MapItemType   = FieldMapItemType.None ;
 						item.SortDirection = global::GarmeZo.Dal.CustomDataDiffSorting.None ;
 						continue ;
 					}
-					item.RightField    = window.RightFields.FirstOrDefault ( f => string.Equals ( f.Name , column.Name2 ?? column.Name , StringComparison.OrdinalIgnoreCase ) ) ?? item.RightField ;
+					item.RightField    = window.RightFields.FirstOrDefault ( f => string.Equals ( f.Name ,
+						column.Name2 ?? column.Name , StringComparison.OrdinalIgnoreCase ) ) ?? item.RightField ;
 					item.MapItemType   = column.Type ;
-					item.SortDirection = column.SortOrder == System.ComponentModel.ListSortDirection.Ascending ? global::GarmeZo.Dal.CustomDataDiffSorting.Ascending
-						: column.SortOrder == System.ComponentModel.ListSortDirection.Descending ? global::GarmeZo.Dal.CustomDataDiffSorting.Descending
+					item.SortDirection = column.SortOrder == System.ComponentModel.ListSortDirection.Ascending
+						? global::GarmeZo.Dal.CustomDataDiffSorting.Ascending
+						: column.SortOrder == System.ComponentModel.ListSortDirection.Descending
+						? global::GarmeZo.Dal.CustomDataDiffSorting.Descending
 						: global::GarmeZo.Dal.CustomDataDiffSorting.None ;
 				}
-				var view = new global::AccdbMerge.CustomDataDiffWindow ( window ) { Owner = System.Windows.Application.Current?.MainWindow } ;
+				var view = new global::AccdbMerge.CustomDataDiffWindow ( window )
+					{ Owner = System.Windows.Application.Current?.MainWindow } ;
 				if ( view.ShowDialog () != true )
 					return ;
 				Object.TableName1 = ProfileName ( window.ResultLeftTable as Table ) ?? Object.TableName1 ;
 				Object.TableName2 = ProfileName ( window.ResultRightTable as Table ) ?? Object.TableName2 ;
-				Object.ColumnMappings = window.ResultFieldMap.Select ( f => new Profile.ColumnMapping { Type = f.ItemType , SortOrder = f.SortDirection , Name1 = f.SourceName , Name2 = f.TargetName } ).ToList () ;
+				Object.ColumnMappings = window.ResultFieldMap
+					.Select ( f => new Profile.ColumnMapping { Type = f.ItemType , SortOrder = f.SortDirection ,
+						Name1 = f.SourceName , Name2 = f.TargetName } ).ToList () ;
 				ColumnsInfo = string.Join ( ", " , Object.ColumnMappings.Select ( c => c.Name ?? c.Name1 ) ) ;
 				Owner.SaveProfile () ;
 				OnPropertyChanged ( nameof ( ColumnsInfo ) ) ;
@@ -188,7 +198,8 @@ namespace AccdbMerge.ViewModel
 			private void OnOpenDataSlice ( object arg )
 			{
 				Profile.Current = Owner._profile ;
-				Owner.Parent.OpenTab ( new BatchDataDiffTab ( new BatchDataDiffTab.OpenArg ( ProjectItemType.Table , Object ) ) ) ;
+				Owner.Parent.OpenTab ( new BatchDataDiffTab (
+					new BatchDataDiffTab.OpenArg ( ProjectItemType.Table , Object ) ) ) ;
 			}
 
 			private void OnDeleteDataSlice ( object arg )

@@ -56,7 +56,8 @@ namespace AccdbMerge.ViewModel
 			internal global::GarmeZo.Data.DiffProfile.TableMapping Object { get { return _object ; } set { _object = value ; } }
 			public DateTime              Created { get { return _created ; } set { _created = value ; } }
 			/// <summary>The profile's own value: the batch reads it there, so a change is saved at once.</summary>
-			public bool                  ShowInBatchDD { get { return _object.ShowInBatchDD ; } set { _object.ShowInBatchDD = value ; Owner.SaveProfile () ; } }
+			public bool                  ShowInBatchDD { get { return _object.ShowInBatchDD ; }
+				set { _object.ShowInBatchDD = value ; Owner.SaveProfile () ; } }
 			/// <summary>
 			/// Inverse of ShowInBatchDD, exposed so the view can bind to it directly. It is never
 			/// raised on its own, so it only refreshes when the whole row is rebound.
@@ -118,7 +119,8 @@ namespace AccdbMerge.ViewModel
 			/// </summary>
 			public global::GarmeZo.Data.DiffProfile.Query Object { get { return _object ; } internal set { _object = value ; } }
 			public DateTime               Created { get { return _created ; } set { _created = value ; } }
-			public bool                   ShowInBatchDD { get { return _object.ShowInBatchDD ; } set { _object.ShowInBatchDD = value ; Owner.SaveProfile () ; } }
+			public bool                   ShowInBatchDD { get { return _object.ShowInBatchDD ; }
+				set { _object.ShowInBatchDD = value ; Owner.SaveProfile () ; } }
 			public bool                   DontShowInBatchDD { get { return ! ShowInBatchDD ; } }
 
 			public ICommand CmdOpenQuery

@@ -81,7 +81,8 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>The right keys in the order of the left ones; columns pair by position.</summary>
-        internal static List<DataDiffRow> CompareResultset(DataTable left, DataTable right, IList<string> leftKeys, IList<string> rightKeys, bool ignoreCase, bool ignoreWhitespace)
+        internal static List<DataDiffRow> CompareResultset(DataTable left, DataTable right, IList<string> leftKeys,
+            IList<string> rightKeys, bool ignoreCase, bool ignoreWhitespace)
         {
             var comparison = new DataRecordSetComparison(
                 new DataTableRecordSet(left.TableName, left, leftKeys),

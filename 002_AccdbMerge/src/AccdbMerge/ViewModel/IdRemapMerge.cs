@@ -85,7 +85,8 @@ namespace AccdbMerge.ViewModel
                 .OrderBy(t => MergeModel.IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase)
                 .Select(t =>
                 {
-                    var parentByCol = (t as Table)?.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null)
+                    var parentByCol = (t as Table)?.ForeignKeyList
+                        .Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null)
                         .GroupBy(k => k.ColumnPairs[0].ParentColumnName, StringComparer.OrdinalIgnoreCase)
                         .ToDictionary(g => g.Key, g => (IFkTable)g.First().ReferencedTable, StringComparer.OrdinalIgnoreCase);
                     return new MergeTableSelection
@@ -94,7 +95,8 @@ namespace AccdbMerge.ViewModel
                         DirectChildren = MergeModel.IdRemapDirectChildren(t, tables),
                         // A table's own foreign keys name its parents; other tables tell theirs by their children.
                         OtherParents = parentByCol != null
-                            ? parentByCol.Values.Where(p => !ReferenceEquals(p, t) && !ReferenceEquals(p, t.IdParent)).Distinct().ToList()
+                            ? parentByCol.Values.Where(p => !ReferenceEquals(p, t) && !ReferenceEquals(p, t.IdParent))
+                                .Distinct().ToList()
                             : MergeModel.IdRemapOtherParents(t, tables),
                         MapTable = MergeModel.IdRemapTableName(t),
                         ParentByCol = parentByCol,
@@ -112,7 +114,9 @@ namespace AccdbMerge.ViewModel
             {
                 isApplyingSelection = true;
                 var all = MergeTables.Select(x => x.Table).ToList();
-                var selected = MergeModel.IdRemapSelect(new HashSet<IFkTable>(MergeTables.Where(x => x.IsSelected && x != row).Select(x => x.Table)), row.Table, value, all);
+                var selected = MergeModel.IdRemapSelect(
+                    new HashSet<IFkTable>(MergeTables.Where(x => x.IsSelected && x != row).Select(x => x.Table)),
+                    row.Table, value, all);
                 foreach (var other in MergeTables)
                 {
                     other.IsSelected = selected.Contains(other.Table);
@@ -122,7 +126,8 @@ namespace AccdbMerge.ViewModel
             }
             var mapTables = openArg.Tables.Where(t => MergeModel.IsIdRemapTable(t.Name)).ToList();
             // A parent merged in this run always maps through its new mapping table.
-            var merged = MergeModel.IdRemapMergeOrder(MergeTables.Where(x => x.IsSelected).Select(x => x.Table), MergeTables.Select(x => x.Table));
+            var merged = MergeModel.IdRemapMergeOrder(MergeTables.Where(x => x.IsSelected).Select(x => x.Table),
+                MergeTables.Select(x => x.Table));
             MapOtherParents = MergeTables.Where(x => x.IsSelected).SelectMany(x => x.OtherParents ?? new List<IFkTable>())
                 .Distinct().Where(p => !merged.Contains(p)).OfType<Table>()
                 .Select(parent => new MapParentSelection
@@ -130,10 +135,13 @@ namespace AccdbMerge.ViewModel
                     ParentTable = parent,
                     MapTableList = new ObservableCollection<MapParentLookupValue>(
                         new[] { new MapParentLookupValue { Title = MapTableItselfTo, TableBracketName = parent.BracketName } }
-                        .Concat(mapTables.Select(m => new MapParentLookupValue { Title = m.Name, TableBracketName = m.BracketName }))),
+                        .Concat(mapTables.Select(m =>
+                            new MapParentLookupValue { Title = m.Name, TableBracketName = m.BracketName }))),
                 }).ToList();
             foreach (var parent in MapOtherParents)
-                parent.MapTable = parent.MapTableList.FirstOrDefault(m => m.Title == MergeModel.IdRemapTableName(parent.ParentTable)) ?? parent.MapTableList[0];
+                parent.MapTable = parent.MapTableList
+                    .FirstOrDefault(m => m.Title == MergeModel.IdRemapTableName(parent.ParentTable))
+                    ?? parent.MapTableList[0];
             OnPropertyChanged(nameof(MapOtherParents));
             OnPropertyChanged(nameof(HasOtherParents));
             OnPropertyChanged(nameof(CanOk));
@@ -148,8 +156,10 @@ namespace AccdbMerge.ViewModel
                 IsOk = true,
                 Requested = openArg,
                 RemoveNewMappingTables = RemoveNewMappingTables,
-                OrderedTablesToMerge = MergeModel.IdRemapMergeOrder(MergeTables.Where(x => x.IsSelected).Select(x => x.Table), all)
-                    .Select(t => new Result.MergeTable { Table = t, ColumnMappings = new Dictionary<string, MergeExecutionViewModel.IdRemapEntry>() }).ToList(),
+                OrderedTablesToMerge = MergeModel.IdRemapMergeOrder(
+                    MergeTables.Where(x => x.IsSelected).Select(x => x.Table), all)
+                    .Select(t => new Result.MergeTable { Table = t,
+                        ColumnMappings = new Dictionary<string, MergeExecutionViewModel.IdRemapEntry>() }).ToList(),
             };
         }
 

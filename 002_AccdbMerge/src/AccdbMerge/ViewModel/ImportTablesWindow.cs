@@ -138,7 +138,8 @@ namespace AccdbMerge.ViewModel
 
 		void UpdateSelectedFields()
 		{
-			_selectedFields = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(Fields, f => f.IsSelected), f => f.Name));
+			_selectedFields = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(
+				System.Linq.Enumerable.Where(Fields, f => f.IsSelected), f => f.Name));
 			OnPropertyChanged(nameof(SelectedFields));
 			OnPropertyChanged(nameof(CanOK));
 		}
@@ -147,9 +148,11 @@ namespace AccdbMerge.ViewModel
 		/// Imports a table from the source into the target in one transaction: its definition,
 		/// the selected fields' rows when data is imported, and its indexes when they are.
 		/// </summary>
-		internal int Import(Table source, System.Data.Common.DbConnection sourceConnection, System.Data.Common.DbConnection targetConnection)
+		internal int Import(Table source, System.Data.Common.DbConnection sourceConnection,
+			System.Data.Common.DbConnection targetConnection)
 		{
-			return MergeModel.ForTableImport(source, sourceConnection, ShowFields ? _selectedFields : null, ImportData && CanImportData, ImportIndexes).Apply(targetConnection);
+			return MergeModel.ForTableImport(source, sourceConnection, ShowFields ? _selectedFields : null,
+				ImportData && CanImportData, ImportIndexes).Apply(targetConnection);
 		}
 	}
 }

@@ -32,7 +32,8 @@ namespace AccdbMerge.ViewModel
 
         public TableDiffTab()
         {
-            selectedKeys = new Dictionary<bool, HashSet<string>> { [true] = new HashSet<string>(), [false] = new HashSet<string>() };
+            selectedKeys = new Dictionary<bool, HashSet<string>>
+                { [true] = new HashSet<string>(), [false] = new HashSet<string>() };
             selectedCounts = new Dictionary<bool, int> { [true] = 0, [false] = 0 };
             cmdPageFirst = new RelayCommand(p => GoToPage(0), p => PageNo > 0);
             cmdPagePrev = new RelayCommand(p => GoToPage(PageNo - 1), p => PageNo > 0);
@@ -42,11 +43,15 @@ namespace AccdbMerge.ViewModel
             cmdFieldMapping = new RelayCommand(p => ChooseKeyFields(), p => leftRecordSet != null);
             cmdCompareDefinition = new RelayCommand(p => CompareDefinition(), p => leftTable != null);
             cmdCompareTextDefinition = new RelayCommand(p => CompareTextDefinition(), p => leftTable != null);
-            cmdTextCompareOptionsIgnoreCase = new RelayCommand(p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase; Settings.Instance.DataDiff.StringCaseInsensitive = ButtonStateIgnoreCase; Recompare(); });
-            cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(p => { ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace; Settings.Instance.DataDiff.StringWhitespaceInsensitive = ButtonStateIgnoreWhitespace; Recompare(); });
+            cmdTextCompareOptionsIgnoreCase = new RelayCommand(p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase;
+                Settings.Instance.DataDiff.StringCaseInsensitive = ButtonStateIgnoreCase; Recompare(); });
+            cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(p => {
+                ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace;
+                Settings.Instance.DataDiff.StringWhitespaceInsensitive = ButtonStateIgnoreWhitespace; Recompare(); });
             ButtonStateIgnoreCase = Settings.Instance.DataDiff.StringCaseInsensitive;
             ButtonStateIgnoreWhitespace = Settings.Instance.DataDiff.StringWhitespaceInsensitive;
-            PageSize = Settings.Instance.DataDiff.DefaultPageSize > 0 ? Settings.Instance.DataDiff.DefaultPageSize : CacheStateBase.PageSize;
+            PageSize = Settings.Instance.DataDiff.DefaultPageSize > 0
+                ? Settings.Instance.DataDiff.DefaultPageSize : CacheStateBase.PageSize;
             DiffType = ItemListDiffType.All;
             PropertyChanged += (s, e) =>
             {
@@ -68,8 +73,12 @@ namespace AccdbMerge.ViewModel
         internal string LeftTable => leftTable;
         internal string RightTable => rightTable;
 
-        /// <summary>From what the opener set (projects, tables, where-clauses, columns, key fields), kept once the rows are read, so an open tab of the same compare is reused.</summary>
-        public override string TabKey => base.TabKey ?? string.Join("|", "Data", Side(true)?.OpenInfo?.GetDisplayName(), Side(false)?.OpenInfo?.GetDisplayName(), _tableName, RightTableName,
+        /// <summary>
+        /// From what the opener set (projects, tables, where-clauses, columns, key fields), kept once the rows are
+        /// read, so an open tab of the same compare is reused.
+        /// </summary>
+        public override string TabKey => base.TabKey ?? string.Join("|", "Data", Side(true)?.OpenInfo?.GetDisplayName(),
+            Side(false)?.OpenInfo?.GetDisplayName(), _tableName, RightTableName,
             _connLeft?.WhereClause, _connLeft?.Schema, _connRight?.WhereClause, _connRight?.Schema, _selectedLeft, _selectedRight,
             leftKeys == null ? null : string.Join(",", leftKeys), rightKeys == null ? null : string.Join(",", rightKeys));
 
@@ -92,7 +101,8 @@ namespace AccdbMerge.ViewModel
             if (project == null || string.IsNullOrEmpty(name))
                 return null;
             string bracketed = DataTableRecordSet.BracketTableName(name);
-            return project.Tables.FirstOrDefault(t => DataTableRecordSet.BracketTableName((t.OwnerSchema ?? "dbo") + "." + t.Name) == bracketed);
+            return project.Tables.FirstOrDefault(t =>
+                DataTableRecordSet.BracketTableName((t.OwnerSchema ?? "dbo") + "." + t.Name) == bracketed);
         }
 
         static List<string> ColumnList(string text)
@@ -116,7 +126,8 @@ namespace AccdbMerge.ViewModel
                 using (var right = Side(false).OpenInfo.OpenConnection())
                 {
                     leftTable = (_connLeft != null ? _connLeft.FindTableName(left) : null) ?? _tableName;
-                    rightTable = (_connRight != null ? _connRight.FindTableName(right) : null) ?? RightTableName ?? _tableName ?? leftTable;
+                    rightTable = (_connRight != null ? _connRight.FindTableName(right) : null)
+                        ?? RightTableName ?? _tableName ?? leftTable;
                     leftTable = leftTable ?? rightTable;
                     DisplayName = "Data: " + leftTable + (rightTable == leftTable ? string.Empty : " - " + rightTable);
                     var selectedLeft = ColumnList(_selectedLeft);
@@ -126,8 +137,10 @@ namespace AccdbMerge.ViewModel
                     if (selectedLeft.Count == 0 && selectedRight.Count == 0)
                     {
                         var rightNames = DataTableRecordSet.Read(right, rightTable, null, null, "1 = 0").ColumnNames
-                            .Except(MergeModel.RowVersionColumns(FindTable(Side(true), leftTable), FindTable(Side(false), rightTable)), StringComparer.OrdinalIgnoreCase).ToList();
-                        selectedLeft = DataTableRecordSet.Read(left, leftTable, null, null, "1 = 0").ColumnNames.Where(c => rightNames.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
+                            .Except(MergeModel.RowVersionColumns(FindTable(Side(true), leftTable),
+                                FindTable(Side(false), rightTable)), StringComparer.OrdinalIgnoreCase).ToList();
+                        selectedLeft = DataTableRecordSet.Read(left, leftTable, null, null, "1 = 0").ColumnNames
+                            .Where(c => rightNames.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
                     }
                     if (selectedRight.Count == 0)
                         selectedRight = selectedLeft;
@@ -139,7 +152,8 @@ namespace AccdbMerge.ViewModel
                     // Chosen columns are read with the key fields before them when they lack them.
                     if (selectedLeft.Count > 0 && leftKeys != null && rightKeys != null)
                     {
-                        var missing = Enumerable.Range(0, leftKeys.Count).Where(i => !selectedLeft.Contains(leftKeys[i], StringComparer.OrdinalIgnoreCase)).ToList();
+                        var missing = Enumerable.Range(0, leftKeys.Count)
+                            .Where(i => !selectedLeft.Contains(leftKeys[i], StringComparer.OrdinalIgnoreCase)).ToList();
                         selectedRight = missing.Select(i => rightKeys[i]).Concat(selectedRight).ToList();
                         selectedLeft = missing.Select(i => leftKeys[i]).Concat(selectedLeft).ToList();
                     }
@@ -176,14 +190,17 @@ namespace AccdbMerge.ViewModel
                 return;
             try
             {
-                var comparison = new DataRecordSetComparison((DataTableRecordSet)leftRecordSet, (DataTableRecordSet)rightRecordSet)
+                var comparison = new DataRecordSetComparison((DataTableRecordSet)leftRecordSet,
+                    (DataTableRecordSet)rightRecordSet)
                 {
                     IgnoreCase = ButtonStateIgnoreCase,
                     IgnoreWhitespace = ButtonStateIgnoreWhitespace,
                 };
                 var rows = comparison.Compare();
-                LeftWarning = comparison.LeftDuplicateCount > 0 ? comparison.LeftDuplicateCount + " row(s) on the left repeat a key; only the first is compared." : null;
-                RightWarning = comparison.RightDuplicateCount > 0 ? comparison.RightDuplicateCount + " row(s) on the right repeat a key; only the first is compared." : null;
+                LeftWarning = comparison.LeftDuplicateCount > 0 ? comparison.LeftDuplicateCount
+                    + " row(s) on the left repeat a key; only the first is compared." : null;
+                RightWarning = comparison.RightDuplicateCount > 0 ? comparison.RightDuplicateCount
+                    + " row(s) on the right repeat a key; only the first is compared." : null;
                 pageCache = new PageCache(rows, PageSize);
                 ResultWarning = null;
                 selectedKeys[true].Clear();
@@ -260,7 +277,8 @@ namespace AccdbMerge.ViewModel
             table.ColumnChanged += (s, e) =>
             {
                 if (e.Column.ColumnName == LeftSelectColumn || e.Column.ColumnName == RightSelectColumn)
-                    SetSelected(table.Rows.IndexOf(e.Row), e.Column.ColumnName == LeftSelectColumn, e.ProposedValue is bool b && b);
+                    SetSelected(table.Rows.IndexOf(e.Row), e.Column.ColumnName == LeftSelectColumn,
+                        e.ProposedValue is bool b && b);
             };
             return table;
         }
@@ -277,7 +295,8 @@ namespace AccdbMerge.ViewModel
             {
                 bool isLeft = side.StartsWith("L", StringComparison.OrdinalIgnoreCase);
                 SetSelected(SelectedLineNo, isLeft, !selectedKeys[isLeft].Contains(pageRows[SelectedLineNo].Key));
-                TblData.Rows[SelectedLineNo][isLeft ? LeftSelectColumn : RightSelectColumn] = selectedKeys[isLeft].Contains(pageRows[SelectedLineNo].Key);
+                TblData.Rows[SelectedLineNo][isLeft ? LeftSelectColumn : RightSelectColumn]
+                    = selectedKeys[isLeft].Contains(pageRows[SelectedLineNo].Key);
             }
             TblDataRow = BuildRowTable(pageRows[SelectedLineNo]);
             OnPropertyChanged(nameof(TblDataRow));
@@ -349,7 +368,9 @@ namespace AccdbMerge.ViewModel
                 return;
             }
             leftKeys = chosen;
-            rightKeys = chosen.Select(k => (string.IsNullOrEmpty(_selectedLeft) ? rightColumns.FirstOrDefault(c => string.Equals(c, k, StringComparison.OrdinalIgnoreCase)) : null) ?? rightColumns[leftColumns.IndexOf(k)]).ToList();
+            rightKeys = chosen.Select(k => (string.IsNullOrEmpty(_selectedLeft)
+                ? rightColumns.FirstOrDefault(c => string.Equals(c, k, StringComparison.OrdinalIgnoreCase)) : null)
+                ?? rightColumns[leftColumns.IndexOf(k)]).ToList();
             ((DataTableRecordSet)leftRecordSet).KeyColumns.Clear();
             ((DataTableRecordSet)leftRecordSet).KeyColumns.AddRange(leftKeys);
             ((DataTableRecordSet)rightRecordSet).KeyColumns.Clear();
@@ -362,8 +383,14 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         void CompareDefinition()
         {
-            var names = new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(FindTable(Side(true), leftTable)), Name2 = BatchTableComparison.GetDisplayName(FindTable(Side(false), rightTable)), IsRight1 = Side(true) != AppState.Instance.Left, IsRight2 = Side(false) != AppState.Instance.Left };
-            Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
+            var names = new CompareSelectedNames
+            {
+                Name1 = BatchTableComparison.GetDisplayName(FindTable(Side(true), leftTable)),
+                Name2 = BatchTableComparison.GetDisplayName(FindTable(Side(false), rightTable)),
+                IsRight1 = Side(true) != AppState.Instance.Left, IsRight2 = Side(false) != AppState.Instance.Left
+            };
+            Parent.OpenTab(Constructr<TableStructureDiffTab>(t =>
+                t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
         }
 
         /// <summary>
@@ -417,8 +444,12 @@ namespace AccdbMerge.ViewModel
             var targetKeys = toRight ? rightKeys : leftKeys;
             var targetItem = FindTable(target, targetTable);
             // New IDs can be given where one key column, the primary key and an identity or integer one, identifies the rows.
-            bool hasIdRemap = !delete && targetKeys.Count == 1 && ((IFkTable)targetItem)?.PrimaryKeyFields?.SequenceEqual(targetKeys, StringComparer.OrdinalIgnoreCase) == true && targetItem.Columns?.Any(c => string.Equals(c.Name, targetKeys[0], StringComparison.OrdinalIgnoreCase)
-                && (c.IsIdentity || c.TypeInfo is DataType.@int or DataType.bigint or DataType.smallint or DataType.tinyint)) == true;
+            bool hasIdRemap = !delete && targetKeys.Count == 1
+                && ((IFkTable)targetItem)?.PrimaryKeyFields?.SequenceEqual(targetKeys,
+                    StringComparer.OrdinalIgnoreCase) == true
+                && targetItem.Columns?.Any(c => string.Equals(c.Name, targetKeys[0], StringComparison.OrdinalIgnoreCase)
+                    && (c.IsIdentity || c.TypeInfo is DataType.@int or DataType.bigint or DataType.smallint
+                        or DataType.tinyint)) == true;
             var confirm = DataMergeConfirm.Ask(new DataMergeConfirm.OpenArg
             {
                 TargetDb = target?.OpenInfo?.GetDisplayName(),
@@ -441,12 +472,14 @@ namespace AccdbMerge.ViewModel
             }
             var skip = MergeModel.ReadOnlyColumns(targetItem);
             var identity = MergeModel.IdentityColumns(targetItem);
-            var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged, skip, identity, targetTypes);
+            var model = MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete,
+                confirm.UpdateOnlyChanged, skip, identity, targetTypes);
             var execution = new MergeExecutionViewModel(model, target.OpenInfo, targetTable, delete)
             {
                 HasIdentity = identity.Count > 0,
                 AfterMergeAction = Load,
-                BuildModel = withIdentity => MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows, toRight, delete, confirm.UpdateOnlyChanged,
+                BuildModel = withIdentity => MergeModel.ForDataMerge(targetTable, targetColumns, targetKeys, rows,
+                    toRight, delete, confirm.UpdateOnlyChanged,
                     withIdentity ? skip : (skip ?? new List<string>()).Concat(identity).ToList(), identity, targetTypes),
             };
             new RunDataScriptWindow(execution).ShowDialog();
@@ -464,7 +497,8 @@ namespace AccdbMerge.ViewModel
         void MergeWithIdRemap(bool toRight, List<DataDiffRow> rows, Project target, Table targetItem)
         {
             var tables = target.Tables.Cast<IFkTable>().ToList();
-            var dialog = new IdRemapMerge(new IdRemapMerge.OpenArg { TargetIsRight = toRight, Tables = tables }, target.OpenInfo.GetDisplayName());
+            var dialog = new IdRemapMerge(new IdRemapMerge.OpenArg { TargetIsRight = toRight, Tables = tables },
+                target.OpenInfo.GetDisplayName());
             var own = dialog.MergeTables.FirstOrDefault(x => ReferenceEquals(x.Table, targetItem));
             if (own != null)
                 own.IsSelected = true;
@@ -492,21 +526,27 @@ namespace AccdbMerge.ViewModel
                     catch (DbException exc)
                     {
                         global::GarmeZo.Common.Log.Write.Line(exc);
-                        AppMessageBox.Block(DisplayName, $"{name} can't be read on the source side, so nothing was merged: {exc.Message}");
+                        AppMessageBox.Block(DisplayName,
+                            $"{name} can't be read on the source side, so nothing was merged: {exc.Message}");
                         return;
                     }
                     List<DataDiffRow> tableRows = table == targetItem
                         ? rows
                         : MergeModel.IdRemapChildRows(sourceRows.Table, keys, table, mergedKeys, toRight);
-                    mergedKeys[table] = new HashSet<string>(tableRows.Where(r => (toRight ? r.Left : r.Right) != null).Select(r => string.Join("\u001f", r.KeyValues.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)))));
+                    mergedKeys[table] = new HashSet<string>(tableRows.Where(r => (toRight ? r.Left : r.Right) != null)
+                        .Select(r => string.Join("\u001f", r.KeyValues
+                            .Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)))));
                     // Columns that refer to a table merged now, or that has a mapping table, are mapped.
                     var parentMaps = ParentMapTables(target, table);
-                    foreach (var key in table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && ordered.Contains(k.ReferencedTable)))
-                        parentMaps[key.ColumnPairs[0].ParentColumnName] = MergeModel.IdRemapTableNameOf((key.ReferencedTable.OwnerSchema ?? "dbo") + "." + key.ReferencedTable.Name);
+                    foreach (var key in table.ForeignKeyList
+                        .Where(k => k.ColumnPairs?.Count == 1 && ordered.Contains(k.ReferencedTable)))
+                        parentMaps[key.ColumnPairs[0].ParentColumnName] = MergeModel.IdRemapTableNameOf(
+                            (key.ReferencedTable.OwnerSchema ?? "dbo") + "." + key.ReferencedTable.Name);
                     // A parent the user chose to map through another table, or to keep its IDs ("itself").
                     foreach (var key in table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1))
                     {
-                        var chosen = dialog.MapOtherParents.FirstOrDefault(p => ReferenceEquals(p.ParentTable, key.ReferencedTable))?.MapTable;
+                        var chosen = dialog.MapOtherParents
+                            .FirstOrDefault(p => ReferenceEquals(p.ParentTable, key.ReferencedTable))?.MapTable;
                         if (chosen == null)
                             continue;
                         if (chosen.Title == IdRemapMerge.MapTableItselfTo)
@@ -517,10 +557,16 @@ namespace AccdbMerge.ViewModel
                     bool createMap = FindTable(target, MergeModel.IdRemapTableNameOf(name)) == null;
                     if (createMap)
                         newMaps.Add(MergeModel.IdRemapTableNameOf(name));
-                    string keyType = table.Columns.First(c => string.Equals(c.Name, keys[0], StringComparison.OrdinalIgnoreCase)).SqlType;
+                    string keyType = table.Columns
+                        .First(c => string.Equals(c.Name, keys[0], StringComparison.OrdinalIgnoreCase)).SqlType;
                     // This table's rows are the tab's, paired by position with the target's columns.
-                    models.Add(MergeModel.ForIdRemapMerge(name, table == targetItem ? (toRight ? rightColumns : leftColumns) : sourceRows.ColumnNames, keys[0], keyType, tableRows, toRight, parentMaps, createMap, false, MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table),
-                        table == targetItem ? ((DataTableRecordSet)(toRight ? rightRecordSet : leftRecordSet)).ColumnTypes : sourceRows.ColumnTypes));
+                    models.Add(MergeModel.ForIdRemapMerge(name,
+                        table == targetItem ? (toRight ? rightColumns : leftColumns) : sourceRows.ColumnNames,
+                        keys[0], keyType, tableRows, toRight, parentMaps, createMap, false,
+                        MergeModel.ReadOnlyColumns(table), MergeModel.IdentityColumns(table),
+                        table == targetItem
+                            ? ((DataTableRecordSet)(toRight ? rightRecordSet : leftRecordSet)).ColumnTypes
+                            : sourceRows.ColumnTypes));
                     names.Add(name);
                 }
             }
@@ -552,9 +598,11 @@ namespace AccdbMerge.ViewModel
         static Dictionary<string, string> ParentMapTables(Project project, Table table)
         {
             var result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var key in table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null))
+            foreach (var key in table.ForeignKeyList
+                .Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null))
             {
-                string map = MergeModel.IdRemapTableNameOf((key.ReferencedTable.OwnerSchema ?? "dbo") + "." + key.ReferencedTable.Name);
+                string map = MergeModel.IdRemapTableNameOf(
+                    (key.ReferencedTable.OwnerSchema ?? "dbo") + "." + key.ReferencedTable.Name);
                 if (FindTable(project, map) != null)
                     result[key.ColumnPairs[0].ParentColumnName] = map;
             }
@@ -562,14 +610,8 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>
-        /// The tables an export writes: each side's rows of the page or of every page, as
-        /// Settings.DataDiff.ExportAllPages says.
-        /// </summary>
-        internal List<Tuple<string, DataTable>> ExportData => pageCache?.ExportTables(PageNo, Settings.Instance.DataDiff.ExportAllPages, leftColumns, rightColumns);
-
-        /// <summary>
-        /// The same after DataExportConfirm has asked whether to export every page (when the
-        /// settings say to ask); null when the user cancels.
+        /// The tables an export writes: each side's rows of the page or of every page, after
+        /// DataExportConfirm has asked which (when the settings say to ask); null when the user cancels.
         /// </summary>
         internal List<Tuple<string, DataTable>> ConfirmExportData()
         {

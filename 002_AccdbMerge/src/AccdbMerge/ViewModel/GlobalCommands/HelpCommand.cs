@@ -46,7 +46,8 @@ namespace AccdbMerge.ViewModel.GlobalCommands
 
         public void Execute(object parameter)
         {
-            Process.Start(new ProcessStartInfo(PageUrl(Settings.Instance.Misc.HelpBaseUrl, parameter)) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(PageUrl(Settings.Instance.Misc.HelpBaseUrl, parameter))
+                { UseShellExecute = true });
         }
 
         /// <summary>
