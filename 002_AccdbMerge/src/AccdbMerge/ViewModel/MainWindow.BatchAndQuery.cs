@@ -9,7 +9,8 @@ namespace AccdbMerge.ViewModel
     {
         partial void InitBatchAndQueryCommands()
         {
-            batchDataDiffCommand = new RelayCommand(p => OpenTab(new BatchDataDiffTab(new BatchDataDiffTab.OpenArg(ProjectItemType.Table))),
+            batchDataDiffCommand = new RelayCommand(
+                p => OpenTab(new BatchDataDiffTab(new BatchDataDiffTab.OpenArg(ProjectItemType.Table))),
                 p => AppState.Instance.Left != null && AppState.Instance.Right != null);
             queryDiffCommand = new RelayCommand(p => OpenTab(new QueryDiffTab()),
                 p => AppState.Instance.Left != null || AppState.Instance.Right != null);
@@ -20,8 +21,10 @@ namespace AccdbMerge.ViewModel
         void OpenCustomDataDiff()
         {
             var viewModel = new CustomDataDiffWindow();
-            var window = new AccdbMerge.CustomDataDiffWindow(viewModel) { Owner = System.Windows.Application.Current?.MainWindow };
-            if (window.ShowDialog() != true || !(viewModel.ResultLeftTable is Table left) || !(viewModel.ResultRightTable is Table right))
+            var window = new AccdbMerge.CustomDataDiffWindow(viewModel)
+                { Owner = System.Windows.Application.Current?.MainWindow };
+            if (window.ShowDialog() != true || !(viewModel.ResultLeftTable is Table left)
+                || !(viewModel.ResultRightTable is Table right))
                 return;
             var map = viewModel.ResultFieldMap;
             OpenTab(Constructr<TableDiffTab>(t =>

@@ -19,7 +19,8 @@ namespace AccdbMerge.ViewModel
             mergeToRightCommand = new RelayCommand(p => Merge(true, false), p => CanMerge(true, false));
             deleteLeftCommand = new RelayCommand(p => Merge(false, true), p => CanMerge(false, true));
             deleteRightCommand = new RelayCommand(p => Merge(true, true), p => CanMerge(true, true));
-            scriptingCommand = new RelayCommand(p => OpenScripting(), p => AppState.Instance.Left != null || AppState.Instance.Right != null);
+            scriptingCommand = new RelayCommand(p => OpenScripting(),
+                p => AppState.Instance.Left != null || AppState.Instance.Right != null);
         }
 
         /// <summary>
@@ -54,8 +55,10 @@ namespace AccdbMerge.ViewModel
         {
             var scripts = new List<string>();
             if (ActiveTab is ObjectListDiffTab list)
-                scripts.AddRange(list.SelectedRows().Select(r => (r.LeftItem ?? r.RightItem).Text).Where(t => !string.IsNullOrEmpty(t)));
-            new AccdbMerge.RunScriptWindow(string.Join(System.Environment.NewLine + "GO" + System.Environment.NewLine, scripts)).ShowDialog();
+                scripts.AddRange(list.SelectedRows().Select(r => (r.LeftItem ?? r.RightItem).Text)
+                    .Where(t => !string.IsNullOrEmpty(t)));
+            new AccdbMerge.RunScriptWindow(string.Join(System.Environment.NewLine + "GO" + System.Environment.NewLine,
+                scripts)).ShowDialog();
         }
     }
 }

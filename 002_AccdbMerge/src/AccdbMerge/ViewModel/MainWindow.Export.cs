@@ -21,7 +21,8 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         static bool HasExportTables(TabBase tab)
         {
-            return tab is TableStructureDiffTab || (tab is ViewDefinitionDiffTab definition && definition.ViewDefinitionData != null)
+            return tab is TableStructureDiffTab
+                || (tab is ViewDefinitionDiffTab definition && definition.ViewDefinitionData != null)
                 || (tab is TableDiffTab data && data.TotalPages > 0);
         }
 
@@ -64,7 +65,8 @@ namespace AccdbMerge.ViewModel
                 // CSV: a file per side, named by the opener or after the chosen file.
                 if (dialog.FilterIndex == 2 && tab is TableDiffTab data)
                 {
-                    string folder = Path.GetDirectoryName(dialog.FileName), name = Path.GetFileNameWithoutExtension(dialog.FileName);
+                    string folder = Path.GetDirectoryName(dialog.FileName),
+                        name = Path.GetFileNameWithoutExtension(dialog.FileName);
                     DelimitedText.WriteFile(Path.Combine(folder, data.FileToExportLeft ?? name + "_Left.csv"), tables[0].Item2);
                     DelimitedText.WriteFile(Path.Combine(folder, data.FileToExportRight ?? name + "_Right.csv"), tables[1].Item2);
                 }

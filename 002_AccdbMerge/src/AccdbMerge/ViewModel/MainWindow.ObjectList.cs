@@ -13,7 +13,8 @@ namespace AccdbMerge.ViewModel
             showAllCommand = new RelayCommand(p => ActiveTab.ShowAll = true, p => ActiveTab?.DiffType != null);
             showNewCommand = new RelayCommand(p => ActiveTab.ShowNew = true, p => ActiveTab?.DiffType != null);
             showChangedCommand = new RelayCommand(p => ActiveTab.ShowChanged = true, p => ActiveTab?.DiffType != null);
-            showNewAndChangedCommand = new RelayCommand(p => ActiveTab.ShowNewAndChanged = true, p => ActiveTab?.DiffType != null);
+            showNewAndChangedCommand = new RelayCommand(p => ActiveTab.ShowNewAndChanged = true,
+                p => ActiveTab?.DiffType != null);
             showUnchangedCommand = new RelayCommand(p => ActiveTab.ShowUnchanged = true, p => ActiveTab?.DiffType != null);
 
             quickFilterCommand = new RelayCommand(
@@ -33,7 +34,8 @@ namespace AccdbMerge.ViewModel
             navChangeLastCommand = NavCommand(true, true);
         }
 
-        QuickFilter ActiveQuickFilter => (ActiveTab as ObjectListDiffTab)?.QuickFilter ?? (ActiveTab as BatchDataDiffTab)?.QuickFilter;
+        QuickFilter ActiveQuickFilter => (ActiveTab as ObjectListDiffTab)?.QuickFilter
+            ?? (ActiveTab as BatchDataDiffTab)?.QuickFilter;
 
         /// <summary>
         /// Selects the rows of one side of an object list or of a table data diff.
@@ -46,7 +48,8 @@ namespace AccdbMerge.ViewModel
                     if (ActiveTab is ObjectListDiffTab list)
                         list.SelectSide(right, change);
                     else
-                        ((TableDiffTab)ActiveTab).SelectAll(!right, change == ObjectListDiff.SelectionChange.All ? true : change == ObjectListDiff.SelectionChange.None ? false : (bool?)null);
+                        ((TableDiffTab)ActiveTab).SelectAll(!right, change == ObjectListDiff.SelectionChange.All ? true
+                            : change == ObjectListDiff.SelectionChange.None ? false : (bool?)null);
                 },
                 p => ActiveTab is ObjectListDiffTab || ActiveTab is TableDiffTab);
         }

@@ -44,7 +44,8 @@ namespace AccdbMerge.ViewModel
                 return Task.CompletedTask;
             if (info == null)
             {
-                AppMessageBox.Block("Open from clipboard", "The clipboard holds neither the path of an .acdms file nor a connection string.");
+                AppMessageBox.Block("Open from clipboard",
+                    "The clipboard holds neither the path of an .acdms file nor a connection string.");
                 return Task.CompletedTask;
             }
             return OpenSides(isRight ? null : info, isRight ? info : null);
@@ -58,17 +59,25 @@ namespace AccdbMerge.ViewModel
 
         Task Refresh() => OpenSides(Side(false)?.OpenInfo, Side(true)?.OpenInfo);
 
-        /// <summary>A null side is not opened. While a project is open on a side to open, the reload question decides first, once for the pair; the tabs reload once every side has opened.</summary>
+        /// <summary>
+        /// A null side is not opened. While a project is open on a side to open, the reload
+        /// question decides first, once for the pair; the tabs reload once every side has opened.
+        /// </summary>
         async Task OpenSides(ProjectOpenInfo left, ProjectOpenInfo right)
         {
-            var option = (left == null || Side(false) == null) && (right == null || Side(true) == null) ? ProjectReloadOption.Reload : AskReload();
+            var option = (left == null || Side(false) == null) && (right == null || Side(true) == null)
+                ? ProjectReloadOption.Reload : AskReload();
             if (option == ProjectReloadOption.Cancel)
                 return;
-            await Opened(new[] { left, right }.Select((info, i) => info == null ? Task.CompletedTask : OpenProject(info, Panel(i == 1))).ToArray());
+            await Opened(new[] { left, right }
+                .Select((info, i) => info == null ? Task.CompletedTask : OpenProject(info, Panel(i == 1))).ToArray());
             AfterReload(option);
         }
 
-        /// <summary>Asked when the option is Ask or ProjectReloadAskEveryTime is on; "don't ask me again" stores the answer.</summary>
+        /// <summary>
+        /// Asked when the option is Ask or ProjectReloadAskEveryTime is on; "don't ask me again"
+        /// stores the answer.
+        /// </summary>
         ProjectReloadOption AskReload()
         {
             var fileOpen = Settings.Instance.FileOpen;
@@ -118,11 +127,14 @@ namespace AccdbMerge.ViewModel
             RecentHelper.Record(fileOpen.RecentList, state.Left.OpenInfo, state.Right.OpenInfo, DateTime.Now);
             Program.SaveSettings(false);
             if (StartTab != null)
-                StartTab.RecentPairs = new System.Collections.ObjectModel.ObservableCollection<Settings.RecentPair>(fileOpen.RecentList);
+                StartTab.RecentPairs =
+                    new System.Collections.ObjectModel.ObservableCollection<Settings.RecentPair>(fileOpen.RecentList);
 
             var options = Settings.Instance.TextDiff;
             var objectTypes = Settings.Instance.FileOpen.ObjectTypes;
-            var summaries = ObjectChangeSummary.Categories.Where(c => objectTypes == null || objectTypes.Any(t => t.Type == c && t.Load)).ToDictionary(c => c, c => ObjectChangeSummary.Compute(state.Left, state.Right, c, options));
+            var summaries = ObjectChangeSummary.Categories
+                .Where(c => objectTypes == null || objectTypes.Any(t => t.Type == c && t.Load))
+                .ToDictionary(c => c, c => ObjectChangeSummary.Compute(state.Left, state.Right, c, options));
             foreach (var isRight in new[] { false, true })
                 Panel(isRight)?.SetCounts(summaries.Select(x => new ProjectItemCountInfo(x.Key, isRight, x.Value)).ToList());
         }

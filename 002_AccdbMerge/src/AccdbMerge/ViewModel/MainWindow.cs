@@ -217,7 +217,8 @@ namespace AccdbMerge.ViewModel
             InitDataCommands();
             InitBatchAndQueryCommands();
             InitFindSettingsLicenseCommands();
-            closeTabCommand = new RelayCommand(p => ActiveTab.CmdClose.Execute(p), p => ActiveTab != null && ActiveTab.CmdClose.CanExecute(p));
+            closeTabCommand = new RelayCommand(p => ActiveTab.CmdClose.Execute(p),
+                p => ActiveTab != null && ActiveTab.CmdClose.CanExecute(p));
             switchPaneCommand = new RelayCommand(p => SwitchPane(ActiveTab), p => ActiveTab is ISplitViewable);
             zoomCommand = new RelayCommand(p => Zoom(Convert.ToInt32(p ?? 1)));
             fullScreenCommand = new RelayCommand(p => ToggleFullScreen());
@@ -227,11 +228,13 @@ namespace AccdbMerge.ViewModel
             progressCloseBothCommand = new RelayCommand(p => CloseProgress(), p => IsAnyProgressOpen);
         }
 
-        /// <summary>With no active pane yet the right one becomes active; a text or query diff moves the focus to its editor.</summary>
+        /// <summary>
+        /// With no active pane yet the right one becomes active; a text or query diff moves the
+        /// focus to its editor.
+        /// </summary>
         static void SwitchPane(TabBase tab)
         {
             var toRight = tab.IsRightPaneActive != true;
-            tab.IsLeftPaneActive = !toRight;
             tab.IsRightPaneActive = toRight;
             if (tab is TextDiffTab text)
                 (toRight ? text.focusRightAction : text.focusLeftAction)?.Invoke();
@@ -251,7 +254,8 @@ namespace AccdbMerge.ViewModel
         public void ApplyZoom()
         {
             var appearance = Common.Settings.Instance.Appearance;
-            (View as AccdbMerge.MainWindow)?.ApplyZoom(Common.ZoomScales.ScaleOf(appearance.ZoomScaleIndex), appearance.ZoomWithoutToolbar);
+            (View as AccdbMerge.MainWindow)?.ApplyZoom(Common.ZoomScales.ScaleOf(appearance.ZoomScaleIndex),
+                appearance.ZoomWithoutToolbar);
         }
 
         void ToggleFullScreen()
@@ -321,7 +325,8 @@ namespace AccdbMerge.ViewModel
         /// <summary>An open tab with the same key is brought forward instead of adding the new one.</summary>
         public TabBase OpenTab(TabBase tab)
         {
-            var shown = tab.TabKey == null ? null : Tabs.FirstOrDefault(t => t.TabKey == tab.TabKey && t.GetType() == tab.GetType());
+            var shown = tab.TabKey == null ? null
+                : Tabs.FirstOrDefault(t => t.TabKey == tab.TabKey && t.GetType() == tab.GetType());
             if (shown == null)
             {
                 shown = tab;
@@ -343,17 +348,12 @@ namespace AccdbMerge.ViewModel
             ActiveTabChanged?.Invoke(this, new ActiveTabChangedEventArgs { Tab = tab });
         }
 
-        public TabBase CreateOrChangeProjectTab(ObservableCollection<TabBase> collection, ProjectItemType objectType, string objectName, bool addToTabControl)
+        public TabBase CreateOrChangeProjectTab(ProjectItemType objectType, string objectName)
         {
             var arg = new ObjectListDiffTab.OpenArg(objectType);
-            var tab = collection.OfType<ObjectListDiffTab>().FirstOrDefault(t => t.TabKey == arg.TabKey) ?? new ObjectListDiffTab(arg);
-            if (addToTabControl)
-            {
-                if (collection == Tabs)
-                    OpenTab(tab);
-                else if (!collection.Contains(tab))
-                    collection.Add(tab);
-            }
+            var tab = Tabs.OfType<ObjectListDiffTab>().FirstOrDefault(t => t.TabKey == arg.TabKey)
+                ?? new ObjectListDiffTab(arg);
+            OpenTab(tab);
             tab.SelectName(objectName);
             return tab;
         }
@@ -378,8 +378,10 @@ namespace AccdbMerge.ViewModel
 
         async Task OpenProject(ProjectOpenInfo info, ProjectPanel panel)
         {
-            info.ObjectsToLoad = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes?.Where(t => t.Load).Select(t => t.Type).ToList();
-            info.ObjectFilters = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes?.ToDictionary(t => t.Type, t => t.Filter);
+            info.ObjectsToLoad = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes
+                ?.Where(t => t.Load).Select(t => t.Type).ToList();
+            info.ObjectFilters = AccdbMerge.Common.Settings.Instance.FileOpen.ObjectTypes
+                ?.ToDictionary(t => t.Type, t => t.Filter);
             var project = new Project { OpenInfo = info };
             // The side's progress panel shows the load; cancel leaves the side as it was.
             var cancel = new System.Threading.CancellationTokenSource();

@@ -45,7 +45,8 @@ namespace AccdbMerge.ViewModel
         /// <summary>Whether the row of that name (bracketed or plain) is new or changed.</summary>
         internal bool IsProjectItemDifferent(string name, StringComparison comparison)
         {
-            return _diff.Rows.Any(r => (string.Equals(r.Name, name, comparison) || string.Equals((r.LeftItem ?? r.RightItem).Name, name, comparison)) && !r.IsUnchanged);
+            return _diff.Rows.Any(r => (string.Equals(r.Name, name, comparison)
+                || string.Equals((r.LeftItem ?? r.RightItem).Name, name, comparison)) && !r.IsUnchanged);
         }
 
         private void UpdateCounts()
@@ -56,7 +57,8 @@ namespace AccdbMerge.ViewModel
             RightNewCount = _diff.RightNewCount;
             ChangedCount = _diff.ChangedCount;
             UnchangedCount = _diff.UnchangedCount;
-            foreach (var name in new[] { nameof(LeftTotalCount), nameof(RightTotalCount), nameof(LeftNewCount), nameof(RightNewCount),
+            foreach (var name in new[] { nameof(LeftTotalCount), nameof(RightTotalCount), nameof(LeftNewCount),
+                nameof(RightNewCount),
                 nameof(ChangedCount), nameof(UnchangedCount), nameof(LeftNewPlusChangedCount), nameof(RightNewPlusChangedCount),
                 nameof(ShowNewCount), nameof(ShowChangedCount), nameof(ShowUnchangedCount) })
                 OnPropertyChanged(name);
@@ -164,7 +166,8 @@ namespace AccdbMerge.ViewModel
                     SelectedNames = new CompareSelectedNames { Name1 = left?.Name, Name2 = right?.Name, IsRight2 = true },
                     SelectedObjects = new CompareSelectedObjects { Item1 = left, Item2 = right },
                     // Objects of one name on different tables get tabs of their own.
-                    Diffkey = Diffkey.CreateDiffkey(type, left == null ? null : ObjectListDiff.Key(left), right == null ? null : ObjectListDiff.Key(right)),
+                    Diffkey = Diffkey.CreateDiffkey(type, left == null ? null : ObjectListDiff.Key(left),
+                        right == null ? null : ObjectListDiff.Key(right)),
                 },
                 TextLeft = left?.Text,
                 TextRight = right?.Text,
@@ -193,14 +196,18 @@ namespace AccdbMerge.ViewModel
                 return;
             if (row.LeftItem is Table || row.RightItem is Table)
             {
-                var names = new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(row.LeftItem), Name2 = BatchTableComparison.GetDisplayName(row.RightItem), IsRight2 = true };
-                Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
+                var names = new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(row.LeftItem),
+                    Name2 = BatchTableComparison.GetDisplayName(row.RightItem), IsRight2 = true };
+                Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg =
+                    new TableStructureDiffTab.OpenArg { SelectedNames = names }));
                 return;
             }
             if (row.LeftItem is MssqlMerge.Data.View || row.RightItem is MssqlMerge.Data.View)
             {
                 var views = new CompareSelectedObjects { Item1 = row.LeftItem, Item2 = row.RightItem };
-                Parent.OpenTab(Constructr<ViewDefinitionDiffTab>(t => t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, (row.LeftItem ?? row.RightItem).Name) { SelectedObjects = views }));
+                Parent.OpenTab(Constructr<ViewDefinitionDiffTab>(t => t._openArg =
+                    new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, (row.LeftItem ?? row.RightItem).Name)
+                    { SelectedObjects = views }));
                 return;
             }
             var tab = CreateTextDiff(ProjectItemType, row.Name, row.LeftItem, row.RightItem);
@@ -249,9 +256,11 @@ namespace AccdbMerge.ViewModel
             OpenAllRowsQuery(row.Name, (row.LeftItem ?? row.RightItem).BracketName, (row.RightItem ?? row.LeftItem).BracketName);
         }
 
-        internal bool CanTableTextDiff => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row && (row.LeftItem is Table || row.RightItem is Table);
+        internal bool CanTableTextDiff => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row
+            && (row.LeftItem is Table || row.RightItem is Table);
 
-        internal bool CanOpenInQrd => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row && (row.LeftItem ?? row.RightItem) is Table or MssqlMerge.Data.View;
+        internal bool CanOpenInQrd => SelectedRows().FirstOrDefault() is ObjectListDiff.Row row
+            && (row.LeftItem ?? row.RightItem) is Table or MssqlMerge.Data.View;
 
         private void ReplaceToLeft()
         {
@@ -284,7 +293,10 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>After the user agrees, runs the other side's definitions here and reloads this side; tables new on the other side are imported.</summary>
+        /// <summary>
+        /// After the user agrees, runs the other side's definitions here and reloads this side;
+        /// tables new on the other side are imported.
+        /// </summary>
         private void Replace(bool toLeft)
         {
             var target = toLeft ? Project.Left : Project.Right;
@@ -293,13 +305,16 @@ namespace AccdbMerge.ViewModel
                 return;
             var tables = rows.Select(r => (toLeft ? r.RightItem : r.LeftItem) as Table).Where(t => t != null).ToList();
             var side = toLeft ? "left" : "right";
-            using (var sourceConnection = tables.Count == 0 ? null : (toLeft ? Project.Right : Project.Left).OpenInfo.OpenConnection())
+            using (var sourceConnection = tables.Count == 0 ? null
+                : (toLeft ? Project.Right : Project.Left).OpenInfo.OpenConnection())
             {
                 var import = tables.Count == 0 ? null : new ImportTablesWindow(tables.Select(t => t.BracketName).ToList(),
-                    tables[0].Columns?.Select(c => c.Name), tables.Any(t => BatchTableComparison.CountRows(sourceConnection, t, false) > 0));
+                    tables[0].Columns?.Select(c => c.Name),
+                    tables.Any(t => BatchTableComparison.CountRows(sourceConnection, t, false) > 0));
                 if (import != null && new AccdbMerge.ImportTablesDialog(import).ShowDialog() != true)
                     return;
-                if (rows.Count > tables.Count && MessageBox.Show($"Replace {rows.Count - tables.Count} object(s) on the {side} side with their definition from the other side?",
+                if (rows.Count > tables.Count && MessageBox.Show($"Replace {rows.Count - tables.Count} object(s) on the"
+                    + $" {side} side with their definition from the other side?",
                     App.ApplicationName, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     return;
                 using (var connection = target.OpenInfo.OpenConnection())
@@ -331,7 +346,8 @@ namespace AccdbMerge.ViewModel
                             catch (DbException exc)
                             {
                                 global::GarmeZo.Common.Log.Write.Line(exc);
-                                AppMessageBox.Block(DisplayName, $"{source.BracketName} was not replaced on the {side} side: {exc.Message}");
+                                AppMessageBox.Block(DisplayName,
+                                    $"{source.BracketName} was not replaced on the {side} side: {exc.Message}");
                             }
                         }
                     }

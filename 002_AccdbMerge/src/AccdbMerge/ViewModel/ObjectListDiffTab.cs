@@ -348,7 +348,9 @@ namespace AccdbMerge.ViewModel
             {
                 this._objectListShowTextPreview = value;
                 // The bottom grid shows the preview only while the preview row has a height.
-                this._forceShowTextPreviewHeight = value ? new GridLength(Common.Settings.Instance.Appearance?.ObjectListShowTextPreviewHeight ?? Common.Settings.AppearanceSettings.DefaultViewPreviewHeight) : _gridLengthZero;
+                this._forceShowTextPreviewHeight = value
+                    ? new GridLength(Common.Settings.Instance.Appearance?.ObjectListShowTextPreviewHeight
+                    ?? Common.Settings.AppearanceSettings.DefaultViewPreviewHeight) : _gridLengthZero;
                 this.OnPropertyChanged(nameof(this.ObjectListShowTextPreview));
                 this.OnPropertyChanged(nameof(this.ObjectListHasShowTextPreview));
                 this.OnPropertyChanged(nameof(this.ShowBottomGrid));

@@ -433,10 +433,14 @@ namespace AccdbMerge.ViewModel
         /// <summary>True for OK (the results are set), false for cancel.</summary>
         public event Action<bool> CloseRequested;
 
-        /// <summary>The dialog's settings twin is Settings.Appearance.OpenProtectedWindow; servers are searched in the background.</summary>
+        /// <summary>
+        /// The dialog's settings twin is Settings.Appearance.OpenProtectedWindow; servers are
+        /// searched in the background.
+        /// </summary>
         public OpenProtectedWindow(ProjectOpenInfo left, ProjectOpenInfo right)
         {
-            var settings = Common.Settings.Instance.Appearance?.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
+            var settings = Common.Settings.Instance.Appearance?.OpenProtectedWindow
+                ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
             _serverLeft = settings.ServerLeft;
             _serverRight = settings.ServerRight;
             _useTheSameForBoth = settings.UseTheSameForBoth;
@@ -454,16 +458,19 @@ namespace AccdbMerge.ViewModel
             _cmdClose = new RelayCommand(p => Close(IsTrue(p)));
             _cmdTestConnection = new RelayCommand(p => _ = TestConnection(IsRight(p)));
             _cmdTestConnectionCopyResult = new RelayCommand(
-                p => System.Windows.Clipboard.SetText((IsRight(p) ? ConnectionResultRight : ConnectionResultLeft) ?? string.Empty),
+                p => System.Windows.Clipboard.SetText((IsRight(p) ? ConnectionResultRight : ConnectionResultLeft)
+                    ?? string.Empty),
                 p => IsRight(p) ? IsRightCopyEnabled : IsLeftCopyEnabled);
             _cmdSaveAcdms = new RelayCommand(p => SaveAcdms(IsRight(p)));
             _cmdLoadAcdms = new RelayCommand(p => LoadAcdms(IsRight(p)));
             _cmdOpenFromPathInClipboard = new RelayCommand(p => OpenFromPathInClipboard(IsRight(p)));
         }
 
-        static bool IsRight(object parameter) => parameter is bool b ? b : string.Equals(parameter as string, "Right", StringComparison.OrdinalIgnoreCase);
+        static bool IsRight(object parameter) => parameter is bool b ? b
+            : string.Equals(parameter as string, "Right", StringComparison.OrdinalIgnoreCase);
 
-        static bool IsTrue(object parameter) => parameter is bool b ? b : string.Equals(parameter as string, "True", StringComparison.OrdinalIgnoreCase);
+        static bool IsTrue(object parameter) => parameter is bool b ? b
+            : string.Equals(parameter as string, "True", StringComparison.OrdinalIgnoreCase);
 
         async Task FillServers()
         {
@@ -473,7 +480,10 @@ namespace AccdbMerge.ViewModel
                 Servers.Add(server);
         }
 
-        /// <summary>A side opened by fields fills its connection string box too, for when the other side switches the dialog to connection strings.</summary>
+        /// <summary>
+        /// A side opened by fields fills its connection string box too, for when the other side
+        /// switches the dialog to connection strings.
+        /// </summary>
         void Fill(bool isRight, ProjectOpenInfo info)
         {
             var connString = info.HasConnString ? info.ConnString : info.GetConnectionString();
@@ -488,7 +498,10 @@ namespace AccdbMerge.ViewModel
                 _userPasswordRight = info.Password;
                 _databaseRight = info.Database;
                 // A right side on another server or login is not the left one's: it opens with its own.
-                UseTheSameForBoth = UseTheSameForBoth && string.Equals(info.ServerName, _serverLeft, StringComparison.OrdinalIgnoreCase) && info.Authentication == _authenticationLeft && (info.Authentication == Authentication.Windows || info.UserName == _userLeft);
+                UseTheSameForBoth = UseTheSameForBoth
+                    && string.Equals(info.ServerName, _serverLeft, StringComparison.OrdinalIgnoreCase)
+                    && info.Authentication == _authenticationLeft
+                    && (info.Authentication == Authentication.Windows || info.UserName == _userLeft);
             }
             else
             {
@@ -498,8 +511,9 @@ namespace AccdbMerge.ViewModel
                 _userPasswordLeft = info.Password;
                 _databaseLeft = info.Database;
             }
-            foreach (var name in new[] { nameof(ServerLeft), nameof(ServerRight), nameof(UserLeft), nameof(UserRight), nameof(UserPasswordLeft),
-                nameof(UserPasswordRight), nameof(DatabaseLeft), nameof(DatabaseRight), nameof(ConnStringLeft), nameof(ConnStringRight) })
+            foreach (var name in new[] { nameof(ServerLeft), nameof(ServerRight), nameof(UserLeft), nameof(UserRight),
+                nameof(UserPasswordLeft), nameof(UserPasswordRight), nameof(DatabaseLeft), nameof(DatabaseRight),
+                nameof(ConnStringLeft), nameof(ConnStringRight) })
                 OnPropertyChanged(name);
         }
 
@@ -507,7 +521,8 @@ namespace AccdbMerge.ViewModel
         internal ProjectOpenInfo CreateOpenInfo(bool isRight)
         {
             if (UseConnStrings)
-                return new ProjectOpenInfo { ConnString = isRight ? ConnStringRight : ConnStringLeft, OpenedWithSavePasswords = SavePasswords };
+                return new ProjectOpenInfo { ConnString = isRight ? ConnStringRight : ConnStringLeft,
+                    OpenedWithSavePasswords = SavePasswords };
             var sameAsLeft = !isRight || UseTheSameForBoth;
             var authentication = sameAsLeft ? AuthenticationLeft : AuthenticationRight;
             return new ProjectOpenInfo
@@ -515,7 +530,8 @@ namespace AccdbMerge.ViewModel
                 ServerName = sameAsLeft ? ServerLeft : ServerRight,
                 Authentication = authentication,
                 UserName = authentication == Authentication.SqlServer ? (sameAsLeft ? UserLeft : UserRight) : null,
-                Password = authentication == Authentication.SqlServer ? (sameAsLeft ? UserPasswordLeft : UserPasswordRight) : null,
+                Password = authentication == Authentication.SqlServer
+                    ? (sameAsLeft ? UserPasswordLeft : UserPasswordRight) : null,
                 Database = isRight ? DatabaseRight : DatabaseLeft,
                 OpenedWithSavePasswords = SavePasswords,
             };
@@ -533,7 +549,8 @@ namespace AccdbMerge.ViewModel
                         return "Connected: " + info.GetDisplayName() + ", server version " + connection.ServerVersion;
                 });
             }
-            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is SqlExceptionWithOpenInfo || exc is InvalidOperationException || exc is ArgumentException)
+            catch (Exception exc) when (exc is System.Data.Common.DbException || exc is SqlExceptionWithOpenInfo
+                || exc is InvalidOperationException || exc is ArgumentException)
             {
                 result = exc.Message;
             }
@@ -547,7 +564,8 @@ namespace AccdbMerge.ViewModel
         /// <summary>The password only when passwords are saved; encrypted when SaveLoadEncryptPasswords is on.</summary>
         void SaveAcdms(bool isRight)
         {
-            var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Connection (*.acdms)|*.acdms", DefaultExt = Common.Acdms.Extension };
+            var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Connection (*.acdms)|*.acdms",
+                DefaultExt = Common.Acdms.Extension };
             if (dialog.ShowDialog() != true)
                 return;
             Common.Acdms.FromOpenInfo(CreateOpenInfo(isRight), SavePasswords, SaveLoadEncryptPasswords).Save(dialog.FileName);
@@ -563,7 +581,9 @@ namespace AccdbMerge.ViewModel
             {
                 info = Common.Acdms.Load(dialog.FileName).ToOpenInfo();
             }
-            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException || exc is System.Security.Cryptography.CryptographicException)
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException
+                || exc is System.Runtime.Serialization.SerializationException
+                || exc is System.Security.Cryptography.CryptographicException)
             {
                 AppMessageBox.Block(dialog.FileName, exc.Message);
                 return;
@@ -572,7 +592,10 @@ namespace AccdbMerge.ViewModel
             Fill(isRight, info);
         }
 
-        /// <summary>Leaving connection strings, a side's fields are read from its connection string, as OK opens the fields.</summary>
+        /// <summary>
+        /// Leaving connection strings, a side's fields are read from its connection string, as OK
+        /// opens the fields.
+        /// </summary>
         void UseFields()
         {
             if (UseConnStrings)
@@ -592,7 +615,10 @@ namespace AccdbMerge.ViewModel
             UseConnStrings = false;
         }
 
-        /// <summary>False when the clipboard could not be read (the user is told); info is null when it holds no connection.</summary>
+        /// <summary>
+        /// False when the clipboard could not be read (the user is told); info is null when it
+        /// holds no connection.
+        /// </summary>
         internal static bool TryReadClipboard(out ProjectOpenInfo info)
         {
             info = null;
@@ -601,7 +627,9 @@ namespace AccdbMerge.ViewModel
                 info = ProjectOpenInfo.FromClipboardText(System.Windows.Clipboard.GetText());
                 return true;
             }
-            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException || exc is System.Runtime.Serialization.SerializationException || exc is System.Security.Cryptography.CryptographicException)
+            catch (Exception exc) when (exc is System.IO.IOException || exc is UnauthorizedAccessException
+                || exc is System.Runtime.Serialization.SerializationException
+                || exc is System.Security.Cryptography.CryptographicException)
             {
                 AppMessageBox.Block("Open from clipboard", exc.Message);
                 return false;
@@ -626,7 +654,8 @@ namespace AccdbMerge.ViewModel
                 var appearance = Common.Settings.Instance.Appearance;
                 if (appearance != null)
                 {
-                    var settings = appearance.OpenProtectedWindow = appearance.OpenProtectedWindow ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
+                    var settings = appearance.OpenProtectedWindow = appearance.OpenProtectedWindow
+                        ?? new Common.Settings.AppearanceSettings.OpenProtectedWindowSettings();
                     settings.ServerLeft = ServerLeft;
                     settings.ServerRight = ServerRight;
                     settings.UseTheSameForBoth = UseTheSameForBoth;

@@ -46,7 +46,8 @@ namespace AccdbMerge.ViewModel
             _cmdDrillDownAll = new RelayCommand(p => DrillDown(ItemListDiffType.All));
             _cmdDrillDownNew = new RelayCommand(p => DrillDown(ItemListDiffType.New), p => HasNew);
             _cmdDrillDownChanged = new RelayCommand(p => DrillDown(ItemListDiffType.Changed), p => HasChanged);
-            _cmdDrillDownNewAndChanged = new RelayCommand(p => DrillDown(ItemListDiffType.NewAndChanged), p => HasNew || HasChanged);
+            _cmdDrillDownNewAndChanged = new RelayCommand(p => DrillDown(ItemListDiffType.NewAndChanged),
+                p => HasNew || HasChanged);
             _cmdDrillDownUnchanged = new RelayCommand(p => DrillDown(ItemListDiffType.Unchanged), p => HasUnchanged);
             _cmdCompareData = new RelayCommand(p => CompareData());
         }
@@ -55,7 +56,8 @@ namespace AccdbMerge.ViewModel
 
         void DrillDown(ItemListDiffType diffType)
         {
-            var tab = (ObjectListDiffTab)MainWindow.Instance.OpenTab(new ObjectListDiffTab(new ObjectListDiffTab.OpenArg(ProjectItemType) { DiffType = diffType }));
+            var tab = (ObjectListDiffTab)MainWindow.Instance.OpenTab(
+                new ObjectListDiffTab(new ObjectListDiffTab.OpenArg(ProjectItemType) { DiffType = diffType }));
             tab.DiffType = diffType;
         }
 

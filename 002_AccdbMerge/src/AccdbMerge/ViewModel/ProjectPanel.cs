@@ -247,10 +247,6 @@ namespace AccdbMerge.ViewModel
         public ProjectPanel(bool isRight)
         {
             IsRight = isRight;
-            hasOpenProtected = true;
-            hasOpenAcdbms = true;
-            hasOpenFromPathInClipboard = true;
-            openAcdmsTooltip = "Open a connection saved in an .acdms file";
             cmdOpenFromPathInClipboardTooltip = "Open the .acdms file path or the connection string in the clipboard";
             _cmdOpenFile = new RelayCommand(p => MainWindow.Instance.OpenWithDialog(!IsRight, IsRight));
             _cmdReopenFile = new RelayCommand(p => _ = MainWindow.Instance.Reopen(IsRight), p => HasFile);
@@ -259,7 +255,8 @@ namespace AccdbMerge.ViewModel
             _cmdShowAll = new RelayCommand(p => ShowAll());
         }
 
-        internal ProjectOpenInfo OpenInfo => (IsRight ? global::GarmeZo.Data.AppState.Instance.Right : global::GarmeZo.Data.AppState.Instance.Left)?.OpenInfo;
+        internal ProjectOpenInfo OpenInfo => (IsRight ? global::GarmeZo.Data.AppState.Instance.Right
+            : global::GarmeZo.Data.AppState.Instance.Left)?.OpenInfo;
 
         internal void SetCounts(List<ProjectItemCountInfo> counts)
         {
@@ -277,7 +274,6 @@ namespace AccdbMerge.ViewModel
             selectedHistory?.Clear();
             foreach (var row in panelData ?? new List<ProjectItemCountInfo>())
                 row.SelectedLineNo = -1;
-            HasShowNewCancel = HasShowChangedCancel = HasShowNewAndChangedCancel = HasShowUnchangedCancel = false;
             OnPropertyChanged(nameof(Counts));
         }
 

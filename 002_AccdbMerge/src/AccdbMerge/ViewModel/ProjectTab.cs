@@ -190,10 +190,12 @@ namespace AccdbMerge.ViewModel
 					_cmdAddProfile = new RelayCommand(
 						obj => {
 							// A new file name makes an empty profile; an existing file is added as it is.
-							var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Diff profile (*.xml)|*.xml", DefaultExt = ".xml", OverwritePrompt = false };
+							var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Diff profile (*.xml)|*.xml",
+								DefaultExt = ".xml", OverwritePrompt = false };
 							if (dialog.ShowDialog() != true)
 								return;
-							var info = global::GarmeZo.Data.DiffProfile.AddToList(Common.Settings.Instance.FileOpen.DiffProfilesList, dialog.FileName);
+							var info = global::GarmeZo.Data.DiffProfile.AddToList(
+								Common.Settings.Instance.FileOpen.DiffProfilesList, dialog.FileName);
 							if (info == null)
 								return;
 							Program.SaveSettings(false);

@@ -718,7 +718,10 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        /// <summary>Compared rows and key fields per result set (from 1); keys under 0 hold for all (MappingLevel Query).</summary>
+        /// <summary>
+        /// Compared rows and key fields per result set (from 1); keys under 0 hold for all
+        /// (MappingLevel Query).
+        /// </summary>
         private readonly Dictionary<int, List<DataDiffRow>> resultsetRows = new Dictionary<int, List<DataDiffRow>>();
         private readonly Dictionary<int, List<string>> leftKeys = new Dictionary<int, List<string>>();
         private readonly Dictionary<int, List<string>> rightKeys = new Dictionary<int, List<string>>();
@@ -734,18 +737,23 @@ namespace AccdbMerge.ViewModel
             buttonStateIgnoreWhitespace = Settings.Instance.DataDiff.StringWhitespaceInsensitive;
             runCanExecute = () => new CanExecuteWithReason
             {
-                CanExecute = IsWaiting || (!String.IsNullOrWhiteSpace(_leftQueryText) && SideProject(true) != null && SideProject(false) != null),
+                CanExecute = IsWaiting || (!String.IsNullOrWhiteSpace(_leftQueryText)
+                    && SideProject(true) != null && SideProject(false) != null),
                 DenyReason = "Open both databases and write a query.",
             };
             runExecute = () => { if (IsWaiting) cancellationTokenSource?.Cancel(); else Run(); };
             cmdRun = new RelayCommand(p => runExecute(), p => runCanExecute().CanExecute);
             _cmdResultsetFirst = new RelayCommand(p => ShowResultset(1), p => CanChangeResultset && ResultsetNo > 1);
             _cmdResultsetPrev = new RelayCommand(p => ShowResultset(ResultsetNo - 1), p => CanChangeResultset && ResultsetNo > 1);
-            _cmdResultsetNext = new RelayCommand(p => ShowResultset(ResultsetNo + 1), p => CanChangeResultset && ResultsetNo < ResultsetCount);
-            _cmdResultsetLast = new RelayCommand(p => ShowResultset(ResultsetCount), p => CanChangeResultset && ResultsetNo < ResultsetCount);
+            _cmdResultsetNext = new RelayCommand(p => ShowResultset(ResultsetNo + 1),
+                p => CanChangeResultset && ResultsetNo < ResultsetCount);
+            _cmdResultsetLast = new RelayCommand(p => ShowResultset(ResultsetCount),
+                p => CanChangeResultset && ResultsetNo < ResultsetCount);
             _cmdFieldMapping = new RelayCommand(p => ChooseKeyFields(), p => CanChangeResultset && !IsWaiting);
-            _cmdTextCompareOptionsIgnoreCase = new RelayCommand(p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase; Recompare(); });
-            _cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(p => { ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace; Recompare(); });
+            _cmdTextCompareOptionsIgnoreCase = new RelayCommand(
+                p => { ButtonStateIgnoreCase = !ButtonStateIgnoreCase; Recompare(); });
+            _cmdTextCompareOptionsIgnoreWhitespace = new RelayCommand(
+                p => { ButtonStateIgnoreWhitespace = !ButtonStateIgnoreWhitespace; Recompare(); });
             _cmdSelectRow = new RelayCommand(p => SelectRow(p as int? ?? SelectedLineNo));
         }
 
@@ -763,10 +771,12 @@ namespace AccdbMerge.ViewModel
             leftKeys.Clear();
             rightKeys.Clear();
             var mappings = query.TableMappings ?? new List<Profile.TableMapping>();
-            MappingLevel = mappings.Count == 0 ? QueryDiffMappingLevel.None : mappings.Any(m => m.Resultset > 0) ? QueryDiffMappingLevel.Resultset : QueryDiffMappingLevel.Query;
+            MappingLevel = mappings.Count == 0 ? QueryDiffMappingLevel.None
+                : mappings.Any(m => m.Resultset > 0) ? QueryDiffMappingLevel.Resultset : QueryDiffMappingLevel.Query;
             foreach (var mapping in mappings)
             {
-                var keys = (mapping.ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
+                var keys = (mapping.ColumnMappings ?? new List<Profile.ColumnMapping>())
+                    .Where(c => c.Type == global::GarmeZo.Dal.FieldMapItemType.Key).ToList();
                 var no = mapping.Resultset;
                 leftKeys[no] = keys.Select(c => c.Name1 ?? c.Name).ToList();
                 rightKeys[no] = keys.Select(c => c.Name2 ?? c.Name).ToList();
@@ -808,8 +818,10 @@ namespace AccdbMerge.ViewModel
             RightResultWarning = null;
             try
             {
-                var leftTask = Task.Run(() => leftRunner.Time(() => leftInfo.StartOperation(leftSql, cancellationTokenSource, null).Data));
-                var rightTask = Task.Run(() => rightRunner.Time(() => rightInfo.StartOperation(rightSql, cancellationTokenSource, null).Data));
+                var leftTask = Task.Run(() => leftRunner.Time(
+                    () => leftInfo.StartOperation(leftSql, cancellationTokenSource, null).Data));
+                var rightTask = Task.Run(() => rightRunner.Time(
+                    () => rightInfo.StartOperation(rightSql, cancellationTokenSource, null).Data));
                 await Task.WhenAll(leftTask.ContinueWith(t => { }), rightTask.ContinueWith(t => { }));
                 Connections.ConnLeft = new QueryConnection { ElapsedTime = leftRunner.ElapsedTime };
                 Connections.ConnRight = new QueryConnection { ElapsedTime = rightRunner.ElapsedTime };
@@ -848,7 +860,8 @@ namespace AccdbMerge.ViewModel
         private void Recompare()
         {
             resultsetRows.Clear();
-            var count = leftResultSet == null || rightResultSet == null ? 0 : Math.Min(leftResultSet.Tables.Count, rightResultSet.Tables.Count);
+            var count = leftResultSet == null || rightResultSet == null ? 0
+                : Math.Min(leftResultSet.Tables.Count, rightResultSet.Tables.Count);
             long leftTotal = 0, rightTotal = 0, leftNew = 0, rightNew = 0, changed = 0;
             for (var no = 1; no <= count; no++)
             {
@@ -856,7 +869,8 @@ namespace AccdbMerge.ViewModel
                 var right = rightResultSet.Tables[no - 1];
                 try
                 {
-                    var rows = DiffQueryRunner.CompareResultset(left, right, KeysOf(no, true, left), KeysOf(no, false, right), ButtonStateIgnoreCase, ButtonStateIgnoreWhitespace);
+                    var rows = DiffQueryRunner.CompareResultset(left, right, KeysOf(no, true, left),
+                        KeysOf(no, false, right), ButtonStateIgnoreCase, ButtonStateIgnoreWhitespace);
                     resultsetRows[no] = rows;
                     var counts = DataDiffCounts.Of(rows);
                     leftNew += counts.LeftNew;
@@ -921,7 +935,8 @@ namespace AccdbMerge.ViewModel
         {
             SelectedLineNo = lineNo;
             if (resultsetRows.TryGetValue(ResultsetNo, out var rows) && lineNo >= 0 && lineNo < rows.Count)
-                TblDataRow = DiffQueryRunner.BuildRowDetail(rows[lineNo], leftResultSet.Tables[ResultsetNo - 1], rightResultSet.Tables[ResultsetNo - 1]);
+                TblDataRow = DiffQueryRunner.BuildRowDetail(rows[lineNo], leftResultSet.Tables[ResultsetNo - 1],
+                    rightResultSet.Tables[ResultsetNo - 1]);
             else
                 TblDataRow = null;
             OnPropertyChanged(nameof(TblDataRow));
@@ -929,7 +944,8 @@ namespace AccdbMerge.ViewModel
 
         private void ChooseKeyFields()
         {
-            var dialog = new QueryKeyFieldsWindow((ISetCompareKeyInfoRecordSet)_leftRecordSet, (ISetCompareKeyInfoRecordSet)_rightRecordSet, ((DataTableRecordSet)_leftRecordSet).KeyColumns)
+            var dialog = new QueryKeyFieldsWindow((ISetCompareKeyInfoRecordSet)_leftRecordSet,
+                (ISetCompareKeyInfoRecordSet)_rightRecordSet, ((DataTableRecordSet)_leftRecordSet).KeyColumns)
             {
                 _canSaveToDiffProfile = CanSaveToDiffProfile,
                 SaveToDiffProfile = SaveToDiffProfile,

@@ -52,7 +52,8 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        public QueryKeyFieldsWindow(ISetCompareKeyInfoRecordSet parentLeft, ISetCompareKeyInfoRecordSet parentRight, IEnumerable<string> leftKeys)
+        public QueryKeyFieldsWindow(ISetCompareKeyInfoRecordSet parentLeft, ISetCompareKeyInfoRecordSet parentRight,
+            IEnumerable<string> leftKeys)
             : this(((DataTableRecordSet)parentLeft).ColumnNames, ((DataTableRecordSet)parentRight).ColumnNames, leftKeys)
         {
             _parentLeft = parentLeft;
@@ -62,11 +63,13 @@ namespace AccdbMerge.ViewModel
         public QueryKeyFieldsWindow(IList<string> left, IList<string> right, IEnumerable<string> leftKeys)
         {
             var keys = new HashSet<string>(leftKeys ?? Enumerable.Empty<string>(), System.StringComparer.OrdinalIgnoreCase);
-            Fields = new ObservableCollection<SelectableItem>(Enumerable.Range(0, System.Math.Min(left.Count, right.Count)).Select(i => new SelectableItem
+            Fields = new ObservableCollection<SelectableItem>(
+                Enumerable.Range(0, System.Math.Min(left.Count, right.Count)).Select(i => new SelectableItem
             {
                 Name1 = left[i],
                 Name2 = right[i],
-                Name = string.Equals(left[i], right[i], System.StringComparison.OrdinalIgnoreCase) ? left[i] : left[i] + " = " + right[i],
+                Name = string.Equals(left[i], right[i], System.StringComparison.OrdinalIgnoreCase)
+                    ? left[i] : left[i] + " = " + right[i],
                 IsSelected = keys.Contains(left[i]),
             }));
         }

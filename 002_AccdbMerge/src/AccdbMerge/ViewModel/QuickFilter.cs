@@ -24,14 +24,9 @@ namespace AccdbMerge.ViewModel
                 p =>
                 {
                     IsVisible = !IsVisible;
-                    if (IsVisible)
-                    {
-                        IsFilterTextFocused = true;
-                    }
-                    else
+                    if (!IsVisible)
                     {
                         // A hidden bar filters nothing, so the rows come back.
-                        IsFilterTextFocused = false;
                         FilterText = null;
                         filterApply();
                     }
@@ -40,7 +35,7 @@ namespace AccdbMerge.ViewModel
         }
 
         public string FilterText { get => filterText; set => Set(ref filterText, value); }
-        public bool IsFilterTextFocused { get => isFilterTextFocused; set => Set(ref isFilterTextFocused, value); }
+        public bool IsFilterTextFocused { get; set; }
         public bool IsVisible { get => isVisible; set => Set(ref isVisible, value); }
 
         public ICommand CmdFilter => cmdFilter;

@@ -84,7 +84,8 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         internal void Save()
         {
-            var invalid = (FileOpen?.ObjectTypes ?? new List<FileOpenItem>()).Where(t => t.HasInvalidFilter).Select(t => t.Type).ToList();
+            var invalid = (FileOpen?.ObjectTypes ?? new List<FileOpenItem>()).Where(t => t.HasInvalidFilter)
+                .Select(t => t.Type).ToList();
             if (invalid.Count > 0)
                 throw new FileOpenItemFilterException(invalid);
             var settings = Instance;

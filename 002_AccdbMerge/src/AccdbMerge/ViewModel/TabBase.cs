@@ -53,9 +53,12 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public bool ShowAll { get => DiffType == ItemListDiffType.All; set { if (value) DiffType = ItemListDiffType.All; } }
         public bool ShowNew { get => DiffType == ItemListDiffType.New; set { if (value) DiffType = ItemListDiffType.New; } }
-        public bool ShowChanged { get => DiffType == ItemListDiffType.Changed; set { if (value) DiffType = ItemListDiffType.Changed; } }
-        public bool ShowNewAndChanged { get => DiffType == ItemListDiffType.NewAndChanged; set { if (value) DiffType = ItemListDiffType.NewAndChanged; } }
-        public bool ShowUnchanged { get => DiffType == ItemListDiffType.Unchanged; set { if (value) DiffType = ItemListDiffType.Unchanged; } }
+        public bool ShowChanged { get => DiffType == ItemListDiffType.Changed;
+            set { if (value) DiffType = ItemListDiffType.Changed; } }
+        public bool ShowNewAndChanged { get => DiffType == ItemListDiffType.NewAndChanged;
+            set { if (value) DiffType = ItemListDiffType.NewAndChanged; } }
+        public bool ShowUnchanged { get => DiffType == ItemListDiffType.Unchanged;
+            set { if (value) DiffType = ItemListDiffType.Unchanged; } }
         public abstract string IconPath { get; }
         public bool IsWaiting
         {
@@ -70,14 +73,18 @@ namespace AccdbMerge.ViewModel
         /// Read-only counterpart of IsWaiting for bindings that need the inverse.
         /// </summary>
         public bool IsNotWaiting => !IsWaiting;
-        public int MaxHeaderWidth => Math.Max(Settings.Instance.Appearance.MaxTabHeaderWidth, Settings.AppearanceSettings.MinTabHeaderWidth);
+        public int MaxHeaderWidth => Math.Max(Settings.Instance.Appearance.MaxTabHeaderWidth,
+            Settings.AppearanceSettings.MinTabHeaderWidth);
 
         internal void OnSettingsChanged() => OnPropertyChanged(nameof(MaxHeaderWidth));
 
         public virtual bool CanClose => true;
         public virtual bool CanCloseOthers => true;
 
-        /// <summary>OpenTab brings this tab back for tab, a new one of the same key; lists built once are built anew here.</summary>
+        /// <summary>
+        /// OpenTab brings this tab back for tab, a new one of the same key; lists built once are
+        /// built anew here.
+        /// </summary>
         internal virtual void Reopen(TabBase tab) { }
 
         /// <summary>
@@ -85,7 +92,7 @@ namespace AccdbMerge.ViewModel
         /// </summary>
         public event EventHandler RequestClose;
 
-        public bool? IsLeftPaneActive { get => isLeftPaneActive; set => Set(ref isLeftPaneActive, value); }
+        public bool? IsLeftPaneActive { get; set; }
 
         public bool? IsRightPaneActive { get => isRightPaneActive; set => Set(ref isRightPaneActive, value); }
 
@@ -107,13 +114,15 @@ namespace AccdbMerge.ViewModel
         protected static T FindByName<T>(IEnumerable<T> items, string name) where T : MssqlMerge.Data.ProjectItemBase
         {
             return items.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))
-                ?? items.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name, StringComparison.OrdinalIgnoreCase));
+                ?? items.FirstOrDefault(x => string.Equals(x.OwnerSchema + "." + x.Name, name,
+                    StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>"Orders" for one name, "Orders / Orders2" when the sides differ.</summary>
         protected static string PairCaption(string left, string right)
         {
-            return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right) ? left : left + " / " + right;
+            return string.Equals(left, right, StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(right)
+                ? left : left + " / " + right;
         }
 
         protected void OpenDataDiff(string tableName, string rightTableName = null)
@@ -124,7 +133,8 @@ namespace AccdbMerge.ViewModel
         /// <summary>Query diff reading all rows of the table or view of each side.</summary>
         protected void OpenAllRowsQuery(string title, string from, string rightFrom)
         {
-            var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = title, Created = DateTime.Now, Text = "SELECT * FROM " + from };
+            var query = new global::GarmeZo.Data.DiffProfile.Query { Id = Guid.NewGuid(), Title = title,
+                Created = DateTime.Now, Text = "SELECT * FROM " + from };
             if (rightFrom != from)
             {
                 query.Text1 = query.Text;

@@ -19,9 +19,10 @@ namespace AccdbMerge.ViewModel
 
     public static class ProjectTabs
     {
-        public static TabBase CreateOrChangeProjectTab(this Project project, ObservableCollection<TabBase> collection, ProjectItemType objectType, string objectName, bool addToTabControl)
+        public static TabBase CreateOrChangeProjectTab(this Project project, ObservableCollection<TabBase> collection,
+            ProjectItemType objectType, string objectName, bool addToTabControl)
         {
-            return MainWindow.Instance.CreateOrChangeProjectTab(collection, objectType, objectName, addToTabControl);
+            return MainWindow.Instance.CreateOrChangeProjectTab(objectType, objectName);
         }
     }
 }

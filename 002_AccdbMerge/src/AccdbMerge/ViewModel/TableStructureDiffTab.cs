@@ -588,7 +588,8 @@ namespace AccdbMerge.ViewModel
 			internal static void FillRows(TableStructureDiffTab tab)
 			{
 				// The lists come from the model (TableStructureRows), in export order.
-				var lists = TableStructureRows.All(tab.LeftTable, tab.RightTable, tab.ColumnOrder, AccdbMerge.Common.Settings.Instance.TableStructureDiff);
+				var lists = TableStructureRows.All(tab.LeftTable, tab.RightTable, tab.ColumnOrder,
+					AccdbMerge.Common.Settings.Instance.TableStructureDiff);
 				tab.FieldData = lists[0];
 				tab.ConstraintsData = lists[1];
 				tab.IndexData = lists[2];
@@ -604,12 +605,14 @@ namespace AccdbMerge.ViewModel
 			_selectedRows = selectedRows;
 			if (selectedRows == null || selectedRows.Rows.Count == 0)
 				return null;
-			var names = string.Join(", ", selectedRows.Rows.Cast<DataRow>().Select(x => x[TableStructureRows.NameColumn] as string));
+			var names = string.Join(", ",
+				selectedRows.Rows.Cast<DataRow>().Select(x => x[TableStructureRows.NameColumn] as string));
 			var tab = new TextDiffTab
 			{
 				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructure, TableCaption + ": " + names)
 				{
-					Diffkey = Diffkey.CreateDiffkey(ProjectItemType.TablesStructure, LeftTable?.BracketName, RightTable?.BracketName) + ": " + names,
+					Diffkey = Diffkey.CreateDiffkey(ProjectItemType.TablesStructure, LeftTable?.BracketName,
+						RightTable?.BracketName) + ": " + names,
 				},
 				TextLeft = TableStructureRows.SideText(selectedRows, false),
 				TextRight = TableStructureRows.SideText(selectedRows, true),
@@ -665,9 +668,12 @@ namespace AccdbMerge.ViewModel
 				_openArg = new TextDiffTab.OpenArg(ProjectItemType.TablesStructText, TableCaption)
 				{
 					// Text diffs name their tables bare, as their data compare reads them.
-					SelectedNames = _openArg?.SelectedNames == null ? null : new CompareSelectedNames { Name1 = LeftTable?.Name, Name2 = RightTable?.Name, IsRight1 = _openArg.SelectedNames.IsRight1, IsRight2 = _openArg.SelectedNames.IsRight2 },
+					SelectedNames = _openArg?.SelectedNames == null ? null
+						: new CompareSelectedNames { Name1 = LeftTable?.Name, Name2 = RightTable?.Name,
+						IsRight1 = _openArg.SelectedNames.IsRight1, IsRight2 = _openArg.SelectedNames.IsRight2 },
 					SelectedObjects = new CompareSelectedObjects { Item1 = LeftTable, Item2 = RightTable },
-					Diffkey = Diffkey.CreateTabkey(ProjectItemType.TablesStructText, LeftTable?.BracketName, RightTable?.BracketName),
+					Diffkey = Diffkey.CreateTabkey(ProjectItemType.TablesStructText, LeftTable?.BracketName,
+						RightTable?.BracketName),
 				},
 				TextLeft = LeftTable?.Text,
 				TextRight = RightTable?.Text,
@@ -678,7 +684,8 @@ namespace AccdbMerge.ViewModel
 
 		private void CmdCompareDataExecuted()
 		{
-			OpenDataDiff(MssqlMerge.Data.BatchTableComparison.GetDisplayName(LeftTable), MssqlMerge.Data.BatchTableComparison.GetDisplayName(RightTable));
+			OpenDataDiff(MssqlMerge.Data.BatchTableComparison.GetDisplayName(LeftTable),
+				MssqlMerge.Data.BatchTableComparison.GetDisplayName(RightTable));
 		}
 
 		private void CmdOpenInQrdExecuted()

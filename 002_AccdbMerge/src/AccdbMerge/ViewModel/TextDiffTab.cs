@@ -544,14 +544,16 @@ namespace AccdbMerge.ViewModel
 								new TablesDataDiffTab {
 									_connLeft = connLeft,
 									_connRight = connRight,
-									// The texts compared are definitions, not column lists: both sides read the columns they share.
+									// The texts compared are definitions, not column lists: both
+									// sides read the columns they share.
 									FileToExportLeft = $"TableData_{left[0]}_Left_{ModelDiff.DbName.Left}.csv",
 									FileToExportRight = $"TableData_{right[0]}_Right_{ModelDiff.DbName.Right}.csv",
 									_tableName = TabKey,
 								},
 							});
 						},
-						canExecute => _cond && _openArg.SelectedValues != null // the two names to compare come only from SelectedValues
+						canExecute => _cond
+							&& _openArg.SelectedValues != null // the two names to compare come only from SelectedValues
 					);
 				return _cmdCompareDataNewChgd;
 			}
@@ -572,7 +574,10 @@ namespace AccdbMerge.ViewModel
 									var names = this._openArg.SelectedNames;
 									// The compared tables' own schemas, where the opener handed them on.
 									t._openArg = new TableStructureDiffTab.OpenArg {
-										SelectedNames = objects == null ? names : new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(objects.Item1), Name2 = BatchTableComparison.GetDisplayName(objects.Item2), IsRight1 = names.IsRight1, IsRight2 = names.IsRight2 }
+										SelectedNames = objects == null ? names : new CompareSelectedNames {
+											Name1 = BatchTableComparison.GetDisplayName(objects.Item1),
+											Name2 = BatchTableComparison.GetDisplayName(objects.Item2),
+											IsRight1 = names.IsRight1, IsRight2 = names.IsRight2 }
 									};
 								}),
 							});
@@ -592,7 +597,9 @@ namespace AccdbMerge.ViewModel
 				{
 					return false;
 				}
-				if (this._openArg.ProjectItemType != ProjectItemType.Table && this._openArg.ProjectItemType != ProjectItemType.Tables && this._openArg.ProjectItemType != ProjectItemType.TablesStructText)
+				if (this._openArg.ProjectItemType != ProjectItemType.Table
+					&& this._openArg.ProjectItemType != ProjectItemType.Tables
+					&& this._openArg.ProjectItemType != ProjectItemType.TablesStructText)
 					return false;
 
 				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
@@ -610,7 +617,9 @@ namespace AccdbMerge.ViewModel
 						{
 							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<ViewDefinitionDiffTab>(delegate(ViewDefinitionDiffTab t) {
-									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, _openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames, SelectedObjects = _openArg.SelectedObjects };
+									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View,
+										_openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames,
+										SelectedObjects = _openArg.SelectedObjects };
 								}),
 							});
 						},
@@ -628,7 +637,9 @@ namespace AccdbMerge.ViewModel
 				{
 					return false;
 				}
-				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo && this._openArg.ProjectItemType != ProjectItemType.View && this._openArg.ProjectItemType != ProjectItemType.Views)
+				if (this._openArg.ProjectItemType != ProjectItemType.ViewsDbo
+					&& this._openArg.ProjectItemType != ProjectItemType.View
+					&& this._openArg.ProjectItemType != ProjectItemType.Views)
 					return false;
 
 				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
@@ -1057,8 +1068,8 @@ namespace AccdbMerge.ViewModel
 				DisplayName = _openArg.Name;
 
 			var options = CompareOptions;
-			var diff = SideBySideTextDiff.Create(_leftInput, _rightInput, options, CustomNormalizers, _buttonIgnoreMysqlFuncParams,
-				_cond && _buttonLayoutNoBinary, _cond && _buttonLayoutNoVersion);
+			var diff = SideBySideTextDiff.Create(_leftInput, _rightInput, options, CustomNormalizers,
+				_buttonIgnoreMysqlFuncParams, _cond && _buttonLayoutNoBinary, _cond && _buttonLayoutNoVersion);
 			sideBySideModel = diff.Model;
 
 			LeftTotalCount = diff.LeftTotalCount;

@@ -323,7 +323,8 @@ namespace AccdbMerge.ViewModel
                 {
                     if (this.IndexData == null)
                     {
-                        this.IndexData = ViewDefinitionRows.Indexes(this.LeftTable, this.RightTable, Common.Settings.Instance.ViewDefinitionDiff);
+                        this.IndexData = ViewDefinitionRows.Indexes(this.LeftTable, this.RightTable,
+                            Common.Settings.Instance.ViewDefinitionDiff);
                         this.PopulateQueryTextDiff(this.IndexData);
                     }
                 }
@@ -350,7 +351,8 @@ namespace AccdbMerge.ViewModel
                 {
                     if (this.TriggersData == null)
                     {
-                        this.TriggersData = ViewDefinitionRows.Triggers(this.LeftTable, this.RightTable, Common.Settings.Instance.ViewDefinitionDiff);
+                        this.TriggersData = ViewDefinitionRows.Triggers(this.LeftTable, this.RightTable,
+                            Common.Settings.Instance.ViewDefinitionDiff);
                         this.PopulateQueryTextDiff(this.TriggersData);
                     }
                 }
@@ -422,7 +424,8 @@ namespace AccdbMerge.ViewModel
             // through the side it comes from.
             var view = this.RightTable ?? this.LeftTable;
             var names = this._openArg?.SelectedNames;
-            var project = (this.RightTable != null ? names == null || names.IsRight2 : names != null && names.IsRight1) ? Project.Right : Project.Left;
+            var project = (this.RightTable != null ? names == null || names.IsRight2 : names != null && names.IsRight1)
+                ? Project.Right : Project.Left;
             var columns = project.SelectTableColumns(
                 options: new MssqlOptions()
                 {
@@ -498,9 +501,12 @@ namespace AccdbMerge.ViewModel
                 var settings = Common.Settings.Instance.ViewDefinitionDiff;
                 return new[] {
                     this.ViewDefinitionData.WithExportCellNames("Data", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
-                    (this.IndexData ?? ViewDefinitionRows.Indexes(this.LeftTable, this.RightTable, settings)).WithExportCellNames("Indexes", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
-                    (this.TriggersData ?? ViewDefinitionRows.Triggers(this.LeftTable, this.RightTable, settings)).WithExportCellNames("Triggers", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
-                    (this.FieldData ?? (this.FieldData = this.ReadFieldData())).WithExportCellNames("Columns", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null)
+                    (this.IndexData ?? ViewDefinitionRows.Indexes(this.LeftTable, this.RightTable, settings))
+                        .WithExportCellNames("Indexes", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    (this.TriggersData ?? ViewDefinitionRows.Triggers(this.LeftTable, this.RightTable, settings))
+                        .WithExportCellNames("Triggers", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null),
+                    (this.FieldData ?? (this.FieldData = this.ReadFieldData()))
+                        .WithExportCellNames("Columns", App.AppInst.ExportOptions, Config.AlwaysAutoWidthExport(), ref created, getTitle: null)
                 };
             }
         }
@@ -536,7 +542,8 @@ namespace AccdbMerge.ViewModel
                 ?? FindView(names != null && names.IsRight1, names != null ? names.Name1 : this._openArg?.TableName);
             this.RightTable = this._openArg?.SelectedObjects?.Item2 as MssqlMerge.Data.View
                 ?? FindView(names == null || names.IsRight2, names != null ? names.Name2 : this._openArg?.TableName);
-            this.TabKey = this._openArg == null ? null : this._openArg.TabKey + "-" + this.LeftTable?.BracketName + "-" + this.RightTable?.BracketName;
+            this.TabKey = this._openArg == null ? null
+                : this._openArg.TabKey + "-" + this.LeftTable?.BracketName + "-" + this.RightTable?.BracketName;
             this.DisplayName = this.ViewCaption;
             this.ViewDefinitionData = ViewDefinitionRows.Definition(this.LeftTable, this.RightTable);
             this._isViewDefinitionExpanded = true;
@@ -561,7 +568,8 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>The names the text diff's data compare reads the two views by.</summary>
-        private CompareSelectedValues SelectedViews => this.LeftTable == null || this.RightTable == null ? null : new CompareSelectedValues { Value1 = this.LeftTable.Name, Value2 = this.RightTable.Name };
+        private CompareSelectedValues SelectedViews => this.LeftTable == null || this.RightTable == null ? null
+            : new CompareSelectedValues { Value1 = this.LeftTable.Name, Value2 = this.RightTable.Name };
 
         private TextDiffTab CreateTextDiff(string listName, string left, string right)
         {
@@ -571,8 +579,8 @@ namespace AccdbMerge.ViewModel
                 {
                     SelectedValues = this.SelectedViews,
                     SelectedObjects = new CompareSelectedObjects { Item1 = this.LeftTable, Item2 = this.RightTable },
-                    Diffkey = Diffkey.CreateDiffkey(ProjectItemType.ViewsDbo, this.LeftTable?.BracketName, this.RightTable?.BracketName)
-                        + ": " + listName,
+                    Diffkey = Diffkey.CreateDiffkey(ProjectItemType.ViewsDbo, this.LeftTable?.BracketName,
+                        this.RightTable?.BracketName) + ": " + listName,
                 },
                 TextLeft = left,
                 TextRight = right,
@@ -583,7 +591,8 @@ namespace AccdbMerge.ViewModel
 
         private void CompareData()
         {
-            this.OpenDataDiff(MssqlMerge.Data.BatchTableComparison.GetDisplayName(this.LeftTable), MssqlMerge.Data.BatchTableComparison.GetDisplayName(this.RightTable));
+            this.OpenDataDiff(MssqlMerge.Data.BatchTableComparison.GetDisplayName(this.LeftTable),
+                MssqlMerge.Data.BatchTableComparison.GetDisplayName(this.RightTable));
         }
 
         private void OpenInQrd()
@@ -600,7 +609,8 @@ namespace AccdbMerge.ViewModel
                     SelectedNames = this._openArg?.SelectedNames,
                     SelectedObjects = new CompareSelectedObjects { Item1 = this.LeftTable, Item2 = this.RightTable },
                     SelectedValues = this.SelectedViews,
-                    Diffkey = Diffkey.CreateTabkey(ProjectItemType.ViewsDbo, this.LeftTable?.BracketName, this.RightTable?.BracketName),
+                    Diffkey = Diffkey.CreateTabkey(ProjectItemType.ViewsDbo, this.LeftTable?.BracketName,
+                        this.RightTable?.BracketName),
                 },
                 TextLeft = this.LeftTable?.Text,
                 TextRight = this.RightTable?.Text,
