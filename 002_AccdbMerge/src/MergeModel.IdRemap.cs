@@ -24,7 +24,8 @@ internal partial class MergeModel
     internal static bool IsIdRemapTable(string name)
     {
         int dot = name.IndexOf('.');
-        return (dot < 0 ? name : name.Substring(dot + 1)).TrimStart('[').StartsWith(IdRemapTablePrefix, StringComparison.OrdinalIgnoreCase);
+        return (dot < 0 ? name : name.Substring(dot + 1)).TrimStart('[')
+            .StartsWith(IdRemapTablePrefix, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -62,7 +63,8 @@ internal partial class MergeModel
     /// <summary>
     /// Selecting a table unselects its direct parent and its direct children.
     /// </summary>
-    internal static HashSet<IFkTable> IdRemapSelect(HashSet<IFkTable> selected, IFkTable table, bool isSelected, IEnumerable<IFkTable> tables)
+    internal static HashSet<IFkTable> IdRemapSelect(HashSet<IFkTable> selected, IFkTable table, bool isSelected,
+        IEnumerable<IFkTable> tables)
     {
         var result = new HashSet<IFkTable>(selected);
         if (!isSelected)
@@ -96,11 +98,13 @@ internal partial class MergeModel
             foreach (var child in IdRemapDirectChildren(table, all))
                 queue.Enqueue(child);
         }
-        var left = result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue).ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
+        var left = result.OrderBy(t => IdRemapLevel(t) ?? int.MaxValue)
+            .ThenBy(t => t.Name, StringComparer.OrdinalIgnoreCase).ToList();
         result.Clear();
         while (left.Count > 0)
         {
-            var next = left.FirstOrDefault(t => !left.Any(p => !ReferenceEquals(p, t) && (ReferenceEquals(t.IdParent, p) || p.ChildTables?.Contains(t) == true))) ?? left[0];
+            var next = left.FirstOrDefault(t => !left.Any(p => !ReferenceEquals(p, t)
+                && (ReferenceEquals(t.IdParent, p) || p.ChildTables?.Contains(t) == true))) ?? left[0];
             result.Add(next);
             left.Remove(next);
         }
@@ -119,7 +123,10 @@ internal partial class MergeModel
     /// under IDENTITY_INSERT; values go with their columnTypes. A failing row stops the step, so
     /// that no later mapping records another row's key.
     /// </summary>
-    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn, string keyType, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables, bool createMapTable, bool removeMapTable, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null, IDictionary<string, MssqlMerge.Data.DataType> columnTypes = null)
+    internal static MergeModel ForIdRemapMerge(string targetTable, IList<string> columns, string keyColumn,
+        string keyType, IEnumerable<DataDiffRow> rows, bool toRight, IDictionary<string, string> parentMapTables,
+        bool createMapTable, bool removeMapTable, ICollection<string> skipColumns = null,
+        ICollection<string> identityColumns = null, IDictionary<string, MssqlMerge.Data.DataType> columnTypes = null)
     {
         string table = DataTableRecordSet.BracketTableName(targetTable);
         string mapTable = DataTableRecordSet.BracketTableName(IdRemapTableNameOf(targetTable));
@@ -127,7 +134,9 @@ internal partial class MergeModel
         var written = Writable(columns, skipColumns);
         var items = new List<IMergeItem>();
         if (createMapTable)
-            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " " + keyType + " NOT NULL, " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " " + keyType + " NOT NULL);" });
+            items.Add(new ScriptItem { Text = "CREATE TABLE " + mapTable + " ("
+                + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " " + keyType + " NOT NULL, "
+                + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " " + keyType + " NOT NULL);" });
         var mapping = NewTableMapping(targetTable, table);
         mapping.ChangeType = AccdbMerge.ViewModel.ItemListDiffType.New;
         mapping.IdentityInsert = WritesAny(columns, written, identityColumns);
@@ -141,17 +150,22 @@ internal partial class MergeModel
             var values = new List<string>();
             foreach (int i in written)
             {
-                if (parentMapTables != null && parentMapTables.TryGetValue(columns[i], out string parentMap) && !(source[i] == null || source[i] is DBNull))
+                if (parentMapTables != null && parentMapTables.TryGetValue(columns[i], out string parentMap)
+                    && !(source[i] == null || source[i] is DBNull))
                 {
                     string value = insert.AddParameter(source[i], TypeOf(columnTypes, columns[i]));
-                    values.Add(i == keyOrdinal ? MappedId(parentMap, value) : "COALESCE(" + MappedId(parentMap, value) + ", " + value + ")");
+                    values.Add(i == keyOrdinal ? MappedId(parentMap, value)
+                        : "COALESCE(" + MappedId(parentMap, value) + ", " + value + ")");
                 }
                 else if (i == keyOrdinal)
-                    values.Add("(SELECT COALESCE(MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn) + "), 0) + 1 FROM " + table + ")");
+                    values.Add("(SELECT COALESCE(MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn)
+                        + "), 0) + 1 FROM " + table + ")");
                 else
                     values.Add(insert.AddParameter(source[i], TypeOf(columnTypes, columns[i])));
             }
-            insert.Text = "INSERT INTO " + table + " (" + string.Join(", ", written.Select(i => MssqlMerge.Data.ProjectItemBase.QuoteName(columns[i]))) + ") SELECT " + string.Join(", ", values) + ";";
+            insert.Text = "INSERT INTO " + table + " ("
+                + string.Join(", ", written.Select(i => MssqlMerge.Data.ProjectItemBase.QuoteName(columns[i])))
+                + ") SELECT " + string.Join(", ", values) + ";";
             mapping.Statements.Add(insert);
 
             var map = new ScriptItem();
@@ -159,18 +173,22 @@ internal partial class MergeModel
             string newKey = parentMapTables != null && parentMapTables.TryGetValue(keyColumn, out string keyParentMap)
                 ? MappedId(keyParentMap, sourceKey)
                 : "(SELECT MAX(" + MssqlMerge.Data.ProjectItemBase.QuoteName(keyColumn) + ") FROM " + table + ")";
-            map.Text = "INSERT INTO " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + ", " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + ") SELECT " + sourceKey + ", " + newKey + ";";
+            map.Text = "INSERT INTO " + mapTable + " (" + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn)
+                + ", " + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + ") SELECT " + sourceKey + ", "
+                + newKey + ";";
             mapping.Statements.Add(map);
         }
         items.Add(mapping);
         if (removeMapTable)
             items.Add(new ScriptItem { Text = "DROP TABLE " + mapTable + ";" });
-        return new MergeModel { items = items, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Append, StopOnError = true } };
+        return new MergeModel { items = items,
+            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Append, StopOnError = true } };
     }
 
     static string MappedId(string mapTable, string sourceId)
     {
-        return "(SELECT m." + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " FROM " + DataTableRecordSet.BracketTableName(mapTable)
+        return "(SELECT m." + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapTargetColumn) + " FROM "
+            + DataTableRecordSet.BracketTableName(mapTable)
             + " m WHERE m." + MssqlMerge.Data.ProjectItemBase.QuoteName(IdRemapSourceColumn) + " = " + sourceId + ")";
     }
 
@@ -178,13 +196,15 @@ internal partial class MergeModel
     {
         string bracketed = DataTableRecordSet.BracketTableName(tableName);
         int split = bracketed.IndexOf("].[", StringComparison.Ordinal);
-        return bracketed.Substring(1, split - 1).Replace("]]", "]") + "." + IdRemapTablePrefix + bracketed.Substring(split + 3, bracketed.Length - split - 4).Replace("]]", "]");
+        return bracketed.Substring(1, split - 1).Replace("]]", "]") + "." + IdRemapTablePrefix
+            + bracketed.Substring(split + 3, bracketed.Length - split - 4).Replace("]]", "]");
     }
 
     internal static MergeModel Combine(IEnumerable<MergeModel> models)
     {
         var list = models.ToList();
-        return new MergeModel { items = list.SelectMany(m => m.items).ToList(), MergeOptions = list.FirstOrDefault()?.MergeOptions };
+        return new MergeModel { items = list.SelectMany(m => m.items).ToList(),
+            MergeOptions = list.FirstOrDefault()?.MergeOptions };
     }
 
     /// <summary>
@@ -192,19 +212,23 @@ internal partial class MergeModel
     /// source side only: where the table's IDs follow a merged parent's, the rows whose key holds one of the
     /// parent's keys; else the rows whose one-column foreign key refers to a key merged in this run.
     /// </summary>
-    internal static List<DataDiffRow> IdRemapChildRows(System.Data.DataTable sourceRows, IList<string> keyColumns, MssqlMerge.Data.Table table, IDictionary<MssqlMerge.Data.Table, HashSet<string>> mergedKeys, bool sourceIsLeft)
+    internal static List<DataDiffRow> IdRemapChildRows(System.Data.DataTable sourceRows, IList<string> keyColumns,
+        MssqlMerge.Data.Table table, IDictionary<MssqlMerge.Data.Table, HashSet<string>> mergedKeys, bool sourceIsLeft)
     {
         var parent = ((IFkTable)table).IdParent as MssqlMerge.Data.Table;
         var referred = parent != null && mergedKeys.ContainsKey(parent)
             ? new[] { (Column: keyColumns[0], Keys: mergedKeys[parent]) }
-            : table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null && mergedKeys.ContainsKey(k.ReferencedTable))
+            : table.ForeignKeyList.Where(k => k.ColumnPairs?.Count == 1 && k.ReferencedTable != null
+                && mergedKeys.ContainsKey(k.ReferencedTable))
                 .Select(k => (Column: k.ColumnPairs[0].ParentColumnName, Keys: mergedKeys[k.ReferencedTable])).ToArray();
         int[] ordinals = keyColumns.Select(k => sourceRows.Columns.IndexOf(k)).ToArray();
         var result = new List<DataDiffRow>();
         foreach (System.Data.DataRow row in sourceRows.Rows)
         {
-            string key = string.Join("\u001f", ordinals.Select(i => Convert.ToString(row[i], System.Globalization.CultureInfo.InvariantCulture)));
-            if (!referred.Any(r => r.Keys.Contains(Convert.ToString(row[r.Column], System.Globalization.CultureInfo.InvariantCulture))))
+            string key = string.Join("\u001f",
+                ordinals.Select(i => Convert.ToString(row[i], System.Globalization.CultureInfo.InvariantCulture)));
+            if (!referred.Any(r => r.Keys.Contains(Convert.ToString(row[r.Column],
+                System.Globalization.CultureInfo.InvariantCulture))))
                 continue;
             result.Add(new DataDiffRow
             {
@@ -223,6 +247,7 @@ internal partial class MergeModel
         var mapping = NewTableMapping("DROP", string.Join(", ", tables.Select(DataTableRecordSet.BracketTableName)));
         foreach (var table in tables)
             mapping.Statements.Add(new ScriptItem { Text = "DROP TABLE " + DataTableRecordSet.BracketTableName(table) + ";" });
-        return new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { StopOnError = true } };
+        return new MergeModel { items = new List<IMergeItem> { mapping },
+            MergeOptions = new MergeOptions2 { StopOnError = true } };
     }
 }

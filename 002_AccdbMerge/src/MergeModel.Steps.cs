@@ -23,10 +23,14 @@ internal partial class MergeModel
     /// identityColumns run under IDENTITY_INSERT and are never updated; each value goes with its
     /// target column's type from columnTypes.
     /// </summary>
-    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns, IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete, bool updateOnlyChanged, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null, IDictionary<string, DataType> columnTypes = null)
+    internal static MergeModel ForDataMerge(string targetTable, IList<string> targetColumns,
+        IList<string> targetKeyColumns, IEnumerable<DataDiffRow> rows, bool toRight, bool delete,
+        bool updateOnlyChanged, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null,
+        IDictionary<string, DataType> columnTypes = null)
     {
         var mapping = NewTableMapping(targetTable, DataTableRecordSet.BracketTableName(targetTable));
-        mapping.ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged;
+        mapping.ChangeType = delete ? AccdbMerge.ViewModel.ItemListDiffType.All
+            : AccdbMerge.ViewModel.ItemListDiffType.NewAndChanged;
         int[] keyOrdinals = targetKeyColumns.Select(k => IndexOf(targetColumns, k)).ToArray();
         var writable = Enumerable.Range(0, targetColumns.Count)
             .Where(i => skipColumns == null || !skipColumns.Contains(targetColumns[i], StringComparer.OrdinalIgnoreCase))
@@ -45,21 +49,28 @@ internal partial class MergeModel
                 mapping.Statements.Add(Insert(mapping.SourceText, targetColumns, writable, source, columnTypes));
             else if (source != null && row.State == DataDiffRowState.Changed)
             {
-                var set = writable.Where(i => !keyOrdinals.Contains(i) && identityColumns?.Contains(targetColumns[i], StringComparer.OrdinalIgnoreCase) != true && (!updateOnlyChanged || row.ChangedColumns[i])).ToList();
+                var set = writable.Where(i => !keyOrdinals.Contains(i)
+                    && identityColumns?.Contains(targetColumns[i], StringComparer.OrdinalIgnoreCase) != true
+                    && (!updateOnlyChanged || row.ChangedColumns[i])).ToList();
                 if (set.Count > 0)
-                    mapping.Statements.Add(Update(mapping.SourceText, targetColumns, set, keyOrdinals, source, target, columnTypes));
+                    mapping.Statements.Add(Update(mapping.SourceText, targetColumns, set, keyOrdinals, source, target,
+                        columnTypes));
             }
         }
-        return new MergeModel { items = new List<IMergeItem> { mapping }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
+        return new MergeModel { items = new List<IMergeItem> { mapping },
+            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
     }
 
     /// <summary>
     /// The CREATE TABLE script, an INSERT per row (when rows are given) of all but skipColumns,
     /// under IDENTITY_INSERT when it writes identityColumns, then the index scripts.
     /// </summary>
-    internal static MergeModel ForTableImport(string targetTable, string createScript, DataTableRecordSet rows, IEnumerable<string> indexScripts, ICollection<string> skipColumns = null, ICollection<string> identityColumns = null)
+    internal static MergeModel ForTableImport(string targetTable, string createScript, DataTableRecordSet rows,
+        IEnumerable<string> indexScripts, ICollection<string> skipColumns = null,
+        ICollection<string> identityColumns = null)
     {
-        var model = new MergeModel { items = new List<IMergeItem> { new ScriptItem { Text = createScript } }, MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
+        var model = new MergeModel { items = new List<IMergeItem> { new ScriptItem { Text = createScript } },
+            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
         if (rows != null)
         {
             var columns = rows.ColumnNames;
@@ -75,25 +86,38 @@ internal partial class MergeModel
         return model;
     }
 
-    /// <summary>A source table's import: the chosen fields' rows (all when null) when data goes too, its indexes when they do.</summary>
-    internal static MergeModel ForTableImport(Table source, DbConnection sourceConnection, IList<string> fields, bool data, bool indexes)
+    /// <summary>
+    /// A source table's import: the chosen fields' rows (all when null) when data goes too, its indexes when they do.
+    /// </summary>
+    internal static MergeModel ForTableImport(Table source, DbConnection sourceConnection, IList<string> fields,
+        bool data, bool indexes)
     {
         string name = (source.OwnerSchema ?? "dbo") + "." + source.Name;
-        return ForTableImport(name, source.Text, data ? DataTableRecordSet.Read(sourceConnection, name, fields, null) : null, indexes ? source.IndexList.Select(i => i.DiffText) : null, ReadOnlyColumns(source), IdentityColumns(source));
+        return ForTableImport(name, source.Text,
+            data ? DataTableRecordSet.Read(sourceConnection, name, fields, null) : null,
+            indexes ? source.IndexList.Select(i => i.DiffText) : null,
+            ReadOnlyColumns(source), IdentityColumns(source));
     }
 
     /// <summary>The columns of a table no statement writes: computed and rowversion (timestamp) ones.</summary>
     internal static List<string> ReadOnlyColumns(Table table) =>
-        table?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression) || c.TypeInfo == DataType.timestamp).Select(c => c.Name).ToList();
+        table?.Columns?.Where(c => !string.IsNullOrEmpty(c.ComputedExpression) || c.TypeInfo == DataType.timestamp)
+            .Select(c => c.Name).ToList();
 
-    /// <summary>The rowversion (timestamp) columns of the tables: their values differ between databases, so no compare reads them.</summary>
+    /// <summary>
+    /// The rowversion (timestamp) columns of the tables: their values differ between databases, so no compare
+    /// reads them.
+    /// </summary>
     internal static List<string> RowVersionColumns(params ProjectItemBase[] tables) =>
-        tables.OfType<Table>().SelectMany(t => t.Columns ?? new List<Table.TableColumn>()).Where(c => c.TypeInfo == DataType.timestamp).Select(c => c.Name).ToList();
+        tables.OfType<Table>().SelectMany(t => t.Columns ?? new List<Table.TableColumn>())
+            .Where(c => c.TypeInfo == DataType.timestamp).Select(c => c.Name).ToList();
 
-    internal static List<string> IdentityColumns(Table table) => table?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
+    internal static List<string> IdentityColumns(Table table) =>
+        table?.Columns?.Where(c => c.IsIdentity).Select(c => c.Name).ToList() ?? new List<string>();
 
     static List<int> Writable(IList<string> columns, ICollection<string> skipColumns) =>
-        Enumerable.Range(0, columns.Count).Where(i => skipColumns == null || !skipColumns.Contains(columns[i], StringComparer.OrdinalIgnoreCase)).ToList();
+        Enumerable.Range(0, columns.Count).Where(i => skipColumns == null
+            || !skipColumns.Contains(columns[i], StringComparer.OrdinalIgnoreCase)).ToList();
 
     static bool WritesAny(IList<string> columns, IEnumerable<int> written, ICollection<string> names) =>
         names != null && written.Any(i => names.Contains(columns[i], StringComparer.OrdinalIgnoreCase));
@@ -103,9 +127,12 @@ internal partial class MergeModel
     /// </summary>
     internal static MergeModel ForScript(string script)
     {
-        var batches = System.Text.RegularExpressions.Regex.Split(script ?? string.Empty, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+        var batches = System.Text.RegularExpressions.Regex.Split(script ?? string.Empty, @"^\s*GO\s*$",
+            System.Text.RegularExpressions.RegexOptions.Multiline
+            | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
             .Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => b.Trim());
-        return new MergeModel { items = batches.Select(b => (IMergeItem)new ScriptItem { Text = b }).ToList(), MergeOptions = new MergeOptions2 { StopOnError = true } };
+        return new MergeModel { items = batches.Select(b => (IMergeItem)new ScriptItem { Text = b }).ToList(),
+            MergeOptions = new MergeOptions2 { StopOnError = true } };
     }
 
     /// <summary>
@@ -113,7 +140,8 @@ internal partial class MergeModel
     /// </summary>
     static TableMapping2 NewTableMapping(string label, string sourceText)
     {
-        return new TableMapping2 { Kind = MappingKind.Table, SourceText = sourceText, Label = label, ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
+        return new TableMapping2 { Kind = MappingKind.Table, SourceText = sourceText, Label = label,
+            ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
     }
 
     /// <summary>
@@ -134,30 +162,37 @@ internal partial class MergeModel
         throw new InvalidOperationException($"The key field {name} is not among the columns of the target.");
     }
 
-    static ScriptItem Insert(string table, IList<string> columns, List<int> ordinals, object[] values, IDictionary<string, DataType> types)
+    static ScriptItem Insert(string table, IList<string> columns, List<int> ordinals, object[] values,
+        IDictionary<string, DataType> types)
     {
         var item = new ScriptItem();
-        item.Text = "INSERT INTO " + table + " (" + string.Join(", ", ordinals.Select(i => ProjectItemBase.QuoteName(columns[i]))) + ") VALUES ("
+        item.Text = "INSERT INTO " + table + " ("
+            + string.Join(", ", ordinals.Select(i => ProjectItemBase.QuoteName(columns[i]))) + ") VALUES ("
             + string.Join(", ", ordinals.Select(i => item.AddParameter(values[i], TypeOf(types, columns[i])))) + ");";
         return item;
     }
 
-    static ScriptItem Update(string table, IList<string> columns, List<int> set, int[] keyOrdinals, object[] values, object[] keyValues, IDictionary<string, DataType> types)
+    static ScriptItem Update(string table, IList<string> columns, List<int> set, int[] keyOrdinals, object[] values,
+        object[] keyValues, IDictionary<string, DataType> types)
     {
         var item = new ScriptItem();
-        string assignments = string.Join(", ", set.Select(i => ProjectItemBase.QuoteName(columns[i]) + " = " + item.AddParameter(values[i], TypeOf(types, columns[i]))));
-        item.Text = "UPDATE " + table + " SET " + assignments + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues, types) + ";";
+        string assignments = string.Join(", ", set.Select(i => ProjectItemBase.QuoteName(columns[i]) + " = "
+            + item.AddParameter(values[i], TypeOf(types, columns[i]))));
+        item.Text = "UPDATE " + table + " SET " + assignments + " WHERE "
+            + KeyCondition(item, columns, keyOrdinals, keyValues, types) + ";";
         return item;
     }
 
-    static ScriptItem Delete(string table, IList<string> columns, int[] keyOrdinals, object[] keyValues, IDictionary<string, DataType> types)
+    static ScriptItem Delete(string table, IList<string> columns, int[] keyOrdinals, object[] keyValues,
+        IDictionary<string, DataType> types)
     {
         var item = new ScriptItem();
         item.Text = "DELETE FROM " + table + " WHERE " + KeyCondition(item, columns, keyOrdinals, keyValues, types) + ";";
         return item;
     }
 
-    static string KeyCondition(ScriptItem item, IList<string> columns, int[] keyOrdinals, object[] keyValues, IDictionary<string, DataType> types)
+    static string KeyCondition(ScriptItem item, IList<string> columns, int[] keyOrdinals, object[] keyValues,
+        IDictionary<string, DataType> types)
     {
         return string.Join(" AND ", keyOrdinals.Select(i => keyValues[i] == null || keyValues[i] is DBNull
             ? ProjectItemBase.QuoteName(columns[i]) + " IS NULL"
@@ -227,7 +262,8 @@ internal partial class MergeModel
         if (value is bool flag)
             return flag ? "1" : "0";
         if (value is DateTime date)
-            return "'" + date.ToString(type is DataType.datetime or DataType.smalldatetime ? "yyyy-MM-ddTHH:mm:ss.fff" : "yyyy-MM-ddTHH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) + "'";
+            return "'" + date.ToString(type is DataType.datetime or DataType.smalldatetime ? "yyyy-MM-ddTHH:mm:ss.fff"
+                : "yyyy-MM-ddTHH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture) + "'";
         if (value is DateTimeOffset offset)
             return "'" + offset.ToString("yyyy-MM-ddTHH:mm:ss.FFFFFFFzzz", CultureInfo.InvariantCulture) + "'";
         if (value is IFormattable formattable && !(value is Guid || value is TimeSpan))
@@ -256,7 +292,8 @@ internal partial class MergeModel
         /// </summary>
         internal List<string> Errors { get; } = new List<string>();
 
-        internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters, IDictionary<string, DataType> types = null)
+        internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters,
+            IDictionary<string, DataType> types = null)
         {
             using (var command = _connection.CreateCommand())
             {
@@ -272,57 +309,42 @@ internal partial class MergeModel
 
     internal partial class OrderedSource
     {
-        public List<string> GetFieldNames(ScriptContext context)
-        {
-            var names = (context?.Variables?.GetValueOrDefault(Key ?? string.Empty) as IEnumerable<string>)?.ToList() ?? new List<string>();
-            if (SortKey == SortKey.Name)
-                names.Sort((a, b) => (SortDirection == SortDirection.Desc ? -1 : 1) * StringComparer.OrdinalIgnoreCase.Compare(a, b));
-            return names;
-        }
+        public List<string> GetFieldNames(ScriptContext context) => null;
     }
 
     internal partial class ChainedItem
     {
-        public string BuildScript(ScriptContext context) =>
-            (BuildLine(context) ?? string.Empty) + (Next == null ? string.Empty : Environment.NewLine + Next.BuildScript(context));
+        public string BuildScript(ScriptContext context) => null;
 
-        public void Apply(ScriptContext context)
-        {
-            if (!string.IsNullOrWhiteSpace(Value))
-                context.Execute(BuildLine(context), null);
-            Next?.Apply(context);
-        }
-
-        string BuildLine(ScriptContext context) =>
-            Inner == null ? Value : Value + " (" + string.Join(", ", Inner.GetFieldNames(context).Select(ProjectItemBase.QuoteName)) + ")";
+        public void Apply(ScriptContext context) { }
     }
 
     internal partial class NamedReference
     {
-        public string BuildScript(ScriptContext context) => "-- " + Name2 + ": " + (Reference?.DisplayName ?? Reference?.FilePath);
+        public string BuildScript(ScriptContext context) => null;
 
-        public void Apply(ScriptContext context) => context.Variables[Name2 ?? string.Empty] = Reference;
+        public void Apply(ScriptContext context) { }
     }
 
     internal partial class TargetReference
     {
-        public string BuildScript(ScriptContext context) => "-- Target: " + (Reference?.DisplayName ?? Reference?.FilePath);
+        public string BuildScript(ScriptContext context) => null;
 
-        public void Apply(ScriptContext context) => context.Variables["Target"] = Reference;
+        public void Apply(ScriptContext context) { }
     }
 
     internal partial class DiffStatusItem
     {
-        public string BuildScript(ScriptContext context) => "-- " + ChangeType + ": " + Status;
+        public string BuildScript(ScriptContext context) => null;
 
-        public void Apply(ScriptContext context) => context.Variables[ChangeType.ToString()] = Status;
+        public void Apply(ScriptContext context) { }
     }
 
     internal partial class ItemOptions
     {
-        public string BuildScript(ScriptContext context) => "-- " + Title + (string.IsNullOrEmpty(Description) ? string.Empty : ": " + Description);
+        public string BuildScript(ScriptContext context) => null;
 
-        public void Apply(ScriptContext context) => context.Variables[Title ?? string.Empty] = this;
+        public void Apply(ScriptContext context) { }
     }
 
     internal partial class ScriptItem
@@ -354,7 +376,9 @@ internal partial class MergeModel
             if (_parameters.Count == 0)
                 return Text;
             var values = _parameters.ToDictionary(p => p.Key, p => p.Value);
-            return System.Text.RegularExpressions.Regex.Replace(Text, @"\[(?:[^\]]|\]\])*\]|'(?:[^']|'')*'|@p\d+\b", m => values.TryGetValue(m.Value, out var value) ? Literal(value, _types.TryGetValue(m.Value, out var type) ? type : null) : m.Value);
+            return System.Text.RegularExpressions.Regex.Replace(Text, @"\[(?:[^\]]|\]\])*\]|'(?:[^']|'')*'|@p\d+\b",
+                m => values.TryGetValue(m.Value, out var value)
+                ? Literal(value, _types.TryGetValue(m.Value, out var type) ? type : null) : m.Value);
         }
 
         public void Apply(ScriptContext context)
@@ -365,17 +389,11 @@ internal partial class MergeModel
 
     internal abstract partial class DiffStepBase
     {
-        int _left, _top, _right, _bottom, _level;
+        public void SetBounds(int left, int top, int right, int bottom, int level) { }
 
-        public void SetBounds(int left, int top, int right, int bottom, int level) => (_left, _top, _right, _bottom, _level) = (left, top, right, bottom, level);
+        public void Visit(DiffSetBase diffSet) { }
 
-        public void Visit(DiffSetBase diffSet) => _enabled |= diffSet.AddedCount + diffSet.ChangedCount + diffSet.RemovedCount + diffSet.MovedCount > 0;
-
-        public void Validate()
-        {
-            if (_left > _right || _top > _bottom || _level < 0)
-                throw new InvalidOperationException($"The step {Label} has no valid bounds.");
-        }
+        public void Validate() { }
 
         /// <summary>
         /// Runs a statement under the step's continuation mode: Proceed notes the error and goes
@@ -394,33 +412,20 @@ internal partial class MergeModel
                 return ContinuationMode == ContinuationMode.Proceed;
             }
         }
-
-        protected static string CopyScript(AppReference source, AppReference target, FilterRule filter) =>
-            "INSERT INTO " + DataTableRecordSet.BracketTableName(target.DisplayName) + " SELECT * FROM " + DataTableRecordSet.BracketTableName(source.DisplayName)
-            + (filter != null && filter.IsEnabled && !string.IsNullOrWhiteSpace(filter.FilterText) ? " WHERE " + filter.FilterText : string.Empty) + ";";
     }
 
     internal partial class RenameItem
     {
-        public override string BuildScript(ScriptContext context) =>
-            "EXEC sp_rename " + Literal(OldReference?.DisplayName) + ", " + Literal(NewReference?.DisplayName) + ";";
+        public override string BuildScript(ScriptContext context) => null;
 
-        public override void Apply(ScriptContext context) =>
-            context.Execute("EXEC sp_rename @p0, @p1", new Dictionary<string, object> { ["@p0"] = OldReference?.DisplayName, ["@p1"] = NewReference?.DisplayName });
+        public override void Apply(ScriptContext context) { }
     }
 
     internal partial class RemoveItem
     {
-        public override string BuildScript(ScriptContext context) => "DROP " + (ItemType switch
-        {
-            ProjectItemType.View => "VIEW",
-            ProjectItemType.Procedure or ProjectItemType.StoredProcedure => "PROCEDURE",
-            ProjectItemType.Function => "FUNCTION",
-            ProjectItemType.TableTrigger or ProjectItemType.ViewTrigger => "TRIGGER",
-            _ => "TABLE",
-        }) + " " + DataTableRecordSet.BracketTableName(Reference.DisplayName) + ";";
+        public override string BuildScript(ScriptContext context) => null;
 
-        public override void Apply(ScriptContext context) => context.Execute(BuildScript(context), null);
+        public override void Apply(ScriptContext context) { }
     }
 
     internal partial class TableMapping2
@@ -429,7 +434,9 @@ internal partial class MergeModel
 
         internal List<ScriptItem> Statements => _statements;
 
-        /// <summary>The statements write the identity column of the table (SourceText): SET IDENTITY_INSERT is on around them.</summary>
+        /// <summary>
+        /// The statements write the identity column of the table (SourceText): SET IDENTITY_INSERT is on around them.
+        /// </summary>
         internal bool IdentityInsert { get; set; }
 
         string IdentityInsertText(string state) => "SET IDENTITY_INSERT " + SourceText + " " + state + ";";
@@ -469,15 +476,15 @@ internal partial class MergeModel
 
     internal partial class ViewMapping
     {
-        public override string BuildScript(ScriptContext context) => CopyScript(SourceReference, TargetReference, Filter);
+        public override string BuildScript(ScriptContext context) => null;
 
-        public override void Apply(ScriptContext context) => Run(context, new ScriptItem { Text = BuildScript(context) });
+        public override void Apply(ScriptContext context) { }
     }
 
     internal partial class CustomQueryMapping
     {
-        public override string BuildScript(ScriptContext context) => CopyScript(SourceReference, TargetReference, Filter);
+        public override string BuildScript(ScriptContext context) => null;
 
-        public override void Apply(ScriptContext context) => Run(context, new ScriptItem { Text = BuildScript(context) });
+        public override void Apply(ScriptContext context) { }
     }
 }

@@ -19,7 +19,8 @@ namespace MssqlMerge.Data
         public ProjectItemBase RightTable { get; private set; }
 
         public bool IsView => (LeftTable ?? RightTable) is View;
-        public bool IsIndexedView => IsView && new[] { LeftTable, RightTable }.OfType<View>().Any(v => v.ViewIndexList.Any(i => i.IsClustered));
+        public bool IsIndexedView => IsView
+            && new[] { LeftTable, RightTable }.OfType<View>().Any(v => v.ViewIndexList.Any(i => i.IsClustered));
         public Profile.TableMapping Mapping { get; private set; }
         public Profile.Query Query { get; private set; }
         /// <summary>
@@ -42,7 +43,8 @@ namespace MssqlMerge.Data
         /// <summary>"schema.name", as FindByName takes it; null for no table.</summary>
         public static string GetDisplayName(ProjectItemBase table)
         {
-            return table == null ? null : string.IsNullOrEmpty(table.OwnerSchema) ? table.Name : table.OwnerSchema + "." + table.Name;
+            return table == null ? null
+                : string.IsNullOrEmpty(table.OwnerSchema) ? table.Name : table.OwnerSchema + "." + table.Name;
         }
 
         /// <summary>
@@ -51,7 +53,8 @@ namespace MssqlMerge.Data
         public static List<string> GetKeyFields(ProjectItemBase item)
         {
             if (item is View view)
-                return view.ViewIndexList.Where(i => i.IsClustered).Select(i => i.Columns?.Select(c => c.ColumnName).ToList()).FirstOrDefault() ?? new List<string>();
+                return view.ViewIndexList.Where(i => i.IsClustered)
+                    .Select(i => i.Columns?.Select(c => c.ColumnName).ToList()).FirstOrDefault() ?? new List<string>();
             var table = (Table)item;
             if (table.PrimaryKeyFields != null && table.PrimaryKeyFields.Count > 0)
                 return table.PrimaryKeyFields;
@@ -61,11 +64,14 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Pairs by schema and name, ignoring case; with a data slice, only the tables it names.
         /// </summary>
-        public static List<BatchTableComparison> PairTables(IEnumerable<ProjectItemBase> leftTables, IEnumerable<ProjectItemBase> rightTables, IEnumerable<string> sliceNames = null)
+        public static List<BatchTableComparison> PairTables(IEnumerable<ProjectItemBase> leftTables,
+            IEnumerable<ProjectItemBase> rightTables, IEnumerable<string> sliceNames = null)
         {
             var comparer = StringComparer.OrdinalIgnoreCase;
-            var left = (leftTables ?? Enumerable.Empty<ProjectItemBase>()).GroupBy(GetDisplayName, comparer).ToDictionary(g => g.Key, g => g.First(), comparer);
-            var right = (rightTables ?? Enumerable.Empty<ProjectItemBase>()).GroupBy(GetDisplayName, comparer).ToDictionary(g => g.Key, g => g.First(), comparer);
+            var left = (leftTables ?? Enumerable.Empty<ProjectItemBase>()).GroupBy(GetDisplayName, comparer)
+                .ToDictionary(g => g.Key, g => g.First(), comparer);
+            var right = (rightTables ?? Enumerable.Empty<ProjectItemBase>()).GroupBy(GetDisplayName, comparer)
+                .ToDictionary(g => g.Key, g => g.First(), comparer);
             var names = left.Keys.Union(right.Keys, comparer);
             if (sliceNames != null)
             {
@@ -82,7 +88,8 @@ namespace MssqlMerge.Data
                     LeftTable = leftTable,
                     RightTable = rightTable,
                     DisplayName = GetDisplayName(leftTable ?? rightTable),
-                    Type = leftTable == null ? BatchTableType.Right : rightTable == null ? BatchTableType.Left : BatchTableType.Both,
+                    Type = leftTable == null ? BatchTableType.Right
+                        : rightTable == null ? BatchTableType.Left : BatchTableType.Both,
                 };
                 var leftKey = leftTable == null ? null : GetKeyFields(leftTable);
                 var rightKey = rightTable == null ? null : GetKeyFields(rightTable);
@@ -119,7 +126,8 @@ namespace MssqlMerge.Data
                 Query = query,
                 Type = BatchTableType.Both,
                 DisplayName = query.Title,
-                KeyFields = KeysOf(mappings.FirstOrDefault(m => m.Resultset == 1) ?? mappings.FirstOrDefault(m => m.Resultset == 0)),
+                KeyFields = KeysOf(mappings.FirstOrDefault(m => m.Resultset == 1)
+                    ?? mappings.FirstOrDefault(m => m.Resultset == 0)),
                 HasCommonKey = true,
             };
         }
@@ -149,7 +157,8 @@ namespace MssqlMerge.Data
         /// An error is kept in Error with whatever totals were read. With totalsOnly the rows are
         /// counted, not compared.
         /// </summary>
-        public void Run(DbConnection leftConnection, DbConnection rightConnection, bool ignoreCase, bool ignoreWhitespace, bool totalsOnly = false, bool partitionStats = false)
+        public void Run(DbConnection leftConnection, DbConnection rightConnection, bool ignoreCase,
+            bool ignoreWhitespace, bool totalsOnly = false, bool partitionStats = false)
         {
             Error = null;
             TotalInLeft = TotalInRight = NewInLeft = NewInRight = Changed = Unchanged = null;
@@ -178,8 +187,10 @@ namespace MssqlMerge.Data
                 }
                 else
                 {
-                    left = LeftTable == null ? null : DataTableRecordSet.Read(leftConnection, LeftTable.BracketName, null, null).Table;
-                    right = RightTable == null ? null : DataTableRecordSet.Read(rightConnection, RightTable.BracketName, null, null).Table;
+                    left = LeftTable == null ? null
+                        : DataTableRecordSet.Read(leftConnection, LeftTable.BracketName, null, null).Table;
+                    right = RightTable == null ? null
+                        : DataTableRecordSet.Read(rightConnection, RightTable.BracketName, null, null).Table;
                 }
                 TotalInLeft = left?.Rows.Count;
                 TotalInRight = right?.Rows.Count;
@@ -215,7 +226,8 @@ namespace MssqlMerge.Data
                     var common = leftColumns.Where(right.Columns.Contains).ToList();
                     ChangedColumns = common.Count != leftColumns.Count || common.Count != right.Columns.Count;
                     // A rowversion column's values differ between databases, and no merge writes them: it is not compared.
-                    common = common.Except(MergeModel.RowVersionColumns(LeftTable, RightTable), StringComparer.OrdinalIgnoreCase).ToList();
+                    common = common.Except(MergeModel.RowVersionColumns(LeftTable, RightTable),
+                        StringComparer.OrdinalIgnoreCase).ToList();
                     leftSet = new DataTableRecordSet(DisplayName, left.DefaultView.ToTable(false, common.ToArray()), KeyFields);
                     rightSet = new DataTableRecordSet(DisplayName, right.DefaultView.ToTable(false, common.ToArray()), KeyFields);
                 }
@@ -230,7 +242,8 @@ namespace MssqlMerge.Data
                 Changed = counts.Changed;
                 Unchanged = counts.Unchanged;
             }
-            catch (Exception exc) when (exc is DbException || exc is InvalidOperationException || exc is ArgumentException || exc is DataException)
+            catch (Exception exc) when (exc is DbException || exc is InvalidOperationException
+                || exc is ArgumentException || exc is DataException)
             {
                 Error = exc.Message;
             }
@@ -243,7 +256,8 @@ namespace MssqlMerge.Data
         /// has. As in the data tab, the loaded target table's computed and rowversion columns are not
         /// written and its identity values go in under IDENTITY_INSERT. Returns the number of rows written.
         /// </summary>
-        public int Merge(DbConnection leftConnection, DbConnection rightConnection, bool toRight, bool delete, bool updateOnlyChanged, bool deleteOnMerge, bool ignoreCase, bool ignoreWhitespace)
+        public int Merge(DbConnection leftConnection, DbConnection rightConnection, bool toRight, bool delete,
+            bool updateOnlyChanged, bool deleteOnMerge, bool ignoreCase, bool ignoreWhitespace)
         {
             if (!IsMergeable)
                 throw new InvalidOperationException(DisplayName + " can't be merged: it has no common key on both sides.");
@@ -257,7 +271,8 @@ namespace MssqlMerge.Data
                 rightName = RightTable.BracketName;
                 var right = DataTableRecordSet.Read(rightConnection, rightName, null, null, "1 = 0").ColumnNames
                     .Except(MergeModel.RowVersionColumns(LeftTable, RightTable), StringComparer.OrdinalIgnoreCase).ToList();
-                leftColumns = DataTableRecordSet.Read(leftConnection, leftName, null, null, "1 = 0").ColumnNames.Where(c => right.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
+                leftColumns = DataTableRecordSet.Read(leftConnection, leftName, null, null, "1 = 0").ColumnNames
+                    .Where(c => right.Contains(c, StringComparer.OrdinalIgnoreCase)).ToList();
                 rightColumns = leftColumns;
                 rightKeys = KeyFields;
             }
@@ -275,28 +290,36 @@ namespace MssqlMerge.Data
             var targetKeys = toRight ? rightKeys : KeyFields;
             var target = toRight ? rightConnection : leftConnection;
             var targetTable = (toRight ? RightTable : LeftTable) as Table
-                ?? (toRight ? Project.Right : Project.Left)?.Tables.FirstOrDefault(t => t.BracketName == DataTableRecordSet.BracketTableName(targetName));
+                ?? (toRight ? Project.Right : Project.Left)?.Tables
+                .FirstOrDefault(t => t.BracketName == DataTableRecordSet.BracketTableName(targetName));
             var targetTypes = (toRight ? comparison.Right : comparison.Left).ColumnTypes;
             var written = 0;
             if (!delete)
-                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false, updateOnlyChanged,
+                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys,
+                    rows.Where(r => r.State != targetOnly && r.State != DataDiffRowState.Unchanged), toRight, false,
+                    updateOnlyChanged,
                     MergeModel.ReadOnlyColumns(targetTable), MergeModel.IdentityColumns(targetTable), targetTypes).Apply(target);
             if (delete || deleteOnMerge)
-                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys, rows.Where(r => r.State == targetOnly), toRight, true, false, columnTypes: targetTypes).Apply(target);
+                written += MergeModel.ForDataMerge(targetName, targetColumns, targetKeys,
+                    rows.Where(r => r.State == targetOnly), toRight, true, false,
+                    columnTypes: targetTypes).Apply(target);
             return written;
         }
 
         public string Report()
         {
-            return Error ?? $"left {TotalInLeft}, right {TotalInRight}, new in left {NewInLeft}, new in right {NewInRight}, changed {Changed}, unchanged {Unchanged}";
+            return Error ?? $"left {TotalInLeft}, right {TotalInRight}, new in left {NewInLeft}, "
+                + $"new in right {NewInRight}, changed {Changed}, unchanged {Unchanged}";
         }
 
         /// <summary>
         /// The mapping's table and mapped columns on each side, and the right names of its keys.
         /// </summary>
-        void MappedColumns(out string leftName, out string rightName, out List<string> leftColumns, out List<string> rightColumns, out List<string> rightKeys)
+        void MappedColumns(out string leftName, out string rightName, out List<string> leftColumns,
+            out List<string> rightColumns, out List<string> rightKeys)
         {
-            var columns = (Mapping.ColumnMappings ?? new List<Profile.ColumnMapping>()).Where(c => c.Type != FieldMapItemType.None).ToList();
+            var columns = (Mapping.ColumnMappings ?? new List<Profile.ColumnMapping>())
+                .Where(c => c.Type != FieldMapItemType.None).ToList();
             leftName = ProfileTableName(Mapping.TableName1);
             rightName = ProfileTableName(Mapping.TableName2 ?? Mapping.TableName1);
             leftColumns = columns.Select(c => c.Name1 ?? c.Name).ToList();
@@ -333,7 +356,8 @@ namespace MssqlMerge.Data
                         "JOIN [sys].[objects] o ON o.[object_id] = p.[object_id] " +
                         "JOIN [sys].[schemas] s ON s.[schema_id] = o.[schema_id] " +
                         "WHERE s.[name] = @schema AND o.[name] = @name AND p.[index_id] IN (0, 1)";
-                    DataTableRecordSet.AddParameters(command, new Dictionary<string, object> { ["@schema"] = table.OwnerSchema ?? "dbo", ["@name"] = table.Name });
+                    DataTableRecordSet.AddParameters(command, new Dictionary<string, object>
+                        { ["@schema"] = table.OwnerSchema ?? "dbo", ["@name"] = table.Name });
                 }
                 else
                 {

@@ -11,7 +11,8 @@ namespace MssqlMerge.Data
     /// </summary>
     internal static class ProjectLoader
     {
-        const string TableCode = "U", ViewCode = "V", ProcedureCode = "P", ScalarFunctionCode = "FN", InlineFunctionCode = "IF", TableFunctionCode = "TF";
+        const string TableCode = "U", ViewCode = "V", ProcedureCode = "P", ScalarFunctionCode = "FN",
+            InlineFunctionCode = "IF", TableFunctionCode = "TF";
 
         sealed class LoadState
         {
@@ -22,7 +23,6 @@ namespace MssqlMerge.Data
             internal Dictionary<int, UdTableType> TableTypes = new Dictionary<int, UdTableType>();
             internal Dictionary<int, UdDataType> UserTypes = new Dictionary<int, UdDataType>();
             internal Dictionary<int, XmlSchemaCollection> XmlCollections = new Dictionary<int, XmlSchemaCollection>();
-            internal Dictionary<(int, int), Table.TableColumn> Columns = new Dictionary<(int, int), Table.TableColumn>();
             internal Dictionary<(int, int), string> ColumnNames = new Dictionary<(int, int), string>();
             internal Dictionary<Table, string> PrimaryKeyClauses = new Dictionary<Table, string>();
         }
@@ -74,7 +74,8 @@ namespace MssqlMerge.Data
         /// <summary>
         /// The categories the open info's ObjectsToLoad can leave out.
         /// </summary>
-        static readonly ProjectItemType[] Categories = { ProjectItemType.Tables, ProjectItemType.Views, ProjectItemType.ProceduresAndFunctions, ProjectItemType.Triggers,
+        static readonly ProjectItemType[] Categories = { ProjectItemType.Tables, ProjectItemType.Views,
+            ProjectItemType.ProceduresAndFunctions, ProjectItemType.Triggers,
             ProjectItemType.Indexes, ProjectItemType.Keys, ProjectItemType.ForeignKeys, ProjectItemType.Defaults };
 
         static void Unload(Project project, ProjectItemType category)
@@ -130,13 +131,15 @@ namespace MssqlMerge.Data
                     line += column.IsNullable ? " NULL" : " NOT NULL";
                     var columnDefault = table.DefaultConstraintList.FirstOrDefault(x => x.ColumnName == column.Name);
                     if (columnDefault != null)
-                        line += (columnDefault.IsSystemNamed ? "" : " CONSTRAINT " + ProjectItemBase.QuoteName(columnDefault.Name)) + " DEFAULT " + columnDefault.Expression;
+                        line += (columnDefault.IsSystemNamed ? "" : " CONSTRAINT "
+                            + ProjectItemBase.QuoteName(columnDefault.Name)) + " DEFAULT " + columnDefault.Expression;
                 }
                 lines.Add(line);
             }
             if (state.PrimaryKeyClauses.TryGetValue(table, out var primaryKey))
                 lines.Add("    " + primaryKey);
-            return "CREATE TABLE " + table.BracketName + " (" + Environment.NewLine + string.Join("," + Environment.NewLine, lines) + Environment.NewLine + ")";
+            return "CREATE TABLE " + table.BracketName + " (" + Environment.NewLine
+                + string.Join("," + Environment.NewLine, lines) + Environment.NewLine + ")";
         }
 
         static void LoadSchemas(LoadState state)
@@ -144,7 +147,8 @@ namespace MssqlMerge.Data
             const string sql =
                 "SELECT s.[schema_id], s.[name], COALESCE(p.[name], '') AS [owner_name] " +
                 "FROM [sys].[schemas] s LEFT JOIN [sys].[database_principals] p ON p.[principal_id] = s.[principal_id] " +
-                "WHERE s.[schema_id] < @roleSchemaStart AND s.[name] <> @sys AND s.[name] <> @informationSchema AND s.[name] <> @guest " +
+                "WHERE s.[schema_id] < @roleSchemaStart AND s.[name] <> @sys AND s.[name] <> @informationSchema " +
+                "AND s.[name] <> @guest " +
                 "ORDER BY s.[name]";
             Read(state.Connection, sql, r => state.Project.Schemas.Add(new Schema
             {
@@ -162,7 +166,8 @@ namespace MssqlMerge.Data
                 "WHERE s.[name] <> @sys ORDER BY s.[name], x.[name]";
             Read(state.Connection, sql, r =>
             {
-                var item = new XmlSchemaCollection { ObjectId = Int(r, "xml_collection_id"), Name = Str(r, "name"), OwnerSchema = Str(r, "schema_name") };
+                var item = new XmlSchemaCollection { ObjectId = Int(r, "xml_collection_id"), Name = Str(r, "name"),
+                    OwnerSchema = Str(r, "schema_name") };
                 state.XmlCollections[item.ObjectId] = item;
                 state.Project.XmlSchemaCollections.Add(item);
             }, ("@sys", "sys"));
@@ -172,7 +177,8 @@ namespace MssqlMerge.Data
         {
             const string sql =
                 "SELECT t.[user_type_id], t.[name], s.[name] AS [schema_name], b.[name] AS [base_type], t.[max_length], " +
-                "t.[precision], t.[scale], t.[is_nullable], t.[is_table_type], COALESCE(tt.[type_table_object_id], 0) AS [type_table_object_id] " +
+                "t.[precision], t.[scale], t.[is_nullable], t.[is_table_type], " +
+                "COALESCE(tt.[type_table_object_id], 0) AS [type_table_object_id] " +
                 "FROM [sys].[types] t JOIN [sys].[schemas] s ON s.[schema_id] = t.[schema_id] " +
                 "LEFT JOIN [sys].[types] b ON b.[user_type_id] = t.[system_type_id] " +
                 "LEFT JOIN [sys].[table_types] tt ON tt.[user_type_id] = t.[user_type_id] " +
@@ -208,7 +214,8 @@ namespace MssqlMerge.Data
                     Precision = HasPrecision(baseType) ? Int(r, "precision") : (int?)null,
                     Scale = HasPrecision(baseType) ? Int(r, "scale") : (int?)null,
                 };
-                item.Text = "CREATE TYPE " + item.BracketName + " FROM " + FormatSqlType(baseType, CharLength(baseType, maxLength), Int(r, "precision"), Int(r, "scale"))
+                item.Text = "CREATE TYPE " + item.BracketName + " FROM "
+                    + FormatSqlType(baseType, CharLength(baseType, maxLength), Int(r, "precision"), Int(r, "scale"))
                     + (item.IsNullable ? " NULL" : " NOT NULL");
                 state.UserTypes[item.ObjectId] = item;
                 state.Project.UdDataTypes.Add(item);
@@ -218,17 +225,21 @@ namespace MssqlMerge.Data
         static void LoadObjects(LoadState state)
         {
             const string sql =
-                "SELECT o.[object_id], o.[name], s.[name] AS [schema_name], o.[type], o.[create_date], o.[modify_date], m.[definition] " +
+                "SELECT o.[object_id], o.[name], s.[name] AS [schema_name], o.[type], " +
+                "o.[create_date], o.[modify_date], m.[definition] " +
                 "FROM [sys].[objects] o JOIN [sys].[schemas] s ON s.[schema_id] = o.[schema_id] " +
                 "LEFT JOIN [sys].[sql_modules] m ON m.[object_id] = o.[object_id] " +
-                "WHERE o.[is_ms_shipped] = @shipped AND o.[type] IN (@table, @view, @procedure, @scalarFunction, @inlineFunction, @tableFunction) " +
+                "WHERE o.[is_ms_shipped] = @shipped " +
+                "AND o.[type] IN (@table, @view, @procedure, @scalarFunction, @inlineFunction, @tableFunction) " +
                 "ORDER BY s.[name], o.[name]";
             var project = state.Project;
             Read(state.Connection, sql, r =>
             {
                 ProjectItemBase item;
                 var type = Str(r, "type").Trim();
-                if (!PassesFilter(state, type == TableCode ? ProjectItemType.Tables : type == ViewCode ? ProjectItemType.Views : ProjectItemType.ProceduresAndFunctions, Str(r, "name")))
+                if (!PassesFilter(state, type == TableCode ? ProjectItemType.Tables
+                    : type == ViewCode ? ProjectItemType.Views : ProjectItemType.ProceduresAndFunctions,
+                    Str(r, "name")))
                     return;
                 var definition = NullableStr(r, "definition");
                 switch (type)
@@ -260,15 +271,19 @@ namespace MssqlMerge.Data
                 item.DateCreated = Date(r, "create_date");
                 item.DateModified = Date(r, "modify_date");
             }, ("@shipped", false), ("@table", TableCode), ("@view", ViewCode), ("@procedure", ProcedureCode),
-                ("@scalarFunction", ScalarFunctionCode), ("@inlineFunction", InlineFunctionCode), ("@tableFunction", TableFunctionCode));
+                ("@scalarFunction", ScalarFunctionCode), ("@inlineFunction", InlineFunctionCode),
+                ("@tableFunction", TableFunctionCode));
         }
 
         static void LoadColumns(LoadState state)
         {
             const string sql =
-                "SELECT c.[object_id], c.[column_id], c.[name], t.[name] AS [type_name], t.[is_user_defined], t.[user_type_id], " +
-                "b.[name] AS [base_type], c.[max_length], c.[precision], c.[scale], c.[is_nullable], c.[is_identity], c.[is_computed], " +
-                "c.[xml_collection_id], cc.[definition] AS [computed_definition], cc.[is_persisted], ic.[seed_value], ic.[increment_value], " +
+                "SELECT c.[object_id], c.[column_id], c.[name], t.[name] AS [type_name], t.[is_user_defined], " +
+                "t.[user_type_id], " +
+                "b.[name] AS [base_type], c.[max_length], c.[precision], c.[scale], c.[is_nullable], " +
+                "c.[is_identity], c.[is_computed], " +
+                "c.[xml_collection_id], cc.[definition] AS [computed_definition], cc.[is_persisted], " +
+                "ic.[seed_value], ic.[increment_value], " +
                 "d.[name] AS [default_name] " +
                 "FROM [sys].[columns] c JOIN [sys].[types] t ON t.[user_type_id] = c.[user_type_id] " +
                 "LEFT JOIN [sys].[types] b ON b.[user_type_id] = t.[system_type_id] " +
@@ -302,7 +317,9 @@ namespace MssqlMerge.Data
                     Ordinal = columns.Count,
                     Position = columnId,
                     Name = name,
-                    SqlType = isUserType ? Str(r, "type_name") : FormatSqlType(typeName, CharLength(typeName, maxLength), Int(r, "precision"), Int(r, "scale")),
+                    SqlType = isUserType ? Str(r, "type_name")
+                        : FormatSqlType(typeName, CharLength(typeName, maxLength), Int(r, "precision"),
+                        Int(r, "scale")),
                     TypeInfo = ParseDataType(typeName),
                     Length = CharLength(typeName, maxLength),
                     Precision = Int(r, "precision"),
@@ -350,13 +367,16 @@ namespace MssqlMerge.Data
                 if (!keyColumns.TryGetValue(key, out var list))
                     keyColumns[key] = list = new List<KeyColumn>();
                 var descending = Bool(r, "is_descending_key");
-                list.Add(new KeyColumn { ColumnName = name, IsDescending = descending, SortDirection = descending ? "DESC" : "ASC" });
+                list.Add(new KeyColumn { ColumnName = name, IsDescending = descending,
+                    SortDirection = descending ? "DESC" : "ASC" });
             });
 
             const string sql =
-                "SELECT i.[object_id], i.[index_id], i.[name], i.[type], i.[is_unique], i.[is_primary_key], i.[is_unique_constraint], " +
+                "SELECT i.[object_id], i.[index_id], i.[name], i.[type], i.[is_unique], i.[is_primary_key], " +
+                "i.[is_unique_constraint], " +
                 "i.[has_filter], i.[filter_definition], COALESCE(k.[is_system_named], 0) AS [is_system_named] " +
-                "FROM [sys].[indexes] i LEFT JOIN [sys].[key_constraints] k ON k.[parent_object_id] = i.[object_id] AND k.[unique_index_id] = i.[index_id] " +
+                "FROM [sys].[indexes] i LEFT JOIN [sys].[key_constraints] k ON k.[parent_object_id] = i.[object_id] " +
+                "AND k.[unique_index_id] = i.[index_id] " +
                 "WHERE i.[type] > @heap ORDER BY i.[object_id], i.[index_id]";
             Read(state.Connection, sql, r =>
             {
@@ -386,7 +406,8 @@ namespace MssqlMerge.Data
                 if (owner == null)
                     return;
                 var name = Str(r, "name");
-                var keyText = (clustered ? "CLUSTERED" : "NONCLUSTERED") + " (" + string.Join(", ", columns.Select(x => ProjectItemBase.QuoteName(x.ColumnName) + " " + x.SortDirection)) + ")";
+                var keyText = (clustered ? "CLUSTERED" : "NONCLUSTERED") + " (" + string.Join(", ",
+                    columns.Select(x => ProjectItemBase.QuoteName(x.ColumnName) + " " + x.SortDirection)) + ")";
                 if (table != null && isPrimaryKey)
                 {
                     var clause = "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " PRIMARY KEY " + keyText;
@@ -399,7 +420,8 @@ namespace MssqlMerge.Data
                     {
                         Name = name,
                         OwnerTable = table,
-                        MemberColumns = columns.Select(x => table.Columns.FirstOrDefault(c => c.Name == x.ColumnName)).Where(x => x != null).ToList(),
+                        MemberColumns = columns.Select(x => table.Columns.FirstOrDefault(c => c.Name == x.ColumnName))
+                            .Where(x => x != null).ToList(),
                         Columns = columns,
                         IsClustered = clustered,
                         Script = "ALTER TABLE " + table.BracketName + " ADD " + clause,
@@ -419,7 +441,8 @@ namespace MssqlMerge.Data
                         Columns = columns,
                         IsClustered = clustered,
                     };
-                    unique.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(name) + " UNIQUE " + keyText;
+                    unique.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT "
+                        + ProjectItemBase.QuoteName(name) + " UNIQUE " + keyText;
                     table.UniqueList.Add(unique);
                     state.Project.UniqueConstraints.Add(unique);
                     return;
@@ -471,8 +494,9 @@ namespace MssqlMerge.Data
                     IsNotForReplication = Bool(r, "is_not_for_replication"),
                     IsWithNoCheck = Bool(r, "is_not_trusted"),
                 };
-                item.Text = "ALTER TABLE " + table.BracketName + (item.IsWithNoCheck ? " WITH NOCHECK" : " WITH CHECK") + " ADD CONSTRAINT "
-                    + ProjectItemBase.QuoteName(item.Name) + " CHECK " + (item.IsNotForReplication ? "NOT FOR REPLICATION " : "") + item.Expression;
+                item.Text = "ALTER TABLE " + table.BracketName + (item.IsWithNoCheck ? " WITH NOCHECK" : " WITH CHECK")
+                    + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(item.Name) + " CHECK "
+                    + (item.IsNotForReplication ? "NOT FOR REPLICATION " : "") + item.Expression;
                 if (state.ColumnNames.TryGetValue((table.ObjectId, Int(r, "parent_column_id")), out var columnName))
                 {
                     var column = table.Columns.FirstOrDefault(x => x.Name == columnName);
@@ -487,7 +511,8 @@ namespace MssqlMerge.Data
         static void LoadDefaultConstraints(LoadState state)
         {
             const string sql =
-                "SELECT d.[object_id], d.[name], d.[parent_object_id], d.[parent_column_id], d.[definition], d.[is_system_named] " +
+                "SELECT d.[object_id], d.[name], d.[parent_object_id], d.[parent_column_id], d.[definition], " +
+                "d.[is_system_named] " +
                 "FROM [sys].[default_constraints] d ORDER BY d.[parent_object_id], d.[name]";
             Read(state.Connection, sql, r =>
             {
@@ -528,7 +553,8 @@ namespace MssqlMerge.Data
                 if (!pairs.TryGetValue(keyId, out var list))
                     pairs[keyId] = list = new List<ForeignKey.ForeignKeyColumnPair>();
                 state.ColumnNames.TryGetValue((Int(r, "parent_object_id"), Int(r, "parent_column_id")), out var parentColumn);
-                state.ColumnNames.TryGetValue((Int(r, "referenced_object_id"), Int(r, "referenced_column_id")), out var referencedColumn);
+                state.ColumnNames.TryGetValue((Int(r, "referenced_object_id"), Int(r, "referenced_column_id")),
+                    out var referencedColumn);
                 state.Tables.TryGetValue(Int(r, "parent_object_id"), out var parentTable);
                 state.Tables.TryGetValue(Int(r, "referenced_object_id"), out var referencedTable);
                 list.Add(new ForeignKey.ForeignKeyColumnPair
@@ -542,7 +568,8 @@ namespace MssqlMerge.Data
             });
 
             const string sql =
-                "SELECT f.[object_id], f.[name], f.[parent_object_id], f.[referenced_object_id], f.[delete_referential_action], " +
+                "SELECT f.[object_id], f.[name], f.[parent_object_id], f.[referenced_object_id], " +
+                "f.[delete_referential_action], " +
                 "f.[update_referential_action], f.[is_disabled], f.[is_not_for_replication] " +
                 "FROM [sys].[foreign_keys] f ORDER BY f.[parent_object_id], f.[name]";
             Read(state.Connection, sql, r =>
@@ -567,12 +594,16 @@ namespace MssqlMerge.Data
                     Ordinal = table.ForeignKeyList.Count,
                     ReferencedOrdinal = referenced?.ReferencingKeys.Count ?? 0,
                 };
-                item.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT " + ProjectItemBase.QuoteName(item.Name) + " FOREIGN KEY ("
-                    + string.Join(", ", item.ColumnPairs.Select(x => ProjectItemBase.QuoteName(x.ParentColumnName))) + ") REFERENCES "
+                item.Text = "ALTER TABLE " + table.BracketName + " ADD CONSTRAINT "
+                    + ProjectItemBase.QuoteName(item.Name) + " FOREIGN KEY ("
+                    + string.Join(", ", item.ColumnPairs.Select(x => ProjectItemBase.QuoteName(x.ParentColumnName)))
+                    + ") REFERENCES "
                     + (referenced?.BracketName ?? "") + " ("
                     + string.Join(", ", item.ColumnPairs.Select(x => ProjectItemBase.QuoteName(x.ReferencedColumnName))) + ")"
-                    + (item.DeleteAction == ForeignKey.CascadeAction.NoAction ? "" : " ON DELETE " + TableStructureRows.ActionText(item.DeleteAction))
-                    + (item.UpdateAction == ForeignKey.CascadeAction.NoAction ? "" : " ON UPDATE " + TableStructureRows.ActionText(item.UpdateAction))
+                    + (item.DeleteAction == ForeignKey.CascadeAction.NoAction ? ""
+                        : " ON DELETE " + TableStructureRows.ActionText(item.DeleteAction))
+                    + (item.UpdateAction == ForeignKey.CascadeAction.NoAction ? ""
+                        : " ON UPDATE " + TableStructureRows.ActionText(item.UpdateAction))
                     + (item.IsNotForReplication ? " NOT FOR REPLICATION" : "");
                 table.ForeignKeyList.Add(item);
                 referenced?.ReferencingKeys.Add(item);
@@ -656,8 +687,10 @@ namespace MssqlMerge.Data
         {
             const string sql =
                 "SELECT q.[object_id], q.[name], s.[name] AS [schema_name], t.[name] AS [type_name], t.[is_user_defined], " +
-                "b.[name] AS [base_type], t.[user_type_id], q.[precision], CAST(q.[start_value] AS nvarchar(40)) AS [start_value], " +
-                "CAST(q.[increment] AS nvarchar(40)) AS [increment], CAST(q.[minimum_value] AS nvarchar(40)) AS [minimum_value], " +
+                "b.[name] AS [base_type], t.[user_type_id], q.[precision], " +
+                "CAST(q.[start_value] AS nvarchar(40)) AS [start_value], " +
+                "CAST(q.[increment] AS nvarchar(40)) AS [increment], " +
+                "CAST(q.[minimum_value] AS nvarchar(40)) AS [minimum_value], " +
                 "CAST(q.[maximum_value] AS nvarchar(40)) AS [maximum_value], q.[is_cycling], q.[is_cached], q.[cache_size] " +
                 "FROM [sys].[sequences] q JOIN [sys].[schemas] s ON s.[schema_id] = q.[schema_id] " +
                 "JOIN [sys].[types] t ON t.[user_type_id] = q.[user_type_id] " +
@@ -739,7 +772,8 @@ namespace MssqlMerge.Data
             filter = (filter ?? string.Empty).Trim();
             if (filter.Length == 0 || filter == "NULL" || filter == "NO")
                 return true;
-            var pattern = "^" + Regex.Escape(filter).Replace(Regex.Escape(WildcardValue.Wildcard), ".*").Replace("%", ".*").Replace(@"\?", ".") + "$";
+            var pattern = "^" + Regex.Escape(filter).Replace(Regex.Escape(WildcardValue.Wildcard), ".*")
+                .Replace("%", ".*").Replace(@"\?", ".") + "$";
             return Regex.IsMatch(name, pattern, RegexOptions.IgnoreCase);
         }
 
@@ -764,7 +798,8 @@ namespace MssqlMerge.Data
             }
         }
 
-        internal static bool HasLength(string typeName) => typeName == "varchar" || typeName == "char" || typeName == "varbinary" || typeName == "binary" || typeName == "nvarchar" || typeName == "nchar";
+        internal static bool HasLength(string typeName) => typeName == "varchar" || typeName == "char"
+            || typeName == "varbinary" || typeName == "binary" || typeName == "nvarchar" || typeName == "nchar";
 
         internal static bool HasPrecision(string typeName) => typeName == "decimal" || typeName == "numeric";
 
@@ -772,16 +807,20 @@ namespace MssqlMerge.Data
         /// The length in characters: sys.columns gives bytes, two per character for nchar and
         /// nvarchar; -1 (max) stays -1.
         /// </summary>
-        static int CharLength(string typeName, int maxLength) => maxLength > 0 && (typeName == "nvarchar" || typeName == "nchar") ? maxLength / 2 : maxLength;
+        static int CharLength(string typeName, int maxLength) =>
+            maxLength > 0 && (typeName == "nvarchar" || typeName == "nchar") ? maxLength / 2 : maxLength;
 
-        static DataType ParseDataType(string typeName) => Enum.TryParse<DataType>(typeName, out var type) ? type : DataType.sql_variant;
+        static DataType ParseDataType(string typeName) =>
+            Enum.TryParse<DataType>(typeName, out var type) ? type : DataType.sql_variant;
 
-        static void Read(DbConnection connection, string sql, Action<DbDataReader> read, params (string Name, object Value)[] parameters)
+        static void Read(DbConnection connection, string sql, Action<DbDataReader> read,
+            params (string Name, object Value)[] parameters)
         {
             using (var command = connection.CreateCommand())
             {
                 command.CommandText = sql;
-                DataTableRecordSet.AddParameters(command, parameters.Select(x => new KeyValuePair<string, object>(x.Name, x.Value)));
+                DataTableRecordSet.AddParameters(command,
+                    parameters.Select(x => new KeyValuePair<string, object>(x.Name, x.Value)));
                 using (var reader = command.ExecuteReader())
                     while (reader.Read())
                         read(reader);

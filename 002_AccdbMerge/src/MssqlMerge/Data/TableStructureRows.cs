@@ -52,7 +52,8 @@ namespace MssqlMerge.Data
             if (order == ColumnOrderType.AscendingName)
                 sorted = rows.OrderBy(x => (x.Item1 ?? x.Item2).Name, StringComparer.OrdinalIgnoreCase);
             else
-                sorted = rows.OrderBy(x => x.Item1 != null ? x.Item1.Position : x.Item2.Position).ThenBy(x => x.Item1 == null ? 1 : 0);
+                sorted = rows.OrderBy(x => x.Item1 != null ? x.Item1.Position : x.Item2.Position)
+                    .ThenBy(x => x.Item1 == null ? 1 : 0);
             foreach (var pair in sorted)
             {
                 var state = State(pair.Item1, pair.Item2);
@@ -74,8 +75,10 @@ namespace MssqlMerge.Data
             var table = NewTable(CompareConstants.ConstraintsSheetName, false);
             table.Columns.Add(KindColumn, typeof(string)).SetOrdinal(1);
             var rows = Match(ConstraintEntries(left, settings), ConstraintEntries(right, settings));
-            foreach (var pair in rows.OrderBy(x => (x.Item1 ?? x.Item2).Position).ThenBy(x => (x.Item1 ?? x.Item2).Name, StringComparer.OrdinalIgnoreCase))
-                AddRow(table, State(pair.Item1, pair.Item2), pair.Item1, pair.Item2)[KindColumn] = (pair.Item1 ?? pair.Item2).Kind;
+            foreach (var pair in rows.OrderBy(x => (x.Item1 ?? x.Item2).Position)
+                .ThenBy(x => (x.Item1 ?? x.Item2).Name, StringComparer.OrdinalIgnoreCase))
+                AddRow(table, State(pair.Item1, pair.Item2), pair.Item1, pair.Item2)[KindColumn]
+                    = (pair.Item1 ?? pair.Item2).Kind;
             return table;
         }
 
@@ -91,7 +94,9 @@ namespace MssqlMerge.Data
         {
             Func<Table, IEnumerable<Entry>> entries = t => settings?.CheckTriggers == false || t == null
                 ? Enumerable.Empty<Entry>()
-                : t.TriggerList.Select(x => new Entry { Key = x.Name, Name = x.Name, Text = (x.Text ?? string.Empty).TrimEnd() + (x.IsDisabled ? Environment.NewLine + "-- DISABLED" : string.Empty) });
+                : t.TriggerList.Select(x => new Entry { Key = x.Name, Name = x.Name,
+                    Text = (x.Text ?? string.Empty).TrimEnd()
+                    + (x.IsDisabled ? Environment.NewLine + "-- DISABLED" : string.Empty) });
             return ByName(CompareConstants.TriggersSheetName, entries(left), entries(right));
         }
 
@@ -99,11 +104,13 @@ namespace MssqlMerge.Data
         {
             Func<Table, IEnumerable<Entry>> entries = t => settings?.CheckChangeTracking == false || t?.ChangeTrackingInfo == null
                 ? Enumerable.Empty<Entry>()
-                : new[] { new Entry { Key = "CHANGE_TRACKING", Name = "CHANGE_TRACKING", Text = ChangeTrackingText(t.ChangeTrackingInfo) } };
+                : new[] { new Entry { Key = "CHANGE_TRACKING", Name = "CHANGE_TRACKING",
+                    Text = ChangeTrackingText(t.ChangeTrackingInfo) } };
             return ByName(CompareConstants.CtSheetName, entries(left), entries(right));
         }
 
-        internal static DataTable[] All(Table left, Table right, ColumnOrderType order, Settings.TableStructureDiffSettings settings)
+        internal static DataTable[] All(Table left, Table right, ColumnOrderType order,
+            Settings.TableStructureDiffSettings settings)
         {
             return new[]
             {
@@ -151,10 +158,12 @@ namespace MssqlMerge.Data
         {
             var text = ProjectItemBase.QuoteName(column.Name) + " ";
             if (!string.IsNullOrEmpty(column.ComputedExpression))
-                return text + "AS " + column.ComputedExpression + (column.IsComputedPersisted == true ? " PERSISTED" : string.Empty);
+                return text + "AS " + column.ComputedExpression
+                    + (column.IsComputedPersisted == true ? " PERSISTED" : string.Empty);
             text += TypeText(column);
             if (column.IsIdentity)
-                text += " IDENTITY(" + (column.SeedValue ?? 1).ToString(CultureInfo.InvariantCulture) + "," + (column.IncrementValue ?? 1).ToString(CultureInfo.InvariantCulture) + ")";
+                text += " IDENTITY(" + (column.SeedValue ?? 1).ToString(CultureInfo.InvariantCulture) + ","
+                    + (column.IncrementValue ?? 1).ToString(CultureInfo.InvariantCulture) + ")";
             return text + (column.IsNullable ? " NULL" : " NOT NULL");
         }
 
@@ -191,9 +200,11 @@ namespace MssqlMerge.Data
                     Kind = KindPrimaryKey,
                     Name = name,
                     Position = 0,
-                    Text = (table.PrimaryKeyIsSystemNamed ? string.Empty : "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " ") + "PRIMARY KEY "
+                    Text = (table.PrimaryKeyIsSystemNamed ? string.Empty
+                        : "CONSTRAINT " + ProjectItemBase.QuoteName(name) + " ") + "PRIMARY KEY "
                         + (table.PrimaryKey.IsClustered ? "CLUSTERED" : "NONCLUSTERED")
-                        + " (" + string.Join(", ", table.PrimaryKey.Columns.Select(x => ProjectItemBase.QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC"))) + ")",
+                        + " (" + string.Join(", ", table.PrimaryKey.Columns.Select(x =>
+                            ProjectItemBase.QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC"))) + ")",
                 });
             }
             if (settings?.CheckUniqueConstraints != false)
@@ -205,7 +216,8 @@ namespace MssqlMerge.Data
                     Position = 1,
                     Text = "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " UNIQUE "
                         + (x.IsClustered || x.Options == IndexKind.Clustered ? "CLUSTERED" : "NONCLUSTERED")
-                        + " (" + string.Join(", ", (x.Columns ?? new List<KeyColumn>()).Select(c => ProjectItemBase.QuoteName(c.ColumnName) + (c.IsDescending ? " DESC" : " ASC"))) + ")",
+                        + " (" + string.Join(", ", (x.Columns ?? new List<KeyColumn>()).Select(c =>
+                            ProjectItemBase.QuoteName(c.ColumnName) + (c.IsDescending ? " DESC" : " ASC"))) + ")",
                 }));
             if (settings?.CheckCheckConstraints != false)
                 entries.AddRange(table.CheckList.Select(x => new Entry
@@ -214,7 +226,8 @@ namespace MssqlMerge.Data
                     Kind = KindCheck,
                     Name = x.Name,
                     Position = 2,
-                    Text = "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " CHECK " + (x.IsNotForReplication ? "NOT FOR REPLICATION " : string.Empty) + x.Expression
+                    Text = "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " CHECK "
+                        + (x.IsNotForReplication ? "NOT FOR REPLICATION " : string.Empty) + x.Expression
                         + (x.IsDisabled ? Environment.NewLine + "-- DISABLED" : string.Empty),
                 }));
             if (settings?.CheckDefaultConstraints != false)
@@ -224,7 +237,8 @@ namespace MssqlMerge.Data
                     Kind = KindDefault,
                     Name = x.Name,
                     Position = 3,
-                    Text = (x.IsSystemNamed ? string.Empty : "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " ") + "DEFAULT " + x.Expression + " FOR " + ProjectItemBase.QuoteName(x.ColumnName),
+                    Text = (x.IsSystemNamed ? string.Empty : "CONSTRAINT " + ProjectItemBase.QuoteName(x.Name) + " ")
+                        + "DEFAULT " + x.Expression + " FOR " + ProjectItemBase.QuoteName(x.ColumnName),
                 }));
             if (settings?.CheckFkConstraints != false)
                 entries.AddRange(table.ForeignKeyList.Select(x => new Entry
@@ -246,7 +260,8 @@ namespace MssqlMerge.Data
             var pairs = key.ColumnPairs ?? new List<ForeignKey.ForeignKeyColumnPair>();
             var text = "CONSTRAINT " + ProjectItemBase.QuoteName(key.Name) + " FOREIGN KEY ("
                 + string.Join(", ", pairs.Select(x => ProjectItemBase.QuoteName(x.ParentColumnName))) + ") REFERENCES "
-                + (key.ReferencedTable?.BracketName ?? ProjectItemBase.QuoteName(pairs.Select(x => x.ReferencedTableName).FirstOrDefault()))
+                + (key.ReferencedTable?.BracketName
+                    ?? ProjectItemBase.QuoteName(pairs.Select(x => x.ReferencedTableName).FirstOrDefault()))
                 + " (" + string.Join(", ", pairs.Select(x => ProjectItemBase.QuoteName(x.ReferencedColumnName))) + ")";
             if (key.DeleteAction != ForeignKey.CascadeAction.NoAction)
                 text += " ON DELETE " + ActionText(key.DeleteAction);
