@@ -51,13 +51,16 @@ public class OpenAndLoadTests
 
             var index = Assert.Single(project.Indexes);
             // The text shown is the one compared.
-            Assert.Equal("CREATE NONCLUSTERED INDEX [IX_Orders_Customer] ON [dbo].[Orders] ([CustomerId] DESC) INCLUDE ([Total])", index.Text);
-            Assert.Equal("ALTER TABLE [dbo].[Customers] ADD CONSTRAINT [UQ_Customers_Name] UNIQUE NONCLUSTERED ([Name] ASC)", Assert.Single(project.UniqueConstraints).Text);
+            Assert.Equal("CREATE NONCLUSTERED INDEX [IX_Orders_Customer] ON [dbo].[Orders] ([CustomerId] DESC)"
+                + " INCLUDE ([Total])", index.Text);
+            Assert.Equal("ALTER TABLE [dbo].[Customers] ADD CONSTRAINT [UQ_Customers_Name]"
+                + " UNIQUE NONCLUSTERED ([Name] ASC)", Assert.Single(project.UniqueConstraints).Text);
             Assert.Equal("CK_Orders_Total", Assert.Single(project.CheckConstraints).Name);
             Assert.Equal("Created", Assert.Single(project.DefaultConstraints).ColumnName);
             var foreignKey = Assert.Single(project.ForeignKeys);
             Assert.Same(customers, foreignKey.ReferencedTable);
-            Assert.Equal((ForeignKey.CascadeAction.Cascade, "CustomerId"), (foreignKey.DeleteAction, foreignKey.ColumnPairs.Single().ParentColumnName));
+            Assert.Equal((ForeignKey.CascadeAction.Cascade, "CustomerId"),
+                (foreignKey.DeleteAction, foreignKey.ColumnPairs.Single().ParentColumnName));
             Assert.Same(foreignKey, Assert.Single(customers.ReferencingKeys));
 
             Assert.Equal(("Phone", 20), (Assert.Single(project.UdDataTypes).Name, project.UdDataTypes[0].Length));
@@ -106,7 +109,8 @@ public class OpenAndLoadTests
         var builder = new SqlConnectionStringBuilder(windows.OpenConnection(false, true).ConnectionString);
         Assert.Equal(("srv", "db", true), (builder.DataSource, builder.InitialCatalog, builder.IntegratedSecurity));
 
-        var login = new ProjectOpenInfo { ServerName = "srv", Database = "db", Authentication = Authentication.SqlServer, UserName = "sa", Password = "pw" };
+        var login = new ProjectOpenInfo { ServerName = "srv", Database = "db", Authentication = Authentication.SqlServer,
+            UserName = "sa", Password = "pw" };
         builder = new SqlConnectionStringBuilder(login.OpenConnection(false, true).ConnectionString);
         Assert.Equal((false, "sa", "pw"), (builder.IntegratedSecurity, builder.UserID, builder.Password));
 
@@ -115,7 +119,8 @@ public class OpenAndLoadTests
         Assert.Equal("", builder.InitialCatalog);
 
         // A given connection string wins over the other fields.
-        var info = new ProjectOpenInfo { ServerName = "ignored", Database = "ignored", ConnString = "Data Source=srv2;Initial Catalog=db2;User ID=u;Password=p" };
+        var info = new ProjectOpenInfo { ServerName = "ignored", Database = "ignored",
+            ConnString = "Data Source=srv2;Initial Catalog=db2;User ID=u;Password=p" };
         builder = new SqlConnectionStringBuilder(info.OpenConnection(false, true).ConnectionString);
         Assert.Equal(("srv2", "db2"), (builder.DataSource, builder.InitialCatalog));
         Assert.Equal("db2 (srv2)", info.GetDisplayName());
@@ -125,12 +130,14 @@ public class OpenAndLoadTests
     public void RecordingAPairPutsItFirstAndReplacesTheSamePair()
     {
         var list = new List<Settings.RecentPair>();
-        var left = new ProjectOpenInfo { ServerName = "Srv1", Database = "A", Authentication = Authentication.SqlServer, UserName = "sa", Password = "secret" };
+        var left = new ProjectOpenInfo { ServerName = "Srv1", Database = "A", Authentication = Authentication.SqlServer,
+            UserName = "sa", Password = "secret" };
         var right = new ProjectOpenInfo { ServerName = "srv2", Database = "B" };
         RecentHelper.Record(list, left, right, new DateTime(2024, 1, 1));
         RecentHelper.Record(list, right, left, new DateTime(2024, 1, 2));
         // The same databases again, spelled with other case and spaces: the old entry goes.
-        var pair = RecentHelper.Record(list, new ProjectOpenInfo { ServerName = " SRV1 ", Database = "a" }, new ProjectOpenInfo { ServerName = "SRV2", Database = "b " }, new DateTime(2024, 1, 3));
+        var pair = RecentHelper.Record(list, new ProjectOpenInfo { ServerName = " SRV1 ", Database = "a" },
+            new ProjectOpenInfo { ServerName = "SRV2", Database = "b " }, new DateTime(2024, 1, 3));
         Assert.Equal((2, pair, "B"), (list.Count, list[0], list[1].Left.Database));
         // A password is kept only when the open asked to save passwords.
         Assert.Null(list[1].Right.Password);
@@ -141,7 +148,8 @@ public class OpenAndLoadTests
         left = new ProjectOpenInfo { ConnString = "Data Source=srv1;Initial Catalog=A;User ID=sa;Password=secret" };
         right = new ProjectOpenInfo { ConnString = "Data Source=srv2;Initial Catalog=B;Integrated Security=True" };
         pair = RecentHelper.Record(list, left, right, DateTime.Now);
-        Assert.Equal(("A (srv1, SQL Server Authentication)", "sa", (string)null, Authentication.Windows), (pair.LeftCaption, pair.Left.UserName, pair.Left.Password, pair.Right.Authentication));
+        Assert.Equal(("A (srv1, SQL Server Authentication)", "sa", (string)null, Authentication.Windows),
+            (pair.LeftCaption, pair.Left.UserName, pair.Left.Password, pair.Right.Authentication));
         // Its stored connection string lacks the password, so opening the pair asks for it.
         Assert.Equal((true, false), (pair.Left.RequiresPassword, pair.Right.RequiresPassword));
         left.OpenedWithSavePasswords = true;
@@ -161,26 +169,31 @@ public class OpenAndLoadTests
         var path = TestData.TempFile("c.acdms");
         try
         {
-            var info = new ProjectOpenInfo { ServerName = "srv", Database = "db", Authentication = Authentication.SqlServer, UserName = "u", Password = "p" };
+            var info = new ProjectOpenInfo { ServerName = "srv", Database = "db",
+                Authentication = Authentication.SqlServer, UserName = "u", Password = "p" };
             Acdms.FromOpenInfo(info, false).Save(path);
             var loaded = Acdms.Load(path).ToOpenInfo();
-            Assert.Equal(("srv", "db", Authentication.SqlServer, "u", (string)null), (loaded.ServerName, loaded.Database, loaded.Authentication, loaded.UserName, loaded.Password));
+            Assert.Equal(("srv", "db", Authentication.SqlServer, "u", (string)null),
+                (loaded.ServerName, loaded.Database, loaded.Authentication, loaded.UserName, loaded.Password));
             Assert.Equal(path, loaded.FilePath);
 
             Acdms.FromOpenInfo(info, true).Save(path);
             Assert.Equal("p", Acdms.Load(path).ToOpenInfo().Password);
 
             // Windows Authentication keeps no user: the file reads back as Windows.
-            Acdms.FromOpenInfo(new ProjectOpenInfo { ServerName = "srv", Database = "db", UserName = "ignored" }, true).Save(path);
+            Acdms.FromOpenInfo(new ProjectOpenInfo { ServerName = "srv", Database = "db", UserName = "ignored" },
+                true).Save(path);
             Assert.Equal(Authentication.Windows, Acdms.Load(path).ToOpenInfo().Authentication);
 
             // The path in the clipboard, quoted as Explorer copies it, opens the file's connection.
             Assert.Equal("srv", ProjectOpenInfo.FromClipboardText("\"" + path + "\"\r\n").ServerName);
 
             // A connection opened by connection string keeps its server, database and login.
-            Acdms.FromOpenInfo(new ProjectOpenInfo { ConnString = "Data Source=srv2;Initial Catalog=db2;User ID=u2;Password=p2" }, true).Save(path);
+            Acdms.FromOpenInfo(new ProjectOpenInfo
+                { ConnString = "Data Source=srv2;Initial Catalog=db2;User ID=u2;Password=p2" }, true).Save(path);
             loaded = Acdms.Load(path).ToOpenInfo();
-            Assert.Equal(("srv2", "db2", Authentication.SqlServer, "u2", "p2"), (loaded.ServerName, loaded.Database, loaded.Authentication, loaded.UserName, loaded.Password));
+            Assert.Equal(("srv2", "db2", Authentication.SqlServer, "u2", "p2"),
+                (loaded.ServerName, loaded.Database, loaded.Authentication, loaded.UserName, loaded.Password));
         }
         finally
         {
@@ -202,7 +215,8 @@ public class OpenAndLoadTests
     {
         using (var database = MadeUpDatabases.Create(false))
         {
-            var project = new Project { OpenInfo = new StandInOpenInfo(database, "Left") { ObjectsToLoad = new List<ProjectItemType> { ProjectItemType.Tables, ProjectItemType.Triggers } } };
+            var project = new Project { OpenInfo = new StandInOpenInfo(database, "Left")
+                { ObjectsToLoad = new List<ProjectItemType> { ProjectItemType.Tables, ProjectItemType.Triggers } } };
             ProjectLoader.Load(project);
             Assert.Equal(2, project.Tables.Count);
             Assert.Single(project.Triggers);
@@ -216,7 +230,8 @@ public class OpenAndLoadTests
     {
         using (var database = MadeUpDatabases.Create(false))
         {
-            var filters = new Dictionary<ProjectItemType, string> { [ProjectItemType.Tables] = "%ORD?RS", [ProjectItemType.ProceduresAndFunctions] = "p*", [ProjectItemType.Views] = "NULL" };
+            var filters = new Dictionary<ProjectItemType, string> { [ProjectItemType.Tables] = "%ORD?RS",
+                [ProjectItemType.ProceduresAndFunctions] = "p*", [ProjectItemType.Views] = "NULL" };
             var project = new Project { OpenInfo = new StandInOpenInfo(database, "Left") { ObjectFilters = filters } };
             ProjectLoader.Load(project);
             Assert.Equal("Orders", Assert.Single(project.Tables).Name);

@@ -21,18 +21,21 @@ public class ProfileAndLicenceTests
                 TableName1 = new DiffProfile.TableName { Schema = "dbo", Name = "Orders" },
                 ColumnMappings = new List<DiffProfile.ColumnMapping>
                 {
-                    new DiffProfile.ColumnMapping { Type = FieldMapItemType.Key, SortOrder = ListSortDirection.Ascending, Name1 = "Id", Name2 = "OrderId" },
+                    new DiffProfile.ColumnMapping { Type = FieldMapItemType.Key, SortOrder = ListSortDirection.Ascending,
+                        Name1 = "Id", Name2 = "OrderId" },
                 },
             },
         },
-        Queries = new List<DiffProfile.Query> { new DiffProfile.Query { Title = "Open orders", QueryDirection = QueryDirection.RightToLeft,
+        Queries = new List<DiffProfile.Query> { new DiffProfile.Query { Title = "Open orders",
+            QueryDirection = QueryDirection.RightToLeft,
             TableMappings = new List<DiffProfile.TableMapping> { new DiffProfile.TableMapping { Resultset = 2 } } } },
         DataSlices = new List<DiffProfile.DataSlice>
         {
             new DiffProfile.DataSlice
             {
                 Name = "Sales",
-                Items = new List<DiffProfile.DataSliceItem> { new DiffProfile.DataSliceItem { Type = BatchTableType.Left, DisplayName = "Orders", CustomItemId = mappingId } },
+                Items = new List<DiffProfile.DataSliceItem> { new DiffProfile.DataSliceItem { Type = BatchTableType.Left,
+                    DisplayName = "Orders", CustomItemId = mappingId } },
             },
         },
     };
@@ -51,9 +54,11 @@ public class ProfileAndLicenceTests
             var mapping = Assert.Single(read.TableMappings);
             Assert.Equal((mappingId, "dbo", "Orders"), (mapping.Id, mapping.TableName1.Schema, mapping.TableName1.Name));
             var column = Assert.Single(mapping.ColumnMappings);
-            Assert.Equal((FieldMapItemType.Key, (ListSortDirection?)ListSortDirection.Ascending, "Id", "OrderId"), (column.Type, column.SortOrder, column.Name1, column.Name2));
+            Assert.Equal((FieldMapItemType.Key, (ListSortDirection?)ListSortDirection.Ascending, "Id", "OrderId"),
+                (column.Type, column.SortOrder, column.Name1, column.Name2));
             var query = Assert.Single(read.Queries);
-            Assert.Equal((QueryDirection.RightToLeft, DiffProfile.Query.RunAgainstTarget, 2), (query.QueryDirection, query.RunAgainst, Assert.Single(query.TableMappings).Resultset));
+            Assert.Equal((QueryDirection.RightToLeft, DiffProfile.Query.RunAgainstTarget, 2),
+                (query.QueryDirection, query.RunAgainst, Assert.Single(query.TableMappings).Resultset));
             var item = Assert.Single(Assert.Single(read.DataSlices).Items);
             Assert.Equal((BatchTableType.Left, "Orders", mappingId), (item.Type, item.DisplayName, item.CustomItemId));
 
@@ -77,8 +82,10 @@ public class ProfileAndLicenceTests
             var v1 = new DiffProfileV1
             {
                 Version = 1,
-                TableMappings = new List<DiffProfileV1.TableMapping> { new DiffProfileV1.TableMapping { TableName = "sales.Orders" } },
-                Queries = new List<DiffProfileV1.Query> { new DiffProfileV1.Query { Title = "q1", RunAgainst = DiffProfileV1.Query.RunAgainstSource } },
+                TableMappings = new List<DiffProfileV1.TableMapping>
+                    { new DiffProfileV1.TableMapping { TableName = "sales.Orders" } },
+                Queries = new List<DiffProfileV1.Query>
+                    { new DiffProfileV1.Query { Title = "q1", RunAgainst = DiffProfileV1.Query.RunAgainstSource } },
             };
             using (var writer = System.Xml.XmlWriter.Create(path))
                 new System.Runtime.Serialization.DataContractSerializer(typeof(DiffProfileV1)).WriteObject(writer, v1);
@@ -150,11 +157,13 @@ public class ProfileAndLicenceTests
     [Fact]
     public void LicenceKeyIsReportedNotValidAndItsActivationRefused()
     {
-        new ServerConnectionInfo().TryReadLicense("ABCD-EFGH-IJKL-MNOP", out string owner, out bool isValid, out DateTime expiry, out int count);
+        new ServerConnectionInfo().TryReadLicense("ABCD-EFGH-IJKL-MNOP", out string owner, out bool isValid,
+            out DateTime expiry, out int count);
         Assert.Equal((false, (string)null, 0), (isValid, owner, count));
 
         var settings = new Settings.LicenseSettings();
-        var response = LicenseActivation.Activate(new ServerConnectionInfo(), "ABCD-EFGH-IJKL-MNOP", "user@example.com", settings);
+        var response = LicenseActivation.Activate(new ServerConnectionInfo(), "ABCD-EFGH-IJKL-MNOP",
+            "user@example.com", settings);
         Assert.Equal(LicenseResponse.ResponseStatus.Refused, response.Status);
         Assert.False(string.IsNullOrEmpty(response.Message));
         Assert.Null(settings.Key);
@@ -163,7 +172,9 @@ public class ProfileAndLicenceTests
     [Fact]
     public void HelpOpensTheBaseAddressOrThePageNamedUnderIt()
     {
-        Assert.Equal("https://help.example/docs", AccdbMerge.ViewModel.GlobalCommands.HelpCommand.PageUrl("https://help.example/docs", null));
-        Assert.Equal("https://help.example/docs/find.html", AccdbMerge.ViewModel.GlobalCommands.HelpCommand.PageUrl("https://help.example/docs/", "/find.html"));
+        Assert.Equal("https://help.example/docs",
+            AccdbMerge.ViewModel.GlobalCommands.HelpCommand.PageUrl("https://help.example/docs", null));
+        Assert.Equal("https://help.example/docs/find.html",
+            AccdbMerge.ViewModel.GlobalCommands.HelpCommand.PageUrl("https://help.example/docs/", "/find.html"));
     }
 }

@@ -59,7 +59,9 @@ public class SettingsTests
         ms.Position = 0;
         var back = Read(ms);
 
-        Assert.All(new object[] { back.License, back.DataDiff, back.TextDiff, back.TableStructureDiff, back.ViewDefinitionDiff, back.FileOpen, back.Appearance, back.Appearance.OpenProtectedWindow, back.Misc }, Assert.NotNull);
+        Assert.All(new object[] { back.License, back.DataDiff, back.TextDiff, back.TableStructureDiff,
+            back.ViewDefinitionDiff, back.FileOpen, back.Appearance, back.Appearance.OpenProtectedWindow, back.Misc },
+            Assert.NotNull);
         Assert.NotEmpty(back.FileOpen.ObjectTypes);
         Assert.Equal(s.FileOpen.ObjectTypes.ConvertAll(t => t.Type), back.FileOpen.ObjectTypes.ConvertAll(t => t.Type));
         Assert.Equal(3, back.Appearance.ZoomScaleIndex);
@@ -68,14 +70,16 @@ public class SettingsTests
         Assert.True(back.TableStructureDiff.CheckIndexes);
         Assert.False(back.FileOpen.RecentShow);
         Assert.False(back.DataDiffPluginSet);
-        Assert.Equal(("p.xml", true), (back.FileOpen.DiffProfilesList[0].FileName, back.FileOpen.DiffProfilesList[0].LoadOnAppStart));
+        Assert.Equal(("p.xml", true),
+            (back.FileOpen.DiffProfilesList[0].FileName, back.FileOpen.DiffProfilesList[0].LoadOnAppStart));
         Assert.Equal(s.Misc.HelpBaseUrl, back.Misc.HelpBaseUrl);
     }
 
     [Fact]
     public void SettingsFileWithoutTheCustomDataDiffSwitchKeepsItOn()
     {
-        var back = Read(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("{\"Version\":1,\"DatabaseOpen\":{\"ObjectTypes\":[{\"Type\":\"Views\",\"Load\":false}]}}")));
+        var back = Read(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+            "{\"Version\":1,\"DatabaseOpen\":{\"ObjectTypes\":[{\"Type\":\"Views\",\"Load\":false}]}}")));
         Assert.True(back.DataDiffPluginSet);
         // The object type comes back from its name.
         Assert.Equal(ProjectItemType.Views, back.FileOpen.ObjectTypes[0].Type);

@@ -29,13 +29,15 @@ public class StructureAndExportTests
     static Table[] OrdersPair()
     {
         var left = new Table { Name = "Orders", OwnerSchema = "dbo" };
-        left.Columns = new List<Table.TableColumn> { Column("Id", "int", false), Column("Name", "nvarchar(50)"), Column("Date", "datetime") };
+        left.Columns = new List<Table.TableColumn> { Column("Id", "int", false), Column("Name", "nvarchar(50)"),
+            Column("Date", "datetime") };
         left.IndexList.Add(new Index { Name = "IX_Date", Options = IndexKind.Clustered, Members = left });
         left.IndexList.Add(new Index { Name = "IX_Customer", Options = IndexKind.NonClustered, Members = left });
         left.UniqueList.Add(new UniqueConstraint { Name = "UQ_Code", Options = IndexKind.Clustered });
 
         var right = new Table { Name = "Orders", OwnerSchema = "dbo" };
-        right.Columns = new List<Table.TableColumn> { Column("Id", "int", false), Column("Name", "nvarchar(100)"), Column("Date", "datetime"), Column("Added", "bit") };
+        right.Columns = new List<Table.TableColumn> { Column("Id", "int", false), Column("Name", "nvarchar(100)"),
+            Column("Date", "datetime"), Column("Added", "bit") };
         right.IndexList.Add(new Index { Name = "IX_Date", Options = IndexKind.NonClustered, Members = right });
         right.UniqueList.Add(new UniqueConstraint { Name = "UQ_Code", Options = IndexKind.NonClustered });
         right.CheckList.Add(new CheckConstraint { Name = "CK_Qty", Expression = "([Qty]>(0))" });
@@ -45,11 +47,13 @@ public class StructureAndExportTests
     static DataTable[] Lists(Settings.TableStructureDiffSettings settings = null)
     {
         var pair = OrdersPair();
-        return TableStructureRows.All(pair[0], pair[1], ColumnOrderType.AscendingOrdinalPosition, settings ?? new Settings().TableStructureDiff);
+        return TableStructureRows.All(pair[0], pair[1], ColumnOrderType.AscendingOrdinalPosition,
+            settings ?? new Settings().TableStructureDiff);
     }
 
     static Dictionary<string, string> States(DataTable list) =>
-        list.Rows.Cast<DataRow>().ToDictionary(x => (string)x[TableStructureRows.NameColumn], x => (string)x[TableStructureRows.StateColumn]);
+        list.Rows.Cast<DataRow>().ToDictionary(x => (string)x[TableStructureRows.NameColumn],
+            x => (string)x[TableStructureRows.StateColumn]);
 
     [Fact]
     public void StructureListsGiveEachColumnConstraintAndIndexItsStateAndTheSummaryCountsThem()
@@ -58,7 +62,8 @@ public class StructureAndExportTests
 
         Assert.Equal(new[] { "Columns", "Constraints", "Indexes", "Triggers", "ChangeTracking" }, lists.Select(x => x.TableName));
         Assert.Equal(new[] { "Id", "Name", "Date", "Added" }, lists[0].Rows.Cast<DataRow>().Select(x => (string)x["Name"]));
-        Assert.Equal(new Dictionary<string, string> { ["Id"] = "Unchanged", ["Name"] = "Changed", ["Date"] = "Unchanged", ["Added"] = "RightNew" }, States(lists[0]));
+        Assert.Equal(new Dictionary<string, string> { ["Id"] = "Unchanged", ["Name"] = "Changed",
+            ["Date"] = "Unchanged", ["Added"] = "RightNew" }, States(lists[0]));
         Assert.Equal(new Dictionary<string, string> { ["UQ_Code"] = "Changed", ["CK_Qty"] = "RightNew" }, States(lists[1]));
         Assert.Equal(new Dictionary<string, string> { ["IX_Customer"] = "LeftNew", ["IX_Date"] = "Changed" }, States(lists[2]));
         Assert.Empty(lists[3].Rows);
@@ -69,7 +74,8 @@ public class StructureAndExportTests
 
         var columns = TableStructureRows.Summary(lists).Rows[0];
         Assert.Equal("Columns", columns["List"]);
-        Assert.Equal(new object[] { 0, 1, 1, 2 }, new[] { columns["LeftNew"], columns["RightNew"], columns["Changed"], columns["Unchanged"] });
+        Assert.Equal(new object[] { 0, 1, 1, 2 },
+            new[] { columns["LeftNew"], columns["RightNew"], columns["Changed"], columns["Unchanged"] });
 
         // Kinds the settings do not check are left out of the lists.
         var settings = new Settings().TableStructureDiff;
@@ -84,8 +90,10 @@ public class StructureAndExportTests
     {
         var left = new Table { Name = "T", Columns = new List<Table.TableColumn> { Column("A", "int"), Column("B", "int") } };
         var right = new Table { Name = "T", Columns = new List<Table.TableColumn> { Column("B", "int"), Column("A", "int") } };
-        Assert.All(States(TableStructureRows.Columns(left, right, ColumnOrderType.AscendingOrdinalPosition, true)).Values, x => Assert.Equal("Changed", x));
-        Assert.All(States(TableStructureRows.Columns(left, right, ColumnOrderType.AscendingOrdinalPosition, false)).Values, x => Assert.Equal("Unchanged", x));
+        Assert.All(States(TableStructureRows.Columns(left, right,
+            ColumnOrderType.AscendingOrdinalPosition, true)).Values, x => Assert.Equal("Changed", x));
+        Assert.All(States(TableStructureRows.Columns(left, right,
+            ColumnOrderType.AscendingOrdinalPosition, false)).Values, x => Assert.Equal("Unchanged", x));
 
         var pair = OrdersPair();
         var byName = TableStructureRows.Columns(pair[0], pair[1], ColumnOrderType.AscendingName, true);
@@ -98,10 +106,12 @@ public class StructureAndExportTests
         var id = Column("Id", "int", false);
         Table Side(int n, bool systemNamed = false, bool clustered = true)
         {
-            var table = new Table { Name = "T", Columns = new List<Table.TableColumn> { id }, PrimaryKeyIsSystemNamed = systemNamed,
+            var table = new Table { Name = "T", Columns = new List<Table.TableColumn> { id },
+                PrimaryKeyIsSystemNamed = systemNamed,
                 PrimaryKey = new PrimaryKeyConstraint { Name = "PK__T__" + n, IsClustered = clustered } };
             table.PrimaryKey.Columns.Add(new KeyColumn { ColumnName = "Id" });
-            table.DefaultConstraintList.Add(new DefaultConstraint { Name = "DF__T__Id__" + n, ColumnName = "Id", Expression = "((" + n + "))", IsSystemNamed = systemNamed });
+            table.DefaultConstraintList.Add(new DefaultConstraint { Name = "DF__T__Id__" + n, ColumnName = "Id",
+                Expression = "((" + n + "))", IsSystemNamed = systemNamed });
             return table;
         }
         var settings = new Settings().TableStructureDiff;
@@ -113,7 +123,8 @@ public class StructureAndExportTests
         // Names the server generated are left out; a clustered key still differs from a nonclustered one.
         constraints = TableStructureRows.Constraints(Side(0, true), Side(1, true), settings);
         Assert.Equal(new[] { "Unchanged", "Changed" }, constraints.Rows.Cast<DataRow>().Select(x => (string)x["State"]));
-        Assert.Equal(("PRIMARY KEY CLUSTERED ([Id] ASC)", "DEFAULT ((0)) FOR [Id]"), ((string)constraints.Rows[0]["Left"], (string)constraints.Rows[1]["Left"]));
+        Assert.Equal(("PRIMARY KEY CLUSTERED ([Id] ASC)", "DEFAULT ((0)) FOR [Id]"),
+            ((string)constraints.Rows[0]["Left"], (string)constraints.Rows[1]["Left"]));
         Assert.Equal("Changed", TableStructureRows.Constraints(Side(0, true), Side(0, true, false), settings).Rows[0]["State"]);
     }
 
@@ -121,7 +132,8 @@ public class StructureAndExportTests
     public void TriggersAndChangeTrackingAreComparedByTheirText()
     {
         const string trigger = "CREATE TRIGGER TR_A ON T AFTER INSERT AS SELECT 1";
-        var left = new Table { Name = "T", ChangeTrackingInfo = new TableChangeTracking { IsAutoCleanup = true, RetentionText = "2 DAYS" } };
+        var left = new Table { Name = "T",
+            ChangeTrackingInfo = new TableChangeTracking { IsAutoCleanup = true, RetentionText = "2 DAYS" } };
         left.TriggerList.Add(new Trigger { Name = "TR_A", Text = trigger });
         var right = new Table { Name = "T" };
         right.TriggerList.Add(new Trigger { Name = "TR_A", Text = trigger, IsDisabled = true });
@@ -141,7 +153,8 @@ public class StructureAndExportTests
         selected.Rows.RemoveAt(1);
 
         Assert.Equal("[Name] nvarchar(50) NULL", TableStructureRows.SideText(selected, false).Split(Environment.NewLine)[0]);
-        Assert.Equal("[Name] nvarchar(100) NULL" + Environment.NewLine + "[Added] bit NULL", TableStructureRows.SideText(selected, true));
+        Assert.Equal("[Name] nvarchar(100) NULL" + Environment.NewLine + "[Added] bit NULL",
+            TableStructureRows.SideText(selected, true));
         Assert.Equal(string.Empty, TableStructureRows.SideText(null, true));
     }
 
@@ -150,10 +163,13 @@ public class StructureAndExportTests
     {
         // The same definition; the left has an index and a trigger, the right a changed trigger.
         var left = new View { Name = "V_Orders", OwnerSchema = "dbo", Text = "CREATE VIEW V_Orders AS SELECT Id FROM Orders" };
-        left.ViewIndexList.Add(new Index { Name = "IX_V", Options = IndexKind.Clustered, Members = left, Columns = new List<KeyColumn> { new KeyColumn { ColumnName = "Id" } } });
-        left.TriggerList.Add(new Trigger { Name = "TR_V", Text = "CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 1\r\n" });
+        left.ViewIndexList.Add(new Index { Name = "IX_V", Options = IndexKind.Clustered, Members = left,
+            Columns = new List<KeyColumn> { new KeyColumn { ColumnName = "Id" } } });
+        left.TriggerList.Add(new Trigger { Name = "TR_V",
+            Text = "CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 1\r\n" });
         var right = new View { Name = "V_Orders", OwnerSchema = "dbo", Text = left.Text };
-        right.TriggerList.Add(new Trigger { Name = "TR_V", Text = "CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 2" });
+        right.TriggerList.Add(new Trigger { Name = "TR_V",
+            Text = "CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 2" });
 
         Assert.Equal("CREATE CLUSTERED INDEX [IX_V] ON [dbo].[V_Orders] ([Id] ASC)", left.DDLForIndexes());
         var settings = new Settings().ViewDefinitionDiff;
@@ -175,13 +191,18 @@ public class StructureAndExportTests
     {
         using (var db = new CatalogDatabase())
         {
-            db.Execute(@"INSERT INTO INFORMATION_SCHEMA.COLUMNS (TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION, DATA_TYPE, IS_NULLABLE) VALUES
-                ('V_Orders', 'Total', 2, 'money', 'YES'), ('V_Orders', 'Id', 1, 'int', 'NO'), ('V_Orders', 'Extra', 3, 'bit', 'YES'), ('Orders', 'Other', 1, 'int', 'NO');
-                INSERT INTO INFORMATION_SCHEMA.COLUMNS (TABLE_SCHEMA, TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION) VALUES ('sales', 'V_Orders', 'Code', 0);");
+            db.Execute(@"INSERT INTO INFORMATION_SCHEMA.COLUMNS
+                (TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION, DATA_TYPE, IS_NULLABLE) VALUES
+                ('V_Orders', 'Total', 2, 'money', 'YES'), ('V_Orders', 'Id', 1, 'int', 'NO'),
+                ('V_Orders', 'Extra', 3, 'bit', 'YES'), ('Orders', 'Other', 1, 'int', 'NO');
+                INSERT INTO INFORMATION_SCHEMA.COLUMNS (TABLE_SCHEMA, TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION)
+                VALUES ('sales', 'V_Orders', 'Code', 0);");
             int? count = null;
-            var columns = new Project { OpenInfo = new StandInOpenInfo(db, "main") }.SelectTableColumns(new MssqlOptions { RecordLimit = 2 }, "dbo", "V_Orders", true, x => count = x);
+            var columns = new Project { OpenInfo = new StandInOpenInfo(db, "main") }
+                .SelectTableColumns(new MssqlOptions { RecordLimit = 2 }, "dbo", "V_Orders", true, x => count = x);
 
-            Assert.Equal(new[] { "Id", "Total" }, columns.Rows.Cast<DataRow>().Select(x => (string)x[MssqlColumnMetadata.ColumnName]));
+            Assert.Equal(new[] { "Id", "Total" },
+                columns.Rows.Cast<DataRow>().Select(x => (string)x[MssqlColumnMetadata.ColumnName]));
             Assert.Equal(2, count);
         }
     }
@@ -198,12 +219,14 @@ public class StructureAndExportTests
             var workbook = new Dictionary<string, List<List<string>>>();
             using (var document = SpreadsheetDocument.Open(path, false))
                 foreach (var sheet in document.WorkbookPart.Workbook.Sheets.Elements<Sheet>())
-                    workbook[sheet.Name] = ((WorksheetPart)document.WorkbookPart.GetPartById(sheet.Id)).Worksheet.Descendants<Row>()
-                        .Select(r => r.Elements<Cell>().Select(c => c.InlineString?.InnerText ?? c.CellValue?.Text).ToList()).ToList();
+                    workbook[sheet.Name] = ((WorksheetPart)document.WorkbookPart.GetPartById(sheet.Id)).Worksheet
+                        .Descendants<Row>().Select(r => r.Elements<Cell>()
+                            .Select(c => c.InlineString?.InnerText ?? c.CellValue?.Text).ToList()).ToList();
 
             Assert.Equal(new[] { "Columns", "Constraints", "Indexes", "Triggers", "ChangeTracking", "Empty" }, workbook.Keys);
             Assert.Equal(new[] { "State", "Name", "LeftPosition", "Left", "RightPosition", "Right" }, workbook["Columns"][0]);
-            Assert.Equal(new[] { "Changed", "Name", "2", "[Name] nvarchar(50) NULL", "2", "[Name] nvarchar(100) NULL" }, workbook["Columns"][2]);
+            Assert.Equal(new[] { "Changed", "Name", "2", "[Name] nvarchar(50) NULL", "2", "[Name] nvarchar(100) NULL" },
+                workbook["Columns"][2]);
             // Empty cells are left out of the row.
             Assert.Equal(new[] { "RightNew", "Added", "4", "[Added] bit NULL" }, workbook["Columns"][4]);
             Assert.Single(workbook["Triggers"]);
