@@ -8,6 +8,15 @@ using MssqlMerge.Data;
 namespace Dratelor
 {
     /// <summary>
+    /// Database engine the compared projects run on.
+    /// </summary>
+    public enum RdbmsType
+    {
+        SQLSERVER,
+        POSTGRESQL,
+    }
+
+    /// <summary>
     /// Column names of a table pair: ColumnsColl pairs a left column with its right counterpart;
     /// LeftCol and RightCol list the names of each side.
     /// </summary>
@@ -34,6 +43,11 @@ namespace Dratelor
         }
 
         public static DbNames DbName { get; } = new DbNames();
+
+        /// <summary>
+        /// The projects are opened through SQL Server connections.
+        /// </summary>
+        public static RdbmsType Coreflow { get; set; } = RdbmsType.SQLSERVER;
 
         /// <summary>
         /// While a compare or a report runs, no data compare is started from a text diff.

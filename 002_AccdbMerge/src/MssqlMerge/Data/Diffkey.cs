@@ -18,15 +18,27 @@ namespace MssqlMerge.Data
 
             // For example, type 3 with SQL Server and names A and B gives "3-is-A-B", which
             // becomes "view-3-is-A-B" for view types.
-            string lkeymode = "is";
+            string lkeymode = Dratelor.ModelDiff.Coreflow == Dratelor.RdbmsType.SQLSERVER ? "is" : "pg";
             string output = $"{(int)ProjectItemType}-{lkeymode}-{SelectedNames.Name1}-{SelectedNames.Name2}";
             switch (ProjectItemType)
             {
+                case ProjectItemType.ViewSql:
                 case ProjectItemType.ViewsDbo:
+                case ProjectItemType.ViewsDefn:
                     return $"view-{output}";
-                default:
+                case ProjectItemType.Triggers:
+                    return $"trigger-{output}";
+                case ProjectItemType.StoredProcsDbo:
+                case ProjectItemType.StoredProcsSql:
+                case ProjectItemType.StoredProcsDefn:
+                case ProjectItemType.StoredProcText:
+                    return $"proc-{output}";
+                case ProjectItemType.TablesStructText:
+                case ProjectItemType.TablesStructure:
                     // Structure and text tabs for the same pair map to one key.
                     return CreateTabkey(ProjectItemType.TablesStructText, SelectedNames.Name1, SelectedNames.Name2);
+                default:
+                    return $"table-{output}";
             }
         }
 
