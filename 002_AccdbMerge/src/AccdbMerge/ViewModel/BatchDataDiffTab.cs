@@ -101,8 +101,18 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// Running or stopping a run.
         /// </summary>
-        public bool IsRunning { get => isRunning; private set { if (Set(ref isRunning, value)) {
-            OnPropertyChanged(nameof(IsReportRunEnabled)); OnPropertyChanged(nameof(IsReportUnchangedEnabled)); } } }
+        public bool IsRunning
+        {
+            get => isRunning;
+            private set
+            {
+                if (Set(ref isRunning, value))
+                {
+                    OnPropertyChanged(nameof(IsReportRunEnabled));
+                    OnPropertyChanged(nameof(IsReportUnchangedEnabled));
+                }
+            }
+        }
 
         /// <summary>
         /// The batch tab of the loaded pair, or of the tables a data slice names.
