@@ -106,18 +106,26 @@ namespace Dratelor
         }
 
         /// <summary>
-        /// The tables the active text diff's selected names stand for, found in the loaded
-        /// projects.
+        /// The tables the active text diff carries or, where it carries none, those its selected
+        /// names stand for, found in the loaded projects.
         /// </summary>
         private static bool GetTablePair(out Table left, out Table right)
         {
             left = null;
             right = null;
-            var names = ((MainWindow.Instance.ActiveTab as TextDiffTab)
+            var openArg = ((MainWindow.Instance.ActiveTab as TextDiffTab)
                 ?? (MainWindow.Instance.ActiveTab as ObjectListDiffTab)?.TextDiff) // also the object list's preview
-                ?._openArg?.SelectedNames;
+                ?._openArg;
+            var names = openArg?.SelectedNames;
             if (names == null)
                 return false;
+            if (openArg.SelectedObjects != null)
+            {
+                // The diffed objects themselves, so a table is taken from its own schema.
+                left = openArg.SelectedObjects.Item1 as Table;
+                right = openArg.SelectedObjects.Item2 as Table;
+                return left != null && right != null;
+            }
             left = FindTable(names.IsRight1 ? AppState.Instance?.Right : AppState.Instance?.Left, names.Name1);
             // The second entry comes from the right unless the first one does and it is not marked.
             right = FindTable(names.IsRight2 || !names.IsRight1 ? AppState.Instance?.Right : AppState.Instance?.Left,
