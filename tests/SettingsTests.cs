@@ -76,7 +76,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void SettingsFileWithoutTheCustomDataDiffSwitchKeepsItOn()
+    public void SettingsFileLackingSomeValuesAndSectionsKeepsItsOwnAndDefaultsTheRest()
     {
         var back = Read(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
             "{\"Version\":1,\"DatabaseOpen\":{\"ObjectTypes\":[{\"Type\":\"Views\",\"Load\":false}]}}")));
@@ -84,5 +84,8 @@ public class SettingsTests
         // The object type comes back from its name.
         Assert.Equal(ProjectItemType.Views, back.FileOpen.ObjectTypes[0].Type);
         Assert.False(back.FileOpen.ObjectTypes[0].Load);
+        // The text diff section and the recent list are missing: they take their defaults.
+        Assert.Equal(3, back.TextDiff.ChangedViewUnchangedLinesCount);
+        Assert.Empty(back.FileOpen.RecentList);
     }
 }

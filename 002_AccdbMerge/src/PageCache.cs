@@ -66,9 +66,9 @@ internal abstract class CacheStateBase
             get { return values; }
             set
             {
-                // An equal array keeps the old reference so the new copy can be collected; a null
-                // value here makes SequenceEqual throw.
-                if (values == null || !values.SequenceEqual(value)) values = value;
+                // An equal array keeps the old reference so the new copy can be collected; null
+                // clears the page.
+                if (values == null || value == null || !values.SequenceEqual(value)) values = value;
             }
         }
 

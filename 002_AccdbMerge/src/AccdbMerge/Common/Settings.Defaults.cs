@@ -98,12 +98,24 @@ namespace AccdbMerge.Common
         }
 
         /// <summary>
+        /// A section the file lacks takes its defaults, so the sections it holds are kept; the licence
+        /// section stays as read.
         /// The file holds an object type by its name (TypeString); a name that is no object type leaves Type as read.
         /// </summary>
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            foreach (var item in this.FileOpen?.ObjectTypes ?? new List<FileOpenItem>())
+            var defaults = new Settings();
+            this.DataDiff ??= defaults.DataDiff;
+            this.TextDiff ??= defaults.TextDiff;
+            this.TableStructureDiff ??= defaults.TableStructureDiff;
+            this.ViewDefinitionDiff ??= defaults.ViewDefinitionDiff;
+            this.FileOpen ??= defaults.FileOpen;
+            this.FileOpen.ObjectTypes ??= defaults.FileOpen.ObjectTypes;
+            this.FileOpen.RecentList ??= defaults.FileOpen.RecentList;
+            this.Appearance ??= defaults.Appearance;
+            this.Misc ??= defaults.Misc;
+            foreach (var item in this.FileOpen.ObjectTypes)
             {
                 if (System.Enum.TryParse(item.TypeString, out ProjectItemType type))
                     item.Type = type;

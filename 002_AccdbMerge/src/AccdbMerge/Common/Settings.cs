@@ -146,10 +146,9 @@ namespace AccdbMerge.Common
                                 instance = (Settings)ser.ReadObject(fs);
                             }
 
-                            // The checks below assume that TextDiff, FileOpen, ObjectTypes and
-                            // RecentList were all present in the file. If any of them is missing,
-                            // a NullReferenceException occurs, and the outer catch then replaces
-                            // all settings with defaults.
+                            // Reading gives TextDiff, FileOpen, ObjectTypes and RecentList their
+                            // defaults where the file lacks them, so the checks below find them
+                            // and the rest of the file is kept.
                             if (instance != null)
                             {
                                 // Set new version

@@ -232,6 +232,19 @@ namespace AccdbMerge.ViewModel
                             Error = "Search for is empty";
                             return;
                         }
+                        // An invalid pattern is refused the same way, with the parser's message.
+                        if (this.MatchRegex)
+                        {
+                            try
+                            {
+                                Regex.IsMatch(string.Empty, this.SearchFor);
+                            }
+                            catch (ArgumentException exc)
+                            {
+                                Error = exc.Message;
+                                return;
+                            }
+                        }
                         // The results are cleared before the search runs, so each run starts from
                         // an empty list instead of adding to the last one.
                         FindResults.Clear();
@@ -322,8 +335,8 @@ namespace AccdbMerge.ViewModel
             var options = this.MatchCase ? RegexOptions.None : RegexOptions.IgnoreCase;
             if (this.MatchRegex)
             {
-                // In regex mode the search text is used as a pattern as written. An invalid
-                // pattern makes Regex.IsMatch throw an ArgumentException here.
+                // In regex mode the search text is used as a pattern as written; CmdFindAll has
+                // refused an invalid pattern before the search.
                 return Regex.IsMatch(fieldValue, query, options);
             }
 

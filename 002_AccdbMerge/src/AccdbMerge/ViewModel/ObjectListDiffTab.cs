@@ -319,6 +319,8 @@ namespace AccdbMerge.ViewModel
             set
             {
                 _forceShowTextPreviewHeight = value;
+                this.OnPropertyChanged(nameof(this.ObjectListShowTextPreviewHeight));
+                this.OnPropertyChanged(nameof(this.ShowBottomGrid));
             }
         }
 

@@ -273,7 +273,10 @@ namespace AccdbMerge.ViewModel
                 {
                     OnPropertyChanged(nameof(DontUseConnStrings));
                     OnPropertyChanged(nameof(IsServerAndAuthenticationRightEnabled));
+                    OnPropertyChanged(nameof(IsLeftEnabled));
                     OnPropertyChanged(nameof(IsRightEnabled));
+                    OnPropertyChanged(nameof(IsUseTheSameForBothEnabled));
+                    OnPropertyChanged(nameof(UseTheSameForBothEnabled));
                 }
             }
         }

@@ -105,6 +105,8 @@ namespace AccdbMerge.ViewModel
             set
             {
                 selectedLineNo = value;
+                OnPropertyChanged(nameof(NewColor));
+                OnPropertyChanged(nameof(ChangedColor));
             }
         }
 
@@ -117,12 +119,13 @@ namespace AccdbMerge.ViewModel
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                // The notification fires only on a real change; derived counts such as Unchanged
-                // do not raise their own notification here.
+                // The notification fires only on a real change. Its empty name tells the view that
+                // every property changed, so the derived counts such as Unchanged, the Has flags
+                // and the compare visibility are read again too.
                 if (_total != value)
                 {
                     _total = value;
-                    OnPropertyChanged(nameof(Total));
+                    OnPropertyChanged(string.Empty);
                 }
             }
         }
@@ -139,7 +142,7 @@ namespace AccdbMerge.ViewModel
                 if (_changed != value)
                 {
                     _changed = value;
-                    OnPropertyChanged(nameof(Changed));
+                    OnPropertyChanged(string.Empty);
                 }
             }
         }
@@ -156,7 +159,7 @@ namespace AccdbMerge.ViewModel
                 if (_new != value)
                 {
                     _new = value;
-                    OnPropertyChanged(nameof(New));
+                    OnPropertyChanged(string.Empty);
                 }
             }
         }

@@ -123,6 +123,7 @@ namespace AccdbMerge.ViewModel
 			set
 			{
 				SetProperty(ref this._diffProfiles, value);
+				OnPropertyChanged(nameof(HasDiffProfiles));
 			}
 		}
 

@@ -480,8 +480,7 @@ namespace AccdbMerge.ViewModel
 					_cmdTableTextCompare = new RelayCommand(
 						obj =>
 						{
-							// Executing this command only refreshes the caption through the parent
-							// callback; it starts no comparison itself.
+							// The caption is refreshed through the parent callback first.
 							_updateTableCaption();
 							// The tab then opens the text diff of the two tables' scripts.
 							OpenTableTextDiff();

@@ -525,8 +525,12 @@ namespace AccdbMerge.ViewModel
 							left = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(left);
 							right = MssqlMerge.Data.CommaDelimitedStringCollection.RemoveEmptyStrings(right);
 
-							// This indexes the first entry without checking it; an empty selected
-							// value fails here.
+							// An empty selected value names no table to compare.
+							if (left.Count == 0 || right.Count == 0)
+							{
+								AppMessageBox.BlockButOk(ApplicationDratelorMergeResource.Localized.NoNewDataFound());
+								return;
+							}
 							connLeft = new ConnectionInfo
 							{
 								WhereClause = $"c.relname = '{left[0]?.Replace("'", "''")}'",

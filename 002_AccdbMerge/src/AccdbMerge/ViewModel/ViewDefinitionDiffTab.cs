@@ -515,8 +515,9 @@ namespace AccdbMerge.ViewModel
         {
             get
             {
-                // Each export entry is paired with the table name that WithExportCellNames set.
-                var tables = this.BatchSelectTables
+                // Each export entry is paired with the table name that WithExportCellNames set;
+                // null, as BatchSelectTables, before the definition data is loaded.
+                var tables = this.BatchSelectTables?
                     .Select(t => new Tuple<string, DataTable>(t.TableName, t))
                     .ToList();
                 return tables;

@@ -25,7 +25,7 @@ public class ProgressItem : ViewModelBase
 			text = value;
 			// Capped at 10000 characters plus a " [...]" marker, so a 12000-character message is
 			// shown as 10006 characters.
-			if (text.Length > 10000)
+			if (text != null && text.Length > 10000)
 			{
 				text = text.Substring(0, 10000) + " [...]";
 			}
