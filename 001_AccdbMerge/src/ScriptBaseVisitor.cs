@@ -1,3 +1,3 @@
-class WelremexScriptBaseVisitor<T> : Antlr4.Runtime.Tree.AbstractParseTreeVisitor<T>
+class ScriptBaseVisitor<T> : Antlr4.Runtime.Tree.AbstractParseTreeVisitor<T>
 {
 }

@@ -12,7 +12,7 @@ using System.Data.Common;
 /// Walks the script parse tree and fills the clause objects below; one visitor per parse, because
 /// those fields carry state between nodes.
 /// </summary>
-class ScriptSyntaxVisitor : WelremexScriptBaseVisitor<object>
+class ScriptSyntaxVisitor : ScriptBaseVisitor<object>
 {
 	internal ScriptParseContexts Context;
 	ScriptParseContexts.SelectClause selectClause;
