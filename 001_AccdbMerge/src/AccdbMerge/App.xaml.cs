@@ -89,7 +89,7 @@ namespace AccdbMerge
 		public static string ApplicationName => ProductInfo.ProductName;
 
 		/// <summary>Position in the recent list of the pair opened last.</summary>
-		public static int RecentIndexe { get; set; }
+		public static int RecentIndex { get; set; }
 
 		public ViewModel.MainWindow MainPage => ViewModel.MainWindow.Instance;
 

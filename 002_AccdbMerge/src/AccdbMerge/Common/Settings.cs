@@ -687,7 +687,7 @@ namespace AccdbMerge.Common
                             p =>
                             {
                                 // Record a new display order
-                                App.RecentIndexe = Settings.Instance.FileOpen.RecentList.IndexOf(this);
+                                App.RecentIndex = Settings.Instance.FileOpen.RecentList.IndexOf(this);
 
                                 var wnd = App.Current.MainWindow;
                                 // A side whose password was not saved is opened through the open dialog, filled from the pair.
