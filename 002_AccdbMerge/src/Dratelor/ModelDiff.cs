@@ -47,7 +47,7 @@ namespace Dratelor
         /// <summary>
         /// The projects are opened through SQL Server connections.
         /// </summary>
-        public static RdbmsType Coreflow { get; set; } = RdbmsType.SQLSERVER;
+        public static RdbmsType Rdbms { get; set; } = RdbmsType.SQLSERVER;
 
         /// <summary>
         /// While a compare or a report runs, no data compare is started from a text diff.
