@@ -18,8 +18,8 @@ namespace MssqlMerge.Data
 
             // For example, type 3 with SQL Server and names A and B gives "3-is-A-B", which
             // becomes "view-3-is-A-B" for view types.
-            string lkeymode = Dratelor.ModelDiff.Rdbms == Dratelor.RdbmsType.SQLSERVER ? "is" : "pg";
-            string output = $"{(int)ProjectItemType}-{lkeymode}-{SelectedNames.Name1}-{SelectedNames.Name2}";
+            string rdbmsCode = Dratelor.ModelDiff.Rdbms == Dratelor.RdbmsType.SQLSERVER ? "is" : "pg";
+            string output = $"{(int)ProjectItemType}-{rdbmsCode}-{SelectedNames.Name1}-{SelectedNames.Name2}";
             switch (ProjectItemType)
             {
                 case ProjectItemType.ViewSql:
