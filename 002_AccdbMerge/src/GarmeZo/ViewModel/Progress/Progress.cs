@@ -83,7 +83,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 
 	public bool IsWaitingToClose => isWaitingToClose;
 
-	public bool CanOpenLog => System.IO.File.Exists(vp.St);
+	public bool CanOpenLog => System.IO.File.Exists(ErrorLog.FullFilePath);
 
 	public ObservableCollection<ProgressItem> ProgressItems
 	{
@@ -157,7 +157,7 @@ public partial class Progress : ViewModelBase, IProjectActions
 				obj = new RelayCommand(delegate
 				{
 					// On .NET Framework this opens the file with its associated program.
-					Process.Start(new ProcessStartInfo(vp.St) { UseShellExecute = true });
+					Process.Start(new ProcessStartInfo(ErrorLog.FullFilePath) { UseShellExecute = true });
 				});
 				cmdOpenLog = obj;
 			}
@@ -342,9 +342,9 @@ public partial class Progress : ViewModelBase, IProjectActions
 }
 
 /// <summary>
-/// St is the full path of the error log.
+/// The error log the progress panel checks for and opens.
 /// </summary>
-internal static class vp
+internal static class ErrorLog
 {
-	internal static string St => GarmeZo.Common.Log.FileName;
+	internal static string FullFilePath => GarmeZo.Common.Log.FileName;
 }
