@@ -31,14 +31,14 @@ public class StructureAndExportTests
         var left = new Table { Name = "Orders", OwnerSchema = "dbo" };
         left.Columns = new List<Table.TableColumn> { Column("Id", "int", false), Column("Name", "nvarchar(50)"),
             Column("Date", "datetime") };
-        left.IndexList.Add(new Index { Name = "IX_Date", Options = IndexKind.Clustered, Members = left });
-        left.IndexList.Add(new Index { Name = "IX_Customer", Options = IndexKind.NonClustered, Members = left });
+        left.IndexList.Add(new Index { Name = "IX_Date", Options = IndexKind.Clustered, OwnerObject = left });
+        left.IndexList.Add(new Index { Name = "IX_Customer", Options = IndexKind.NonClustered, OwnerObject = left });
         left.UniqueList.Add(new UniqueConstraint { Name = "UQ_Code", Options = IndexKind.Clustered });
 
         var right = new Table { Name = "Orders", OwnerSchema = "dbo" };
         right.Columns = new List<Table.TableColumn> { Column("Id", "int", false), Column("Name", "nvarchar(100)"),
             Column("Date", "datetime"), Column("Added", "bit") };
-        right.IndexList.Add(new Index { Name = "IX_Date", Options = IndexKind.NonClustered, Members = right });
+        right.IndexList.Add(new Index { Name = "IX_Date", Options = IndexKind.NonClustered, OwnerObject = right });
         right.UniqueList.Add(new UniqueConstraint { Name = "UQ_Code", Options = IndexKind.NonClustered });
         right.CheckList.Add(new CheckConstraint { Name = "CK_Qty", Expression = "([Qty]>(0))" });
         return new[] { left, right };
@@ -163,7 +163,7 @@ public class StructureAndExportTests
     {
         // The same definition; the left has an index and a trigger, the right a changed trigger.
         var left = new View { Name = "V_Orders", OwnerSchema = "dbo", Text = "CREATE VIEW V_Orders AS SELECT Id FROM Orders" };
-        left.ViewIndexList.Add(new Index { Name = "IX_V", Options = IndexKind.Clustered, Members = left,
+        left.ViewIndexList.Add(new Index { Name = "IX_V", Options = IndexKind.Clustered, OwnerObject = left,
             Columns = new List<KeyColumn> { new KeyColumn { ColumnName = "Id" } } });
         left.TriggerList.Add(new Trigger { Name = "TR_V",
             Text = "CREATE TRIGGER TR_V ON V_Orders INSTEAD OF INSERT AS SELECT 1\r\n" });

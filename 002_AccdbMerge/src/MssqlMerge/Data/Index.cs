@@ -13,7 +13,7 @@ namespace MssqlMerge.Data
         /// <summary>
         /// Settable, so the index can be linked into its list after creation.
         /// </summary>
-        internal IIndexList Members { get; set; }
+        internal IIndexList OwnerObject { get; set; }
         internal IndexKind Options { get; set; }
         internal List<KeyColumn> Columns { get; set; }
         /// <summary>
@@ -33,9 +33,9 @@ namespace MssqlMerge.Data
             internal string Alias { get; set; }
         }
 
-        public override ProjectItemType ProjectItemType => Members is View ? ProjectItemType.ViewIndex : ProjectItemType.Index;
+        public override ProjectItemType ProjectItemType => OwnerObject is View ? ProjectItemType.ViewIndex : ProjectItemType.Index;
 
-        public override string ParentName => base.ParentName ?? (Members as ProjectItemBase)?.Name;
+        public override string ParentName => base.ParentName ?? (OwnerObject as ProjectItemBase)?.Name;
 
         /// <summary>
         /// Built from the index's parts; this is the text compared and shown.
@@ -58,7 +58,7 @@ namespace MssqlMerge.Data
                         break;
                 }
                 sb.Append("INDEX ").Append(QuoteName(Name)).Append(" ON ")
-                    .Append(Members is ProjectItemBase owner ? owner.BracketName : QuoteName(ParentName));
+                    .Append(OwnerObject is ProjectItemBase owner ? owner.BracketName : QuoteName(ParentName));
                 if (Columns?.Count > 0)
                     sb.Append(" (").Append(string.Join(", ",
                         Columns.Select(x => QuoteName(x.ColumnName) + (x.IsDescending ? " DESC" : " ASC")))).Append(")");

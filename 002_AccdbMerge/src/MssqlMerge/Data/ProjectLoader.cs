@@ -454,7 +454,7 @@ namespace MssqlMerge.Data
                     Name = name,
                     OwnerSchema = owner.OwnerSchema,
                     ParentObject = owner,
-                    Members = (IIndexList)owner,
+                    OwnerObject = (IIndexList)owner,
                     Options = kind,
                     Columns = columns,
                     IncludedColumns = included ?? new List<Index.IndexIncludedColumn>(),
