@@ -22,8 +22,8 @@ public class StandInOpenInfo : ProjectOpenInfo
         ServerName = "standin";
     }
 
-    internal override DbConnection OpenConnection(bool p0 = false, bool p1 = false, IProjectActions p2 = null)
-        => p1 ? database.CreateConnection() : database.OpenConnection();
+    internal override DbConnection OpenConnection(bool withoutDatabase = false, bool unopened = false, IProjectActions progress = null)
+        => unopened ? database.CreateConnection() : database.OpenConnection();
 }
 
 /// <summary>Two made-up databases: the right one adds table Products, changes view vOrders, makes IX_Orders_Customer unique,

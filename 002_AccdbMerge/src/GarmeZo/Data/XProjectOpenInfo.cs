@@ -20,15 +20,15 @@ namespace GarmeZo.Data {
 
 
     /// <summary>
-    /// Defaults let callers omit all three arguments; p2 may be null.
+    /// Defaults let callers omit all three arguments; progress may be null.
     /// </summary>
-    internal abstract DbConnection OpenConnection(bool p0 = false, bool p1 = false, IProjectActions p2 = null);
+    internal abstract DbConnection OpenConnection(bool withoutDatabase = false, bool unopened = false, IProjectActions progress = null);
 
     internal abstract string GetDisplayName();
 
     /// <summary>
     /// The cancellation source is passed in so the caller can cancel the operation.
     /// </summary>
-    internal abstract DataSetState StartOperation(string p0, CancellationTokenSource p1, Action<string> p2);
+    internal abstract DataSetState StartOperation(string sql, CancellationTokenSource cancellationTokenSource, Action<string> onMessage);
   }
 }

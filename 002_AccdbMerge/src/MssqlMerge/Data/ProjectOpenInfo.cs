@@ -75,12 +75,12 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// p0 connects without the database; p1 returns the connection unopened; p2 is not needed.
+        /// withoutDatabase connects without the database; unopened returns the connection unopened; progress is not needed.
         /// </summary>
-        internal override DbConnection OpenConnection(bool p0 = false, bool p1 = false, IProjectActions p2 = null)
+        internal override DbConnection OpenConnection(bool withoutDatabase = false, bool unopened = false, IProjectActions progress = null)
         {
-            var connection = new SqlConnection(GetConnectionString(p0));
-            if (p1)
+            var connection = new SqlConnection(GetConnectionString(withoutDatabase));
+            if (unopened)
                 return connection;
             try
             {
@@ -111,15 +111,15 @@ namespace MssqlMerge.Data
         }
 
         /// <summary>
-        /// Runs the SQL p0, giving every result set; p1 cancels it; the server's messages go to p2.
+        /// Runs sql, giving every result set; cancellationTokenSource cancels it; the server's messages go to onMessage.
         /// </summary>
-        internal override DataSetState StartOperation(string p0, CancellationTokenSource p1, Action<string> p2)
+        internal override DataSetState StartOperation(string sql, CancellationTokenSource cancellationTokenSource, Action<string> onMessage)
         {
             using (var connection = OpenConnection())
             {
-                if (p2 != null && connection is SqlConnection sqlConnection)
-                    sqlConnection.InfoMessage += (sender, e) => p2(e.Message);
-                var dataSet = new AccdbMerge.ViewModel.DiffQueryRunner().Run(connection, p0, p1?.Token ?? CancellationToken.None);
+                if (onMessage != null && connection is SqlConnection sqlConnection)
+                    sqlConnection.InfoMessage += (sender, e) => onMessage(e.Message);
+                var dataSet = new AccdbMerge.ViewModel.DiffQueryRunner().Run(connection, sql, cancellationTokenSource?.Token ?? CancellationToken.None);
                 return new DataSetState { Data = dataSet, Revision = Interlocked.Increment(ref operationCount) };
             }
         }
