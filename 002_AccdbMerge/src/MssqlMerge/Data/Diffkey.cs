@@ -8,19 +8,19 @@ namespace MssqlMerge.Data
         /// <summary>
         /// A diff key given by the opener (the objects' full names) is the key itself.
         /// </summary>
-        public static string CreateTextDiffTabkey(ProjectItemType ProjectItemType, string Name,
-            AccdbMerge.ViewModel.CompareSelectedNames SelectedNames, string diffkey = null)
+        public static string CreateTextDiffTabkey(ProjectItemType itemType, string caption,
+            AccdbMerge.ViewModel.CompareSelectedNames selectedNames, string diffkey = null)
         {
             if (diffkey != null)
                 return diffkey;
-            if (SelectedNames == null)
-                return Name;
+            if (selectedNames == null)
+                return caption;
 
             // For example, type 3 with SQL Server and names A and B gives "3-is-A-B", which
             // becomes "view-3-is-A-B" for view types.
             string rdbmsCode = Dratelor.ModelDiff.Rdbms == Dratelor.RdbmsType.SQLSERVER ? "is" : "pg";
-            string output = $"{(int)ProjectItemType}-{rdbmsCode}-{SelectedNames.Name1}-{SelectedNames.Name2}";
-            switch (ProjectItemType)
+            string output = $"{(int)itemType}-{rdbmsCode}-{selectedNames.Name1}-{selectedNames.Name2}";
+            switch (itemType)
             {
                 case ProjectItemType.ViewSql:
                 case ProjectItemType.ViewsDbo:
@@ -36,7 +36,7 @@ namespace MssqlMerge.Data
                 case ProjectItemType.TablesStructText:
                 case ProjectItemType.TablesStructure:
                     // Structure and text tabs for the same pair map to one key.
-                    return CreateTabkey(ProjectItemType.TablesStructText, SelectedNames.Name1, SelectedNames.Name2);
+                    return CreateTabkey(ProjectItemType.TablesStructText, selectedNames.Name1, selectedNames.Name2);
                 default:
                     return $"table-{output}";
             }
