@@ -265,18 +265,18 @@ public partial class Progress : ViewModelBase, IProjectActions
 	}
 
 	/// <summary>
-	/// force marks the line as an error.
+	/// isError marks the line as an error.
 	/// </summary>
-	public void Load(string name, bool force = false)
+	public void Load(string name, bool isError = false)
 	{
 		OnUiThread(delegate
 		{
 			progressItems.Add(new ProgressItem
 			{
 				Text = name,
-				IsError = force
+				IsError = isError
 			});
-			logState.Append(name, force);
+			logState.Append(name, isError);
 			StatusText = name;
 		});
 	}
