@@ -12,15 +12,15 @@ namespace AccdbMerge.View
     using System.Windows.Controls;
     using ICSharpCode.AvalonEdit.Utils;
 
-    public partial class ProjectPanel2 : UserControl
+    public partial class ProjectPanelView : UserControl
     {
         /// <summary>
         /// Bubble routing lets a containing control such as ProjectTab handle selection changes
         /// from either side panel with one handler.
         /// </summary>
-        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(System.Windows.RoutedEventHandler), typeof(ProjectPanel2));
+        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(System.Windows.RoutedEventHandler), typeof(ProjectPanelView));
 
-        public ProjectPanel2()
+        public ProjectPanelView()
         {
             InitializeComponent();
             DataContextChanged += (s, e) =>
