@@ -32,7 +32,7 @@ namespace AccdbMerge.Common
                 rs.Password = null;
         }
 
-        private static void Correct123016(string executingFolder)
+        private static void MakeDiffProfilePathsRelative(string executingFolder)
         {
             var folder = executingFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var it in instance.FileOpen.DiffProfilesList)
@@ -41,7 +41,7 @@ namespace AccdbMerge.Common
                     && it.FileName.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
                 {
                     var relative = Path.GetRelativePath(executingFolder, it.FileName);
-                    Log.Write.Line(Log.Level.I, nameof(Settings), nameof(Correct123016),
+                    Log.Write.Line(Log.Level.I, nameof(Settings), nameof(MakeDiffProfilePathsRelative),
                         Quote(it.FileName), "->", Quote(relative));
                     it.FileName = relative;
                 }

@@ -216,7 +216,7 @@ namespace AccdbMerge.Common
 
                                 // Runs only after a successful load. When defaults are used, this
                                 // correction is skipped.
-                                Correct123016(executingFolder);
+                                MakeDiffProfilePathsRelative(executingFolder);
                             }
                         }
                     }
