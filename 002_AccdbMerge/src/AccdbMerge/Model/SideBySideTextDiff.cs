@@ -15,7 +15,7 @@ namespace AccdbMerge.Model
 		private readonly SideBySideDiffModel _sxsModel;
 		private readonly int lineCount;
 		private readonly bool[] changedFlags;
-		private readonly int[] _p_matchPrev;
+		private readonly int[] lastHunkIndex;
 		private readonly List<Hunk> groups;
 
 		public class Hunk
@@ -31,7 +31,7 @@ namespace AccdbMerge.Model
 			var newLines = sxsModel.NewText.Lines;
 			lineCount = Math.Max(oldLines.Count, newLines.Count);
 			changedFlags = new bool[lineCount];
-			_p_matchPrev = new int[lineCount];
+			lastHunkIndex = new int[lineCount];
 			groups = new List<Hunk>();
 			for (int i = 0; i < lineCount; i++)
 			{
@@ -44,7 +44,7 @@ namespace AccdbMerge.Model
 						groups.Add(new Hunk { StartLine = i, EndLine = i });
 				}
 				// The last hunk that starts at or before this line.
-				_p_matchPrev[i] = groups.Count - 1;
+				lastHunkIndex[i] = groups.Count - 1;
 			}
 
 			LeftTotalCount = oldLines.Count(l => l.Type != ChangeType.Imaginary);
@@ -103,7 +103,7 @@ namespace AccdbMerge.Model
 				return FirstChange();
 			if (line >= lineCount)
 				return -1;
-			int next = _p_matchPrev[line] + 1;
+			int next = lastHunkIndex[line] + 1;
 			return next < groups.Count ? groups[next].StartLine : -1;
 		}
 
