@@ -393,7 +393,7 @@ namespace AccdbMerge.Common
             [DataMember(Name = "EmptyLineInsensitive", EmitDefaultValue = false)]
             public bool EmptyLineInsensitive { get; set; }
 
-            // 20230808 Diff #9: Add options "Allow Semi-colon at the end of definitions"
+            // Option "Allow Semi-colon at the end of definitions"
             [DataMember(Name = "TrimTrailingSemicolon", EmitDefaultValue = false)]
             public bool TrimTrailingSemicolon { get; set; }
 
@@ -457,7 +457,6 @@ namespace AccdbMerge.Common
         [DataContract(Namespace = Settings.SettingsNamespace, Name = "RecentPair")]
         public class RecentPair
         {
-            // UX10: Recent projects filter/delete
             private RelayCommand cmdOpenRecent;
             private RelayCommand cmdDeleteRecent;
 
@@ -672,8 +671,6 @@ namespace AccdbMerge.Common
                     return Visibility.Collapsed;
                 }
             }
-
-            // UX10: Recent projects filter/delete
 
             public ICommand CmdOpenRecent
             {
@@ -900,7 +897,7 @@ namespace AccdbMerge.Common
                 [DataMember(Name = "SavePasswords", EmitDefaultValue = false)]
                 public bool SavePasswords { get; set; }
 
-                // 20220424 Save and load
+                // Save and load
                 [DataMember(Name = "ShowSaveLoad", EmitDefaultValue = false)]
                 public bool ShowSaveLoad { get; set; }
 
@@ -911,7 +908,7 @@ namespace AccdbMerge.Common
             [DataMember(Name = "OpenProtectedWindow", EmitDefaultValue = false)]
             public OpenProtectedWindowSettings OpenProtectedWindow { get; set; }
 
-            // DRATELOR#21 - Display SQL preview columns and tables
+            // Display SQL preview columns and tables
             [DataMember(Name = "ObjectListShowTextPreview", EmitDefaultValue = false)]
             public bool ObjectListShowTextPreview { get; set; }
             [DataMember(Name = "ObjectListShowTextPreviewTotals", EmitDefaultValue = false)]
@@ -925,11 +922,11 @@ namespace AccdbMerge.Common
             public int ObjectListShowTextPreviewHeight { get; set; }  // in 1/96" units
             internal const int DefaultViewPreviewHeight = 300;
 
-            // 20240117 ux33: display MS DataLinker status
+            // Display MS DataLinker status
             [DataMember(Name = "ObjectListShowTableDL", EmitDefaultValue = false)]
             public bool ObjectListShowTableDL { get; set; }
 
-            // DRATELOR#21 - Diff details window
+            // Diff details window
             [DataMember(Name = "ViewDefinitionDiffShowTextPreviewHeight", EmitDefaultValue = false)]
             public int ViewDefinitionDiffShowTextPreviewHeight { get; set; }  // in 1/96" units
             /// <summary>
@@ -938,7 +935,7 @@ namespace AccdbMerge.Common
             /// </summary>
             internal const int DefaultTabHeaderWidth = 300;
 
-            // ux32+: limit the width of tab headers
+            // Limit the width of tab headers
             [DataMember(Name = "MaxTabHeaderWidth", EmitDefaultValue = false)]
             public int MaxTabHeaderWidth { get; set; }  // in 1/96" units
             /// <summary>
@@ -1004,7 +1001,7 @@ namespace AccdbMerge.Common
 
                 var appFolder = Path.GetDirectoryName(Application.ResourceAssembly.Location);
 
-                // DRATELOR#41 - run DRATELOR from network share, Path.GetDirectoryName(Application.ResourceAssembly.Location) fails
+                // Run DRATELOR from network share, Path.GetDirectoryName(Application.ResourceAssembly.Location) fails
 
                 const int MAX_PATH = 260;
                 // The program folder is used only when it is a UNC path shorter than 260
