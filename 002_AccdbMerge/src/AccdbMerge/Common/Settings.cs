@@ -522,8 +522,7 @@ namespace AccdbMerge.Common
                         sb.Append(")");
                     }
 
-                    var caption = sb.ToString();
-                    return caption;
+                    return sb.ToString();
                 }
             }
 
@@ -555,8 +554,7 @@ namespace AccdbMerge.Common
                         sb.Append(")");
                     }
 
-                    var caption = sb.ToString();
-                    return caption;
+                    return sb.ToString();
                 }
             }
 
@@ -592,8 +590,7 @@ namespace AccdbMerge.Common
                         sb.Append(")");
                     }
 
-                    var caption = sb.ToString();
-                    return caption;
+                    return sb.ToString();
                 }
             }
 
@@ -627,8 +624,7 @@ namespace AccdbMerge.Common
                         sb.Append(")");
                     }
 
-                    var caption = sb.ToString();
-                    return caption;
+                    return sb.ToString();
                 }
             }
 
