@@ -6,7 +6,7 @@ internal partial class MergeModel
     /// Opens the tabs in order, so the last one ends up active; an open tab takes the place of a
     /// new one with its key.
     /// </summary>
-    internal static ViewModelBase[] Graphra(ViewModelBase[] viewModels)
+    internal static ViewModelBase[] OpenTabs(ViewModelBase[] viewModels)
     {
         ViewModelBase[] shown = new ViewModelBase[viewModels.Length];
         for (int i = 0; i < viewModels.Length; i++)

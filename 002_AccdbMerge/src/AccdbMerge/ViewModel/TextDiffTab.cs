@@ -407,7 +407,7 @@ namespace AccdbMerge.ViewModel
 								return;
 							}
 
-							ViewModelBase[] obj_objs = MergeModel.Graphra(new ViewModelBase[] {
+							ViewModelBase[] obj_objs = MergeModel.OpenTabs(new ViewModelBase[] {
 								ViewModelBase.Constructr<TablesDataDiffTab>(t =>
 								{
 									t._connLeft = connLeft;
@@ -544,7 +544,7 @@ namespace AccdbMerge.ViewModel
 								Schema = _openArg.SelectedObjects?.Item2?.OwnerSchema,
 							};
 
-							ViewModelBase[] objcxvD = MergeModel.Graphra(new ViewModelBase[] {
+							ViewModelBase[] objcxvD = MergeModel.OpenTabs(new ViewModelBase[] {
 								new TablesDataDiffTab {
 									_connLeft = connLeft,
 									_connRight = connRight,
@@ -572,7 +572,7 @@ namespace AccdbMerge.ViewModel
 					_cmdCompareTableStructure = new RelayCommand(
 						obj =>
 						{
-							MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.OpenTabs(new ViewModelBase[] {
 								ViewModelBase.Constructr<TableStructureDiffTab>(t => {
 									var objects = this._openArg.SelectedObjects;
 									var names = this._openArg.SelectedNames;
@@ -619,7 +619,7 @@ namespace AccdbMerge.ViewModel
 					_cmdCompareViewDefinition = new RelayCommand(
 						obj =>
 						{
-							MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.OpenTabs(new ViewModelBase[] {
 								ViewModelBase.Constructr<ViewDefinitionDiffTab>(delegate(ViewDefinitionDiffTab t) {
 									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View,
 										_openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames,
@@ -748,7 +748,7 @@ namespace AccdbMerge.ViewModel
 						{
 							this.TrySave();
 
-							MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.OpenTabs(new ViewModelBase[] {
 								ViewModelBase.Constructr<TextCompareSettingsTab>(insertNewWordInside => {
 									TextCompareSettingsTab t = insertNewWordInside;
 
