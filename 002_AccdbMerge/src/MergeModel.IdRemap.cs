@@ -182,7 +182,7 @@ internal partial class MergeModel
         if (removeMapTable)
             items.Add(new ScriptItem { Text = "DROP TABLE " + mapTable + ";" });
         return new MergeModel { items = items,
-            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Append, StopOnError = true } };
+            MergeOptions = new MergeSettings { OverwriteMode = OverwriteMode.Append, StopOnError = true } };
     }
 
     static string MappedId(string mapTable, string sourceId)
@@ -248,6 +248,6 @@ internal partial class MergeModel
         foreach (var table in tables)
             mapping.Statements.Add(new ScriptItem { Text = "DROP TABLE " + DataTableRecordSet.BracketTableName(table) + ";" });
         return new MergeModel { items = new List<IMergeItem> { mapping },
-            MergeOptions = new MergeOptions2 { StopOnError = true } };
+            MergeOptions = new MergeSettings { StopOnError = true } };
     }
 }

@@ -58,7 +58,7 @@ internal partial class MergeModel
             }
         }
         return new MergeModel { items = new List<IMergeItem> { mapping },
-            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
+            MergeOptions = new MergeSettings { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ internal partial class MergeModel
         ICollection<string> identityColumns = null)
     {
         var model = new MergeModel { items = new List<IMergeItem> { new ScriptItem { Text = createScript } },
-            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
+            MergeOptions = new MergeSettings { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
         if (rows != null)
         {
             var columns = rows.ColumnNames;
@@ -132,7 +132,7 @@ internal partial class MergeModel
             | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
             .Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => b.Trim());
         return new MergeModel { items = batches.Select(b => (IMergeItem)new ScriptItem { Text = b }).ToList(),
-            MergeOptions = new MergeOptions2 { StopOnError = true } };
+            MergeOptions = new MergeSettings { StopOnError = true } };
     }
 
     /// <summary>

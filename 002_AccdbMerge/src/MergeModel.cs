@@ -8,7 +8,7 @@ internal partial class MergeModel
     /// Merge-wide settings; each item may carry its own OverwriteMode that differs from the global
     /// one.
     /// </summary>
-    private MergeOptions2 _mergeOptions;
+    private MergeSettings _mergeOptions;
     /// <summary>
     /// Source databases keyed by name; a duplicate key throws on Add and overwrites on indexer
     /// assignment.
@@ -28,7 +28,7 @@ internal partial class MergeModel
     /// </summary>
     internal List<TokenInfo> tokens;
 
-    internal MergeOptions2 MergeOptions
+    internal MergeSettings MergeOptions
     {
         get { return _mergeOptions; }
         set { _mergeOptions = value; }
@@ -84,7 +84,7 @@ internal partial class MergeModel
         }
     }
 
-    internal class MergeOptions2
+    internal class MergeSettings
     {
         private string _profileName;
         private OverwriteMode _overwriteMode;

@@ -2,7 +2,7 @@ using System.Text;
 
 internal partial class ScriptWriter : IProjectActions
 {
-    private MergeModel.MergeOptions2 _options;
+    private MergeModel.MergeSettings _options;
     /// <summary>
     /// _started and _finished bracket the output; text written after finishing would follow the end
     /// marker.
