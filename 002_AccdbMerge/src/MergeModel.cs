@@ -17,7 +17,7 @@ internal partial class MergeModel
     /// <summary>
     /// Column mappings keyed by name, the same key rules as sourceApps.
     /// </summary>
-    internal Dictionary<string, ColumnMapping2> columnMappings;
+    internal Dictionary<string, ColumnSet> columnMappings;
     /// <summary>
     /// Script steps in the order they appear; the order matters because a step may stop the rest of
     /// the script.
@@ -66,7 +66,7 @@ internal partial class MergeModel
     /// Columns is the flat list; ColumnGroups holds the same names grouped, and either list may be
     /// null.
     /// </summary>
-    internal class ColumnMapping2
+    internal class ColumnSet
     {
         private List<string> _columns;
         private List<List<string>> _columnGroups;
@@ -280,7 +280,7 @@ internal partial class MergeModel
     {
         private ProjectItemType _itemType;
         private ItemListDiffType _diffType;
-        private ColumnMapping2 _columns;
+        private ColumnSet _columns;
         private string _label;
         private OverwriteMode _mode;
         /// <summary>
@@ -309,7 +309,7 @@ internal partial class MergeModel
             set { _diffType = value; }
         }
 
-        internal ColumnMapping2 Columns
+        internal ColumnSet Columns
         {
             get { return _columns; }
             set { _columns = value; }
