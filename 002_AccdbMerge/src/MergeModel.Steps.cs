@@ -14,7 +14,7 @@ internal partial class MergeModel
 {
     internal List<IMergeItem> Items => items;
 
-    internal int StatementCount => items.OfType<TableMapping2>().Sum(m => m.Statements.Count);
+    internal int StatementCount => items.OfType<TableDataMapping>().Sum(m => m.Statements.Count);
 
     /// <summary>
     /// A row on the source side only is inserted; a changed row is updated (only its changed
@@ -138,9 +138,9 @@ internal partial class MergeModel
     /// <summary>
     /// A step of row statements that stops the script at an error (until SetStopOnError says otherwise).
     /// </summary>
-    static TableMapping2 NewTableMapping(string label, string sourceText)
+    static TableDataMapping NewTableMapping(string label, string sourceText)
     {
-        return new TableMapping2 { Kind = MappingKind.Table, SourceText = sourceText, Label = label,
+        return new TableDataMapping { Kind = MappingKind.Table, SourceText = sourceText, Label = label,
             ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
     }
 
@@ -428,7 +428,7 @@ internal partial class MergeModel
         public override void Apply(ScriptContext context) { }
     }
 
-    internal partial class TableMapping2
+    internal partial class TableDataMapping
     {
         readonly List<ScriptItem> _statements = new List<ScriptItem>();
 

@@ -473,7 +473,7 @@ internal partial class MergeModel
         internal override bool IsSupported { get; }
     }
 
-    internal partial class TableMapping2 : DiffStepBase
+    internal partial class TableDataMapping : DiffStepBase
     {
         private MappingKind _kind;
         private FilterRule _filter;
