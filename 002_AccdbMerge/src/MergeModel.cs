@@ -401,10 +401,7 @@ internal partial class MergeModel
             set { _reference = value; }
         }
 
-        /// <summary>
-        /// Holds the _name field; the property is named Name2.
-        /// </summary>
-        internal string Name2
+        internal string Name
         {
             get { return _name; }
             set { _name = value; }
