@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds the server edition of one session.
 /// </summary>
-internal class ProjectSession3
+internal class SessionServerEdition
 {
     private ServerEdition serverEdition;
 }
