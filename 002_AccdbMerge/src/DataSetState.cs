@@ -18,7 +18,7 @@ using System.Data;
     }
 
 
-    internal static class Flags2
+    internal static class DarkMode
     {
         private static bool _DarkMode;
 
