@@ -26,7 +26,7 @@ using System.Data;
     }
 
 
-    internal static class AppState2
+    internal static class AppStatus
     {
         /// <summary>
         /// Empty text shared by callers instead of repeated literals.
