@@ -90,13 +90,13 @@ internal partial class MergeExecutionViewModel : ViewModelBase , IConfirmDialog
 		get
 		{
 			StringBuilder sb = new StringBuilder ( PageLorString.PageLor.PageDataMergeTitleButIs_Format_Suffix , PageLorString.PageLor.PageDataMergeTitleButIs_Format_Suffix.Length ) ;
-			sb.Replace ( PlaceholderExtern.HOLD_POS_0 , TargetTables[0] ) ;
+			sb.Replace ( FormatPlaceholders.HOLD_POS_0 , TargetTables[0] ) ;
 			int otherTargetTableCount = _otherTargetTableCount ;
 			if ( otherTargetTableCount == 0 ) {
 				return sb.ToString() ;
 			}
 			else {
-				sb.Replace ( PlaceholderExtern.HOLD_POS_1 , otherTargetTableCount.ToString() ) ;
+				sb.Replace ( FormatPlaceholders.HOLD_POS_1 , otherTargetTableCount.ToString() ) ;
 				return sb.ToString() ;
 			}
 		}
