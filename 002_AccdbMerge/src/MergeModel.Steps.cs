@@ -14,7 +14,7 @@ internal partial class MergeModel
 {
     internal List<IMergeItem> Items => items;
 
-    internal int StatementCount => items.OfType<TableMapping2>().Sum(m => m.Statements.Count);
+    internal int StatementCount => items.OfType<TableDataMapping>().Sum(m => m.Statements.Count);
 
     /// <summary>
     /// A row on the source side only is inserted; a changed row is updated (only its changed
@@ -58,7 +58,7 @@ internal partial class MergeModel
             }
         }
         return new MergeModel { items = new List<IMergeItem> { mapping },
-            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
+            MergeOptions = new MergeSettings { OverwriteMode = OverwriteMode.Overwrite, StopOnError = true } };
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ internal partial class MergeModel
         ICollection<string> identityColumns = null)
     {
         var model = new MergeModel { items = new List<IMergeItem> { new ScriptItem { Text = createScript } },
-            MergeOptions = new MergeOptions2 { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
+            MergeOptions = new MergeSettings { OverwriteMode = OverwriteMode.StopScript, StopOnError = true } };
         if (rows != null)
         {
             var columns = rows.ColumnNames;
@@ -132,15 +132,15 @@ internal partial class MergeModel
             | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
             .Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => b.Trim());
         return new MergeModel { items = batches.Select(b => (IMergeItem)new ScriptItem { Text = b }).ToList(),
-            MergeOptions = new MergeOptions2 { StopOnError = true } };
+            MergeOptions = new MergeSettings { StopOnError = true } };
     }
 
     /// <summary>
     /// A step of row statements that stops the script at an error (until SetStopOnError says otherwise).
     /// </summary>
-    static TableMapping2 NewTableMapping(string label, string sourceText)
+    static TableDataMapping NewTableMapping(string label, string sourceText)
     {
-        return new TableMapping2 { Kind = MappingKind.Table, SourceText = sourceText, Label = label,
+        return new TableDataMapping { Kind = MappingKind.Table, SourceText = sourceText, Label = label,
             ContinuationMode = ContinuationMode.StopScript, IsSelected = true };
     }
 
@@ -428,7 +428,7 @@ internal partial class MergeModel
         public override void Apply(ScriptContext context) { }
     }
 
-    internal partial class TableMapping2
+    internal partial class TableDataMapping
     {
         readonly List<ScriptItem> _statements = new List<ScriptItem>();
 

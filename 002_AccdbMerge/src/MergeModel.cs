@@ -8,7 +8,7 @@ internal partial class MergeModel
     /// Merge-wide settings; each item may carry its own OverwriteMode that differs from the global
     /// one.
     /// </summary>
-    private MergeOptions2 _mergeOptions;
+    private MergeSettings _mergeOptions;
     /// <summary>
     /// Source databases keyed by name; a duplicate key throws on Add and overwrites on indexer
     /// assignment.
@@ -17,7 +17,7 @@ internal partial class MergeModel
     /// <summary>
     /// Column mappings keyed by name, the same key rules as sourceApps.
     /// </summary>
-    internal Dictionary<string, ColumnMapping2> columnMappings;
+    internal Dictionary<string, ColumnSet> columnMappings;
     /// <summary>
     /// Script steps in the order they appear; the order matters because a step may stop the rest of
     /// the script.
@@ -28,7 +28,7 @@ internal partial class MergeModel
     /// </summary>
     internal List<TokenInfo> tokens;
 
-    internal MergeOptions2 MergeOptions
+    internal MergeSettings MergeOptions
     {
         get { return _mergeOptions; }
         set { _mergeOptions = value; }
@@ -66,7 +66,7 @@ internal partial class MergeModel
     /// Columns is the flat list; ColumnGroups holds the same names grouped, and either list may be
     /// null.
     /// </summary>
-    internal class ColumnMapping2
+    internal class ColumnSet
     {
         private List<string> _columns;
         private List<List<string>> _columnGroups;
@@ -84,7 +84,7 @@ internal partial class MergeModel
         }
     }
 
-    internal class MergeOptions2
+    internal class MergeSettings
     {
         private string _profileName;
         private OverwriteMode _overwriteMode;
@@ -280,7 +280,7 @@ internal partial class MergeModel
     {
         private ProjectItemType _itemType;
         private ItemListDiffType _diffType;
-        private ColumnMapping2 _columns;
+        private ColumnSet _columns;
         private string _label;
         private OverwriteMode _mode;
         /// <summary>
@@ -309,7 +309,7 @@ internal partial class MergeModel
             set { _diffType = value; }
         }
 
-        internal ColumnMapping2 Columns
+        internal ColumnSet Columns
         {
             get { return _columns; }
             set { _columns = value; }
@@ -401,10 +401,7 @@ internal partial class MergeModel
             set { _reference = value; }
         }
 
-        /// <summary>
-        /// Holds the _name field; the property is named Name2.
-        /// </summary>
-        internal string Name2
+        internal string Name
         {
             get { return _name; }
             set { _name = value; }
@@ -473,7 +470,7 @@ internal partial class MergeModel
         internal override bool IsSupported { get; }
     }
 
-    internal partial class TableMapping2 : DiffStepBase
+    internal partial class TableDataMapping : DiffStepBase
     {
         private MappingKind _kind;
         private FilterRule _filter;
