@@ -407,7 +407,7 @@ namespace AccdbMerge.ViewModel
 								return;
 							}
 
-							ViewModelBase[] obj_objs = MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.Graphra(new ViewModelBase[] {
 								ViewModelBase.Constructr<TablesDataDiffTab>(t =>
 								{
 									t._connLeft = connLeft;
@@ -544,7 +544,7 @@ namespace AccdbMerge.ViewModel
 								Schema = _openArg.SelectedObjects?.Item2?.OwnerSchema,
 							};
 
-							ViewModelBase[] objcxvD = MergeModel.Graphra(new ViewModelBase[] {
+							MergeModel.Graphra(new ViewModelBase[] {
 								new TablesDataDiffTab {
 									_connLeft = connLeft,
 									_connRight = connRight,
