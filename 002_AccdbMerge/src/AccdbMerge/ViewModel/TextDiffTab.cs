@@ -596,8 +596,8 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				var diffrefs = this._openArg.SelectedNames;
-				if (diffrefs == null)
+				var selectedNames = this._openArg.SelectedNames;
+				if (selectedNames == null)
 				{
 					return false;
 				}
@@ -606,8 +606,8 @@ namespace AccdbMerge.ViewModel
 					&& this._openArg.ProjectItemType != ProjectItemType.TablesStructText)
 					return false;
 
-				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
-					&& !string.IsNullOrWhiteSpace(diffrefs.Name2);
+				return !string.IsNullOrWhiteSpace(selectedNames.Name1)
+					&& !string.IsNullOrWhiteSpace(selectedNames.Name2);
 			}
 		}
 
@@ -636,8 +636,8 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				var diffrefs = this._openArg.SelectedNames;
-				if (diffrefs == null)
+				var selectedNames = this._openArg.SelectedNames;
+				if (selectedNames == null)
 				{
 					return false;
 				}
@@ -646,8 +646,8 @@ namespace AccdbMerge.ViewModel
 					&& this._openArg.ProjectItemType != ProjectItemType.Views)
 					return false;
 
-				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
-					&& !string.IsNullOrWhiteSpace(diffrefs.Name2);
+				return !string.IsNullOrWhiteSpace(selectedNames.Name1)
+					&& !string.IsNullOrWhiteSpace(selectedNames.Name2);
 			}
 		}
 
