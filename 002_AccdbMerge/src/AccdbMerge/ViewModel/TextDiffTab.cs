@@ -369,17 +369,17 @@ namespace AccdbMerge.ViewModel
 								transposeRows: transpose,
 								newOnly: newOnly,
 								changedOnly: changedOnly);
-							var leftstr = new CommaDelimitedStringCollection();
-							var rightstr = new CommaDelimitedStringCollection();
+							var leftColumns = new CommaDelimitedStringCollection();
+							var rightColumns = new CommaDelimitedStringCollection();
 							// The same column pairs feed both lists, so the left and right
 							// selections stay aligned by index.
 							foreach (var f in lr.ColumnsColl)
 							{
-								leftstr.Add(f.Item1);
+								leftColumns.Add(f.Item1);
 							}
 							foreach (var f in lr.ColumnsColl)
 							{
-								rightstr.Add(f.Item2);
+								rightColumns.Add(f.Item2);
 							}
 
 							ConnectionInfo connLeft = null, connRight = null;
@@ -412,8 +412,8 @@ namespace AccdbMerge.ViewModel
 								{
 									t._connLeft = connLeft;
 									t._connRight = connRight;
-									t._selectedLeft = leftstr.ToString();
-									t._selectedRight = rightstr.ToString();
+									t._selectedLeft = leftColumns.ToString();
+									t._selectedRight = rightColumns.ToString();
 									t.FileToExportLeft = fileLeft;
 									t.FileToExportRight = fileRight;
 									t._tableName = t.TabKey;
