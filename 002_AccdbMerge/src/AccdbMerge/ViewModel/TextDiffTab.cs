@@ -38,7 +38,7 @@ namespace AccdbMerge.ViewModel
 		private bool _showLineNumbers;
 		private ImageBrush _scrollBackLeft;
 		private ImageBrush _scrollBackRight;
-		private bool _tabList;
+		private bool _isFromObjectList;
 		internal SideBySideDiffModel sideBySideModel;
 		private TdDiff _tdDiff;
 		private string _leftInput;
@@ -62,7 +62,7 @@ namespace AccdbMerge.ViewModel
 		private bool _buttonShowTabsAndWhitespaces;
 		private bool _buttonLayoutNoBinary;
 		private bool _buttonLayoutNoVersion;
-		private bool _cond;
+		private bool _isViewDiff;
 
 		public override string IconPath
 		{
@@ -238,11 +238,11 @@ namespace AccdbMerge.ViewModel
 		{
 			set
 			{
-				SetProperty(ref this._tabList, value);
+				SetProperty(ref this._isFromObjectList, value);
 			}
 			get
 			{
-				return this._tabList;
+				return this._isFromObjectList;
 			}
 		}
 		public bool ShowTotals
@@ -556,7 +556,7 @@ namespace AccdbMerge.ViewModel
 								},
 							});
 						},
-						canExecute => _cond
+						canExecute => _isViewDiff
 							&& _openArg.SelectedValues != null // the two names to compare come only from SelectedValues
 					);
 				return _cmdCompareDataNewChgd;
@@ -775,9 +775,9 @@ namespace AccdbMerge.ViewModel
 				{
 					_buttonLayoutNoBinary = value;
 
-					// Layout options rebuild through the view diff when _cond is set, and through
+					// Layout options rebuild through the view diff when _isViewDiff is set, and through
 					// the plain diff otherwise.
-					if (_cond)
+					if (_isViewDiff)
 						CreateViewDiff();
 					else
 						CreateDiff();
@@ -794,7 +794,7 @@ namespace AccdbMerge.ViewModel
 				{
 					_buttonLayoutNoVersion = value;
 
-					if (_cond)
+					if (_isViewDiff)
 						CreateViewDiff();
 					else
 						CreateDiff();
@@ -1043,7 +1043,7 @@ namespace AccdbMerge.ViewModel
 			OnPropertyChanged(nameof(ButtonStateIgnoreEmptyLine));
 			OnPropertyChanged(nameof(ButtonStateLayoutNoBinary));
 			OnPropertyChanged(nameof(ButtonStateLayoutNoVersion));
-			if (_cond)
+			if (_isViewDiff)
 				CreateViewDiff();
 			else
 				CreateDiff();
@@ -1073,7 +1073,7 @@ namespace AccdbMerge.ViewModel
 
 			var options = CompareOptions;
 			var diff = SideBySideTextDiff.Create(_leftInput, _rightInput, options, CustomNormalizers,
-				_buttonIgnoreMysqlFuncParams, _cond && _buttonLayoutNoBinary, _cond && _buttonLayoutNoVersion);
+				_buttonIgnoreMysqlFuncParams, _isViewDiff && _buttonLayoutNoBinary, _isViewDiff && _buttonLayoutNoVersion);
 			sideBySideModel = diff.Model;
 
 			LeftTotalCount = diff.LeftTotalCount;
@@ -1104,7 +1104,7 @@ namespace AccdbMerge.ViewModel
 
 		public void CreateViewDiff()
 		{
-			_cond = true;
+			_isViewDiff = true;
 			CreateDiff();
 		}
 
