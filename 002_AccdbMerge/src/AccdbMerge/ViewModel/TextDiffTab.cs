@@ -943,25 +943,25 @@ namespace AccdbMerge.ViewModel
 
 			public class DiffHunk
 			{
-				private bool _m_multi;
+				private bool _isCollapsed;
 				private bool[] _m;
-				private int _m_from;
-				private int _m_to;
+				private int _startLine;
+				private int _endLine;
 
 				public int StartLine
 				{
-					get { return _m_from; }
-					set { _m_from = value; }
+					get { return _startLine; }
+					set { _startLine = value; }
 				}
 				public int EndLine
 				{
-					get { return _m_to; }
-					set { _m_to = value; }
+					get { return _endLine; }
+					set { _endLine = value; }
 				}
 				public bool IsCollapsed
 				{
-					get { return _m_multi; }
-					set { _m_multi = value; }
+					get { return _isCollapsed; }
+					set { _isCollapsed = value; }
 				}
 			}
 		}
