@@ -920,16 +920,16 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		public class TdDiff
 		{
-			private TextDiffTab ModelDiff;
+			private TextDiffTab _textDiffTab;
 			private SideBySideDiffModel _sxsModel;
 			internal int lineCount;
 			internal bool[] changedFlags;
 			private int[] _p_matchPrev;
 			internal List<DiffHunk> groups;
 
-			internal TdDiff(TextDiffTab modelDiff, SideBySideTextDiff result)
+			internal TdDiff(TextDiffTab textDiffTab, SideBySideTextDiff result)
 			{
-				ModelDiff = modelDiff;
+				_textDiffTab = textDiffTab;
 				Result = result;
 				_sxsModel = result.Model;
 				lineCount = result.LineCount;
