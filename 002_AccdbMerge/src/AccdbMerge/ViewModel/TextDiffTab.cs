@@ -749,9 +749,7 @@ namespace AccdbMerge.ViewModel
 							this.TrySave();
 
 							MergeModel.Graphra(new ViewModelBase[] {
-								ViewModelBase.Constructr<TextCompareSettingsTab>(insertNewWordInside => {
-									TextCompareSettingsTab t = insertNewWordInside;
-
+								ViewModelBase.Constructr<TextCompareSettingsTab>(t => {
 									t._textDiffTab = this;
 									t._currentCompareOptions = this.CompareOptions;
 
