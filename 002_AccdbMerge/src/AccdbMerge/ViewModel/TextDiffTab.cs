@@ -44,7 +44,7 @@ namespace AccdbMerge.ViewModel
 		private string _leftInput;
 		private string _rightInput;
 		private RelayCommand _cmdCompareDataNew;
-		private RelayCommand _cmdCompareDataNewChgd;
+		private RelayCommand _cmdCompareDataNewOrChanged;
 		private RelayCommand _cmdCompareTableStructure;
 		private RelayCommand _cmdCompareViewDefinition;
 		private RelayCommand _cmdCompareOptions;
@@ -437,8 +437,8 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				if (_cmdCompareDataNewChgd == null)
-					_cmdCompareDataNewChgd = new RelayCommand(
+				if (_cmdCompareDataNewOrChanged == null)
+					_cmdCompareDataNewOrChanged = new RelayCommand(
 						obj =>
 						{
 							// Three guards run in order: the item list must not be empty, both
@@ -559,7 +559,7 @@ namespace AccdbMerge.ViewModel
 						canExecute => _isViewDiff
 							&& _openArg.SelectedValues != null // the two names to compare come only from SelectedValues
 					);
-				return _cmdCompareDataNewChgd;
+				return _cmdCompareDataNewOrChanged;
 			}
 		}
 
