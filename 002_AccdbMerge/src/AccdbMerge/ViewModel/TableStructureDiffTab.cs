@@ -19,7 +19,7 @@ namespace AccdbMerge.ViewModel
 		internal OpenArg _openArg { get => _openArgValue; set { _openArgValue = value; Open(); } }
 		private OpenArg _openArgValue;
 
-		private ImageBrush _iconImage;
+		private ImageBrush _scrollBackgroundBrush;
 
 		// Table information
 		internal Table LeftTable
@@ -86,11 +86,11 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				return _iconImage;
+				return _scrollBackgroundBrush;
 			}
 			set
 			{
-				_iconImage = value;
+				_scrollBackgroundBrush = value;
 				OnChanged(nameof(ScrollBackground));
 			}
 		}
