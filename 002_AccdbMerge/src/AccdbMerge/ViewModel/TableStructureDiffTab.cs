@@ -72,7 +72,7 @@ namespace AccdbMerge.ViewModel
 		private RelayCommand _cmdCompareData;
 		private RelayCommand _cmdOpenInQrd;
 		private RelayCommand _cmdTableTextCompare;
-		private RelayCommand _cmdCompareTableData;
+		private RelayCommand _cmdDrillDown;
 
 		public override string IconPath
 		{
@@ -503,11 +503,11 @@ namespace AccdbMerge.ViewModel
 			get
 			{
 				// Command to invoke a diff on two selected table names
-				if (_cmdCompareTableData == null)
-					_cmdCompareTableData = new RelayCommand(
+				if (_cmdDrillDown == null)
+					_cmdDrillDown = new RelayCommand(
 						obj => CmdDrillDownExecuted()
 					);
-				return _cmdCompareTableData;
+				return _cmdDrillDown;
 			}
 		}
 
