@@ -220,8 +220,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				DataTable v = value;
-				SetProperty(ref _FieldData, v);
+				SetProperty(ref _FieldData, value);
 			}
 		}
 		public DataTable FieldDataRow
@@ -252,8 +251,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				DataTable v = value;
-				SetProperty(ref _ConstraintData, v);
+				SetProperty(ref _ConstraintData, value);
 			}
 		}
 		public DataTable ConstraintsDataRow
@@ -280,8 +278,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				DataTable v = value;
-				SetProperty(ref _IndexData, v);
+				SetProperty(ref _IndexData, value);
 			}
 		}
 		public DataTable IndexDataRow
@@ -309,8 +306,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				DataTable v = value;
-				SetProperty(ref _TriggerData, v);
+				SetProperty(ref _TriggerData, value);
 			}
 		}
 		public DataTable TriggersDataRow
@@ -338,8 +334,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				DataTable v = value;
-				SetProperty(ref _ChangeTrackingData, v);
+				SetProperty(ref _ChangeTrackingData, value);
 			}
 		}
 		public DataTable ChangeTrackingDataRow
@@ -372,8 +367,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				bool v = value;
-				SetProperty(ref _listColumnsExpanded, v);
+				SetProperty(ref _listColumnsExpanded, value);
 
 				// The expanders are mutually exclusive: opening one collapses the other four.
 				// Collapsing sets a value to false, which skips this block, so the setters do not
@@ -395,8 +389,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				bool v = value;
-				SetProperty(ref _listConstraintsExpanded, v);
+				SetProperty(ref _listConstraintsExpanded, value);
 
 				if (_listConstraintsExpanded)
 				{
@@ -415,8 +408,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				bool v = value;
-				SetProperty(ref _listIndexesExpanded, v);
+				SetProperty(ref _listIndexesExpanded, value);
 
 				if (_listIndexesExpanded)
 				{
@@ -435,8 +427,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				bool v = value;
-				SetProperty(ref _listTriggersExpanded, v);
+				SetProperty(ref _listTriggersExpanded, value);
 
 				if (_listTriggersExpanded)
 				{
@@ -455,8 +446,7 @@ namespace AccdbMerge.ViewModel
 			}
 			set
 			{
-				bool v = value;
-				SetProperty(ref _listChangeTrackingExpanded, v);
+				SetProperty(ref _listChangeTrackingExpanded, value);
 
 				if (_listChangeTrackingExpanded)
 				{
