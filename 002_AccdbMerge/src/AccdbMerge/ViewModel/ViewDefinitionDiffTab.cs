@@ -56,8 +56,7 @@ namespace AccdbMerge.ViewModel
                 // matching names case-insensitively. A null config, list or name gives the plain
                 // icon.
                 bool differs = Config.Left?.ObjectListTables?.IsProjectItemDifferent(this._openArg?.TableName, StringComparison.OrdinalIgnoreCase) == true;
-                var path = differs ? "/Images/TableDifferent_16.ico" : "/Images/Table_16.ico";
-                return path;
+                return differs ? "/Images/TableDifferent_16.ico" : "/Images/Table_16.ico";
             }
         }
 
@@ -517,10 +516,9 @@ namespace AccdbMerge.ViewModel
             {
                 // Each export entry is paired with the table name that WithExportCellNames set;
                 // null, as BatchSelectTables, before the definition data is loaded.
-                var tables = this.BatchSelectTables?
+                return this.BatchSelectTables?
                     .Select(t => new Tuple<string, DataTable>(t.TableName, t))
                     .ToList();
-                return tables;
             }
         }
 
