@@ -38,13 +38,13 @@ namespace AccdbMerge.ViewModel
 		private bool _showLineNumbers;
 		private ImageBrush _scrollBackLeft;
 		private ImageBrush _scrollBackRight;
-		private bool _tabList;
+		private bool _isFromObjectList;
 		internal SideBySideDiffModel sideBySideModel;
 		private TdDiff _tdDiff;
 		private string _leftInput;
 		private string _rightInput;
 		private RelayCommand _cmdCompareDataNew;
-		private RelayCommand _cmdCompareDataNewChgd;
+		private RelayCommand _cmdCompareDataNewOrChanged;
 		private RelayCommand _cmdCompareTableStructure;
 		private RelayCommand _cmdCompareViewDefinition;
 		private RelayCommand _cmdCompareOptions;
@@ -62,7 +62,7 @@ namespace AccdbMerge.ViewModel
 		private bool _buttonShowTabsAndWhitespaces;
 		private bool _buttonLayoutNoBinary;
 		private bool _buttonLayoutNoVersion;
-		private bool _cond;
+		private bool _isViewDiff;
 
 		public override string IconPath
 		{
@@ -238,11 +238,11 @@ namespace AccdbMerge.ViewModel
 		{
 			set
 			{
-				SetProperty(ref this._tabList, value);
+				SetProperty(ref this._isFromObjectList, value);
 			}
 			get
 			{
-				return this._tabList;
+				return this._isFromObjectList;
 			}
 		}
 		public bool ShowTotals
@@ -369,17 +369,17 @@ namespace AccdbMerge.ViewModel
 								transposeRows: transpose,
 								newOnly: newOnly,
 								changedOnly: changedOnly);
-							var leftstr = new CommaDelimitedStringCollection();
-							var rightstr = new CommaDelimitedStringCollection();
+							var leftColumns = new CommaDelimitedStringCollection();
+							var rightColumns = new CommaDelimitedStringCollection();
 							// The same column pairs feed both lists, so the left and right
 							// selections stay aligned by index.
 							foreach (var f in lr.ColumnsColl)
 							{
-								leftstr.Add(f.Item1);
+								leftColumns.Add(f.Item1);
 							}
 							foreach (var f in lr.ColumnsColl)
 							{
-								rightstr.Add(f.Item2);
+								rightColumns.Add(f.Item2);
 							}
 
 							ConnectionInfo connLeft = null, connRight = null;
@@ -407,13 +407,13 @@ namespace AccdbMerge.ViewModel
 								return;
 							}
 
-							ViewModelBase[] obj_objs = MergeModel.OpenTabs(new ViewModelBase[] {
+							MergeModel.OpenTabs(new ViewModelBase[] {
 								ViewModelBase.Constructr<TablesDataDiffTab>(t =>
 								{
 									t._connLeft = connLeft;
 									t._connRight = connRight;
-									t._selectedLeft = leftstr.ToString();
-									t._selectedRight = rightstr.ToString();
+									t._selectedLeft = leftColumns.ToString();
+									t._selectedRight = rightColumns.ToString();
 									t.FileToExportLeft = fileLeft;
 									t.FileToExportRight = fileRight;
 									t._tableName = t.TabKey;
@@ -437,8 +437,8 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				if (_cmdCompareDataNewChgd == null)
-					_cmdCompareDataNewChgd = new RelayCommand(
+				if (_cmdCompareDataNewOrChanged == null)
+					_cmdCompareDataNewOrChanged = new RelayCommand(
 						obj =>
 						{
 							// Three guards run in order: the item list must not be empty, both
@@ -544,7 +544,7 @@ namespace AccdbMerge.ViewModel
 								Schema = _openArg.SelectedObjects?.Item2?.OwnerSchema,
 							};
 
-							ViewModelBase[] objcxvD = MergeModel.OpenTabs(new ViewModelBase[] {
+							MergeModel.OpenTabs(new ViewModelBase[] {
 								new TablesDataDiffTab {
 									_connLeft = connLeft,
 									_connRight = connRight,
@@ -556,10 +556,10 @@ namespace AccdbMerge.ViewModel
 								},
 							});
 						},
-						canExecute => _cond
+						canExecute => _isViewDiff
 							&& _openArg.SelectedValues != null // the two names to compare come only from SelectedValues
 					);
-				return _cmdCompareDataNewChgd;
+				return _cmdCompareDataNewOrChanged;
 			}
 		}
 
@@ -596,8 +596,8 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				var diffrefs = this._openArg.SelectedNames;
-				if (diffrefs == null)
+				var selectedNames = this._openArg.SelectedNames;
+				if (selectedNames == null)
 				{
 					return false;
 				}
@@ -606,8 +606,8 @@ namespace AccdbMerge.ViewModel
 					&& this._openArg.ProjectItemType != ProjectItemType.TablesStructText)
 					return false;
 
-				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
-					&& !string.IsNullOrWhiteSpace(diffrefs.Name2);
+				return !string.IsNullOrWhiteSpace(selectedNames.Name1)
+					&& !string.IsNullOrWhiteSpace(selectedNames.Name2);
 			}
 		}
 
@@ -636,8 +636,8 @@ namespace AccdbMerge.ViewModel
 		{
 			get
 			{
-				var diffrefs = this._openArg.SelectedNames;
-				if (diffrefs == null)
+				var selectedNames = this._openArg.SelectedNames;
+				if (selectedNames == null)
 				{
 					return false;
 				}
@@ -646,8 +646,8 @@ namespace AccdbMerge.ViewModel
 					&& this._openArg.ProjectItemType != ProjectItemType.Views)
 					return false;
 
-				return !string.IsNullOrWhiteSpace(diffrefs.Name1)
-					&& !string.IsNullOrWhiteSpace(diffrefs.Name2);
+				return !string.IsNullOrWhiteSpace(selectedNames.Name1)
+					&& !string.IsNullOrWhiteSpace(selectedNames.Name2);
 			}
 		}
 
@@ -749,9 +749,7 @@ namespace AccdbMerge.ViewModel
 							this.TrySave();
 
 							MergeModel.OpenTabs(new ViewModelBase[] {
-								ViewModelBase.Constructr<TextCompareSettingsTab>(insertNewWordInside => {
-									TextCompareSettingsTab t = insertNewWordInside;
-
+								ViewModelBase.Constructr<TextCompareSettingsTab>(t => {
 									t._textDiffTab = this;
 									t._currentCompareOptions = this.CompareOptions;
 
@@ -775,9 +773,9 @@ namespace AccdbMerge.ViewModel
 				{
 					_buttonLayoutNoBinary = value;
 
-					// Layout options rebuild through the view diff when _cond is set, and through
+					// Layout options rebuild through the view diff when _isViewDiff is set, and through
 					// the plain diff otherwise.
-					if (_cond)
+					if (_isViewDiff)
 						CreateViewDiff();
 					else
 						CreateDiff();
@@ -794,7 +792,7 @@ namespace AccdbMerge.ViewModel
 				{
 					_buttonLayoutNoVersion = value;
 
-					if (_cond)
+					if (_isViewDiff)
 						CreateViewDiff();
 					else
 						CreateDiff();
@@ -920,16 +918,16 @@ namespace AccdbMerge.ViewModel
 		/// </summary>
 		public class TdDiff
 		{
-			private TextDiffTab ModelDiff;
+			private TextDiffTab _textDiffTab;
 			private SideBySideDiffModel _sxsModel;
 			internal int lineCount;
 			internal bool[] changedFlags;
 			private int[] _p_matchPrev;
 			internal List<DiffHunk> groups;
 
-			internal TdDiff(TextDiffTab modelDiff, SideBySideTextDiff result)
+			internal TdDiff(TextDiffTab textDiffTab, SideBySideTextDiff result)
 			{
-				ModelDiff = modelDiff;
+				_textDiffTab = textDiffTab;
 				Result = result;
 				_sxsModel = result.Model;
 				lineCount = result.LineCount;
@@ -943,25 +941,25 @@ namespace AccdbMerge.ViewModel
 
 			public class DiffHunk
 			{
-				private bool _m_multi;
+				private bool _isCollapsed;
 				private bool[] _m;
-				private int _m_from;
-				private int _m_to;
+				private int _startLine;
+				private int _endLine;
 
 				public int StartLine
 				{
-					get { return _m_from; }
-					set { _m_from = value; }
+					get { return _startLine; }
+					set { _startLine = value; }
 				}
 				public int EndLine
 				{
-					get { return _m_to; }
-					set { _m_to = value; }
+					get { return _endLine; }
+					set { _endLine = value; }
 				}
 				public bool IsCollapsed
 				{
-					get { return _m_multi; }
-					set { _m_multi = value; }
+					get { return _isCollapsed; }
+					set { _isCollapsed = value; }
 				}
 			}
 		}
@@ -1043,7 +1041,7 @@ namespace AccdbMerge.ViewModel
 			OnPropertyChanged(nameof(ButtonStateIgnoreEmptyLine));
 			OnPropertyChanged(nameof(ButtonStateLayoutNoBinary));
 			OnPropertyChanged(nameof(ButtonStateLayoutNoVersion));
-			if (_cond)
+			if (_isViewDiff)
 				CreateViewDiff();
 			else
 				CreateDiff();
@@ -1073,7 +1071,7 @@ namespace AccdbMerge.ViewModel
 
 			var options = CompareOptions;
 			var diff = SideBySideTextDiff.Create(_leftInput, _rightInput, options, CustomNormalizers,
-				_buttonIgnoreMysqlFuncParams, _cond && _buttonLayoutNoBinary, _cond && _buttonLayoutNoVersion);
+				_buttonIgnoreMysqlFuncParams, _isViewDiff && _buttonLayoutNoBinary, _isViewDiff && _buttonLayoutNoVersion);
 			sideBySideModel = diff.Model;
 
 			LeftTotalCount = diff.LeftTotalCount;
@@ -1104,7 +1102,7 @@ namespace AccdbMerge.ViewModel
 
 		public void CreateViewDiff()
 		{
-			_cond = true;
+			_isViewDiff = true;
 			CreateDiff();
 		}
 
