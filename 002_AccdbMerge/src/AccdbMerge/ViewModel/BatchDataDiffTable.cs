@@ -239,7 +239,7 @@ namespace AccdbMerge.ViewModel
 		{
 			var main = MainWindow.Instance ;
 			if ( DiffProfileQuery != null ) {
-				main.OpenTab ( Constructr<QueryDiffTab> ( t => t.DiffProfileQuery = DiffProfileQuery ) ) ;
+				main.OpenTab ( Construct<QueryDiffTab> ( t => t.DiffProfileQuery = DiffProfileQuery ) ) ;
 				return ;
 			}
 			if ( DiffProfileMapping != null ) {
@@ -247,7 +247,7 @@ namespace AccdbMerge.ViewModel
 				return ;
 			}
 			var columns = DiffProfileMapping?.ColumnMappings ;
-			main.OpenTab ( Constructr<TablesDataDiffTab> ( t =>
+			main.OpenTab ( Construct<TablesDataDiffTab> ( t =>
 			{
 				t._tableName = DiffProfileMapping?.TableName1?.Name ?? TableName ;
 				// A view's key (its clustered index) is not found among the tables: the batch's is passed.

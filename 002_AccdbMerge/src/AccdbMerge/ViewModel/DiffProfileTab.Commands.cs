@@ -73,7 +73,7 @@ namespace AccdbMerge.ViewModel
 		{
 			var columns = mapping.ColumnMappings ?? new List<Profile.ColumnMapping> () ;
 			var right   = mapping.TableName2 ;
-			var tab = Constructr<TablesDataDiffTab> ( t =>
+			var tab = Construct<TablesDataDiffTab> ( t =>
 			{
 				t._tableName     = TableDisplayName ( mapping.TableName1 ) ;
 				// A second table of its own is found on the right side by its schema and name.
@@ -174,7 +174,7 @@ namespace AccdbMerge.ViewModel
 			private void OnOpenQuery ( object arg )
 			{
 				Profile.Current = Owner._profile ;
-				Owner.Parent.OpenTab ( Constructr<QueryDiffTab> ( t => t.DiffProfileQuery = Object ) ) ;
+				Owner.Parent.OpenTab ( Construct<QueryDiffTab> ( t => t.DiffProfileQuery = Object ) ) ;
 			}
 
 			private void OnDeleteQuery ( object arg )

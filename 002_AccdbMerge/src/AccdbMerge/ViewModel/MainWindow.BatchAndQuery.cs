@@ -27,7 +27,7 @@ namespace AccdbMerge.ViewModel
                 || !(viewModel.ResultRightTable is Table right))
                 return;
             var map = viewModel.ResultFieldMap;
-            OpenTab(Constructr<TableDiffTab>(t =>
+            OpenTab(Construct<TableDiffTab>(t =>
             {
                 t._tableName = BatchTableComparison.GetDisplayName(left);
                 t.RightTableName = BatchTableComparison.GetDisplayName(right);

@@ -198,14 +198,14 @@ namespace AccdbMerge.ViewModel
             {
                 var names = new CompareSelectedNames { Name1 = BatchTableComparison.GetDisplayName(row.LeftItem),
                     Name2 = BatchTableComparison.GetDisplayName(row.RightItem), IsRight2 = true };
-                Parent.OpenTab(Constructr<TableStructureDiffTab>(t => t._openArg =
+                Parent.OpenTab(Construct<TableStructureDiffTab>(t => t._openArg =
                     new TableStructureDiffTab.OpenArg { SelectedNames = names }));
                 return;
             }
             if (row.LeftItem is MssqlMerge.Data.View || row.RightItem is MssqlMerge.Data.View)
             {
                 var views = new CompareSelectedObjects { Item1 = row.LeftItem, Item2 = row.RightItem };
-                Parent.OpenTab(Constructr<ViewDefinitionDiffTab>(t => t._openArg =
+                Parent.OpenTab(Construct<ViewDefinitionDiffTab>(t => t._openArg =
                     new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View, (row.LeftItem ?? row.RightItem).Name)
                     { SelectedObjects = views }));
                 return;

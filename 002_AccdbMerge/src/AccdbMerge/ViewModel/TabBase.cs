@@ -127,7 +127,7 @@ namespace AccdbMerge.ViewModel
 
         protected void OpenDataDiff(string tableName, string rightTableName = null)
         {
-            Parent.OpenTab(Constructr<TablesDataDiffTab>(t => { t._tableName = tableName; t.RightTableName = rightTableName; }));
+            Parent.OpenTab(Construct<TablesDataDiffTab>(t => { t._tableName = tableName; t.RightTableName = rightTableName; }));
         }
 
         /// <summary>Query diff reading all rows of the table or view of each side.</summary>
@@ -140,7 +140,7 @@ namespace AccdbMerge.ViewModel
                 query.Text1 = query.Text;
                 query.Text2 = "SELECT * FROM " + rightFrom;
             }
-            Parent.OpenTab(Constructr<QueryDiffTab>(t => t.DiffProfileQuery = query));
+            Parent.OpenTab(Construct<QueryDiffTab>(t => t.DiffProfileQuery = query));
         }
     }
 }

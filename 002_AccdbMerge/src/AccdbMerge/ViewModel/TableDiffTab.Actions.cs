@@ -389,7 +389,7 @@ namespace AccdbMerge.ViewModel
                 Name2 = BatchTableComparison.GetDisplayName(FindTable(Side(false), rightTable)),
                 IsRight1 = Side(true) != AppState.Instance.Left, IsRight2 = Side(false) != AppState.Instance.Left
             };
-            Parent.OpenTab(Constructr<TableStructureDiffTab>(t =>
+            Parent.OpenTab(Construct<TableStructureDiffTab>(t =>
                 t._openArg = new TableStructureDiffTab.OpenArg { SelectedNames = names }));
         }
 

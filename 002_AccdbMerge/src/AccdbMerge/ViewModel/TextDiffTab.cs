@@ -408,7 +408,7 @@ namespace AccdbMerge.ViewModel
 							}
 
 							ViewModelBase[] obj_objs = MergeModel.Graphra(new ViewModelBase[] {
-								ViewModelBase.Constructr<TablesDataDiffTab>(t =>
+								ViewModelBase.Construct<TablesDataDiffTab>(t =>
 								{
 									t._connLeft = connLeft;
 									t._connRight = connRight;
@@ -573,7 +573,7 @@ namespace AccdbMerge.ViewModel
 						obj =>
 						{
 							MergeModel.Graphra(new ViewModelBase[] {
-								ViewModelBase.Constructr<TableStructureDiffTab>(t => {
+								ViewModelBase.Construct<TableStructureDiffTab>(t => {
 									var objects = this._openArg.SelectedObjects;
 									var names = this._openArg.SelectedNames;
 									// The compared tables' own schemas, where the opener handed them on.
@@ -620,7 +620,7 @@ namespace AccdbMerge.ViewModel
 						obj =>
 						{
 							MergeModel.Graphra(new ViewModelBase[] {
-								ViewModelBase.Constructr<ViewDefinitionDiffTab>(delegate(ViewDefinitionDiffTab t) {
+								ViewModelBase.Construct<ViewDefinitionDiffTab>(delegate(ViewDefinitionDiffTab t) {
 									t._openArg = new ViewDefinitionDiffTab.OpenArg(ProjectItemType.View,
 										_openArg.SelectedNames.Name1) { SelectedNames = _openArg.SelectedNames,
 										SelectedObjects = _openArg.SelectedObjects };
@@ -749,7 +749,7 @@ namespace AccdbMerge.ViewModel
 							this.TrySave();
 
 							MergeModel.Graphra(new ViewModelBase[] {
-								ViewModelBase.Constructr<TextCompareSettingsTab>(insertNewWordInside => {
+								ViewModelBase.Construct<TextCompareSettingsTab>(insertNewWordInside => {
 									TextCompareSettingsTab t = insertNewWordInside;
 
 									t._textDiffTab = this;

@@ -44,7 +44,7 @@ namespace AccdbMerge.ViewModel
 			return Set(ref field, value, propertyName);
 		}
 
-		public static T Constructr<T>(Action<T> initialize) where T : ViewModelBase
+		public static T Construct<T>(Action<T> initialize) where T : ViewModelBase
 		{
 			var viewModel = (T)Activator.CreateInstance(typeof(T), true);
 			initialize?.Invoke(viewModel);
