@@ -308,7 +308,7 @@ namespace AccdbMerge.ViewModel
 
 
 
-        private System.Threading.Timer _forceShowTextPrevewTimer;
+        private System.Threading.Timer _forceShowTextPreviewTimer;
         private GridLength _forceShowTextPreviewHeight;
         public GridLength ObjectListShowTextPreviewHeight 
         {
@@ -359,16 +359,16 @@ namespace AccdbMerge.ViewModel
                 // Only one timer is started per burst of toggles. After 500 ms it copies the
                 // current animated height into the preview height on the UI thread, then disposes
                 // of itself.
-                if (this._forceShowTextPrevewTimer == null)
+                if (this._forceShowTextPreviewTimer == null)
                 {
-                    this._forceShowTextPrevewTimer = new System.Threading.Timer(arg =>
+                    this._forceShowTextPreviewTimer = new System.Threading.Timer(arg =>
                     {
                         Application.Current.Dispatcher.InvokeAsync(() =>
                         {
                             // The timer field is cleared on the dispatcher, so the next toggle can
                             // start a new timer.
-                            this._forceShowTextPrevewTimer.Dispose();
-                            this._forceShowTextPrevewTimer = null;
+                            this._forceShowTextPreviewTimer.Dispose();
+                            this._forceShowTextPreviewTimer = null;
                             this.ObjectListShowTextPreviewHeight = GridLengthAnimation.GetCurrentValue(this._forceShowTextPreviewHeight);
                         });
                     }, null, ForceShowTextPreviewDelayTime, System.Threading.Timeout.Infinite);
