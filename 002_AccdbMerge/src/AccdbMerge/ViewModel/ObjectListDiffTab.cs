@@ -293,16 +293,16 @@ namespace AccdbMerge.ViewModel
             }
         }
 
-        private TextDiffTab _QueryTextDiffTab;
+        private TextDiffTab _textDiff;
         public TextDiffTab TextDiff
         {
             get
             {
-                return _QueryTextDiffTab;
+                return _textDiff;
             }
             set
             {
-                this._QueryTextDiffTab = value;
+                this._textDiff = value;
             }
         }
 
