@@ -112,7 +112,7 @@ namespace AccdbMerge.ViewModel
         private bool hasOpenProtected;
         private RelayCommand _cmdShowInFolder;
         private RelayCommand _cmdOpenFile;
-        private bool hasOpenAcdbms;
+        private bool hasOpenAcdms;
         private bool hasOpenFromPathInClipboard;
         private string openAcdmsTooltip;
         private RelayCommand _cmdOpenFromPathInClipboard;
@@ -150,7 +150,7 @@ namespace AccdbMerge.ViewModel
                     OnPropertyChanged(nameof(HasRunInAccess));
                     OnPropertyChanged("HasShowInFolder");
                     OnPropertyChanged("HasOpenProtected");
-                    OnPropertyChanged("HasOpenAcdbms");
+                    OnPropertyChanged("HasOpenAcdms");
                     OnPropertyChanged("OpenAcdmsTooltip");
                     OnPropertyChanged("HasOpenFromPathInClipboard");
                 }
@@ -206,9 +206,9 @@ namespace AccdbMerge.ViewModel
             get { return this.hasOpenFromPathInClipboard; }
         }
 
-        public bool HasOpenAcdbms
+        public bool HasOpenAcdms
         {
-            get { return this.hasOpenAcdbms; }
+            get { return this.hasOpenAcdms; }
         }
 
         public string OpenAcdmsTooltip
