@@ -105,7 +105,7 @@ namespace AccdbMerge.ViewModel
     public partial class RelayCommand : ICommand, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
-        /// Either _execute or _execution runs the action; _execution decides whether it may run and
+        /// _execute runs the action; _canExecute decides whether it may run and
         /// gives the reason text.
         /// </summary>
         readonly Action<object> _execute;
@@ -113,7 +113,7 @@ namespace AccdbMerge.ViewModel
         /// Returns the full result rather than a bool, so the tooltip can show DenyReason or
         /// AllowComment.
         /// </summary>
-        readonly Func<object, CanExecuteWithReason> _execution;
+        readonly Func<object, CanExecuteWithReason> _canExecute;
         readonly string _name;
         string _tooltip;
 
@@ -150,14 +150,14 @@ namespace AccdbMerge.ViewModel
         public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
         {
             _execute = execute;
-            _execution = p => new CanExecuteWithReason { CanExecute = canExecute(p) };
+            _canExecute = p => new CanExecuteWithReason { CanExecute = canExecute(p) };
         }
 
         public bool CanExecute(object parameter)
         {
-            if (_execution == null)
+            if (_canExecute == null)
                 return true;
-            var result = _execution(parameter);
+            var result = _canExecute(parameter);
             return result != null && result.CanExecute;
         }
 
