@@ -334,8 +334,7 @@ namespace AccdbMerge.ViewModel
             {
                 // The bottom grid is shown while the preview row has any height or the table DDL
                 // panel is on.
-                var rs = (this.ObjectListShowTextPreviewHeight != _gridLengthZero || this.ObjectListShowTableDL);
-                return rs;
+                return this.ObjectListShowTextPreviewHeight != _gridLengthZero || this.ObjectListShowTableDL;
             }
         }
         private const int ForceShowTextPreviewDelayTime = 500;
