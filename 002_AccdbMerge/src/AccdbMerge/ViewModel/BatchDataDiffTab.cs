@@ -19,9 +19,9 @@ namespace AccdbMerge.ViewModel
     public partial class BatchDataDiffTab : TabBase, IQuickFilterConsumer, IDialogWindow
     {
         /// <summary>
-        /// Type name spelled as declared elsewhere; keep it as it stands.
+        /// Rows compares the tables row by row; Totals compares only their row counts.
         /// </summary>
-        BatchDataDiffLevef diffLevel;
+        BatchDataDiffLevel diffLevel;
         DataSlice dataSlice;
         bool reportRun;
         bool reportUnchanged;
@@ -54,7 +54,7 @@ namespace AccdbMerge.ViewModel
         System.Windows.Media.ImageBrush scrollBackground;
 
         public override string IconPath { get => AccdbMerge.Resources.IconPaths.Instance.BatchDataDiffTab; }
-        public BatchDataDiffLevef DiffLevel { get => diffLevel;
+        public BatchDataDiffLevel DiffLevel { get => diffLevel;
             set { if (Set(ref diffLevel, value)) OnPropertyChanged(nameof(HasWithPartitionStats)); } }
         internal DataSlice DataSlice { get => dataSlice; private set => dataSlice = value; }
         /// <summary>
@@ -70,7 +70,7 @@ namespace AccdbMerge.ViewModel
         /// instead of counting the rows.
         /// </summary>
         public bool WithPartitionStats { get => withPartitionStats; set => Set(ref withPartitionStats, value); }
-        public bool HasWithPartitionStats { get => DiffLevel == BatchDataDiffLevef.Totals; }
+        public bool HasWithPartitionStats { get => DiffLevel == BatchDataDiffLevel.Totals; }
         public ObservableCollection<BatchDataDiffTable> Tables { get => tables; set => Set(ref tables, value); }
         /// <summary>
         /// Private property with the same type as RunActionText; both exist side by side.
@@ -203,7 +203,7 @@ namespace AccdbMerge.ViewModel
             var token = cancellation.Token;
             var ignoreCase = Settings.Instance.DataDiff.StringCaseInsensitive;
             var ignoreWhitespace = Settings.Instance.DataDiff.StringWhitespaceInsensitive;
-            var totalsOnly = DiffLevel == BatchDataDiffLevef.Totals;
+            var totalsOnly = DiffLevel == BatchDataDiffLevel.Totals;
             var partitionStats = totalsOnly && WithPartitionStats;
             var rows = Tables.ToList();
             DbConnection left = null, right = null;

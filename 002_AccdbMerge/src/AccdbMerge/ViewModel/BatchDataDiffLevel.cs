@@ -1,6 +1,6 @@
 namespace AccdbMerge.ViewModel
 {
-    public enum BatchDataDiffLevef
+    public enum BatchDataDiffLevel
     {
         Rows,
         Totals,
