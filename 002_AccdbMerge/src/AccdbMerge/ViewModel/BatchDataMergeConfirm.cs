@@ -36,7 +36,7 @@ namespace AccdbMerge.ViewModel
 
         public bool HasIdRemap { get => hasIdRemap; private set => hasIdRemap = value; }
 
-        public bool HasIdRemapError_DifferenDLs { get => hasIdRemapErrorDifferentDLs;
+        public bool HasIdRemapError_DifferentDLs { get => hasIdRemapErrorDifferentDLs;
             set => hasIdRemapErrorDifferentDLs = value; }
 
         public bool HasIdRemapError_NoDL { get => hasIdRemapErrorNoDL; set => hasIdRemapErrorNoDL = value; }
@@ -44,7 +44,7 @@ namespace AccdbMerge.ViewModel
         /// <summary>
         /// No setter; it is worked out from the two separate remap error flags.
         /// </summary>
-        public bool HasIdRemapError { get => HasIdRemapError_DifferenDLs || HasIdRemapError_NoDL; }
+        public bool HasIdRemapError { get => HasIdRemapError_DifferentDLs || HasIdRemapError_NoDL; }
 
         /// <summary>
         /// No setter; whether ID remap can be switched on is worked out from remap availability and
@@ -78,7 +78,7 @@ namespace AccdbMerge.ViewModel
             HasChangedColumns = arg.HasChangedColumns;
             HasSelectedNonMergeable = arg.HasSelectedNonMergeable;
             HasIdRemap = arg.HasIdRemap;
-            HasIdRemapError_DifferenDLs = arg.HasIdRemapError_DifferenDLs;
+            HasIdRemapError_DifferentDLs = arg.HasIdRemapError_DifferentDLs;
             HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL;
             var target = arg.TargetIsRight ? global::GarmeZo.Data.AppState.Instance.Right
                 : global::GarmeZo.Data.AppState.Instance.Left;
@@ -117,7 +117,7 @@ namespace AccdbMerge.ViewModel
             public bool HasChangedColumns { get; set; }
             public bool HasSelectedNonMergeable { get; set; }
             public bool HasIdRemap { get; set; }
-            public bool HasIdRemapError_DifferenDLs { get; set; }
+            public bool HasIdRemapError_DifferentDLs { get; set; }
             public bool HasIdRemapError_NoDL { get; set; }
         }
 

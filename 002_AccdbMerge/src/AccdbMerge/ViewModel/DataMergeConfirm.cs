@@ -35,7 +35,7 @@ namespace AccdbMerge.ViewModel
 		private bool                              _updateOnlyChanged ;
 		private bool                              _updateOnlyChangedDontAskEveryTime ;
 		private bool                              _hasIdRemap;
-		private bool                              _hasIdRemapError_DifferenDLs;
+		private bool                              _hasIdRemapError_DifferentDLs;
 		private bool                              _hasIdRemapError_NoDL ;
 		private bool                              _enableIdRemap;
 
@@ -64,13 +64,13 @@ namespace AccdbMerge.ViewModel
 		/// The two remap error flags are independent, and either one alone is enough to block
 		/// remapping.
 		/// </summary>
-		public bool                               HasIdRemapError_DifferenDLs { get { return _hasIdRemapError_DifferenDLs ; } set { _hasIdRemapError_DifferenDLs = value ; OnPropertyChanged() ; } }
+		public bool                               HasIdRemapError_DifferentDLs { get { return _hasIdRemapError_DifferentDLs ; } set { _hasIdRemapError_DifferentDLs = value ; OnPropertyChanged() ; } }
 		public bool                               HasIdRemapError_NoDL { get { return _hasIdRemapError_NoDL ; } set { _hasIdRemapError_NoDL = value ; OnPropertyChanged() ; } }
 		/// <summary>
 		/// Derived from the two flags without its own notification, so a binding refreshes it only
 		/// when it is re-read.
 		/// </summary>
-		public bool                               HasIdRemapError { get { return HasIdRemapError_DifferenDLs || HasIdRemapError_NoDL ; } }
+		public bool                               HasIdRemapError { get { return HasIdRemapError_DifferentDLs || HasIdRemapError_NoDL ; } }
 		/// <summary>
 		/// CanEnableIdRemap and CanNotEnableIdRemap are never both true, and both are false when
 		/// there is no remap.
@@ -96,7 +96,7 @@ namespace AccdbMerge.ViewModel
 			UpdateOnlyChangedVisible = arg.ShowUpdateOnlyChanged && settings.UpdateOnlyChangedAskEveryTime ;
 			UpdateOnlyChanged = settings.UpdateOnlyChanged ;
 			HasIdRemap = arg.HasIdRemap ;
-			HasIdRemapError_DifferenDLs = arg.HasIdRemapError_DifferenDLs ;
+			HasIdRemapError_DifferentDLs = arg.HasIdRemapError_DifferentDLs ;
 			HasIdRemapError_NoDL = arg.HasIdRemapError_NoDL ;
 		}
 
@@ -150,7 +150,7 @@ namespace AccdbMerge.ViewModel
 			private bool                      _showMergeAllPages ;
 			private bool                      _showUpdateOnlyChanged ;
 			private bool                      _hasIdRemap;
-			private bool                      _hasIdRemapError_DifferenDLs;
+			private bool                      _hasIdRemapError_DifferentDLs;
 			private bool                      _hasIdRemapError_NoDL ;
 
 			public string                     TargetDb { get { return _targetDb ; } set { _targetDb = value ; } }
@@ -158,7 +158,7 @@ namespace AccdbMerge.ViewModel
 			public bool                       ShowMergeAllPages { get { return _showMergeAllPages ; } set { _showMergeAllPages = value ; } }
 			public bool                       ShowUpdateOnlyChanged { get { return _showUpdateOnlyChanged ; } set { _showUpdateOnlyChanged = value ; } }
 			public bool                       HasIdRemap { get { return _hasIdRemap ; } set { _hasIdRemap = value ; } }
-			public bool                       HasIdRemapError_DifferenDLs { get { return _hasIdRemapError_DifferenDLs ; } set { _hasIdRemapError_DifferenDLs = value ; } }
+			public bool                       HasIdRemapError_DifferentDLs { get { return _hasIdRemapError_DifferentDLs ; } set { _hasIdRemapError_DifferentDLs = value ; } }
 			public bool                       HasIdRemapError_NoDL { get { return _hasIdRemapError_NoDL ; } set { _hasIdRemapError_NoDL = value ; } }
 		}
 
