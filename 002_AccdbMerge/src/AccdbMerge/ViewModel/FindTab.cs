@@ -367,7 +367,7 @@ namespace AccdbMerge.ViewModel
                         objectName: ObjectListDiff.Key(value),
                         parentObjectName: null,
                         lineNo: 0,
-                        occurence: value.Name
+                        occurrence: value.Name
                     );
                 });
             }
@@ -395,7 +395,7 @@ namespace AccdbMerge.ViewModel
                     var foundLineNo = lineNo;
                     // The occurrence text is trimmed to keep leading indentation out of the result
                     // list.
-                    var occurence = lines[i].Text.Trim();
+                    var occurrence = lines[i].Text.Trim();
                     app.ExecuteInMainThread(() => {
                         this.TryAddFindResult(
                             projectName: projectName,
@@ -403,7 +403,7 @@ namespace AccdbMerge.ViewModel
                             objectName: ObjectListDiff.Key(value),
                             parentObjectName: value.ParentObject?.Name,
                             lineNo: foundLineNo,
-                            occurence: occurence
+                            occurrence: occurrence
                         );
                     });
                 }
@@ -419,7 +419,7 @@ namespace AccdbMerge.ViewModel
             string objectName, 
             string parentObjectName, 
             int lineNo, 
-            string occurence)
+            string occurrence)
         {
             try
             {
@@ -431,7 +431,7 @@ namespace AccdbMerge.ViewModel
                     ObjectName = objectName,
                     ParentObjectName = parentObjectName,
                     LineNo = lineNo,
-                    Occurence = occurence
+                    Occurrence = occurrence
                 };
                 this.FindResults.Add(findResult);
                 // The status shows project.type.name, with the parent inserted before the name
@@ -530,17 +530,17 @@ namespace AccdbMerge.ViewModel
                 }
             }
 
-            private string _occurence;
-            public string Occurence
+            private string _occurrence;
+            public string Occurrence
             {
                 get
                 {
-                    return _occurence;
+                    return _occurrence;
                 }
                 set
                 {
-                    _occurence = value;
-                    this.OnPropertyChanged(nameof(this.Occurence));
+                    _occurrence = value;
+                    this.OnPropertyChanged(nameof(this.Occurrence));
                 }
             }
 
