@@ -258,13 +258,13 @@ namespace AccdbMerge.ViewModel
                                 // loaded on that side; if not, it is skipped without any message.
                                 if (Project.Left != null)
                                 {
-                                    foreach (var looptable in Project.Left.Projects)
+                                    foreach (var projectTable in Project.Left.Projects)
                                     {
 
                                         // Left matches are tagged with the left project name,
                                         // which the drill-down command compares later to pick the
                                         // side.
-                                        this.SearchInProject(app: App.AppInst, project: looptable, projectName: this.LeftProjectName);
+                                        this.SearchInProject(app: App.AppInst, project: projectTable, projectName: this.LeftProjectName);
                                     }
                                 }
                             }
@@ -272,10 +272,10 @@ namespace AccdbMerge.ViewModel
                             {
                                 if (Project.Right != null)
                                 {
-                                    foreach (var looptable in Project.Right.Projects)
+                                    foreach (var projectTable in Project.Right.Projects)
                                     {
 
-                                        this.SearchInProject(app: App.AppInst, project: looptable, projectName: this.RightProjectName);
+                                        this.SearchInProject(app: App.AppInst, project: projectTable, projectName: this.RightProjectName);
                                     }
                                 }
                             }
