@@ -120,7 +120,7 @@ namespace AccdbMerge.ViewModel
         public BatchDataDiffTab(OpenArg arg)
         {
             TabKey = arg.TabKey;
-            DataSlice = arg.DataSlice2;
+            DataSlice = arg.DataSlice;
             DisplayName = DataSlice == null ? "Batch data diff" : "Batch data diff: " + DataSlice.Name;
             showTables = true;
             showQueries = true;
@@ -335,7 +335,7 @@ namespace AccdbMerge.ViewModel
         }
 
         /// <summary>
-        /// Arguments for opening a batch tab; DataSlice2 exposes the dataSlice field.
+        /// Arguments for opening a batch tab; DataSlice exposes the dataSlice field.
         /// </summary>
         public class OpenArg
         {
@@ -343,15 +343,15 @@ namespace AccdbMerge.ViewModel
             DataSlice dataSlice;
 
             internal ProjectItemType ItemType { get => itemType; private set => itemType = value; }
-            internal DataSlice DataSlice2 { get => dataSlice; private set => dataSlice = value; }
+            internal DataSlice DataSlice { get => dataSlice; private set => dataSlice = value; }
 
             public string TabKey { get => "BatchDataDiff"
-                + (DataSlice2 == null ? string.Empty : ":" + DataSlice2.Name + ":" + DataSlice2.Created.Ticks); }
+                + (DataSlice == null ? string.Empty : ":" + DataSlice.Name + ":" + DataSlice.Created.Ticks); }
 
             public OpenArg(ProjectItemType itemType, DataSlice dataSlice = null)
             {
                 ItemType = itemType;
-                DataSlice2 = dataSlice;
+                DataSlice = dataSlice;
             }
         }
 
