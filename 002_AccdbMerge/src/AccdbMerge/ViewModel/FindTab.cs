@@ -382,8 +382,7 @@ namespace AccdbMerge.ViewModel
         {
             var lineNo = 0;
             var lines = (value.DocumentLines ?? DocumentLines.Empty).LineArray;
-            var maxLineNo = lines.Length;
-            for (var i = 0; i < maxLineNo; i++)
+            for (var i = 0; i < lines.Length; i++)
             {
                 // Line numbers are 1-based: the first line is reported as 1, which keeps 0 free
                 // for name-only matches.
