@@ -258,13 +258,13 @@ namespace AccdbMerge.ViewModel
                                 // loaded on that side; if not, it is skipped without any message.
                                 if (Project.Left != null)
                                 {
-                                    foreach (var looptable in Project.Left.Projects)
+                                    foreach (var projectTable in Project.Left.Projects)
                                     {
 
                                         // Left matches are tagged with the left project name,
                                         // which the drill-down command compares later to pick the
                                         // side.
-                                        this.SearchInProject(app: App.AppInst, project: looptable, projectName: this.LeftProjectName);
+                                        this.SearchInProject(app: App.AppInst, project: projectTable, projectName: this.LeftProjectName);
                                     }
                                 }
                             }
@@ -272,10 +272,10 @@ namespace AccdbMerge.ViewModel
                             {
                                 if (Project.Right != null)
                                 {
-                                    foreach (var looptable in Project.Right.Projects)
+                                    foreach (var projectTable in Project.Right.Projects)
                                     {
 
-                                        this.SearchInProject(app: App.AppInst, project: looptable, projectName: this.RightProjectName);
+                                        this.SearchInProject(app: App.AppInst, project: projectTable, projectName: this.RightProjectName);
                                     }
                                 }
                             }
@@ -367,7 +367,7 @@ namespace AccdbMerge.ViewModel
                         objectName: ObjectListDiff.Key(value),
                         parentObjectName: null,
                         lineNo: 0,
-                        occurence: value.Name
+                        occurrence: value.Name
                     );
                 });
             }
@@ -382,8 +382,7 @@ namespace AccdbMerge.ViewModel
         {
             var lineNo = 0;
             var lines = (value.DocumentLines ?? DocumentLines.Empty).LineArray;
-            var maxLineNo = lines.Length;
-            for (var i = 0; i < maxLineNo; i++)
+            for (var i = 0; i < lines.Length; i++)
             {
                 // Line numbers are 1-based: the first line is reported as 1, which keeps 0 free
                 // for name-only matches.
@@ -395,7 +394,7 @@ namespace AccdbMerge.ViewModel
                     var foundLineNo = lineNo;
                     // The occurrence text is trimmed to keep leading indentation out of the result
                     // list.
-                    var occurence = lines[i].Text.Trim();
+                    var occurrence = lines[i].Text.Trim();
                     app.ExecuteInMainThread(() => {
                         this.TryAddFindResult(
                             projectName: projectName,
@@ -403,7 +402,7 @@ namespace AccdbMerge.ViewModel
                             objectName: ObjectListDiff.Key(value),
                             parentObjectName: value.ParentObject?.Name,
                             lineNo: foundLineNo,
-                            occurence: occurence
+                            occurrence: occurrence
                         );
                     });
                 }
@@ -419,7 +418,7 @@ namespace AccdbMerge.ViewModel
             string objectName, 
             string parentObjectName, 
             int lineNo, 
-            string occurence)
+            string occurrence)
         {
             try
             {
@@ -431,7 +430,7 @@ namespace AccdbMerge.ViewModel
                     ObjectName = objectName,
                     ParentObjectName = parentObjectName,
                     LineNo = lineNo,
-                    Occurence = occurence
+                    Occurrence = occurrence
                 };
                 this.FindResults.Add(findResult);
                 // The status shows project.type.name, with the parent inserted before the name
@@ -530,17 +529,17 @@ namespace AccdbMerge.ViewModel
                 }
             }
 
-            private string _occurence;
-            public string Occurence
+            private string _occurrence;
+            public string Occurrence
             {
                 get
                 {
-                    return _occurence;
+                    return _occurrence;
                 }
                 set
                 {
-                    _occurence = value;
-                    this.OnPropertyChanged(nameof(this.Occurence));
+                    _occurrence = value;
+                    this.OnPropertyChanged(nameof(this.Occurrence));
                 }
             }
 
