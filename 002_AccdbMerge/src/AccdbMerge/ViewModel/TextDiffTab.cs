@@ -922,7 +922,7 @@ namespace AccdbMerge.ViewModel
 			private SideBySideDiffModel _sxsModel;
 			internal int lineCount;
 			internal bool[] changedFlags;
-			private int[] _p_matchPrev;
+			private int[] _lastHunkIndex;
 			internal List<DiffHunk> groups;
 
 			internal TdDiff(TextDiffTab textDiffTab, SideBySideTextDiff result)
