@@ -1,7 +1,0 @@
-namespace AccdbMerge
-{
-	public static class ImagePath
-	{
-		public static string DiffProfile => Resources.IconPaths.Instance.DiffProfile;
-	}
-}
