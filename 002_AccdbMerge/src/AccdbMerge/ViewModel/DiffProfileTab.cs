@@ -21,7 +21,7 @@ namespace AccdbMerge.ViewModel
 	{
 		#region Constructor -------------------------------------------------------------
 		private OpenArg                _arg ;
-		public  override string        IconPath     { get { return ImagePath.DiffProfile ; } }
+		public  override string        IconPath     { get { return AccdbMerge.Resources.IconPaths.Instance.DiffProfile ; } }
 		/// <summary>
 		/// Path of the profile file this tab shows; it is set only at construction and never
 		/// changes afterwards.

@@ -8,13 +8,13 @@ namespace MssqlMerge.Data
         /// <summary>
         /// A diff key given by the opener (the objects' full names) is the key itself.
         /// </summary>
-        public static string CreateTextDiffTabkey(ProjectItemType itemType, string caption,
+        public static string CreateTextDiffTabkey(ProjectItemType itemType, string name,
             AccdbMerge.ViewModel.CompareSelectedNames selectedNames, string diffkey = null)
         {
             if (diffkey != null)
                 return diffkey;
             if (selectedNames == null)
-                return caption;
+                return name;
 
             // For example, type 3 with SQL Server and names A and B gives "3-is-A-B", which
             // becomes "view-3-is-A-B" for view types.
